@@ -1,0 +1,124 @@
+using LibraryManager.Utilities;
+using SQLAccess;
+using SQLTables;
+using System.Collections.Generic;
+using System.Security.Policy;
+using System.Security.RightsManagement;
+using System.Windows;
+
+namespace LibraryManager.DataStructures
+{
+    public class RevisionNoteDictionary
+    {
+        public Dictionary<string, RevisionNote> Notes { get; set; }
+
+        public RevisionNoteDictionary()
+        {
+            Notes = new Dictionary<string, RevisionNote>();
+        }
+    }
+
+    public class RevisionNote
+    {
+        public string Revision { get; set; }
+        public string Date { get; set; }
+        public string Priority { get; set; }
+        public string Note { get; set; }
+
+        public RevisionNote(string version, string date, string priority, string note, bool fromweb = false)
+        {
+            Revision = version;
+            // A date of exactly three spaces means none was given, and the server's current date
+            // is used instead. An empty string is kept as it is.
+            Date = date != "   " ? date : Utilities.Utilities.CurrentDate("server");
+            Note = note;
+            // Accepts one-letter codes or full names. Any other value leaves Priority null, and
+            // writing it as an XML attribute will then fail.
+            switch (priority)
+            {
+                case "R":
+                    Priority = "RED";
+                    break;
+                case "Y":
+                    Priority = "YELLOW";
+                    break;
+                case "B":
+                    Priority = "BLUE";
+                    break;
+                case "RED":
+                case "YELLOW":
+                case "BLUE":
+                    Priority = priority;
+                    break;
+            }
+        }
+    }
+
+    
+
+    public class PrefixNotes
+    {
+        public string Prefix { get; set; }
+        public string PrefixName { get; set; }
+        public List<RevisionNote> PrefixNotesList { get; set; }
+
+        public PrefixNotes()
+        {
+            PrefixNotesList = new List<RevisionNote>();
+        }
+    }
+
+    public class MeshNotes
+    {
+        public string FileName { get; set; }
+        public Dictionary<string, RevisionNote> MeshNotesDictionary { get; set; }
+
+        public MeshNotes()
+        {
+            MeshNotesDictionary = new Dictionary<string, RevisionNote>();
+        }
+    }
+
+    public class ColorChangesData
+    {
+        public Dictionary<string, PrefixNotes> PrefixChangesDictionary { get; set; }
+        public Dictionary<string, MeshNotes> MeshChangesDictionary { get; set; }
+
+        public ColorChangesData()
+        {
+            PrefixChangesDictionary = new Dictionary<string, PrefixNotes>();
+            MeshChangesDictionary = new Dictionary<string, MeshNotes>();
+        }
+
+
+        #region Methods
+
+        /// <summary>
+        /// Adds active prefixes and custom-color meshes that are not yet tracked. Existing entries
+        /// and their notes are never replaced. If the first query fails, the mesh step is skipped.
+        /// </summary>
+        public void UpdateColorChanges()
+        {
+            SQLResults results = SQLAccess.GALMELIN.GetData("Prefix", 
+                "SELECT * FROM Prefix WHERE Active = TRUE", new List<string> { "Prefix" });
+            if (results.successfulConnection == false) return;
+            foreach (string[] resultLine in results.connectionResults)
+            {
+                if (PrefixChangesDictionary.ContainsKey(resultLine[0])) continue;
+                PrefixChangesDictionary.Add(resultLine[0],
+                    new PrefixNotes { Prefix = resultLine[0], PrefixName = resultLine[1] });
+            }
+            results = SQLAccess.GALMELIN.GetData("ComponentCustomColors", 
+                "SELECT * FROM ComponentCustomColors WHERE Active = TRUE", new List<string> { "Filename" });
+            if (results.successfulConnection == false) return;
+            foreach (string[] resultLine in results.connectionResults)
+            {
+                if (MeshChangesDictionary.ContainsKey(resultLine[0])) continue;
+                MeshChangesDictionary.Add(resultLine[0],
+                    new MeshNotes { FileName = resultLine[0] });
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,27 @@
+using HelixToolkit.Wpf;
+using MathHelper;
+using Newtonsoft.Json;
+using PdfSharp;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+using PlayDesigner.UserControls;
+using PlayDesigner.ViewModel;
+using PlayDesigner.Windows;
+using PlayDesignerData;
+using StringHelper;
+using System.IO;
+using System.Windows;
+using Model3DGroup = System.Windows.Media.Media3D.Model3DGroup;
+using Path = System.IO.Path;
+
+namespace PlayDesigner.Utilities
+{
+    public partial class PDFFunctions
+    {
+        /// <summary>
+        /// Static, so every PDFFunctions part shares one main window reference; it stays null until
+        /// assigned somewhere.
+        /// </summary>
+        private static MainWindow _MainWindow;
+    }
+}
