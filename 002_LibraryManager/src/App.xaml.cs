@@ -8,12 +8,20 @@ namespace LibraryManager
     /// </summary>
     public partial class App : Application
     {
-        /// <summary>
-        /// Empty on purpose: StartupUri in App.xaml opens the main window.
-        /// </summary>
         public App()
         {
 
+        }
+
+        /// <summary>
+        /// MainWindow builds its view in code (MainWindow.8), so there is no XAML page for a
+        /// StartupUri to name: the window is opened here.
+        /// </summary>
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            MainWindow mainWindow = new MainWindow();
+            mainWindow.Show();
         }
     }
 }

@@ -1,4 +1,6 @@
 using LibraryManager.DataStructures;
+using PlayDesigner.Data_Structures;
+using PlayDesignerData.XML;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -18,7 +20,7 @@ using System.Drawing;
 using Security;
 using Amazon;
 using System.Xml.Linq;
-using Security.DataStructures;
+using PlayDesigner.Utilities;
 using System.Windows.Controls.Primitives;
 using PlayDesignerData;
 using LibraryManager.UI;
@@ -202,12 +204,12 @@ namespace LibraryManager
                 // check file
                 if (File.Exists(_SupportPath + XMLFilenames.First().Value))
                 {
-                    LibraryManager.DataStructures.ComponentDataDictionary.Instance.ReadComponentDataXML(_SupportPath + XMLFilenames.First().Value);
+                    PlayDesigner.Data_Structures.ComponentDataDictionary.Instance.ReadComponentDataXML(_SupportPath + XMLFilenames.First().Value);
                 }
                 else
                 {
-                    // The text says the program will close, but this branch does not call KillApp.
                     System.Windows.MessageBox.Show($"Cannot find ComponentData.xml. The {_SolutionName} will now close.", $"{_SolutionName} Error", MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                    KillApp();
                 }
             }
             catch (Exception exSec)
@@ -231,7 +233,7 @@ namespace LibraryManager
                 HDD_Name = hardwarecredentials.HDD_Name,
                 HDD_Serial = hardwarecredentials.HDD_Serial,
                 BIOS_SM = hardwarecredentials.BIOS_SM,
-                BIOS_Serial = hardwarecredentials.HDD_Serial,
+                BIOS_Serial = hardwarecredentials.BIOS_Serial,
                 BIOS_Caption = hardwarecredentials.BIOS_Caption,
                 BIOS_Maker = hardwarecredentials.BIOS_Maker
             };
@@ -368,9 +370,7 @@ namespace LibraryManager
             string username = _PlayDesignerConfigSettings.XML_SFTP_Username;
             string password = _PlayDesignerConfigSettings.XML_SFTP_Password;
             string host = Crypto.Decrypt(_PlayDesignerConfigSettings.SFTP_Host, new PlayDesignerConfig().Salt);
-            // The delete uses _SupportPath, while the download goes to destination. The two only
-            // match when destination is the active support path.
-            File.Delete(_SupportPath + filename);
+            File.Delete(destination + filename);
             bool success = Utilities.FENVADOR.SFTPDownloadFile(host, 22, username, password, filename, "/", destination);
             return success;
         }
@@ -380,9 +380,9 @@ namespace LibraryManager
         /// removed to form the object key. Example: "/Templates/" plus "a.dwg" gives
         /// "Templates/a.dwg".
         /// </summary>
-        private async Task<bool> DownloadLibraryComponent(string filename, string remotepath, string destination, DataStructures.ServerType servertype)
+        private async Task<bool> DownloadLibraryComponent(string filename, string remotepath, string destination, PlayDesigner.Data_Structures.ServerType servertype)
         {
-            if (servertype == DataStructures.ServerType.SFTP)
+            if (servertype == PlayDesigner.Data_Structures.ServerType.SFTP)
             {
                 string username = _PlayDesignerConfigSettings.LIBRARY_SFTP_Username;
                 string password = _PlayDesignerConfigSettings.LIBRARY_SFTP_Password;
@@ -390,17 +390,13 @@ namespace LibraryManager
                 bool success = Utilities.FENVADOR.SFTPDownloadFile(host, 22, username, password, filename, remotepath, destination);
                 return success;
             }
-            else if (servertype == DataStructures.ServerType.S3)
+            else if (servertype == PlayDesigner.Data_Structures.ServerType.S3)
             {
-                AWSConnection access = new AWSConnection
-                {
-                    BucketName = "playdesignervault",
-                    Region = RegionEndpoint.USEast1
-                };
+                AWSConnection access = GetVaultConnection();
 
                 string itemplatepath = remotepath.Substring(1, remotepath.Length - 1);
                 string flist = itemplatepath + filename;
-                AmazonS3Client s3Client = new AmazonS3Client(access.Credentials, access.Region);
+                AmazonS3Client s3Client = new AmazonS3Client(access.Credentials, access.Config);
 
                 await AWS.S3DownloadFileAsync(s3Client, access.BucketName, flist, destination + filename);
 
@@ -418,7 +414,7 @@ namespace LibraryManager
         /// Compares Internal and IT copies of every data file. It returns null for users who are
         /// not developers, and also as soon as either copy of any file is missing.
         /// </summary>
-        public SQLAccess.DataStructures.VersionType GetXMLFileVersions()
+        public PlayDesigner.Data_Structures.VersionType GetXMLFileVersions()
         {
             // DEVELOPER users are not included here, even though GetSupportPath treats them like
             // ADMINISTRATOR.
@@ -429,7 +425,7 @@ namespace LibraryManager
             string internalSupport = GetSupportPath("Internal");
             string itSupport = GetSupportPath("Administrator");
 
-            SQLAccess.DataStructures.VersionType xmlfileVersions = new SQLAccess.DataStructures.VersionType();
+            PlayDesigner.Data_Structures.VersionType xmlfileVersions = new PlayDesigner.Data_Structures.VersionType();
 
             foreach (KeyValuePair<string, string> xmlData in XMLFilenames)
             {
@@ -826,7 +822,7 @@ namespace LibraryManager
         /// </summary>
         private void RebuildFamilyFolders(string libraryPath, bool confirm)
         {
-            List<string> familyNames = LibraryManager.DataStructures.ComponentDataDictionary.Instance.PopulateFamilyNames();
+            List<string> familyNames = PlayDesigner.Data_Structures.ComponentDataDictionary.Instance.PopulateFamilyNames();
             List<string> missingFolders = new List<string>();
             string missingList = string.Empty;
 

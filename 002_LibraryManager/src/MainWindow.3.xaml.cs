@@ -1,10 +1,6 @@
-using AmazonS3;
-using AS3;
 using GraphicsHelper;
 using Microsoft.Win32;
 using PlayDesignerData;
-using PlayDesignerInterfaces;
-using PlayDesignerInterfaces.Presenters;
 using Renci.SshNet;
 using Security;
 using SQLAccess;

@@ -1,5 +1,7 @@
 using Microsoft.Win32;
 using LibraryManager.DataStructures;
+using PlayDesigner.Data_Structures;
+using PlayDesignerData.XML;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

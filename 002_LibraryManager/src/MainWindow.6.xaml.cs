@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using LibraryManager.DataStructures;
+using PlayDesigner.Data_Structures;
 using LibraryManager.UI;
 using Label = System.Windows.Controls.Label;
 
@@ -372,7 +373,7 @@ namespace LibraryManager
                     foreach (KeyValuePair<string, string> item in _LocalComponentFiles)
                     {
                         LibraryFiles libFile = new LibraryFiles();
-                        if (GetLibraryFile(item) != new LibraryFiles()) libFile = GetLibraryFile(item);
+                        if (GetLibraryFile(item).NAME != string.Empty) libFile = GetLibraryFile(item);
                         else
                         {
                             continue;

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Windows.Media;
 using LibraryManager.Utilities;
 using LibraryManager.DataStructures;
+using PlayDesigner.Data_Structures;
 using System.Windows.Threading;
 using System.Windows.Controls;
 
@@ -498,7 +499,7 @@ namespace LibraryManager
 
         /// <summary>
         /// Extracts the given images archive into SUPPORT\IMAGES, creating the folder first if
-        /// needed. When it finishes it sets _TemCb, not _ImgCb.
+        /// needed. When it finishes it sets _ImgCb.
         /// </summary>
         public void ExtractImages(string imagesSourceFilename)
         {
@@ -533,7 +534,7 @@ namespace LibraryManager
                         MessageBox.Show($"Error extracting PlayDesigner Images\n\n" + Ex.Message);
                     }
 
-                    _TemCb.IsChecked = true;
+                    _ImgCb.IsChecked = true;
                 }
                 catch (Exception Ex)
                 {

@@ -12,11 +12,7 @@ using PlayDesignerData;
 
 using Renci.SshNet;
 
-using SQLAccess.Networking;
-using SQLAccess.SQL;
-using SQLAccess.SQL.Queries;
 
-using Stringhelper;
 
 using System;
 using System.Diagnostics;
@@ -245,6 +241,13 @@ namespace LibraryManager
 						StateChanged += Window_StateChanged;
 						Closing += Window_Closing;
 
+						// The flat look of the small buttons on each status row.
+						Style myStyle = new Style( typeof( Button ) );
+						myStyle.Setters.Add( new Setter( Control.BackgroundProperty, System.Windows.Media.Brushes.Transparent ) );
+						myStyle.Setters.Add( new Setter( Control.BorderThicknessProperty, new Thickness( 0 ) ) );
+						myStyle.Setters.Add( new Setter( FrameworkElement.MarginProperty, new Thickness( 2, 0, 0, 0 ) ) );
+						Resources.Add( "MyStyle", myStyle );
+
 						MainInterface = new StackPanel( );
 						Content = MainInterface;
 
@@ -310,8 +313,13 @@ namespace LibraryManager
 						DevTextBoxesStack.Children.Add( DWGLibraryRootTb );
 						DWGFolderBtn = CreateButton( DevTextBoxesStack, "Open DWG Folder", DWGFolderBtn_Click );
 						UpdateDWGCb = new ComboBox( ) { Width = 100 };
+						// Index 0 checks the files, index 1 skips them (GetMissingFilenamesDictionary).
+						UpdateDWGCb.Items.Add( new ComboBoxItem( ) { Content = "Check DWG" } );
+						UpdateDWGCb.Items.Add( new ComboBoxItem( ) { Content = "Skip DWG" } );
 						DevTextBoxesStack.Children.Add( UpdateDWGCb );
 						UpdateMAXCb = new ComboBox( ) { Width = 100 };
+						UpdateMAXCb.Items.Add( new ComboBoxItem( ) { Content = "Check MAX" } );
+						UpdateMAXCb.Items.Add( new ComboBoxItem( ) { Content = "Skip MAX" } );
 						DevTextBoxesStack.Children.Add( UpdateMAXCb );
 
 						LocalLibraryAuditStack = new StackPanel( );

@@ -8,6 +8,8 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Xml.Linq;
 using LibraryManager.DataStructures;
+using PlayDesigner.Data_Structures;
+using PlayDesignerData.XML;
 
 namespace LibraryManager
 {
@@ -254,7 +256,7 @@ namespace LibraryManager
         {
             if (UserInformation.UserType.ToUpper() == "REP")
             {
-                foreach (KeyValuePair<string, ComponentData> kvp in LibraryManager.DataStructures.ComponentDataDictionary.Remote)
+                foreach (KeyValuePair<string, ComponentData> kvp in PlayDesigner.Data_Structures.ComponentDataDictionary.Remote)
                 {
                     if (kvp.Key.ToString().ToUpper() == filename.ToUpper())
                     {
@@ -264,7 +266,7 @@ namespace LibraryManager
             }
             else
             {
-                foreach (KeyValuePair<string, ComponentData> kvp in LibraryManager.DataStructures.ComponentDataDictionary.Instance)
+                foreach (KeyValuePair<string, ComponentData> kvp in PlayDesigner.Data_Structures.ComponentDataDictionary.Instance)
                 {
                     if (kvp.Key.ToString().ToUpper() == filename.ToUpper())
                     {
@@ -280,7 +282,7 @@ namespace LibraryManager
         /// </summary>
         private string GetRevFromFilename(string filename)
         {
-            foreach (KeyValuePair<string, ComponentData> kvp in LibraryManager.DataStructures.ComponentDataDictionary.Instance)
+            foreach (KeyValuePair<string, ComponentData> kvp in PlayDesigner.Data_Structures.ComponentDataDictionary.Instance)
             {
                 if (kvp.Key.ToString().ToUpper() == filename.ToUpper())
                 {
@@ -660,7 +662,7 @@ namespace LibraryManager
                         {
                             Console.WriteLine("Reading IT ComponentData.xml file...");
                             _supportpathlocation = "IT";
-                            Title = String.Format("Libary Manager {0} (IT)", programVersion);
+                            Title = String.Format("Library Manager {0} (IT)", programVersion);
                             ComponentDataDictionary.Instance.ReadComponentDataXML(componentDatafilePath);
 
                         }

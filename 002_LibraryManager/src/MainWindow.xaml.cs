@@ -15,17 +15,16 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Security;
 using System.Security.Cryptography;
-using SQLAccess.DataStructures;
+using PlayDesigner.Data_Structures;
+using PlayDesignerData.XML;
 using SQLAccess;
 using GraphicsHelper;
-using AS3;
 using PlayDesignerData;
 using StringHelper;
 using System.Security.Principal;
 using System.Xml.Linq;
 using System.Runtime.CompilerServices;
 using System.Speech.Synthesis;
-using SQLTables.TextFileProcessing;
 using Ionic.Zip;
 using LibraryManager.Utilities;
 using Security;
@@ -35,7 +34,6 @@ using System.Windows.Media.Effects;
 using Amazon.S3.Model;
 using Amazon.Runtime.Internal.Transform;
 using Renci.SshNet.Sftp;
-using LibraryManager.Utilities.UtilityExtensions;
 using System.Reflection;
 
 namespace LibraryManager
@@ -89,7 +87,7 @@ namespace LibraryManager
         public CheckBox LibCheckBox { get => _LibCb; set => _LibCb = value; }
         public CheckBox TemCheckBox { get => _TemCb; set => _TemCb = value; }
         public CheckBox ImgCheckBox { get => _ImgCb; set => _ImgCb = value; }
-        public Dictionary<string, SQLAccess.DataStructures.UserType> DataCache { get => _DataCache; set => _DataCache = value; }
+        public Dictionary<string, PlayDesigner.Data_Structures.UserType> DataCache { get => _DataCache; set => _DataCache = value; }
         public ColorChangesData ColorChanges_Data { get => _ColorChangesData; set => _ColorChangesData = value; }        
         public string PD_AppDataTable { get => _PD_AppDataTable; set => _PD_AppDataTable = value; }
         public string DevUser { get => _DevUser; set => _DevUser = value; }
@@ -147,7 +145,7 @@ namespace LibraryManager
         CheckBox _TemCb = new CheckBox();
         CheckBox _ImgCb = new CheckBox();
 
-        Dictionary<string, SQLAccess.DataStructures.UserType> _DataCache = new Dictionary<string, SQLAccess.DataStructures.UserType>();
+        Dictionary<string, PlayDesigner.Data_Structures.UserType> _DataCache = new Dictionary<string, PlayDesigner.Data_Structures.UserType>();
         string _supportpathlocation = "IT";
 
         public Dictionary<string, ReplacementLogData> GlobalReplacementLogXML = new Dictionary<string, ReplacementLogData>();
@@ -206,6 +204,11 @@ namespace LibraryManager
             PlayDesignerVersion = SQLAccess.GALMELIN.GetPlayDesignerApplicationData(_PD_AppDataTable);
             Internal_SupportPath = PlayDesignerVersion.Internal_XML_Path;
             Dev_SupportPath = PlayDesignerVersion.IT_XML_Path;
+            // The addresses SolutionData snapshots.
+            Utilities.Utilities.LibraryURL = OriginPath + @"LIBRARY/DOWNLOAD/";
+            Utilities.Utilities.SupportURLReps = XMLPath;
+            Utilities.Utilities.SupportURLInternal = Internal_SupportPath;
+            Utilities.Utilities.SupportURLIT = Dev_SupportPath;
 
             //Populate the Application Data Library Path Textbox for Dev use
             string dwgLibraryRoot = ApplicationDataLocalPath + $@"\PlayDesigner\DWGLIBRARY\";
@@ -342,7 +345,7 @@ namespace LibraryManager
             _InstallProgressBar = InstallProgressBar;
             _InstallProgressBarLbl = InstallProgressBarLbl;
 
-            Title = string.Format("Libary Manager {0} ({1})", programVersion + _alpha, _supportpathlocation);
+            Title = string.Format("Library Manager {0} ({1})", programVersion + _alpha, _supportpathlocation);
 
             // FamilyNames must be filled before the combo box loop runs. Families with no current
             // components have already been removed from it.

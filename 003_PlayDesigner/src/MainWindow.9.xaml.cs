@@ -675,7 +675,7 @@ namespace PlayDesigner
             return 0;
         }
 
-        private void UpdateReqDT_ADA_Counts(DesignTab dt, PlayDesignerData.ADACountsType dtCounts)
+        private void UpdateReqDT_ADA_Counts(DesignTab dt, PlayDesigner.Data_Structures.ADACountsType dtCounts)
         {
             dt.KCD_Data.ADA_Counts.REC = dtCounts.REC;
             dt.KCD_Data.ADA_Counts.RAC = dtCounts.RAC;
@@ -688,9 +688,9 @@ namespace PlayDesigner
         /// Builds the totals for one tab. Required counts are computed from EC plus OEC, while each
         /// displayed count adds its matching O-prefixed value to the base count.
         /// </summary>
-        private PlayDesignerData.ADACountsType GetDesignTabCounts(PlayDesignerData.ADACountsType DTOT, int UniqueItemCount)
+        private PlayDesigner.Data_Structures.ADACountsType GetDesignTabCounts(PlayDesigner.Data_Structures.ADACountsType DTOT, int UniqueItemCount)
         {
-            var DTcounts = new PlayDesignerData.ADACountsType();
+            var DTcounts = new PlayDesigner.Data_Structures.ADACountsType();
 
             var legalPerches = DTOT.EC;
             // Every required category is driven by EC + OEC, not by the category's own count; only
@@ -732,9 +732,9 @@ namespace PlayDesigner
         /// Tabs with no children in DesignPanel are skipped, so they neither appear in the list nor
         /// get their required counts rewritten.
         /// </summary>
-        private List<PlayDesignerData.ADACountsType> GetAllDesignTabCounts()
+        private List<PlayDesigner.Data_Structures.ADACountsType> GetAllDesignTabCounts()
         {
-            var DTcounts = new List<PlayDesignerData.ADACountsType>();
+            var DTcounts = new List<PlayDesigner.Data_Structures.ADACountsType>();
 
             foreach (var TabObj in tabControl.Items)
             {

@@ -1,4 +1,3 @@
-using HelixToolkit.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;
@@ -24,7 +23,9 @@ namespace PlayDesigner.Data_Structures
         }
 
         //Hold a reference to the associated 2D boc. 
-        public Component2D Comp2D { get; set; }
+        // The 2D box is PlayDesigner's Component2D, which this shared library cannot name, so the
+        // reference is dynamic: its members are bound when PlayDesigner reads them.
+        public dynamic Comp2D { get; set; }
         public double Comp2DX { get; set; }
         public double Comp2DY { get; set; }
 

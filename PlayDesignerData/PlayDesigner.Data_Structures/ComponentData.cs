@@ -1,4 +1,3 @@
-using PlayDesignerData.Data;
 using PlayDesignerData.XML;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using HelixToolkit.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;

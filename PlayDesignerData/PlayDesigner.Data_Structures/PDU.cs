@@ -6,7 +6,7 @@ namespace PlayDesigner.Data_Structures
     /// The one shared copy of the signed-in user's licence and hardware details. Code anywhere
     /// reads it through Instance.
     /// </summary>
-    class PDU : PlayDesignerUserExt
+    public class PDU : PlayDesignerUserExt
     {
         /// <summary>
         /// Created once when the type is first used. The private constructor stops any other

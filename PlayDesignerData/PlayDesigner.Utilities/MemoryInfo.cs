@@ -2,7 +2,6 @@ using System;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Media.Effects;
-using HelixToolkit.Wpf;
 using System.Windows.Threading;
 using System.Management;
 using System.Security;

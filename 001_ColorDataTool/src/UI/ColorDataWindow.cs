@@ -13,6 +13,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Interop;
 using ColorDataTool.DataStructures;
+using PlayDesignerData.COLOR;
 
 namespace ColorDataTool.UI
 {
@@ -408,7 +409,7 @@ namespace ColorDataTool.UI
                     // ModifyColorSchemeFromList.
                     string c = (child.Children[1] as TextBox).Text;
 
-                    int colorindexitem = 0;
+                    int colorindexitem = -1;
                     // Every row whose name matches is updated, not just the first, because the
                     // loop does not break.
                     if (c == MaterialPrefixName)
@@ -427,9 +428,8 @@ namespace ColorDataTool.UI
                                 count++;
                             }
                         }
-                        // colorindexitem stays 0 when the colour is not in the list or the list is
-                        // empty, so the first entry is selected instead of clearing the choice.
-                        // With no items, index 0 is out of range for the ComboBox.
+                        // colorindexitem stays -1 when the colour is not in the list or the list is
+                        // empty, so the choice is cleared.
                         cb.SelectedIndex = colorindexitem;
 
                         Rectangle rect = child.Children[3] as Rectangle;
@@ -460,7 +460,7 @@ namespace ColorDataTool.UI
 
                         string cv = (child.Children[1] as TextBox).Text;
 
-                        int colorindexitem = 0;
+                        int colorindexitem = -1;
                         if (cv == c)
                         {
                             ComboBox cb = child.Children[2] as ComboBox;

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using ColorDataTool.DataStructures;
+using PlayDesignerData.COLOR;
 using Color = System.Windows.Media.Color;
 
 namespace ColorDataTool.UI
@@ -28,7 +29,7 @@ namespace ColorDataTool.UI
 
 
 			int i = 1;
-			foreach (KeyValuePair<string, ColorGroupType> ColorGroup in ColorDataTool.DataStructures.ColorManager.Instance.ColorGroupDictionary)
+			foreach (KeyValuePair<string, ColorGroupType> ColorGroup in ColorManager.Instance.ColorGroupDictionary)
 			{
 
 				StackPanel pair_sp = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 0, 0, 3), Tag = ColorGroup.Key };
@@ -352,11 +353,12 @@ namespace ColorDataTool.UI
             
         }
         /// <summary>
-        /// Items are appended without clearing first, so calling this more than once adds the
-        /// materials again.
+        /// The combos are cleared first, so each call lists every material once.
         /// </summary>
         private void PopulateColorPairFaceCoreCb()
         {
+            FaceMaterialCb.Items.Clear();
+            CoreMaterialCb.Items.Clear();
             foreach (KeyValuePair<string, Dictionary<string, Color>> material in _colorDictionary)
             {
                 ComboBoxItem temp_cbi = new ComboBoxItem
@@ -398,7 +400,7 @@ namespace ColorDataTool.UI
             }
 
             // Called on every rebuild of the pairs list, so the face and core combo boxes are
-            // filled anew each time.
+            // refilled each time.
             PopulateColorPairFaceCoreCb();
 
         }

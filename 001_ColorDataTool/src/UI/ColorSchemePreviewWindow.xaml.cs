@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using ColorDataTool.DataStructures;
+using PlayDesignerData.COLOR;
 
 namespace ColorDataTool.UI
 {

@@ -1,4 +1,4 @@
-using LibraryManager.Utilities;
+using PlayDesignerData.XML;
 using SQLAccess;
 using SQLTables;
 using System.Collections.Generic;
@@ -15,56 +15,6 @@ namespace LibraryManager.DataStructures
         public RevisionNoteDictionary()
         {
             Notes = new Dictionary<string, RevisionNote>();
-        }
-    }
-
-    public class RevisionNote
-    {
-        public string Revision { get; set; }
-        public string Date { get; set; }
-        public string Priority { get; set; }
-        public string Note { get; set; }
-
-        public RevisionNote(string version, string date, string priority, string note, bool fromweb = false)
-        {
-            Revision = version;
-            // A date of exactly three spaces means none was given, and the server's current date
-            // is used instead. An empty string is kept as it is.
-            Date = date != "   " ? date : Utilities.Utilities.CurrentDate("server");
-            Note = note;
-            // Accepts one-letter codes or full names. Any other value leaves Priority null, and
-            // writing it as an XML attribute will then fail.
-            switch (priority)
-            {
-                case "R":
-                    Priority = "RED";
-                    break;
-                case "Y":
-                    Priority = "YELLOW";
-                    break;
-                case "B":
-                    Priority = "BLUE";
-                    break;
-                case "RED":
-                case "YELLOW":
-                case "BLUE":
-                    Priority = priority;
-                    break;
-            }
-        }
-    }
-
-    
-
-    public class PrefixNotes
-    {
-        public string Prefix { get; set; }
-        public string PrefixName { get; set; }
-        public List<RevisionNote> PrefixNotesList { get; set; }
-
-        public PrefixNotes()
-        {
-            PrefixNotesList = new List<RevisionNote>();
         }
     }
 

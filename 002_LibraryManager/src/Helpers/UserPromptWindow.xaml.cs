@@ -1,5 +1,6 @@
 using LibraryManager;
 using LibraryManager.DataStructures;
+using PlayDesigner.Data_Structures;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -10,6 +10,8 @@ using System.IO;
 using static StringHelper.Strings;
 
 using LibraryManager.DataStructures;
+using PlayDesigner.Data_Structures;
+using PlayDesignerData.COLOR;
 using System.Diagnostics;
 using System.ComponentModel;
 namespace LibraryManager.UI
@@ -264,16 +266,16 @@ namespace LibraryManager.UI
                 {
                     // Every family is read before the prompt, so the count shown covers the whole
                     // dictionary.
-                    foreach (string FamilyName in DataStructures.ComponentDataDictionary.Instance.FamilyNames)
+                    foreach (string FamilyName in PlayDesigner.Data_Structures.ComponentDataDictionary.Instance.FamilyNames)
                     {
-                        DataStructures.ComponentDataDictionary.Instance.ReadFamilyFromXML(FamilyName);
+                        PlayDesigner.Data_Structures.ComponentDataDictionary.Instance.ReadFamilyFromXML(FamilyName);
                     }
-                    MessageBoxResult result = MessageBox.Show($"This operation will process the entire PlayDesigner Dev Library and place a large amount of data into memory.\nThis operation will process {DataStructures.ComponentDataDictionary.Instance.Count} components. Are you sure you wish to proceed?", "Library Prefix Report", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                    MessageBoxResult result = MessageBox.Show($"This operation will process the entire PlayDesigner Dev Library and place a large amount of data into memory.\nThis operation will process {PlayDesigner.Data_Structures.ComponentDataDictionary.Instance.Count} components. Are you sure you wish to proceed?", "Library Prefix Report", MessageBoxButton.YesNo, MessageBoxImage.Question);
                     if (result == MessageBoxResult.Yes)
                     {
                         hasHit = true;
                         ComponentDataDictionary.Clear();
-                        foreach (var item in DataStructures.ComponentDataDictionary.Instance)
+                        foreach (var item in PlayDesigner.Data_Structures.ComponentDataDictionary.Instance)
                         {
                             // Components marked obsolete are left out of the report.
                             if (item.Value.Obsolete == "Yes") continue;
@@ -288,8 +290,8 @@ namespace LibraryManager.UI
                 {
                     hasHit = true;
                     ComponentDataDictionary.Clear();
-                    DataStructures.ComponentDataDictionary.Instance.ReadFamilyFromXML(family);
-                    foreach (var item in DataStructures.ComponentDataDictionary.Instance)
+                    PlayDesigner.Data_Structures.ComponentDataDictionary.Instance.ReadFamilyFromXML(family);
+                    foreach (var item in PlayDesigner.Data_Structures.ComponentDataDictionary.Instance)
                     {
                         // The shared dictionary may still hold families read earlier, so rows are
                         // filtered to the chosen family.

@@ -1,4 +1,6 @@
 using LibraryManager.DataStructures;
+using PlayDesigner.Data_Structures;
+using PlayDesignerData.XML;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -6,7 +6,7 @@ using System.Windows.Media;
 using System.IO;
 using System.Xml.Linq;
 using SQLAccess;
-using SQLAccess.DataStructures;
+using PlayDesigner.Data_Structures;
 using LibraryManager.Utilities;
 using Security;
 using System.Threading;

@@ -783,10 +783,10 @@ namespace LibraryManager.Utilities
 			{
 				List<string> splitter = s3obj.Key.Split('/').ToList();
 				string filename = splitter.Last().Trim();
-				List<DataStructures.FieldType> Fields = new List<DataStructures.FieldType>
+				List<PlayDesigner.Data_Structures.FieldType> Fields = new List<PlayDesigner.Data_Structures.FieldType>
 				{
-					new DataStructures.FieldType { Name = "OldKey", Description = "Old Key", FieldWidth = 400, Value = s3obj.Key},
-					new DataStructures.FieldType { Name = "NewKey", Description = "New Key", FieldWidth = 400, Value = ""},
+					new PlayDesigner.Data_Structures.FieldType { Name = "OldKey", Description = "Old Key", FieldWidth = 400, Value = s3obj.Key},
+					new PlayDesigner.Data_Structures.FieldType { Name = "NewKey", Description = "New Key", FieldWidth = 400, Value = ""},
 				};
 				Helpers.UserPromptWindow upw = new Helpers.UserPromptWindow("Rename File", Fields, false, true);
 				upw.ShowDialog();
@@ -816,10 +816,10 @@ namespace LibraryManager.Utilities
 			{
 				List<string> splitter = s3obj.Key.Split('/').ToList();
 				string filename = splitter.Last().Trim();
-				List<DataStructures.FieldType> Fields = new List<DataStructures.FieldType>
+				List<PlayDesigner.Data_Structures.FieldType> Fields = new List<PlayDesigner.Data_Structures.FieldType>
 				{
-					new DataStructures.FieldType { Name = "OldKey", Description = "Old Key", FieldWidth = 400, Value = s3obj.Key},
-					new DataStructures.FieldType { Name = "NewKey", Description = "New Key", FieldWidth = 400, Value = ""},
+					new PlayDesigner.Data_Structures.FieldType { Name = "OldKey", Description = "Old Key", FieldWidth = 400, Value = s3obj.Key},
+					new PlayDesigner.Data_Structures.FieldType { Name = "NewKey", Description = "New Key", FieldWidth = 400, Value = ""},
 				};
 				Helpers.UserPromptWindow upw = new Helpers.UserPromptWindow("Rename File", Fields, false, true);
 				upw.ShowDialog();

@@ -1,6 +1,6 @@
 using Ionic.Zip;
 
-using SQLAccess.DataStructures;
+using PlayDesigner.Data_Structures;
 
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
-using AS3;
 using Ionic.Zip;
 using LibraryManager.DataStructures;
-using SQLAccess.DataStructures;
+using PlayDesigner.Data_Structures;
 using SQLTables;
 using System;
 using System.Collections.Generic;
@@ -10,7 +9,6 @@ using System.Data.SqlClient;
 using System.Dynamic;
 using System.Linq;
 using System.Windows;
-using static AS3.GlobalVariables;
 using static Security.Crypto;
 
 namespace LibraryManager.Utilities

@@ -8,11 +8,8 @@ using Amazon.S3;
 using Amazon.S3.Model;
 using Amazon.S3.Transfer;
 using Amazon.Runtime;
-using AS3.DataStructures;
-using AS3;
 using Security;
 using System.Linq;
-using LibraryManager.Dialogs;
 
 namespace LibraryManager.Utilities
 {

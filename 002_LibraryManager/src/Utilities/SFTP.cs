@@ -2,7 +2,7 @@ using LibraryManager.Helpers;
 using PlayDesignerData;
 using Renci.SshNet;
 using Renci.SshNet.Sftp;
-using SQLAccess.DataStructures;
+using PlayDesigner.Data_Structures;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,9 +88,9 @@ namespace LibraryManager.Utilities
         public static void ReadRemoteLibraryDirectory(PlayDesignerConfig _PlayDesignerConfigSettings)
         {
             // Create FieldType to ask user which Remote Path to enumerate directory contents for
-            List<DataStructures.FieldType> fieldTypes = new List<DataStructures.FieldType>()
+            List<PlayDesigner.Data_Structures.FieldType> fieldTypes = new List<PlayDesigner.Data_Structures.FieldType>()
             {
-                new DataStructures.FieldType()
+                new PlayDesigner.Data_Structures.FieldType()
             {
                 Name="RemotePath",
                 Description="Remote Path",

@@ -1,7 +1,7 @@
 using LibraryManager.DataStructures;
 using PlayDesignerData;
 using Security;
-using SQLAccess.DataStructures;
+using PlayDesigner.Data_Structures;
 using SQLTables;
 using System;
 using System.Collections.Generic;
@@ -33,6 +33,31 @@ namespace LibraryManager.Utilities
 		private static System.Windows.Forms.Timer DelayTimer = new System.Windows.Forms.Timer();
 
 		//************ End Globally Scoped Variables ************************
+
+		#region Solution data
+
+		// What SolutionData snapshots: the program's name and build, and where its library and
+		// support files are. The paths come from the config; MainWindow sets the addresses it
+		// learns at start.
+		public static string SolutionName { get; set; } = "Library Manager";
+#if DEBUG
+		public static string Environment { get; set; } = "Debug";
+#else
+		public static string Environment { get; set; } = "Release";
+#endif
+		public static string LibraryURL { get; set; } = string.Empty;
+		public static string LibraryLocalMinPath { get; set; } = @"\PlayDesigner\SUPPORT\LIBRARY\";
+		public static string SupportURLIT { get; set; } = string.Empty;
+		public static string SupportURLInternal { get; set; } = string.Empty;
+		public static string SupportURLReps { get; set; } = string.Empty;
+		public static string SupportPathIT { get { return _Global.PlayDesignerConfigSettings.SupportPathIT; } }
+		public static string SupportPathInternal { get { return _Global.PlayDesignerConfigSettings.SupportPathInternal; } }
+		public static string SupportPathReps { get { return _Global.PlayDesignerConfigSettings.SupportPathReps; } }
+		public static string LibraryPathIT { get { return _Global.PlayDesignerConfigSettings.LibraryPathIT; } }
+		public static string LibraryPathInternal { get { return _Global.PlayDesignerConfigSettings.LibraryPathInternal; } }
+		public static string LibraryPathReps { get { return _Global.PlayDesignerConfigSettings.LibraryPathReps; } }
+
+		#endregion
 
 
 
@@ -122,21 +147,6 @@ namespace LibraryManager.Utilities
 			return Formatted_Size;
 		}
 
-
-		public static int GetPostHeightfromFilename(string filename, bool RVPost)
-		{
-			string[] names = filename.Split('-');
-			if (RVPost)
-				return (int.Parse(names[4]) + 42);
-			else
-				return (int.Parse(names[4]));
-		}
-
-        public static int GetPostHeightfromFilename(string filename)
-        {
-            string[] names = filename.Split('-');
-            return (int.Parse(names[4]));
-        }
 
         public static string GetLibraryVersionFromComponentDataXML(string fileName)
 		{
@@ -228,42 +238,6 @@ namespace LibraryManager.Utilities
 			return true;
 		}
 
-
-
-		public static string GetXMLVersion(string fileName)
-		{
-			XDocument xDoc;
-			string version = string.Empty;
-			if (File.Exists(fileName))
-			{
-				try
-				{
-					xDoc = XDocument.Load(fileName);
-					if (xDoc != null && xDoc.Root.Element("Library") != null)
-					{
-						version = xDoc.Root.Element("Library").FirstAttribute.Value;
-					}
-					else if (xDoc != null)
-					{
-						version = xDoc.Root.FirstAttribute.Value;
-					}
-					else
-					{
-						version = "ERROR";
-					}
-				}
-				catch
-				{
-					version = "ERROR";
-				}
-
-			}
-			else
-			{
-				version = "ERROR";
-			}
-			return version;
-		}
 
 
 	}

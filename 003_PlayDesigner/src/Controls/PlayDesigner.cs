@@ -1,239 +1,3 @@
-using System;
-
-namespace PlayDesigner.Controls
-{
-    /// <summary>
-    /// Specifies where to draw the arrowheads for a dimension line. This enumeration has a System.FlagsAttribute attribute that allows a bitwise combination of its member values.
-    /// </summary>
-    [global::System.Flags()]
-    public enum ArrowEnds
-    {
-        /// <summary>
-        /// Draw no arrowheads.
-        /// </summary>
-        None = 0,
-
-        /// <summary>
-        /// Draw an arrowhead at the start of the dimension line. This value is equal to the Begin enumeration value.
-        /// </summary>
-        Start = 1,
-
-        /// <summary>
-        /// Draw an arrowhead at the start of the dimension line. This value is equal to the Start enumeration value.
-        /// </summary>
-        Begin = 1,
-
-        /// <summary>
-        /// Draw an arrowhead at the end of the dimension line.
-        /// </summary>
-        End = 2,
-
-        /// <summary>
-        /// Draw arrowheads at both ends of the dimension line.
-        /// </summary>
-        Both = 3,
-    }
-
-    /// <summary>
-    /// The 3D selection events carry the visual itself, not a data object, so handlers must map it
-    /// back to their own model.
-    /// </summary>
-    public delegate void ComponentDeselectedEventHandler(object sender, System.Windows.Media.Media3D.ModelVisual3D modelVisual3D);
-
-    /// <summary>
-    /// The Site variants are separate delegate types, so site handlers and ordinary component
-    /// handlers cannot be attached to each other's events.
-    /// </summary>
-    public delegate void ComponentDeselectedSiteEventHandler(object sender, System.Windows.Media.Media3D.ModelVisual3D modelVisual3D);
-
-    public delegate void ComponentSelectedEventHandler(object sender, System.Windows.Media.Media3D.ModelVisual3D modelVisual3D);
-
-    public delegate void ComponentSelectedSiteEventHandler(object sender, System.Windows.Media.Media3D.ModelVisual3D modelVisual3D);
-}
-
-namespace PlayDesigner.Data_Structures
-{
-    /// <summary>
-    /// File type of images.
-    /// </summary>
-    public enum FileType
-    {
-        /// <summary>
-        /// Bitmap image file type.
-        /// </summary>
-        BMP,
-
-        /// <summary>
-        /// Joint Photographic Experts Group image file type. Common image type.
-        /// </summary>
-        JPG,
-
-        /// <summary>
-        /// Portable Network Graphics image file type, accepts transparencies.
-        /// </summary>
-        PNG
-    }
-
-    /// <summary>
-    /// Picks the upload path for exported files.
-    /// </summary>
-    public enum ServerType
-    {
-        /// <summary>
-        /// SSH File Transfer Protocol.
-        /// </summary>
-        SFTP,
-
-        /// <summary>
-        /// Amazon Web Services Simple Storage Service.  
-        /// </summary>
-        S3
-    }
-
-    /// <summary>
-    /// Says whether a field holds text or a color.
-    /// </summary>
-    public enum FieldTypes
-    {
-        /// <summary>
-        /// Text values.
-        /// </summary>
-        Text,
-
-        /// <summary>
-        /// Color values.
-        /// </summary>
-        Color
-    }
-
-    /// <summary>
-    /// Level of priority of a logging event.
-    /// </summary>
-    public enum LogLevel
-    {
-        /// <summary>
-        /// Information only.
-        /// </summary>
-        Info,
-
-        /// <summary>
-        /// Troubleshooting data.
-        /// </summary>
-        Debug,
-
-        /// <summary>
-        /// Not working correctly.
-        /// </summary>
-        Error,
-
-        /// <summary>
-        /// Warning.
-        /// </summary>
-        Warning,
-    }
-
-    /// <summary>
-    /// Type of footing.
-    /// </summary>
-    public enum MateClass
-    {
-        POST,
-
-        MATE
-    }
-
-    /// <summary>
-    /// One value per kind of drawing the tool produces. Each footing variant is a separate member,
-    /// not a flag combined with its base view.
-    /// </summary>
-    public enum OutputType
-    {
-        SITEPLAN,
-
-        TOPVIEW,
-
-        TOPVIEWFOOTINGS,
-
-        SITEPLANFOOTINGS,
-
-        RENDEREDVIEW,
-
-        ELEVATIONS
-    }
-
-    /// <summary>
-    /// Dots per inch calculation type.
-    /// </summary>
-    public enum DpiType
-    {
-        /// <summary>
-        /// Dots per inch calculation type with considering the scale of the UI.
-        /// </summary>
-        Effective,
-
-        Angular,
-
-        /// <summary>
-        /// Dots per inch calculation type without considering the scale of the UI.
-        /// </summary>
-        Raw
-    }
-
-    /// <summary>
-    /// Level of access a user will have.
-    /// </summary>
-    public enum UserEnum
-    {
-        /// <summary>
-        /// Sales representative level of access.
-        /// </summary>
-        Rep,
-
-        /// <summary>
-        /// Internal employee level of access.
-        /// </summary>
-        Internal,
-
-        /// <summary>
-        /// Franchise owner level of access.
-        /// </summary>
-        Sold,
-
-        /// <summary>
-        /// Top level of access to the program.
-        /// </summary>
-        Administrator,
-
-        /// <summary>
-        /// Members get implicit integer values from their position, so inserting a member earlier
-        /// shifts the numbers of all members after it.
-        /// </summary>
-        Developer,
-
-        Unknown
-    }
-}
-
-namespace PlayDesigner.Interfaces
-{
-    /// <summary>
-    /// This interface is separate from the framework's System.Xml.Serialization.IXmlSerializable; a
-    /// file that imports that namespace too will find the bare name ambiguous.
-    /// </summary>
-    internal interface IXmlSerializable
-    {
-        /// <summary>
-        /// Writes the object's state as one XML element.
-        /// </summary>
-        System.Xml.Linq.XElement Save();
-
-        /// <summary>
-        /// Restores state from an element of the kind Save writes.
-        /// </summary>
-        void Load(System.Xml.Linq.XElement element);
-    }
-}
-
 namespace PlayDesigner.UI
 {
     /// <summary>
@@ -269,37 +33,278 @@ namespace PlayDesigner.UI
         public static extern System.IntPtr MonitorFromWindow(System.IntPtr handle, int flags);
     }
 }
-namespace PlayDesigner.Utilities
-{
-    /// <summary>
-    /// Specifies where to draw the arrowheads for a dimension line. This enumeration has a System.FlagsAttribute attribute that allows a bitwise combination of its member values.
-    /// </summary>
-    [global::System.Flags()]
-    public enum ArrowEnds
-    {
-        /// <summary>
-        /// Draw no arrowheads.
-        /// </summary>
-        None = 0,
+
+namespace PlayDesigner.Data_Structures {
+	using System.Collections.Generic;
+	using PlayDesignerData;
+
+	/// <summary>
+	/// The post file names of QuavivanComponents that are worked out from a placed Component2D.
+	/// QuavivanComponents lives in the shared library, which cannot see Component2D, so these
+	/// are called on it as extension methods: QuavivanComponents.Instance.GetPostFileName(...).
+	/// </summary>
+	public static class QuavivanComponentsPosts {
+		/// <summary>
+		/// Components listed in InGroundPostRestricted are always named as in-ground, whatever
+		/// dt_mountingType says.
+		/// </summary>
+		public static string GetPostFileName(this QuavivanComponents quavivanComponents, Component2D DependentComponent, double height, string agerange, string systemType, ActiveMountEnum dt_mountingType) {
+			List<string> RVRoofNames = new List<string> { "SHADE CANOPIES - REVOLUTION" };
+			ActiveMountEnum mountingType = ActiveMountEnum.Both;
+			if (!ComponentDataDictionary.Instance.InGroundPostRestricted.Contains(DependentComponent.FileName))
+				mountingType = dt_mountingType;
+			else
+				mountingType = ActiveMountEnum.InGround;
+			
+			string returnString = string.Empty;
+			double softSandOffset = height * 12 + 15;
+			double postHeight = 0;
+			// Only the component's own SystemType picks the 42 offset. An "ALL" component that
+			// resolves to RV5 below still uses 41.
+			if (DependentComponent.SystemType.ToUpper() == "RV5") {
+				postHeight = (height * 12) - 42;
+			} else
+				postHeight = (height * 12) - 41;
+			// This overwrites ActiveMount on the caller's component, and it happens before the
+			// mount test below reads it.
+			if (DependentComponent.Family.Contains("Posts")) {
+				DependentComponent.ActiveMount = dt_mountingType;
+			}
+			
+			// In-ground naming applies when the resolved mount is Both, or InGround on a component
+			// that is InGround or Both. Otherwise the surface-mount branch runs, and if that fails
+			// too the result is an empty string.
+			if ((mountingType == ActiveMountEnum.InGround && (DependentComponent.ActiveMount == ActiveMountEnum.InGround || DependentComponent.ActiveMount == ActiveMountEnum.Both)) 
+				|| (mountingType == ActiveMountEnum.Both)) {
+				// Family is upper-cased before the lookup, so RVRoofNames entries must be upper
+				// case.
+				if (!RVRoofNames.Contains(DependentComponent.Family.ToUpper())) {
+					
+					string tempSystem = DependentComponent.SystemType.ToUpper();
+					// "ALL" falls back to the caller's systemType. That value is not upper-cased
+					// here, so it must already be upper case to match a case.
+					if (DependentComponent.SystemType.ToUpper() == "ALL")
+						tempSystem = systemType;
+					switch (tempSystem) {
+						case "R5":
+						case "RH5": {
+								returnString = "S-10" + height.ToString("00") + "-R5-0-" + (postHeight).ToString("000") + "-" + (softSandOffset - 15).ToString("000");
+								break;
+							}
+						case "R35":
+						case "RH3": {
+								returnString = "S-10" + height.ToString("00") + "-R35-0-" + (postHeight).ToString("000") + "-" + (softSandOffset - 15).ToString("000");
+								break;
+							}
+						case "RV5": {
+								returnString = "S-10" + ((height * 12)).ToString("000") + "-RV5-0-" + (postHeight).ToString("000") + "-" + (softSandOffset - 15).ToString("000");
+								break;
+							}
+					}
+				} else {
+					// Revolution canopies ignore height and use DesignHeight in inches.
+					// DesignHeight 90 gives "S-10132-RV5-0-090-132_NoCap".
+					returnString = @"S-10" + (DependentComponent.DesignHeight + 42).ToString("000") + "-RV5-0-" + DependentComponent.DesignHeight.ToString("000") + "-" + (DependentComponent.DesignHeight + 42).ToString("000") + "_NoCap";
+				}
+				
+			} else if (mountingType == ActiveMountEnum.SurfaceMount || DependentComponent.ActiveMount == ActiveMountEnum.SurfaceMount) {
+				height = height - 3;
+				softSandOffset = height * 12 + 15;
+				if (!RVRoofNames.Contains(DependentComponent.Family.ToUpper())) {
+					string tempSystem = DependentComponent.SystemType;
+					if (tempSystem.ToUpper() == "ALL") {
+						tempSystem = systemType;
+					}
+					switch (tempSystem.ToUpper()) {
+						case "R5":
+						case "RH5": {
+								returnString = "S-10" + height.ToString("00") + "-R5-0-" + (postHeight).ToString("000") + "-" + (softSandOffset - 15).ToString("000") + "-SM";
+								break;
+							}
+						case "R35":
+						case "RH3": {
+								returnString = "S-10" + height.ToString("00") + "-R35-0-" + (postHeight).ToString("000") + "-" + (softSandOffset - 15).ToString("000") + "-SM";
+								break;
+							}
+						case "RV5": {
+								returnString = "S-10" + ((height * 12)).ToString("000") + "-RV5-0-" + (postHeight).ToString("000") + "-" + (softSandOffset - 15).ToString("000") + "-SM";
+								break;
+							}
+					}
+				}
+			}
+			return returnString;
+		}
+
+		
+		/// <summary>
+		/// The IG argument forces in-ground naming only on an exact, case-sensitive "In_Ground".
+		/// This overload skips the InGroundPostRestricted check.
+		/// </summary>
+		public static string GetPostFileName(this QuavivanComponents quavivanComponents, Component2D DependentComponent, double height, string agerange, string systemType, ActiveMountEnum dt_mountingType, string IG) {
+			List<string> RVRoofNames = new List<string> { "SHADE CANOPIES - REVOLUTION" };
+			string returnString = string.Empty;
+			double softSandOffset = height * 12 + 15;
+			double postHeight = 0;
+			// Here an "ALL" component resolved to RV5 also takes the 42 offset, but only when
+			// systemType is exactly "RV5".
+			if (DependentComponent.SystemType.ToUpper() == "RV5" || ((DependentComponent.SystemType.ToUpper() == "ALL") && systemType == "RV5")) {
+				postHeight = (height * 12) - 42;
+			} else
+				postHeight = (height * 12) - 41;
+			if (DependentComponent.Family.Contains("Posts")) {
+				DependentComponent.ActiveMount = dt_mountingType;
+			}
+			bool isInGround = false;
+			if (IG != null && IG == "In_Ground") isInGround = true;
+			if ((isInGround || DependentComponent.ActiveMount == ActiveMountEnum.InGround)
+				|| (DependentComponent.ActiveMount == ActiveMountEnum.Both)) {
+				if (!RVRoofNames.Contains(DependentComponent.Family.ToUpper())) {
+					string tempSystem = DependentComponent.SystemType.ToUpper();
+					if (DependentComponent.SystemType.ToUpper() == "ALL")
+						tempSystem = systemType;
+					switch (tempSystem) {
+						case "R5":
+						case "RH5": {
+								returnString = "S-10" + height.ToString("00") + "-R5-0-" + (postHeight).ToString("000") + "-" + (softSandOffset - 15).ToString("000");
+								break;
+							}
+						case "R35":
+						case "RH3": {
+								returnString = "S-10" + height.ToString("00") + "-R35-0-" + (postHeight).ToString("000") + "-" + (softSandOffset - 15).ToString("000");
+								break;
+							}
+						case "RV5": {
+								returnString = "S-10" + ((height * 12)).ToString("000") + "-RV5-0-" + (postHeight).ToString("000") + "-" + (softSandOffset - 15).ToString("000");
+								break;
+							}
+					}
+				} else {
+					returnString = @"S-10" + (DependentComponent.DesignHeight + 42).ToString("000") + "-RV5-0-" + DependentComponent.DesignHeight.ToString("000") + "-" + (DependentComponent.DesignHeight + 42).ToString("000") + "_NoCap";
+				}
+			} else if (DependentComponent.ActiveMount == ActiveMountEnum.SurfaceMount) {
+				height = height - 3;
+				softSandOffset = height * 12 + 15;
+				if (!RVRoofNames.Contains(DependentComponent.Family.ToUpper())) {
+					// This switch reads the component's own SystemType, so an "ALL" component gets
+					// an empty string when surface mounted.
+					switch (DependentComponent.SystemType.ToUpper()) {
+						case "R5":
+						case "RH5": {
+								returnString = "S-10" + height.ToString("00") + "-R5-0-" + (postHeight).ToString("000") + "-" + (softSandOffset - 15).ToString("000") + "-SM";
+								break;
+							}
+						case "R35":
+						case "RH3": {
+								returnString = "S-10" + height.ToString("00") + "-R35-0-" + (postHeight).ToString("000") + "-" + (softSandOffset - 15).ToString("000") + "-SM";
+								break;
+							}
+						case "RV5": {
+								returnString = "S-10" + ((height * 12)).ToString("000") + "-RV5-0-" + (postHeight).ToString("000") + "-" + (softSandOffset - 15).ToString("000") + "-SM";
+								break;
+							}
+					}
+				}
+
+				
+			}
+			return returnString;
+		}
+
 
         /// <summary>
-        /// Draw an arrowhead at the start of the dimension line. This value is equal to the Begin enumeration value.
+        /// Heights here are in inches. DesignHeight 0 gives 90 plus the post's own HeightOffset.
+        /// Roofs, canopies and toppers use DesignHeight directly.
         /// </summary>
-        Start = 1,
+        public static string GetRVPostFileName(this QuavivanComponents quavivanComponents, Component2D DependentComponent, PostInformation post, string mountingtype) {
+            // Set this to true to write each built name to the console.
+            bool dotrace = false;
+            string returnString = string.Empty;
 
-        /// <summary>
-        /// Draw an arrowhead at the start of the dimension line. This value is equal to the Start enumeration value.
-        /// </summary>
-        Begin = 1,
+            double postHeight = 0;
 
-        /// <summary>
-        /// Draw an arrowhead at the end of the dimension line.
-        /// </summary>
-        End = 2,
+            if (DependentComponent.DesignHeight == 0) {
+                postHeight = 90 + post.HeightOffset;
+            } else {
+                if (DependentComponent.Family.ToUpper().Contains("ROOFS") ||
+                    DependentComponent.Family.ToUpper().Contains("CANOPIES") ||
+                    DependentComponent.Family.ToUpper().Contains("TOPPER")) {
 
-        /// <summary>
-        /// Draw arrowheads at both ends of the dimension line.
-        /// </summary>
-        Both = 3,
-    }
+
+                    postHeight = DependentComponent.DesignHeight;
+                } else {
+                    double heightOffset = 0;
+                    // If several entries share the PostID, the last match wins. With no match the
+                    // offset is 0.
+                    foreach (PostInformation pInfo in DependentComponent.RVPostLocations) {
+                        if (pInfo.PostID == post.PostID) {
+                            heightOffset = (double)pInfo.HeightOffset;
+                        }
+                    }
+                    // With Increment 15, a DesignHeight that is not a multiple of 6 gets 51
+                    // instead of 48. For example, 60 gives 108 and 75 gives 126.
+                    if (DependentComponent.Increment == 15) {
+                        if (DependentComponent.DesignHeight % 6 == 0) {
+                            postHeight = DependentComponent.DesignHeight + 48 + heightOffset;
+
+                        } else {
+                            postHeight = DependentComponent.DesignHeight + 51 + heightOffset;
+                        }
+                    } else {
+                        postHeight = DependentComponent.DesignHeight + 48 + heightOffset;
+                    }
+                }
+
+            }
+
+
+            try {
+                if (mountingtype.ToUpper() == "IN_GROUND") {
+                    // Toppers used DesignHeight above, but they fall into the non-roof format
+                    // here. A roof at 90 gives "S-10132-RV5-0-090-132", plus "_NoCap" when PostCap
+                    // is false.
+                    if (DependentComponent.Family.ToUpper().Contains("CANOPIES") ||
+                        DependentComponent.Family.ToUpper().Contains("ROOFS")) {
+                        if (!DependentComponent.PostCap) {
+                            returnString = string.Format("S-10{0}-RV5-0-{1}-{0}_NoCap",
+								(postHeight + 42).ToString("000"), postHeight.ToString("000"));
+                            if (dotrace) System.Console.WriteLine("Revolution post filename: " + returnString);
+                        } else {
+                            returnString = string.Format("S-10{0}-RV5-0-{1}-{0}", 
+								(postHeight + 42).ToString("000"), postHeight.ToString("000"));
+                            if (dotrace) System.Console.WriteLine("Revolution post filename: " + returnString);
+                        }
+                    } else {
+                        // The first and last segments are postHeight and the middle is postHeight
+                        // - 42. For 138: "S-10138-RV5-0-096-138".
+                        returnString = string.Format("S-10{0}-RV5-0-{1}-{0}", 
+							postHeight.ToString("000"), (postHeight - 42).ToString("000"));
+                        if (dotrace) System.Console.WriteLine("Revolution post filename: " + returnString);
+                    }
+
+                } else if (mountingtype.ToUpper() == "SURFACE_MOUNT") {
+                    
+                    if (DependentComponent.Family.ToUpper().Contains("CANOPIES") ||
+                        DependentComponent.Family.ToUpper().Contains("ROOFS")) {
+                        if (!DependentComponent.PostCap) {
+                            returnString = string.Format("S-10{0}-RV5-0-{1}-{0}_NoCap-SM",
+								(postHeight + 42).ToString("000"), postHeight.ToString("000"));
+                            if (dotrace) System.Console.WriteLine("Revolution post filename: " + returnString);
+                        } else {
+                            returnString = string.Format("S-10{0}-RV5-0-{1}-{0}-SM",
+								(postHeight + 42).ToString("000"), postHeight.ToString("000"));
+                            if (dotrace) System.Console.WriteLine("Revolution post filename: " + returnString);
+                        }
+                    } else {
+                        // The first and last segments are postHeight - 36 and the middle is
+                        // postHeight - 42. For 138: "S-10102-RV5-0-096-102-SM".
+                        returnString = string.Format("S-10{0}-RV5-0-{1}-{0}-SM",
+							(postHeight - 36).ToString("000"), (postHeight - 42).ToString("000"));
+                        if (dotrace) System.Console.WriteLine("Revolution (SM) post filename: " + returnString);
+                    }
+                }
+            } catch { }
+            return returnString;
+        }
+	}
 }

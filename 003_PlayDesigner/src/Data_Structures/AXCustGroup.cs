@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using PlayDesigner.AXDataService;
 using PlayDesigner.Utilities;
 using PlayDesigner.UI;
 

@@ -1,4 +1,3 @@
-using PlayDesigner.AXDataService;
 using PlayDesigner.Utilities;
 
 namespace PlayDesigner.Data_Structures {

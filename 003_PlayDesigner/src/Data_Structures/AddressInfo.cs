@@ -1,4 +1,3 @@
-using Playground.Models;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,4 +1,3 @@
-using Playground.Models;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -10,7 +10,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
-using HelixToolkit.Wpf;
 using PlayDesignerData;
 
 namespace PlayDesigner.Data_Structures

@@ -1,4 +1,3 @@
-using PlayDesigner.Global_Classes;
 using PlayDesigner.Interfaces;
 using System;
 using System.ComponentModel;

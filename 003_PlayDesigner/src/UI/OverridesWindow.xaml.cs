@@ -10,7 +10,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using ColorHelper = PlayDesigner.Utilities.ColorHelper;
 using StringHelper;
-using ADACountsType = PlayDesignerData.ADACountsType;
+using ADACountsType = PlayDesigner.Data_Structures.ADACountsType;
 using Newtonsoft.Json;
 using System.Security.Policy;
 using PlayDesigner.Data_Structures;

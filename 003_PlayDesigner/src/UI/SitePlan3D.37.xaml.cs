@@ -557,7 +557,7 @@ namespace PlayDesigner.UI
                 #region Save Counts
 
                 // Calculate the ADA counts for the Site Plan tab
-                PlayDesignerData.ADACountsType ADACounts = new ADACountsType();
+                PlayDesigner.Data_Structures.ADACountsType ADACounts = new ADACountsType();
                 // With auto-calculation on, the counts are summed over the non-empty design tabs.
                 // Each count adds the tab's own value and its O-prefixed value; TC takes only OTC.
                 // The required-event values are then derived from those totals. Otherwise the

@@ -217,7 +217,7 @@ namespace PlayDesigner.UI
         private System.Collections.Generic.List<System.Xml.Linq.XElement> _DrawingCanvasXElements = new System.Collections.Generic.List<System.Xml.Linq.XElement>();
         private System.Collections.Generic.List<string> _ActiveItemColorList = new System.Collections.Generic.List<string>();
 
-        private PlayDesignerData.ADACountsType _SP_ADA_Counts = new PlayDesignerData.ADACountsType();
+        private PlayDesigner.Data_Structures.ADACountsType _SP_ADA_Counts = new PlayDesigner.Data_Structures.ADACountsType();
 
         private bool _SetUnderlayAxis = false;
         private double _UnderlayCrosshairDiameter = 24.0;

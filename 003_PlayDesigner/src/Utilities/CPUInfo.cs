@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Xml;
 using System.Windows.Media.Effects;
-using HelixToolkit.Wpf;
 using System.Windows.Threading;
 using System.Management;
 

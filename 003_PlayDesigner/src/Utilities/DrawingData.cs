@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using PlayDesignerData;
+using PlayDesigner.Data_Structures;
 
 namespace PlayDesigner.Utilities
 {
@@ -36,7 +36,7 @@ namespace PlayDesigner.Utilities
         /// </summary>
         private List<string> _SystemTypeList = new List<string>();
         //store ada counts for laster use, so we don't calculate twice
-        private PlayDesignerData.ADACountsType _SP_ADA_Counts = new ADACountsType();
+        private ADACountsType _SP_ADA_Counts = new ADACountsType();
 
         public string SystemType { get => _SystemType; set => _SystemType = value; }
         public string ageGroups { get => _ageGroups; set => _ageGroups = value; }

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.IO;
 using System.Net.NetworkInformation;
 using System.Text.RegularExpressions;
-using PlayDesigner.Console_Elements;
 using SQLTables;
 using System.Data;
 using System.Linq;

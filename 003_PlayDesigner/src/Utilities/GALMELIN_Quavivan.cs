@@ -10,7 +10,6 @@ using System.Windows.Threading;
 using PlayDesigner.Data_Structures;
 using GraphicsHelper;
 using PlayDesignerData;
-using KCD_Launcher.Utilities;
 using System.Windows.Media;
 using System.Speech.Recognition;
 using System.Linq;

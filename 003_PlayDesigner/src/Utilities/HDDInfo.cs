@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows;
 using System.IO;
 using System.Windows.Media.Effects;
-using HelixToolkit.Wpf;
 using System.Windows.Threading;
 using System.Management;
 

@@ -1102,7 +1102,7 @@ namespace PlayDesigner.Utilities
         /// Produces a single site plan page for the chosen paper size. A size other than Letter,
         /// Legal, Ledger or Arch D produces no page.
         /// </summary>
-        public List<PdfPage> CreateSitePlan(MainWindow _MainWindow, DateTime ServerTime, PdfDocument document, PlayDesignerData.ADACountsType SP_ADA_Counts, bool FootingPlan)
+        public List<PdfPage> CreateSitePlan(MainWindow _MainWindow, DateTime ServerTime, PdfDocument document, PlayDesigner.Data_Structures.ADACountsType SP_ADA_Counts, bool FootingPlan)
         {
             List<PdfPage> outputPages = new List<PdfPage>();
 
@@ -1148,7 +1148,7 @@ namespace PlayDesigner.Utilities
             return outputPages;
         }
 
-        public List<PdfPage> CreateSitePlan3DPrintedView(MainWindow _MainWindow, DateTime ServerTime, PdfDocument document, PlayDesignerData.ADACountsType SP_ADA_Counts)
+        public List<PdfPage> CreateSitePlan3DPrintedView(MainWindow _MainWindow, DateTime ServerTime, PdfDocument document, PlayDesigner.Data_Structures.ADACountsType SP_ADA_Counts)
         {
             List<PdfPage> outputPages = new List<PdfPage>();
 

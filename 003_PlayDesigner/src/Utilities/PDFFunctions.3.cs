@@ -37,7 +37,7 @@ namespace PlayDesigner.Utilities
                                                       , bool ContainsNonSF
                                                       , bool NoSystemTypeOrAgeRange
                                                       , List<string> SystemTypeList
-                                                      , PlayDesignerData.ADACountsType SP_ADA_Counts
+                                                      , PlayDesigner.Data_Structures.ADACountsType SP_ADA_Counts
                                                       , string EC
                                                       , string AC
                                                       , string Req_AC
@@ -241,7 +241,7 @@ namespace PlayDesigner.Utilities
         */
         public static PdfPage CreateSitePlan11x85(string DrawingName
                                                 , TopViewSiteInformation siteplaninfo
-                                                , PlayDesignerData.ADACountsType SP_ADA_Counts
+                                                , PlayDesigner.Data_Structures.ADACountsType SP_ADA_Counts
                                                 , MainWindow mw
                                                 , DateTime ServerTime
                                                 , PdfDocument document

@@ -38,7 +38,7 @@ namespace PlayDesigner.Utilities
         //***************************************************************************************
         // STANDARD 14"x8.5" Site Plan
         //***************************************************************************************
-        public static PdfPage CreateSitePlan14x85(string DrawingName, TopViewSiteInformation siteplaninfo, PlayDesignerData.ADACountsType SP_ADA_Counts, MainWindow mw, DateTime ServerTime, PdfDocument document, bool FootingPlan)
+        public static PdfPage CreateSitePlan14x85(string DrawingName, TopViewSiteInformation siteplaninfo, PlayDesigner.Data_Structures.ADACountsType SP_ADA_Counts, MainWindow mw, DateTime ServerTime, PdfDocument document, bool FootingPlan)
         {
             // This is a static field, so the last window passed to any call replaces it for every
             // later caller.

@@ -21,7 +21,7 @@ namespace PlayDesigner.Utilities
 		/// CreateSitePlan36x24
 		/// </summary>
 		/// <returns>PdfPage page</returns>
-		public static PdfPage CreateSitePlan36x24( string DrawingName, PlayDesigner.Data_Structures.TopViewSiteInformation siteplaninfo, PlayDesignerData.ADACountsType SP_ADA_Counts, MainWindow mw, DateTime ServerTime, PdfDocument document, bool FootingPlan )
+		public static PdfPage CreateSitePlan36x24( string DrawingName, PlayDesigner.Data_Structures.TopViewSiteInformation siteplaninfo, PlayDesigner.Data_Structures.ADACountsType SP_ADA_Counts, MainWindow mw, DateTime ServerTime, PdfDocument document, bool FootingPlan )
 		{
 			_MainWindow = mw;
 

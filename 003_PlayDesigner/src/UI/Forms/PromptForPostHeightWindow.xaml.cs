@@ -1,7 +1,3 @@
-using Imagery;
-using PlayDesigner.BL.Helpers;
-using PlayDesigner.Data;
-using PlayDesigner.UI.Commands;
 using System;
 using System.Collections.Generic;
 using System.Windows;

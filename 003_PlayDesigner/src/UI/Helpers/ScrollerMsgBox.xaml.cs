@@ -1,4 +1,3 @@
-using shareGraphicsHelpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,10 +7,8 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Input;
-using shareTemplateDesign;
 using SQLTables;
 using StringHelper;
-using ControlAngleHelper;
 
 namespace PlayDesigner.UI.Helpers
 {

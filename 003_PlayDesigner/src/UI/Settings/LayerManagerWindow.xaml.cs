@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Events.EventsArgs;
 
 namespace PlayDesigner.UI.Settings
 {

@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using PlayDesigner.Utilities;
+
+namespace GraphicsHelper
+{
+    /// <summary>
+    /// Colour, brush and image conversions. The colour work is done by PlayDesigner's ColorHelper.
+    /// </summary>
+    public static class Converter
+    {
+        #region Colors and Brushes
+
+        /// <summary>
+        /// Brush from a colour text such as #AARRGGBB, #RRGGBB or a colour name. Invalid text
+        /// throws.
+        /// </summary>
+        public static Brush GetBrushFromHexString(this string hexString)
+        {
+            return ColorHelper.GetBrushFromHexString(hexString);
+        }
+
+        /// <summary>
+        /// Colour from a colour text such as #AARRGGBB, #RRGGBB or a colour name. Invalid text
+        /// throws.
+        /// </summary>
+        public static Color GetColorFromHexString(this string hexString)
+        {
+            return ColorHelper.GetColorFromHexString(hexString);
+        }
+
+        /// <summary>
+        /// A new opaque brush of the brush's colour; only a SolidColorBrush is accepted.
+        /// </summary>
+        public static SolidColorBrush Convert_Brush_To_SolidColorBrush(this Brush brush)
+        {
+            return ColorHelper.Convert_Brush_To_SolidColorBrush(brush);
+        }
+
+        /// <summary>
+        /// The opaque drawing colour of a SolidColorBrush.
+        /// </summary>
+        public static System.Drawing.Color Convert_Brush_To_Color(this Brush brush)
+        {
+            return ColorHelper.Convert_Brush_To_Color(brush);
+        }
+
+        public static SolidColorBrush Convert_Color_To_SolidColorBrush(System.Drawing.Color color)
+        {
+            return ColorHelper.Convert_Color_To_SolidColorBrush(color);
+        }
+
+        public static SolidColorBrush Convert_Color_To_SolidColorBrush(Color color)
+        {
+            return ColorHelper.Convert_Color_To_SolidColorBrush(color);
+        }
+
+        #endregion
+
+        #region Images
+
+        /// <summary>
+        /// An image from encoded image bytes (PNG, JPEG...). An empty array gives null; bytes that
+        /// are not an image give null and the error goes to the console.
+        /// </summary>
+        public static ImageSource ByteToImage(byte[] imageData)
+        {
+            try
+            {
+                if (imageData.Count() != 0)
+                {
+                    BitmapImage biImg = new BitmapImage();
+                    MemoryStream ms = new MemoryStream(imageData);
+                    biImg.BeginInit();
+                    biImg.StreamSource = ms;
+                    biImg.EndInit();
+                    ImageSource imgSrc = biImg as ImageSource;
+
+                    return imgSrc;
+                }
+                else
+                    return null;
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+                return null;
+            }
+        }
+
+        #endregion
+    }
+}

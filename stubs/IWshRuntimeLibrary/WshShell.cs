@@ -1,0 +1,16 @@
+namespace IWshRuntimeLibrary
+{
+    /// <summary>
+    /// The Windows Script Host shell, for making shortcuts.
+    /// </summary>
+    public class WshShell
+    {
+        /// <summary>
+        /// A shortcut to be saved at the path (a .lnk file). Nothing is written until Save.
+        /// </summary>
+        public object CreateShortcut(string pathLink)
+        {
+            return new IWshShortcut(pathLink);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using PlayDesignerData.UTILITIES;
+using SQLAccess;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The start path's SQL reads (version row, user list, GetData) when the program has no
+    /// server settings: no read may throw, and none may hand back data it did not get. The
+    /// registration check then finds no user and ends the program.
+    /// </summary>
+    public class LibraryManagerSqlTests
+    {
+        [Fact]
+        public void WithoutServerSettingsTheReadsReportNoConnection()
+        {
+            SQLResults results = GALMELIN.GetData("Prefix", "SELECT * FROM Prefix", new List<string> { "Prefix" });
+            Assert.False(results.successfulConnection);
+            Assert.Empty(results.connectionResults);
+
+            Assert.Null(GALMELIN.GetPlayDesignerApplicationData("PlayDesignerApplication"));
+            Assert.Null(GALMELIN.GetPlayDesignerUserDictionaryData("PlayDesignerUsers", "User_Name"));
+        }
+
+        [Fact]
+        public void ServerDateFallsBackToThisMachinesDate()
+        {
+            Assert.Equal(DateTime.Today.ToShortDateString(), GET.CurrentDate("server"));
+        }
+    }
+}

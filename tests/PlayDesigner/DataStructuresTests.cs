@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using System.Windows;
+using System.Xml.Linq;
+using PlayDesigner.Data_Structures;
+using PlayDesignerData;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// A post location is written to and read back from the .kcd as a PostInformation element.
+    /// </summary>
+    public class PlayDesignerData_StructuresPostInformationTests
+    {
+        [Fact]
+        public void Save_ThenLoad_GivesThePostBack()
+        {
+            PostInformation post = new PostInformation
+            {
+                Filename = "Post-R5-96",
+                Position = new Point(12, 48),
+                PostID = Guid.NewGuid(),
+                HeightOffset = 6,
+                PostOverrideColor = "Blue",
+                ActiveMount = ActiveMountEnum.InGround
+            };
+
+            PostInformation loaded = new PostInformation();
+            loaded.Load(post.Save());
+
+            Assert.Equal("Post-R5-96", loaded.Filename);
+            Assert.Equal(new Point(12, 48), loaded.Position);
+            Assert.Equal(post.PostID, loaded.PostID);
+            Assert.Equal(6, loaded.HeightOffset);
+            Assert.Equal("Blue", loaded.PostOverrideColor);
+            Assert.Equal(ActiveMountEnum.InGround, loaded.ActiveMount);
+            Assert.True(loaded.HasPost);
+        }
+
+        [Fact]
+        public void Load_StopsAtTheFirstBadValue()
+        {
+            Guid oldID = Guid.NewGuid();
+            PostInformation post = new PostInformation { Filename = "Old", PostID = oldID };
+            XElement element = new XElement("PostInformation",
+                new XElement("Filename", "New"),
+                new XElement("Position", "not a point"),
+                new XElement("PostID", Guid.NewGuid()));
+
+            post.Load(element);
+
+            Assert.Equal("New", post.Filename);
+            Assert.Equal(oldID, post.PostID);
+        }
+    }
+
+    /// <summary>
+    /// The ADA counts of a design: the event counts, their overrides (O-) and the required ones
+    /// (R-).
+    /// </summary>
+    public class PlayDesignerData_StructuresADACountsTests
+    {
+        [Fact]
+        public void Empty_LooksAtTheEventCountsOnly_AndClearOverridesKeepsThem()
+        {
+            ADACountsType counts = new ADACountsType { OEC = 3, REC = 2, UI = 1 };
+            Assert.True(counts.Empty);
+
+            counts.EC = 4;
+            counts.ClearOverrides();
+
+            Assert.False(counts.Empty);
+            Assert.Equal(4, counts.EC);
+            Assert.Equal(0, counts.OEC);
+            Assert.Equal(2, counts.REC);
+        }
+    }
+
+    /// <summary>
+    /// The layer manager's list of drawing layers and the current layer.
+    /// </summary>
+    public class PlayDesignerData_StructuresLayerManagerTests
+    {
+        [Fact]
+        public void Layers_RejectRepeatsAndUnknownLayers()
+        {
+            LayerManager layers = LayerManager.Instance;
+            layers.Initialize();
+            layers.AddLayer(2);
+
+            Assert.Throws<ArgumentException>(() => layers.AddLayer(2));
+            Assert.Throws<ArgumentException>(() => layers.SetCurrentLayer(5));
+
+            layers.SetCurrentLayer(2);
+            Assert.Equal(2, layers.CurrentLayer);
+            Assert.Equal("2", layers.CurrentLayerText);
+        }
+    }
+
+    /// <summary>
+    /// The log the site plan PDF export writes.
+    /// </summary>
+    public class PlayDesignerData_StructuresLogManagerTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "PlayDesignerData_StructuresLogManagerTests_" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void CreateLogManagerAsync_StartsAFreshLog_AndLeavesOutDebugWhenOff()
+        {
+            string logPath = Path.Combine(_folder, "export.log");
+            Directory.CreateDirectory(_folder);
+            File.WriteAllText(logPath, "from an earlier run");
+
+            LogManager log = LogManager.CreateLogManagerAsync(logPath).Result;
+            log.IsDebugEnabled = false;
+            log.LogAsync("page 1 written", LogLevel.Info).Wait();
+            log.LogAsync("bounds 0,0", LogLevel.Debug).Wait();
+
+            string text = File.ReadAllText(logPath);
+            Assert.DoesNotContain("from an earlier run", text);
+            Assert.StartsWith("=== Log Start ===", text);
+            Assert.Contains("[Info] page 1 written", text);
+            Assert.DoesNotContain("bounds 0,0", text);
+        }
+    }
+}
