@@ -425,6 +425,7 @@ namespace LibraryManager
 						ButtonRow1A = new StackPanel( ) { Orientation = Orientation.Horizontal };
 						LibraryManagerInterface.Children.Add( ButtonRow1A );
 						DownloadNewBtn = CreateButton( ButtonRow1A, "Download", DownloadBtn_Click );
+						DownloadNewBtn.Tag = "New";
 						InstallNewBtn = CreateButton( ButtonRow1A, "Install", InstallNewBtn_Click );
 						PurgeNewBtn = CreateButton( ButtonRow1A, "Purge", PurgeNewBtn_Click );
 						ResetNewBtn = CreateButton( ButtonRow1A, "Reset", ResetNewBtn_Click );
@@ -433,6 +434,7 @@ namespace LibraryManager
 						ButtonRow1B = new StackPanel( ) { Orientation = Orientation.Horizontal };
 						LibraryManagerInterface.Children.Add( ButtonRow1B );
 						DownloadUpdatedBtn = CreateButton( ButtonRow1B, "Download", DownloadBtn_Click );
+						DownloadUpdatedBtn.Tag = "Updated";
 						InstallUpdatedBtn = CreateButton( ButtonRow1B, "Install", InstallUpdatedBtn_Click );
 						PurgeUpdatedBtn = CreateButton( ButtonRow1B, "Purge", PurgeUpdatedBtn_Click );
 						ResetUpdatedBtn = CreateButton( ButtonRow1B, "Reset", ResetUpdatedBtn_Click );

@@ -56,6 +56,8 @@ namespace LibraryManager
         {
             if (LibraryStatusScroller == null || !IsLoaded) return;
             double top = LibraryStatusScroller.TranslatePoint(new Point(0, 0), this).Y;
+            // Below the list sit the result count, the family buttons, the filter buttons and the
+            // developer buttons: about 160 of height with the window frame.
             double height = ActualHeight - top - 160;
             if (height > 0) LibraryStatusScroller.Height = height;
         }
@@ -382,7 +384,8 @@ namespace LibraryManager
         {
             ShowAllLineItems = !ShowAllLineItems;
             ShowAllLineItemsBtn.Content = ShowAllLineItems ? "Hide Unused Line Items" : "Show All Line Items";
-            if (LibraryStatusStack.Children.Count > 0) CheckLibrary();
+            if (LibraryStatusStack.Children.Count > 0 && FamilyFilterCb.SelectedIndex != -1)
+                CheckLibrary(((ComboBoxItem)FamilyFilterCb.SelectedItem).Content.ToString(), _LibraryPath);
         }
 
         /// <summary>
@@ -479,8 +482,9 @@ namespace LibraryManager
         }
 
         /// <summary>
-        /// The easy view: only the rows that need work (missing files, revision errors,
-        /// replacements and duplicates) stay in the list.
+        /// The easy view: only the rows that need work stay in the list. A row's number label
+        /// keeps the Tag "RowNum" unless a state (Duplicate, Replacement, OldRev, Error,
+        /// Obsolete) was found for it.
         /// </summary>
         private void EasyButton_Click(object sender, RoutedEventArgs e)
         {
@@ -490,7 +494,7 @@ namespace LibraryManager
                 if (!(item is StackPanel)) continue;
                 StackPanel sp = item as StackPanel;
                 Label rowNumber = sp.Children.OfType<Label>().FirstOrDefault();
-                if (rowNumber != null && (rowNumber.Tag as string) == "RowNum" && rowNumber.Foreground != System.Windows.Media.Brushes.Red)
+                if (rowNumber != null && (rowNumber.Tag as string) == "RowNum")
                     sp.Visibility = Visibility.Collapsed;
             }
             this.UpdateLayout();
@@ -506,34 +510,99 @@ namespace LibraryManager
         }
 
         /// <summary>
-        /// Picks a library archive and extracts it into the local PlayDesigner folder.
+        /// Backs the local library up (Restore Library From Backup brings it back), downloads the
+        /// library archive into the temp folder and extracts it when the download completes.
         /// </summary>
         private void DownloadAndExtractLibrary_Click(object sender, RoutedEventArgs e)
         {
-            string libraryFile = Utilities.Utilities.OpenFileDialog();
-            if (libraryFile != string.Empty)
-                ExtractLibrary(libraryFile);
+            MessageBoxResult result = MessageBox.Show("Back up the local library and install the latest library?", "Download And Extract Library", MessageBoxButton.YesNo, MessageBoxImage.Question);
+            if (result != MessageBoxResult.Yes) return;
+
+            BackupLibraryAndXML();
+
+            string tempPath = $"{ApplicationDataLocalPath}\\Temp\\PlayDesigner\\";
+            Directory.CreateDirectory(tempPath);
+            if (File.Exists(tempPath + "LIBRARY.exe")) File.Delete(tempPath + "LIBRARY.exe");
+
+            _ExeType = ExecutableType.Library;
+            System.Net.WebClient client = new System.Net.WebClient();
+            client.DownloadProgressChanged += Library_DownloadProgressChanged;
+            client.DownloadFileCompleted += Library_DownloadFileCompleted;
+            client.DownloadFileAsync(new Uri(OriginPath + "LIBRARY/LIBRARY.exe"), tempPath + "LIBRARY.exe");
         }
 
         /// <summary>
-        /// Queues every component for download, new and updated.
+        /// Downloads every new and updated component, checking against the server first when no
+        /// check has filled the queues yet.
         /// </summary>
         private void FullLibraryDownloadBtn_Click(object sender, RoutedEventArgs e)
         {
-            DownloadAll();
+            if (!_CanExport) CheckLibrary();
+            if (_CanExport) DownloadAll();
         }
 
         /// <summary>
-        /// Checks the selected family (or all) of the library the window is working on.
+        /// The Library Manager check: this machine's component data against the server's
+        /// ComponentData.xml (fetched like the other support XML files). A component the server
+        /// lists and this machine lacks is new; one whose revision differs is updated. Both lists
+        /// fill the status boxes and the download queues.
         /// </summary>
         private void CheckLibrary()
         {
-            if (FamilyFilterCb.SelectedIndex == -1)
+            GetLocalComponentData(true);
+
+            string remotePath = $"{ApplicationDataLocalPath}\\Temp\\PlayDesigner\\REMOTE\\";
+            Directory.CreateDirectory(remotePath);
+            if (!DownloadXML(XMLFilenames.First().Value, remotePath))
             {
-                Speech.Say("Select a family.", 1);
+                MessageBox.Show($"Cannot read the server's {XMLFilenames.First().Value}.", _SolutionName, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-            CheckLibrary(((ComboBoxItem)FamilyFilterCb.SelectedItem).Content.ToString(), _LibraryPath);
+            ComponentDataDictionary.Remote.Clear();
+            ComponentDataDictionary.Remote.ReadComponentDataXML(remotePath + XMLFilenames.First().Value);
+
+            _RemoteComponents = new Dictionary<string, string>();
+            NewComponentCue.Clear();
+            UpdatedComponentCue.Clear();
+            NewStatusStack.Children.Clear();
+            UpdatedStatusStack.Children.Clear();
+            foreach (ComponentData remote in ComponentDataDictionary.Remote.Values.Where(c => c.Obsolete != "Yes").OrderBy(c => c.FileName))
+            {
+                _RemoteComponents.Add(remote.FileName, remote.Name + "|" + remote.Revision + "|" + remote.Family);
+                if (!_LocalComponents.ContainsKey(remote.FileName))
+                {
+                    NewComponentCue.Add(remote.FileName);
+                    NewStatusStack.Children.Add(new Label() { Content = $"{remote.FileName} ({remote.Family})", FontSize = 11 });
+                }
+                else if (_LocalComponents[remote.FileName].Split('|')[1] != remote.Revision)
+                {
+                    UpdatedComponentCue.Add(remote.FileName);
+                    UpdatedStatusStack.Children.Add(new Label() { Content = $"{remote.FileName} (rev {_LocalComponents[remote.FileName].Split('|')[1]} > {remote.Revision})", FontSize = 11 });
+                }
+            }
+            RemoteCompCount.Content = _RemoteComponents.Count;
+            NewCompCount.Content = NewComponentCue.Count;
+            UpdatedCompCount.Content = UpdatedComponentCue.Count;
+            _CanExport = NewComponentCue.Count + UpdatedComponentCue.Count > 0;
+        }
+
+        /// <summary>
+        /// Fetches one component package (&lt;file name&gt;.zip) into the folder Install reads. A
+        /// package that cannot be fetched is named on the console and left out.
+        /// </summary>
+        private void DownloadComponentPackage(string fileSource, string filename, string destination)
+        {
+            try
+            {
+                using (System.Net.WebClient client = new System.Net.WebClient())
+                {
+                    client.DownloadFile(new Uri(fileSource + filename + ".zip"), destination + filename + ".zip");
+                }
+            }
+            catch (System.Net.WebException ex)
+            {
+                Console.WriteLine($"Cannot download {filename}.zip: {ex.Message}");
+            }
         }
 
         #endregion
@@ -541,7 +610,8 @@ namespace LibraryManager
         #region Library scan
 
         /// <summary>
-        /// The column headers of the audit list, in the widths the rows use.
+        /// The column headers of the audit list, in the order and widths of the rows that
+        /// AddToLibraryStatusStack builds.
         /// </summary>
         private void CreateLocalHeaders()
         {
@@ -556,10 +626,10 @@ namespace LibraryManager
                 new KeyValuePair<string, double>("2D", Xaml2DWidth),
                 new KeyValuePair<string, double>("3D", Xaml3DWidth),
                 new KeyValuePair<string, double>("JPG", JPGWidth),
-                new KeyValuePair<string, double>("Compat", CompatWidth),
                 new KeyValuePair<string, double>("ACAD2D", ACAD2DWidth),
                 new KeyValuePair<string, double>("ACAD3D", ACAD3DWidth),
                 new KeyValuePair<string, double>("MAX", MAXWidth),
+                new KeyValuePair<string, double>("CompData", CompatWidth),
             };
             foreach (var header in headers)
             {

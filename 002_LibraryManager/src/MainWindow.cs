@@ -359,6 +359,7 @@ namespace LibraryManager
                             //Family filter to link to correct lib
                             FileSource = OnlineLibrarySourcePath + GetFamilyFromFilename(filename) + "/";
                         }), System.Windows.Threading.DispatcherPriority.SystemIdle);
+                    DownloadComponentPackage(FileSource, filename, LocalTempDownloadPath);
                 }
                 _DownloadComplete = true;
             }
@@ -404,6 +405,7 @@ namespace LibraryManager
                     PercentText.Content = "0%";
                     //Family filter to link to correct lib
                     FileSource = OnlineLibrarySourcePath + GetFamilyFromFilename(filename) + "/";
+                    DownloadComponentPackage(FileSource, filename, LocalTempDownloadPath);
                 }
                 _DownloadComplete = true;
             }

@@ -18,7 +18,7 @@ namespace GraphicsHelper
         /// Brush from a colour text such as #AARRGGBB, #RRGGBB or a colour name. Invalid text
         /// throws.
         /// </summary>
-        public static Brush GetBrushFromHexString(this string hexString)
+        public static Brush GetBrushFromHexString(string hexString)
         {
             return ColorHelper.GetBrushFromHexString(hexString);
         }
@@ -27,7 +27,7 @@ namespace GraphicsHelper
         /// Colour from a colour text such as #AARRGGBB, #RRGGBB or a colour name. Invalid text
         /// throws.
         /// </summary>
-        public static Color GetColorFromHexString(this string hexString)
+        public static Color GetColorFromHexString(string hexString)
         {
             return ColorHelper.GetColorFromHexString(hexString);
         }
@@ -35,7 +35,7 @@ namespace GraphicsHelper
         /// <summary>
         /// A new opaque brush of the brush's colour; only a SolidColorBrush is accepted.
         /// </summary>
-        public static SolidColorBrush Convert_Brush_To_SolidColorBrush(this Brush brush)
+        public static SolidColorBrush Convert_Brush_To_SolidColorBrush(Brush brush)
         {
             return ColorHelper.Convert_Brush_To_SolidColorBrush(brush);
         }
@@ -43,7 +43,7 @@ namespace GraphicsHelper
         /// <summary>
         /// The opaque drawing colour of a SolidColorBrush.
         /// </summary>
-        public static System.Drawing.Color Convert_Brush_To_Color(this Brush brush)
+        public static System.Drawing.Color Convert_Brush_To_Color(Brush brush)
         {
             return ColorHelper.Convert_Brush_To_Color(brush);
         }

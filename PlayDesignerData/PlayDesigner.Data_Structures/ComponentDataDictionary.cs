@@ -2621,10 +2621,9 @@ namespace PlayDesigner.Data_Structures
 
             try
             {
-                // The duplicate check looks at the shared Instance, but the component is added to
-                // this dictionary. The first component with a given file name wins, and later ones
-                // are skipped silently.
-                if (!Instance.ContainsKey(componentData.FileName))
+                // The first component with a given file name wins, and later ones are skipped
+                // silently.
+                if (!ContainsKey(componentData.FileName))
                 {
                     Add(componentData.FileName, componentData);
                     // The group dictionary is only updated for newly added components, so a

@@ -6,12 +6,12 @@ using System.Windows;
 
 namespace PlayDesigner.Utilities
 {
-    public class ColorHelper 
+    public static class ColorHelper 
     {
         /// <summary>
         /// The alpha channel is carried over unchanged.
         /// </summary>
-        private System.Windows.Media.Color ConvertDrawingColorToMediaColor(System.Drawing.Color dc)
+        private static System.Windows.Media.Color ConvertDrawingColorToMediaColor(System.Drawing.Color dc)
         {
             byte A = dc.A;
             byte R = dc.R;
@@ -47,7 +47,7 @@ namespace PlayDesigner.Utilities
         /// <summary>
         /// Any brush other than a SolidColorBrush throws InvalidCastException. Alpha is dropped.
         /// </summary>
-        public static System.Drawing.Color Convert_Brush_To_Color(System.Windows.Media.Brush color)
+        public static System.Drawing.Color Convert_Brush_To_Color(this System.Windows.Media.Brush color)
         {
             byte R = ((System.Windows.Media.SolidColorBrush)color).Color.R;
             byte G = ((System.Windows.Media.SolidColorBrush)color).Color.G;
@@ -79,7 +79,7 @@ namespace PlayDesigner.Utilities
         /// A non-solid brush yields null from the cast, which then throws NullReferenceException.
         /// The result is a new opaque brush, not the input.
         /// </summary>
-        public static System.Windows.Media.SolidColorBrush Convert_Brush_To_SolidColorBrush(System.Windows.Media.Brush color)
+        public static System.Windows.Media.SolidColorBrush Convert_Brush_To_SolidColorBrush(this System.Windows.Media.Brush color)
         {
             byte R = (color as System.Windows.Media.SolidColorBrush).Color.R;
             byte G = (color as System.Windows.Media.SolidColorBrush).Color.G;
@@ -111,7 +111,7 @@ namespace PlayDesigner.Utilities
         /// </summary>
         /// <param name="hexString">HexDecimal Color</param>
         /// <returns>Brush</returns>
-        public static System.Windows.Media.Brush GetBrushFromHexString(string hexString)
+        public static System.Windows.Media.Brush GetBrushFromHexString(this string hexString)
         {
             // The Transparent value is always overwritten by the conversion. Invalid input throws
             // rather than falling back to it.
@@ -127,7 +127,7 @@ namespace PlayDesigner.Utilities
         /// plain average of R, G and B; for 90, 120, 150 the result is 120, 120, 120. Alpha is
         /// reset to opaque.
         /// </summary>
-        public System.Drawing.Bitmap GrayScale(System.Drawing.Bitmap Bmp)
+        public static System.Drawing.Bitmap GrayScale(System.Drawing.Bitmap Bmp)
         {
             int rgb;
             System.Drawing.Color c;

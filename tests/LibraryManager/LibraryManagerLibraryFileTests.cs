@@ -7,7 +7,8 @@ namespace Tests
 {
     /// <summary>
     /// The values the library audit and the XML download read out of file names and support
-    /// XML files (PlayDesignerData.UTILITIES.GET).
+    /// XML files (PlayDesignerData.UTILITIES.GET), and the file sizes Get DWG Library Info and
+    /// the S3 listings show.
     /// </summary>
     public class LibraryManagerLibraryFileTests : IDisposable
     {
@@ -41,6 +42,14 @@ namespace Tests
             Assert.Equal("1.0.4", GET.GetXMLVersion(_folder + "ColorData.xml"));
             Assert.Equal("ERROR", GET.GetXMLVersion(_folder + "Broken.xml"));
             Assert.Equal("ERROR", GET.GetXMLVersion(_folder + "Missing.xml"));
+        }
+
+        [Fact]
+        public void FileSizesStepUpPer1024()
+        {
+            Assert.Equal("500bytes", LibraryManager.Utilities.Utilities.GetFormattedFileSizeFromDouble(500, 2));
+            Assert.Equal("1.5KB", LibraryManager.Utilities.Utilities.GetFormattedFileSizeFromDouble(1536, 2));
+            Assert.Equal("3GB", LibraryManager.Utilities.Utilities.GetFormattedFileSizeFromDouble(3.0 * 1024 * 1024 * 1024, 2));
         }
     }
 }

@@ -17,7 +17,7 @@ namespace PlayDesigner.UI
         /// Win32 flag value 1: when the window lies on no display, the primary monitor's handle is
         /// returned instead of a zero handle.
         /// </summary>
-        public const int MONITOR_DEFAULTTOPRIMERTY = 0x00000001;
+        public const int MONITOR_DEFAULTTOPRIMARY = 0x00000001;
 
         /// <summary>
         /// Win32 flag value 2: when the window lies on no display, the monitor closest to it is
@@ -31,6 +31,13 @@ namespace PlayDesigner.UI
         /// </summary>
         [global::System.Runtime.InteropServices.DllImport("user32.dll")]
         public static extern System.IntPtr MonitorFromWindow(System.IntPtr handle, int flags);
+
+        /// <summary>
+        /// The handle of icon nIconIndex in an executable, DLL or icon file; a zero handle when the
+        /// file has no icon at that index.
+        /// </summary>
+        [global::System.Runtime.InteropServices.DllImport("shell32.dll", CharSet = global::System.Runtime.InteropServices.CharSet.Auto)]
+        public static extern System.IntPtr ExtractIcon(System.IntPtr hInst, string lpszExeFileName, int nIconIndex);
     }
 }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -317,10 +318,10 @@ namespace PlayDesigner.Data_Structures
                 new XElement("PartNumber", PartNumber),
                 new XElement("Revision", Revision ?? string.Empty),
                 new XElement("DesignHeight", DesignHeight),
-                new XElement("Position", string.Format("{0},{1}", Position.X, Position.Y)),
-                new XElement("InsertionPoint", string.Format("{0},{1}", InsertionPoint.X, InsertionPoint.Y)),
+                new XElement("Position", Position.ToString(CultureInfo.InvariantCulture)),
+                new XElement("InsertionPoint", InsertionPoint.ToString(CultureInfo.InvariantCulture)),
                 new XElement("Rotation", Rotation),
-                new XElement("RenderTransform", RenderTransform.Value.ToString()),
+                new XElement("RenderTransform", RenderTransform.Value.ToString(CultureInfo.InvariantCulture)),
                 new XElement("SnapAngle", SnapAngle),
                 new XElement("ZIndex", ZIndex),
                 new XElement("Layer", Layer),
@@ -385,13 +386,13 @@ namespace PlayDesigner.Data_Structures
                 Position = Point.Parse(element.Element("Position").Value);
 
             if (element.Element("Rotation") != null)
-                Rotation = Convert.ToDouble(element.Element("Rotation").Value);
+                Rotation = (double)element.Element("Rotation");
 
             if (element.Element("RenderTransform") != null)
                 RenderTransform = new MatrixTransform(Matrix.Parse(element.Element("RenderTransform").Value));
 
             if (element.Element("SnapAngle") != null)
-                SnapAngle = Convert.ToDouble(element.Element("SnapAngle").Value);
+                SnapAngle = (double)element.Element("SnapAngle");
 
             if (element.Element("ZIndex") != null)
                 ZIndex = Convert.ToInt32(element.Element("ZIndex").Value);

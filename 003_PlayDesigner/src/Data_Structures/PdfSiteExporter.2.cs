@@ -143,7 +143,7 @@ namespace PlayDesigner.Data_Structures
 					if (double.IsNaN(left)) left = 0;
 					if (double.IsNaN(top)) top = 0;
 					double fontSize = textBox.FontSize;
-					var font = new PdfSharp.Drawing.XFont(textBox.FontFamily.Source, fontSize, PdfSharp.Drawing.XFontStyle.Regular);
+					var font = new PdfSharp.Drawing.XFont(textBox.FontFamily.Source, fontSize, PdfSharp.Drawing.XFontStyleEx.Regular);
 					double pdfX = ConvertToPoints(left);
 					double pdfY = ConvertToPoints(top);
 					if (enableDebugLogging) Console.WriteLine($" - TextBox Position (points): X={pdfX}, Y={pdfY}");
@@ -174,7 +174,7 @@ namespace PlayDesigner.Data_Structures
 						// back to the user's default output font.
 						double fontSize = (double?)quavivanTextBox.GetType().GetProperty("FontSize")?.GetValue(quavivanTextBox) ?? 12;
 						string fontFamily = quavivanTextBox.GetType().GetProperty("FontFamily")?.GetValue(quavivanTextBox)?.ToString() ?? PlayDesignerUserExt.DefaultOutputFont;
-						var font = new PdfSharp.Drawing.XFont(fontFamily, fontSize, PdfSharp.Drawing.XFontStyle.Regular);
+						var font = new PdfSharp.Drawing.XFont(fontFamily, fontSize, PdfSharp.Drawing.XFontStyleEx.Regular);
 						double pdfX = ConvertToPoints(left);
 						double pdfY = ConvertToPoints(top);
 						if (enableDebugLogging) Console.WriteLine($" - QuavivanTextBox Position (points): X={pdfX}, Y={pdfY}");

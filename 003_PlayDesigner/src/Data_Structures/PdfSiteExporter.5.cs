@@ -440,9 +440,9 @@ namespace PlayDesigner.Data_Structures
 
             // Bold and italic flags are OR-ed, so both can apply at once. Regular contributes
             // nothing to the combination.
-            XFontStyle fontStyle =
-                (textBox.FontWeight == System.Windows.FontWeights.Bold ? XFontStyle.Bold : XFontStyle.Regular) |
-                (textBox.FontStyle == System.Windows.FontStyles.Italic ? XFontStyle.Italic : XFontStyle.Regular);
+            XFontStyleEx fontStyle =
+                (textBox.FontWeight == System.Windows.FontWeights.Bold ? XFontStyleEx.Bold : XFontStyleEx.Regular) |
+                (textBox.FontStyle == System.Windows.FontStyles.Italic ? XFontStyleEx.Italic : XFontStyleEx.Regular);
 
             XFont font = new XFont(fontFamily, fontSize, fontStyle);
 
@@ -608,9 +608,9 @@ namespace PlayDesigner.Data_Structures
 
             string fontFamily = quavivanTextBox.FontFamily != null ? quavivanTextBox.FontFamily.Source : PlayDesignerUserExt.DefaultOutputFont;
 
-            XFontStyle fontStyle =
-                (quavivanTextBox.FontWeight == System.Windows.FontWeights.Bold ? XFontStyle.Bold : XFontStyle.Regular) |
-                (quavivanTextBox.FontStyle == System.Windows.FontStyles.Italic ? XFontStyle.Italic : XFontStyle.Regular);
+            XFontStyleEx fontStyle =
+                (quavivanTextBox.FontWeight == System.Windows.FontWeights.Bold ? XFontStyleEx.Bold : XFontStyleEx.Regular) |
+                (quavivanTextBox.FontStyle == System.Windows.FontStyles.Italic ? XFontStyleEx.Italic : XFontStyleEx.Regular);
 
             XFont font = new XFont(fontFamily, fontSize, fontStyle);
 

@@ -289,7 +289,7 @@ namespace PlayDesigner.Data_Structures
                             }
 
                             double fontSize = textBlock.FontSize * scale;
-                            XFont font = new XFont(textBlock.FontFamily.Source, fontSize, XFontStyle.Regular);
+                            XFont font = new XFont(textBlock.FontFamily.Source, fontSize, XFontStyleEx.Regular);
                             XBrush brush = XBrushes.Black;
                             if (textBlock.Foreground is SolidColorBrush solidColorBrush)
                             {
@@ -370,8 +370,8 @@ namespace PlayDesigner.Data_Structures
             double fontSize = textBox.FontSize * scale * _FontSizeModifier;
             string fontFamily = textBox.FontFamily != null ? textBox.FontFamily.Source : PlayDesignerUserExt.DefaultOutputFont;
 
-            XFontStyle fontStyle = (textBox.FontWeight == FontWeights.Bold ? XFontStyle.Bold : XFontStyle.Regular) |
-                                  (textBox.FontStyle == FontStyles.Italic ? XFontStyle.Italic : XFontStyle.Regular);
+            XFontStyleEx fontStyle = (textBox.FontWeight == FontWeights.Bold ? XFontStyleEx.Bold : XFontStyleEx.Regular) |
+                                  (textBox.FontStyle == FontStyles.Italic ? XFontStyleEx.Italic : XFontStyleEx.Regular);
             XFont font = new XFont(fontFamily, fontSize, fontStyle);
 
             XBrush brush = XBrushes.Black;
@@ -504,8 +504,8 @@ namespace PlayDesigner.Data_Structures
             double fontSize = quavivanTextBox.FontSize * scale * _FontSizeModifier;
             string fontFamily = quavivanTextBox.FontFamily != null ? quavivanTextBox.FontFamily.Source : PlayDesignerUserExt.DefaultOutputFont;
 
-            XFontStyle fontStyle = (quavivanTextBox.FontWeight == FontWeights.Bold ? XFontStyle.Bold : XFontStyle.Regular) |
-                                  (quavivanTextBox.FontStyle == FontStyles.Italic ? XFontStyle.Italic : XFontStyle.Regular);
+            XFontStyleEx fontStyle = (quavivanTextBox.FontWeight == FontWeights.Bold ? XFontStyleEx.Bold : XFontStyleEx.Regular) |
+                                  (quavivanTextBox.FontStyle == FontStyles.Italic ? XFontStyleEx.Italic : XFontStyleEx.Regular);
             XFont font = new XFont(fontFamily, fontSize, fontStyle);
             XBrush brush = XBrushes.Black;
             if (quavivanTextBox.Foreground is SolidColorBrush textBrush)

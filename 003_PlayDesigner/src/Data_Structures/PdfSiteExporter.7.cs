@@ -436,7 +436,7 @@ namespace PlayDesigner.Data_Structures
                             continue;
 
                         double fontSize = textBlock.FontSize * scale;
-                        XFont font = new XFont(textBlock.FontFamily.Source, fontSize, XFontStyle.Regular);
+                        XFont font = new XFont(textBlock.FontFamily.Source, fontSize, XFontStyleEx.Regular);
                         XBrush brush = XBrushes.Black;
                         if (textBlock.Foreground is SolidColorBrush textBrush)
                             brush = new XSolidBrush(XColor.FromArgb((byte)(textBrush.Color.A * textBlock.Opacity),

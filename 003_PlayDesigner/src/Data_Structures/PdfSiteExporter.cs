@@ -87,9 +87,7 @@ namespace PlayDesigner.Data_Structures
                 using (var gfx = XGraphics.FromPdfPage(newPdfPage))
                 {
                     // Improve quality of rendering
-                    gfx.Internals.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-                    gfx.Internals.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
-                    gfx.Internals.Graphics.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
+                    gfx.SmoothingMode = XSmoothingMode.HighQuality;
 
                     // Create new instance of PdfSiteExporter only once
                     var exporter = new PdfSiteExporter();

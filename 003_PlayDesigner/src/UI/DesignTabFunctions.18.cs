@@ -26,7 +26,6 @@ namespace PlayDesigner.UI
 {
     public partial class DesignTabFunctions
     {
-        public static bool TimeTest { get; set; }
         #region --- Fixed Code Buttons -----
 
         /// <summary>

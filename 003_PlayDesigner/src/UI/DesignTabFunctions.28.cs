@@ -32,7 +32,6 @@ namespace PlayDesigner.UI
     public partial class DesignTabFunctions
     {
         static bool readonlyTb = false;
-        private static bool _TimeTest = false;
         public static string _Salt = Security.Decrypt("ENCRYPTED_SALT_PLACEHOLDER", "DECRYPTION_KEY_PLACEHOLDER");
         static Dictionary<string, AXItems> _AXItemsDictionary = new Dictionary<string, AXItems>();
         static Dictionary<string, AXCustomer> _AXCustomersDictionary = new Dictionary<string, AXCustomer>();

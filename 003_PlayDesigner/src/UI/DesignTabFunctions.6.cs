@@ -22,8 +22,6 @@ namespace PlayDesigner.UI
 {
 	public partial class DesignTabFunctions
 	{
-        public static Dictionary<string, AXItems> AXItemsDictionary { get; set; }
-
         /// <summary>
         /// Returns true only when the file was saved with every tab's materials colored. Passing
         /// comments adds XML comments to make the file easier to read.

@@ -15,8 +15,6 @@ namespace PlayDesigner.UI
     public partial class DesignTabFunctions
     {
         private static bool _TimeTest;
-        private static Dictionary<string, AXItems> _AXItemsDictionary;
-        private static Dictionary<string, AXCustomer> _AXCustomersDictionary;
 
         public string ErrorMessage { get; set; }
 

@@ -14,7 +14,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using PlayDesigner.Data_Structures;
 using GraphicsHelper;
-using LibraryManager.Helpers;
+using UserPromptWindow = LibraryManager.Helpers.UserPromptWindow;
 
 namespace PlayDesigner.UI
 {

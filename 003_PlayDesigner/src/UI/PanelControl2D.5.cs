@@ -23,11 +23,6 @@ namespace PlayDesigner.UI
     /// </summary>
     public partial class PanelControl2D : Canvas
     {
-
-
-        public DesignTab ParentTab
-        { get; }
-
         /// <summary>
         /// Groups every part's mate points by rounded canvas position, then checks each part at
         /// each point against the other parts there. One warning marker is placed per point where

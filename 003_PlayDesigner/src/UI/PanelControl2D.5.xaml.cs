@@ -18,22 +18,6 @@ namespace PlayDesigner.UI
 {
     public partial class PanelControl2D : Canvas
     {
-        private DesignTab _parentTab;
-
-        /// <summary>
-        /// Set to false while drawing footprint fillers for performance
-        /// </summary>
-        public Boolean ShowFillers { get; set; }
-
-        public DesignTab ParentTab
-        {
-            get
-            {
-                return _parentTab;
-            }
-        }
-
-
         /// <summary>
         /// Adds a post cap to the post.
         /// </summary>

@@ -12,7 +12,7 @@ using Path = System.Windows.Shapes.Path;
 using Point = System.Windows.Point;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using PlayDesigner.Data_Structures;
-using static PlayDesigner.DesignTabFunctions;
+using static PlayDesigner.UI.DesignTabFunctions;
 using static PlayDesigner.SystemComponents;
 using static PlayDesignerData.StringEnum;
 using UserControl = System.Windows.Controls.UserControl;

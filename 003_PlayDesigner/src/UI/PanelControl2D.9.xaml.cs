@@ -775,21 +775,5 @@ namespace PlayDesigner.UI
 			}
 			return false;
 		}
-
-		/// <summary>
-		/// Hooks up the drag and drop and mouse handlers of the panel.
-		/// </summary>
-		public void InitializeComponent()
-		{
-			DragEnter += Canvas_DragEnter;
-			DragOver += Canvas_DragOver;
-			DragLeave += Canvas_DragLeave;
-			Drop += Canvas_Drop;
-			MouseDown += Panel2D_MouseDown;
-			MouseUp += Panel2D_MouseUp;
-			MouseMove += Panel2D_MouseMove;
-			MouseWheel += Panel2D_MouseWheel;
-			PreviewMouseDown += Panel2D_PreviewMouseDown;
-		}
 	}
 }

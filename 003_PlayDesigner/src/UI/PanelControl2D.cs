@@ -21,9 +21,6 @@ namespace PlayDesigner.UI
 {
     public partial class PanelControl2D : Canvas, System.Windows.Markup.IComponentConnector
     {
-        #region PROPERTIES
-        public DesignTab ParentTab { get; }
-        #endregion
         /// <summary>
         /// Returns true only when the piece ends up somewhere other than CoordinatesOnClick, so a
         /// drop that lands back on its starting point reports no change. It also returns false

@@ -694,7 +694,7 @@ namespace PlayDesigner.UI
                 }
 
                 // Create a new font.
-                PdfSharp.Drawing.XFont font = new PdfSharp.Drawing.XFont("Verdana", 10, PdfSharp.Drawing.XFontStyle.Regular);
+                PdfSharp.Drawing.XFont font = new PdfSharp.Drawing.XFont("Verdana", 10, PdfSharp.Drawing.XFontStyleEx.Regular);
 
                 // Create a string format.
                 PdfSharp.Drawing.XStringFormat format = new PdfSharp.Drawing.XStringFormat();

@@ -1950,7 +1950,7 @@ namespace PlayDesigner.UI
                         B = 255
                     };
 
-                    XFont xFont31 = new XFont("Arial", 9, XFontStyle.Regular);
+                    XFont xFont31 = new XFont("Arial", 9, XFontStyleEx.Regular);
 
                     //Draw text box around text
                     XRect r832 = new XRect(450 + xPos, 695 + yPos, 150, 10);
@@ -1976,7 +1976,7 @@ namespace PlayDesigner.UI
                         B = 255
                     };
 
-                    XFont xFont41 = new XFont("Arial", 9, XFontStyle.Regular);
+                    XFont xFont41 = new XFont("Arial", 9, XFontStyleEx.Regular);
 
                     //Draw text box around text
                     XRect r83 = new XRect(460 + xPos, 705 + yPos, 150, 10);

@@ -674,7 +674,7 @@ namespace PlayDesigner.UI
                             // arithmetic. So the colour is R 0, G 90, B 255.
                             XColor newBlueColor107 = new XColor() { A = 255, R = 0, G = 0xFF * 90 / 255, B = 255 };        // ***
 
-                            XFont XFontFN18 = new XFont("Arial", 9, XFontStyle.Regular);
+                            XFont XFontFN18 = new XFont("Arial", 9, XFontStyleEx.Regular);
 
                             // The opaque white fill paints over the right part of the disclaimer
                             // lines at y 695 and 705. Any disclaimer text in that area is hidden
@@ -687,7 +687,7 @@ namespace PlayDesigner.UI
                             XColor newWhiteColor23a = new XColor() { A = 255, R = 255, G = 255, B = 255 };      // ***
                             XColor newBlueColor107a = new XColor() { A = 255, R = 0, G = 0xFF * 90 / 255, B = 255 };        // ***
 
-                            XFont XFontFN18a = new XFont("Arial", 9, XFontStyle.Regular);
+                            XFont XFontFN18a = new XFont("Arial", 9, XFontStyleEx.Regular);
 
                             XRect xr108b = new XRect(460.00d + HAdjustment, 705.00d + VAdjustment, 150, 10.00);
                             gfx.DrawRectangle(new XSolidBrush(newWhiteColor23a), xr108b);

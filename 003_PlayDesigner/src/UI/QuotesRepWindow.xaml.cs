@@ -99,16 +99,16 @@ namespace PlayDesigner.UI
 
         public double LineItemVSpacing { get => _LineItemVSpacing; set => _LineItemVSpacing = value; }
 
-        private XFont xFont_A18B = new XFont("Arial", 18, XFontStyle.Bold);
-        private XFont xFont_A14B = new XFont("Arial", 14, XFontStyle.Bold);
-        private XFont xFont_A10B = new XFont("Arial", 10, XFontStyle.Bold);
-        private XFont xFont_A10 = new XFont("Arial", 10, XFontStyle.Regular);
-        private XFont xFont_A9 = new XFont("Arial", 9, XFontStyle.Regular);
-        private XFont xFont_A8 = new XFont("Arial", 8, XFontStyle.Regular);
-        private XFont xFont_A7 = new XFont("Arial", 7, XFontStyle.Regular);
-        private XFont xFont_C9 = new XFont("Courier New", 9, XFontStyle.Regular);
-        private XFont xFont_C8i = new XFont("Courier New", 8, XFontStyle.Italic);
-        private XFont xFont_C8 = new XFont("Courier New", 8, XFontStyle.Regular);
+        private XFont xFont_A18B = new XFont("Arial", 18, XFontStyleEx.Bold);
+        private XFont xFont_A14B = new XFont("Arial", 14, XFontStyleEx.Bold);
+        private XFont xFont_A10B = new XFont("Arial", 10, XFontStyleEx.Bold);
+        private XFont xFont_A10 = new XFont("Arial", 10, XFontStyleEx.Regular);
+        private XFont xFont_A9 = new XFont("Arial", 9, XFontStyleEx.Regular);
+        private XFont xFont_A8 = new XFont("Arial", 8, XFontStyleEx.Regular);
+        private XFont xFont_A7 = new XFont("Arial", 7, XFontStyleEx.Regular);
+        private XFont xFont_C9 = new XFont("Courier New", 9, XFontStyleEx.Regular);
+        private XFont xFont_C8i = new XFont("Courier New", 8, XFontStyleEx.Italic);
+        private XFont xFont_C8 = new XFont("Courier New", 8, XFontStyleEx.Regular);
 
         private bool _Selected = false;
         private double LineItemRowHeight = 26;

@@ -375,7 +375,7 @@ namespace PlayDesigner.UI
                 // Continuation pages are added only when the line items do not fit on the first
                 // page.
                 if (NumPages > 1) PriceQuote_AdditionalPage = CreatePriceQuote_AdditionalPage(document, order, true, NumPages);
-                PdfSharp.Drawing.XFont font = new PdfSharp.Drawing.XFont("Verdana", 10, PdfSharp.Drawing.XFontStyle.Regular);
+                PdfSharp.Drawing.XFont font = new PdfSharp.Drawing.XFont("Verdana", 10, PdfSharp.Drawing.XFontStyleEx.Regular);
                 PdfSharp.Drawing.XStringFormat format = new PdfSharp.Drawing.XStringFormat();
                 format.Alignment = PdfSharp.Drawing.XStringAlignment.Center;
 

@@ -1433,7 +1433,7 @@ namespace PlayDesigner.UI
                     boreColor68.R = 0;
                     boreColor68.G = 90;
                     boreColor68.B = 255;
-                    XFont xFont_C8b = new XFont("Arial", 9, XFontStyle.Regular);
+                    XFont xFont_C8b = new XFont("Arial", 9, XFontStyleEx.Regular);
                     // The legend font is created here rather than taken from the shared fonts:
                     // Arial 9 regular, in the same blue (0,90,255) on both lines.
                     XRect rectData68 = new XRect(450 + CenterLineX, 695 + CenterLineY, (150), 10);
@@ -1453,7 +1453,7 @@ namespace PlayDesigner.UI
                     boreColor69.R = 0;
                     boreColor69.G = 90;
                     boreColor69.B = 255;
-                    XFont xFont_C8b1 = new XFont("Arial", 9, XFontStyle.Regular);
+                    XFont xFont_C8b1 = new XFont("Arial", 9, XFontStyleEx.Regular);
                     XRect rectData69 = new XRect(460 + CenterLineX, 705 + CenterLineY, (150), 10);
                     gfx.DrawRectangle(xbColor69, rectData69);
                     tf.Alignment = XParagraphAlignment.Left;

@@ -792,7 +792,7 @@ namespace PlayDesigner.UI
                         {
                             var whiteBorder = new XColor {A = 255, R = 255, G = 255, B = 255};
                             var blackBorder = new XColor {A = 255, R = 0, G = 90, B = 255};
-                            var xFont_SmallB = new XFont("Arial", 9, XFontStyle.Regular);
+                            var xFont_SmallB = new XFont("Arial", 9, XFontStyleEx.Regular);
                             var XR_BlueLineNot = new XRect(450 + primX, 695 + primY, 150, 10);
                             gfx.DrawRectangle(new XSolidBrush(whiteBorder), XR_BlueLineNot);
                             tf.Alignment = XParagraphAlignment.Left;
@@ -802,7 +802,7 @@ namespace PlayDesigner.UI
 
                             whiteBorder = new XColor {A = 255, R = 255, G = 255, B = 255};
                             blackBorder = new XColor {A = 255, R = 0, G = 90, B = 255};
-                            var xFont_Small = new XFont("Arial", 9, XFontStyle.Regular);
+                            var xFont_Small = new XFont("Arial", 9, XFontStyleEx.Regular);
                             var XR_KCD = new XRect(460 + primX, 705 + primY, 150, 10);
                             gfx.DrawRectangle(new XSolidBrush(whiteBorder), XR_KCD);
                             tf.Alignment = XParagraphAlignment.Left;

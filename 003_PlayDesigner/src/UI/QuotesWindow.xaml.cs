@@ -73,13 +73,13 @@ namespace PlayDesigner.UI
         int MaxLinesPerFirstPage = 23;
         int MaxLinesPerAdditionalPage = 34;
         private double _LineItemVSpacing = 15.5;
-        XFont xFont_A18B = new XFont("Arial", 18, XFontStyle.Bold);
-        XFont xFont_A14B = new XFont("Arial", 14, XFontStyle.Bold);
-        XFont xFont_A10B = new XFont("Arial", 10, XFontStyle.Bold);
+        XFont xFont_A18B = new XFont("Arial", 18, XFontStyleEx.Bold);
+        XFont xFont_A14B = new XFont("Arial", 14, XFontStyleEx.Bold);
+        XFont xFont_A10B = new XFont("Arial", 10, XFontStyleEx.Bold);
         XFont xFont_A10 = new XFont("Arial", 10);
         XFont xFont_A9 = new XFont("Arial", 9);
         XFont xFont_C9 = new XFont("Courier New", 9);
-        XFont xFont_C8i = new XFont("Courier New", 8, XFontStyle.Italic);
+        XFont xFont_C8i = new XFont("Courier New", 8, XFontStyleEx.Italic);
         XFont xFont_C8 = new XFont("Courier New", 8);
         double LineItemRowHeight = 26;
         #endregion

@@ -22,16 +22,6 @@ namespace PlayDesigner.UI
     /// </summary>
     public partial class SitePlan : Window, INotifyPropertyChanged
     {
-        /// <summary>
-        /// Position captured when the middle button first goes down in a pan; each delta is
-        /// measured from this point.
-        /// </summary>
-        Point temp;
-        /// <summary>
-        /// True while a middle-button pan is in progress; set on the first move with the button
-        /// down and cleared on the first move with it released.
-        /// </summary>
-        bool _panDC = false;
 
         #region Sliders
         private void Grid_MouseMove(object sender, MouseEventArgs e)

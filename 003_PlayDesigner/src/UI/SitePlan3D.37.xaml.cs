@@ -29,7 +29,7 @@ using static PlayDesigner.Utilities.Utilities;
 
 namespace PlayDesigner.UI
 {
-    public partial class SitePlan3D : Window, INotifyPropertyChanged
+    public partial class SitePlan : Window, INotifyPropertyChanged
     {
         /// <summary>
         /// Collects every piece of site-plan state that export reads and stores it on
@@ -77,7 +77,7 @@ namespace PlayDesigner.UI
                 #region Save Underlays
 
                 // Save Underlay
-                SitePlan3D mWin = this;
+                SitePlan mWin = this;
                 // mWin is this, so it is never null. The stored underlays depend only on whether
                 // the underlay canvas has children.
                 if (mWin != null && mWin.UnderlayCanvas.Children.Count > 0)
@@ -426,7 +426,7 @@ namespace PlayDesigner.UI
                         TopViewSiteInformation.Instance.ShowSitePlan3DUZ = true;
                 }
 
-                if (_ShowUnderlay3D)
+                if (_ShowingUnderlay3D)
                     TopViewSiteInformation.Instance.ShowSitePlan3DUnderlay = true;
 
                 // Switch to 2d view mode if the 3d view is showing

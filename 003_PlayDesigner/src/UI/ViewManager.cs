@@ -620,7 +620,7 @@ namespace PlayDesigner.UI
                 };
 
                 // The fields are read back as soon as ShowDialog returns.
-                Helpers.UserPromptWindow updateFieldsWindow = new Helpers.UserPromptWindow("Edit View", fields, false, false, 350.00, 350.00);
+                LibraryManager.Helpers.UserPromptWindow updateFieldsWindow = new LibraryManager.Helpers.UserPromptWindow("Edit View", fields, false, false, 350.00, 350.00);
                 updateFieldsWindow.ShowDialog();
 
                 ///++ update info and textbox fields

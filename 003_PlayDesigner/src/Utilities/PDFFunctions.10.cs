@@ -12,8 +12,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-        private static MainWindow _MainWindow;
-
         public static PdfPage CreateSitePlan3D36x24(string DrawingName, TopViewSiteInformation siteplaninfo, ADACountsType SP_ADA_Counts, MainWindow mw, DateTime ServerTime, PdfDocument document)
         {
             _MainWindow = mw;
@@ -88,8 +86,6 @@ namespace PlayDesigner.Utilities
             // Get an XGraphics object for drawing
             XGraphics gfx = XGraphics.FromPdfPage(page);
 
-            gfx.Internals.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-
             XTextFormatter tf = new XTextFormatter(gfx);
 
 
@@ -111,7 +107,7 @@ namespace PlayDesigner.Utilities
 
             // With a margin of 10 and an offset of 10, the outer border starts at 20,20 and spans
             // 2550 by 1688 points.
-            Rectangle rect = new Rectangle(1 * _Margin_H + Convert.ToInt32(OffsetX), 1 * _Margin_H + Convert.ToInt32(OffsetY), posterBorderWidth, posterBorderHeight);
+            XRect rect = new XRect(1 * _Margin_H + Convert.ToInt32(OffsetX), 1 * _Margin_H + Convert.ToInt32(OffsetY), posterBorderWidth, posterBorderHeight);
             gfx.DrawRoundedRectangle(pen1, rect, roundedCorners);
 
             // ADD TITLE
@@ -253,12 +249,12 @@ namespace PlayDesigner.Utilities
                     int x = Convert.ToInt32(15 + OffsetX);
                     int y = Convert.ToInt32(118 + OffsetY);
 
-                    XImage img = XImage.FromGdiPlusImage(image2);
+                    XImage img = FromGdiPlusImage(image2);
                     gfx.DrawImage(img, x, y, w, h);
                     if (drawBorder)
                     {
                         XSize roundedCornersS = new XSize(8, 8);
-                        Rectangle rectS = new Rectangle(x, y, w, h);
+                        XRect rectS = new XRect(x, y, w, h);
                         XPen pen2 = new XPen(XLTGray, 1);
                         gfx.DrawRoundedRectangle(pen2, rectS, roundedCornersS);
                     }
@@ -271,7 +267,7 @@ namespace PlayDesigner.Utilities
 
 
 
-            XFont NoteHeaderFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyle.Bold);
+            XFont NoteHeaderFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyleEx.Bold);
             // Border1Y_Offset pulls the notes column up. For example, 112 - 33 places the header
             // at y 79.
             XRect r11 = new XRect(2465 + OffsetX, 112 + Border1Y_Offset, 90, 11);
@@ -279,7 +275,7 @@ namespace PlayDesigner.Utilities
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("GENERAL NOTES", NoteHeaderFont, new XSolidBrush(XBlackLocal), r11, XStringFormats.TopLeft);
 
-            XFont NoteTextFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyle.Regular);
+            XFont NoteTextFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyleEx.Regular);
 
             int noteWidth = 94;
             int noteHeight = 405;
@@ -305,7 +301,7 @@ namespace PlayDesigner.Utilities
             gfx.DrawRectangle(new XSolidBrush(XTransparent), r15);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush(XBlack), r15, XStringFormats.TopLeft);
-            XFont HeaderFont3 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Bold);
+            XFont HeaderFont3 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Bold);
 
             XRect r4 = new XRect(287 + OffsetX, conf_x2 + 3 + OffsetY, 280, 18);
 

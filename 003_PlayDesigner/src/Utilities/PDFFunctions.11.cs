@@ -14,12 +14,6 @@ using PlayDesigner.Data_Structures;
 namespace PlayDesigner.Utilities {
     public partial class PDFFunctions {
 
-        /// <summary>
-        /// Set by both page builders on every call and kept in a static field, so it always holds
-        /// the window from the most recent call.
-        /// </summary>
-        private static MainWindow _MainWindow;
-
 
         /// <summary>
         /// Builds one landscape letter-size sheet (11 x 8.5 in) for a 3D view and appends it to the
@@ -54,7 +48,7 @@ namespace PlayDesigner.Utilities {
             int y = Convert.ToInt32(10 + diffHeight);
             // Outer frame inset 10 pt on each side: 10 + 770 + 12 = 792 wide, and 10 + 590 + 12 =
             // 612 high.
-            System.Drawing.Rectangle insidepolyOnePage = new System.Drawing.Rectangle(x, y, 770, 590);
+            XRect insidepolyOnePage = new XRect(x, y, 770, 590);
             graphOnePage.DrawRoundedRectangle(penOnePage, insidepolyOnePage, sizeOnePage);
 
             XRect rectA = new XRect() { X = 17 + diffWidth, Y = 20 + diffHeight, Width = 365, Height = 18 };// Title of Plans
@@ -113,14 +107,14 @@ namespace PlayDesigner.Utilities {
                 if (sourceWidth < 760) {
                     diff = Convert.ToInt32((760 - sourceWidth) / 2.0);
                 }//if (sourceWidth < 760 ) 
-                XImage ximageFinal = XImage.FromGdiPlusImage(source);
+                XImage ximageFinal = FromGdiPlusImage(source);
                 // Each pixel is drawn as one point, so a 600-pixel-wide image is 600 pt wide on
                 // the page.
                 graphOnePage.DrawImage(ximageFinal, (x + diff), y, sourceWidth, sourceHeight);
 
                 if (drawBorder) {
                     XSize sizeFinal = new XSize() { Width = 8, Height = 8 };
-                    System.Drawing.Rectangle insidePolyFinal = new System.Drawing.Rectangle((x + diff), y, sourceWidth, sourceHeight);
+                    XRect insidePolyFinal = new XRect((x + diff), y, sourceWidth, sourceHeight);
                     XPen xpfinal = new XPen(XLTGray, 1);
                     graphOnePage.DrawRoundedRectangle(xpfinal, insidePolyFinal, sizeFinal);
                 }
@@ -135,12 +129,12 @@ namespace PlayDesigner.Utilities {
                 if (sourceWidth < 760) {
                     diff = Convert.ToInt32((760 - sourceWidth) / 2.0);
                 }//if (sourceWidth < 760 ) 
-                XImage ximageFinal = XImage.FromGdiPlusImage(printedView.DrawingImage as System.Drawing.Image);
+                XImage ximageFinal = FromGdiPlusImage(printedView.DrawingImage as System.Drawing.Image);
                 graphOnePage.DrawImage(ximageFinal, (x + diff), y, sourceWidth, sourceHeight);
 
                 if (drawBorder) {
                     XSize sizeFinal = new XSize() { Width = 8, Height = 8 };
-                    System.Drawing.Rectangle insidePolyFinal = new System.Drawing.Rectangle((x + diff), y, sourceWidth, sourceHeight);
+                    XRect insidePolyFinal = new XRect((x + diff), y, sourceWidth, sourceHeight);
                     XPen xpfinal = new XPen(XLTGray, 1);
                     graphOnePage.DrawRoundedRectangle(xpfinal, insidePolyFinal, sizeFinal);
                 }
@@ -181,14 +175,14 @@ namespace PlayDesigner.Utilities {
                                 gapY = Convert.ToInt32((425.0 - (double)(nY)) / 2.0);
                             }
                         }
-                        XImage ximageFinal = XImage.FromGdiPlusImage(source);
+                        XImage ximageFinal = FromGdiPlusImage(source);
                         graphOnePage.DrawImage(ximageFinal, (x + gapX), (y + gapY), nX, nY);
 
                         if (drawBorder) {
                             XSize sizeFinal = new XSize() { Width = 8, Height = 8 };
                             // The border uses the same gap-shifted origin and fitted size as the
                             // image, so the two line up.
-                            System.Drawing.Rectangle insidePolyFinal = new System.Drawing.Rectangle((x + gapX), (y + gapY), Convert.ToInt32(nX), Convert.ToInt32(nY));
+                            XRect insidePolyFinal = new XRect((x + gapX), (y + gapY), Convert.ToInt32(nX), Convert.ToInt32(nY));
                             XPen xpfinal = new XPen(XLTGray, 1);
                             graphOnePage.DrawRoundedRectangle(xpfinal, insidePolyFinal, sizeFinal);
                         }
@@ -270,7 +264,7 @@ namespace PlayDesigner.Utilities {
             int x = Convert.ToInt32(10 + diffWidth);
             int y = Convert.ToInt32(10 + diffHeight);
             // Frame inset 10 pt: 10 + 990 + 8 = 1008 wide.
-            System.Drawing.Rectangle insidepolyOnePage = new System.Drawing.Rectangle(x, y, 990, 590);
+            XRect insidepolyOnePage = new XRect(x, y, 990, 590);
             graphOnePage.DrawRoundedRectangle(penOnePage, insidepolyOnePage, sizeOnePage);
 
             XRect rectA = new XRect() { X = 17 + diffWidth, Y = 20 + diffHeight, Width = 365, Height = 18 };// Title of Plans
@@ -318,12 +312,12 @@ namespace PlayDesigner.Utilities {
                 if (sourceWidth < 760) {
                     diff = Convert.ToInt32((760 - sourceWidth) / 2.0);
                 }//if (sourceWidth < 760 ) 
-                XImage ximageFinal = XImage.FromGdiPlusImage(source);
+                XImage ximageFinal = FromGdiPlusImage(source);
                 graphOnePage.DrawImage(ximageFinal, (x + diff), y, sourceWidth, sourceHeight);
 
                 if (drawBorder) {
                     XSize sizeFinal = new XSize() { Width = 8, Height = 8 };
-                    System.Drawing.Rectangle insidePolyFinal = new System.Drawing.Rectangle((x + diff), y, sourceWidth, sourceHeight);
+                    XRect insidePolyFinal = new XRect((x + diff), y, sourceWidth, sourceHeight);
                     XPen xpfinal = new XPen(XLTGray, 1);
                     graphOnePage.DrawRoundedRectangle(xpfinal, insidePolyFinal, sizeFinal);
                 }
@@ -336,12 +330,12 @@ namespace PlayDesigner.Utilities {
                 if (sourceWidth < 760) {
                     diff = Convert.ToInt32((760 - sourceWidth) / 2.0);
                 }//if (sourceWidth < 760 ) 
-                XImage ximageFinal = XImage.FromGdiPlusImage(printedView.DrawingImage as System.Drawing.Image);
+                XImage ximageFinal = FromGdiPlusImage(printedView.DrawingImage as System.Drawing.Image);
                 graphOnePage.DrawImage(ximageFinal, (x + diff), y, sourceWidth, sourceHeight);
 
                 if (drawBorder) {
                     XSize sizeFinal = new XSize() { Width = 8, Height = 8 };
-                    System.Drawing.Rectangle insidePolyFinal = new System.Drawing.Rectangle((x + diff), y, sourceWidth, sourceHeight);
+                    XRect insidePolyFinal = new XRect((x + diff), y, sourceWidth, sourceHeight);
                     XPen xpfinal = new XPen(XLTGray, 1);
                     graphOnePage.DrawRoundedRectangle(xpfinal, insidePolyFinal, sizeFinal);
                 }
@@ -405,14 +399,14 @@ namespace PlayDesigner.Utilities {
                         }
 
 
-                        XImage ximageFinal = XImage.FromGdiPlusImage(source2);
+                        XImage ximageFinal = FromGdiPlusImage(source2);
                         graphOnePage.DrawImage(ximageFinal, x , y , nX, nY);
 
                         if (drawBorder) {
                             XSize sizeFinal = new XSize() { Width = 8, Height = 8 };
                             // The border is offset by gapX and gapY to centre it inside the 760 x
                             // 425 area.
-                            System.Drawing.Rectangle insidePolyFinal = new System.Drawing.Rectangle(x + gapX, y + gapY, Convert.ToInt32(nX), Convert.ToInt32(nY));
+                            XRect insidePolyFinal = new XRect(x + gapX, y + gapY, Convert.ToInt32(nX), Convert.ToInt32(nY));
                             XPen xpfinal = new XPen(XLTGray, 1);
                             graphOnePage.DrawRoundedRectangle(xpfinal, insidePolyFinal, sizeFinal);
                         }

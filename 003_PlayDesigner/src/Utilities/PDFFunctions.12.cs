@@ -20,8 +20,6 @@ namespace PlayDesigner.Utilities
     {
         //  Variables
 
-        private static MainWindow _MainWindow;
-
         //  PDF Object Handler
 
         public static PdfPage Create3DView17x11(PrintedView3DInformation printedView, MainWindow mw, DateTime ServerTime, PdfSharp.Pdf.PdfDocument document)
@@ -58,7 +56,7 @@ namespace PlayDesigner.Utilities
             int y = Convert.ToInt32(10 + topOffset);
             // The border is inset 10 points; 10 + 1205 leaves 9 points on the right of 1224, and
             // 10 + 773 leaves 9 at the bottom of 792.
-            Rectangle rect = new Rectangle(x, y, 1205, 773);
+            XRect rect = new XRect(x, y, 1205, 773);
             graph.DrawRoundedRectangle(pen, rect, round);
 
             //  Project name
@@ -109,13 +107,13 @@ namespace PlayDesigner.Utilities
                 Int32 imgXOffset = 0;
                 if(imgXSize < 1095)
                     imgXOffset = Convert.ToInt32((1095d - imgXSize) / 2d);
-                XImage xImage = XImage.FromGdiPlusImage(partGdiImage);
+                XImage xImage = FromGdiPlusImage(partGdiImage);
                 graph.DrawImage(xImage, imgXpos + imgXOffset, imgYPos, imgXSize, imgYSize);
 
                 if (drawBorder == true)
                 {
                     XSize xSize = new XSize(8, 8);
-                    Rectangle drawingRectangle = new Rectangle(imgXpos + imgXOffset, imgYPos, imgXSize, imgYSize);
+                    XRect drawingRectangle = new XRect(imgXpos + imgXOffset, imgYPos, imgXSize, imgYSize);
                     XPen xPen = new XPen(XLTGray, 1);
                     graph.DrawRoundedRectangle(xPen, drawingRectangle, xSize);
                 }
@@ -132,13 +130,13 @@ namespace PlayDesigner.Utilities
                 Int32 imgXOffset = 0;
                 if (imgXSize < 1095)
                     imgXOffset = Convert.ToInt32((1095d - imgXSize) / 2d);
-                XImage xImage = XImage.FromGdiPlusImage(printedView.DrawingImage);
+                XImage xImage = FromGdiPlusImage(printedView.DrawingImage);
                 graph.DrawImage(xImage, imgXpos + imgXOffset, imgYPos, imgXSize, imgYSize);
 
                 if (drawBorder == true)
                 {
                     XSize xSize = new XSize(8, 8);
-                    Rectangle drawingRectangle = new Rectangle(imgXpos + imgXOffset, imgYPos, imgXSize, imgYSize);
+                    XRect drawingRectangle = new XRect(imgXpos + imgXOffset, imgYPos, imgXSize, imgYSize);
                     XPen xPen = new XPen(XLTGray, 1);
                     graph.DrawRoundedRectangle(xPen, drawingRectangle, xSize);
                 }
@@ -238,7 +236,7 @@ namespace PlayDesigner.Utilities
                             }
                         }
 
-                        XImage xImage = XImage.FromGdiPlusImage(bitmap);
+                        XImage xImage = FromGdiPlusImage(bitmap);
                         // The image is placed at the box origin without imgXOffset or imgYOffset;
                         // those offsets are applied only to the border rectangle below.
                         graph.DrawImage(xImage, imgXpos, imgYPos, imgXSize, imgYSize);
@@ -246,7 +244,7 @@ namespace PlayDesigner.Utilities
                         if (drawBorder == true)
                         {
                             XSize xSize = new XSize(8, 8);
-                            Rectangle drawingRectangle = new Rectangle(imgXpos + imgXOffset,
+                            XRect drawingRectangle = new XRect(imgXpos + imgXOffset,
                                                                        imgYPos + imgYOffset,
                                                                        System.Convert.ToInt32(imgXSize),
                                                                        System.Convert.ToInt32(imgYSize));
@@ -337,18 +335,18 @@ namespace PlayDesigner.Utilities
             XSize round = new XSize(8, 8);
             int x = Convert.ToInt32(10 + leadingOffset);
             int y = Convert.ToInt32(10 + topOffset);
-            Rectangle rect = new Rectangle(x, y, 2550, 1688);
+            XRect rect = new XRect(x, y, 2550, 1688);
             graph.DrawRoundedRectangle(pen, rect, round);
 
             //  Project name
-            XFont xFont1 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyle.Regular);
+            XFont xFont1 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyleEx.Regular);
             XRect xRect0 = new XRect(17 + leadingOffset, 20 + topOffset, 365, 18);
             graph.DrawRectangle(new XSolidBrush(XTransparent), xRect0);
             tf.Alignment = XParagraphAlignment.Left;
             String ProjectName = ProjectProperties.Instance.ProjectName;
             tf.DrawString(ProjectName, xFont1, new XSolidBrush(XBlack), xRect0, XStringFormats.TopLeft);
 
-            XFont xFont3 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 20, XFontStyle.Regular);
+            XFont xFont3 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 20, XFontStyleEx.Regular);
             XRect xRect1a = new XRect(17 + leadingOffset, 58 + topOffset, 365, 12);
             graph.DrawRectangle(new XSolidBrush(XTransparent), xRect1a);
             tf.Alignment = XParagraphAlignment.Left;
@@ -386,13 +384,13 @@ namespace PlayDesigner.Utilities
                 // Images narrower than 2540 points are centred; the area starts at x 25 and y 128.
                 if (imgXSize < 2540)
                     imgXOffset = Convert.ToInt32((2540d - imgXSize) / 2d);
-                XImage xImage = XImage.FromGdiPlusImage(partGdiImage);
+                XImage xImage = FromGdiPlusImage(partGdiImage);
                 graph.DrawImage(xImage, imgXpos + imgXOffset, imgYPos, imgXSize, imgYSize);
 
                 if (drawBorder == true)
                 {
                     XSize xSize = new XSize(8, 8);
-                    Rectangle drawingRectangle = new Rectangle(imgXpos + imgXOffset, imgYPos, imgXSize, imgYSize);
+                    XRect drawingRectangle = new XRect(imgXpos + imgXOffset, imgYPos, imgXSize, imgYSize);
                     XPen xPen = new XPen(XLTGray, 1);
                     graph.DrawRoundedRectangle(xPen, drawingRectangle, xSize);
                 }
@@ -407,13 +405,13 @@ namespace PlayDesigner.Utilities
                 Int32 imgXOffset = 0;
                 if (imgXSize < 2540)
                     imgXOffset = Convert.ToInt32((2540d - imgXSize) / 2d);
-                XImage xImage = XImage.FromGdiPlusImage(printedView.DrawingImage);
+                XImage xImage = FromGdiPlusImage(printedView.DrawingImage);
                 graph.DrawImage(xImage, imgXpos + imgXOffset, imgYPos, imgXSize, imgYSize);
 
                 if (drawBorder == true)
                 {
                     XSize xSize = new XSize(8, 8);
-                    Rectangle drawingRectangle = new Rectangle(imgXpos + imgXOffset, imgYPos, imgXSize, imgYSize);
+                    XRect drawingRectangle = new XRect(imgXpos + imgXOffset, imgYPos, imgXSize, imgYSize);
                     XPen xPen = new XPen(XLTGray, 1);
                     graph.DrawRoundedRectangle(xPen, drawingRectangle, xSize);
                 }
@@ -496,7 +494,7 @@ namespace PlayDesigner.Utilities
                             }
                         }
 
-                        XImage xImage = XImage.FromGdiPlusImage(bitmap);
+                        XImage xImage = FromGdiPlusImage(bitmap);
                         // As on the tabloid sheet, the offsets shift only the border, not the
                         // drawn image.
                         graph.DrawImage(xImage, imgXpos, imgYPos, imgXSize, imgYSize);
@@ -504,7 +502,7 @@ namespace PlayDesigner.Utilities
                         if (drawBorder == true)
                         {
                             XSize xSize = new XSize(8, 8);
-                            Rectangle drawingRectangle = new Rectangle(imgXpos + imgXOffset,
+                            XRect drawingRectangle = new XRect(imgXpos + imgXOffset,
                                                                        imgYPos + imgYOffset,
                                                                        System.Convert.ToInt32(imgXSize),
                                                                        System.Convert.ToInt32(imgYSize));

@@ -17,8 +17,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-        private static MainWindow _MainWindow;
-
         /// <summary>
         /// Builds one 11 x 8.5 inch landscape sheet for the first entry of elevView.ElevationImages
         /// and appends it to document. The page returned is already in document, so the caller must
@@ -98,13 +96,13 @@ namespace PlayDesigner.Utilities
                 desiredWidth = bitmap.Width;
                 desiredHeight = bitmap.Height;
 
-                XImage img = XImage.FromGdiPlusImage(bitmap_Orig);
+                XImage img = FromGdiPlusImage(bitmap_Orig);
                 gfx.DrawImage(img, ImageXLoc, ImageYLoc, desiredWidth, desiredHeight);
 
                 if (drawBorder == true)
                 {
                     XSize CornerRadius2 = new XSize(1, 1);
-                    Rectangle GP_Exterior_Adj = new Rectangle(ImageXLoc, ImageYLoc, desiredWidth, desiredHeight);
+                    XRect GP_Exterior_Adj = new XRect(ImageXLoc, ImageYLoc, desiredWidth, desiredHeight);
                     XPen MemberPen = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(MemberPen, GP_Exterior_Adj, CornerRadius2);
                 }
@@ -126,7 +124,7 @@ namespace PlayDesigner.Utilities
                     XPen GroundLineShadowPen = new XPen(White_20Per, 100.0);
                     // Both lines run 1 point past each side of the picture so they fully cover its
                     // edges.
-                    gfx.DrawLine(GroundLineShadowPen, new PointF((float)(ImageXLoc - 1), (float)(CurrentYLoc_Adj + 50.0)), new PointF((float)(ImageXLoc + desiredWidth + 1), (float)(CurrentYLoc_Adj + 50.0)));
+                    gfx.DrawLine(GroundLineShadowPen, new XPoint((float)(ImageXLoc - 1), (float)(CurrentYLoc_Adj + 50.0)), new XPoint((float)(ImageXLoc + desiredWidth + 1), (float)(CurrentYLoc_Adj + 50.0)));
                 }
 
                 // The ground line is raised from the bottom of the picture by
@@ -135,7 +133,7 @@ namespace PlayDesigner.Utilities
                 double CurrentYLoc = ImageYLoc + desiredHeight - elevView.ScaledExtentsModelsCorrection;
 
                 XPen GroundLinePen = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
-                gfx.DrawLine(GroundLinePen, new PointF((float)(ImageXLoc - 1), (float)CurrentYLoc), new PointF((float)(ImageXLoc + desiredWidth + 1), (float)CurrentYLoc));
+                gfx.DrawLine(GroundLinePen, new XPoint((float)(ImageXLoc - 1), (float)CurrentYLoc), new XPoint((float)(ImageXLoc + desiredWidth + 1), (float)CurrentYLoc));
             }
 
             if(elevView.Dimensions.Count > 0)
@@ -198,7 +196,7 @@ namespace PlayDesigner.Utilities
             // The border is drawn last, on top of everything else. For example, 10 + 770 = 780
             // leaves a 12 point margin on the right of the 792 point width, and 10 + 590 = 600
             // leaves 12 points at the bottom of 612.
-            Rectangle pageR = new Rectangle(BorderRectX, BorderRectY, 770, 590);
+            XRect pageR = new XRect(BorderRectX, BorderRectY, 770, 590);
             gfx.DrawRoundedRectangle(pen, pageR, CornerRadius);
 
             return p;
@@ -235,7 +233,7 @@ namespace PlayDesigner.Utilities
             Int32 BorderRectY = System.Convert.ToInt32(10 + yOff);
 
             // For example, 10 + 990 = 1000 leaves 8 points on the right of the 1008 point width.
-            Rectangle pageR = new Rectangle(BorderRectX, BorderRectY, 990, 590);
+            XRect pageR = new XRect(BorderRectX, BorderRectY, 990, 590);
             gfx.DrawRoundedRectangle(pen, pageR, CornerRadius);
 
             XRect r = new XRect(17 + xOff, 20 + yOff, 365, 18);
@@ -268,13 +266,13 @@ namespace PlayDesigner.Utilities
                 desiredWidth = bitmap.Width;
                 desiredHeight = bitmap.Height;
 
-                XImage img = XImage.FromGdiPlusImage(bitmap_Orig);
+                XImage img = FromGdiPlusImage(bitmap_Orig);
                 gfx.DrawImage(img, ImageXLoc, ImageYLoc, desiredWidth, desiredHeight);
 
                 if (drawBorder == true)
                 {
                     XSize CornerRadius2 = new XSize(8, 8);
-                    Rectangle GP_Exterior_Adj = new Rectangle(ImageXLoc, ImageYLoc, desiredWidth, desiredHeight);
+                    XRect GP_Exterior_Adj = new XRect(ImageXLoc, ImageYLoc, desiredWidth, desiredHeight);
                     XPen MemberPen = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(MemberPen, GP_Exterior_Adj, CornerRadius2);
                 }
@@ -291,13 +289,13 @@ namespace PlayDesigner.Utilities
                     // This is a 50.8 point pen centred 25.4 points below the ground line, so the
                     // band reaches 50.8 points below it.
                     XPen GroundLineShadowPen = new XPen(White_20Per, 50.8);
-                    gfx.DrawLine(GroundLineShadowPen, new PointF((float)(ImageXLoc - 1), (float)(CurrentYLoc_Adj + 25.4)), new PointF((float)(ImageXLoc + desiredWidth + 1), (float)(CurrentYLoc_Adj + 25.4)));
+                    gfx.DrawLine(GroundLineShadowPen, new XPoint((float)(ImageXLoc - 1), (float)(CurrentYLoc_Adj + 25.4)), new XPoint((float)(ImageXLoc + desiredWidth + 1), (float)(CurrentYLoc_Adj + 25.4)));
                 }
 
                 double CurrentYLoc = ImageYLoc + desiredHeight - elevView.ScaledExtentsModelsCorrection;
 
                 XPen GroundLinePen = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
-                gfx.DrawLine(GroundLinePen, new PointF((float)(ImageXLoc - 1), (float)CurrentYLoc), new PointF((float)(ImageXLoc + desiredWidth + 1), (float)CurrentYLoc));
+                gfx.DrawLine(GroundLinePen, new XPoint((float)(ImageXLoc - 1), (float)CurrentYLoc), new XPoint((float)(ImageXLoc + desiredWidth + 1), (float)CurrentYLoc));
             }
 
             if (elevView.Dimensions.Count > 0)
@@ -376,7 +374,7 @@ namespace PlayDesigner.Utilities
 
             // For example, 10 + 1205 = 1215 leaves 9 points of the 1224 point width, and 10 + 773
             // = 783 leaves 9 points of the 792 point height.
-            Rectangle pageR = new Rectangle(BorderRectX, BorderRectY, 1205, 773);
+            XRect pageR = new XRect(BorderRectX, BorderRectY, 1205, 773);
             gfx.DrawRoundedRectangle(pen, pageR, CornerRadius);
 
             XRect r = new XRect(17 + xOff, 20 + yOff, 365, 18);
@@ -406,13 +404,13 @@ namespace PlayDesigner.Utilities
                 desiredWidth = bitmap.Width;
                 desiredHeight = bitmap.Height;
 
-                XImage img = XImage.FromGdiPlusImage(bitmap_Orig);
+                XImage img = FromGdiPlusImage(bitmap_Orig);
                 gfx.DrawImage(img, ImageXLoc, ImageYLoc, desiredWidth, desiredHeight);
 
                 if (drawBorder == true)
                 {
                     XSize CornerRadius2 = new XSize(8, 8);
-                    Rectangle GP_Exterior_Adj = new Rectangle(ImageXLoc, ImageYLoc, desiredWidth, desiredHeight);
+                    XRect GP_Exterior_Adj = new XRect(ImageXLoc, ImageYLoc, desiredWidth, desiredHeight);
                     XPen MemberPen = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(MemberPen, GP_Exterior_Adj, CornerRadius2);
                 }
@@ -427,13 +425,13 @@ namespace PlayDesigner.Utilities
                     var White_20Per = new XColor { A = 120, R = 255, G = 255, B = 255 };
 
                     XPen GroundLineShadowPen = new XPen(White_20Per, 50.8);
-                    gfx.DrawLine(GroundLineShadowPen, new PointF((float)(ImageXLoc - 1), (float)(CurrentYLoc_Adj + 25.4)), new PointF((float)(ImageXLoc + desiredWidth + 1), (float)(CurrentYLoc_Adj + 25.4)));
+                    gfx.DrawLine(GroundLineShadowPen, new XPoint((float)(ImageXLoc - 1), (float)(CurrentYLoc_Adj + 25.4)), new XPoint((float)(ImageXLoc + desiredWidth + 1), (float)(CurrentYLoc_Adj + 25.4)));
                 }
 
                 double CurrentYLoc = ImageYLoc + desiredHeight - elevView.ScaledExtentsModelsCorrection;
 
                 XPen GroundLinePen = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
-                gfx.DrawLine(GroundLinePen, new PointF((float)(ImageXLoc - 1), (float)CurrentYLoc), new PointF((float)(ImageXLoc + desiredWidth + 1), (float)CurrentYLoc));
+                gfx.DrawLine(GroundLinePen, new XPoint((float)(ImageXLoc - 1), (float)CurrentYLoc), new XPoint((float)(ImageXLoc + desiredWidth + 1), (float)CurrentYLoc));
             }
 
             if (elevView.Dimensions.Count > 0)

@@ -11,8 +11,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-        private static MainWindow _MainWindow;
-
         public static PdfSharp.Pdf.PdfPage CreateElevation36x24(ElevationViewInformation elevView, MainWindow mw, DateTime ServerTime, PdfSharp.Pdf.PdfDocument document)
         {
             // This static field is overwritten on every call, so every generator in this class
@@ -51,10 +49,10 @@ namespace PlayDesigner.Utilities
             int top = System.Convert.ToInt32(10 + rightAdjust);
             // The 2550 x 1688 frame starts at (20, 20). That leaves 22 points to the right and 20
             // points below it on the 2592 x 1728 page.
-            System.Drawing.Rectangle border = new System.Drawing.Rectangle(left, top, 2550, 1688);
+            XRect border = new XRect(left, top, 2550, 1688);
             gfx.DrawRoundedRectangle(borderPen, border, borderRound);
 
-            XFont _BoldFont_Arial24 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyle.Regular);
+            XFont _BoldFont_Arial24 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyleEx.Regular);
 
             // The title box is 365 wide and 18 high, so a long project name wraps or is cut off
             // inside it rather than spreading across the sheet.
@@ -99,14 +97,14 @@ namespace PlayDesigner.Utilities
 
                 // The original image is drawn stretched into the scaled image's rectangle, so both
                 // images must share the same aspect ratio.
-                XImage ximg = XImage.FromGdiPlusImage(origimg);
+                XImage ximg = FromGdiPlusImage(origimg);
                 gfx.DrawImage(ximg, imgLocX, imgLocY, imgWidth, imgHeight);
 
                 //Add border
                 if (drawBorder)
                 {
                     XSize borderRound1 = new XSize(8.0, 8.0);
-                    System.Drawing.Rectangle border1 = new System.Drawing.Rectangle(imgLocX, imgLocY, imgWidth, imgHeight);
+                    XRect border1 = new XRect(imgLocX, imgLocY, imgWidth, imgHeight);
                     XPen borderPen1 = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(borderPen1, border1, borderRound1);
                 }
@@ -130,13 +128,13 @@ namespace PlayDesigner.Utilities
                     XPen translucentBar = new XPen(trans, 50.8);
                     // The bar and the line extend 1 point past each side of the image so they
                     // cover its edge.
-                    gfx.DrawLine(translucentBar, new System.Drawing.PointF((float)(imgLocX - 1), (float)(yLoc + 25.4)), new System.Drawing.PointF((float)(imgLocX + imgWidth + 1), (float)(yLoc + 25.4)));
+                    gfx.DrawLine(translucentBar, new XPoint((float)(imgLocX - 1), (float)(yLoc + 25.4)), new XPoint((float)(imgLocX + imgWidth + 1), (float)(yLoc + 25.4)));
                 }
                 // When the correction is 0, the line falls on the image's bottom edge and no bar
                 // is drawn.
                 double yLoc1 = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
                 XPen thickline = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
-                gfx.DrawLine(thickline, new System.Drawing.PointF((float)(imgLocX - 1), (float)yLoc1), new System.Drawing.PointF((float)(imgLocX + imgWidth + 1), (float)yLoc1));
+                gfx.DrawLine(thickline, new XPoint((float)(imgLocX - 1), (float)yLoc1), new XPoint((float)(imgLocX + imgWidth + 1), (float)yLoc1));
             }
 
             if (elevView.Dimensions.Count > 0)
@@ -231,7 +229,7 @@ namespace PlayDesigner.Utilities
 
             int left = System.Convert.ToInt32(10 + leftAdjust);
             int top = System.Convert.ToInt32(10 + rightAdjust);
-            System.Drawing.Rectangle border = new System.Drawing.Rectangle(left, top, 770, 590);
+            XRect border = new XRect(left, top, 770, 590);
             gfx.DrawRoundedRectangle(borderPen, border, borderRound);
 
             XRect projInfoRect = new XRect(17 + leftAdjust, 20 + rightAdjust, 365, 18);
@@ -266,7 +264,7 @@ namespace PlayDesigner.Utilities
                 imgWidth = img.Width;
                 imgHeight = img.Height;
 
-                XImage ximg = XImage.FromGdiPlusImage(origimg);
+                XImage ximg = FromGdiPlusImage(origimg);
                 gfx.DrawImage(ximg, imgLocX, imgLocY, imgWidth, imgHeight);
 
                 //Add border
@@ -275,7 +273,7 @@ namespace PlayDesigner.Utilities
                     // The image frame here uses a 1-point corner radius, where the other two
                     // sheets use 8.
                     XSize borderRound1 = new XSize(1.0, 1.0);
-                    System.Drawing.Rectangle border1 = new System.Drawing.Rectangle(imgLocX, imgLocY, imgWidth, imgHeight);
+                    XRect border1 = new XRect(imgLocX, imgLocY, imgWidth, imgHeight);
                     XPen borderPen1 = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(borderPen1, border1, borderRound1);
                 }
@@ -289,11 +287,11 @@ namespace PlayDesigner.Utilities
                 double yLoc = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
                 XColor trans = new XColor { A = 120, R = 255, G = 255, B = 255 };
                 XPen translucentBar = new XPen(trans, 50.8);
-                gfx.DrawLine(translucentBar, new System.Drawing.PointF((float)(imgLocX - 1), (float)(yLoc + 25.4)), new System.Drawing.PointF((float)(imgLocX + imgWidth + 1), (float)(yLoc + 25.4)));
+                gfx.DrawLine(translucentBar, new XPoint((float)(imgLocX - 1), (float)(yLoc + 25.4)), new XPoint((float)(imgLocX + imgWidth + 1), (float)(yLoc + 25.4)));
             }
             double yLoc1 = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
             XPen thickline = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
-            gfx.DrawLine(thickline, new System.Drawing.PointF((float)(imgLocX - 1), (float)yLoc1), new System.Drawing.PointF((float)(imgLocX + imgWidth + 1), (float)yLoc1));
+            gfx.DrawLine(thickline, new XPoint((float)(imgLocX - 1), (float)yLoc1), new XPoint((float)(imgLocX + imgWidth + 1), (float)yLoc1));
 
 
 
@@ -311,14 +309,14 @@ namespace PlayDesigner.Utilities
                 imgWidth = img.Width;
                 imgHeight = img.Height;
 
-                XImage ximg = XImage.FromGdiPlusImage(origimg);
+                XImage ximg = FromGdiPlusImage(origimg);
                 gfx.DrawImage(ximg, imgLocX, imgLocY, imgWidth, imgHeight);
 
                 //Add border
                 if (drawBorder)
                 {
                     XSize borderRound1 = new XSize(1.0, 1.0);
-                    System.Drawing.Rectangle border1 = new System.Drawing.Rectangle(imgLocX, imgLocY, imgWidth, imgHeight);
+                    XRect border1 = new XRect(imgLocX, imgLocY, imgWidth, imgHeight);
                     XPen borderPen1 = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(borderPen1, border1, borderRound1);
                 }
@@ -329,11 +327,11 @@ namespace PlayDesigner.Utilities
                 double yLoc = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
                 XColor trans = new XColor { A = 120, R = 255, G = 255, B = 255 };
                 XPen translucentBar = new XPen(trans, 50.8);
-                gfx.DrawLine(translucentBar, new System.Drawing.PointF((float)(imgLocX - 1), (float)(yLoc + 25.4)), new System.Drawing.PointF((float)(imgLocX + imgWidth + 1), (float)(yLoc + 25.4)));
+                gfx.DrawLine(translucentBar, new XPoint((float)(imgLocX - 1), (float)(yLoc + 25.4)), new XPoint((float)(imgLocX + imgWidth + 1), (float)(yLoc + 25.4)));
             }
             double yLoc2 = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
             XPen thickline2 = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
-            gfx.DrawLine(thickline2, new System.Drawing.PointF((float)(imgLocX - 1), (float)yLoc2), new System.Drawing.PointF((float)(imgLocX + imgWidth + 1), (float)yLoc2));
+            gfx.DrawLine(thickline2, new XPoint((float)(imgLocX - 1), (float)yLoc2), new XPoint((float)(imgLocX + imgWidth + 1), (float)yLoc2));
 
 
             //Draw logo
@@ -375,7 +373,7 @@ namespace PlayDesigner.Utilities
 
             int left = System.Convert.ToInt32(10 + leftAdjust);
             int top = System.Convert.ToInt32(10 + rightAdjust);
-            System.Drawing.Rectangle border = new System.Drawing.Rectangle(left, top, 990, 590);
+            XRect border = new XRect(left, top, 990, 590);
             gfx.DrawRoundedRectangle(borderPen, border, borderRound);
 
 
@@ -411,14 +409,14 @@ namespace PlayDesigner.Utilities
                 imgWidth = img.Width;
                 imgHeight = img.Height;
 
-                XImage ximg = XImage.FromGdiPlusImage(origimg);
+                XImage ximg = FromGdiPlusImage(origimg);
                 gfx.DrawImage(ximg, imgLocX, imgLocY, imgWidth, imgHeight);
 
                 //Add border
                 if (drawBorder)
                 {
                     XSize borderRound1 = new XSize(8.0, 8.0);
-                    System.Drawing.Rectangle border1 = new System.Drawing.Rectangle(imgLocX, imgLocY, imgWidth, imgHeight);
+                    XRect border1 = new XRect(imgLocX, imgLocY, imgWidth, imgHeight);
                     XPen borderPen1 = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(borderPen1, border1, borderRound1);
                 }
@@ -432,11 +430,11 @@ namespace PlayDesigner.Utilities
                 double yLoc = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
                 XColor trans = new XColor { A = 120, R = 255, G = 255, B = 255 };
                 XPen translucentBar = new XPen(trans, 50.8);
-                gfx.DrawLine(translucentBar, new System.Drawing.PointF((float)(imgLocX - 1), (float)(yLoc + 25.4)), new System.Drawing.PointF((float)(imgLocX + imgWidth + 1), (float)(yLoc + 25.4)));
+                gfx.DrawLine(translucentBar, new XPoint((float)(imgLocX - 1), (float)(yLoc + 25.4)), new XPoint((float)(imgLocX + imgWidth + 1), (float)(yLoc + 25.4)));
             }
             double yLoc1 = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
             XPen thickline = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
-            gfx.DrawLine(thickline, new System.Drawing.PointF((float)(imgLocX - 1), (float)yLoc1), new System.Drawing.PointF((float)(imgLocX + imgWidth + 1), (float)yLoc1));
+            gfx.DrawLine(thickline, new XPoint((float)(imgLocX - 1), (float)yLoc1), new XPoint((float)(imgLocX + imgWidth + 1), (float)yLoc1));
 
 
 
@@ -453,14 +451,14 @@ namespace PlayDesigner.Utilities
                 imgWidth = img.Width;
                 imgHeight = img.Height;
 
-                XImage ximg = XImage.FromGdiPlusImage(origimg);
+                XImage ximg = FromGdiPlusImage(origimg);
                 gfx.DrawImage(ximg, imgLocX, imgLocY, imgWidth, imgHeight);
 
                 //Add border
                 if (drawBorder)
                 {
                     XSize borderRound1 = new XSize(8.0, 8.0);
-                    System.Drawing.Rectangle border1 = new System.Drawing.Rectangle(imgLocX, imgLocY, imgWidth, imgHeight);
+                    XRect border1 = new XRect(imgLocX, imgLocY, imgWidth, imgHeight);
                     XPen borderPen1 = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(borderPen1, border1, borderRound1);
                 }
@@ -471,12 +469,12 @@ namespace PlayDesigner.Utilities
                 double yLoc = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
                 XColor trans = new XColor { A = 120, R = 255, G = 255, B = 255 };
                 XPen translucentBar = new XPen(trans, 50.8);
-                gfx.DrawLine(translucentBar, new System.Drawing.PointF((float)(imgLocX - 1), (float)(yLoc + 25.4)), new System.Drawing.PointF((float)(imgLocX + imgWidth + 1), (float)(yLoc + 25.4)));
+                gfx.DrawLine(translucentBar, new XPoint((float)(imgLocX - 1), (float)(yLoc + 25.4)), new XPoint((float)(imgLocX + imgWidth + 1), (float)(yLoc + 25.4)));
             }
 
             double yLoc2 = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
             XPen thickline2 = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
-            gfx.DrawLine(thickline2, new System.Drawing.PointF((float)(imgLocX - 1), (float)yLoc2), new System.Drawing.PointF((float)(imgLocX + imgWidth + 1), (float)yLoc2));
+            gfx.DrawLine(thickline2, new XPoint((float)(imgLocX - 1), (float)yLoc2), new XPoint((float)(imgLocX + imgWidth + 1), (float)yLoc2));
 
 
 

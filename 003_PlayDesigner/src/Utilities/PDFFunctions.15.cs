@@ -16,8 +16,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-        private static MainWindow _MainWindow;
-
 
         /// <summary>
         /// Builds one 17x11 elevation sheet on the given document. Page units are PDF points (72
@@ -57,7 +55,7 @@ namespace PlayDesigner.Utilities
             // while the borders are 0.
             var top = Convert.ToInt32(10 + leftborder);
             var left = Convert.ToInt32(10 + topborder);
-            var borderRect = new Rectangle(top, left, 1205, 773);
+            var borderRect = new XRect(top, left, 1205, 773);
 
             gfx.DrawRoundedRectangle(pen, borderRect, cornerradius);
 
@@ -104,13 +102,13 @@ namespace PlayDesigner.Utilities
                 imageWidth = img.Width;
                 imageHeight = img.Height;
 
-                XImage ximg = XImage.FromGdiPlusImage(origImg);
+                XImage ximg = FromGdiPlusImage(origImg);
                 gfx.DrawImage(ximg, imageLeft, imageTop, imageWidth, imageHeight);
 
                 if (drawBorder)
                 {
                     XSize cr = new XSize(8, 8);
-                    var rect = new Rectangle(imageLeft, imageTop, imageWidth, imageHeight);
+                    var rect = new XRect(imageLeft, imageTop, imageWidth, imageHeight);
                     XPen xpen = new XPen(XLTGray, 1);
 
                     gfx.DrawRoundedRectangle(xpen, rect, cr);
@@ -134,7 +132,7 @@ namespace PlayDesigner.Utilities
                 // The pen is 50.8 wide and the line is drawn 25.4 (half the width) below the fence
                 // line, so the band's top edge sits exactly on the fence line and the band extends
                 // downward. The line runs 1 point past each image edge.
-                gfx.DrawLine(fence, new PointF(imageLeft - 1, (float)(fenceline + 25.4)), new PointF((imageLeft + imageWidth + 1), (float)(fenceline + 25.4)));
+                gfx.DrawLine(fence, new XPoint(imageLeft - 1, (float)(fenceline + 25.4)), new XPoint((imageLeft + imageWidth + 1), (float)(fenceline + 25.4)));
             }
 
             // Same height as the fence line, so the ground line marks the top edge of the fence
@@ -144,7 +142,7 @@ namespace PlayDesigner.Utilities
             // The thickness comes from the on-screen ground line, so the PDF matches the view.
             XPen groundline = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
 
-            gfx.DrawLine(groundline, new PointF(imageLeft - 1, (float)grourndline), new PointF((imageLeft + imageWidth + 1), (float)grourndline));
+            gfx.DrawLine(groundline, new XPoint(imageLeft - 1, (float)grourndline), new XPoint((imageLeft + imageWidth + 1), (float)grourndline));
 
 
             // This second pass redraws the image over the first lines, then the fence and ground
@@ -159,13 +157,13 @@ namespace PlayDesigner.Utilities
                 imageWidth = img.Width;
                 imageHeight = img.Height;
 
-                XImage ximg = XImage.FromGdiPlusImage(origImg);
+                XImage ximg = FromGdiPlusImage(origImg);
                 gfx.DrawImage(ximg, imageLeft, imageTop, imageWidth, imageHeight);
 
                 if (drawBorder)
                 {
                     XSize cr = new XSize(8, 8);
-                    var rect = new Rectangle(imageLeft, imageTop, imageWidth, imageHeight);
+                    var rect = new XRect(imageLeft, imageTop, imageWidth, imageHeight);
                     XPen xpen = new XPen(XLTGray, 1);
 
                     gfx.DrawRoundedRectangle(xpen, rect, cr);
@@ -180,14 +178,14 @@ namespace PlayDesigner.Utilities
 
                 XPen fence = new XPen(frose, 50.8);
 
-                gfx.DrawLine(fence, new PointF(imageLeft - 1, (float)(fenceline + 25.4)), new PointF((imageLeft + imageWidth + 1), (float)(fenceline + 25.4)));
+                gfx.DrawLine(fence, new XPoint(imageLeft - 1, (float)(fenceline + 25.4)), new XPoint((imageLeft + imageWidth + 1), (float)(fenceline + 25.4)));
             }
 
             double grourndline2 = imageTop + imageHeight - elevView.ScaledExtentsModelsCorrection;
 
             XPen groundline2 = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
 
-            gfx.DrawLine(groundline2, new PointF(imageLeft - 1, (float)grourndline2), new PointF((imageLeft + imageWidth + 1), (float)grourndline2));
+            gfx.DrawLine(groundline2, new XPoint(imageLeft - 1, (float)grourndline2), new XPoint((imageLeft + imageWidth + 1), (float)grourndline2));
 
             var file = _LogoPath;
             // FromFile throws if the logo file is missing. The whole page fails, not just the
@@ -229,12 +227,12 @@ namespace PlayDesigner.Utilities
             XSize cornerradius = new XSize(8, 8);
             var top = Convert.ToInt32(10 + leftborder);
             var left = Convert.ToInt32(10 + topborder);
-            var borderRect = new Rectangle(top, left, 2550, 1688);
+            var borderRect = new XRect(top, left, 2550, 1688);
 
             gfx.DrawRoundedRectangle(pen, borderRect, cornerradius);
 
             // Despite its name, this font is regular weight, size 24. It is local to this method.
-            XFont _BoldFont_Arial24 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyle.Regular);
+            XFont _BoldFont_Arial24 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyleEx.Regular);
 
             // The name box keeps the 17x11 size of 365 x 18, so the 24-point text overflows its
             // height.
@@ -271,13 +269,13 @@ namespace PlayDesigner.Utilities
                 imageWidth = img.Width;
                 imageHeight = img.Height;
 
-                XImage ximg = XImage.FromGdiPlusImage(origImg);
+                XImage ximg = FromGdiPlusImage(origImg);
                 gfx.DrawImage(ximg, imageLeft, imageTop, imageWidth, imageHeight);
 
                 if (drawBorder)
                 {
                     XSize cr = new XSize(8, 8);
-                    var rect = new Rectangle(imageLeft, imageTop, imageWidth, imageHeight);
+                    var rect = new XRect(imageLeft, imageTop, imageWidth, imageHeight);
                     XPen xpen = new XPen(XLTGray, 1);
 
                     gfx.DrawRoundedRectangle(xpen, rect, cr);
@@ -292,14 +290,14 @@ namespace PlayDesigner.Utilities
 
                 XPen fence = new XPen(frose, 50.8);
 
-                gfx.DrawLine(fence, new PointF(imageLeft - 1, (float)(fenceline + 25.4)), new PointF((imageLeft + imageWidth + 1), (float)(fenceline + 25.4)));
+                gfx.DrawLine(fence, new XPoint(imageLeft - 1, (float)(fenceline + 25.4)), new XPoint((imageLeft + imageWidth + 1), (float)(fenceline + 25.4)));
             }
 
             double grourndline = imageTop + imageHeight - elevView.ScaledExtentsModelsCorrection;
 
             XPen groundline = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
 
-            gfx.DrawLine(groundline, new PointF(imageLeft - 1, (float)grourndline), new PointF((imageLeft + imageWidth + 1), (float)grourndline));
+            gfx.DrawLine(groundline, new XPoint(imageLeft - 1, (float)grourndline), new XPoint((imageLeft + imageWidth + 1), (float)grourndline));
 
 
             if (elevView.ElevationImages.Values.First() != null)
@@ -312,13 +310,13 @@ namespace PlayDesigner.Utilities
                 imageWidth = img.Width;
                 imageHeight = img.Height;
 
-                XImage ximg = XImage.FromGdiPlusImage(origImg);
+                XImage ximg = FromGdiPlusImage(origImg);
                 gfx.DrawImage(ximg, imageLeft, imageTop, imageWidth, imageHeight);
 
                 if (drawBorder)
                 {
                     XSize cr = new XSize(8, 8);
-                    var rect = new Rectangle(imageLeft, imageTop, imageWidth, imageHeight);
+                    var rect = new XRect(imageLeft, imageTop, imageWidth, imageHeight);
                     XPen xpen = new XPen(XLTGray, 1);
 
                     gfx.DrawRoundedRectangle(xpen, rect, cr);
@@ -333,14 +331,14 @@ namespace PlayDesigner.Utilities
 
                 XPen fence = new XPen(frose, 50.8);
 
-                gfx.DrawLine(fence, new PointF(imageLeft - 1, (float)(fenceline + 25.4)), new PointF((imageLeft + imageWidth + 1), (float)(fenceline + 25.4)));
+                gfx.DrawLine(fence, new XPoint(imageLeft - 1, (float)(fenceline + 25.4)), new XPoint((imageLeft + imageWidth + 1), (float)(fenceline + 25.4)));
             }
 
             double grourndline2 = imageTop + imageHeight - elevView.ScaledExtentsModelsCorrection;
 
             XPen groundline2 = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
 
-            gfx.DrawLine(groundline2, new PointF(imageLeft - 1, (float)grourndline2), new PointF((imageLeft + imageWidth + 1), (float)grourndline2));
+            gfx.DrawLine(groundline2, new XPoint(imageLeft - 1, (float)grourndline2), new XPoint((imageLeft + imageWidth + 1), (float)grourndline2));
 
             var file = _LogoPath;
             XImage img2 = XImage.FromFile(file);

@@ -5,7 +5,7 @@ using System.Windows;
 
 using Image = System.Drawing.Image;
 using XFont = PdfSharp.Drawing.XFont;
-using XFontStyle = PdfSharp.Drawing.XFontStyle;
+using XFontStyle = PdfSharp.Drawing.XFontStyleEx;
 using XGraphics = PdfSharp.Drawing.XGraphics;
 using XImage = PdfSharp.Drawing.XImage;
 using XPen = PdfSharp.Drawing.XPen;
@@ -15,6 +15,7 @@ using XStringFormats = PdfSharp.Drawing.XStringFormats;
 using XTextFormatter = PdfSharp.Drawing.Layout.XTextFormatter;
 using XColor = PdfSharp.Drawing.XColor;
 using XRect = PdfSharp.Drawing.XRect;
+using XPoint = PdfSharp.Drawing.XPoint;
 using XUnit = PdfSharp.Drawing.XUnit;
 using XParagraphAlignment = PdfSharp.Drawing.Layout.XParagraphAlignment;
 using PdfPage = PdfSharp.Pdf.PdfPage;
@@ -27,8 +28,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-        private static MainWindow _MainWindow;
-
         /// <summary>
         /// Adds one 792 x 612 point landscape page to document and draws the title, badges, four
         /// elevation views with ground lines, the tag block and the logo. elevView.ElevationImages
@@ -86,7 +85,7 @@ namespace PlayDesigner.Utilities
             Int32 _EBY = Convert.ToInt32(10 + OffsetY);
             // Outer frame: 10 + 770 = 780 and 10 + 590 = 600, leaving 12 points of margin at the
             // right and bottom.
-            System.Drawing.Rectangle _EB = new System.Drawing.Rectangle(_EBX, _EBY, 770, 590);
+            XRect _EB = new XRect(_EBX, _EBY, 770, 590);
             gfx.DrawRoundedRectangle(BoxOutletPen, _EB, BoxOutletCurvePen);
 
             XRect titleRect1 = new XRect(17 + OffsetX, 20 + OffsetY, 365, 18);
@@ -252,7 +251,7 @@ namespace PlayDesigner.Utilities
 
                 // The GDI+ image object is passed straight to PDFsharp without resizing, and
                 // DrawImage scales it to imgWidth x imgHeight.
-                XImage frontImage = XImage.FromGdiPlusImage(FV);
+                XImage frontImage = FromGdiPlusImage(FV);
                 gfx.DrawImage(frontImage, FV_X, FV_Y, imgWidth, imgHeight);
 
                 // showBorder is false here, so outlines appear only when drawBorder is already
@@ -263,7 +262,7 @@ namespace PlayDesigner.Utilities
                 {
                     // drawing box around frame
                     XSize oBoxCurvePen1 = new XSize(1, 1);
-                    System.Drawing.Rectangle oBox1 = new System.Drawing.Rectangle(
+                    XRect oBox1 = new XRect(
                         FV_X,
                         FV_Y,
                         (int)imgWidth,
@@ -274,7 +273,7 @@ namespace PlayDesigner.Utilities
 
                     // draw box that outlines format
                     XSize OutputBoxCurvePen1 = new XSize(1, 1);
-                    System.Drawing.Rectangle OutputBox1 = new System.Drawing.Rectangle(
+                    XRect OutputBox1 = new XRect(
                         frontX,
                         frontY,
                         width,
@@ -309,8 +308,8 @@ namespace PlayDesigner.Utilities
                     XPen bgHolderPen = new XPen(clrTransparent, 50.8);
                     gfx.DrawLine(
                         bgHolderPen,
-                        new PointF((float)(FV_X - 1), (float)(refenceLineY + 25.4)),
-                        new PointF((float)(FV_X + imgWidth + 1), (float)(refenceLineY + 25.4))
+                        new XPoint((float)(FV_X - 1), (float)(refenceLineY + 25.4)),
+                        new XPoint((float)(FV_X + imgWidth + 1), (float)(refenceLineY + 25.4))
                     );
                 }
 
@@ -319,8 +318,8 @@ namespace PlayDesigner.Utilities
                 XPen GroundLevelLine = new XPen(XBlack, groundLineWidth);
                 gfx.DrawLine(
                     GroundLevelLine,
-                    new PointF((float)(FV_X - 1), (float)refenceLineYBase),
-                    new PointF((float)(FV_X + imgWidth + 1), (float)refenceLineYBase)
+                    new XPoint((float)(FV_X - 1), (float)refenceLineYBase),
+                    new XPoint((float)(FV_X + imgWidth + 1), (float)refenceLineYBase)
                 );
             }
 
@@ -377,7 +376,7 @@ namespace PlayDesigner.Utilities
 
                 // Oldval refers to the same image as BV, so this draws the back view as sized
                 // above.
-                XImage backImage = XImage.FromGdiPlusImage(Oldval);
+                XImage backImage = FromGdiPlusImage(Oldval);
                 gfx.DrawImage(backImage, FV_X, FV_Y, imgWidth, imgHeight);
 
                 if (showBorder)
@@ -386,7 +385,7 @@ namespace PlayDesigner.Utilities
                 {
                     // drawing box around frame
                     XSize oBoxCurvePen2 = new XSize(1, 1);
-                    System.Drawing.Rectangle oBox2 = new System.Drawing.Rectangle(
+                    XRect oBox2 = new XRect(
                         FV_X,
                         FV_Y,
                         (int)imgWidth,
@@ -397,7 +396,7 @@ namespace PlayDesigner.Utilities
 
                     // draw box that outlines format
                     XSize OutputBoxCurvePen2 = new XSize(1, 1);
-                    System.Drawing.Rectangle OutputBox2 = new System.Drawing.Rectangle(
+                    XRect OutputBox2 = new XRect(
                         backX,
                         frontY,
                         width,
@@ -427,8 +426,8 @@ namespace PlayDesigner.Utilities
                     XPen bgHolderPen = new XPen(clrTransparent, 50.8);
                     gfx.DrawLine(
                         bgHolderPen,
-                        new PointF((float)(FV_X - 1), (float)(refenceLineY + 25.4)),
-                        new PointF((float)(FV_X + imgWidth + 1), (float)(refenceLineY + 25.4))
+                        new XPoint((float)(FV_X - 1), (float)(refenceLineY + 25.4)),
+                        new XPoint((float)(FV_X + imgWidth + 1), (float)(refenceLineY + 25.4))
                     );
                 }
 
@@ -436,8 +435,8 @@ namespace PlayDesigner.Utilities
                 XPen GroundLevelLine = new XPen(XBlack, groundLineWidth);
                 gfx.DrawLine(
                     GroundLevelLine,
-                    new PointF((float)(FV_X - 1), (float)refenceLineYBase),
-                    new PointF((float)(FV_X + imgWidth + 1), (float)refenceLineYBase)
+                    new XPoint((float)(FV_X - 1), (float)refenceLineYBase),
+                    new XPoint((float)(FV_X + imgWidth + 1), (float)refenceLineYBase)
                 );
             }
 
@@ -482,7 +481,7 @@ namespace PlayDesigner.Utilities
                     FV_Y += (int)(extraV / 2);
                 }
 
-                XImage leftImage = XImage.FromGdiPlusImage(oldval);
+                XImage leftImage = FromGdiPlusImage(oldval);
                 gfx.DrawImage(leftImage, FV_X, FV_Y, imgWidth, imgHeight);
 
                 if (showBorder)
@@ -491,7 +490,7 @@ namespace PlayDesigner.Utilities
                 {
                     // drawing box around frame
                     XSize oBoxCurvePen3 = new XSize(1, 1);
-                    System.Drawing.Rectangle oBox3 = new System.Drawing.Rectangle(
+                    XRect oBox3 = new XRect(
                         FV_X,
                         FV_Y,
                         (int)imgWidth,
@@ -502,7 +501,7 @@ namespace PlayDesigner.Utilities
 
                     // draw box that outlines format
                     XSize OutputBoxCurvePen3 = new XSize(1, 1);
-                    System.Drawing.Rectangle OutputBox3 = new System.Drawing.Rectangle(
+                    XRect OutputBox3 = new XRect(
                         frontX,
                         backY,
                         width,
@@ -532,8 +531,8 @@ namespace PlayDesigner.Utilities
                     XPen bgHolderPen = new XPen(clrTransparent, 50.8);
                     gfx.DrawLine(
                         bgHolderPen,
-                        new PointF((float)(FV_X - 1), (float)(refenceLineY + 25.4)),
-                        new PointF((float)(FV_X + imgWidth + 1), (float)(refenceLineY + 25.4))
+                        new XPoint((float)(FV_X - 1), (float)(refenceLineY + 25.4)),
+                        new XPoint((float)(FV_X + imgWidth + 1), (float)(refenceLineY + 25.4))
                     );
                 }
 
@@ -541,8 +540,8 @@ namespace PlayDesigner.Utilities
                 XPen GroundLevelLine = new XPen(XBlack, groundLineWidth);
                 gfx.DrawLine(
                     GroundLevelLine,
-                    new PointF((float)(FV_X - 1), (float)refenceLineYBase),
-                    new PointF((float)(FV_X + imgWidth + 1), (float)refenceLineYBase)
+                    new XPoint((float)(FV_X - 1), (float)refenceLineYBase),
+                    new XPoint((float)(FV_X + imgWidth + 1), (float)refenceLineYBase)
                 );
             }
 
@@ -586,7 +585,7 @@ namespace PlayDesigner.Utilities
                     FV_Y += (int)(extraV / 2);
                 }
 
-                XImage rightImage = XImage.FromGdiPlusImage(tOldval);
+                XImage rightImage = FromGdiPlusImage(tOldval);
                 gfx.DrawImage(rightImage, FV_X, FV_Y, imgWidth, imgHeight);
 
                 if (showBorder)
@@ -595,7 +594,7 @@ namespace PlayDesigner.Utilities
                 {
                     // drawing box around frame
                     XSize oBoxCurvePen4 = new XSize(1, 1);
-                    System.Drawing.Rectangle oBox4 = new System.Drawing.Rectangle(
+                    XRect oBox4 = new XRect(
                         FV_X,
                         FV_Y,
                         (int)imgWidth,
@@ -606,7 +605,7 @@ namespace PlayDesigner.Utilities
 
                     // draw box that outlines format
                     XSize OutputBoxCurvePen4 = new XSize(1, 1);
-                    System.Drawing.Rectangle OutputBox4 = new System.Drawing.Rectangle(
+                    XRect OutputBox4 = new XRect(
                         backX,
                         backY,
                         width,
@@ -636,8 +635,8 @@ namespace PlayDesigner.Utilities
                     XPen bgHolderPen = new XPen(clrTransparent, 50.8);
                     gfx.DrawLine(
                         bgHolderPen,
-                        new PointF((float)(FV_X - 1), (float)(refenceLineY + 25.4)),
-                        new PointF((float)(FV_X + imgWidth + 1), (float)(refenceLineY + 25.4))
+                        new XPoint((float)(FV_X - 1), (float)(refenceLineY + 25.4)),
+                        new XPoint((float)(FV_X + imgWidth + 1), (float)(refenceLineY + 25.4))
                     );
                 }
 
@@ -645,8 +644,8 @@ namespace PlayDesigner.Utilities
                 XPen GroundLevelLine = new XPen(XBlack, groundLineWidth);
                 gfx.DrawLine(
                     GroundLevelLine,
-                    new PointF((float)(FV_X - 1), (float)refenceLineYBase),
-                    new PointF((float)(FV_X + imgWidth + 1), (float)refenceLineYBase)
+                    new XPoint((float)(FV_X - 1), (float)refenceLineYBase),
+                    new XPoint((float)(FV_X + imgWidth + 1), (float)refenceLineYBase)
                 );
             }
 

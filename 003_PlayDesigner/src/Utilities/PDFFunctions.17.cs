@@ -10,12 +10,6 @@ namespace PlayDesigner.Utilities
     public partial class PDFFunctions
     {
         /// <summary>
-        /// This is a static field assigned on every call, so concurrent calls share it and
-        /// overwrite each other's value.
-        /// </summary>
-        static MainWindow _MainWindow;
-
-        /// <summary>
         /// This adds one landscape page holding four elevation views in a 2x2 grid, plus title,
         /// badges, footer and logo. It returns the page after drawing, with the page already
         /// appended to the document.
@@ -50,7 +44,7 @@ namespace PlayDesigner.Utilities
             int bounds_top = Convert.ToInt32(10 + pageRoundTop+0);
             // This 10-pt inset border, 770x590, leaves a 12-pt margin on the right and bottom of
             // the page.
-            var rect_bounds = new System.Drawing.Rectangle(bounds_left, bounds_top, 770, 590);
+            var rect_bounds = new XRect(bounds_left, bounds_top, 770, 590);
             graph.DrawRoundedRectangle(top_bounds, rect_bounds, topCorner_bounds);
 
 
@@ -346,10 +340,10 @@ namespace PlayDesigner.Utilities
 
             // Each image is converted for PDFsharp once here. In the swapped case they are
             // converted again from the restored references.
-            var _img_elevation1 = PdfSharp.Drawing.XImage.FromGdiPlusImage(img_elev1);
-            var _img_elevation2 = PdfSharp.Drawing.XImage.FromGdiPlusImage(img_elev2);
-            var _img_elevation3 = PdfSharp.Drawing.XImage.FromGdiPlusImage(img_elev3);
-            var _img_elevation4 = PdfSharp.Drawing.XImage.FromGdiPlusImage(img_elev4);
+            var _img_elevation1 = FromGdiPlusImage(img_elev1);
+            var _img_elevation2 = FromGdiPlusImage(img_elev2);
+            var _img_elevation3 = FromGdiPlusImage(img_elev3);
+            var _img_elevation4 = FromGdiPlusImage(img_elev4);
 
             // This uses the heights captured before the swap at line 80, so it fires only when the
             // front image was taller than the left. It restores the original images to their named
@@ -357,10 +351,10 @@ namespace PlayDesigner.Utilities
             // The back/right test at line 80 has no matching check here.
             if (elev1_height > elev3_height)
             {
-                _img_elevation1 = PdfSharp.Drawing.XImage.FromGdiPlusImage(img_elev3);
-                _img_elevation2 = PdfSharp.Drawing.XImage.FromGdiPlusImage(img_elev4);
-                _img_elevation3 = PdfSharp.Drawing.XImage.FromGdiPlusImage(img_elev1);
-                _img_elevation4 = PdfSharp.Drawing.XImage.FromGdiPlusImage(img_elev2);
+                _img_elevation1 = FromGdiPlusImage(img_elev3);
+                _img_elevation2 = FromGdiPlusImage(img_elev4);
+                _img_elevation3 = FromGdiPlusImage(img_elev1);
+                _img_elevation4 = FromGdiPlusImage(img_elev2);
 
                 // All twenty values are copied into temporaries first because the assignments
                 // below overwrite the originals they read from.
@@ -448,8 +442,8 @@ namespace PlayDesigner.Utilities
                     // The line extends 1 pt past each side of the image so it fully spans the
                     // picture.
                     graph.DrawLine(topLinePen,
-                                   new System.Drawing.PointF(front_TLX - 1, (float)(topLineBorder + 25.4)),
-                                   new System.Drawing.PointF(front_TLX + front_Width + 1, (float)(topLineBorder + 25.4)));
+                                   new XPoint(front_TLX - 1, (float)(topLineBorder + 25.4)),
+                                   new XPoint(front_TLX + front_Width + 1, (float)(topLineBorder + 25.4)));
                 }
 
 
@@ -459,8 +453,8 @@ namespace PlayDesigner.Utilities
 
                 var thinLinePen = new PdfSharp.Drawing.XPen(XBlack, thickness);
                 graph.DrawLine(thinLinePen,
-                               new System.Drawing.PointF(front_TLX - 1, (float)nextLineBorder),
-                               new System.Drawing.PointF(front_TLX + front_Width + 1, (float)nextLineBorder));
+                               new XPoint(front_TLX - 1, (float)nextLineBorder),
+                               new XPoint(front_TLX + front_Width + 1, (float)nextLineBorder));
             }
 
 
@@ -484,16 +478,16 @@ namespace PlayDesigner.Utilities
                     var topLinePen = new PdfSharp.Drawing.XPen(line_top, (50.8));
 
                     graph.DrawLine(topLinePen,
-                                   new System.Drawing.PointF(back_TLX - 1, (float)(topLineBorder + 25.4)),
-                                   new System.Drawing.PointF(back_TLX + back_Width + 1, (float)(topLineBorder + 25.4)));
+                                   new XPoint(back_TLX - 1, (float)(topLineBorder + 25.4)),
+                                   new XPoint(back_TLX + back_Width + 1, (float)(topLineBorder + 25.4)));
                 }
 
                 double nextLineBorder = (back_TLY + back_Height) - elevView.ScaledExtentsModelsCorrection + scaledExtentsCorrection_2;
 
                 var thinLinePen = new PdfSharp.Drawing.XPen(XBlack, thickness);
                 graph.DrawLine(thinLinePen,
-                               new System.Drawing.PointF(back_TLX - 1, (float)nextLineBorder),
-                               new System.Drawing.PointF(back_TLX + back_Width + 1, (float)nextLineBorder));
+                               new XPoint(back_TLX - 1, (float)nextLineBorder),
+                               new XPoint(back_TLX + back_Width + 1, (float)nextLineBorder));
             }
 
 
@@ -517,16 +511,16 @@ namespace PlayDesigner.Utilities
                     var topLinePen = new PdfSharp.Drawing.XPen(line_top, (50.8));
 
                     graph.DrawLine(topLinePen,
-                                   new System.Drawing.PointF(left_TLX - 1, (float)(topLineBorder + 25.4)),
-                                   new System.Drawing.PointF(left_TLX + left_Width + 1, (float)(topLineBorder + 25.4)));
+                                   new XPoint(left_TLX - 1, (float)(topLineBorder + 25.4)),
+                                   new XPoint(left_TLX + left_Width + 1, (float)(topLineBorder + 25.4)));
                 }
 
                 double nextLineBorder = (left_TLY + left_Height) - elevView.ScaledExtentsModelsCorrection + scaledExtentsCorrection_3;
 
                 var thinLinePen = new PdfSharp.Drawing.XPen(XBlack, thickness);
                 graph.DrawLine(thinLinePen,
-                               new System.Drawing.PointF(left_TLX - 1, (float)nextLineBorder),
-                               new System.Drawing.PointF(left_TLX + left_Width + 1, (float)nextLineBorder));
+                               new XPoint(left_TLX - 1, (float)nextLineBorder),
+                               new XPoint(left_TLX + left_Width + 1, (float)nextLineBorder));
             }
 
 
@@ -550,16 +544,16 @@ namespace PlayDesigner.Utilities
                     var topLinePen = new PdfSharp.Drawing.XPen(line_top, (50.8));
 
                     graph.DrawLine(topLinePen,
-                                   new System.Drawing.PointF(right_TLX - 1, (float)(topLineBorder + 25.4)),
-                                   new System.Drawing.PointF(right_TLX + right_Width + 1, (float)(topLineBorder + 25.4)));
+                                   new XPoint(right_TLX - 1, (float)(topLineBorder + 25.4)),
+                                   new XPoint(right_TLX + right_Width + 1, (float)(topLineBorder + 25.4)));
                 }
 
                 double nextLineBorder = (right_TLY + right_Height) - elevView.ScaledExtentsModelsCorrection + scaledExtentsCorrection_4;
 
                 var thinLinePen = new PdfSharp.Drawing.XPen(XBlack, thickness);
                 graph.DrawLine(thinLinePen,
-                               new System.Drawing.PointF(right_TLX - 1, (float)nextLineBorder),
-                               new System.Drawing.PointF(right_TLX + right_Width + 1, (float)nextLineBorder));
+                               new XPoint(right_TLX - 1, (float)nextLineBorder),
+                               new XPoint(right_TLX + right_Width + 1, (float)nextLineBorder));
             }
 
 

@@ -10,8 +10,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-        private static MainWindow _MainWindow;
-
         /// <summary>
         /// Builds one 14 x 8.5 inch landscape page on the given document and returns it. The four
         /// elevation views sit in a two-by-two grid, with the title, badges, footer fields and logo
@@ -51,7 +49,7 @@ namespace PlayDesigner.Utilities
 
             // The outer frame starts 10 points in. Its right edge is at 1000, leaving 8 points on
             // the right. Its bottom edge is at 600, leaving 12 points below.
-            Rectangle drawingBorder = new Rectangle(DbordX,
+            XRect drawingBorder = new XRect(DbordX,
                 DbordY, 990, 590);
             gfx.DrawRoundedRectangle(border, drawingBorder, xsize1);
 
@@ -154,7 +152,7 @@ namespace PlayDesigner.Utilities
                 // The drawn image comes from the OriginalImages collection at the same index. The
                 // ElevationImages entry only decides whether the view appears and what its size
                 // is.
-                XImage xImage1 = XImage.FromGdiPlusImage(biOrig);
+                XImage xImage1 = FromGdiPlusImage(biOrig);
                 gfx.DrawImage(xImage1, bmpX, bmpY, newW, newH);
 
                 // The shared drawBorder flag is forced on for this view and then put back to
@@ -164,13 +162,13 @@ namespace PlayDesigner.Utilities
                 if (drawBorder)
                 {
                     XSize xsize2 = new XSize(1, 1);
-                    System.Drawing.Rectangle imageBorder1 = new System.Drawing.Rectangle(bmpX, bmpY, newW,
+                    XRect imageBorder1 = new XRect(bmpX, bmpY, newW,
                         newH);
                     XPen border1 = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(border1, imageBorder1, xsize2);
 
                     XSize xsize3 = new XSize(1, 1);
-                    System.Drawing.Rectangle imageBorder4 = new System.Drawing.Rectangle(scoreX, scoreY, maxW, maxH);
+                    XRect imageBorder4 = new XRect(scoreX, scoreY, maxW, maxH);
                     gfx.DrawRoundedRectangle(border1, imageBorder4, xsize3);
                 }
 
@@ -220,21 +218,21 @@ namespace PlayDesigner.Utilities
                     bmpY += (int) (yOffset);
                 }
 
-                XImage xImage2 = XImage.FromGdiPlusImage(biOrig);
+                XImage xImage2 = FromGdiPlusImage(biOrig);
                 gfx.DrawImage(xImage2, bmpX, bmpY, newW, newH);
 
                 if (debugImageOrig) drawBorder = true;
                 if (drawBorder)
                 {
                     XSize xsize2 = new XSize(1, 1);
-                    System.Drawing.Rectangle imageBorder2 = new System.Drawing.Rectangle(bmpX, bmpY, newW,
+                    XRect imageBorder2 = new XRect(bmpX, bmpY, newW,
                         newH);
                     XPen border2 = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(border2, imageBorder2, xsize2);
 
                     XSize xsize3 = new XSize(1, 1);
-                    System.Drawing.Rectangle imageBorder5 =
-                        new System.Drawing.Rectangle(scoreX2, scoreY, maxW, maxH);
+                    XRect imageBorder5 =
+                        new XRect(scoreX2, scoreY, maxW, maxH);
                     gfx.DrawRoundedRectangle(border2, imageBorder5, xsize3);
                 }
 
@@ -275,20 +273,20 @@ namespace PlayDesigner.Utilities
                     bmpY += (int) yOffset;
                 }
 
-                XImage xImage3 = XImage.FromGdiPlusImage(biOrig);
+                XImage xImage3 = FromGdiPlusImage(biOrig);
                 gfx.DrawImage(xImage3, bmpX, bmpY, newW, newH);
 
                 if (debugImageOrig) drawBorder = true;
                 if (drawBorder)
                 {
                     XSize xsize2 = new XSize(1, 1);
-                    System.Drawing.Rectangle imageBorder3 = new System.Drawing.Rectangle(bmpX, bmpY, newW,
+                    XRect imageBorder3 = new XRect(bmpX, bmpY, newW,
                         newH);
                     XPen border3 = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(border3, imageBorder3, xsize2);
 
                     XSize xsize3 = new XSize(1, 1);
-                    System.Drawing.Rectangle imageBorder6 = new System.Drawing.Rectangle(scoreX, scoreY2, maxW,
+                    XRect imageBorder6 = new XRect(scoreX, scoreY2, maxW,
                         maxH);
                     gfx.DrawRoundedRectangle(border3, imageBorder6, xsize3);
                 }
@@ -331,20 +329,20 @@ namespace PlayDesigner.Utilities
                     bmpY += (int) (yOffset);
                 }
 
-                XImage xImage4 = XImage.FromGdiPlusImage(biOrig);
+                XImage xImage4 = FromGdiPlusImage(biOrig);
                 gfx.DrawImage(xImage4, bmpX, bmpY, newW, newH);
 
                 if (debugImageOrig) drawBorder = true;
                 if (drawBorder)
                 {
                     XSize xsize2 = new XSize(1, 1);
-                    System.Drawing.Rectangle imageBorder4 = new System.Drawing.Rectangle(bmpX, bmpY, newW,
+                    XRect imageBorder4 = new XRect(bmpX, bmpY, newW,
                         newH);
                     XPen border4 = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(border4, imageBorder4, xsize2);
 
                     XSize xsize3 = new XSize(1, 1);
-                    System.Drawing.Rectangle imageBorder6 = new System.Drawing.Rectangle(scoreX2, scoreY2,
+                    XRect imageBorder6 = new XRect(scoreX2, scoreY2,
                         maxW, maxH);
                     gfx.DrawRoundedRectangle(border4, imageBorder6, xsize3);
                 }

@@ -22,8 +22,6 @@ namespace PlayDesigner.Utilities
     public partial class PDFFunctions
     {
 
-        private static MainWindow _MainWindow;
-
         /// <summary>
         /// Builds one landscape page in the given document and returns it. Front, Back, Left and
         /// Right come from positions 0 to 3 of ElevationImages and OriginalImages, so both
@@ -64,7 +62,7 @@ namespace PlayDesigner.Utilities
             // 9 points of margin on the right and bottom.
             int x0 = Convert.ToInt32(10 + widthOffset);
             int y0 = Convert.ToInt32(10 + heightOffset);
-            Rectangle boundaryRect = new Rectangle(x0, y0, 1205, 773);
+            XRect boundaryRect = new XRect(x0, y0, 1205, 773);
 
             gfx.DrawRoundedRectangle(boundaryPen, boundaryRect, cornerSize);
 
@@ -187,7 +185,7 @@ namespace PlayDesigner.Utilities
 
                 // The size comes from the elevation image, but the picture drawn is the original
                 // image at that size. The original is stretched into the fitted rectangle.
-                image = XImage.FromGdiPlusImage(origImage);
+                image = FromGdiPlusImage(origImage);
                 gfx.DrawImage(image, side1X, side1Y, side1Width, side1Height);
 
                 // Draw Border on Edge of Images - only for adjusting page size
@@ -198,12 +196,12 @@ namespace PlayDesigner.Utilities
                 if (drawBorder)
                 {
                     XSize cornerSizeImg = new XSize(1, 1);
-                    Rectangle boundaryRectImgs = new Rectangle(side1X, side1Y, side1Width, side1Height);
+                    XRect boundaryRectImgs = new XRect(side1X, side1Y, side1Width, side1Height);
                     XPen boundaryPenImgs = new XPen(XLTGray, 1 * 1);
                     gfx.DrawRoundedRectangle(boundaryPenImgs, boundaryRectImgs, cornerSizeImg);
 
                     XSize cornerSizeBorder = new XSize(1, 1);
-                    Rectangle boundaryRectBorder = new Rectangle(baseSide1X, baseSide1Y, baseXSide1, baseYSide1);
+                    XRect boundaryRectBorder = new XRect(baseSide1X, baseSide1Y, baseXSide1, baseYSide1);
                     gfx.DrawRoundedRectangle(boundaryPenImgs, boundaryRectBorder, cornerSizeBorder);
                 }
                 if (drawBorderImages) drawBorder = false;
@@ -261,7 +259,7 @@ namespace PlayDesigner.Utilities
 
                 XImage image;
 
-                image = XImage.FromGdiPlusImage(origImage);
+                image = FromGdiPlusImage(origImage);
                 gfx.DrawImage(image, side2X, side2Y, side2Width, side2Height);
 
                 // Draw Border on Edge of Images - only for adjusting page size
@@ -269,12 +267,12 @@ namespace PlayDesigner.Utilities
                 if (drawBorder)
                 {
                     XSize cornerSizeImg = new XSize(1, 1);
-                    Rectangle boundaryRectImgs = new Rectangle(side2X, side2Y, side2Width, side2Height);
+                    XRect boundaryRectImgs = new XRect(side2X, side2Y, side2Width, side2Height);
                     XPen boundaryPenImgs = new XPen(XLTGray, 1 * 1);
                     gfx.DrawRoundedRectangle(boundaryPenImgs, boundaryRectImgs, cornerSizeImg);
 
                     XSize cornerSizeBorder = new XSize(1, 1);
-                    Rectangle boundaryRectBorder = new Rectangle(baseSide2X, baseSide2Y, baseXSide1, baseYSide1);
+                    XRect boundaryRectBorder = new XRect(baseSide2X, baseSide2Y, baseXSide1, baseYSide1);
                     gfx.DrawRoundedRectangle(boundaryPenImgs, boundaryRectBorder, cornerSizeBorder);
                 }
                 if (drawBorderImages) drawBorder = false;
@@ -325,7 +323,7 @@ namespace PlayDesigner.Utilities
 
                 XImage image;
 
-                image = XImage.FromGdiPlusImage(origImage);
+                image = FromGdiPlusImage(origImage);
                 gfx.DrawImage(image, end1X, end1Y, end1Width, end1Height);
 
                 // Draw Border on Edge of Images - only for adjusting page size
@@ -333,12 +331,12 @@ namespace PlayDesigner.Utilities
                 if (drawBorder)
                 {
                     XSize cornerSizeImg = new XSize(1, 1);
-                    Rectangle boundaryRectImgs = new Rectangle(end1X, end1Y, end1Width, end1Height);
+                    XRect boundaryRectImgs = new XRect(end1X, end1Y, end1Width, end1Height);
                     XPen boundaryPenImgs = new XPen(XLTGray, 1 * 1);
                     gfx.DrawRoundedRectangle(boundaryPenImgs, boundaryRectImgs, cornerSizeImg);
 
                     XSize cornerSizeBorder = new XSize(1, 1);
-                    Rectangle boundaryRectBorder = new Rectangle(baseEnd1X, baseEnd1Y, baseXEnd1, baseYEnd1);
+                    XRect boundaryRectBorder = new XRect(baseEnd1X, baseEnd1Y, baseXEnd1, baseYEnd1);
                     gfx.DrawRoundedRectangle(boundaryPenImgs, boundaryRectBorder, cornerSizeBorder);
                 }
                 if (drawBorderImages) drawBorder = false;
@@ -383,7 +381,7 @@ namespace PlayDesigner.Utilities
 
                 XImage image;
 
-                image = XImage.FromGdiPlusImage(origImage);
+                image = FromGdiPlusImage(origImage);
                 gfx.DrawImage(image, end2X, end2Y, end2Width, end2Height);
 
                 // Draw Border on Edge of Images - only for adjusting page size
@@ -391,12 +389,12 @@ namespace PlayDesigner.Utilities
                 if (drawBorder)
                 {
                     XSize cornerSizeImg = new XSize(1, 1);
-                    Rectangle boundaryRectImgs = new Rectangle(end2X, end2Y, end2Width, end2Height);
+                    XRect boundaryRectImgs = new XRect(end2X, end2Y, end2Width, end2Height);
                     XPen boundaryPenImgs = new XPen(XLTGray, 1 * 1);
                     gfx.DrawRoundedRectangle(boundaryPenImgs, boundaryRectImgs, cornerSizeImg);
 
                     XSize cornerSizeBorder = new XSize(1, 1);
-                    Rectangle boundaryRectBorder = new Rectangle(baseEnd2X, baseEnd2Y, baseXEnd1, baseYEnd1);
+                    XRect boundaryRectBorder = new XRect(baseEnd2X, baseEnd2Y, baseXEnd1, baseYEnd1);
                     gfx.DrawRoundedRectangle(boundaryPenImgs, boundaryRectBorder, cornerSizeBorder);
                 }
                 if (drawBorderImages) drawBorder = false;

@@ -35,8 +35,6 @@ namespace PlayDesigner.Utilities
     public partial class PDFFunctions
     {
 
-        private static MainWindow _MainWindow;
-
         /// <summary>
         /// Draws one poster page into the given document and returns it. The top-view image is
         /// drawn only when DrawingName is exactly "TOP VIEW" or "TOP VIEW (Footings)", and the
@@ -69,9 +67,6 @@ namespace PlayDesigner.Utilities
 
             // Get an XGraphics object for drawing on this page.
             XGraphics gfx = XGraphics.FromPdfPage(page);
-            // High-quality bicubic interpolation applies to the scaled top-view bitmap drawn
-            // further down.
-            gfx.Internals.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 
             XTextFormatter tf = new XTextFormatter(gfx);
 
@@ -93,17 +88,17 @@ namespace PlayDesigner.Utilities
             int x = Convert.ToInt32(10 + crop_x);
             int y = Convert.ToInt32(10 + crop_y);
 
-            Rectangle innerBorder = new Rectangle(x, y, 2550, 1688);
+            XRect innerBorder = new XRect(x, y, 2550, 1688);
             gfx.DrawRoundedRectangle(XBlackPen, innerBorder, XBlackRounded);
 
-            XFont DealerFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyle.Regular);
+            XFont DealerFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyleEx.Regular);
             XRect DealerRect = new XRect(17 + crop_x, 20 + crop_y, 365, 18);
             gfx.DrawRectangle(new XSolidBrush(XTransparent), DealerRect);
             tf.Alignment = XParagraphAlignment.Left;
             string ProjectName = ProjectProperties.Instance.ProjectName;
             tf.DrawString(ProjectName, DealerFont, new XSolidBrush(XBlack), DealerRect, XStringFormats.TopLeft);
 
-            XFont ProjFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 20, XFontStyle.Regular);
+            XFont ProjFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 20, XFontStyleEx.Regular);
             XRect ProjRect = new XRect(17 + crop_x, 58 + crop_y, 365, 12);
             gfx.DrawRectangle(new XSolidBrush(XTransparent), ProjRect);
             tf.Alignment = XParagraphAlignment.Left;
@@ -266,7 +261,7 @@ namespace PlayDesigner.Utilities
                     int targetHeight = Results_int_double.Item1;
                     double targetScale = Results_int_double.Item2;
 
-                    XImage TopViewImage = XImage.FromGdiPlusImage(bitmap);
+                    XImage TopViewImage = FromGdiPlusImage(bitmap);
                     gfx.DrawImage(TopViewImage, scan_x, scan_y, targetWidth, targetHeight);
 
                     // The light-gray frame matches the drawn image's size exactly, so it has to
@@ -274,7 +269,7 @@ namespace PlayDesigner.Utilities
                     if (drawBorder)
                     {
                         XSize XRoundness = new XSize(8, 8);
-                        Rectangle XScanRec = new Rectangle(scan_x, scan_y, targetWidth, targetHeight);
+                        XRect XScanRec = new XRect(scan_x, scan_y, targetWidth, targetHeight);
                         XPen XLightgray = new XPen(XLTGray, 1);
                         gfx.DrawRoundedRectangle(XLightgray, XScanRec, XRoundness);
                     }
@@ -307,13 +302,13 @@ namespace PlayDesigner.Utilities
                     int targetHeight = Results_int_double.Item1;
                     double targetScale = Results_int_double.Item2;
 
-                    XImage TopViewImage = XImage.FromGdiPlusImage(bitmap);
+                    XImage TopViewImage = FromGdiPlusImage(bitmap);
                     gfx.DrawImage(TopViewImage, scan_x, scan_y, targetWidth, targetHeight);
 
                     if (drawBorder)
                     {
                         XSize XRoundness = new XSize(8, 8);
-                        Rectangle XScanRec = new Rectangle(scan_x, scan_y, targetWidth, targetHeight);
+                        XRect XScanRec = new XRect(scan_x, scan_y, targetWidth, targetHeight);
                         XPen XLightgray = new XPen(XLTGray, 1);
                         gfx.DrawRoundedRectangle(XLightgray, XScanRec, XRoundness);
                     }
@@ -330,14 +325,14 @@ namespace PlayDesigner.Utilities
             if (DrawingName == "TOP VIEW")
             {
                 // General Notes title
-                XFont GeneralNotesTitleFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyle.Bold);
+                XFont GeneralNotesTitleFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyleEx.Bold);
                 XRect GeneralNotesTitleRect = new XRect(2465 + crop_x, 69 + crop_y, 90, 11);
                 gfx.DrawRectangle(new XSolidBrush(XTransparentWhite), GeneralNotesTitleRect);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString("GENERAL NOTES", GeneralNotesTitleFont, new XSolidBrush(XRed), GeneralNotesTitleRect, XStringFormats.TopLeft);
 
                 // This conceptual plan is based on information provided prior to construction.
-                XFont ConceptualPlanFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyle.Regular);
+                XFont ConceptualPlanFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyleEx.Regular);
                 XRect ConceptualPlanRect = new XRect(2465 + crop_x, 83 + crop_y, 94, 105);
                 gfx.DrawRectangle(new XSolidBrush(XTransparentWhite), ConceptualPlanRect);
                 tf.Alignment = XParagraphAlignment.Left;
@@ -346,7 +341,7 @@ namespace PlayDesigner.Utilities
                                         "in the final project design. Exact site dimensions, topography, existing utilities, soil conditions and drainage solutions.",
                                         ConceptualPlanFont, new XSolidBrush(XRed), ConceptualPlanRect, XStringFormats.TopLeft);
 
-                XFont WARNINGFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyle.Regular);
+                XFont WARNINGFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyleEx.Regular);
                 XRect WARNINGRect = new XRect(2465 + crop_x, 175 + crop_y, 84, 112);
                 gfx.DrawRectangle(new XSolidBrush(XTransparentWhite), WARNINGRect);
                 tf.Alignment = XParagraphAlignment.Left;
@@ -392,7 +387,7 @@ namespace PlayDesigner.Utilities
             tf.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush(XBlack), date1, 
                 XStringFormats.TopLeft);
 
-            XFont DealerFontEDIT = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Bold);
+            XFont DealerFontEDIT = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Bold);
             XRect rectDealerTitle = new XRect(287 + crop_x, 3 + y_off + crop_y, 280, 18);
             gfx.DrawRectangle(new XSolidBrush(XTransparentWhite), rectDealerTitle);
             tf.Alignment = XParagraphAlignment.Left;

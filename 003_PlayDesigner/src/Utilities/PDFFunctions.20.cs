@@ -9,7 +9,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-        private static MainWindow _MainWindow;
         /// <summary>
         /// Builds one 36 x 24 inch sheet on the given document and returns the added page. It also
         /// sets the static _MainWindow and _LogoPath fields, so other members of this class that
@@ -36,11 +35,11 @@ namespace PlayDesigner.Utilities
             XSize xs = new XSize(8, 8);
             // The border starts at 20,20 (10 plus the 10 margin) and spans 2550 x 1688, so it ends
             // at 2570,1708. That leaves about 22 points on the right and 20 at the bottom.
-            System.Drawing.Rectangle r = new System.Drawing.Rectangle(Convert.ToInt32(10 + printMarginX), Convert.ToInt32(10 + printMarginY), 2550, 1688);
+            XRect r = new XRect(Convert.ToInt32(10 + printMarginX), Convert.ToInt32(10 + printMarginY), 2550, 1688);
             gfx.DrawRoundedRectangle(xp, r, xs);
 
             //Project Name
-            XFont BoldFont_Arial24 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24.0, XFontStyle.Regular);
+            XFont BoldFont_Arial24 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24.0, XFontStyleEx.Regular);
             XRect titleRect = new XRect(17 + printMarginX, 20 + printMarginY, 365, 18);
             // The fill is transparent, so this draws nothing visible. The text drawn into the
             // rectangle is what appears.
@@ -139,7 +138,7 @@ namespace PlayDesigner.Utilities
 
                 newYHeight = (int)newimageheight;
 
-                XImage ximg = XImage.FromGdiPlusImage(viewPortImage);
+                XImage ximg = FromGdiPlusImage(viewPortImage);
                 gfx.DrawImage(ximg, imagexstart, imageystart, (int)newimagewidth, (int)newimageheight);
 
                 //Draws frame around front elevation
@@ -148,8 +147,8 @@ namespace PlayDesigner.Utilities
                 {
                     // Outlines the scaled image, then the full cell, so the empty margin around
                     // the image is visible.
-                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new System.Drawing.Rectangle(imagexstart, imageystart, (int)newimagewidth, (int)newimageheight), new XSize(1, 1));
-                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new System.Drawing.Rectangle(framex, framey, imagewidth, imageheight), new XSize(1, 1));
+                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new XRect(imagexstart, imageystart, (int)newimagewidth, (int)newimageheight), new XSize(1, 1));
+                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new XRect(framex, framey, imagewidth, imageheight), new XSize(1, 1));
                 }
                 if (forceBorder) drawBorder = false;
             }
@@ -194,15 +193,15 @@ namespace PlayDesigner.Utilities
                     imageystart = imageystart + (int)ovr;
                 }
 
-                XImage ximg = XImage.FromGdiPlusImage(viewPortImage);
+                XImage ximg = FromGdiPlusImage(viewPortImage);
                 gfx.DrawImage(ximg, imagexstart, imageystart, (int)newimagewidth, (int)newimageheight);
 
                 //Draws frame around back elevation
                 if (forceBorder) drawBorder = true;
                 if (drawBorder)
                 {
-                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new System.Drawing.Rectangle(imagexstart, imageystart, (int)newimagewidth, (int)newimageheight), new XSize(1, 1));
-                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new System.Drawing.Rectangle(framewidth, framey, imagewidth, imageheight), new XSize(1, 1));
+                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new XRect(imagexstart, imageystart, (int)newimagewidth, (int)newimageheight), new XSize(1, 1));
+                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new XRect(framewidth, framey, imagewidth, imageheight), new XSize(1, 1));
                 }
                 if (forceBorder) drawBorder = false;
             }
@@ -244,15 +243,15 @@ namespace PlayDesigner.Utilities
                     imageystart = imageystart + (int)ovr;
                 }
 
-                XImage ximg = XImage.FromGdiPlusImage(viewPortImage);
+                XImage ximg = FromGdiPlusImage(viewPortImage);
                 gfx.DrawImage(ximg, imagexstart, imageystart, (int)newimagewidth, (int)newimageheight);
 
                 //Draws frame around left elevation
                 if (forceBorder) drawBorder = true;
                 if (drawBorder)
                 {
-                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new System.Drawing.Rectangle(imagexstart, imageystart, (int)newimagewidth, (int)newimageheight), new XSize(1, 1));
-                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new System.Drawing.Rectangle(framex, framehight, imagewidth, imageheight), new XSize(1, 1));
+                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new XRect(imagexstart, imageystart, (int)newimagewidth, (int)newimageheight), new XSize(1, 1));
+                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new XRect(framex, framehight, imagewidth, imageheight), new XSize(1, 1));
                 }
                 if (forceBorder) drawBorder = false;
             }
@@ -291,15 +290,15 @@ namespace PlayDesigner.Utilities
                     imageystart = imageystart + (int)ovr;
                 }
 
-                XImage ximg = XImage.FromGdiPlusImage(viewPortImage);
+                XImage ximg = FromGdiPlusImage(viewPortImage);
                 gfx.DrawImage(ximg, imagexstart, imageystart, (int)newimagewidth, (int)newimageheight);
 
                 //Draws frame around right elevation
                 if (forceBorder) drawBorder = true;
                 if (drawBorder)
                 {
-                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new System.Drawing.Rectangle(imagexstart, imageystart, (int)newimagewidth, (int)newimageheight), new XSize(1, 1));
-                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new System.Drawing.Rectangle(framewidth, framehight, imagewidth, imageheight), new XSize(1, 1));
+                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new XRect(imagexstart, imageystart, (int)newimagewidth, (int)newimageheight), new XSize(1, 1));
+                    gfx.DrawRoundedRectangle(new XPen(XLTGray, 1), new XRect(framewidth, framehight, imagewidth, imageheight), new XSize(1, 1));
                 }
                 if (forceBorder) drawBorder = false;
             }

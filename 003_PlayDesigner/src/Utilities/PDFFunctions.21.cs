@@ -9,8 +9,6 @@ namespace PlayDesigner.Utilities
 
     public partial class PDFFunctions
     {
-        private static MainWindow _MainWindow;
-
         /// <summary>
         /// Draws a fixed letter-size cover page into the document and returns the added page. A
         /// null coverimage leaves the middle of the page blank; the logo file at _LogoPath must
@@ -93,11 +91,11 @@ namespace PlayDesigner.Utilities
 
             // The border spans 10..602 across and 11..781 down, leaving about 10 points of margin
             // on each side of the 612 x 792 page.
-            Rectangle rectBorder = new Rectangle(borderPosX, borderPosY, 592, 770);
+            XRect rectBorder = new XRect(borderPosX, borderPosY, 592, 770);
 
             gfx.DrawRoundedRectangle(penBorder, rectBorder, sizeRounded);
 
-            XFont _font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyle.Bold);
+            XFont _font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyleEx.Bold);
 
             // Text boxes are 570 wide starting at 20, matching the border's inner width so centred
             // text sits mid-page.
@@ -113,7 +111,7 @@ namespace PlayDesigner.Utilities
             // 24-point line can spill below the 36-point box.
             tf.DrawString(boldtext, _font, new XSolidBrush(penColor), xRect, XStringFormats.TopLeft);
 
-            XFont _smallFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 16, XFontStyle.Regular);
+            XFont _smallFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 16, XFontStyleEx.Regular);
 
             XRect xRectP = new XRect(20 + offsetX, 83 + offsetY, 570, 21);
 
@@ -135,7 +133,7 @@ namespace PlayDesigner.Utilities
                 int Width = 570;
                 int Height = 330;
 
-                XImage xImage1 = XImage.FromGdiPlusImage(coverimage);
+                XImage xImage1 = FromGdiPlusImage(coverimage);
 
                 // correct points for upper-left of box
                 gfx.DrawImage(xImage1, posX, posY, Width, Height);
@@ -148,7 +146,7 @@ namespace PlayDesigner.Utilities
                         Height = 8
                     };
 
-                    Rectangle rectBorder2 = new Rectangle(posX, posY, Width, Height);
+                    XRect rectBorder2 = new XRect(posX, posY, Width, Height);
 
                     // The thin gray outline reuses the image rectangle, so it frames the picture
                     // exactly.
@@ -162,7 +160,7 @@ namespace PlayDesigner.Utilities
             // Presented by
             //
 
-            XFont _fontpresented = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Regular);
+            XFont _fontpresented = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Regular);
 
             XRect xRectpresented = new XRect(20 + offsetX, 610 + offsetY, 570, 26);
 
@@ -176,7 +174,7 @@ namespace PlayDesigner.Utilities
             // And
             //
 
-            XFont _fontand = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Regular);
+            XFont _fontand = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Regular);
 
             // The "and" line at 668 sits below the dealer name box at 641..662, so on the page the
             // dealer name comes between "Presented by" and "and".
@@ -192,7 +190,7 @@ namespace PlayDesigner.Utilities
             // Dealer company name
             //
 
-            XFont _fontpdproduct = new XFont(PlayDesignerUserExt.DefaultOutputFont, 16, XFontStyle.Bold);
+            XFont _fontpdproduct = new XFont(PlayDesignerUserExt.DefaultOutputFont, 16, XFontStyleEx.Bold);
 
             XRect xRectpdproduct = new XRect(20 + offsetX, 641 + offsetY, 570, 21);
 
@@ -216,7 +214,7 @@ namespace PlayDesigner.Utilities
             // since (612-150)/2 = 231.
             gfx.DrawImage(xImagelogo, (230 + offsetX), (690 + offsetY), 150, 47.5019530134426);
 
-            XFont _fontphone = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+            XFont _fontphone = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
 
             // Left-aligned text starting at 269 in a box 195 points wide.
             XRect xRectpdphone = new XRect((222 + offsetX) + 47, 745 + offsetY, 195, 14);

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Media;
 using PlayDesigner.Data_Structures;
 using PdfSharp.Drawing.Layout;
-using PdfSharp.Advanced;
 using PlayDesigner.Controls;
 
 
@@ -18,8 +17,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-
-        static MainWindow _MainWindow;
 
         #region PDF Manual
         /// <summary>
@@ -94,13 +91,13 @@ namespace PlayDesigner.Utilities
             // The first two Rectangle arguments are x = 10 and y = 11. The right edge therefore
             // lands at 602 and the bottom at 781, which leaves about a 10 pt margin inside the 612
             // x 792 page.
-            Rectangle Rect = new System.Drawing.Rectangle(YTop, XTop, 592, 770);
+            XRect Rect = new XRect(YTop, XTop, 592, 770);
             gfx.DrawRoundedRectangle(XPen_Project, Rect, WXSize);
             #endregion
 
             #region Text
             #region Title
-            XFont Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyle.Bold);
+            XFont Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyleEx.Bold);
             PdfSharp.Drawing.XRect Rect_XFont = new XRect(20 + Moving, 32 + MovingHeaderDown, 570, 36);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Center;
@@ -108,7 +105,7 @@ namespace PlayDesigner.Utilities
             #endregion
 
             #region Instructions
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             Rect_XFont = new XRect(20 + Moving, 73 + MovingHeaderDown, 570, 21);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Center;
@@ -243,18 +240,18 @@ namespace PlayDesigner.Utilities
 
             // ------------------ Bitmap Drawing Options
             #region Bitmap Drawing Options
-            XImage xPictureBitmap = PdfSharp.Drawing.XImage.FromGdiPlusImage(ManualData.DrawingImage);
+            XImage xPictureBitmap = FromGdiPlusImage(ManualData.DrawingImage);
 
             // The untouched source image is used only when no composed bitmap was produced. Either
             // way, it is stretched into the 410 x 240 slot.
-            if (_BitMap != null) xPictureBitmap = PdfSharp.Drawing.XImage.FromGdiPlusImage(_BitMap);// assign the Bitmap
+            if (_BitMap != null) xPictureBitmap = FromGdiPlusImage(_BitMap);// assign the Bitmap
             gfx.DrawImage(xPictureBitmap, LeftPosit, TopPosit, BitMapWidth, BitMapHeight);
 
             // drawBorder is a shared field. It is set just for this frame and put back to false
             // afterwards, so later drawing code is not affected by it.
             drawBorder = true;
             PdfSharp.Drawing.XSize WXBoxSize;
-            System.Drawing.Rectangle TRect;
+            XRect TRect;
             PdfSharp.Drawing.XPen RBorderPen;
 
             if (drawBorder == true)
@@ -262,7 +259,7 @@ namespace PlayDesigner.Utilities
                 WXBoxSize = new PdfSharp.Drawing.XSize(8, 8);
                 // The grey frame uses the same rectangle as the image, so the two stay aligned
                 // when the slot is moved or resized.
-                TRect = new System.Drawing.Rectangle(LeftPosit, TopPosit, BitMapWidth, BitMapHeight);
+                TRect = new XRect(LeftPosit, TopPosit, BitMapWidth, BitMapHeight);
                 RBorderPen = new XPen(XLTGray, 1);       // Grey 1px bolder
                 gfx.DrawRoundedRectangle(RBorderPen, TRect, WXBoxSize);
             }
@@ -284,13 +281,13 @@ namespace PlayDesigner.Utilities
             Project_Distributor_Y = 382;
 
             ///// ------------- Project Name Header
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyle.Bold);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyleEx.Bold);
             Rect_XFont = new XRect(WidthSpace + Moving, Project_Distributor_Y + MovingHeaderDown, MiddleSpace, 16);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("Project Name", Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Regular);
             // Project and distributor values get a 300-wide box. The order fields below get 150.
             Rect_XFont = new XRect(WidthSpace + MiddleSpace + 5 + Moving, Project_Distributor_Y + MovingHeaderDown, 300, 16);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
@@ -298,26 +295,26 @@ namespace PlayDesigner.Utilities
             tf.DrawString(ManualData.ProjectName, Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
             ///// ------------- Distributor Header
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyle.Bold);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyleEx.Bold);
             Rect_XFont = new XRect(WidthSpace + Moving, Project_Distributor_Y + 21 + MovingHeaderDown, MiddleSpace, 16);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("Distributor", Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Regular);
             Rect_XFont = new XRect(WidthSpace + MiddleSpace + 5 + Moving, Project_Distributor_Y + 21 + MovingHeaderDown, 300, 16);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString(ManualData.Distributor, Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
             ///// ------------- Purchase ID Header
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyle.Bold);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyleEx.Bold);
             Rect_XFont = new XRect(WidthSpace + Moving, Project_Distributor_Y + 42 + MovingHeaderDown, MiddleSpace, 16);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("Purchase ID", Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Regular);
             Rect_XFont = new XRect(WidthSpace + MiddleSpace + 5 + Moving, Project_Distributor_Y + 42 + MovingHeaderDown, 150, 16);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
@@ -325,13 +322,13 @@ namespace PlayDesigner.Utilities
             tf.DrawString(PurchaseID, Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
             ///// ------------- SO Number Header
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyle.Bold);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyleEx.Bold);
             Rect_XFont = new XRect(WidthSpace + Moving, Project_Distributor_Y + 63 + MovingHeaderDown, MiddleSpace, 16);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("SO Number", Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Regular);
             Rect_XFont = new XRect(WidthSpace + MiddleSpace + 5 + Moving, Project_Distributor_Y + 63 + MovingHeaderDown, 150, 16);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
@@ -339,13 +336,13 @@ namespace PlayDesigner.Utilities
             tf.DrawString(SONumber, Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
             ///// ------------- PO Number Header
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyle.Bold);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyleEx.Bold);
             Rect_XFont = new XRect(WidthSpace + Moving, Project_Distributor_Y + 83 + MovingHeaderDown, MiddleSpace, 16);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("PO Number", Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Regular);
             Rect_XFont = new XRect(WidthSpace + MiddleSpace + 5 + Moving, Project_Distributor_Y + 83 + MovingHeaderDown, 150, 16);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
@@ -353,13 +350,13 @@ namespace PlayDesigner.Utilities
             tf.DrawString(PONumber, Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
             ///// ------------- Order Date Header
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyle.Bold);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyleEx.Bold);
             Rect_XFont = new XRect(WidthSpace + Moving, Project_Distributor_Y + 104 + MovingHeaderDown, MiddleSpace, 16);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("Order Date", Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Regular);
             Rect_XFont = new XRect(WidthSpace + MiddleSpace + 5 + Moving, Project_Distributor_Y + 104 + MovingHeaderDown, 150, 16);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
@@ -404,7 +401,7 @@ namespace PlayDesigner.Utilities
             #endregion
 
             #region Contents Header
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyle.Bold);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 15, XFontStyleEx.Bold);
             Rect_XFont = new XRect(StartX - 5 + Moving, 516 + MovingHeaderDown, 120, 16);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
@@ -412,7 +409,7 @@ namespace PlayDesigner.Utilities
             #endregion
 
             #region Contents List
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
             // This box is 31 tall but is meant to hold one line. The bullet text continues on the
             // next line, which is indented 7 pt so it lines up after the "- ".
             Rect_XFont = new XRect(StartX + Moving, 538 + MovingHeaderDown, 320, 31);
@@ -420,13 +417,13 @@ namespace PlayDesigner.Utilities
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("- Packing List and Installation Guide for every component in", Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
             Rect_XFont = new XRect(StartX + 7 + Moving, 551 + MovingHeaderDown, 320, 31);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("your Playground Equipment.", Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
             // Single-line bullets start 16 pt apart from y 566, except the last, which is 15 pt
             // below the one before it.
             Rect_XFont = new XRect(StartX + Moving, 566 + MovingHeaderDown, 480, 12);
@@ -434,19 +431,19 @@ namespace PlayDesigner.Utilities
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("- Warning and Age Appropriate Labels.", Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
             Rect_XFont = new XRect(StartX + Moving, 582 + MovingHeaderDown, 480, 12);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("- Installation Manual", Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
             Rect_XFont = new XRect(StartX + Moving, 598 + MovingHeaderDown, 480, 12);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("- Construction Views (Top View, Site Plan, Perspective Views).", Text_XFont, new XSolidBrush(XBlack), Rect_XFont, XStringFormats.TopLeft);
 
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
             Rect_XFont = new XRect(StartX + Moving, 613 + MovingHeaderDown, 480, 12);
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(XWhite), Rect_XFont);
             tf.Alignment = XParagraphAlignment.Left;
@@ -464,7 +461,7 @@ namespace PlayDesigner.Utilities
             // the page (230 + 75 = 305 against a page centre of 306).
             gfx.DrawImage(ImageTest, 230 + Moving, 690 + MovingHeaderDown, 150, 47.5019530134426);
 
-            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+            Text_XFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
             // The phone-number box starts at x 269 (222 + 47) and is left-aligned, placing it
             // roughly under the logo's centre.
             Rect_XFont = new XRect(222 + Moving + 47, 745 + MovingHeaderDown, 195, 14);

@@ -9,8 +9,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-        private static MainWindow _MainWindow;
-
         /// <summary>
         /// Builds the cover letter as one US Letter page appended to the document and returns that
         /// page. Every element sits at a fixed point-based position, so text longer than its box is
@@ -46,7 +44,7 @@ namespace PlayDesigner.Utilities
             double y = 0;
 
             // set the font
-            XFont font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            XFont font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             // Every box is 16 points tall for one 12 point line; XTextFormatter wraps inside the
             // box and drops lines that do not fit.
             XRect boundary = new XRect(36 + x, 50 + y, 70, 16);
@@ -55,14 +53,14 @@ namespace PlayDesigner.Utilities
             tf.DrawString(serverTime.ToShortDateString(), font, new XSolidBrush(colorBlack), boundary, XStringFormats.TopLeft);
 
             // set the font
-            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             boundary = new XRect(36 + x, 96 + y, 35, 16);
             gfx.DrawRectangle(new XSolidBrush(color), boundary);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("Dear", font, new XSolidBrush(colorBlack), boundary, XStringFormats.TopLeft);
 
             // set the font
-            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             // Starts at 71, right where the 35 wide "Dear" box ending at 36 + 35 ends, so the name
             // follows without a gap; names wider than 90 points wrap or clip.
             boundary = new XRect(71 + x, 96 + y, 90, 16);
@@ -74,7 +72,7 @@ namespace PlayDesigner.Utilities
             tf.DrawString(PersonCustomerName, font, new XSolidBrush(colorBlack), boundary, XStringFormats.TopLeft);
 
             // set the font
-            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             // The body box spans 120 to 531 vertically; body text beyond 411 points of height is
             // not drawn.
             boundary = new XRect(36 + x, 120 + y, 540, 411);
@@ -84,14 +82,14 @@ namespace PlayDesigner.Utilities
             tf.DrawString(LetterBodyText, font, new XSolidBrush(colorBlack), boundary, XStringFormats.TopLeft);
 
             // set the font
-            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             boundary = new XRect(36 + x, 547 + y, 120, 16);
             gfx.DrawRectangle(new XSolidBrush(color), boundary);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("Sincerely,", font, new XSolidBrush(colorBlack), boundary, XStringFormats.TopLeft);
 
             // set the font
-            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             // The signature block lines sit 13 to 15 points apart, leaving space between
             // "Sincerely," at 547 and the name at 613 for a handwritten signature.
             boundary = new XRect(36 + x, 613 + y, 215, 16);
@@ -101,7 +99,7 @@ namespace PlayDesigner.Utilities
             tf.DrawString(SalesResponsibleName, font, new XSolidBrush(colorBlack), boundary, XStringFormats.TopLeft);
 
             // set the font
-            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             boundary = new XRect(36 + x, 627 + y, 215, 16);
             gfx.DrawRectangle(new XSolidBrush(color), boundary);
             tf.Alignment = XParagraphAlignment.Left;
@@ -113,7 +111,7 @@ namespace PlayDesigner.Utilities
             tf.DrawString(SalesResponsibleTitle, font, new XSolidBrush(colorBlack), boundary, XStringFormats.TopLeft);
 
             // set the font
-            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             boundary = new XRect(36 + x, 640 + y, 215, 16);
             gfx.DrawRectangle(new XSolidBrush(color), boundary);
             tf.Alignment = XParagraphAlignment.Left;
@@ -122,14 +120,14 @@ namespace PlayDesigner.Utilities
             tf.DrawString(CompanyName, font, new XSolidBrush(colorBlack), boundary, XStringFormats.TopLeft);
 
             // set the font
-            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             boundary = new XRect(36 + x, 655 + y, 215, 16);
             gfx.DrawRectangle(new XSolidBrush(color), boundary);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString(_MainWindow.PlayDesignerConfigSettings.AddressLine1, font, new XSolidBrush(colorBlack), boundary, XStringFormats.TopLeft);
 
             // set the font
-            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             boundary = new XRect(36 + x, 670 + y, 215, 16);
             gfx.DrawRectangle(new XSolidBrush(color), boundary);
             tf.Alignment = XParagraphAlignment.Left;
@@ -145,7 +143,7 @@ namespace PlayDesigner.Utilities
             gfx.DrawImage(image, 230 + x, 690 + y, 150, 47.5019530134426);
 
             // set the font
-            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
             // 222 + 47 puts the phone line at 269, inset from the logo's left edge at 230.
             boundary = new XRect(222 + x + 47, 745 + y, 195, 14);
             gfx.DrawRectangle(new XSolidBrush(color), boundary);

@@ -23,13 +23,8 @@ using System.Xml.Serialization;
 
 namespace PlayDesigner.Utilities
 {
-    public class PDFFunctions
+    public partial class PDFFunctions
     {
-        private static MainWindow _MainWindow;
-        private static string _LogoPath;
-        private static string LogoFilename_Reps;
-        private static string LogoFilename_Quavivan;
-
         /// <summary>
         /// Adds one Letter-size page to the document and returns it. Values come from the main
         /// window's design tabs and the project, site and structure singletons. Each call
@@ -138,7 +133,7 @@ namespace PlayDesigner.Utilities
             SXPos = 0;
             SYPos = 0;
 
-            XFont SFont2 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            XFont SFont2 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             XRect WidgetRect2empty1 = new XRect((36) + SXPos, (50) + SYPos, 70, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRect2empty1);
             tf.Alignment = XParagraphAlignment.Left;
@@ -147,7 +142,7 @@ namespace PlayDesigner.Utilities
             tf.DrawString(serverTime.ToShortDateString(), SFont2, new XSolidBrush(myAlmostBlack),
                 WidgetRect2empty1, XStringFormats.TopLeft);
 
-            XFont SFont1 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Bold);
+            XFont SFont1 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Bold);
             XRect WidgetRect1empty2 = new XRect((36) + SXPos, (96) + SYPos, 125, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRect1empty2);
             tf.Alignment = XParagraphAlignment.Left;
@@ -157,7 +152,7 @@ namespace PlayDesigner.Utilities
             // This 10-point shift moves every block from the introduction to the closing line down
             // together. It is reset before the logo so the footer does not move.
             SYPos = 10;
-            XFont SFont3 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            XFont SFont3 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             XRect WidgetRect3 = new XRect((36) + SXPos, (120) + SYPos, 540, 81);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRect3);
             tf.Alignment = XParagraphAlignment.Left;
@@ -177,7 +172,7 @@ namespace PlayDesigner.Utilities
             tf.DrawString(statemt, SFont3, new XSolidBrush(myAlmostBlack),
                 WidgetRect3, XStringFormats.TopLeft);
 
-            XFont SFont4 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            XFont SFont4 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             XRect WidgetRect4Blank = new XRect((36) + SXPos, (206) + SYPos, 540, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRect4Blank);
             tf.Alignment = XParagraphAlignment.Left;
@@ -189,42 +184,42 @@ namespace PlayDesigner.Utilities
             // at x = 251, so a label wider than 105 points runs into its value.
             FPos = 240;
             double FFactor = 19;
-            XFont FFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Bold);
+            XFont FFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Bold);
             XRect WidgetRectBoxJorfv = new XRect((141) + SXPos, (FPos + (FFactor * 0)) + SYPos, 105, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRectBoxJorfv);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("Project Name", FFont, new XSolidBrush(myAlmostBlack),
                 WidgetRectBoxJorfv, XStringFormats.TopLeft);
 
-            XFont NFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            XFont NFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             XRect WidgetRectBoxNDI0 = new XRect((251) + SXPos, (FPos + (FFactor * 0)) + SYPos, 220, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRectBoxNDI0);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString(ProjectProperties.Instance.ProjectName, NFont, new XSolidBrush(myAlmostBlack),
                 WidgetRectBoxNDI0, XStringFormats.TopLeft);
 
-            FFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Bold);
+            FFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Bold);
             XRect WidgetRectBoxgD0 = new XRect((141) + SXPos, (FPos + (FFactor * 1)) + SYPos, 105, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRectBoxgD0);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("Project #", FFont, new XSolidBrush(myAlmostBlack),
                 WidgetRectBoxgD0, XStringFormats.TopLeft);
 
-            NFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            NFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             XRect WidgetRectBoxngD0 = new XRect((251) + SXPos, (FPos + (FFactor * 1)) + SYPos, 220, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRectBoxngD0);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString(ProjectProperties.Instance.ProjectNumber, NFont, new XSolidBrush(myAlmostBlack),
                 WidgetRectBoxngD0, XStringFormats.TopLeft);
 
-            FFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Bold);
+            FFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Bold);
             XRect WidgetRectBoxqCf = new XRect((141) + SXPos, (FPos + (FFactor * 2)) + SYPos, 105, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRectBoxqCf);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("Age Groups", FFont, new XSolidBrush(myAlmostBlack),
                 WidgetRectBoxqCf, XStringFormats.TopLeft);
 
-            NFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            NFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             XRect WidgetRectBoxCf = new XRect((251) + SXPos, (FPos + (FFactor * 2)) + SYPos, 220, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRectBoxCf);
             tf.Alignment = XParagraphAlignment.Left;
@@ -235,28 +230,28 @@ namespace PlayDesigner.Utilities
             tf.DrawString(KidsAgeRanges, NFont, new XSolidBrush(myAlmostBlack),
                 WidgetRectBoxCf, XStringFormats.TopLeft);
 
-            FFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Bold);
+            FFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Bold);
             XRect WidgetRectBoxZD = new XRect((141) + SXPos, (FPos + (FFactor * 3)) + SYPos, 105, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRectBoxZD);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("Dimensions", FFont, new XSolidBrush(myAlmostBlack),
                 WidgetRectBoxZD, XStringFormats.TopLeft);
 
-            NFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            NFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             XRect WidgetRectBoxNJRD = new XRect((251) + SXPos, (FPos + (FFactor * 3)) + SYPos, 220, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRectBoxNJRD);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString(SiteSize, NFont, new XSolidBrush(myAlmostBlack),
                 WidgetRectBoxNJRD, XStringFormats.TopLeft);
 
-            FFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Bold);
+            FFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Bold);
             XRect WidgetRectBoxGlCf = new XRect((141) + SXPos, (FPos + (FFactor * 4)) + SYPos, 105, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRectBoxGlCf);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("User Capacity", FFont, new XSolidBrush(myAlmostBlack),
                 WidgetRectBoxGlCf, XStringFormats.TopLeft); ;
 
-            NFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            NFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             XRect WidgetRectBoxCapq0 = new XRect((251) + SXPos, (FPos + (FFactor * 4)) + SYPos, 220, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRectBoxCapq0);
             tf.Alignment = XParagraphAlignment.Left;
@@ -265,14 +260,14 @@ namespace PlayDesigner.Utilities
             tf.DrawString(string.Format("{0}", ProjectUserCapacity), NFont, new XSolidBrush(myAlmostBlack),
                 WidgetRectBoxCapq0, XStringFormats.TopLeft);
 
-            FFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Bold);
+            FFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Bold);
             XRect WidgetRectBoxFh = new XRect((141) + SXPos, (FPos + (FFactor * 5)) + SYPos, 105, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRectBoxFh);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("Max Fall Height", FFont, new XSolidBrush(myAlmostBlack),
                 WidgetRectBoxFh, XStringFormats.TopLeft);
 
-            NFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            NFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             XRect WidgetRectBoxFh2 = new XRect((251) + SXPos, (FPos + (FFactor * 5)) + SYPos, 220, 16);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRectBoxFh2);
             tf.Alignment = XParagraphAlignment.Left;
@@ -281,7 +276,7 @@ namespace PlayDesigner.Utilities
             tf.DrawString(string.Format("{0}", MaxFallHeight), NFont, new XSolidBrush(myAlmostBlack),
                 WidgetRectBoxFh2, XStringFormats.TopLeft);
 
-            XFont SFont5 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            XFont SFont5 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             // Row index 7 leaves one empty row after Max Fall Height. The closing paragraph sits
             // at y = 240 + 133 + 10 = 383 and is 91 points tall.
             XRect WidgetRect5empty3 = new XRect((36) + SXPos, (FPos + (FFactor * 7)) + SYPos, 540, 91);
@@ -294,7 +289,7 @@ namespace PlayDesigner.Utilities
             tf.DrawString(statemt2, SFont5, new XSolidBrush(myAlmostBlack),
                 WidgetRect5empty3, XStringFormats.TopLeft);
 
-            XFont f = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            XFont f = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             // Sits at y = 240 + 204 + 10 = 454. It draws an empty string, so it only reserves the
             // area.
             XRect WidgetRectBoxf = new XRect((36) + SXPos, (FPos + 204) + SYPos, 540, 36);
@@ -303,7 +298,7 @@ namespace PlayDesigner.Utilities
             tf.DrawString("", f, new XSolidBrush(myAlmostBlack),
                 WidgetRectBoxf, XStringFormats.TopLeft);
 
-            XFont SFont7 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
+            XFont SFont7 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
             // Fixed at y = 513, not tied to FPos, so moving the rows does not move this line.
             XRect WidgetRect7empty3 = new XRect((36) + SXPos, 503 + SYPos, 540, 21);
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRect7empty3);
@@ -319,7 +314,7 @@ namespace PlayDesigner.Utilities
             // spans x 230 to 380, which is roughly centred on the 306-point page midline.
             xgfx.DrawImage(PH2, 230 + SXPos, 690 + SYPos, 150, 47.5019530134426);
 
-            XFont SFont9 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+            XFont SFont9 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
             // 222 + 47 puts the phone line at x = 269, with a 195-point width ending at 464, just
             // below the logo.
             XRect WidgetRect4empty1 = new XRect((222) + SXPos + 47, 745 + SYPos, 195, 14);

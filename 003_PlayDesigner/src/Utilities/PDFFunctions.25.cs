@@ -15,9 +15,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-        // Used for all
-        static MainWindow _MainWindow = null;
-
 
         /// <summary>
         /// Adds one page to document for each BOMPage, in order, and also returns those pages. The
@@ -116,37 +113,37 @@ namespace PlayDesigner.Utilities
                     image = XImage.FromFile(_LogoPath);
                     graph.DrawImage(image, 12 + offsetRightSideNotice, 15 + offsetTopSideNotice, 150, 47);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Bold);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Bold);
                     rect = new XRect(15 + offsetRightSideNotice, 100 + offsetTopSideNotice, 65, 19);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString("Project #", font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Regular);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Regular);
                     rect = new XRect(82 + offsetRightSideNotice, 100 + offsetTopSideNotice, 169, 19);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString(ProjectProperties.Instance.ProjectNumber, font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 16, XFontStyle.Bold);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 16, XFontStyleEx.Bold);
                     rect = new XRect(15 + offsetRightSideNotice, 76 + offsetTopSideNotice, 415, 21);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString(ProjectProperties.Instance.ProjectName, font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 16, XFontStyle.Bold);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 16, XFontStyleEx.Bold);
                     rect = new XRect(475 + offsetRightSideNotice, 12 + offsetTopSideNotice, 125, 21);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Right;
                     tf.DrawString("Bill of Materials", font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Bold);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Bold);
                     rect = new XRect(484 + offsetRightSideNotice, 100 + offsetTopSideNotice, 39, 19);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString("Date", font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Regular);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Regular);
                     rect = new XRect(527 + offsetRightSideNotice, 100 + offsetTopSideNotice, 81, 19);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Left;
@@ -169,29 +166,29 @@ namespace PlayDesigner.Utilities
                     xPen = new XPen(temp2, 1);
                     // A 590 x 1 rectangle outlined with a 1-point black pen draws the rule under
                     // the header.
-                    var r = new Rectangle((int)(10 + offsetRightSideNotice), (int)(125 + offsetTopSideNotice), 590, 1);
+                    var r = new XRect((int)(10 + offsetRightSideNotice), (int)(125 + offsetTopSideNotice), 590, 1);
                     graph.DrawRectangle(xPen, r);
 
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Bold);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Bold);
                     rect = new XRect(15 + offsetRightSideNotice, 134 + offsetTopSideNotice, 170, 19);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString("Item / Part Number", font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Bold);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Bold);
                     rect = new XRect(190 + offsetRightSideNotice, 134 + offsetTopSideNotice, 340, 19);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString("Description", font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Bold);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Bold);
                     rect = new XRect(530 + offsetRightSideNotice, 134 + offsetTopSideNotice, 70, 19);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Center;
                     tf.DrawString("Qty", font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
                     // The footer is placed near the bottom edge of the 792-point page, at 766.
                     rect = new XRect(505 + offsetRightSideNotice, 766 + offsetTopSideNotice, 100, 21);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
@@ -214,7 +211,7 @@ namespace PlayDesigner.Utilities
                             // the column headings at 134. Odd rows get the grey brush and even
                             // rows the white one. Stripes are 15 high inside a 16 pitch, leaving a
                             // 1-point gap.
-                            Rectangle r2 = new Rectangle((int)(15 + offsetRightSideNotice), (int)(objectCount * yHeaderHeight + yOffsetTable + offsetTopSideNotice), 580, 15);
+                            XRect r2 = new XRect((int)(15 + offsetRightSideNotice), (int)(objectCount * yHeaderHeight + yOffsetTable + offsetTopSideNotice), 580, 15);
                             graph.DrawRectangle(xPen, objectCount % 2 == 0 ? lW : lG, r2);
                             objectCount++;
                         }
@@ -227,7 +224,7 @@ namespace PlayDesigner.Utilities
                         // brackets, and the Qty cell is left empty.
                         if (bomPart.Count != 0)
                         {
-                            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+                            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
                             rect = new XRect(15 + offsetRightSideNotice, (objectCount * yHeaderHeight) + yOffsetTable + offsetTopSideNotice, 170, 19);
                             graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                             tf.Alignment = XParagraphAlignment.Left;
@@ -235,14 +232,14 @@ namespace PlayDesigner.Utilities
                         }
                         else
                         {
-                            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Bold);
+                            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Bold);
                             rect = new XRect(15 + offsetRightSideNotice, (objectCount * yHeaderHeight) + yOffsetTable + offsetTopSideNotice, 170, 19);
                             graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                             tf.Alignment = XParagraphAlignment.Left;
                             tf.DrawString("[" + bomPart.Item + "]", font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
                         }
 
-                        font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+                        font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
                         rect = new XRect(190 + offsetRightSideNotice, (objectCount * yHeaderHeight) + yOffsetTable + offsetTopSideNotice, 340, 19);
                         graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                         tf.Alignment = XParagraphAlignment.Left;
@@ -252,7 +249,7 @@ namespace PlayDesigner.Utilities
                         // above.
                         if (bomPart.Count != 0)
                         {
-                            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+                            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
                             rect = new XRect(530 + offsetRightSideNotice, (objectCount * yHeaderHeight) + yOffsetTable + offsetTopSideNotice, 70, 19);
                             graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                             tf.Alignment = XParagraphAlignment.Center;
@@ -274,25 +271,25 @@ namespace PlayDesigner.Utilities
                     // add a caption line underneath it.
                     graph.DrawImage(image, 12 + offsetRightSideNotice, 15 + offsetTopSideNotice, 160.008223214495, 38.0019530134426);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
                     rect = new XRect(37 + offsetRightSideNotice, 55 + offsetTopSideNotice, 120, 14);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString("A ZalviRia Company", font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 16, XFontStyle.Bold);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 16, XFontStyleEx.Bold);
                     rect = new XRect(475 + offsetRightSideNotice, 12 + offsetTopSideNotice, 125, 21);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Right;
                     tf.DrawString("Bill of Materials", font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 16, XFontStyle.Bold);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 16, XFontStyleEx.Bold);
                     rect = new XRect(475 + offsetRightSideNotice, 33 + offsetTopSideNotice, 125, 21);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Right;
                     tf.DrawString("(Continued)", font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Bold);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Bold);
                     rect = new XRect(300 + offsetRightSideNotice, 64 + offsetTopSideNotice, 300, 21);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Right;
@@ -315,28 +312,28 @@ namespace PlayDesigner.Utilities
                     xPen = new XPen(temp2, 1);
                     // The rule sits higher here, at 85 compared with 125, to match the shorter
                     // continuation header.
-                    var r = new Rectangle((int)(10 + offsetRightSideNotice), (int)(85 + offsetTopSideNotice), 590, 1);
+                    var r = new XRect((int)(10 + offsetRightSideNotice), (int)(85 + offsetTopSideNotice), 590, 1);
                     graph.DrawRectangle(xPen, r);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Bold);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Bold);
                     rect = new XRect(15 + offsetRightSideNotice, 94 + offsetTopSideNotice, 170, 19);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString("Item / Part Number", font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Bold);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Bold);
                     rect = new XRect(190 + offsetRightSideNotice, 94 + offsetTopSideNotice, 340, 19);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Left;
                     tf.DrawString("Description", font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Bold);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Bold);
                     rect = new XRect(530 + offsetRightSideNotice, 94 + offsetTopSideNotice, 70, 19);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Center;
                     tf.DrawString("Qty", font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
 
-                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+                    font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
                     rect = new XRect(505 + offsetRightSideNotice, 766 + offsetTopSideNotice, 100, 21);
                     graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                     tf.Alignment = XParagraphAlignment.Center;
@@ -354,7 +351,7 @@ namespace PlayDesigner.Utilities
                             // Unlike the first-page stripes, this row position leaves out
                             // offsetTopSideNotice. The stripes only stay aligned with the text
                             // while that offset is 0.
-                            Rectangle r2 = new Rectangle((int)(15 + offsetRightSideNotice), (int)(objectCount * yHeaderHeight + yOffsetTable), 580, 15);
+                            XRect r2 = new XRect((int)(15 + offsetRightSideNotice), (int)(objectCount * yHeaderHeight + yOffsetTable), 580, 15);
                             graph.DrawRectangle(xPen, objectCount % 2 == 0 ? lW : lG, r2);
                             objectCount++;
                         }
@@ -364,7 +361,7 @@ namespace PlayDesigner.Utilities
                     {
                         if (bomPart.Count != 0)
                         {
-                            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+                            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
                             rect = new XRect(15 + offsetRightSideNotice, (objectCount * yHeaderHeight) + yOffsetTable + offsetTopSideNotice, 170, 19);
                             graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                             tf.Alignment = XParagraphAlignment.Left;
@@ -374,14 +371,14 @@ namespace PlayDesigner.Utilities
                         {
                             // On continuation pages a zero-count item is bold but not bracketed,
                             // so headings look different from those on the first page.
-                            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Bold);
+                            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Bold);
                             rect = new XRect(15 + offsetRightSideNotice, (objectCount * yHeaderHeight) + yOffsetTable + offsetTopSideNotice, 170, 19);
                             graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                             tf.Alignment = XParagraphAlignment.Left;
                             tf.DrawString(bomPart.Item, font, new XSolidBrush(blackText), rect, XStringFormats.TopLeft);
                         }
 
-                        font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+                        font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
                         rect = new XRect(190 + offsetRightSideNotice, (objectCount * yHeaderHeight) + yOffsetTable + offsetTopSideNotice, 340, 19);
                         graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                         tf.Alignment = XParagraphAlignment.Left;
@@ -389,7 +386,7 @@ namespace PlayDesigner.Utilities
 
                         if (bomPart.Count != 0)
                         {
-                            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
+                            font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
                             rect = new XRect(530 + offsetRightSideNotice, (objectCount * yHeaderHeight) + yOffsetTable + offsetTopSideNotice, 70, 19);
                             graph.DrawRectangle(new XSolidBrush(transparentColor), rect);
                             tf.Alignment = XParagraphAlignment.Center;

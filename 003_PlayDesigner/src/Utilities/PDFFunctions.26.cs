@@ -56,7 +56,7 @@ namespace PlayDesigner.Utilities
             }
 
             XSize elli2 = new XSize(8, 8);
-            Rectangle rect2 = new Rectangle(x, y, 40, 40);
+            XRect rect2 = new XRect(x, y, 40, 40);
 
             switch (SystemType)
             {
@@ -85,7 +85,7 @@ namespace PlayDesigner.Utilities
 
             var white = new XColor() { A = 255, R = 255, G = 255, B = 255 };
 
-            var font2 = new XFont("Arial Rounded MT Bold", 16, XFontStyle.Regular);
+            var font2 = new XFont("Arial Rounded MT Bold", 16, XFontStyleEx.Regular);
             XRect empty_rect2 = new XRect(x + xoffset, y + yoffset, 35, 16);
             // The two-character R5 code is shifted 5 right to sit roughly centred in the 40×40
             // badge.
@@ -95,7 +95,7 @@ namespace PlayDesigner.Utilities
             // two lines.
             if (SystemType == "[Mixed]")
             {
-                font2 = new XFont("Arial Rounded MT Bold", 11, XFontStyle.Regular);
+                font2 = new XFont("Arial Rounded MT Bold", 11, XFontStyleEx.Regular);
                 empty_rect2 = new XRect(x + xoffset, y + yoffset - 5, 35, 35);
                 _gfx.DrawRectangle(new XSolidBrush(XWhite), empty_rect2);
                 _tf.Alignment = XParagraphAlignment.Left;
@@ -121,24 +121,24 @@ namespace PlayDesigner.Utilities
 
             XPen topRight = new XPen(Bevel, 1.5);
             XSize elli = new XSize(8, 8);
-            Rectangle rect = new Rectangle(x, y, 40, 40);
+            XRect rect = new XRect(x, y, 40, 40);
 
             // Only the outline of the badge is drawn, with no fill.
             _gfx.DrawRoundedRectangle(topRight, (XRect)rect, elli);
 
-            var font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7.5, XFontStyle.Regular);
+            var font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7.5, XFontStyleEx.Regular);
             XRect empty_rect = new XRect(x, y + 7, 40, 12);
             _gfx.DrawRectangle(new XSolidBrush(XWhite), empty_rect);
             _tf.Alignment = XParagraphAlignment.Center;
             _tf.DrawString("FOR KIDS", font, new XSolidBrush(XBlack), empty_rect, XStringFormats.TopLeft);
 
-            var font2 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7.5, XFontStyle.Regular);
+            var font2 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7.5, XFontStyleEx.Regular);
             XRect empty_rect2 = new XRect(x + 2, y + 17, 35, 12);
             _gfx.DrawRectangle(new XSolidBrush(XWhite), empty_rect2);
             _tf.Alignment = XParagraphAlignment.Center;
             _tf.DrawString("AGES", font2, new XSolidBrush(XBlack), empty_rect2, XStringFormats.TopLeft);
 
-            var font3 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7.5, XFontStyle.Regular);
+            var font3 = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7.5, XFontStyleEx.Regular);
             XRect empty_rect3 = new XRect(x + 2, y + 26, 35, 12);
             _gfx.DrawRectangle(new XSolidBrush(XWhite), empty_rect3);
             _tf.Alignment = XParagraphAlignment.Center;
@@ -187,20 +187,20 @@ namespace PlayDesigner.Utilities
             // Every endpoint is shifted by the page offset. The arrow arrays each need at least
             // two entries.
             _gfx.DrawLine(pen2,
-                new System.Drawing.PointF((float)(DimCanvas.DimLine.X1 + xOffset), (float)(DimCanvas.DimLine.Y1 + yOffset)),
-                new System.Drawing.PointF((float)(DimCanvas.DimLine.X2 + xOffset), (float)(DimCanvas.DimLine.Y2 + yOffset)));
+                new XPoint((float)(DimCanvas.DimLine.X1 + xOffset), (float)(DimCanvas.DimLine.Y1 + yOffset)),
+                new XPoint((float)(DimCanvas.DimLine.X2 + xOffset), (float)(DimCanvas.DimLine.Y2 + yOffset)));
 
             // *** END of DIMENSION LINE ***
 
             // ***  LEADER LINES ***
 
             XPen pen1 = new XPen(c3, 1);
-            _gfx.DrawLine(pen1, new System.Drawing.PointF((float)(DimCanvas.LeaderLine1.X1 + xOffset), (float)(DimCanvas.LeaderLine1.Y1 + yOffset)),
-                new System.Drawing.PointF((float)(DimCanvas.LeaderLine1.X2 + xOffset), (float)(DimCanvas.LeaderLine1.Y2 + yOffset)));
+            _gfx.DrawLine(pen1, new XPoint((float)(DimCanvas.LeaderLine1.X1 + xOffset), (float)(DimCanvas.LeaderLine1.Y1 + yOffset)),
+                new XPoint((float)(DimCanvas.LeaderLine1.X2 + xOffset), (float)(DimCanvas.LeaderLine1.Y2 + yOffset)));
 
             XPen pen = new XPen(c3, 1);
-            _gfx.DrawLine(pen, new System.Drawing.PointF((float)(DimCanvas.LeaderLine2.X1 + xOffset), (float)(DimCanvas.LeaderLine2.Y1 + yOffset)),
-                new System.Drawing.PointF((float)(DimCanvas.LeaderLine2.X2 + xOffset), (float)(DimCanvas.LeaderLine2.Y2 + yOffset)));
+            _gfx.DrawLine(pen, new XPoint((float)(DimCanvas.LeaderLine2.X1 + xOffset), (float)(DimCanvas.LeaderLine2.Y1 + yOffset)),
+                new XPoint((float)(DimCanvas.LeaderLine2.X2 + xOffset), (float)(DimCanvas.LeaderLine2.Y2 + yOffset)));
 
             // *** END of LEADER LINES ***
 
@@ -208,23 +208,23 @@ namespace PlayDesigner.Utilities
 
             XPen penArrLines = new XPen(c3, 1);
             _gfx.DrawLine(penArrLines,
-                    new System.Drawing.PointF((float)(DimCanvas.ArrowLines1[0].X1 + xOffset), (float)(DimCanvas.ArrowLines1[0].Y1 + yOffset)),
-                    new System.Drawing.PointF((float)(DimCanvas.ArrowLines1[0].X2 + xOffset), (float)(DimCanvas.ArrowLines1[0].Y2 + yOffset)));
+                    new XPoint((float)(DimCanvas.ArrowLines1[0].X1 + xOffset), (float)(DimCanvas.ArrowLines1[0].Y1 + yOffset)),
+                    new XPoint((float)(DimCanvas.ArrowLines1[0].X2 + xOffset), (float)(DimCanvas.ArrowLines1[0].Y2 + yOffset)));
 
             XPen penArrLinesA = new XPen(c3, 1);
             _gfx.DrawLine(penArrLinesA,
-                new System.Drawing.PointF((float)(DimCanvas.ArrowLines1[1].X1 + xOffset), (float)(DimCanvas.ArrowLines1[1].Y1 + yOffset)),
-                new System.Drawing.PointF((float)(DimCanvas.ArrowLines1[1].X2 + xOffset), (float)(DimCanvas.ArrowLines1[1].Y2 + yOffset)));
+                new XPoint((float)(DimCanvas.ArrowLines1[1].X1 + xOffset), (float)(DimCanvas.ArrowLines1[1].Y1 + yOffset)),
+                new XPoint((float)(DimCanvas.ArrowLines1[1].X2 + xOffset), (float)(DimCanvas.ArrowLines1[1].Y2 + yOffset)));
 
             XPen penArrLinesB = new XPen(c3, 1);
             _gfx.DrawLine(penArrLinesB,
-                    new System.Drawing.PointF((float)(DimCanvas.ArrowLines2[0].X1 + xOffset), (float)(DimCanvas.ArrowLines2[0].Y1 + yOffset)),
-                    new System.Drawing.PointF((float)(DimCanvas.ArrowLines2[0].X2 + xOffset), (float)(DimCanvas.ArrowLines2[0].Y2 + yOffset)));
+                    new XPoint((float)(DimCanvas.ArrowLines2[0].X1 + xOffset), (float)(DimCanvas.ArrowLines2[0].Y1 + yOffset)),
+                    new XPoint((float)(DimCanvas.ArrowLines2[0].X2 + xOffset), (float)(DimCanvas.ArrowLines2[0].Y2 + yOffset)));
 
             XPen penArrLinesBA = new XPen(c3, 1);
             _gfx.DrawLine(penArrLinesBA,
-                new System.Drawing.PointF((float)(DimCanvas.ArrowLines2[1].X1 + xOffset), (float)(DimCanvas.ArrowLines2[1].Y1 + yOffset)),
-                new System.Drawing.PointF((float)(DimCanvas.ArrowLines2[1].X2 + xOffset), (float)(DimCanvas.ArrowLines2[1].Y2 + yOffset)));
+                new XPoint((float)(DimCanvas.ArrowLines2[1].X1 + xOffset), (float)(DimCanvas.ArrowLines2[1].Y1 + yOffset)),
+                new XPoint((float)(DimCanvas.ArrowLines2[1].X2 + xOffset), (float)(DimCanvas.ArrowLines2[1].Y2 + yOffset)));
 
             // *** END OF ARROW LINES ***
 

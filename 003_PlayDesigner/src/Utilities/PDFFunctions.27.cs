@@ -25,20 +25,20 @@ public partial class PDFFunctions
 	private static readonly XColor XTeal		= new XColor{A=255, R=0, G=128, B=128};
 	private static readonly XColor XLTGray		= new XColor{A=255, R=180, G=180, B=180};
 
-	private static XFont _BoldFont_Arial6	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 6, XFontStyle.Bold);
-	private static XFont _BoldFont_Arial9	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 9, XFontStyle.Bold);
-	private static XFont _BoldFont_Arial10	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 10, XFontStyle.Bold);
-	private static XFont _BoldFont_Arial11	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Bold);
-	private static XFont _BoldFont_Arial12	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Bold);
-	private static XFont _BoldFont_Arial13	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Bold);
-	private static XFont _BoldFont_Arial14	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Bold);
-	private static XFont _RegularFont_Arial6 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 6, XFontStyle.Regular);
-	private static XFont _RegularFont_Arial9 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 9, XFontStyle.Regular);
-	private static XFont _RegularFont_Arial10 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 10, XFontStyle.Regular);
-	private static XFont _RegularFont_Arial11 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyle.Regular);
-	private static XFont _RegularFont_Arial12 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyle.Regular);
-	private static XFont _RegularFont_Arial13 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Regular);
-	private static XFont _RegularFont_Arial14 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyle.Regular);
+	private static XFont _BoldFont_Arial6	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 6, XFontStyleEx.Bold);
+	private static XFont _BoldFont_Arial9	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 9, XFontStyleEx.Bold);
+	private static XFont _BoldFont_Arial10	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 10, XFontStyleEx.Bold);
+	private static XFont _BoldFont_Arial11	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Bold);
+	private static XFont _BoldFont_Arial12	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Bold);
+	private static XFont _BoldFont_Arial13	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Bold);
+	private static XFont _BoldFont_Arial14	= new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Bold);
+	private static XFont _RegularFont_Arial6 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 6, XFontStyleEx.Regular);
+	private static XFont _RegularFont_Arial9 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 9, XFontStyleEx.Regular);
+	private static XFont _RegularFont_Arial10 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 10, XFontStyleEx.Regular);
+	private static XFont _RegularFont_Arial11 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 11, XFontStyleEx.Regular);
+	private static XFont _RegularFont_Arial12 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 12, XFontStyleEx.Regular);
+	private static XFont _RegularFont_Arial13 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Regular);
+	private static XFont _RegularFont_Arial14 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 14, XFontStyleEx.Regular);
 
 	private static string _LogoPath = String.Empty;
 	private static string _ImagePath = String.Empty;

@@ -18,8 +18,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-        static MainWindow _MainWindow;
-
         #region //// CALCULATE DRAWING DATA ////
         #region CalculateDrawingData
         /// <summary>
@@ -346,11 +344,7 @@ namespace PlayDesigner.Utilities
             page1.Height = LetterPaperSizeHeight;
 
             XGraphics graph1 = XGraphics.FromPdfPage(page1);
-            // These GDI+ quality settings go through Internals.Graphics. They affect drawing only
-            // where the XGraphics is backed by a GDI+ Graphics object.
-            graph1.Internals.Graphics.InterpolationMode = Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-            graph1.Internals.Graphics.SmoothingMode = Drawing.Drawing2D.SmoothingMode.HighQuality;
-            graph1.Internals.Graphics.PixelOffsetMode = Drawing.Drawing2D.PixelOffsetMode.HighQuality;
+            graph1.SmoothingMode = XSmoothingMode.HighQuality;
 
             XTextFormatter tf = new XTextFormatter(graph1);
 
@@ -382,7 +376,7 @@ namespace PlayDesigner.Utilities
             int rect_y1 = Convert.ToInt32(10 + BorderTLX);
             // The outer frame spans 10 to 780 across and 10 to 600 down, leaving a 12-point margin
             // on a 792 x 612 page.
-            Drawing.Rectangle outer = new Drawing.Rectangle(rect_x1, rect_y1, 770, 590);
+            XRect outer = new XRect(rect_x1, rect_y1, 770, 590);
             graph1.DrawRoundedRectangle(XP_NormalBlack, outer, XS_Round);
 
             #endregion **** END OF NEW PAGE ****
@@ -666,7 +660,7 @@ namespace PlayDesigner.Utilities
                         int height = temp.Item1;
                         double ratio_topview = temp.Item2;
 
-                        XImage xImage = XImage.FromGdiPlusImage(bitmap);
+                        XImage xImage = FromGdiPlusImage(bitmap);
 
                         graph1.DrawImage(
                             xImage,
@@ -678,7 +672,7 @@ namespace PlayDesigner.Utilities
                         if (drawBorder)
                         {
                             XSize xSize = new XSize(8, 8);
-                            Drawing.Rectangle rectangle1 = new Drawing.Rectangle(xPosition, yPosition, width, height);
+                            XRect rectangle1 = new XRect(xPosition, yPosition, width, height);
                             XPen xPen_Border = new XPen(XLTGray, 1.0);
                             graph1.DrawRoundedRectangle(xPen_Border, rectangle1, xSize);
                         }
@@ -729,7 +723,7 @@ namespace PlayDesigner.Utilities
                         int height = temp.Item1;
                         double ratio_footing = temp.Item2;
 
-                        XImage xImage = XImage.FromGdiPlusImage(bitmap);
+                        XImage xImage = FromGdiPlusImage(bitmap);
 
                         graph1.DrawImage(
                             xImage,
@@ -741,7 +735,7 @@ namespace PlayDesigner.Utilities
                         if (drawBorder)
                         {
                             XSize xSize = new XSize(8, 8);
-                            Drawing.Rectangle rectangle1 = new Drawing.Rectangle(xPosition, yPosition, width, height);
+                            XRect rectangle1 = new XRect(xPosition, yPosition, width, height);
                             XPen xPen_Border = new XPen(XLTGray, 1.0);
                             graph1.DrawRoundedRectangle(xPen_Border, rectangle1, xSize);
                         }
@@ -760,7 +754,7 @@ namespace PlayDesigner.Utilities
             if (!FootingPlan)
             {
                 #region GENERAL NOTES
-                XFont notestitle = new XFont(PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyle.Bold);
+                XFont notestitle = new XFont(PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyleEx.Bold);
 
                 XRect notestitle_rect = new XRect(680 + BorderTLY, 69 + BorderTLX, 90, 11);
                 graph1.DrawRectangle(new XSolidBrush(LightWhite), notestitle_rect);
@@ -769,7 +763,7 @@ namespace PlayDesigner.Utilities
                 #endregion
 
                 #region GENERAL NOTES
-                XFont notes = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyle.Regular);
+                XFont notes = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyleEx.Regular);
 
                 // The notes box is 94 by 405 points. XTextFormatter wraps the text and clips
                 // anything beyond the box.
@@ -840,7 +834,7 @@ namespace PlayDesigner.Utilities
 
             #region YOUR COMPANY NAME
 
-            XFont companyName_font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Bold);
+            XFont companyName_font = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Bold);
 
             XRect companyName_rect = new XRect(287 + BorderTLY, 565 + BorderTLX, 280, 18);
             graph1.DrawRectangle(new XSolidBrush(LightWhite), companyName_rect);

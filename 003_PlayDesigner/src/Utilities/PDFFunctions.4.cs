@@ -31,8 +31,6 @@ namespace PlayDesigner.Utilities
     public partial class PDFFunctions
     {
 
-        private static MainWindow _MainWindow;
-
         private const int _BackgroundTransparent = 0;
 
         //***************************************************************************************
@@ -120,7 +118,6 @@ namespace PlayDesigner.Utilities
             page.Width = LegalPaperSizeWidth;
             page.Height = LegalPaperSizeHeight;
             XGraphics gfx = XGraphics.FromPdfPage(page);
-            gfx.Internals.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             XTextFormatter tf = new XTextFormatter(gfx);
             // WHITE has alpha 0, so the "white" boxes below fill nothing and never hide the image
             // or border beneath them. Raising the alpha would turn them into opaque masks.
@@ -138,7 +135,7 @@ namespace PlayDesigner.Utilities
             int y = Convert.ToInt32(10 + YOffset);
             // The outer border is a 990 x 590 rounded box starting at 10,10. Every fixed
             // coordinate below assumes this frame on the legal landscape page.
-            System.Drawing.Rectangle rect = new System.Drawing.Rectangle(x, y, 990, 590);
+            XRect rect = new XRect(x, y, 990, 590);
             gfx.DrawRoundedRectangle(bppen, rect, rcsize);
 
             // Job Number
@@ -264,14 +261,14 @@ namespace PlayDesigner.Utilities
                         (int pwidth, double pscale) = CalcHeight(plr, bImage.Height, bImage.Width);
                         int pheight = pwidth;
                         double pheightconvert = pscale;
-                        XImage image = XImage.FromGdiPlusImage(bImage);
+                        XImage image = FromGdiPlusImage(bImage);
                         gfx.DrawImage(image, pl, pt, plr, pheight);
                         // The light gray rounded frame uses the same rectangle as the image, so it
                         // always matches the drawn size.
                         if (drawBorder)
                         {
                             XSize srcsize = new XSize(8, 8);
-                            System.Drawing.Rectangle srcrect = new System.Drawing.Rectangle(pl, pt, plr, pheight);
+                            XRect srcrect = new XRect(pl, pt, plr, pheight);
                             PdfSharp.Drawing.XPen srcrectpen = new PdfSharp.Drawing.XPen(XLTGray, 1);
                             gfx.DrawRoundedRectangle(srcrectpen, srcrect, srcsize);
                         }
@@ -302,12 +299,12 @@ namespace PlayDesigner.Utilities
                         (int pwidth, double pscale) = CalcHeight(plr, bImage.Height, bImage.Width);
                         int pheight = pwidth;
                         double pheightconvert = pscale;
-                        XImage image = XImage.FromGdiPlusImage(bImage);
+                        XImage image = FromGdiPlusImage(bImage);
                         gfx.DrawImage(image, pl, pt, plr, pheight);
                         if (drawBorder)
                         {
                             XSize srcsize = new XSize(8, 8);
-                            System.Drawing.Rectangle srcrect = new System.Drawing.Rectangle(pl, pt, plr, pheight);
+                            XRect srcrect = new XRect(pl, pt, plr, pheight);
                             PdfSharp.Drawing.XPen srcrectpen = new PdfSharp.Drawing.XPen(XLTGray, 1);
                             gfx.DrawRoundedRectangle(srcrectpen, srcrect, srcsize);
                         }
@@ -324,13 +321,13 @@ namespace PlayDesigner.Utilities
             if (!FootingPlan)
             {
                 // Create Title Block Font
-                XFont font_general_notes = new XFont(PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyle.Bold);
+                XFont font_general_notes = new XFont(PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyleEx.Bold);
                 XRect title_general_notes = new XRect(900 + XOffset, 69 + YOffset, 90, 11);
                 gfx.DrawRectangle(new XSolidBrush(WHITE), title_general_notes);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString("GENERAL NOTES", font_general_notes, new XSolidBrush(BLACK), title_general_notes, XStringFormats.TopLeft);
 
-                XFont font_general_notes_text = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyle.Regular);
+                XFont font_general_notes_text = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyleEx.Regular);
                 // The notes box is 405 points tall. The text formatter wraps text inside it, and
                 // anything longer than the box is not shown.
                 XRect title_general_notes_text = new XRect(900 + XOffset, 83 + YOffset, 94, 405);
@@ -364,7 +361,7 @@ namespace PlayDesigner.Utilities
 
             // The dealer name uses the user's default output font at 13 point bold, not the shared
             // Arial fonts. Its line is 18 points high to fit that size.
-            XFont dealerfont = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Bold);
+            XFont dealerfont = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Bold);
             XRect rect_dealer = new XRect(387 + XOffset, 565 + YOffset, 280, 18);
             gfx.DrawRectangle(new XSolidBrush(WHITE), rect_dealer);
             tf.Alignment = XParagraphAlignment.Left;

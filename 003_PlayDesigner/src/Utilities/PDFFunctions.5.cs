@@ -15,8 +15,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-        private static MainWindow _MainWindow;
-
         /// <summary>
         /// Builds one tabloid-sized PDF page: title block, ADA count table, system type and age
         /// badges, either the site plan or the footing plan image, general notes (site plan only),
@@ -102,9 +100,6 @@ namespace PlayDesigner.Utilities
             page.Height = LedgerPaperSizeHeight;
             //variables for the main design of the page
             XGraphics gfx = XGraphics.FromPdfPage(page);
-            // Sets high-quality bicubic interpolation on the underlying graphics used for scaling
-            // the plan images.
-            gfx.Internals.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             XTextFormatter tf = new XTextFormatter(gfx);
             // Alpha 0 makes these background fills invisible. The white boxes only reserve layout
             // space and do not mask anything underneath.
@@ -118,7 +113,7 @@ namespace PlayDesigner.Utilities
             XSize size = new XSize(8, 8);
             x = Convert.ToInt32(10 + offset_x);
             int y = Convert.ToInt32(10 + offset_y);
-            System.Drawing.Rectangle rect = new System.Drawing.Rectangle(x, y, 1205, 773);
+            XRect rect = new XRect(x, y, 1205, 773);
             gfx.DrawRoundedRectangle(p_thick_1, rect, size);
             XRect box01 = new XRect(17 + offset_x, 20 + offset_y, 365, 18);
             gfx.DrawRectangle(new XSolidBrush(XTransparent), box01);
@@ -215,7 +210,7 @@ namespace PlayDesigner.Utilities
                             siteplaninfo.SitePlanImage2D.PixelHeight,
                             System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                         // The bits stay locked only for the CopyPixels call. UnlockBits must run
-                        // before the bitmap is handed to XImage.FromGdiPlusImage.
+                        // before the bitmap is handed to FromGdiPlusImage.
                         BitmapData spi_Data = spi.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty,
                             spi.Size), ImageLockMode.WriteOnly, spi.PixelFormat);
 
@@ -237,13 +232,13 @@ namespace PlayDesigner.Utilities
                         int site_plan_height = calculatedHeight;
                         double aspect_ratio = calculatedRatio;
 
-                        XImage image = XImage.FromGdiPlusImage(spi);
+                        XImage image = FromGdiPlusImage(spi);
                         gfx.DrawImage(image, picture_top_left_x, picture_top_left_y, site_plan_width, site_plan_height);
 
                         if (drawBorder)
                         {
                             XSize size2 = new XSize(8, 8);
-                            System.Drawing.Rectangle rect2 = new System.Drawing.Rectangle(picture_top_left_x,
+                            XRect rect2 = new XRect(picture_top_left_x,
                                 picture_top_left_y, site_plan_width, site_plan_height);
                             XPen p_thick = new XPen(XLTGray, 1);
                             gfx.DrawRoundedRectangle(p_thick, rect2, size2);
@@ -283,13 +278,13 @@ namespace PlayDesigner.Utilities
                         int site_plan_height = calculatedHeight;
                         double aspect_ratio = calculatedRatio;
 
-                        XImage image = XImage.FromGdiPlusImage(spi);
+                        XImage image = FromGdiPlusImage(spi);
                         gfx.DrawImage(image, picture_top_left_x, picture_top_left_y, site_plan_width, site_plan_height);
 
                         if (drawBorder)
                         {
                             XSize size2 = new XSize(8, 8);
-                            System.Drawing.Rectangle rect2 = new System.Drawing.Rectangle(picture_top_left_x,
+                            XRect rect2 = new XRect(picture_top_left_x,
                                 picture_top_left_y, site_plan_width, site_plan_height);
                             XPen p_thick = new XPen(XLTGray, 1);
                             gfx.DrawRoundedRectangle(p_thick, rect2, size2);
@@ -306,12 +301,12 @@ namespace PlayDesigner.Utilities
             // covered by the wider image.
             if (!FootingPlan)
             {
-                XFont generalNotesFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyle.Bold);
+                XFont generalNotesFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyleEx.Bold);
                 XRect generalNotesRectangleHeader = new XRect(1110 + offset_x, 69 + offset_y, 90, 11);
                 gfx.DrawRectangle(new XSolidBrush(cRect), generalNotesRectangleHeader);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString("GENERAL NOTES", generalNotesFont, new XSolidBrush(cText), generalNotesRectangleHeader, XStringFormats.TopLeft);
-                XFont myFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyle.Regular);
+                XFont myFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyleEx.Regular);
                 XRect box = new XRect(1110 + offset_x, 83 + offset_y, 94, 405);
                 gfx.DrawRectangle(new XSolidBrush(cRect), box);
                 tf.Alignment = XParagraphAlignment.Left;
@@ -341,7 +336,7 @@ namespace PlayDesigner.Utilities
             tf.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush(XBlack), dateRectangleLabelValue, XStringFormats.TopLeft);
 
             // company info at bottom middle 
-            XFont SiteInspectorlabel = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Bold);
+            XFont SiteInspectorlabel = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Bold);
 
             XRect companyNameHeader = new XRect(557 + offset_x, 745 + offset_y, 280, 18);
             gfx.DrawRectangle(new XSolidBrush(cRect), companyNameHeader);

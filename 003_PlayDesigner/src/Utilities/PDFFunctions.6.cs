@@ -15,8 +15,6 @@ namespace PlayDesigner.Utilities
 {
 	public partial class PDFFunctions
 	{
-		private static MainWindow _MainWindow = null;
-
 		/// <summary>
 		/// CreateSitePlan36x24
 		/// </summary>
@@ -90,9 +88,6 @@ namespace PlayDesigner.Utilities
 
 			// Create an XGraphics object for drawing.
 			XGraphics gfx = XGraphics.FromPdfPage( page );
-			// Bicubic interpolation here applies only when PDFsharp draws through its GDI+
-			// graphics. PDF output itself ignores it.
-			gfx.Internals.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 
 			// Create a new formatter and text frame.
 			XTextFormatter tf = new XTextFormatter( gfx );
@@ -120,10 +115,10 @@ namespace PlayDesigner.Utilities
 			int boxborderbottom = Convert.ToInt32( 10 + bottom_border );
 			// The outer frame starts 20 units in from the left and top (10 margin plus 10 border)
 			// and spans 2550 by 1688.
-			System.Drawing.Rectangle poster_rect = new System.Drawing.Rectangle( boxborderleft, boxborderbottom, 2550, 1688 );
+			XRect poster_rect = new XRect( boxborderleft, boxborderbottom, 2550, 1688 );
 			gfx.DrawRoundedRectangle( boxborderpen, poster_rect, boxroundsize );
 
-			XFont header_font = new XFont( PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyle.Regular );
+			XFont header_font = new XFont( PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyleEx.Regular );
 			// Halved literals are integer divisions. For example, 35 / 2 gives 17, so this box
 			// starts at x = 27. Any odd literal loses 0.5 here.
 			XRect header_rect = new XRect( 35 / 2 + left_border, 40 / 2 + bottom_border, 730 / 2, 36 / 2 );
@@ -131,7 +126,7 @@ namespace PlayDesigner.Utilities
 			tf.Alignment = XParagraphAlignment.Left;
 			tf.DrawString( projectName, header_font, new XSolidBrush( XBlack ), header_rect, XStringFormats.TopLeft );
 
-			XFont subheader_font = new XFont( PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 20, XFontStyle.Regular );
+			XFont subheader_font = new XFont( PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 20, XFontStyleEx.Regular );
 			XRect subheader_rect = new XRect( 35 / 2 + left_border, 116 / 2 + bottom_border, 730 / 2, 24 / 2 );
 			gfx.DrawRectangle( new XSolidBrush( XTransparent ), subheader_rect );
 			tf.Alignment = XParagraphAlignment.Left;
@@ -244,7 +239,7 @@ namespace PlayDesigner.Utilities
 						int mapwidth = PosterSizeWidth - 15;
 						(int maptarget_height, double ratio) = CalcHeight( mapwidth, bitmap.Height, bitmap.Width );
 
-						XImage MapImage = PdfSharp.Drawing.XImage.FromGdiPlusImage( bitmap );
+						XImage MapImage = FromGdiPlusImage( bitmap );
 
 						//Correct positioning DX and DY
 						double DX = 0;
@@ -258,7 +253,7 @@ namespace PlayDesigner.Utilities
 						if( drawBorder )
 						{
 							XSize SitePlanRoundSize = new XSize( 8, 8 );
-							System.Drawing.Rectangle MapImageRect = new System.Drawing.Rectangle( leftPos, topPos, mapwidth, maptarget_height );
+							XRect MapImageRect = new XRect( leftPos, topPos, mapwidth, maptarget_height );
 							XPen SitePlanPen = new XPen(XLTGray, 1.0);
 							// draw the new Rect
 							gfx.DrawRoundedRectangle( SitePlanPen, MapImageRect, SitePlanRoundSize );
@@ -289,7 +284,7 @@ namespace PlayDesigner.Utilities
 						int mapwidth = PosterSizeWidth + 80;
 						(int maptarget_height, double ratio) = CalcHeight( mapwidth, bitmap.Height, bitmap.Width);
 											
-						XImage MapImage = PdfSharp.Drawing.XImage.FromGdiPlusImage( bitmap );
+						XImage MapImage = FromGdiPlusImage( bitmap );
 
 						//Correct positioning DX and DY
 						double DX = 0;
@@ -301,7 +296,7 @@ namespace PlayDesigner.Utilities
 						if( drawBorder )
 						{
 							XSize SitePlanRoundSize = new XSize( 8, 8 );
-							System.Drawing.Rectangle MapImageRect = new System.Drawing.Rectangle( leftPos, topPos, mapwidth, maptarget_height );
+							XRect MapImageRect = new XRect( leftPos, topPos, mapwidth, maptarget_height );
 							XPen SitePlanPen = new XPen(XLTGray, 1.0);
 							// draw the new Rect
 							gfx.DrawRoundedRectangle( SitePlanPen, MapImageRect, SitePlanRoundSize );
@@ -316,7 +311,7 @@ namespace PlayDesigner.Utilities
 
 			if( !FootingPlan )
 			{
-				XFont general_notes_title = new XFont( PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyle.Bold );
+				XFont general_notes_title = new XFont( PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyleEx.Bold );
 				// The notes column sits near the right edge at x = 2475, with its title at y = 79.
 				// The items box below it is 94 wide and 405 tall, and the text wraps inside it.
 				XRect general_notes_title_rect = new XRect( 2465 + left_border, 69 + bottom_border, 270 / 3, 22 / 2 );
@@ -325,7 +320,7 @@ namespace PlayDesigner.Utilities
 				tf.Alignment = XParagraphAlignment.Left;
 				tf.DrawString( "GENERAL NOTES", general_notes_title, new XSolidBrush( XRed ), general_notes_title_rect, XStringFormats.TopLeft );
 
-				XFont general_notes_items = new XFont( PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyle.Regular );
+				XFont general_notes_items = new XFont( PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyleEx.Regular );
 				XRect general_notes_items_rect = new XRect( 2465 + left_border, 83 + bottom_border, 94 / 1, 810 / 2 );
 				gfx.DrawRectangle( new XSolidBrush( XWhite ), general_notes_items_rect );
 
@@ -355,7 +350,7 @@ namespace PlayDesigner.Utilities
 			// server time, not the local clock.
 			tf.DrawString( ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush( XBlack ), datenextsubvalue_rect, XStringFormats.TopLeft );
 
-			XFont dealer_name_title = new XFont( PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Bold );
+			XFont dealer_name_title = new XFont( PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Bold );
 			// The dealer name has its own larger 13 pt bold box, which overlaps the top of the
 			// MIN. USE ZONE row at the same x.
 			XRect dealer_name_title_rect = new XRect( 575 / 2 + left_border, ADABoxBottom + 3 + bottom_border, 560 / 2, 36 / 2 );

@@ -26,7 +26,7 @@ using PlayDesigner.Data_Structures;
 using RectangleF = System.Drawing.RectangleF;
 using XColor = PdfSharp.Drawing.XColor;
 using XFont = PdfSharp.Drawing.XFont;
-using XFontStyle = PdfSharp.Drawing.XFontStyle;
+using XFontStyle = PdfSharp.Drawing.XFontStyleEx;
 using XImage = PdfSharp.Drawing.XImage;
 using XPen = PdfSharp.Drawing.XPen;
 using PlayDesignerData;
@@ -36,8 +36,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-        private static MainWindow _MainWindow;
-
         #region 11x85 docs
         /// <summary>
         /// create a page for a 3D drawing. requires a siteplan object and a document already
@@ -115,9 +113,6 @@ namespace PlayDesigner.Utilities
 
 
             XGraphics gfx = XGraphics.FromPdfPage(page);
-            // Bicubic interpolation applies to the GDI+ graphics behind the PDF page, so it
-            // affects scaled images drawn through that path.
-            gfx.Internals.Graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
             var txtFormatter = new XTextFormatter(gfx);
             // colors 
             XColor BestColor = new XColor { A = 0, R = 255, G = 255, B = 255 };
@@ -134,7 +129,7 @@ namespace PlayDesigner.Utilities
             int x = Convert.ToInt32(10 + xOffset);
             int y = Convert.ToInt32(10 + yOffset);
             // Page frame: 770 by 590 points starting 10 points in from the top left.
-            System.Drawing.Rectangle border = new System.Drawing.Rectangle(x, y, 770, 590);
+            XRect border = new XRect(x, y, 770, 590);
             gfx.DrawRoundedRectangle(p, border, cornerSize);
 
             XRect titleArea = new XRect(17 + xOffset, 20 + yOffset, 365, 18);
@@ -254,7 +249,7 @@ namespace PlayDesigner.Utilities
                     // Int32Rect.Empty copies the whole source bitmap into the locked GDI+ buffer,
                     // row by row at the bitmap's own stride.
                     siteplaninfo.SitePlanImage3D.CopyPixels(System.Windows.Int32Rect.Empty, bmpdata.Scan0, bmpdata.Stride * bmpdata.Height, bmpdata.Stride);
-                    // The bits must be unlocked before XImage.FromGdiPlusImage reads the bitmap,
+                    // The bits must be unlocked before FromGdiPlusImage reads the bitmap,
                     // or GDI+ rejects it as in use.
                     siteplanbmp.UnlockBits(bmpdata);
 
@@ -275,7 +270,7 @@ namespace PlayDesigner.Utilities
                     // centering offset from above.
                     int xYpos = Convert.ToInt32(78 + yOffset);
 
-                    var image1 = XImage.FromGdiPlusImage(siteplanbmp);
+                    var image1 = FromGdiPlusImage(siteplanbmp);
 
                     gfx.DrawImage(image1, (double)xXpos, (double)xYpos, width, imgHeight);
                     #region border
@@ -285,7 +280,7 @@ namespace PlayDesigner.Utilities
                     if (drawBorder)
                     {
                         var imgCornerRadius = new XSize(8, 8);
-                        var imgBorderRect = new System.Drawing.Rectangle(xXpos, xYpos, width, imgHeight);
+                        var imgBorderRect = new XRect(xXpos, xYpos, width, imgHeight);
                         var pdfp = new XPen(XLTGray, 1);
                         gfx.DrawRoundedRectangle(pdfp, imgBorderRect, imgCornerRadius);
 

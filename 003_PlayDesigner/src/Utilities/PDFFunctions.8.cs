@@ -3,6 +3,7 @@ using Microsoft.Win32;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Pdf;
+using PlayDesigner.Data_Structures;
 using PlayDesigner.UI;
 using PlayDesignerData;
 using System;
@@ -18,8 +19,6 @@ namespace PlayDesigner.Utilities
 {
 	public partial class PDFFunctions
 	{
-		private static MainWindow _MainWindow;
-
 		/// <summary>
 		/// Builds one legal-size site-plan page, appends it to the document, and returns it. The
 		/// caller still owns the document and saves or closes it. The MainWindow reference is
@@ -98,10 +97,6 @@ namespace PlayDesigner.Utilities
 			page.Width = LegalPaperSizeWidth;
 			page.Height = LegalPaperSizeHeight;
 			XGraphics gfx = XGraphics.FromPdfPage(page);
-			//---------------------------------------------------------------------------------------------
-			// Set graphics mode to provide best resolution
-			//--------------------------------------------------------------------------------------------
-			gfx.Internals.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 
 			//---------------- DRAW HEADER INFORMATION BLOCK ---------------------------------	
 			XTextFormatter tf = new XTextFormatter(gfx);
@@ -140,7 +135,7 @@ namespace PlayDesigner.Utilities
 			int y = Convert.ToInt32(10 + yoffset);
 			// The outer rounded frame is 990 by 590 starting at (10,10), so it spans to x=1000 and
 			// y=600. All the blocks below are placed inside that frame.
-			Rectangle r2 = new Rectangle(x, y, 990, 590);
+			XRect r2 = new XRect(x, y, 990, 590);
 
 			gfx.DrawRoundedRectangle(rp, r2, cornersize);
 
@@ -272,7 +267,7 @@ namespace PlayDesigner.Utilities
 					int gfxx = Convert.ToInt32(15 + xoffset);
 					int gfxy = Convert.ToInt32(78 + yoffset);
 
-					var ximage = XImage.FromGdiPlusImage(bitmap);
+					var ximage = FromGdiPlusImage(bitmap);
 
 					gfx.DrawImage(ximage, gfxx, gfxy, width, height2);
 
@@ -280,7 +275,7 @@ namespace PlayDesigner.Utilities
 					{
 						var cornersize2 = new XSize(8, 8);
 
-						var r3 = new Rectangle(gfxx, gfxy, width, height2);
+						var r3 = new XRect(gfxx, gfxy, width, height2);
 						var rp2 = new XPen(XLTGray, 1);
 						gfx.DrawRoundedRectangle(rp2, r3, cornersize2);
 					}
@@ -300,7 +295,7 @@ namespace PlayDesigner.Utilities
 			//-------------------------------------------------------------------------------------------
 			//                      General Notes Format Heading
 			//-------------------------------------------------------------------------------------------
-			XFont font3 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyle.Bold);
+			XFont font3 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyleEx.Bold);
 
 			XRect Box11 = new XRect(900 + xoffset, 102 + yoffset + Offset3D, 90, 11);
 			gfx.DrawRectangle(new XSolidBrush(tColor), Box11);
@@ -310,7 +305,7 @@ namespace PlayDesigner.Utilities
 			//-------------------------------------------------------------------------------------------
 			//                      General Notes Format Body
 			//------------------------------------------------------------------------------------------
-			XFont font4 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyle.Regular);
+			XFont font4 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyleEx.Regular);
 
 			XRect Box12 = new XRect(900 + xoffset, 116 + yoffset + Offset3D, 94, 405);
 			gfx.DrawRectangle(new XSolidBrush(tColor), Box12);
@@ -348,7 +343,7 @@ namespace PlayDesigner.Utilities
 			tf.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush(XBlack), BoxSubtitle4, XStringFormats.TopLeft);
 
 			// MANUFACTURER
-			XFont font6 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Bold);
+			XFont font6 = new XFont(PlayDesigner.Data_Structures.PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Bold);
 
 			XRect BoxSubtitle5 = new XRect(387 + xoffset, 565 + yoffset, 280, 18);
 			gfx.DrawRectangle(new XSolidBrush(tColor), BoxSubtitle5);

@@ -26,8 +26,6 @@ namespace PlayDesigner.Utilities
 {
     public partial class PDFFunctions
     {
-        static MainWindow _MainWindow;
-
         /// <summary>
         /// Builds one ledger page in the given document and returns it. Also sets the shared
         /// _MainWindow and _LogoPath, so calls must not overlap.
@@ -115,10 +113,6 @@ namespace PlayDesigner.Utilities
             page.Height = LedgerPaperSizeHeight;
 
             XGraphics gfx = XGraphics.FromPdfPage(page);
-            // The interpolation mode is set on the GDI+ graphics behind XGraphics, to smooth the
-            // scaled site image.
-            gfx.Internals.Graphics.InterpolationMode =
-               System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             XTextFormatter tf = new XTextFormatter(gfx);
 
             // The alpha is 0, so fills drawn with this brush paint nothing. The boxes stay
@@ -138,7 +132,7 @@ namespace PlayDesigner.Utilities
             int rect_top = Convert.ToInt32(10 + yoffset);
             // The outer border is inset 10 points from the top left. It is 1205 × 773, which sits
             // inside the ledger page size.
-            Rectangle r4 = new Rectangle(rect_left, rect_top, 1205, 773);
+            XRect r4 = new XRect(rect_left, rect_top, 1205, 773);
             gfx.DrawRoundedRectangle(border_pen, r4, border_round);
 
             //*** _Block01
@@ -263,13 +257,13 @@ namespace PlayDesigner.Utilities
                     // The image starts at y = 78, below the title and ADA rows.
                     int image_top = Convert.ToInt32(78 + yoffset);
 
-                    XImage ximage3 = XImage.FromGdiPlusImage(bmp);
+                    XImage ximage3 = FromGdiPlusImage(bmp);
                     gfx.DrawImage(ximage3, image_left, image_top, image_width, image_height);
 
                     if (drawBorder == true)
                     {
                         XSize border_round3 = new XSize(8, 8);
-                        Rectangle r5 = new Rectangle(image_left, image_top, image_width, image_height);
+                        XRect r5 = new XRect(image_left, image_top, image_width, image_height);
                         XPen image_border_pen = new XPen(XLTGray, 1);
                         gfx.DrawRoundedRectangle(image_border_pen, r5, border_round3);
                     }
@@ -284,12 +278,12 @@ namespace PlayDesigner.Utilities
             // coordinates.
             yoffset = 0;
 
-            XFont headerfont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyle.Bold);
+            XFont headerfont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyleEx.Bold);
             XRect rect10 = new XRect(1110 + xoffset, 102 + yoffsetnotes, 90, 11);
             gfx.DrawRectangle(new XSolidBrush(_white), rect10);
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString("GENERAL NOTES", headerfont, new XSolidBrush(_black), rect10, XStringFormats.TopLeft);
-            XFont generalFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyle.Regular);
+            XFont generalFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyleEx.Regular);
             // The notes box is 94 wide and 405 tall. XTextFormatter wraps inside it and clips text
             // that overflows.
             XRect rect9 = new XRect(1110 + xoffset, 116 + yoffsetnotes, 94, 405);
@@ -319,7 +313,7 @@ namespace PlayDesigner.Utilities
             // The date format follows the current culture.
             tf.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush(XBlack), rect23, XStringFormats.TopLeft);
 
-            XFont companyfont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyle.Bold);
+            XFont companyfont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 13, XFontStyleEx.Bold);
             // The company name is drawn in a white-brush box at x 557. That brush is opaque,
             // unlike _white.
             XRect rect19 = new XRect(557 + xoffset, 745 + yoffset, 280, 18);

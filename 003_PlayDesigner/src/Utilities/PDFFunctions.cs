@@ -23,5 +23,17 @@ namespace PlayDesigner.Utilities
         /// assigned somewhere.
         /// </summary>
         private static MainWindow _MainWindow;
+
+        /// <summary>
+        /// PDFsharp 6 reads images only from files or streams, so the GDI+ image is written to a
+        /// PNG stream and the XImage is read from that stream.
+        /// </summary>
+        private static XImage FromGdiPlusImage(System.Drawing.Image image)
+        {
+            MemoryStream ms = new MemoryStream();
+            image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+            ms.Position = 0;
+            return XImage.FromStream(ms);
+        }
     }
 }

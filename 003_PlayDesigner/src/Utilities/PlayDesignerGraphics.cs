@@ -1,5 +1,7 @@
+using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using PlayDesigner.Data_Structures;
 
 namespace PlayDesigner.Utilities
 {
@@ -9,6 +11,34 @@ namespace PlayDesigner.Utilities
     public static class PlayDesignerGraphics
     {
         #region Methods
+        /// <summary>
+        /// The monitor under the point (screen pixels, as GetCursorPos gives them): its name,
+        /// bounds and work area in pixels, whether it is the primary one, and the DPI the visual
+        /// is drawn at. Null when the screens cannot be read.
+        /// </summary>
+        public static DisplayHWClass GetDisplayData(System.Windows.Media.Visual visual, System.Windows.Point screenPoint)
+        {
+            try
+            {
+                System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(
+                    new System.Drawing.Point(Convert.ToInt32(screenPoint.X), Convert.ToInt32(screenPoint.Y)));
+
+                return new DisplayHWClass()
+                {
+                    DeviceName = screen.DeviceName,
+                    Bounds = new DispBounds() { X = screen.Bounds.X, Y = screen.Bounds.Y, Width = screen.Bounds.Width, Height = screen.Bounds.Height },
+                    WorkArea = new DispBounds() { X = screen.WorkingArea.X, Y = screen.WorkingArea.Y, Width = screen.WorkingArea.Width, Height = screen.WorkingArea.Height },
+                    PrimaryScreen = screen.Primary,
+                    DPI = System.Windows.Media.VisualTreeHelper.GetDpi(visual).PixelsPerInchX
+                };
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("GetDisplayData: {0}", ex.Message);
+                return null;
+            }
+        }
+
         /// <summary>
         /// The part of the bitmap inside the bounding box of every pixel that differs from the
         /// background colour; the whole bitmap when every pixel is background.

@@ -2,6 +2,7 @@ using System;
 using PlayDesigner.Data_Structures;
 using System.Threading.Tasks;
 using PlayDesigner.UI.Helpers;
+using UserPromptWindow = LibraryManager.Helpers.UserPromptWindow;
 using System.Windows;
 using System.Collections.Generic;
 using Renci.SshNet;

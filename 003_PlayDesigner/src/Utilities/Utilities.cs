@@ -595,6 +595,14 @@ namespace PlayDesigner.Utilities
         }
 
         /// <summary>
+        /// The monitor under the point, see PlayDesignerGraphics.GetDisplayData.
+        /// </summary>
+        public static Data_Structures.DisplayHWClass GetDisplayData(Visual visual, Point screenPoint)
+        {
+            return PlayDesignerGraphics.GetDisplayData(visual, screenPoint);
+        }
+
+        /// <summary>
         /// A point given in the element's coordinates, in relativeTo's coordinates.
         /// </summary>
         public static Point GetPointRelativeTo(UIElement element, Point point, UIElement relativeTo)
@@ -643,12 +651,14 @@ namespace PlayDesigner.Utilities
 
         /// <summary>
         /// The transform stored by SerializeRenderTransform, held by this element either as a
-        /// child element or as its text.
+        /// child element or as its text; text that is not XAML is read as a matrix
+        /// ("1,0,0,1,0,0" or "Identity").
         /// </summary>
         public static Transform DeserializeRenderTransform(this XElement element)
         {
-            string xaml = element.HasElements ? element.Elements().First().ToString() : element.Value;
+            string xaml = element.HasElements ? element.Elements().First().ToString() : element.Value.Trim();
             if (string.IsNullOrWhiteSpace(xaml)) return Transform.Identity;
+            if (!xaml.StartsWith("<")) return new MatrixTransform(Matrix.Parse(xaml));
             return (Transform)XamlReader.Parse(xaml);
         }
 

@@ -527,11 +527,11 @@ namespace PlayDesigner.UI.Exports
                                 gfx.DrawRectangle(new XSolidBrush(XColor.FromArgb(255, 255, 255, 255)),
                                     new XRect(450 + xoffset, 695 + yoffset, 150, 10));
                                 tf.Alignment = XParagraphAlignment.Left;
-                                tf.DrawString("** Blue line items will not be present", new XFont(Data_Structures.PlayDesignerUserExt.DefaultQuoteFont, 9, XFontStyle.Regular), new XSolidBrush(XColor.FromArgb(255, 0, 90, 255)), new XRect(450 + xoffset, 695 + yoffset, 150, 10), XStringFormats.TopLeft);
+                                tf.DrawString("** Blue line items will not be present", new XFont(Data_Structures.PlayDesignerUserExt.DefaultQuoteFont, 9, XFontStyleEx.Regular), new XSolidBrush(XColor.FromArgb(255, 0, 90, 255)), new XRect(450 + xoffset, 695 + yoffset, 150, 10), XStringFormats.TopLeft);
                                 gfx.DrawRectangle(new XSolidBrush(XColor.FromArgb(255, 255, 255, 255)),
                                     new XRect(460 + xoffset, 705 + yoffset, 150, 10));
                                 tf.Alignment = XParagraphAlignment.Left;
-                                tf.DrawString("in the audited KCD.", new XFont(Data_Structures.PlayDesignerUserExt.DefaultQuoteFont, 9, XFontStyle.Regular), new XSolidBrush(XColor.FromArgb(255, 0, 90, 255)), new XRect(460 + xoffset, 705 + yoffset, 150, 10), XStringFormats.TopLeft);
+                                tf.DrawString("in the audited KCD.", new XFont(Data_Structures.PlayDesignerUserExt.DefaultQuoteFont, 9, XFontStyleEx.Regular), new XSolidBrush(XColor.FromArgb(255, 0, 90, 255)), new XRect(460 + xoffset, 705 + yoffset, 150, 10), XStringFormats.TopLeft);
                             }
                         }
 

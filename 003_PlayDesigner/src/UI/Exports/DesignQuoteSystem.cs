@@ -801,7 +801,7 @@ namespace PlayDesigner.UI.Exports
                     //Text Box 1
                     xcWhite = XColor.FromArgb(255, 255, 255, 255);
                     xcBlack = XColor.FromArgb(255, 0, 90, 255);
-                    XFont xFont = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 9, XFontStyle.Regular);
+                    XFont xFont = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 9, XFontStyleEx.Regular);
                     // The legend sits at x 450 and y 695, in the same band as the quote notes.
                     // Long notes on that line can overlap it.
                     XRect xRectNonKCD1 = new XRect(450 + additionalPageMargin, 695 + additionalPageMargin, 150, 10);
@@ -812,7 +812,7 @@ namespace PlayDesigner.UI.Exports
                     //Text Box 2
                     xcWhite = XColor.FromArgb(255, 255, 255, 255);
                     xcBlack = XColor.FromArgb(255, 0, 90, 255);
-                    xFont = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 9, XFontStyle.Regular);
+                    xFont = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 9, XFontStyleEx.Regular);
                     XRect xRectNonKCD = new XRect(460 + additionalPageMargin, 705 + additionalPageMargin, 150, 10);
                     gfx.DrawRectangle(new XSolidBrush(xcWhite), xRectNonKCD);
                     tf.Alignment = XParagraphAlignment.Left;

@@ -64,14 +64,14 @@ namespace PlayDesigner.UI.Exports
 
         #region XFonts
 
-        XFont xFont_A18B = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 18, XFontStyle.Bold);
-        XFont xFont_A14B = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 14, XFontStyle.Bold);
-        XFont xFont_A10B = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 10, XFontStyle.Bold);
-        XFont xFont_A10 = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 10, XFontStyle.Regular);
-        XFont xFont_A9 = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 9, XFontStyle.Regular);
-        XFont xFont_C9 = new XFont(PlayDesignerUserExt.DefaultQuoteFixedFont, 9, XFontStyle.Regular);
-        XFont xFont_C8i = new XFont(PlayDesignerUserExt.DefaultQuoteFixedFont, 8, XFontStyle.Italic);
-        XFont xFont_C8 = new XFont(PlayDesignerUserExt.DefaultQuoteFixedFont, 8, XFontStyle.Regular);
+        XFont xFont_A18B = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 18, XFontStyleEx.Bold);
+        XFont xFont_A14B = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 14, XFontStyleEx.Bold);
+        XFont xFont_A10B = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 10, XFontStyleEx.Bold);
+        XFont xFont_A10 = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 10, XFontStyleEx.Regular);
+        XFont xFont_A9 = new XFont(PlayDesignerUserExt.DefaultQuoteFont, 9, XFontStyleEx.Regular);
+        XFont xFont_C9 = new XFont(PlayDesignerUserExt.DefaultQuoteFixedFont, 9, XFontStyleEx.Regular);
+        XFont xFont_C8i = new XFont(PlayDesignerUserExt.DefaultQuoteFixedFont, 8, XFontStyleEx.Italic);
+        XFont xFont_C8 = new XFont(PlayDesignerUserExt.DefaultQuoteFixedFont, 8, XFontStyleEx.Regular);
 
         #endregion
 

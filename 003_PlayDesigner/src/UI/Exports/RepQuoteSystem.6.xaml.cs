@@ -430,7 +430,7 @@ namespace PlayDesigner.UI.Exports
                 }
 
                 // Create an XFont for drawing text on the page
-                XFont font = new XFont("Verdana", 10, XFontStyle.Regular);
+                XFont font = new XFont("Verdana", 10, XFontStyleEx.Regular);
                 // Create an XStringFormat object for positioning text
                 XStringFormat format = new XStringFormat();
                 format.Alignment = XStringAlignment.Center;

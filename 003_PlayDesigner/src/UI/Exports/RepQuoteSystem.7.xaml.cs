@@ -930,7 +930,7 @@ namespace PlayDesigner.UI.Exports {
                     {
                         PdfSharp.Drawing.XColor backColor = new PdfSharp.Drawing.XColor() { A = 255.0, R = 255, G = 255, B = 255 };
                         PdfSharp.Drawing.XColor foreColor = new PdfSharp.Drawing.XColor() { A = 255.0, R = 0, G = 90, B = 255 };
-                        PdfSharp.Drawing.XFont kcdWarningFont = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyle.Regular);
+                        PdfSharp.Drawing.XFont kcdWarningFont = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyleEx.Regular);
                         // The warning sits at a fixed position (695 and 705) on the right side.
                         // Enough notes, plus the disclaimer, reach these y values and overlap it.
                         PdfSharp.Drawing.XRect rect = new PdfSharp.Drawing.XRect(450.0 + x, 695.0 + y, 150.0, 10.0);
@@ -941,7 +941,7 @@ namespace PlayDesigner.UI.Exports {
                     {
                         PdfSharp.Drawing.XColor backColor = new PdfSharp.Drawing.XColor() { A = 255.0, R = 255, G = 255, B = 255 };
                         PdfSharp.Drawing.XColor foreColor = new PdfSharp.Drawing.XColor() { A = 255.0, R = 0, G = 90, B = 255 };
-                        PdfSharp.Drawing.XFont kcdWarningFont = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyle.Regular);
+                        PdfSharp.Drawing.XFont kcdWarningFont = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyleEx.Regular);
                         PdfSharp.Drawing.XRect rect = new PdfSharp.Drawing.XRect(460.0 + x, 705.0 + y, 150.0, 10.0);
                         gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(backColor), rect);
                         tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;

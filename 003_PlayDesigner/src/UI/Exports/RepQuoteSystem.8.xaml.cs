@@ -579,7 +579,7 @@ namespace PlayDesigner.UI.Exports
                             // The footnote is in blue (0, 90, 255), and the second line is
                             // indented 10 points under the first.
                             XColor xBlack21 = new XColor { A = 255, R = 0, G = 90, B = 255 };
-                            var tfFontNote = new XFont("Arial", 9d, XFontStyle.Regular);
+                            var tfFontNote = new XFont("Arial", 9d, XFontStyleEx.Regular);
                             // These opaque white boxes at y = 695 and 705 are drawn after the
                             // notes, which also start at y = 695. From x = 450 rightward they
                             // cover the first two note lines.
@@ -589,7 +589,7 @@ namespace PlayDesigner.UI.Exports
 
                             XColor xClearWhite19 = new XColor { A = 255, R = 255, G = 255, B = 255 };
                             XColor xBlack19 = new XColor { A = 255, R = 0, G = 90, B = 255 };
-                            var tfFontNote2 = new XFont("Arial", 9d, XFontStyle.Regular);
+                            var tfFontNote2 = new XFont("Arial", 9d, XFontStyleEx.Regular);
                             gfx.DrawRectangle(new XSolidBrush(xClearWhite19), new XRect(460 + HorizontalOffset, 705 + VerticalOffset, 150, 10));
                             tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                             tf.DrawString("in the audited KCD.", tfFontNote2, new XSolidBrush(xBlack19), new XRect(460 + HorizontalOffset, 705 + VerticalOffset, 150, 10), PdfSharp.Drawing.XStringFormats.TopLeft);

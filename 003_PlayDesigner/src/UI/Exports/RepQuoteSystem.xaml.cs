@@ -61,23 +61,23 @@ namespace PlayDesigner.UI.Exports
         private double _LineItemVSpacing = 15.5;
 
         // Arial
-        XFont xFont_A18B = new("Arial", 18, XFontStyle.Bold);
+        XFont xFont_A18B = new("Arial", 18, XFontStyleEx.Bold);
 
-        XFont xFont_A14B = new("Arial", 14, XFontStyle.Bold);
+        XFont xFont_A14B = new("Arial", 14, XFontStyleEx.Bold);
 
-        XFont xFont_A10B = new("Arial", 10, XFontStyle.Bold);
-        XFont xFont_A10 = new("Arial", 10, XFontStyle.Regular);
+        XFont xFont_A10B = new("Arial", 10, XFontStyleEx.Bold);
+        XFont xFont_A10 = new("Arial", 10, XFontStyleEx.Regular);
 
-        XFont xFont_A9 = new("Arial", 9, XFontStyle.Regular);
+        XFont xFont_A9 = new("Arial", 9, XFontStyleEx.Regular);
 
-        XFont xFont_A8 = new("Arial", 8, XFontStyle.Regular);
+        XFont xFont_A8 = new("Arial", 8, XFontStyleEx.Regular);
 
-        XFont xFont_A7 = new("Arial", 7, XFontStyle.Regular);
+        XFont xFont_A7 = new("Arial", 7, XFontStyleEx.Regular);
 
         // Courier New
-        XFont xFont_C9 = new("Courier New", 9, XFontStyle.Regular);
-        XFont xFont_C8i = new("Courier New", 8, XFontStyle.Italic);
-        XFont xFont_C8 = new("Courier New", 8, XFontStyle.Regular);
+        XFont xFont_C9 = new("Courier New", 9, XFontStyleEx.Regular);
+        XFont xFont_C8i = new("Courier New", 8, XFontStyleEx.Italic);
+        XFont xFont_C8 = new("Courier New", 8, XFontStyleEx.Regular);
 
         // Line Item Measurements
         double LineItemRowHeight = 26;
