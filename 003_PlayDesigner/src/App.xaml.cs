@@ -17,6 +17,8 @@ namespace PlayDesigner
 
         protected override void OnStartup(StartupEventArgs e)
         {
+            // PDFsharp 6 loads the Windows fonts only when asked to.
+            PdfSharp.Fonts.GlobalFontSettings.UseWindowsFontsUnderWindows = true;
             if (e.Args.Length > 0)
             {
                 // The path of a file given on the command line is written to a fixed file under

@@ -406,13 +406,13 @@ public class ExportSiteToPDF
     }
 
     // Convert pixels to points (96 DPI to 72 DPI conversion)
-    private double ConvertToPoints(double valueInPixels)
+    internal static double ConvertToPoints(double valueInPixels)
     {
         // Example: 960 pixels becomes 720 points.
         return valueInPixels * 72.0 / 96.0;
     }
 
-    private Rect GetElementBounds(UIElement element, PanelControl2D viewCanvas)
+    internal static Rect GetElementBounds(UIElement element, PanelControl2D viewCanvas)
     {
         // Trace output is off; setting this true prints every step to the console.
         bool verbose = false;
@@ -711,6 +711,14 @@ public class BoundsTracker
         // Rect.Union with Rect.Empty yields the other rectangle, so the first valid bounds simply
         // replace the empty start.
         _bounds = _bounds.IsEmpty ? bounds : Rect.Union(_bounds, bounds);
+    }
+
+    /// <summary>
+    /// Widens the bounds by one point (for example a corner of measured text).
+    /// </summary>
+    public void UpdateBounds(double x, double y)
+    {
+        UpdateBounds(new Rect(x, y, 0, 0));
     }
 
     public Rect GetBounds()

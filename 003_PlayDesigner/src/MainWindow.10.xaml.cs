@@ -182,7 +182,7 @@ namespace PlayDesigner
                     string[] retStr = new string[2];
                     // A use-zone width or length of 0 is treated as 8.0. Each part of the result
                     // is applied only when it is not empty.
-                    retStr = PlayDesignerGraphics.CalculateCameraZoom(dt.ViewPort3d, dt.KCD_Data.UseZoneWidth == 0.0 ? 8.0 : dt.KCD_Data.UseZoneWidth,
+                    retStr = dt.CalculateCameraZoom(dt.KCD_Data.UseZoneWidth == 0.0 ? 8.0 : dt.KCD_Data.UseZoneWidth,
                     dt.KCD_Data.UseZoneLength == 0.0 ? 8.0 : dt.KCD_Data.UseZoneLength,
                         filteredList.First().CameraAngle, filteredList.First().RotationAngle);
 
@@ -387,7 +387,7 @@ namespace PlayDesigner
                 targetDT.Toggle2D3D(targetDT, false, false, false);
 
                 string[] retStr = new string[2];
-                retStr = PlayDesignerGraphics.CalculateCameraZoom(targetDT.ViewPort3d, targetDT.KCD_Data.UseZoneWidth == 0.0 ? 8.0 : targetDT.KCD_Data.UseZoneWidth,
+                retStr = targetDT.CalculateCameraZoom(targetDT.KCD_Data.UseZoneWidth == 0.0 ? 8.0 : targetDT.KCD_Data.UseZoneWidth,
                     targetDT.KCD_Data.UseZoneLength == 0.0 ? 8.0 : targetDT.KCD_Data.UseZoneLength,
                     filteredList.First().CameraAngle, filteredList.First().RotationAngle);
 

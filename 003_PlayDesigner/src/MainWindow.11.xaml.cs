@@ -22,15 +22,12 @@ using System.Data.SqlClient;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.Utilities;
 using PlayDesigner.UI;
-using PlayDesigner.UI.UserControls;
 using System.Speech.Synthesis;
 using System.Windows.Automation.Peers;
 
 using HelixToolkit.Wpf;
 using System.Runtime.CompilerServices;
 using System.Speech.Recognition;
-using PlayDesigner.Properties;
-using PlayDesigner.UI.Messages;
 using System.Diagnostics.Eventing.Reader;
 using System.Linq.Expressions;
 using System.Management;
@@ -722,6 +719,113 @@ namespace PlayDesigner
         private void PrintPDFDocuments_Click(object sender, RoutedEventArgs e)
         {
             PrintDocuments();
+        }
+
+        private void CommandOutputSelection_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            PrintDocuments();
+        }
+
+        /// <summary>
+        /// The output job: the user picks the documents (PrintDocumentsWindow), edits the chosen
+        /// pages in the output window, and when the output is created there the PDF is written
+        /// (CreateOutput). Cancelling either window makes nothing.
+        /// </summary>
+        public void PrintDocuments()
+        {
+            PrintDocumentsWindow printDocumentsWindow = new PrintDocumentsWindow(this) { Owner = this };
+            if (printDocumentsWindow.ShowDialog() != true || !printDocumentsWindow.CreateOutput)
+                return;
+
+            List<object> outputTabs = CreateOutputTabs();
+
+            OutputWindow outputWindow = new OutputWindow(this, outputTabs, false, false) { Owner = this };
+            outputWindow.ShowDialog();
+
+            if (outputWindow.CreateOutput)
+                CreateOutput(outputTabs, CustomViewTabList, ElevationTabDictionary);
+        }
+
+        /// <summary>
+        /// One tab of the output window for each chosen page: a top view and a footing top view
+        /// of each design tab picked in SelectedTopViews (a design tab with nothing on it has
+        /// none), then the 3D views preview, custom views, elevations, PEM cover, client letter
+        /// and poster pages. Each top view gets a TopViewStructureInformation entry that carries
+        /// its tab's ID, which SaveTabInformation and CreateTopView look it up by.
+        /// </summary>
+        private List<object> CreateOutputTabs()
+        {
+            List<object> outputTabs = new List<object>();
+
+            TopViewStructures.Instance.StructureInformation.Clear();
+            TopViewFootingStructures.Instance.FootingInformation.Clear();
+            // Brings the required ADA counts of every design tab up to date for the sheets' counts box.
+            GetAllDesignTabCountsDictionary();
+
+            int topviewNum = 1;
+            foreach (TabItem tabItem in tabControl.Items)
+            {
+                DesignTab dt = tabItem as DesignTab;
+                if (dt == null || dt.DesignPanel.Children.Count == 0)
+                    continue;
+
+                string header = ((dt.Header as StackPanel).Children[0] as TextBlock).Text;
+                if (ProjectOutput.Instance.SelectedTopViews.Contains(header))
+                {
+                    if (ProjectOutput.Instance.TopViewStructure)
+                        outputTabs.Add(CreateTopViewOutputTab(dt, header, topviewNum, OutputType.TOPVIEW,
+                            dt.TopViewStructureTabElements, TopViewStructures.Instance.StructureInformation));
+                    if (ProjectOutput.Instance.TopViewFooting)
+                        outputTabs.Add(CreateTopViewOutputTab(dt, header + " (Footings)", topviewNum, OutputType.TOPVIEWFOOTINGS,
+                            dt.TopViewFootingElements, TopViewFootingStructures.Instance.FootingInformation));
+                }
+                topviewNum++;
+            }
+
+            if (ProjectOutput.Instance.PrintedView3D && ProjectOutput.Instance.PreviewView3D)
+                outputTabs.Add(new Output3DImagesTab(this, PrintedViews3DInformation.Instance.Views));
+            if (ProjectOutput.Instance.PrintedView3DCustom)
+                outputTabs.Add(new OutputCustomRasterTab(this));
+            if (ProjectOutput.Instance.ElevationRenders)
+                outputTabs.Add(new ElevationsTab(this, true));
+            if (ProjectOutput.Instance.PlaygroundEquipmentManualCover)
+                outputTabs.Add(new PEMCoverPageTab(this));
+            if (ProjectOutput.Instance.ClientLetter)
+                outputTabs.Add(new ClientLetterTab("Client Letter"));
+            if (ProjectOutput.Instance.PosterFrontBackOnWhite)
+                outputTabs.Add(new PosterFrontBackTab(this));
+
+            return outputTabs;
+        }
+
+        /// <summary>
+        /// A top view (or footing top view) tab of the design tab: its sheet holds top-view copies
+        /// of the design tab's components on the output canvas, in the design panel's
+        /// coordinates, and the text boxes last saved for that sheet are opened over them.
+        /// </summary>
+        private OutputTab CreateTopViewOutputTab(DesignTab dt, string header, int topviewNum, OutputType outputType,
+            List<XElement> savedElements, List<TopViewStructureInformation> structureInformation)
+        {
+            OutputTab ot = new OutputTab(this, header, topviewNum.ToString(), outputType, 1.0, dt, dt.OutputSettingsList, dt.KCD_Data.ADA_Counts, "0");
+            ot.ID = Guid.NewGuid();
+
+            Canvas outputCanvas = new Canvas { Tag = "OUTPUTCANVAS" };
+            foreach (UIElement element in Output.Instance.GetOutputComponentsFromDesignTab(_LibraryPath, dt, new TranslateTransform(), true))
+                outputCanvas.Children.Add(element);
+            ot.OT_DesignPanel.Children.Insert(0, outputCanvas);
+
+            XElement saved = savedElements?.FirstOrDefault(el => el.Attribute("TabType")?.Value == outputType.ToString());
+            if (saved != null)
+                ot.Open(saved);
+
+            structureInformation.Add(new TopViewStructureInformation
+            {
+                AssociatedDesignTab = dt,
+                OutputTabID = ot.ID,
+                Header = header,
+                PaperSize = PrintedViews3DInformation.Instance.PaperSize
+            });
+            return ot;
         }
 
         #endregion

@@ -76,7 +76,7 @@ namespace PlayDesigner
                             }
                             else
                             {
-                                designTab.PopulateColorsPanel(true, deleteUnselectedColors: true, syncToPrefix: true);
+                                designTab.PopulateColorsPanel(true, true, true);
                                 foreach (Expander ColorExpander in designTab.UserSelectedColorExpanders)
                                 {
                                     if (ColorExpander.Foreground == Brushes.Red)
@@ -242,11 +242,11 @@ namespace PlayDesigner
                                         if (!designTab.CleanFunctionsEnabled)
                                         {
                                             //Clean up Orphan DE Caps and automate deleting the child components.
-                                            UI.DesignTabFunctions.CleanupOrphanPostCaps(designTab, deleteOrphans: false, deleteChildComponents: true, suppressMessages: true);
+                                            UI.DesignTabFunctions.CleanupOrphanPostCaps(designTab, false, true, true);
 
                                             //Delete Orphaned Posts and Attachments.
-                                            UI.DesignTabFunctions.DeleteOrphanedPosts(designTab, showMsg: false);
-                                            UI.DesignTabFunctions.DeleteOrphanedAttachments(designTab, showMsg: false);
+                                            UI.DesignTabFunctions.DeleteOrphanedPosts(designTab, false);
+                                            UI.DesignTabFunctions.DeleteOrphanedAttachments(designTab, false);
                                         }
 
                                         // This flag is never set, so every tab is priced.
@@ -471,7 +471,7 @@ namespace PlayDesigner
                                                     // A component with no prefixes is counted in
                                                     // productTotal. One with prefixes goes to PCMTotal
                                                     // below.
-                                                    if (GetPrefixListForComponent(Comp3D).Count == 0)
+                                                    if (UI.DesignTabFunctions.GetPrefixListForComponent(Comp3D).Count == 0)
                                                     {
                                                         double unitPrice = UI.DesignTabFunctions.GetPriceForPart(designTab, comp) * dist.PriceAdjustment; // Price is already adjusted when updating LB Pricing
                                                         var ProductDetail = new Data_Structures.OrderDetail
@@ -539,7 +539,7 @@ namespace PlayDesigner
                                                             PCMTotal += pipBoxPrice;
                                                         }
                                                     }
-                                                    else if (comp.PartNumber.Substring(0, 2) == "S-" || GetPrefixListForComponent(Comp3D).Count > 0)
+                                                    else if (comp.PartNumber.Substring(0, 2) == "S-" || UI.DesignTabFunctions.GetPrefixListForComponent(Comp3D).Count > 0)
                                                     {
                                                         double unitPrice = UI.DesignTabFunctions.GetPriceForPart(designTab, comp) * dist.PriceAdjustment; // Price is already adjusted when updating LB Pricing
                                                         var ProductDetail = new Data_Structures.OrderDetail

@@ -557,7 +557,7 @@ namespace PlayDesigner
                                             foreach (Data_Structures.Component2D comp2d in tempComponentsList.Values)
                                             {
                                                 Data_Structures.Component3D comp3d = DesignTabFunctions.GetComponent3DFromID(dt_copy, comp2d.ID);
-                                                List<string> prefixList = GetPrefixListForComponent(comp3d);
+                                                List<string> prefixList = DesignTabFunctions.GetPrefixListForComponent(comp3d);
 
                                                 // Components with no colour prefixes count toward
                                                 // the product total. Those with prefixes count
@@ -848,6 +848,51 @@ namespace PlayDesigner
                 dialog.ShowDialog();
             }, DispatcherPriority.ContextIdle);
         }
+
+        /// <summary>
+        /// Quote numbers are a random whole number in [min, max] written as uppercase hex, the
+        /// same as the quote windows make them.
+        /// </summary>
+        private string GenerateQuoteNumber(double min, double max)
+        {
+            return Convert.ToInt32(UI.Exports.DesignQuoteSystem.GetRandomNumber(min, max)).ToString("X");
+        }
         #endregion DynamicFunctions
+
+        #region AX Sales Order
+        /// <summary>
+        /// The export window gathers the order header; the XML is written only when it closes
+        /// with CanExport set.
+        /// </summary>
+        private void ExportSalesOrder_Click(object sender, RoutedEventArgs e)
+        {
+            UI.Exports.AXSO_ExportWindow axso = new UI.Exports.AXSO_ExportWindow(this) { Owner = this };
+            axso.ShowDialog();
+            if (axso.CanExport)
+                UI.DesignTabFunctions.GenerateAXSalesOrderOutput(this, axso.Comments);
+        }
+
+        private void SO_ExportReport_Click(object sender, RoutedEventArgs e)
+        {
+            UI.DesignTabFunctions.CreateExportReport(this);
+        }
+
+        private void SO_ExportTxtRpt_Click(object sender, RoutedEventArgs e)
+        {
+            UI.DesignTabFunctions.CreateExportTextReport(_MissingExportItems);
+        }
+
+        /// <summary>
+        /// Opens the AXData.xml of the support folder with the program Windows has for .xml files.
+        /// </summary>
+        private void OpenAXDataXML_Click(object sender, RoutedEventArgs e)
+        {
+            string path = _SupportPath + Data_Structures.PDU.Instance.XMLFilenames["AXData"];
+            if (System.IO.File.Exists(path))
+                System.Diagnostics.Process.Start(path);
+            else
+                MessageBox.Show(string.Format("Cannot find the file:\n{0}", path), "Open AXData.xml", MessageBoxButton.OK, MessageBoxImage.Error);
+        }
+        #endregion AX Sales Order
     }
 }

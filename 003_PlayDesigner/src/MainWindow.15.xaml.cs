@@ -4,9 +4,7 @@ using PlayDesigner.Data_Structures;
 using PlayDesigner.UI;
 using PlayDesigner.UI.Helpers;
 using PlayDesigner.Utilities;
-using PlayDesigner.Utilities.KCD;
 using PlayDesigner.Utilities.SpeechFunctions;
-using PlayDesigner.Utilities.TopViews;
 using PlayDesignerData;
 using SQLTables;
 using System;
@@ -24,6 +22,8 @@ using System.Windows.Threading;
 
 namespace PlayDesigner
 {
+    // The class, not the Security namespace of the shared library.
+    using Security = PlayDesigner.Utilities.Security;
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>

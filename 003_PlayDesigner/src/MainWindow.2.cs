@@ -6,12 +6,9 @@ using System.IO;
 using System.Linq;
 using System.ComponentModel;
 using System.Reflection;
-using Quavivan.StringHelper;
-using PDU_SQLTableSelect.ProcessSQLTables;
 using System.Windows.Media;
 using System.Windows;
 using System.Windows.Resources;
-using PlayDesigner_ElementIndexData;
 using PlayDesigner.Utilities;
 using PlayDesigner.Data_Structures;
 

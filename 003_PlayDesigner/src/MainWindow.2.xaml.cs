@@ -1,4 +1,3 @@
-using PlayDesigner.Properties;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -7,25 +6,15 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
 using System.Printing;
 using System.Windows.Forms;
-using PlayDataEntry;
 using System.ComponentModel;
 using SQLTables;
-using ServerReports;
 using System.Data;
-using PDF = ServerReports.PDF;
-using FlowStructures;
-using FSG = FlowStructures.Segments;
-using FCore = FlowStructures.Core;
-using PlayDesigner.ExternalDataviewer;
-using PlayDesigner.AlertAndVeriable_namespace;
-using ReportRenderer;
 using System.Windows.Controls.Primitives;
 using Point = System.Windows.Point;
 using System.Xml.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using static PlayDesigner.EditsWindow;
 using Newtonsoft.Json;
 
 namespace PlayDesigner

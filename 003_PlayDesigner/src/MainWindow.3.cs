@@ -1,11 +1,8 @@
 using PlayDesigner.Data_Structures;
 using PlayDesigner.UI;
-using PlayDesigner.UI.Library;
 using PlayDesigner.UI.Settings;
 using PlayDesigner.UI.Help;
 using PlayDesigner.UI.Helpers;
-using PlayDesigner.UI.Purchase;
-using PlayDesigner.UI.Styles;
 using PlayDesignerData;
 using SQLTables;
 using System;
@@ -24,7 +21,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
-using Control3D_2022;
 using System.Drawing;
 using Button = System.Windows.Controls.Button;
 using Point = System.Windows.Point;
@@ -563,7 +559,7 @@ namespace PlayDesigner
                 // before the list is cleared, so none are left behind.
                 foreach (PostInformation post in dependent.InherittedPosts)
                 {
-                    DesignTabFunctions.DeleteComponentByGUID(dt, post.PostID);
+                    DesignTabFunctions.DeleteComponentByGUID(dt, post.PostID, false, false);
                 }
 
                 dependent.InherittedPosts.Clear();
@@ -930,7 +926,7 @@ namespace PlayDesigner
                         // flag off.
                         if (prjWindow.UseZone && dt.DesignPanel.ShowASTM)
                         {
-                            dt.RefreshUseZone(Visibility.Visible);
+                            dt.RefreshUseZone(Visibility.Visible, true);
                             dt.RefreshUseZone(Visibility.Hidden, false);
                             dt.DesignPanel.ShowCSA = false;
 
@@ -947,7 +943,7 @@ namespace PlayDesigner
                         }
                         else if (prjWindow.UseZone && !dt.DesignPanel.ShowASTM)
                         {
-                            dt.RefreshUseZone(Visibility.Hidden);
+                            dt.RefreshUseZone(Visibility.Hidden, true);
                             dt.RefreshUseZone(Visibility.Hidden, false);
                             dt.DesignPanel.ShowCSA = false;
                             if (PriceExceedsBudget)
@@ -961,7 +957,7 @@ namespace PlayDesigner
                         }
                         else if (!prjWindow.UseZone && dt.DesignPanel.ShowCSA)
                         {
-                            dt.RefreshUseZone(Visibility.Hidden);
+                            dt.RefreshUseZone(Visibility.Hidden, true);
                             dt.RefreshUseZone(Visibility.Visible, false);
                             dt.DesignPanel.ShowASTM = false;
                             if (PriceExceedsBudget)
@@ -975,7 +971,7 @@ namespace PlayDesigner
                         }
                         else if (!prjWindow.UseZone && !dt.DesignPanel.ShowCSA)
                         {
-                            dt.RefreshUseZone(Visibility.Hidden);
+                            dt.RefreshUseZone(Visibility.Hidden, true);
                             dt.RefreshUseZone(Visibility.Hidden, false);
                             dt.DesignPanel.ShowASTM = false;
                             if (PriceExceedsBudget)

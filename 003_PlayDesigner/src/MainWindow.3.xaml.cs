@@ -1,5 +1,4 @@
 #region Using Directives
-using AWSConnector;
 using Ionic.Zip;
 using MathHelper;
 using Newtonsoft.Json;
@@ -148,15 +147,15 @@ namespace PlayDesigner
                         // loop. The catch block also applies it, so tabs that loaded before an
                         // error still get their layers.
                         maxLayer = Math.Max(maxLayer, designTab.MaxLayer); 
-                        designTab.RefreshStructure(true);
+                        DesignTabFunctions.RefreshStructure(designTab, true, true);
                         designTab.SelectObsoleteComponents(true);
                         designTab.SelectRevisedComponents(false);
                         designTab.RefreshHeightFields();
                         designTab.ZoomExtents(true);
-                        designTab.CalculateADAcounts();
-                        designTab.CalculateReqADAcounts();
-                        designTab.ToggleDesignTabLockElements();
-                        designTab.ProcessDesignLock();
+                        DesignTabFunctions.CalculateADAcounts(designTab);
+                        DesignTabFunctions.CalculateReqADAcounts(designTab);
+                        DesignTabFunctions.ToggleDesignTabLockElements(designTab);
+                        DesignTabFunctions.ProcessDesignLock(designTab);
 
                         #region Refresh Colors
                         try
@@ -186,7 +185,7 @@ namespace PlayDesigner
                                                 Attachment2D.ColorOverrides.Add(prefix, color);
                                                 
                                                 Component3D attachment3D = designTab.GetComponent3DFromID(attachment.ID);
-                                                designTab.RecolorComponentByPrefix(attachment3D, prefix, color);
+                                                DesignTabFunctions.RecolorComponentByPrefix(designTab, attachment3D, prefix, color);
                                             }
                                         }
                                     }
@@ -327,7 +326,7 @@ namespace PlayDesigner
                     // Function calls and dimensions are refreshed after any renaming, so they see
                     // the final structure number of each tab.
                     DT.ExecuteFunctionCalls(DT, 0);
-                    DT.RefreshDimensions(false);
+                    DesignTabFunctions.RefreshDimensions(DT, false);
                 }
             }
 

@@ -35,8 +35,6 @@ using System.Management;
 using System.ComponentModel;
 using System.Security.Policy;
 using SQLTables;
-using PlayDesigner.UI_Elements.Supports;
-using PlayDesigner.Data_Elements;
 using GraphicsHelper;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
@@ -52,6 +50,8 @@ using System.Windows.Threading;
 
 namespace PlayDesigner
 {
+    // The class, not the Security namespace of the shared library.
+    using Security = PlayDesigner.Utilities.Security;
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>

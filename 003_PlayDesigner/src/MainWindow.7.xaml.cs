@@ -1,6 +1,5 @@
 #region Using
 
-using AS3;
 using GraphicsHelper;
 using HelixToolkit.Wpf;
 using HtmlAgilityPack;
@@ -8,9 +7,7 @@ using MathHelper;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using PdfSharp.Drawing;
-using PlayDesigner.Attachments;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Exceptions;
 using PlayDesigner.UI;
 using PlayDesigner.Utilities;
 using PlayDesignerData;
@@ -41,13 +38,13 @@ using Component = PlayDesigner.Data_Structures.ComponentData;
 using PDU = PlayDesigner.Data_Structures.PDU;
 using Renci.SshNet;
 using SQLTables;
-using PlayDesigner.Utilities.GithubNET;
-using PlayDesigner.Utilities.Email;
 
 #endregion Using
 
 namespace PlayDesigner
 {
+    // The class, not the Security namespace of the shared library.
+    using Security = PlayDesigner.Utilities.Security;
     /// <summary>
     ///     Main window.
     /// </summary>

@@ -1,8 +1,6 @@
 namespace PlayDesigner
 {
-    using AS3;
     using Data_Structures;
-    using Helpers;
     using HelixToolkit.Wpf;
     using HtmlAgilityPack;
     using Ionic.Zip;
@@ -10,7 +8,6 @@ namespace PlayDesigner
     using Microsoft.Win32;
     using Newtonsoft.Json;
     using PdfSharp.Pdf.IO;
-    using PlayDesigner.Logger.Core;
     using PlayDesigner.Utilities;
     using PlayDesigner.UI;
     using Renci.SshNet;

@@ -11,42 +11,27 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Interop;
-using AIT.Attempts;
 using Ionic.Zip;
 using IWshRuntimeLibrary;
-using GraphicsHelper.Extentions;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.QUAVIVAN.Shapes;
 using PlayDesigner.UI;
 using PlayDesigner.UI.Helpers;
 using PlayDesigner.Utilities;
-using PlayDesigner.Wrappers;
-using PlayDesigner.Wrappers.Calculations;
-using PlayDesignerLicensing;
 using PlayDesignerData;
-using PlayDesigner.Exporters;
-using PlayDesigner.Dialogs;
-using PlayDesigner.RayTrace;
 using SQLTables;
 using System.Net.NetworkInformation;
 using System.Security.Cryptography;
 using System.Diagnostics;
 using PlayDesignerData.COLOR;
-using PlayDesignerData.FD;
-using PlayDesignerData.Operations;
 using System.Drawing.Drawing2D;
 using PlayDesignerData.XML;
-using PlayDesigner.Utilities.Windows;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using PlayDesigner.Printing;
-using PlayDesignerData.Operations.XML;
 using System.Windows.Controls.Primitives;
 using System.Windows.Xps.Packaging;
 using System.Windows.Xps;
 using System.Printing;
 using System.Speech.Synthesis;
-using PlayDesignerData.SITEPLAN;
 
 namespace PlayDesigner
 {
@@ -225,7 +210,6 @@ namespace PlayDesigner
         private int _rotationDegrees = 30;
 
         double _PriceAdjustment = 1;
-        RayTracerGlobalSettings _RayTracerSettings = new RayTracerGlobalSettings();
 
         private Boolean _Debug = false;
         private VersionList _LocalVersions = new VersionList();
@@ -245,6 +229,8 @@ namespace PlayDesigner
         public MainWindow()
         {
             InitializeComponent();
+            _backgroundWorker.DoWork += _backgroundWorker_DoWork;
+            _backgroundWorker.RunWorkerCompleted += _backgroundWorker_RunWorkerCompleted;
             Title = "PlayDesigner";
             bool priceIncreaseAvailable = false;
             // Only critical data-binding trace messages are written. Lower-level binding warnings

@@ -170,7 +170,7 @@ namespace PlayDesigner
                 string[] cameraCoordinates = new string[2];
                 // A zero use zone width or length falls back to 8 so the zoom calculation always
                 // has a nonzero footprint.
-                cameraCoordinates = Utilities.PlayDesignerGraphics.CalculateCameraZoom(curDesignWindow.ViewPort3d,
+                cameraCoordinates = curDesignWindow.CalculateCameraZoom(
                                 curDesignWindow.KCD_Data.UseZoneWidth != 0 ? curDesignWindow.KCD_Data.UseZoneWidth : 8,
                                 curDesignWindow.KCD_Data.UseZoneLength != 0 ? curDesignWindow.KCD_Data.UseZoneLength : 8,
                                 viewData.First().CameraAngle,
@@ -409,7 +409,7 @@ namespace PlayDesigner
                 if (!viewData.First().Name.ToUpper().Contains("ELEVATION"))
                 {
                     string[] cameraCoordinates = new string[2];
-                    cameraCoordinates = Utilities.PlayDesignerGraphics.CalculateCameraZoom(curDesignWindow.ViewPort3d,
+                    cameraCoordinates = curDesignWindow.CalculateCameraZoom(
                                     curDesignWindow.KCD_Data.UseZoneWidth != 0 ? curDesignWindow.KCD_Data.UseZoneWidth : 8,
                                     curDesignWindow.KCD_Data.UseZoneLength != 0 ? curDesignWindow.KCD_Data.UseZoneLength : 8,
                                     viewData.First().CameraAngle,

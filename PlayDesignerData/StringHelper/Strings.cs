@@ -6,55 +6,11 @@ using System.Text.RegularExpressions;
 namespace StringHelper
 {
     /// <summary>
-    /// Text helpers shared by LibraryManager and PlayDesigner: version numbers, dates, measuring
+    /// Text helpers shared by LibraryManager and PlayDesigner: dates, measuring
     /// and cleaning user text.
     /// </summary>
     public static class Strings
     {
-        #region Versions
-
-        /// <summary>
-        /// Joins the parts of a dotted version into one number, e.g. "1.2.3.5" gives 1235. When the
-        /// string is shorter than length, ".0" is added once, so "1.2.3" with length 9 gives 1230.
-        /// </summary>
-        public static int ConvertVersionToInt(string numberstring, int length)
-        {
-            // to get the desired length add .0 to the version string
-            if (numberstring.Length < length)
-                numberstring += ".0";
-
-            string[] numbers = numberstring.Split('.');
-            string v = string.Empty;
-            foreach (string s in numbers)
-            {
-                v += s;
-            }
-
-            return int.Parse(v);
-        }
-
-        /// <summary>
-        /// Puts a dot between every decimal digit, so each part of the result is a single digit.
-        /// For example, 12350 gives "1.2.3.5.0". Adding one therefore carries into the next part
-        /// instead of growing a part past 9.
-        /// </summary>
-        public static string ConvertVersionIntToString(int number)
-        {
-            int count = number.ToString().Length;
-            char[] s_version = number.ToString().ToCharArray();
-            string version = string.Empty;
-            for (int j = 0; j < count; j++)
-            {
-                version += s_version[j].ToString();
-                if (j < count - 1)
-                    version += ".";
-            }
-
-            return version;
-        }
-
-        #endregion
-
         #region Dates
 
         /// <summary>

@@ -1,3 +1,4 @@
+// Stand-in for HelixToolkit.Wpf, which no package registry serves here (see HelixToolkit.Wpf.csproj).
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 

@@ -1,3 +1,4 @@
+// Stand-in for HelixToolkit.Wpf, which no package registry serves here (see HelixToolkit.Wpf.csproj).
 using System.IO;
 using System.Windows.Controls;
 using System.Windows.Markup;

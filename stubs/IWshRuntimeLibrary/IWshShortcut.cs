@@ -1,3 +1,4 @@
+// Stand-in for the Windows Script Host COM interop (IWshRuntimeLibrary) (see IWshRuntimeLibrary.csproj).
 using System;
 using System.Reflection;
 

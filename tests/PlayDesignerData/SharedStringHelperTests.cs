@@ -62,14 +62,6 @@ namespace Tests
         }
 
         [Fact]
-        public void VersionBumpCarriesIntoTheNextPart()
-        {
-            // A short version gets ".0" added before the parts are joined.
-            Assert.Equal(1230, Strings.ConvertVersionToInt("1.2.3", 9));
-            Assert.Equal("1.2.4.0", Strings.ConvertVersionIntToString(Strings.ConvertVersionToInt("1.2.3.9", 7) + 1));
-        }
-
-        [Fact]
         public void TextCleaningAndNumberCheck()
         {
             Assert.Equal("PlayPark", Strings.ScrubString("Play Park", new char[] { ' ' }));

@@ -227,7 +227,7 @@ namespace LibraryManager.UI
                 // example, "1.2.3.4.9" becomes 12349 + 1 = 12350, which shows as "1.2.3.5.0".
                 TextBox newITversion = new TextBox()
                 {
-                    Text = Strings.ConvertVersionIntToString(Strings.ConvertVersionToInt(internalDevITversion, 9) + 1)
+                    Text = ConvertVersionIntToString(ConvertVersionToInt(internalDevITversion, 9) + 1)
                     ,
                     Width = 60
                     ,

@@ -31,6 +31,7 @@ namespace PlayDesigner.Data_Structures
         private string _Contact_MailTo_City = String.Empty;
         private string _Contact_MailTo_State = String.Empty;
         private string _Contact_MailTo_Zip = String.Empty;
+        private string _Contact_MailTo_Country = String.Empty;
         private string _Contact_Phone = String.Empty;
         private string _Contact_Fax = String.Empty;
         private string _Contact_Cell = String.Empty;
@@ -64,6 +65,7 @@ namespace PlayDesigner.Data_Structures
         public string Contact_MailTo_City { get { return _Contact_MailTo_City; } set { _Contact_MailTo_City = value; } }
         public string Contact_MailTo_State { get { return _Contact_MailTo_State; } set { _Contact_MailTo_State = value; } }
         public string Contact_MailTo_Zip { get { return _Contact_MailTo_Zip; } set { _Contact_MailTo_Zip = value; } }
+        public string Contact_MailTo_Country { get { return _Contact_MailTo_Country; } set { _Contact_MailTo_Country = value; } }
         public string Contact_Phone { get { return _Contact_Phone; } set { _Contact_Phone = value; } }
         public string Contact_Fax { get { return _Contact_Fax; } set { _Contact_Fax = value; } }
         public string Contact_Cell { get { return _Contact_Cell; } set { _Contact_Cell = value; } }

@@ -14,13 +14,9 @@ using System.Windows.Automation.Peers;
 using HelixToolkit.Wpf;
 
 using PlayDesigner.Utilities;
-using PlayDesigner.DataContracts;
-using PlayDesigner.Data_Structures.Components.Components_2D;
 using UserControl = System.Windows.Controls.UserControl;
 using PlayDesigner.Interfaces;
-using PlayDesigner.Helpers;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Data_Structures.Components.Components_2D.VideoZones;
 using PlayDesigner.UI;
 using GraphicsHelper;
 
@@ -31,7 +27,6 @@ using SWD = System.Windows.Documents;
 using SWI = System.Windows.Interop;
 using SWM = System.Windows.Media;
 using SWS = System.Windows.Shapes;
-using AS3;
 
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
@@ -320,6 +315,7 @@ namespace PlayDesigner.Data_Structures
 							scale,       // Pass scale
 							translateX,  // Pass translateX
 							translateY,  // Pass translateY
+							0.0, default(Point),
 							logManager
 						);
 						// Tags are merged into the exporter-wide _tagNames across every recursion

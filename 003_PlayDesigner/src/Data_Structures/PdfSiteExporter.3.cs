@@ -1,12 +1,8 @@
-using com.amazonaws.console;
 using Microsoft.Win32;
 using PdfSharp;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Pdf;
-using PlayDesigner.Data_Classes;
-using PlayDesigner.Options;
-using PlayDesigner.Play_Methods;
 using PlayDesigner.UI;
 using PlayDesigner.Utilities;
 using PlayDesignerData;
@@ -23,12 +19,8 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using static PlayDesigner.Data_Structures.PlayDraw2;
 using System.Threading.Tasks;
-using PlayDesigner.UC;
 using Amazon.S3.Transfer;
-using PlayDesigner.Libraries.Dialogs;
-using JHelper = PlayDesigner.Data_Structures.PlayDraw2.JsonHelper;
 using IOPath = System.IO.Path;
 
 namespace PlayDesigner.Data_Structures
@@ -166,7 +158,7 @@ namespace PlayDesigner.Data_Structures
                         }
 
                         await logManager.LogAsync("Rendering Component2D", LogLevel.Info);
-                        List<string> componentTags = await ProcessComponentForGfxAsync(component, gfx, null, matePointIndex, null, false, false, 0.0, 0.0, scale, translateX, translateY, logManager);
+                        List<string> componentTags = await ProcessComponentForGfxAsync(component, gfx, null, matePointIndex, null, false, false, 0.0, 0.0, scale, translateX, translateY, 0.0, default(Point), logManager);
                         // Tags from every rendered component accumulate in _tagNames, and only new
                         // ones are appended, so a tag shared by many components is kept once.
                         _tagNames = AppendUniqueItems(_tagNames, componentTags);

@@ -6,13 +6,12 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using PdfSharp.Drawing;
-using PlayDesigner.ComponentView;
 
 namespace PlayDesigner.Data_Structures
 {
     public partial class PdfSiteExporter
     {
-        private async Task RenderComponent2DChildrenAsync(ComponentView.Component2D Component, XGraphics gfx, int matePointIndex, int? layer, Rect bounds, double scale, double translateX, double translateY, Rect selectionBounds, LogManager logManager = null)
+        private async Task RenderComponent2DChildrenAsync(Component2D Component, XGraphics gfx, int matePointIndex, int? layer, Rect bounds, double scale, double translateX, double translateY, Rect selectionBounds, LogManager logManager = null)
         {
             if (Component == null) return;
 
@@ -354,7 +353,7 @@ namespace PlayDesigner.Data_Structures
         /// translation and the scale, then draws the component's children clipped to that area. The
         /// component's Content must be a Canvas.
         /// </summary>
-        public async Task RenderComponent2DParentAsync1(XGraphics gfx, ComponentView.Component2D Component, Border selectionBorder, double scale, double viewportX, double viewportY,  int matePointIndex = 0, int? layer = null, LogManager logManager = null)
+        public async Task RenderComponent2DParentAsync1(XGraphics gfx, Component2D Component, Border selectionBorder, double scale, double viewportX, double viewportY,  int matePointIndex = 0, int? layer = null, LogManager logManager = null)
         {
             var contentCanvas = Component.Content as Canvas;
 

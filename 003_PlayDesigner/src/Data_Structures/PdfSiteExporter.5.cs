@@ -2,7 +2,6 @@ using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PlayDesigner.Utilities;
 using PlayDesignerData;
-using PlayDesignerDataAccess;
 using StringHelper;
 using System;
 using System.Collections.Generic;
@@ -62,6 +61,22 @@ namespace PlayDesigner.Data_Structures
                 parentRotationAxis = parentComponent2D.InsertionPoint;
                 Point parentPosition = parentComponent2D.Position;
                 Point parentTopLeft = parentComponent2D.CanvasTopLeft;
+            }
+
+            // A path point goes to the page the way its bounds do: relative to the insertion
+            // point, rotated, base offset added, converted to points, then moved from the bounds
+            // origin, scaled and translated (as TransformDevMarkingsLineAsync does for lines).
+            async Task<XPoint> TransformPointToPdfCoordinateAsync(Point pointWpf)
+            {
+                Point relative = new Point(pointWpf.X - insertionPoint.X, pointWpf.Y - insertionPoint.Y);
+                if (rotationAngle != 0)
+                {
+                    relative = await RotatePointAsync(relative, new Point(0, 0), rotationAngle);
+                }
+
+                double x = await ConvertToPointsAsync(relative.X + baseLeft);
+                double y = await ConvertToPointsAsync(relative.Y + baseTop);
+                return new XPoint(translateX + (x - boundsX) * scale, translateY + (y - boundsY) * scale);
             }
 
             // Each call without a log manager opens its own log in the output directory.

@@ -1,11 +1,7 @@
 using PdfSharp;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
-using PlayDesigner.Classes;
 using PlayDesigner.Controls;
-using PlayDesigner.Data_Structures.Dimensions;
-using PlayDesigner.Managers;
-using PlayDesigner.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;

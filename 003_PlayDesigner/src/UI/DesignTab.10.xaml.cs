@@ -1,8 +1,6 @@
-using AS3;
 using GraphicsHelper;
 using HelixToolkit.Wpf;
 using Newtonsoft.Json;
-using PlayDesigner.Code;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.UI.Forms;
 using PlayDesignerData;

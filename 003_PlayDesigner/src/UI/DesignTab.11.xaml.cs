@@ -27,8 +27,6 @@ namespace PlayDesigner.UI
     using Path = System.IO.Path;
     using System.Xml.Linq;
     using PlayDesignerData;
-    using MathHelperNameSpace;
-    using StringHelperNameSpace;
     using SQLTables;
     using PlayDesignerData.COLOR;
     using GraphicsHelper;
@@ -290,7 +288,7 @@ namespace PlayDesigner.UI
 
             // The new view is appended, so a saved-over view moves to the end of the list.
             vp3d.DesignTab.ViewList.Add(viewinfo);
-            Utilities.Utilities.TripleBeep(1400, 1200, 1300);
+            Utilities.TripleBeep(1400, 1200, 1300);
         }
 
         private void SM_or_IG_Btn_Click(object sender, RoutedEventArgs e)
@@ -378,7 +376,7 @@ namespace PlayDesigner.UI
             {
                 // Step size depends on the system type, so one key press moves one grid increment
                 // of that system.
-                int distance = DesignTabFunctions.GetIncrementFromSystemType(KCD_Data.SystemType);
+                int distance = _customMoveIncrement > 0 ? _customMoveIncrement : DesignTabFunctions.GetIncrementFromSystemType(KCD_Data.SystemType);
 
                 List<string> acceptableOpositComponents = new List<string> { "POSTS - REVOLUTION", "POSTS - REVOLUTION - NO CAP", "POSTS", "POST CAPS", "FILLERS" };
 
@@ -399,25 +397,25 @@ namespace PlayDesigner.UI
                     {
                         case System.Windows.Input.Key.NumPad8:
                             Point key_8_pt = new Point(component.Position.X, component.Position.Y - distance);
-                            DesignPanel.SnapComponentIntoPosition(component, key_8_pt, component.Position);
+                            DesignPanel.SnapComponentIntoPosition(component, key_8_pt, component.Position, true, false);
                             hasMovedComponent = true;
                             break;
 
                         case System.Windows.Input.Key.NumPad2:
                             Point key_2_pt = new Point(component.Position.X, component.Position.Y + distance);
-                            DesignPanel.SnapComponentIntoPosition(component, key_2_pt, component.Position);
+                            DesignPanel.SnapComponentIntoPosition(component, key_2_pt, component.Position, true, false);
                             hasMovedComponent = true;
                             break;
 
                         case System.Windows.Input.Key.NumPad4:
                             Point key_4_pt = new Point(component.Position.X - distance, component.Position.Y);
-                            DesignPanel.SnapComponentIntoPosition(component, key_4_pt, component.Position);
+                            DesignPanel.SnapComponentIntoPosition(component, key_4_pt, component.Position, true, false);
                             hasMovedComponent = true;
                             break;
 
                         case System.Windows.Input.Key.NumPad6:
                             Point key_6_pt = new Point(component.Position.X + distance, component.Position.Y);
-                            DesignPanel.SnapComponentIntoPosition(component, key_6_pt, component.Position);
+                            DesignPanel.SnapComponentIntoPosition(component, key_6_pt, component.Position, true, false);
                             hasMovedComponent = true;
                             break;
                     }
@@ -440,8 +438,8 @@ namespace PlayDesigner.UI
                                         // parts use it less 2.
                                         string[] name = component.FileName.Split('-');
                                         if (name[2] == "R5" || name[2] == "R35")
-                                            post_component.DesignHeight = Utilities.Utilities.GetPostHeightfromFilename(component.FileName);
-                                        else post_component.DesignHeight = Utilities.Utilities.GetPostHeightfromFilename(component.FileName) - 2;
+                                            post_component.DesignHeight = Utilities.GetPostHeightfromFilename(component.FileName);
+                                        else post_component.DesignHeight = Utilities.GetPostHeightfromFilename(component.FileName) - 2;
                                         post_component.UpdateLayout();
                                         PanelControl2D parentPanel = DesignPanel;
                                         parentPanel.InvokeComponentModified(post_component);
@@ -453,7 +451,7 @@ namespace PlayDesigner.UI
                             DesignTabFunctions.UpdateFillersByDeck(this, component);
 
                         //Remove Posts
-                        var isMated = Utilities.Utilities.IsMated(component, this);
+                        var isMated = Utilities.IsMated(component, this);
                         bool attachment = false;
                         // A mated component with an attachment keeps its inherited posts;
                         // otherwise one or two inherited posts are deleted and the list cleared.
@@ -464,7 +462,7 @@ namespace PlayDesigner.UI
                             {
                                 foreach (PostInformation postInformation in component.InherittedPosts)
                                 {
-                                    DesignTabFunctions.DeleteComponentByGUID(this, postInformation.PostID, false);
+                                    DesignTabFunctions.DeleteComponentByGUID(this, postInformation.PostID, false, false);
                                 }
                                 component.InherittedPosts.Clear();
                             }
@@ -477,7 +475,7 @@ namespace PlayDesigner.UI
                         {
                             foreach (PostInformation postLocation in component.PostLocations)
                             {
-                                DesignTabFunctions.DeleteComponentByGUID(this, postLocation.PostID, false);
+                                DesignTabFunctions.DeleteComponentByGUID(this, postLocation.PostID, false, false);
                             }
                         }
 
@@ -488,7 +486,7 @@ namespace PlayDesigner.UI
                             // rebuilt, because the earlier deletion may have removed posts they
                             // shared.
                             DesignPanel.UpdatePosts(component, true, 1);
-                            DesignPanel.UpdatePostHeights(DesignPanel, component);
+                            DesignPanel.UpdatePostHeights(DesignPanel, component, string.Empty);
                             //we need to rebuild anything that might have had a post that got killed
                             List<Component2D> componentsToRebuildPostsOn = new List<Component2D>();
                             if (componentsToSLIDE.Count > 0)

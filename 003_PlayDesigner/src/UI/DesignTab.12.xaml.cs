@@ -14,7 +14,6 @@ using HelixToolkit.Wpf;
 using SQLTables;
 using Point = System.Windows.Point;
 using PlayDesigner.Data_Structures;
-using Utilities;
 using UserControl = System.Windows.Controls.UserControl;
 
 namespace PlayDesigner.UI

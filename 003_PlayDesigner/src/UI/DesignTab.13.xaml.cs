@@ -1,10 +1,6 @@
 using GraphicsHelper;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.UI.Background;
-using PlayDesigner.UI.Dialogs;
-using PlayDesigner.UI.PedalBoard;
 using PlayDesignerData;
-using PlayDesignerData.BrandConfiguration;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -17,7 +13,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using System.Windows.Media;
 using SQLTables;
-using SQLTables.Enums;
 using Newtonsoft.Json.Bson;
 using System.Windows.Media.Imaging;
 using Single = System.Single;

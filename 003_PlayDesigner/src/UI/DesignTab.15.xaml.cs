@@ -17,12 +17,6 @@ using PdfSharp.Pdf;
 using PlayDesigner.Data_Structures;
 using PlayDesignerData;
 using PlayDesignerData.COLOR;
-using PlayDesignerData.SCAD;
-using PlayDesignerData.Templates.Accessories;
-using PlayDesignerData.Templates.GeneralComponents;
-using PlayDesignerData.Templates.Play_Pieces;
-using PlayDesignerData.Templates.Railings;
-using PlayDesignerData.Templates.Ramps;
 
 using GraphicsHelper;
 using System.Windows.Threading;
@@ -176,7 +170,7 @@ namespace PlayDesigner.UI
             when one exists; otherwise the colorable item is shown in bold red and recorded in _MissingPrefixes. 
             Afterwards all posts are recolored.
         */
-        public void PopulateColorsPanel1(bool LoadingKCDFile, bool DoNotPopulateAllColors, bool generateColorButtons)
+        public void PopulateColorsPanel(bool LoadingKCDFile, bool DoNotPopulateAllColors, bool generateColorButtons)
         {
             ColorScheme BaseColorSchemeColorsAdded = new ColorScheme();
             // This uses the non-short-circuit "|". The panels are rebuilt on the first call and on

@@ -32,13 +32,13 @@ using HelixToolkit.Wpf;
 using Microsoft.Win32;
 
 using Amazon.S3;
-using AWS.Logic;
 
-using QuickZip;
 
 using PlayDesigner.Utilities;
 using PlayDesigner.Data_Structures;
+using PlayDesignerData;
 using PlayDesigner.UI.RayTracing;
+using PlayDesigner.UI.Automation;
 
 using System.Diagnostics;
 
@@ -211,7 +211,7 @@ namespace PlayDesigner.UI
                         DesignTabFunctions.UpdateColorCounts(tab);
 
                     // Execute Function calls
-                    tab.ExecuteFunctionCalls(tab);
+                    tab.ExecuteFunctionCalls(tab, 0);
                 }
             }
 
@@ -377,10 +377,10 @@ namespace PlayDesigner.UI
             // The colors panel is rebuilt only in 2D mode when it is turned on.
             CleanFunctionsEnabled = !CleanFunctionsEnabled;
 
-            DesignTabFunctions.CleanupOrphanPostCaps(this, true, true);
+            DesignTabFunctions.CleanupOrphanPostCaps(this, true, true, false);
 
-            DesignTabFunctions.DeleteOrphanedPosts(this);
-            DesignTabFunctions.DeleteOrphanedAttachments(this);
+            DesignTabFunctions.DeleteOrphanedPosts(this, false);
+            DesignTabFunctions.DeleteOrphanedAttachments(this, false);
 
             if (Mode2D && CleanFunctionsEnabled)
             {
@@ -401,7 +401,7 @@ namespace PlayDesigner.UI
 
         private void SelectionBtn_Click(object sender, RoutedEventArgs e)
         {
-            if (DesignPanel != null && DesignPanel.Children.Count > 0 && DesignLock != Locked.FullLock)
+            if (DesignPanel != null && DesignPanel.Children.Count > 0 && DesignLock != LockState.Locked)
             {
                 // The wait border is shown first. The dialog is built at ContextIdle priority so
                 // the border can render before the slow constructor runs. It is collapsed again
@@ -581,9 +581,9 @@ namespace PlayDesigner.UI
             // Refresh Structure
             if (!FunctionCalls.Keys.ToList().Contains("RefreshStructure(false, true)"))
                 DesignTabFunctions.RefreshStructure(this, false, true);
-            UpdateAllComponentsWithAttachments(this);
+            UpdateAllComponentsWithAttachments(this, false);
 
-            ExecuteFunctionCalls(this);
+            ExecuteFunctionCalls(this, 0);
 
             // Make sure the KCD Count is correct
             KCD_Data.CollarCount = _quavivanViewport3D.CollarCount;
@@ -598,7 +598,7 @@ namespace PlayDesigner.UI
             dt.ViewPort3d.SetBaseCameraOrtho();
             dt.ViewPort3d.CameraType = ViewInformation.CameraEnum.Orthographic;
 
-            dt.ViewPort3d.ResetCamera(); //resets camera focus point
+            dt.ViewPort3d.ResetCamera(false); //resets camera focus point
 
             ViewInformation viewInfo = ViewInformation.Parse("SW View;0,0,0;1000;20;125");
             dt.ViewPort3d.CameraDistance = viewInfo.CameraDistance;
@@ -709,7 +709,7 @@ namespace PlayDesigner.UI
             dt.ViewPort3d.SetBaseCameraPersp();
             dt.ViewPort3d.CameraType = ViewInformation.CameraEnum.Perspective;
 
-            dt.ViewPort3d.ResetCamera(); //resets camera focus point
+            dt.ViewPort3d.ResetCamera(false); //resets camera focus point
             ViewInformation viewInfo = ViewInformation.Parse("SW View;0,0,0;1000;20;125");
             dt.ViewPort3d.CameraDistance = viewInfo.CameraDistance;
             dt.ViewPort3d.CameraAngle = viewInfo.CameraAngle;

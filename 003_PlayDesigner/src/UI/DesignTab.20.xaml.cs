@@ -432,7 +432,7 @@ namespace PlayDesigner.UI
                             // configured salt. Its fields are separated by '~': [0] price, [1]
                             // structure number, [2] system type. Substring throws if the salt is
                             // shorter than 11 characters.
-                            var dplock = Security.Decrypt(dueAttr, this.MainWindow.PlayDesignerConfigSettings.Salt.Substring(0, 11));
+                            var dplock = Utilities.Security.Decrypt(dueAttr, this.MainWindow.PlayDesignerConfigSettings.Salt.Substring(0, 11));
                             var dplockS = dplock.Split('~');
                             var lockPrice = dplockS[0].ToString();
                             LockedPrice = StringHelper.Numbers.ConvertToCurrencyText(Convert.ToDouble(lockPrice));
@@ -451,7 +451,7 @@ namespace PlayDesigner.UI
                             }
 
                             string dutAttr = atts[1].Value;
-                            var dtlock = Security.Decrypt(dutAttr, this.MainWindow.PlayDesignerConfigSettings.Salt.Substring(0, 11));
+                            var dtlock = Utilities.Security.Decrypt(dutAttr, this.MainWindow.PlayDesignerConfigSettings.Salt.Substring(0, 11));
                             var dtlockS = dtlock.Split('~');
                             var lockDate = dtlockS[0].ToString();
                             lockdate = lockDate;
@@ -493,7 +493,7 @@ namespace PlayDesigner.UI
                                         if (dla.Value != string.Empty)
                                         {
                                             string dueAttr = dla.Value;
-                                            var dplock = Security.Decrypt(dueAttr, this.MainWindow.PlayDesignerConfigSettings.Salt.Substring(0, 11));
+                                            var dplock = Utilities.Security.Decrypt(dueAttr, this.MainWindow.PlayDesignerConfigSettings.Salt.Substring(0, 11));
                                             var dplockS = dplock.Split('~');
                                             var lockPrice = dplockS[0].ToString();
                                             LockedPrice = StringHelper.Numbers.ConvertToCurrencyText(Convert.ToDouble(lockPrice));
@@ -534,7 +534,7 @@ namespace PlayDesigner.UI
                                         if (dla.Value != string.Empty)
                                         {
                                             string dutAttr = dla.Value;
-                                            var dtlock = Security.Decrypt(dutAttr, this.MainWindow.PlayDesignerConfigSettings.Salt.Substring(0, 11));
+                                            var dtlock = Utilities.Security.Decrypt(dutAttr, this.MainWindow.PlayDesignerConfigSettings.Salt.Substring(0, 11));
                                             var dtlockS = dtlock.Split('~');
                                             var lockDate = dtlockS[0].ToString();
                                             lockdate = lockDate;
@@ -594,13 +594,13 @@ namespace PlayDesigner.UI
                         var sel = 0.0;
                         var reCo = "0";
                         if (po.First().Attribute("CostPercent") != null)
-                            reCo = Security.Decrypt(po.First().Attribute("CostPercent").Value, "YOUR_PRICE_DATA_KEY");
+                            reCo = Utilities.Security.Decrypt(po.First().Attribute("CostPercent").Value, "YOUR_PRICE_DATA_KEY");
 
                         sel = System.Convert.ToDouble(reCo);
 
                         var reCo2 = string.Empty;
                         if (po.First().Attribute("CostCode") != null)
-                            reCo2 = Security.Decrypt(po.First().Attribute("CostCode").Value, "YOUR_PRICE_DATA_KEY");
+                            reCo2 = Utilities.Security.Decrypt(po.First().Attribute("CostCode").Value, "YOUR_PRICE_DATA_KEY");
 
                         foreach (var p in po.Elements("LineItem"))
                         {
@@ -609,13 +609,13 @@ namespace PlayDesigner.UI
 
                             var desc = string.Empty;
                             if (p.Attribute("Description") != null)
-                                desc = Security.Decrypt(p.Attribute("Description").Value, "YOUR_PRICE_DATA_KEY");
+                                desc = Utilities.Security.Decrypt(p.Attribute("Description").Value, "YOUR_PRICE_DATA_KEY");
 
                             pO.Description = desc;
 
                             var ovvr = "0";
                             if (p.Attribute("Override") != null)
-                                ovvr = Security.Decrypt(p.Attribute("Override").Value, "YOUR_PRICE_DATA_KEY");
+                                ovvr = Utilities.Security.Decrypt(p.Attribute("Override").Value, "YOUR_PRICE_DATA_KEY");
 
                             double newPriceVal = 0.0;
                             double.TryParse(ovvr, out newPriceVal);
@@ -624,7 +624,7 @@ namespace PlayDesigner.UI
 
                             var pct = string.Empty;
                             if (p.Attribute("Percent") != null)
-                                pct = Security.Decrypt(p.Attribute("Percent").Value, "YOUR_PRICE_DATA_KEY");
+                                pct = Utilities.Security.Decrypt(p.Attribute("Percent").Value, "YOUR_PRICE_DATA_KEY");
 
                             double newPricePer = 0.0;
                             double.TryParse(pct, out newPricePer);
@@ -661,7 +661,7 @@ namespace PlayDesigner.UI
                         // In the newer layout, the decrypted Data attribute holds five '|' parts.
                         // Only parts 2–4 are used, each decrypted again, giving cost, percent and
                         // cost code. Any other part count keeps the defaults.
-                        string newStr = Security.Decrypt(po.First().Attribute("Data").Value, "YOUR_PRICE_DATA_KEY");
+                        string newStr = Utilities.Security.Decrypt(po.First().Attribute("Data").Value, "YOUR_PRICE_DATA_KEY");
                         if (newStr != string.Empty)
                         {
                             List<string> newList = newStr.Split('|').ToList();
@@ -673,21 +673,21 @@ namespace PlayDesigner.UI
                                 var rightStr2 = newList[3];
                                 var rightStr3 = newList[4];
 
-                                reCo = Security.Decrypt(rightStr1, "YOUR_PRICE_DATA_KEY");
+                                reCo = Utilities.Security.Decrypt(rightStr1, "YOUR_PRICE_DATA_KEY");
 
                                 double newPriceVal = 0.0;
                                 double.TryParse(reCo, out newPriceVal);
 
                                 selCost = newPriceVal;
 
-                                reCoPercent = Security.Decrypt(rightStr2, "YOUR_PRICE_DATA_KEY");
+                                reCoPercent = Utilities.Security.Decrypt(rightStr2, "YOUR_PRICE_DATA_KEY");
 
                                 double newPriceValPercent = 0.0;
                                 double.TryParse(reCoPercent, out newPriceValPercent);
 
                                 percent = newPriceValPercent;
 
-                                selCode = Security.Decrypt(rightStr3, "YOUR_PRICE_DATA_KEY");
+                                selCode = Utilities.Security.Decrypt(rightStr3, "YOUR_PRICE_DATA_KEY");
 
                             }
                         }
@@ -699,7 +699,7 @@ namespace PlayDesigner.UI
 
                             var pozdata = string.Empty;
                             if (p.Attribute("Data") != null)
-                                pozdata = Security.Decrypt(p.Attribute("Data").Value, "YOUR_PRICE_DATA_KEY");
+                                pozdata = Utilities.Security.Decrypt(p.Attribute("Data").Value, "YOUR_PRICE_DATA_KEY");
 
                             if (pozdata != string.Empty)
                             {
@@ -716,9 +716,9 @@ namespace PlayDesigner.UI
                                 var rightStr2 = newList[3];
                                 var rightStr3 = newList[4];
 
-                                pO.Description = Security.Decrypt(rightStr1, "YOUR_PRICE_DATA_KEY");
+                                pO.Description = Utilities.Security.Decrypt(rightStr1, "YOUR_PRICE_DATA_KEY");
 
-                                var pricValo = Security.Decrypt(rightStr2, "YOUR_PRICE_DATA_KEY");
+                                var pricValo = Utilities.Security.Decrypt(rightStr2, "YOUR_PRICE_DATA_KEY");
 
                                 double newPriceVal = 0.0;
                                 double.TryParse(pricValo, out newPriceVal);
@@ -726,7 +726,7 @@ namespace PlayDesigner.UI
                                 pO.Override = newPriceVal;
 
 
-                                var pricPer = Security.Decrypt(rightStr3, "YOUR_PRICE_DATA_KEY");
+                                var pricPer = Utilities.Security.Decrypt(rightStr3, "YOUR_PRICE_DATA_KEY");
 
                                 double newPricePer = 0.0;
                                 double.TryParse(pricPer, out newPricePer);
@@ -1366,7 +1366,7 @@ namespace PlayDesigner.UI
 
                             #endregion
 
-                            SwingSubstitution swingSubInstance = null;
+                            SwingSubData swingSubInstance = null;
 
                             if (WasSwung && this._MainWindow.SwingSubXML.ContainsKey(_FilenameWaitIndicator))
                                 swingSubInstance = this._MainWindow.SwingSubXML[_FilenameWaitIndicator];
@@ -2893,7 +2893,7 @@ namespace PlayDesigner.UI
                             {
                                 var lockAttr = dl.First().Attribute("LockValue");
                                 var lockValue = lockAttr.Value;
-                                var decryptedLock = Security.Decrypt(lockValue, this.MainWindow.PlayDesignerConfigSettings.Salt.Substring(0, 11));
+                                var decryptedLock = Utilities.Security.Decrypt(lockValue, this.MainWindow.PlayDesignerConfigSettings.Salt.Substring(0, 11));
                                 var lockParts = decryptedLock.Split('~');
                                 var lockedPriceValue = lockParts[0];
                                 string projectName = "[None]";
@@ -2908,7 +2908,7 @@ namespace PlayDesigner.UI
 
                                 lockAttr = dl.First().Attribute("LockDate");
                                 lockValue = lockAttr.Value;
-                                decryptedLock = Security.Decrypt(lockValue, this.MainWindow.PlayDesignerConfigSettings.Salt.Substring(0, 11));
+                                decryptedLock = Utilities.Security.Decrypt(lockValue, this.MainWindow.PlayDesignerConfigSettings.Salt.Substring(0, 11));
                                 lockParts = decryptedLock.Split('~');
                                 var lockedDateValue = lockParts[0];
 

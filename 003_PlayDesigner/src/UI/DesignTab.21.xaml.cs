@@ -6,10 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Management;
 
 using StringHelper;
-using PlayDesigner.UI.Shapes;
-using PlayDesigner.LanguageOptions;
-using PlayDesigner.UI.Selection;
-using PlayDesigner.Drawing;
 using System.Windows.Ink;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -18,8 +18,8 @@ namespace PlayDesigner.UI {
 
         #region 3D ViewPort Buttons
         // We Need to load the current view data or the data is a view button has been pressed to the console.
-        private void UpdateViewDataToConsole(DataViewPort3D data, DesignTab dt, string functionName, bool showInConsole) {
-            QuavivanViewport3D viewport = dt._quavivanViewport3D;
+        private void UpdateViewDataToConsole(DataViewPort3D data, DesignTab dt, string functionName, bool showInConsole = false) {
+            SiteViewport3D viewport = dt._quavivanViewport3D;
             Rect3D extents = viewport.ExtentsWithGround;
             double modelWidth = Math.Round(extents.SizeX, 0);
             double modelLength = Math.Round(extents.SizeZ, 0);
@@ -472,7 +472,7 @@ namespace PlayDesigner.UI {
                 // The application name is stored encrypted and is decrypted with the salt from the
                 // config settings. The key must match the one used to encrypt it, or the lookup
                 // gets a wrong name.
-                string appName = Security.Decrypt("PLKHQ+0hOgvaV3nuNRlooqfm90wn5/xC9+Huma6z+Zg=", this.MainWindow.PlayDesignerConfigSettings.Salt);
+                string appName = Utilities.Security.Decrypt("PLKHQ+0hOgvaV3nuNRlooqfm90wn5/xC9+Huma6z+Zg=", this.MainWindow.PlayDesignerConfigSettings.Salt);
                 this.MainWindow.PlayDesignerVersion = GALMELIN_Quavivan.GetPlayDesignerApplicationData(appName);
 
                 // This keeps asking until the application data comes back non-null, blocking this

@@ -14,7 +14,6 @@ using System.Windows.Media.Media3D;
 using System.Windows.Resources;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using QuavivanGraphicsLib;
 using PlayDesigner.Data_Structures;
 using PlayDesignerData;
 using PlayDesignerData.COLOR;
@@ -32,12 +31,8 @@ using Polygon = System.Windows.Shapes.Polygon;
 using ToolTip = System.Windows.Controls.ToolTip;
 using Application = System.Windows.Application;
 using Path = System.IO.Path;
-using Range = PlayDesigner.Data_Structures.Range;
 using Size = System.Windows.Size;
 using ComboBox = System.Windows.Controls.ComboBox;
-using PlayDesigner.Utilities.HC;
-using QuavivanGraphicsLib.Objects;
-using PlayDesigner.UI.T2_Inventory;
 
 namespace PlayDesigner.UI
 {
@@ -388,7 +383,7 @@ namespace PlayDesigner.UI
 
             // Sort by family, with decks, posts and post caps placed first
 
-            var CleanupStatus = DesignTabFunctions.CleanupOrphanPostCaps(this, true, false, true);
+            DesignTabFunctions.CleanupOrphanPostCaps(this, true, false, true);
             DesignTabFunctions.DeleteOrphanedPosts(this, false);
             DesignTabFunctions.DeleteOrphanedAttachments(this, false);
 

@@ -15,14 +15,9 @@ using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 using GraphicsHelper;
 using HelixToolkit.Wpf;
-using PlayDesigner.UI.Objects_3D;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.Utilities;
-using PlayDesigner.UI.Popups;
 using PlayDesigner.Controls;
-using PDCommon;
-using PlayDesigner.Undo_Framework;
-using PlayDesigner.Undo_Framework.Undo;
 using System.Windows.Documents;
 using StringHelper;
 

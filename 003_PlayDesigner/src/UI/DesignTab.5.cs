@@ -11,10 +11,7 @@ using SQLTables;
 using KCD_Data = PlayDesigner.Data_Structures.KCD;
 using PDU = PlayDesigner.Data_Structures.PDU;
 using CDD = PlayDesigner.Data_Structures.ComponentDataDictionary;
-using PDGD = PlayDesigner.Data_Structures.ProjectDesignGrid;
 
-using RDU = PlayDesigner.Data_Structures.RevoltDataUpload;
-using RDU_Global = PlayDesigner.Data_Structures.RevoltData;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Controls.Primitives;

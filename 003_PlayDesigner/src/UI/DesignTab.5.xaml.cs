@@ -2,12 +2,7 @@
 
 using HelixToolkit.Wpf;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Managers;
-using PlayDesigner.PCLX;
-using PlayDesigner.Plex;
 using PlayDesignerData.COLOR;
-using PlayDesignerData.ItemDetails;
-using SQLTables.Zalviria9;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -17,7 +12,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using static PlayDesigner.Data_Structures.Enums;
 
 namespace PlayDesigner.UI
 {

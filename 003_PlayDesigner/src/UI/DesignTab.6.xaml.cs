@@ -17,16 +17,12 @@ using System.Windows.Threading;
 using GraphicsHelper;
 using HelixToolkit.Wpf;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Templates;
 using PlayDesigner.UI;
-using PlayDesigner.UI.AdditionalWindows.AdditionalUI;
-using PlayDesigner.UI.ComponentProperties;
 using PlayDesigner.Utilities;
+using PlayDesignerData;
 using PlayDesignerData.COLOR;
 using Component3D = PlayDesigner.Data_Structures.Component3D;
-using ModelImporter = PlayDesigner.Data_Structures.ModelImporter;
 using Utilities = PlayDesigner.Utilities.Utilities;
-using ViewPort3D = PlayDesigner.Data_Structures.ViewPort3D;
 
 namespace PlayDesigner.UI
 {
@@ -240,7 +236,7 @@ namespace PlayDesigner.UI
                                     // Checks whether any override already stored on this component
                                     // is a "No Turf" value, which decides below whether a mound
                                     // change spreads to all mound prefixes.
-                                    List<string> overridenValName = Utilities.FindStringsContainingFragment(c2d.ColorOverrides.Values.ToList(), "No Turf");
+                                    List<string> overridenValName = Utilities.Utilities.FindStringsContainingFragment(c2d.ColorOverrides.Values.ToList(), "No Turf");
 
                                     // get an override base color 
                                     if (senderPrefix.Contains(moundsPrefixFragment))

@@ -6,27 +6,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
-using PlayDesigner.Core.Extensions;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Data_Structures.CatBR;
-using PlayDesigner.DLL;
-using PlayDesigner.EditorStates;
 using SQLTables;
 
 using HelixToolkit.Wpf;
-using PlayDesigner.Custom_Controls.TextEditor;
-using PlayDesigner.Data_Structures.TextEditor;
-using PlayDesigner.UI.Quest_Tab;
-using PlayDesigner.UI.Structure_Tab.Structure_Tab;
-using PlayDesigner.UI.Helpers.Reports;
-using PlayDesigner.UI.Export.Dialogs;
-using PlayDesigner.UI.Export;
-using PlayDesigner.UI.Export.Export_Pipelines.Building_Blocks;
-using PlayDesigner.M3D;
 using static PlayDesigner.Data_Structures.ViewInformation;
-using PlayDesigner.Custom_Controls.Modeler;
-using PlayDesigner.UI.Export.Export_Pipelines;
-using PlayDesigner.UI.Quest_Tab.Params_360;
 
 namespace PlayDesigner.UI
 {

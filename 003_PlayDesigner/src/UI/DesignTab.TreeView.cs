@@ -269,7 +269,7 @@ namespace PlayDesigner.UI
         /// Sets the camera distance and target so the model fills the view. The frame size is the
         /// larger of height and an adjusted footprint width.
         /// </summary>
-        private void ZoomToExtentsLoadPreview3D(QuavivanViewport3D imgLibraryPart3D)
+        private void ZoomToExtentsLoadPreview3D(SiteViewport3D imgLibraryPart3D)
         {
             Rect3D extents = imgLibraryPart3D.Extents;
 

@@ -61,9 +61,9 @@ public partial class DesignTab : TabItem, INotifyPropertyChanged
                     // Only the first child of the content Grid is checked. An empty Grid throws
                     // here instead of failing the type test.
                     if (Viewport3DWindow.Content is Grid &&
-                        (Viewport3DWindow.Content as Grid).Children[0] is QuavivanViewport3D)
+                        (Viewport3DWindow.Content as Grid).Children[0] is SiteViewport3D)
                     {
-                        var viewport = (QuavivanViewport3D)(Viewport3DWindow.Content as Grid).Children[0];
+                        var viewport = (SiteViewport3D)(Viewport3DWindow.Content as Grid).Children[0];
                         viewport.Width = Viewport3DWindow.Width;
                         // 90 units of height are held back from the viewport for the controls
                         // under it. At 480 high the viewport gets 390.
@@ -102,9 +102,9 @@ public partial class DesignTab : TabItem, INotifyPropertyChanged
                     Viewport3DWindow.Height = heightNormal;
 
                     if (Viewport3DWindow.Content is Grid &&
-                        (Viewport3DWindow.Content as Grid).Children[0] is QuavivanViewport3D)
+                        (Viewport3DWindow.Content as Grid).Children[0] is SiteViewport3D)
                     {
-                        var viewport = (QuavivanViewport3D)(Viewport3DWindow.Content as Grid).Children[0];
+                        var viewport = (SiteViewport3D)(Viewport3DWindow.Content as Grid).Children[0];
                         viewport.Width = Viewport3DWindow.Width;
                         viewport.Height = Viewport3DWindow.Height - 90;
                         if (buttonStackNormal != null) buttonStackNormal.Width = Viewport3DWindow.Width;
@@ -141,11 +141,11 @@ public partial class DesignTab : TabItem, INotifyPropertyChanged
                     }
 
                     if (Viewport3DWindow.Content is Grid hostingGrid &&
-                        hostingGrid.Children[0] is QuavivanViewport3D)
+                        hostingGrid.Children[0] is SiteViewport3D)
                     {
                         var hg = Viewport3DWindow.Content as Grid;
 
-                        var viewport = (QuavivanViewport3D)hg.Children[0];
+                        var viewport = (SiteViewport3D)hg.Children[0];
                         // While maximized, the viewport sizes itself (NaN), whereas Normal gives
                         // it explicit numbers.
                         viewport.Width = double.NaN;
@@ -325,9 +325,9 @@ public partial class DesignTab : TabItem, INotifyPropertyChanged
                 heightOrig = Convert.ToDouble(SizeDefaults3D[3]);
 
             if (Viewport3DWindow.Content is Grid &&
-                (Viewport3DWindow.Content as Grid).Children[0] is QuavivanViewport3D)
+                (Viewport3DWindow.Content as Grid).Children[0] is SiteViewport3D)
             {
-                var viewport = (QuavivanViewport3D)(Viewport3DWindow.Content as Grid).Children[0];
+                var viewport = (SiteViewport3D)(Viewport3DWindow.Content as Grid).Children[0];
                 viewport.Width = Viewport3DWindow.Width;
                 viewport.Height = Viewport3DWindow.Height - 90;
 
@@ -346,11 +346,11 @@ public partial class DesignTab : TabItem, INotifyPropertyChanged
         if (Viewport3DWindow != null)
             try
             {
-                QuavivanViewport3D viewport = null;
+                SiteViewport3D viewport = null;
 
-                if ((Viewport3DWindow.Content as Grid).Children[0] is QuavivanViewport3D)
+                if ((Viewport3DWindow.Content as Grid).Children[0] is SiteViewport3D)
                 {
-                    viewport = (QuavivanViewport3D)(Viewport3DWindow.Content as Grid).Children[0];
+                    viewport = (SiteViewport3D)(Viewport3DWindow.Content as Grid).Children[0];
 
                     viewport.ClearSelected();
 

@@ -25,6 +25,7 @@ using PlayDesigner.Utilities;
 using PlayDesigner.Data_Structures;
 using PlayDesignerData;
 using PlayDesignerData.COLOR;
+using Security;
 using System.ComponentModel.Design;
 using System.Printing;
 using System.Xml.Linq;

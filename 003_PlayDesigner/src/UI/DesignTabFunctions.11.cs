@@ -5,8 +5,6 @@ using System.Windows;
 using System.Xml.Linq;
 
 using PlayDesigner.Data_Structures;
-using PlayDesigner.UI_Elements;
-using PlayDesigner.DesignElements;
 
 
 namespace PlayDesigner.UI

@@ -111,9 +111,9 @@ namespace PlayDesigner.UI
                                 // posts, caps and attachments do not end up in the quote.
                                 if (temp.CleanFunctionsEnabled == false)
                                 {
-                                    CleanupOrphanPostCaps(temp, DisableOrphanPostColor: false);
-                                    DeleteOrphanedPosts(temp);
-                                    DeleteOrphanedAttachments(temp);
+                                    CleanupOrphanPostCaps(temp, false, true, true);
+                                    DeleteOrphanedPosts(temp, false);
+                                    DeleteOrphanedAttachments(temp, false);
                                 }
                                 ExportQuoteLine(quote, temp, Count, comments);
                             }

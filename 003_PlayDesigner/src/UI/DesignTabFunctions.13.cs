@@ -314,7 +314,7 @@ namespace PlayDesigner.UI
                                 // the status price reflects the design without them.
                                 dt.PricingOverrides.Clear();
                                 dt.Price = CalcualteDesignTabPrice(dt);
-                                dt.statusPrice.Text = ConvertToCurrencyText(dt.Price);
+                                dt.statusPrice.Text = Numbers.ConvertToCurrencyText(dt.Price);
                                 dt.statusPrice.Foreground = Brushes.Black;
                                 CalculateProjectPrice2(dt.MainWindow);
                                 }
@@ -406,7 +406,7 @@ namespace PlayDesigner.UI
                         // Price and the status text are refreshed for every design tab, even ones
                         // that are already locked.
                         dt.Price = CalcualteDesignTabPrice(dt);
-                        dt.statusPrice.Text = ConvertToCurrencyText(dt.Price);
+                        dt.statusPrice.Text = Numbers.ConvertToCurrencyText(dt.Price);
 
                         if (dt.DesignLock == LockState.Unlocked)
                         {
@@ -426,9 +426,9 @@ namespace PlayDesigner.UI
                             // The override line appears in the tooltip only when the total is
                             // positive. A net negative override is left out of the tooltip.
                             if (totalPriceOverrides > 0)
-                                dt.BtnToggleDesignTabLock.ToolTip = $"Lock Date: {dt.LockDate}\nLock Price: {ConvertToCurrencyText(dt.LockPrice)}\nPricing Override: {totalPriceOverrides}";
+                                dt.BtnToggleDesignTabLock.ToolTip = $"Lock Date: {dt.LockDate}\nLock Price: {Numbers.ConvertToCurrencyText(dt.LockPrice)}\nPricing Override: {totalPriceOverrides}";
                             else
-                                dt.BtnToggleDesignTabLock.ToolTip = $"Lock Date: {dt.LockDate}\nLock Price: {ConvertToCurrencyText(dt.LockPrice)}";
+                                dt.BtnToggleDesignTabLock.ToolTip = $"Lock Date: {dt.LockDate}\nLock Price: {Numbers.ConvertToCurrencyText(dt.LockPrice)}";
 
                             string designLockReport = GenerateDesignLockReport(dt, totalPriceOverrides);
                             DesignLockReport += designLockReport;
@@ -472,11 +472,11 @@ namespace PlayDesigner.UI
                 {
                     // The value is parsed back from the displayed currency text, not from the
                     // stored double, so it includes any overrides.
-                    double currentValue = GetDoubleFromCurrency(kvp.Value.Item2.Text);
+                    double currentValue = Numbers.GetDoubleFromCurrency(kvp.Value.Item2.Text);
                     if (currentValue >= 25000)
                     {
                         // Update the existing key
-                        kvp.Value.Item2.Text = ConvertToCurrencyText(currentValue + 1200);
+                        kvp.Value.Item2.Text = Numbers.ConvertToCurrencyText(currentValue + 1200);
                         kvp.Value.Item2.Tag = 1200.00;
                         foundMatch = true;
                         break;
@@ -488,9 +488,9 @@ namespace PlayDesigner.UI
                 {
                     foreach (var kvp in TotalDictionary)
                     {
-                        double currentValue = GetDoubleFromCurrency(kvp.Value.Item2.Text);
+                        double currentValue = Numbers.GetDoubleFromCurrency(kvp.Value.Item2.Text);
                         // Update the first key
-                        kvp.Value.Item2.Text = ConvertToCurrencyText(currentValue + 2900);
+                        kvp.Value.Item2.Text = Numbers.ConvertToCurrencyText(currentValue + 2900);
                         kvp.Value.Item2.Tag = 2900.00;
                         break;
                     }
@@ -498,7 +498,7 @@ namespace PlayDesigner.UI
             }
         }
 
-        public static Dictionary<string, (double, TextBlock)> CalculateProjectPrice(MainWindow mw)
+        public static Dictionary<string, (double price, TextBlock tb)> CalculateProjectPrice(MainWindow mw)
         {
             Dictionary<string, (double, TextBlock)> TotalDictionary = new Dictionary<string, (double, TextBlock)>();
 
@@ -517,7 +517,7 @@ namespace PlayDesigner.UI
 
                     // The displayed text includes the overrides, while the stored double is the
                     // price without them.
-                    string sPrice = ConvertToCurrencyText(price + totalPriceOverrides);
+                    string sPrice = Numbers.ConvertToCurrencyText(price + totalPriceOverrides);
                     TextBlock priceTextBlock = new TextBlock { Text = sPrice };
 
                     // The comparison here is case-sensitive against "Structure", unlike the
@@ -613,9 +613,9 @@ namespace PlayDesigner.UI
                     // overrides 500 and upcharges 300, 200 and 100 give a lock price of 9900.
                     dt.LockPrice = dt.Price + totalPriceOverrides - dt.PowdercoatFinishUpcharge - dt.PowdercoatUpcharge - dt.PlayTuffUpcharge;   //04-05-2022 REMOVE SURCHARGES.
                     if (totalPriceOverrides > 0)
-                        dt.BtnToggleDesignTabLock.ToolTip = $"Lock Date: {dt.LockDate}\nLock Price: {ConvertToCurrencyText(dt.LockPrice)}\nPricing Override: {totalPriceOverrides}";
+                        dt.BtnToggleDesignTabLock.ToolTip = $"Lock Date: {dt.LockDate}\nLock Price: {Numbers.ConvertToCurrencyText(dt.LockPrice)}\nPricing Override: {totalPriceOverrides}";
                     else
-                        dt.BtnToggleDesignTabLock.ToolTip = $"Lock Date: {dt.LockDate}\nLock Price: {ConvertToCurrencyText(dt.LockPrice)}";
+                        dt.BtnToggleDesignTabLock.ToolTip = $"Lock Date: {dt.LockDate}\nLock Price: {Numbers.ConvertToCurrencyText(dt.LockPrice)}";
 
                     CalculateProjectPrice2(dt.MainWindow);
 
@@ -646,15 +646,15 @@ namespace PlayDesigner.UI
         {
             string report = string.Empty;
 
-            string coatingandSupplementals = ConvertToCurrencyText(dt.PowdercoatUpcharge + dt.PlayTuffUpcharge + dt.PowdercoatFinishUpcharge);
+            string coatingandSupplementals = Numbers.ConvertToCurrencyText(dt.PowdercoatUpcharge + dt.PlayTuffUpcharge + dt.PowdercoatFinishUpcharge);
             // The report total adds the three upcharges back onto LockPrice, so it shows the full
             // price as "total (lock + coatings)". With lock 9900 and upcharges 600 it shows 10500
             // (9900 + 600).
-            string totalPrice = ConvertToCurrencyText(dt.LockPrice + dt.PowdercoatUpcharge + dt.PlayTuffUpcharge + dt.PowdercoatFinishUpcharge);
-            string lockPrice = ConvertToCurrencyText(dt.LockPrice);
+            string totalPrice = Numbers.ConvertToCurrencyText(dt.LockPrice + dt.PowdercoatUpcharge + dt.PlayTuffUpcharge + dt.PowdercoatFinishUpcharge);
+            string lockPrice = Numbers.ConvertToCurrencyText(dt.LockPrice);
 
 
-            report = $"Project Name: {ProjectProperties.Instance.ProjectName}\nProject Number: {ProjectProperties.Instance.ProjectNumber}\nStructure Number: {dt.KCD_Data.StructureNumber}\nSystem Type: {dt.KCD_Data.SystemType}\nPrice Overrides: {ConvertToCurrencyText(totalPriceOverrides)}\nLockPrice: {totalPrice} ({lockPrice} + {coatingandSupplementals})\nLockDate: {dt.LockDate}\n\n";
+            report = $"Project Name: {ProjectProperties.Instance.ProjectName}\nProject Number: {ProjectProperties.Instance.ProjectNumber}\nStructure Number: {dt.KCD_Data.StructureNumber}\nSystem Type: {dt.KCD_Data.SystemType}\nPrice Overrides: {Numbers.ConvertToCurrencyText(totalPriceOverrides)}\nLockPrice: {totalPrice} ({lockPrice} + {coatingandSupplementals})\nLockDate: {dt.LockDate}\n\n";
 
 
             return report;

@@ -1,7 +1,6 @@
 using HelixToolkit.Wpf;
 using PdfSharp.Pdf;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.UI.Freestanding;
 using PlayDesigner.Utilities;
 using PlayDesignerData;
 using SQLTables;
@@ -429,9 +428,9 @@ namespace PlayDesigner.UI
         {
             List<UseZone> useZones = new List<UseZone>();
             if (ProjectProperties.Instance.ASTMUseZone)
-                useZones = designTab.DesignPanel.GetSelectUseZones("ASTM", false);
+                useZones = designTab.DesignPanel.GetSelectUseZones("ASTM", false, false);
             else
-                useZones = designTab.DesignPanel.GetSelectUseZones("CSA", false);
+                useZones = designTab.DesignPanel.GetSelectUseZones("CSA", false, false);
             Path p = new Path();
 
             foreach (UseZone useZone in useZones)
@@ -466,9 +465,9 @@ namespace PlayDesigner.UI
         {
             List<UseZone> useZones = new List<UseZone>();
             if (ProjectProperties.Instance.ASTMUseZone)
-                useZones = dt.DesignPanel.GetSelectUseZones("ASTM", true);
+                useZones = dt.DesignPanel.GetSelectUseZones("ASTM", true, false);
             else
-                useZones = dt.DesignPanel.GetSelectUseZones("CSA", true);
+                useZones = dt.DesignPanel.GetSelectUseZones("CSA", true, false);
             Path p = new Path();
 
             foreach (UseZone useZone in useZones)

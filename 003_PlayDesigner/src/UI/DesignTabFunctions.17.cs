@@ -1,5 +1,4 @@
 using PlayDesigner.Data_Structures;
-using PlayDesigner.UI.Custom;
 using PlayDesignerData;
 using PlayDesignerData.COLOR;
 using SQLTables;

@@ -1,7 +1,6 @@
 using Ionic.Zip;
 
 using PlayDesigner.Data_Structures;
-using PlayDesigner.UtilityClasses;
 
 using System;
 using System.Collections.Generic;
@@ -11,9 +10,7 @@ using System.Windows;
 
 using System.Windows.Media.Media3D;
 using System.Windows.Media;
-using helixmedia;
 using PlayDesigner.Utilities;
-using PlayDesigner.Modals;
 using PlayDesignerData.COLOR;
 using System.Diagnostics;
 using System.Drawing.Printing;

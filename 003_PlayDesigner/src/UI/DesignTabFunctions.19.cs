@@ -9,9 +9,7 @@ using HelixToolkit.Wpf;
 using System.Windows.Media.Media3D;
 using PlayDesigner.Data_Structures;
 using PlayDesignerData.COLOR;
-using PlayDesigner.Common;
 using System.Net.WebSockets;
-using PlayDesigner.Helpers;
 using System.Windows.Media.Effects;
 namespace PlayDesigner.UI
 {

@@ -10,7 +10,6 @@ using PlayDesigner.Data_Structures;
 using PlayDesignerData.COLOR;
 using GraphicsHelper;
 using System.Windows.Controls;
-using static StringHelper.StringCalculator;
 
 namespace PlayDesigner.UI
 {

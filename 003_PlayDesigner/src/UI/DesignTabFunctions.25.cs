@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
-using GraphicsHelper.Data_Structures;
 using Helix3D = HelixToolkit.Wpf;
 using Path = System.IO.Path;
 using PlayDesigner.Data_Structures;

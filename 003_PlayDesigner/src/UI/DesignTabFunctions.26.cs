@@ -124,7 +124,7 @@ namespace PlayDesigner.UI
         {
             var FileName = $"{mw.SupportPath}CustomData.xml";
             Dictionary<string, PlayDesignerData.CustomComponentData> dct = new();
-            if (!System.IO.File.Exists(FileName))
+            if (System.IO.File.Exists(FileName))
             {
                 try
                 {
@@ -507,10 +507,10 @@ namespace PlayDesigner.UI
             // design-wide tally.
             if (component2D.ActiveMount == PlayDesignerData.ActiveMountEnum.SURFACE_MOUNT)
             {
-                Dictionary<string, PlayDesignerData.SurfaceMountType> dct = new();
+                Dictionary<string, SurfaceMountType> dct = new();
                 foreach (FootingPoint fp in component2D.FootingPoints)
                 {
-                    PlayDesignerData.SurfaceMountType type = new()
+                    SurfaceMountType type = new()
                     {
                         PartNumber = fp.SM_PartNumber,
                         SystemType = component2D.SystemType,
@@ -532,7 +532,7 @@ namespace PlayDesigner.UI
                         if (!dct[fp.SM_PartNumber].Dependents.ContainsKey(component2D.ID)) dct[fp.SM_PartNumber].Dependents.Add(component2D.ID, component2D.ComponentName);
                     }
                 }
-                foreach (KeyValuePair<string, PlayDesignerData.SurfaceMountType> kvp in dct)
+                foreach (KeyValuePair<string, SurfaceMountType> kvp in dct)
                 {
                     // Entries with part number "None" are never added to the design tally.
                     if (kvp.Key.ToString() == "None") continue;

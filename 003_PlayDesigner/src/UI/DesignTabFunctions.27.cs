@@ -6,15 +6,9 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using LVLibrary;
 using MathHelper;
-using PlayDesigner.Bridge;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.UI.Controls;
 using PlayDesigner.UI.Forms;
-using PlayDesigner.UI.Pages;
-using PlayDesigner.ViewModels.IO;
-using PlayDesignerWebService.Classes;
 using PlayDesigner.Utilities;
 using PdfSharp.Pdf;
 using System.Threading.Tasks;
@@ -22,15 +16,12 @@ using System.Windows.Threading;
 using System.Collections.Concurrent;
 using PlayDesignerData.COLOR;
 using static PlayDesigner.Utilities.Utilities;
-using static PlayDesignerData.PlayDesignerEnums;
 using PlayDesignerData;
 using HelixToolkit.Wpf;
 using System.Windows.Media.Media3D;
 using HtmlAgilityPack;
-using PlayDesigner.UI.Tools;
 using Renci.SshNet;
 using System.Windows.Media.TextFormatting;
-using PlayDesigner.Utilities.HelixToolkit;
 
 
 

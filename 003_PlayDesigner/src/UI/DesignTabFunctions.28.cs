@@ -1,16 +1,9 @@
 using Amazon.Runtime;
 using Amazon.S3;
-using DXFToPDFTranslator;
 using HelixToolkit.Wpf;
-using ZalviRia;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.OBJ3DModel;
-using PlayDesigner.UI.Models;
-using PlayDesigner.UI.Parts;
 using PlayDesigner.Utilities;
 using PlayDesignerData;
-using PlayStringHelper;
-using SQLTables.SQL.Tables;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -23,8 +16,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
-using r = PlayDesigner.Properties.Resources;
-using static PlayDesigner.Data_Structures.VariableNames;
 using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace PlayDesigner.UI
@@ -32,7 +23,7 @@ namespace PlayDesigner.UI
     public partial class DesignTabFunctions
     {
         static bool readonlyTb = false;
-        public static string _Salt = Security.Decrypt("ENCRYPTED_SALT_PLACEHOLDER", "DECRYPTION_KEY_PLACEHOLDER");
+        public static string _Salt = Utilities.Security.Decrypt("ENCRYPTED_SALT_PLACEHOLDER", "DECRYPTION_KEY_PLACEHOLDER");
         static Dictionary<string, AXItems> _AXItemsDictionary = new Dictionary<string, AXItems>();
         static Dictionary<string, AXCustomer> _AXCustomersDictionary = new Dictionary<string, AXCustomer>();
 

@@ -5,11 +5,9 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Serialization;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.UI.Dialogs;
 using PlayDesigner.Utilities;
 using PlayDesignerData.COLOR;
 using PlayDesignerData.ROTO;
-using PlayDrawing;
 using SQLTables;
 using StringHelper;
 using System;
@@ -30,7 +28,6 @@ using System.Xml.Linq;
 using Application = System.Windows.Application;
 using Path = System.Windows.Shapes.Path;
 using Rectangle = System.Windows.Shapes.Rectangle;
-using Stack = PlayDesigner.Data_Structures.Stack;
 
 namespace PlayDesigner.UI
 {

@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
-using Component = PlayDesigner.Data_Structures.Component;
 
 namespace PlayDesigner.UI
 {

@@ -13,10 +13,8 @@ using PlayDesigner.Data_Structures;
 using System.Security.Cryptography;
 using GraphicsHelper;
 using PlayDesigner.Utilities;
-using PlayDesigner.dialogs;
 using PlayDesignerData.COLOR;
 using System.Windows.Media;
-using PlayDesignerData.Text;
 
 namespace PlayDesigner.UI
 {

@@ -7,6 +7,7 @@ using System.Xml.Linq;
 using System.Windows.Controls;
 
 using PlayDesignerData.COLOR;
+using COLOR = PlayDesignerData.COLOR;
 using PlayDesigner.Utilities;
 using System.Linq;
 using PlayDesigner.Data_Structures;
@@ -14,7 +15,6 @@ using System.Drawing.Printing;
 using System.Windows.Threading;
 using MathHelper;
 using StringHelper;
-using PlayDesigner.Resources.UI;
 using PlayDesignerData;
 
 namespace PlayDesigner.UI

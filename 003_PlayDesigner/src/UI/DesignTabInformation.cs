@@ -7,11 +7,8 @@ using System.Windows;
 using System.Text.RegularExpressions;
 using PlayDesigner.UI;
 using PlayDesigner.Utilities;
+using PlayDesigner.Data_Structures;
 using PlayDesignerData.COLOR;
-using Quavivan;
-using Quavivan.INVENTORY;
-using PlayDesigner.DrawResults;
-using Container1L;
 using Renci.SshNet.Messages;
 using Renci.SshNet.Common;
 using Newtonsoft.Json;
@@ -67,7 +64,7 @@ namespace PlayDesigner.UI
         /// <summary>
         /// Quavivan 3D Viewport
         /// </summary>
-        public QuavivanViewport3D QuavivanViewport3D { get { return _QuavivanViewport3D; } set { _QuavivanViewport3D = value; } }
+        public SiteViewport3D QuavivanViewport3D { get { return _QuavivanViewport3D; } set { _QuavivanViewport3D = value; } }
 
         /// <summary>
         /// EHW Adjusted
@@ -592,7 +589,7 @@ namespace PlayDesigner.UI
         /// <remarks>
         /// Only used when a structure tab that is not currently the active tab is the source of an export.  It allows access to properties not update with this design as it is not the primary design displayed.
         /// </remarks>
-        private QuavivanViewport3D _QuavivanViewport3D = new QuavivanViewport3D();
+        private SiteViewport3D _QuavivanViewport3D = new SiteViewport3D();
 
         /// <summary>
         /// EHW Adjusted

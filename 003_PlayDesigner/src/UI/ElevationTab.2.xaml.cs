@@ -1,9 +1,6 @@
 using Microsoft.Win32;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
-using PlayDesigner.Dialogs;
-using PlayDesigner.Editor;
-using PlayDesigner.Elevations;
 using PlayDesignerData;
 using System;
 using System.Collections.Generic;

@@ -41,10 +41,10 @@ namespace PlayDesigner.UI
                 if (dimCanvas != null && specialDir != string.Empty)
                 {
                     PlayDesigner.Data_Structures.DesignTabDataSummaryExt dts = this.GetDesignTabData(DesignTabCb.SelectedItem.ToString());
-                    PlayDesignerData.DesignTab designTab = dts.DesignTab;
+                    DesignTab designTab = dts.DesignTab;
 
                     double xTotalModelWidth, xTotalModelHeight, xScaleFactor;
-                    this.GetModelDimensions(designTab, out xTotalModelWidth, out xTotalModelHeight, out xScaleFactor);
+                    GetModelDimensions(designTab, out xTotalModelWidth, out xTotalModelHeight, out xScaleFactor);
                     // This converts the model scale into units per pixel of the rendered image
                     // height. It divides by ActualHeight, so the image must already be laid out; a
                     // height of zero gives Infinity.
@@ -447,7 +447,7 @@ namespace PlayDesigner.UI
 
                 string xTitle = "Dimension Configuration";
 
-                UI.Helpers.UserPromptWindow upw;
+                global::LibraryManager.Helpers.UserPromptWindow upw;
                 // Each entry's Name is the key used to read the result back from upw.Fields below.
                 // A name must match in both places.
                 var FieldTypes = new System.Collections.Generic.List<Data_Structures.FieldType>()
@@ -534,7 +534,7 @@ namespace PlayDesigner.UI
                     }
                 };
 
-                upw = new UI.Helpers.UserPromptWindow(xTitle, FieldTypes, true, false, 600, 520);
+                upw = new global::LibraryManager.Helpers.UserPromptWindow(xTitle, FieldTypes, true, false, 600, 520);
                 // The fields are read back however the dialog was closed. Unchanged text writes
                 // the same values back.
                 upw.ShowDialog();

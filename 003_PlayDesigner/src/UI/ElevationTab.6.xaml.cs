@@ -14,8 +14,6 @@ using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.Annotations;
 using PDC = PlayDesigner.Converters;
-using PDCIOModels = PlayDesigner.ExtendedDataModels.PlayDesignerCoreIO.Models;
-using PddgIOModels = PlayDesigner.ExtendedDataModels.PlayDesignerGames.Models;
 
 namespace PlayDesigner.UI
 {
@@ -85,7 +83,7 @@ namespace PlayDesigner.UI
                 this.MarginOffset_Left.Text = "0";
                 this.MarginOffset_Top.Text = "0";
 
-                bool RemovedDims = RemoveDimsFromGrid(SingleImageGrid, removelines: true);
+                bool RemovedDims = RemoveDimsFromGrid(SingleImageGrid, removeLines: true);
 
                 // A zero ActualWidth means the image has not been laid out. In that case only the
                 // margin and dimensions are reset and the stored bitmap is left alone.
@@ -105,8 +103,8 @@ namespace PlayDesigner.UI
                     _elevationinfo.ElevationImages.Clear();
                     _elevationinfo.ElevationImages.Add(key, resizedbitmap);
 
-                    RemoveDimsFromGrid(SingleImageGrid, removelines: true);
-                    CalculatePixelUnits();
+                    RemoveDimsFromGrid(SingleImageGrid, removeLines: true);
+                    CalculatePixelUnits(null, null);
                     UpdateImageSizeInformation();
                 }
             }
@@ -186,7 +184,7 @@ namespace PlayDesigner.UI
                             XAxisDim = 200;
                         }
 
-                        ScaleImageByPixels(SingleImage, SingleImageBorder, xlinelength: XAxisDim);
+                        ScaleImageByPixels(SingleImage, SingleImageBorder, XAxisDim, true);
                     }
                     else
                     {
@@ -197,14 +195,14 @@ namespace PlayDesigner.UI
                             XAxisDim = 200;
                         }
 
-                        ScaleImageByPixels(SingleImage, SingleImageBorder, xlinelength: XAxisDim);
+                        ScaleImageByPixels(SingleImage, SingleImageBorder, XAxisDim, true);
                     }
 
                     // A layout pass is forced so ActualWidth and ActualHeight reflect the scaling
                     // before the dimensions are measured from them.
                     this.UpdateLayout();
 
-                    AutoDimensionImage(currentWidth: 1, currentHeight: 1, xaxis_padding: 25, xaxis_length: XAxisDim, keepdims: true);
+                    AutoDimensionImage(1, 1, "", null, null, 25, XAxisDim, false);
                     UpdateImageSizeInformation();
 
                 }
@@ -222,13 +220,13 @@ namespace PlayDesigner.UI
                             XAxisDim = 200;
                         }
 
-                        ScaleImageByPixels(SingleImage, SingleImageBorder, xlinelength: XAxisDim);
+                        ScaleImageByPixels(SingleImage, SingleImageBorder, XAxisDim, true);
                         this.UpdateLayout();
 
                         UpdateImageSizeInformation();
                     }
 
-                    AutoDimensionImage(currentWidth: 1, currentHeight: 1, xaxis_padding: 25, xaxis_length: XAxisDim, keepdims: true);
+                    AutoDimensionImage(1, 1, "", null, null, 25, XAxisDim, false);
                     UpdateImageSizeInformation();
                 }
             }
@@ -238,10 +236,10 @@ namespace PlayDesigner.UI
         {
             if (SingleImage.Source != null)
             {
-                // This is called without removelines, unlike the reset path. Pixel units are then
+                // This keeps the ground lines (removeLines false), unlike the reset path. Pixel units are then
                 // recalculated before the remaining dimensions are refreshed.
-                RemoveDimsFromGrid(SingleImageGrid);
-                CalculatePixelUnits();
+                RemoveDimsFromGrid(SingleImageGrid, false);
+                CalculatePixelUnits(null, null);
                 RefreshDimensions();
             }
         }
@@ -502,7 +500,7 @@ namespace PlayDesigner.UI
 
             // The pixel units are recalculated even when no design tab was found, so values
             // derived from the grid stay in step with its lines.
-            CalculatePixelUnits();
+            CalculatePixelUnits(null, null);
         }
         private void ToggleGroundBtn_Click(object sender, RoutedEventArgs e)
         {

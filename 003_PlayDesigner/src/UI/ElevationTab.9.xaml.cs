@@ -10,7 +10,6 @@ using System.Windows.Shapes;
 using PlayDesigner.Data_Structures;
 using System.Drawing;
 using PdfSharp.Drawing;
-using AS3;
 using System.Windows.Threading;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;

@@ -11,18 +11,14 @@ using System.Xml.XPath;
 using System.Xml.Schema;
 
 using PlayDesigner.Utilities;
-using PlayDesigner.Helpers_and_Classes;
 using PlayDesigner.Data_Structures;
 
 using PlayDesignerData;
-using PlayDesignerData.Data_Structures_and_Helpers;
 using Image = System.Windows.Controls.Image;
 using GraphicsHelper;
 using MathHelper;
 using System.Windows.Documents;
 using System.Windows.Data;
-using PlayDesigner.Data_Structures.DataStructures;
-using PlayDesigner.Utilities.MISCUtilities;
 
 namespace PlayDesigner.UI
 {

@@ -1242,15 +1242,15 @@ namespace PlayDesigner.UI
                 EncryptedXML = System.IO.File.ReadAllLines(FilePath).ToList<string>();
 
                 string KeyText = EncryptedXML.Last();
-                string KeyTextKey = Security.Decrypt("ENCRYPTED_KEY_PLACEHOLDER", PlayDesigner.Data_Structures.SQLCredentials.Instance.Salt);
-                string keyText = Security.Decrypt(KeyText, KeyTextKey);
+                string KeyTextKey = Utilities.Security.Decrypt("ENCRYPTED_KEY_PLACEHOLDER", PlayDesigner.Data_Structures.SQLCredentials.Instance.Salt);
+                string keyText = Utilities.Security.Decrypt(KeyText, KeyTextKey);
 
-                if (Security.Decrypt(KeyText, KeyTextKey) == keyText)
+                if (Utilities.Security.Decrypt(KeyText, KeyTextKey) == keyText)
                 {
                     EncryptedXML.Remove(KeyText);
                     foreach (string row in EncryptedXML)
                     {
-                        string decryptedRow = Security.Decrypt(row, keyText);
+                        string decryptedRow = Utilities.Security.Decrypt(row, keyText);
                         DecryptedXMLList.Add(decryptedRow);
                         XText += string.Format("{0}\n", decryptedRow);
                     }
@@ -1274,7 +1274,7 @@ namespace PlayDesigner.UI
 
             foreach (string row in DecryptedXMLList)
             {
-                string EncryptedRow = Security.Encrypt(row, SQLCredentials.Instance.Salt);
+                string EncryptedRow = Utilities.Security.Encrypt(row, SQLCredentials.Instance.Salt);
                 EncryptedXML.Add(EncryptedRow);
                 XText += string.Format("{0}\n", EncryptedRow);
             }
@@ -1290,8 +1290,8 @@ namespace PlayDesigner.UI
         {
             if (text.Length == 0) return;
 
-            string KeyTextKey = Security.Decrypt("ENCRYPTED_KEY_PLACEHOLDER", SQLCredentials.Instance.Salt);
-            string rowEncrypted0 = Security.Encrypt(SQLCredentials.Instance.Salt, KeyTextKey);
+            string KeyTextKey = Utilities.Security.Decrypt("ENCRYPTED_KEY_PLACEHOLDER", SQLCredentials.Instance.Salt);
+            string rowEncrypted0 = Utilities.Security.Encrypt(SQLCredentials.Instance.Salt, KeyTextKey);
             text += string.Format("{0}", rowEncrypted0);
 
             using (StreamWriter outputFile = new StreamWriter(FilePath, true))

@@ -15,12 +15,15 @@ using PlayDesigner.Data_Structures;
 using DT=PlayDesigner.Data_Structures;
 using PlayDesigner.Utilities;
 using StringHelper;
-using DesignLib;
+using System.Windows.Data;
 using PlayDesignerData;
 using PlayDesigner.UI.Helpers;
 
 namespace PlayDesigner.UI
 {
+    // The class, not the Security namespace of the shared library.
+    using Security = PlayDesigner.Utilities.Security;
+
     /// <summary>
     /// Interaction logic for LocalSearchWindow.xaml
     /// </summary>

@@ -1,22 +1,15 @@
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using Path = System.Windows.Shapes.Path;
-using Unit = System.Windows.Media.Media3D.Unit;
 using Ellipse = System.Windows.Shapes.Ellipse;
 using Point = System.Windows.Point;
-using static PlayDesigner.WindowRevitData;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using static AWSControlHelper.AWSHelper;
-using PlayDesigner.Output;
 using Microsoft.Win32;
 using PlayDesigner.Data_Structures;
 using System.IO;
-using PlayDesigner.Data_Structures.Utilities;
-using AWSControlHelper;
-using PlayDesigner.UI.SafetyZones;
 using System.Net.Http;
 
 namespace PlayDesigner.UI

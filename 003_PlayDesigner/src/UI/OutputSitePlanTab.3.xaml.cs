@@ -13,7 +13,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.General_Objects;
 using PlayDesigner.UI.Forms;
 
 namespace PlayDesigner.UI
@@ -384,7 +383,7 @@ namespace PlayDesigner.UI
         private void statusErrorMessages_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // Get currently visible errors from the design panel
-            String[] errors = this.DesignPanel.GetVisibleErrors();
+            String[] errors = this.DesignPanel.GetVisibleErrors().ToArray();
 
             // Display errors in a new window while passing errors over
             ErrorList eList = new ErrorList(errors);

@@ -1,8 +1,6 @@
 using PlayDesigner.Data_Structures;
-using PlayDesigner.PlayComposer_Classes;
 using PlayDesigner.Utilities;
 using PlayDesigner.UI;
-using PlayDesigner.UI.CustomPages;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
-using PlayDesigner.Data;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.Utilities;
 using PlayDesignerData;
-using Shape_Geometry;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -202,28 +200,22 @@ namespace PlayDesigner.UI
                 // FOT_MaxRows = 4, part1 holds keys 1-4, part2 holds 5-8, part3 holds 9-12, and so
                 // on.
                 var partA = from hole in xydHoles where hole.Key <= FOT_MaxRows select hole;
-                Dictionary<int, XYD> part1 = new Dictionary<int, XYD>
-                        (from xydKey in partA let dict_key = xydKey.Key let value = xydKey.Value select new KeyValuePair<int, XYD>(dict_key, value));
+                Dictionary<int, XYD> part1 = (from xydKey in partA let dict_key = xydKey.Key let value = xydKey.Value select new KeyValuePair<int, XYD>(dict_key, value)).ToDictionary(kv => kv.Key, kv => kv.Value);
 
                 var partB = from hole in xydHoles where hole.Key >= (FOT_MaxRows + 1) && hole.Key <= FOT_MaxRows * 2 select hole;
-                Dictionary<int, XYD> part2 = new Dictionary<int, XYD>
-                        (from xydKey in partB let dict_key = xydKey.Key let value = xydKey.Value select new KeyValuePair<int, XYD>(dict_key, value));
+                Dictionary<int, XYD> part2 = (from xydKey in partB let dict_key = xydKey.Key let value = xydKey.Value select new KeyValuePair<int, XYD>(dict_key, value)).ToDictionary(kv => kv.Key, kv => kv.Value);
 
                 var partC = from hole in xydHoles where hole.Key >= ((FOT_MaxRows * 2) + 1) && hole.Key <= FOT_MaxRows * 3 select hole;
-                Dictionary<int, XYD> part3 = new Dictionary<int, XYD>
-                        (from xydKey in partC let dict_key = xydKey.Key let value = xydKey.Value select new KeyValuePair<int, XYD>(dict_key, value));
+                Dictionary<int, XYD> part3 = (from xydKey in partC let dict_key = xydKey.Key let value = xydKey.Value select new KeyValuePair<int, XYD>(dict_key, value)).ToDictionary(kv => kv.Key, kv => kv.Value);
 
                 var partD = from hole in xydHoles where hole.Key >= ((FOT_MaxRows * 3) + 1) && hole.Key <= FOT_MaxRows * 4 select hole;
-                Dictionary<int, XYD> part4 = new Dictionary<int, XYD>
-                        (from xydKey in partD let dict_key = xydKey.Key let value = xydKey.Value select new KeyValuePair<int, XYD>(dict_key, value));
+                Dictionary<int, XYD> part4 = (from xydKey in partD let dict_key = xydKey.Key let value = xydKey.Value select new KeyValuePair<int, XYD>(dict_key, value)).ToDictionary(kv => kv.Key, kv => kv.Value);
 
                 var partE = from hole in xydHoles where hole.Key >= ((FOT_MaxRows * 4) + 1) && hole.Key <= FOT_MaxRows * 5 select hole;
-                Dictionary<int, XYD> part5 = new Dictionary<int, XYD>
-                        (from xydKey in partE let dict_key = xydKey.Key let value = xydKey.Value select new KeyValuePair<int, XYD>(dict_key, value));
+                Dictionary<int, XYD> part5 = (from xydKey in partE let dict_key = xydKey.Key let value = xydKey.Value select new KeyValuePair<int, XYD>(dict_key, value)).ToDictionary(kv => kv.Key, kv => kv.Value);
 
                 var partF = from hole in xydHoles where hole.Key >= ((FOT_MaxRows * 5) + 1) && hole.Key <= FOT_MaxRows * 6 select hole;
-                Dictionary<int, XYD> part6 = new Dictionary<int, XYD>
-                        (from xydKey in partF let dict_key = xydKey.Key let value = xydKey.Value select new KeyValuePair<int, XYD>(dict_key, value));
+                Dictionary<int, XYD> part6 = (from xydKey in partF let dict_key = xydKey.Key let value = xydKey.Value select new KeyValuePair<int, XYD>(dict_key, value)).ToDictionary(kv => kv.Key, kv => kv.Value);
 
                 int indexCount = 1;
                 for (int j = 1; j <= columns; j++)

@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
-using PlayDesigner.CustomControls;
 using PlayDesigner.Data_Structures;
 
 namespace PlayDesigner.UI

@@ -23,9 +23,7 @@ using HelixToolkit.Wpf;
 
 using PlayDesigner.Data_Structures;
 using PlayDesigner.Utilities;
-using PlayDesigner.Reports;
 using PlayDesignerData;
-using static PlayDesigner.Custom_Shapes.UnauthorizedAccesToCompoentDesigner;
 
 namespace PlayDesigner.UI
 {

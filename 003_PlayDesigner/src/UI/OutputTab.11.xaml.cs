@@ -1,9 +1,7 @@
 #region Using Directives
 
 using PlayDesigner.Data_Structures;
-using PlayDesigner.UI.Utils;
 using PlayDesigner.Utilities;
-using QuavivanXMLUtilities;
 using System;
 using System.IO;
 using System.Linq;
@@ -14,7 +12,6 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Xml.Linq;
-using static PlayDesigner.UI.Utils.Print3DReport.Shared;
 using System.Windows.Controls.Primitives;
 
 #endregion

@@ -1,10 +1,7 @@
 using HelixToolkit.Wpf;
 using Newtonsoft.Json;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Data_Structures.LegendInformation;
-using PlayDesigner.UI.Features.Warnings.RestrictedItemRules.EagleScout;
 using PlayDesigner.Utilities;
-using PlaygroundManager;
 using SQLTables;
 using StringHelper;
 using System;

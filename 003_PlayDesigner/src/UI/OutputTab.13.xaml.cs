@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using PlayDesigner.Messages;
 using PlayDesigner.UI;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,7 +12,6 @@ using System.Drawing;
 using System.Windows.Ink;
 using GraphicsHelper;
 using System.Windows.Forms;
-using static GraphicsHelper.TextDraw;
 using HelixToolkit.Wpf;
 using Microsoft.Win32.SafeHandles;
 using MathHelper;

@@ -1,11 +1,8 @@
-using AS3;
 using HelixToolkit.Wpf;
 using Microsoft.Win32;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.GraphicsHelper;
-using PlayDesigner.StringHelper;
 using PlayDesigner.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Drawing;
 using PlayDesigner.Utilities;
 using PlayDesignerData;
 using System;

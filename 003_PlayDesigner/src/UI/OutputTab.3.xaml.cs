@@ -11,7 +11,6 @@ namespace PlayDesigner.UI
     using HelixToolkit.Wpf;
     using static System.Collections.Specialized.BitVector32;
     using System.Printing;
-    using PlayDesigner.Data_Structures.Images;
     using System.Windows.Threading;
 
     public partial class OutputTab : TabItem

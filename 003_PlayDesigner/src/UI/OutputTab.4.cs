@@ -1,6 +1,4 @@
 using PlayDesigner.Data_Structures;
-using PlayDesigner.UI_Controls.UserControls;
-using PlayDesigner.UI_Controls.Windows;
 using PlayDesigner.Utilities;
 using PlayDesignerData;
 using System;

@@ -1,11 +1,8 @@
 using System;
 using HtmlAgilityPack;
 using Microsoft.Win32;
-using PlayDesigner.Dashboards;
-using PlayDesigner.Data;
 using PlayDesigner.UI;
 using PlayDesigner.Utilities;
-using PlayDesigner.Wpf;
 using PlayDesignerData;
 
 namespace PlayDesigner.UI
@@ -336,7 +333,7 @@ namespace PlayDesigner.UI
                     // box. The move must restore it and re-enable every text box, or no box could
                     // be clicked again.
                     _tbMove.IsHitTestVisible = true;
-                    ToggleTextBoxEnable(enable: true, children: OT_DesignPanel.Children, reverse: false);
+                    ToggleTextBoxEnable(isenabled: true, collection: OT_DesignPanel.Children, makeTransparent: false);
                     _textMoveActive = false;
                 }
 
@@ -354,7 +351,7 @@ namespace PlayDesigner.UI
                         psp = new System.Windows.Point(psp.X, psp.Y);
                         // Text boxes are disabled while a leader is dragged so they don't capture
                         // the mouse. MouseUp re-enables them.
-                        ToggleTextBoxEnable(enable: false, OT_DesignPanel.Children, reverse: true);
+                        ToggleTextBoxEnable(isenabled: false, OT_DesignPanel.Children, makeTransparent: true);
                         _leaderPath = new System.Windows.Shapes.Path();
                         _leaderPath.Stroke = System.Windows.Media.Brushes.DeepSkyBlue;
                         _leaderPath.StrokeThickness = 1;
@@ -544,7 +541,7 @@ namespace PlayDesigner.UI
                     OT_DesignPanel.Children.Remove(_tbMove);
                     this._tbMove = tb;
                     OT_DesignPanel.Children.Add(_tbMove);
-                    ToggleTextBoxEnable(enable: false, children: OT_DesignPanel.Children, reverse: true);
+                    ToggleTextBoxEnable(isenabled: false, collection: OT_DesignPanel.Children, makeTransparent: true);
                     _tbMove.IsHitTestVisible = false;
 
 
@@ -559,7 +556,7 @@ namespace PlayDesigner.UI
 
                 if (_textResizeActive)
                 {
-                    ToggleTextBoxEnable(enable: false, children: OT_DesignPanel.Children, reverse: true);
+                    ToggleTextBoxEnable(isenabled: false, collection: OT_DesignPanel.Children, makeTransparent: true);
                     _tbMove.IsHitTestVisible = false;
 
 
@@ -619,7 +616,7 @@ namespace PlayDesigner.UI
                     _leaderSecondPoint = default(System.Windows.Point);
 
 
-                    ToggleTextBoxEnable(enable: true, children: OT_DesignPanel.Children, reverse: false);
+                    ToggleTextBoxEnable(isenabled: true, collection: OT_DesignPanel.Children, makeTransparent: false);
                 }
 
                 if (sender is System.Windows.Controls.TextBox)

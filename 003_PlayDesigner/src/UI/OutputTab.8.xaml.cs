@@ -23,7 +23,6 @@ using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
 using System.Windows.Xps;
 using System.Xml.Linq;
-using AS3;
 using System.Windows.Controls;
 using RichTextBox = System.Windows.Controls.RichTextBox;
 using Button = System.Windows.Controls.Button;

@@ -10,17 +10,12 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.Utilities;
-using static PlayDesigner.Data_Structures.Utilities;
 
 using H = HelixToolkit.Wpf;
 using System.Security.Policy;
 using PdfSharp;
-using PlayDesigner.ThreeD;
-using static PlayDesigner.Presenter;
 using System.Runtime.Remoting;
-using static PlayDesigner.LayoutWindow;
 using System.Threading.Tasks;
-using PlayDesigner.Data_Structures.History;
 using Amazon.S3.Model;
 
 namespace PlayDesigner.UI

@@ -8,23 +8,15 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Speech.Synthesis;
 using PlayDesigner.Utilities;
-using playDesigner.playDesignerData;
 using PlayDesignerData;
 using System.Timers;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
-using PlayDesigner.Utilities.Geometry;
-using PlayDesigner.Utilities.Animation;
 using System.IO;
-using PlayDesigner.UI.TextEditing;
 using PlayDesigner.UI;
-using PlayDesigner.UI.Tools;
-using PlayDesigner.Utilities.HighDPI;
 using PlayDesigner.Utilities.SpeechFunctions;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.UI.Toolbox;
-using PlayDesigner.Utilities.AngleHelper;
 
 
 namespace PlayDesigner.UI
@@ -89,21 +81,21 @@ namespace PlayDesigner.UI
                 // drawing (ratio 2) gives a width of 420 and a height of 280.
                 if (roundedImageBounds.Width == roundedImageBounds.Height)
                 {
-                    if (speechOn) Speech.Say("Width equals height");
+                    if (speechOn) Speech.Say("Width equals height", 1);
 
                     SelectionBorder.Height = roundedImageBounds.Height + buffer;
                     SelectionBorder.Width = SelectionBorder.Height * printArea_AspectRatio;
                 }
                 else if (roundedImageBounds.Width < roundedImageBounds.Height)
                 {
-                    if (speechOn) Speech.Say("Taller than Wide");
+                    if (speechOn) Speech.Say("Taller than Wide", 1);
 
                     SelectionBorder.Height = roundedImageBounds.Height + buffer;
                     SelectionBorder.Width = SelectionBorder.Height * printArea_AspectRatio;
                 }
                 else if (roundedImageBounds.Height < roundedImageBounds.Width)
                 {
-                    if (speechOn) Speech.Say("Wider than Tall");
+                    if (speechOn) Speech.Say("Wider than Tall", 1);
 
                     double imageAspectRatio = roundedImageBounds.Width / roundedImageBounds.Height;
 
@@ -111,21 +103,21 @@ namespace PlayDesigner.UI
                     // same result; this is the only branch that sizes by width on equality.
                     if (printArea_AspectRatio == imageAspectRatio)
                     {
-                        if (speechOn) Speech.Say("Equal Aspect Ratio");
+                        if (speechOn) Speech.Say("Equal Aspect Ratio", 1);
 
                         SelectionBorder.Width = roundedImageBounds.Width + buffer;
                         SelectionBorder.Height = SelectionBorder.Width / printArea_AspectRatio;
                     }
                     else if (printArea_AspectRatio > imageAspectRatio)
                     {
-                        if (speechOn) Speech.Say("Print Area aspect ratio greater than boundary aspect ratio");
+                        if (speechOn) Speech.Say("Print Area aspect ratio greater than boundary aspect ratio", 1);
 
                         SelectionBorder.Height = roundedImageBounds.Height + buffer;
                         SelectionBorder.Width = SelectionBorder.Height * printArea_AspectRatio;
                     }
                     else if (printArea_AspectRatio < imageAspectRatio)
                     {
-                        if (speechOn) Speech.Say("Print Area aspect ratio less than boundary aspect ratio");
+                        if (speechOn) Speech.Say("Print Area aspect ratio less than boundary aspect ratio", 1);
 
                         SelectionBorder.Width = roundedImageBounds.Width + buffer;
                         SelectionBorder.Height = SelectionBorder.Width / printArea_AspectRatio;

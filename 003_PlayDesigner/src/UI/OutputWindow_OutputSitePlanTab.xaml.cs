@@ -451,7 +451,7 @@ namespace PlayDesigner.UI
                 };
 
                 // Display prompt window with input fields for width and height.
-                UserPromptWindow rectDlg = new UserPromptWindow("Set Rectangle Width and Height", $"Enter the width and height in feet.\nNote: Setting the width or height to zero\nwill remove size constraint.", fields, false, false, this_Left, this_Top);
+                global::LibraryManager.Helpers.UserPromptWindow rectDlg = new global::LibraryManager.Helpers.UserPromptWindow("Set Rectangle Width and Height", $"Enter the width and height in feet.\nNote: Setting the width or height to zero\nwill remove size constraint.", fields, false, false, this_Left, this_Top);
                 rectDlg.ShowDialog();
 
                 // Unparsable input parses to 0.
@@ -580,7 +580,7 @@ namespace PlayDesigner.UI
                 };
 
                 // Display prompt window with input fields for width and height.
-                UserPromptWindow ellipseDlg = new UserPromptWindow("Set Ellipse Width and Height", $"Enter the width and height in feet.\nNote: Setting the width or height to zero\nwill remove size constraint.", fields, false, false, this_Left, this_Top);
+                global::LibraryManager.Helpers.UserPromptWindow ellipseDlg = new global::LibraryManager.Helpers.UserPromptWindow("Set Ellipse Width and Height", $"Enter the width and height in feet.\nNote: Setting the width or height to zero\nwill remove size constraint.", fields, false, false, this_Left, this_Top);
                 ellipseDlg.ShowDialog();
 
                 double.TryParse(ellipseDlg.Fields["EllipseWidth"].Value, out double parsedWidth);

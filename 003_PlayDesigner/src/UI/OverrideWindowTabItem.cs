@@ -1,11 +1,4 @@
-using ABM;
-using GlobalClasses;
-using AlvadexDate;
-using Music_Master;
-using PDFUtilities;
-using PlayDesigner.UI.ManageActAreaReqListView;
-using PlayDesigner.UI.ManageActAreaReqListView.Types;
-using PlayDesigner.UI.OverrideAreaRequirements;
+using PlayDesigner.Data_Structures;
 using PlayDesigner.Utilities;
 using PlayDesignerData;
 using System;
@@ -17,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
-using static PlayDesigner.Utilities.Constants;
 
 namespace PlayDesigner.UI
 {

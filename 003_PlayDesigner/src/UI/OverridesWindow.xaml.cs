@@ -19,7 +19,6 @@ using TextBox = System.Windows.Controls.TextBox;
 using Label = System.Windows.Controls.Label;
 using StackPanel = System.Windows.Controls.StackPanel;
 using PlayDesigner.Utilities;
-using static PlayDesigner.DesignTabFunctions;
 
 namespace PlayDesigner.UI
 {
@@ -2821,7 +2820,7 @@ namespace PlayDesigner.UI
             source.Text = target;
             source.Foreground = color;
         }
-        public Brush ChangeColor(int test)
+        public SolidColorBrush ChangeColor(int test)
         {
 
             // Any non-zero override, positive or negative, is drawn red.

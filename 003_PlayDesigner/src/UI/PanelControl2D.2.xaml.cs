@@ -13,11 +13,9 @@ using System.Windows.Media.Media3D;
 
 using DataObject = System.Windows.DataObject;
 using Cursors = System.Windows.Input.Cursors;
-using AlphanumComparatorFast = PlayDesigner.Utilities.AlphanumComparatorFast;
 using PlayDesignerData;
 using System.Xml.Linq;
 using System.Data.Common;
-using AS3;
 using PlayDesigner.UI.Forms;
 
 namespace PlayDesigner.UI

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Methods;
 using PlayDesignerData;
 using System;
 using System.Collections.Generic;

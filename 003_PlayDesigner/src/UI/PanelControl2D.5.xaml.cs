@@ -672,7 +672,7 @@ namespace PlayDesigner.UI
                         }
                         FileName = QuavivanComponents.Instance.GetPostFileName(droppedOn, maxHeight,
                         ParentTab.KCD_Data.AgeRange, ParentTab.KCD_Data.SystemType,
-                        targetPostMount, PostMounting: "In_Ground");
+                        targetPostMount, IG: "In_Ground");
                         forceMountingType = "In_Ground";
                     }
                     if (IsDebugVersion) Console.Write(string.Format("Updating post to {0}.\n", FileName));

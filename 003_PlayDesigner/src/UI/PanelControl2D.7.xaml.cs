@@ -18,7 +18,6 @@ using PlayDesignerData;
 using System.Collections;
 
 
-using PlayDesigner.UI_Style;
 using System.ComponentModel;
 
 

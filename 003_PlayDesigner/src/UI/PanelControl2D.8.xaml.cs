@@ -7,14 +7,11 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Control = System.Windows.Controls.Control;
-using MoveAxis = PlayDesignerData.MoveAxis;
 using Path = System.Windows.Shapes.Path;
 using Point = System.Windows.Point;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using PlayDesigner.Data_Structures;
 using static PlayDesigner.UI.DesignTabFunctions;
-using static PlayDesigner.SystemComponents;
-using static PlayDesignerData.StringEnum;
 using UserControl = System.Windows.Controls.UserControl;
 
 namespace PlayDesigner.UI
@@ -607,7 +604,7 @@ namespace PlayDesigner.UI
         /// point height lies within 0.1 of component2's bare height; component2's mate point height
         /// is left out.
         /// </summary>
-        private (int, List<Point3D>) ComponentsAreAttached(Component2D component1, Component2D component2)
+        private (int ConnectionCount, List<Point3D> ConnectionLocations) ComponentsAreAttached(Component2D component1, Component2D component2)
         {
             int connections = 0;
             List<Point3D> retVal = new List<Point3D>();

@@ -1,16 +1,8 @@
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Data_Structures.Import;
-using PlayDesigner.Data_Structures.Models_Textures;
-using PlayDesigner.Data_Structures.Voronoi;
 using PlayDesigner.UI;
-using PlayDesigner.UI.Boxes;
-using PlayDesigner.UI.Elements;
-using PlayDesigner.UI.UI_Boxes;
-using PlayDesigner.UI.Windows;
 using PlayDesigner.Utilities;
-using PlayDesigner.ViewModels.Commands;
 using PlayDesignerData;
 using SQLTables;
 using StringHelper;

@@ -1,7 +1,4 @@
 using PlayDesigner.Data_Structures;
-using PlayDesigner.PlayNova;
-using PlayDesignerData.Classes.DataAccessModels;
-using PlayDesignerData.DataStructures;
 using SQLTables;
 using StringHelper;
 using System;
@@ -13,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using AS3;
 using Microsoft.Win32;
 using IC2D = PlayDesigner.Data_Structures.ComponentDataDictionary;
 

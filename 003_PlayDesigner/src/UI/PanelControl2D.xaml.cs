@@ -5,11 +5,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using PlayDesigner.Data;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.Utilities;
 using PlayDesigner.Tools2D;
-using PlayDesigner.Exceptions;
 
 namespace PlayDesigner.UI
 {

@@ -1,6 +1,5 @@
 using PlayDesigner.Data_Structures;
 using PlayDesigner.UI.Helpers;
-using PlayDesigner.UI.Panels;
 using PlayDesignerData;
 using PlayDesigner.Controls;
 using System;
@@ -16,6 +15,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
 using Path = System.Windows.Shapes.Path;
+using UserPromptWindow = LibraryManager.Helpers.UserPromptWindow;
 
 namespace PlayDesigner.UI
 {

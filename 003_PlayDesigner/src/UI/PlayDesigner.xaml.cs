@@ -361,7 +361,7 @@ namespace PlayDesigner.UI
         /// The yaw comes from RotationAngle and the pitch from CameraAngle, both in degrees. The
         /// cast requires a PerspectiveCamera; any other camera type throws.
         /// </summary>
-        public void CenterCameraOnObject(QuavivanViewport3D viewport, System.Windows.Media.Media3D.Rect3D bounds)
+        public void CenterCameraOnObject(SiteViewport3D viewport, System.Windows.Media.Media3D.Rect3D bounds)
         {
             // Define the camera's distance from the object to be viewed, 
             // its angle, and its direction (in degrees)

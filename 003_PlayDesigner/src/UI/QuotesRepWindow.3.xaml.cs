@@ -172,7 +172,7 @@ namespace PlayDesigner.UI
                         clipString = clipString + string.Format("\n\t\t\t\t\t\t\t\t\t\t\t\tTotals:\t{0}\t{1}\t{2}", totalFreightStr, totalCostStr, totalRetailStr);
 
                     Clipboard.SetData(DataFormats.Text, clipString);
-                    Speech.Say("Quote Data copied to Clipboard");
+                    Speech.Say("Quote Data copied to Clipboard", 1);
                 }
                 catch (Exception ex)
                 {
@@ -504,7 +504,7 @@ namespace PlayDesigner.UI
                 // The window is hidden before the main window builds the quote and is closed only
                 // after that call returns.
                 Visibility = Visibility.Collapsed;
-                _MainWindow.CreateNewQuote(false, tmpOrder);
+                _MainWindow.CreateNewQuote(false, tmpOrder, false);
 
                 Close();
             }

@@ -9,7 +9,6 @@ using PlayDesigner.Data_Structures;
 using PlayDesigner.UI.Exports;
 using PlayDesigner.Utilities;
 using Renci.SshNet;
-using SQLTable;
 using System;
 using System.Collections.Generic;
 using System.Data;

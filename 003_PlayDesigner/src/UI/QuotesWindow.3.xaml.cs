@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.Utilities;
-using PDF_Helper;
 using System.Windows.Threading;
 using System.Threading;
 using StringHelper;

@@ -61,7 +61,7 @@ namespace PlayDesigner.UI
                     this.Dispatcher.Invoke(() => {
                         var sftpUsername = (_MainWindow.PlayDesignerConfigSettings.IMAGES_SFTP_Username);
                         var sftpPassword = (_MainWindow.PlayDesignerConfigSettings.IMAGES_SFTP_Password);
-                        var sftpHost = Security.Decrypt(_MainWindow.PlayDesignerConfigSettings.SFTP_Host, _MainWindow.PlayDesignerConfigSettings.Salt);
+                        var sftpHost = Utilities.Security.Decrypt(_MainWindow.PlayDesignerConfigSettings.SFTP_Host, _MainWindow.PlayDesignerConfigSettings.Salt);
                         SFTPCredentials SFTPCreds = new SFTPCredentials {Host = sftpHost, Port = 22, UserName = sftpUsername, Password = sftpPassword};
                         // The remote file name uses the same UserClass rule as ImageFilename, so
                         // the downloaded file lands under the name that is checked next.
@@ -987,12 +987,12 @@ namespace PlayDesigner.UI
                 // and inside the summary box that begins at 255. Each item moves the row down by
                 // LineItemVSpacing.
                 double RowOffset = 261;
-                // Line items come from _CurrentOrder.OrderDetails, not from the order parameter.
+                // Line items come from CurrentOrder.OrderDetails, not from the order parameter.
                 // The header and totals, however, come from order. Both lists are sorted by
                 // SortOrder. Factor-priced items always come first; items without a factor price
                 // follow only under the condition below.
-                var FactorPriceODList = _CurrentOrder.OrderDetails.Values.Where(od => od.FactorPrice).OrderBy(od => od.SortOrder);
-                var NoFactorPriceODList = _CurrentOrder.OrderDetails.Values.Where(od => !od.FactorPrice).OrderBy(od => od.SortOrder);
+                var FactorPriceODList = CurrentOrder.OrderDetails.Values.Where(od => od.FactorPrice).OrderBy(od => od.SortOrder);
+                var NoFactorPriceODList = CurrentOrder.OrderDetails.Values.Where(od => !od.FactorPrice).OrderBy(od => od.SortOrder);
                 // At most MaxLinesPerFirstPage factor-priced items are drawn here. Any further
                 // items are left for the following pages.
                 var ODGridCollection = FactorPriceODList.Take(MaxLinesPerFirstPage);

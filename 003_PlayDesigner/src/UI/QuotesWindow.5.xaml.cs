@@ -43,9 +43,9 @@ namespace PlayDesigner.UI
                     // SortOrder, so rows keep the same order on every page. Only the priced
                     // sequence is split across pages. Optional items can only appear on the last
                     // page.
-                    var myPriceQuoteAdditional = _CurrentOrder.OrderDetails.Values.Where(od => od.FactorPrice)
+                    var myPriceQuoteAdditional = CurrentOrder.OrderDetails.Values.Where(od => od.FactorPrice)
                         .OrderBy(od => od.SortOrder);
-                    var myPriceQuoteAdditionalNonDetails = _CurrentOrder.OrderDetails.Values.Where(od => !od.FactorPrice)
+                    var myPriceQuoteAdditionalNonDetails = CurrentOrder.OrderDetails.Values.Where(od => !od.FactorPrice)
                         .OrderBy(od => od.SortOrder);
 
                     var containsOptionalItem = false;

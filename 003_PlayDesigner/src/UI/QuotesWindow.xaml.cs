@@ -137,7 +137,7 @@ namespace PlayDesigner.UI
 
         #region For Both
         //Create TextBox Content -------------------------------------------------------------------------
-        private void CreateTextBoxInStackPanel(string text, FontWeight fontweight, Brush fontColor, string tagText, double width, System.Windows.Controls.Button button, StackPanel destinationStack, Visibility visibility)
+        private void CreateTextBoxInStackPanel(string text, FontWeight fontweight, Brush fontColor, string tagText, double width, System.Windows.Controls.Button button, StackPanel destinationStack, Visibility visibility = Visibility.Visible)
         {
             TextBox tb = new TextBox()
             {

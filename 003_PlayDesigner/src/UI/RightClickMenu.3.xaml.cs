@@ -1,13 +1,8 @@
-using ExampleFunctions;
 using MathHelper;
 using Newtonsoft.Json;
-using PlayDesigner.Appliances;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.UI.Helpers;
-using PlayDesigner.UI.Viewport3D;
 using PlayDesigner.Utilities;
-using PlayDesigner.Utilities.ClassExtensions;
-using PlayDesigner.Utilities.DataConversion.DataImportExport;
 using PlayDesignerData;
 using SQLTables;
 using StringHelper;

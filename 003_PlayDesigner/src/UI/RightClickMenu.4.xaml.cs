@@ -10,7 +10,6 @@ using System.Windows.Media.Imaging;
 using PlayDesigner.UI.Forms;
 using System.IO;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.IO;
 using PlayDesigner.UI.Helpers;
 using PlayDesignerData;
 using PlayDesignerData.COLOR;

@@ -16,9 +16,6 @@ using StringHelper;
 using System.Security.Cryptography;
 using PlayDesignerData;
 using PlayDesigner.Utilities;
-using PlayDesigner.Graphics._3D_Functions_TreeFunctions;
-using PlayDesignerData.APPEARANCE;
-using PlayDesignerData.APPEARANCE.DATA;
 
 namespace PlayDesigner.UI
 {

@@ -12,7 +12,6 @@ using PlayDesigner.Data_Structures;
 using StringHelper;
 using MathHelper;
 using System.ComponentModel;
-using AS3;
 using PlayDesigner.UI.Helpers;
 using static System.Net.Mime.MediaTypeNames;
 using Point = System.Windows.Point;
@@ -20,8 +19,8 @@ using Path = System.Windows.Shapes.Path;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using System.Windows.Media.Effects;
 using PlayDesigner.Converters;
-using PlayDesigner.Workers;
 using Request = System.Windows.Media.Animation.AnimationTimeline;
+using UserPromptWindow = LibraryManager.Helpers.UserPromptWindow;
 
 
 namespace PlayDesigner.UI

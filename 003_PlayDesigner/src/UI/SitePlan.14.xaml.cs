@@ -1,7 +1,4 @@
-using PlayDesigner.Calculators;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Data_Structures.CustomerEquipment;
-using PlayDesigner.Helpers;
 using PlayDesigner.UI.Forms;
 using PlayDesigner.UI.Helpers;
 using PlayDesignerData;
@@ -15,6 +12,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using UserPromptWindow = LibraryManager.Helpers.UserPromptWindow;
 
 namespace PlayDesigner.UI
 {
@@ -645,7 +643,7 @@ namespace PlayDesigner.UI
                     {
                         new FieldType() { Name="OffsetInches", Description="Offset (Inches)", FieldWidth=60, Value="" },
                     };
-                    UserPromptWindow selOpt = new UserPromptWindow("Set Ellipse Offset", string.Format("Enter the offset in inches.\nNote: Setting the offset to zero\ncancels the offset."), flds, false, false);
+                    UserPromptWindow selOpt = new UserPromptWindow("Set Ellipse Offset", string.Format("Enter the offset in inches.\nNote: Setting the offset to zero\ncancels the offset."), flds, false, false, 0, 0);
                     selOpt.ShowDialog();
 
                     // A blank or unparseable entry reads as 0, and then nothing is drawn.

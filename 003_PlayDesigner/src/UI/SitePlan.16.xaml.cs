@@ -19,9 +19,6 @@ using PlayDesigner.Data_Structures;
 using PlayDesigner.Utilities;
 using PlayDesigner.UI.Helpers;
 
-using KCD3DObject = PlayDesigner.Data_Structures.KCD3DObject;
-using Orientations = PlayDesigner.Data_Structures.Orientations;
-using XYZ = PlayDesigner.Data_Structures.XYZ;
 using UtilitiesExt = PlayDesigner.Utilities.Utilities;
 using System.Windows.Media.Effects;
 using Ionic.Zip;
@@ -34,7 +31,6 @@ using System.Windows.Media.TextFormatting;
 using System.Security.Cryptography;
 using static PlayDesigner.Data_Structures.TopViewSiteInformation;
 using Font = System.Drawing.Font;
-using PlayDesigner.Properties;
 using System.Windows.Automation;
 
 

@@ -17,20 +17,12 @@ using Microsoft.Win32;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.KCDImportProcessing;
-using PlayDesigner.Reporting;
-using PlayDesigner.Sketch_Files.DWGx_Format;
 using PlayDesigner.UI;
-using PlayDesigner.UI.SketchTools;
 using PlayDesigner.Utilities;
 using SQLTables;
-using SQLTables.CRUD;
-using SQLTables.PlayDesigner;
 using Component2D = PlayDesigner.Data_Structures.Component2D;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
-using MiscFunctions = SQLTables.MiscFunctions;
-using WPFChildWindowModal = PlayDesigner.UI.WPFChildWindowModal;
 
 namespace PlayDesigner.UI
 {

@@ -22,14 +22,12 @@ using PdfSharp.Pdf;
 
 using PlayDesigner;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Processes;
 using PlayDesigner.Utilities;
 
 using PlayDesignerData.COLOR;
 
 using Microsoft.Win32;
 using System.Windows.Media.Animation;
-using PlayDesigner.UI.Modal_Dialogs;
 using Renci.SshNet.Common;
 using System.Xaml;
 using Amazon.Runtime;

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
-using PlayDesigner.Compare;
 using PlayDesigner.Controls;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.Utilities;

@@ -1,31 +1,9 @@
 using HelixToolkit.Wpf;
-using MathHelpers;
 using Newtonsoft.Json;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
-using PlayDesigner.DataService;
-using PlayDesigner.Data_Import_Layer;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Helpers;
-using PlayDesigner.ProjectData;
-using PlayDesigner.UI.Projects;
-using PlayDesigner.UI.PropertiesControl;
-using PlayDesigner.UI.Solvonor360;
-using PlayDesigner.UI.Solvonor360.ViewModels.SDK;
 using PlayDesigner.Utilities;
-using PlayDesignerUserManager.UserManagement;
-using PlaydesignerX.ClassViewModels.ViewModels.UtilitiesViewModel;
-using PresentationGraphics.Text;
-using PresentationGraphics.TextAttributes;
-using SQLDataHelpers.AutocompleteWithBindingPath;
-using SQLDataHelpers.DataProcessingHelpers;
-using SQLDataHelpers.TreeViewHelpers;
-using SQLDataHelpers.UndoRedo;
-using SQLDataHelpersControls.LocalSQLVisioExportButton;
-using SQLDataHelpersControls.LocalSQLVisioExportButtonDataHelpers;
-using SQLDataHelpersControls.VolumeControl;
-using StringHelpers;
-using SubSpeed.Translate;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -55,9 +33,6 @@ using Path = System.Windows.Shapes.Path;
 using Size = System.Windows.Size;
 using Vector = System.Windows.Vector;
 
-using Library.ColorPicker;
-using static PlayDesigner.UI.PropertiesControl.Component2DCollection;
-using MathHelper = Octree.MathHelper;
 using Microsoft.Win32;
 
 namespace PlayDesigner.UI

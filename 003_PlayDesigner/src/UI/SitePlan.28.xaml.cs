@@ -14,14 +14,7 @@ using PdfSharp.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using PlayDesigner.ServiceClasses;
-using PlayDesigner.SportClasses;
-using PlayDesigner.SportClasses.Football;
-using PlayDesigner.SportClasses.Basketball3D;
-using PlayDesigner.SportClasses.Lacrosse;
-using PlayDesigner.UserPlaysService;
 using PlayDesigner.Utilities;
-using PlayDesigner.CoachPlaycardService;
 
 #endregion
 

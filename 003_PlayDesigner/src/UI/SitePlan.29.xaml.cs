@@ -19,7 +19,6 @@ using Matrix = System.Windows.Media.Matrix;
 using Point = System.Windows.Point;
 using RotateTransform = System.Windows.Media.RotateTransform;
 
-using static PlayDesigner.UI.Underlays;
 using Path = System.IO.Path;
 using Pen = System.Windows.Media.Pen;
 using Polygon = System.Windows.Shapes.Polygon;

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Library;
 using PlayDesigner.Utilities;
 using StringHelper;
 using SQLTables;

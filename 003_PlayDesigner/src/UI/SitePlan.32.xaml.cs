@@ -1,6 +1,5 @@
 #region Imports
 
-using DXF;
 
 using GraphicsHelper;
 
@@ -10,13 +9,11 @@ using Newtonsoft.Json.Linq;
 
 using PdfSharp.Pdf.IO;
 
-using Player_Library;
 
 using PlayDesigner.Data_Structures;
 
 using PlayDesigner.UI.Helpers;
 
-using PlayDesigner.UI.PrintHelpers;
 
 using SQLTables;
 
@@ -59,7 +56,6 @@ using System.Xml.Linq;
 
 
 
-using static PlayDesigner.UI.ComBoCaps3DWindow;
 #endregion
 namespace PlayDesigner.UI
 {

@@ -10,15 +10,11 @@ using PlayDesigner.Data_Structures;
 using System.Windows.Controls;
 using PdfSharp.Pdf.Content.Objects;
 using System.Windows.Markup;
-using Worker3d;
-using PlayDesigner.Views.PlayGroundModels2D;
 using System.Windows.Media.Imaging;
 using System.Xml.Linq;
 using System.Windows.Media.Media3D;
 using System.CodeDom.Compiler;
 using System.Windows.Threading;
-using XmlUtility = PlayDesigner.Utility.Xml;
-using AuthorizationUtility = PlayDesigner.Utility.Authorization;
 using ShapePath = System.Windows.Shapes.Path;
 
 namespace PlayDesigner.UI
@@ -650,7 +646,7 @@ namespace PlayDesigner.UI
                     // GetArea works in square inches; dividing by 144 gives square feet (for
                     // example, 14400 becomes 100). Padding is added in square feet before rounding
                     // to a whole number.
-                    var area = Math.Round(this.GetArea(ListOfAltVertices, SitePlan2D, is_single, showFill) / 144 + padding, 0);
+                    var area = Math.Round(GetArea(ListOfAltVertices, SitePlan2D, is_single, showFill) / 144 + padding, 0);
 
                     // Each combined geometry is rounded separately before it is added, so the
                     // total can differ from rounding the sum.

@@ -1,7 +1,6 @@
 using HelixToolkit.Wpf;
 using Newtonsoft.Json;
 using PlayDesigner.Data_Structures;
-using UIExtension;
 using PlayDesigner.Utilities;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -12,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Media3D;
-using USA_Studio;
 
 namespace PlayDesigner.UI
 {
@@ -63,7 +61,7 @@ namespace PlayDesigner.UI
         /// Treats two lines as matching when any of these Item1/Item3 pairs are exactly equal.
         /// Item2 and Item4 are never compared, and the doubles are compared without tolerance.
         /// </summary>
-        internal static bool AreLinesEqual((double, double, double, double) line1, (double, double, double, double) line2)
+        internal static bool AreLinesConnected((double, double, double, double) line1, (double, double, double, double) line2)
         {
             return ((line1.Item1 == line2.Item1 || line1.Item1 == line2.Item3 || line1.Item3 == line2.Item1) || line1.Item3 == line2.Item3);
         }
@@ -74,42 +72,51 @@ namespace PlayDesigner.UI
         /// Contains is a linear scan and each step adds a stack frame, so large components cost
         /// quadratic time and deep recursion.
         /// </summary>
-        static void DFS(int node, List<int> connectedComponent, ref LineGraphData _lineGraphData)
+        static void DepthFirstSearch(int node, List<int> connectedComponent, ref Dictionary<int, List<int>> lineGraph)
         {
             // Adding the node before visiting neighbours stops cycles from recursing forever.
             connectedComponent.Add(node);
-            foreach (int neighbour in _lineGraphData.lineGraph[node])
+            foreach (int neighbour in lineGraph[node])
             {
                 if (!connectedComponent.Contains(neighbour))
                 {
-                    DFS(neighbour, connectedComponent, ref _lineGraphData);
+                    DepthFirstSearch(neighbour, connectedComponent, ref lineGraph);
                 }
             }
         }
 
-        internal static bool AreLinesEqual2((double,double,double,double) line1, (double,double,double,double) line2)
+        internal static bool AreLinesConnected2((double,double,double,double) line1, (double,double,double,double) line2)
         {
             return ((line1.Item1 == line2.Item1 || line1.Item1 == line2.Item3 || line1.Item3 == line2.Item1) || line1.Item3 == line2.Item3);
         }
 
-        internal static bool AreLinesEqual3((double, double, double, double) line1, (double, double, double, double) line2)
+        internal static bool AreLinesConnected3((double, double, double, double) line1, (double, double, double, double) line2)
         {
             return ((line1.Item1 == line2.Item1 || line1.Item1 == line2.Item3 || line1.Item3 == line2.Item1) || line1.Item3 == line2.Item3);
         }
 
         /// <summary>
-        /// Same walk as DFS, over LineGraphData2.
+        /// Same walk as DepthFirstSearch.
         /// </summary>
-        static void DFS2(int node, List<int> connectedComponent, ref LineGraphData2 _lineGraphData)
+        static void DepthFirstSearch2(int node, List<int> connectedComponent, ref Dictionary<int, List<int>> lineGraph)
         {
             connectedComponent.Add(node);
-            foreach (int neighbour in _lineGraphData.lineGraph[node])
+            foreach (int neighbour in lineGraph[node])
             {
                 if (!connectedComponent.Contains(neighbour))
                 {
-                    DFS2(neighbour, connectedComponent, ref _lineGraphData);
+                    DepthFirstSearch2(neighbour, connectedComponent, ref lineGraph);
                 }
             }
+        }
+
+        /// <summary>
+        /// Per-axis closeness of two tuple points, the square test of IsCloseToPoint with
+        /// SortLinesInXYOrder's default tolerance.
+        /// </summary>
+        private static bool CloseEnough((double x, double y) point1, (double x, double y) point2, double tolerance = 0.1)
+        {
+            return System.Math.Abs(point1.x - point2.x) <= tolerance && System.Math.Abs(point1.y - point2.y) <= tolerance;
         }
 
         /// <summary>

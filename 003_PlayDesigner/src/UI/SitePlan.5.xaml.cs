@@ -1,19 +1,10 @@
-using AS3;
 using HelixToolkit.Wpf;
 using Ionic.Zip;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using PlayDesigner.UI.Forms;
-using PlayDesigner._3D;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Functions;
-using PlayDesigner.Functions.ExportPDF;
-using PlayDesigner.Functions.ExportReports;
-using PlayDesigner.Functions.LoginValidation;
-using PlayDesigner.Functions.Snapshots;
-using PlayDesigner.GUI_Controls;
-using PlayDesignerData.UnderlayData;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -833,7 +824,7 @@ namespace PlayDesigner.UI
                 this.SitePlanViewport3D.RotationAngle = rotation_angle;
                 this.RotationAngleBox.Text = rotation_angle.ToString();
 
-                this.CameraTypeBox.Text = this.SitePlanViewport3D.CameraType == CameraType.Perspective ? "Perspective" : "Orthographic";
+                this.CameraTypeBox.Text = this.SitePlanViewport3D.CameraType == ViewInformation.CameraEnum.Perspective ? "Perspective" : "Orthographic";
 
                 double target_x = Math.Round(this.SitePlanViewport3D.Target.X, 0);
                 this.TargetXBox.Text = target_x.ToString();

@@ -13,7 +13,6 @@ using System.Windows.Threading;
 using HelixToolkit.Wpf;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.UI.Helpers;
-using PlayDesigner.UIElements;
 using PlayDesigner.Utilities;
 using PlayDesignerData;
 using Point = System.Windows.Point;

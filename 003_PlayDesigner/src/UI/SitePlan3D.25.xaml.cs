@@ -14,14 +14,11 @@ using System.Printing;
 using System.Windows.Xps;
 using System.Windows.Xps.Serialization;
 using System.IO.Packaging;
-using PlayDesigner.Views;
 using PlayDesigner.Data_Structures;
-using GraphicsHelpers.UI_Controls;
 using System.Windows.Interop;
 using PlayDesignerData;
 using System.Windows.Media.Media3D;
 using HelixToolkit.Wpf;
-using PlayDesigner.ViewModels;
 using System.Windows.Shapes;
 using System.Windows.Media.Imaging;
 using Path = System.Windows.Shapes.Path;
@@ -420,7 +417,7 @@ namespace PlayDesigner.UI
                     if (createMOTTable)
                     {
                         if (SelectedButton == null)
-                            CreateMOT_Table(SitePlan2D, MOT_FontSize, rows, columns, _ShowInches, TopViewSiteInformation.Instance.MOTMargin);
+                            CreateMOT_Table(SitePlan2D, MOT_FontSize, rows, columns, _ShowInches, TopViewSiteInformation.Instance.MOTMargin, _ShowXYto0);
                         else
                             CreateMOT_Table(SelectedButton, SitePlan2D, MOT_FontSize, rows, columns, _ShowInches, TopViewSiteInformation.Instance.MOTMargin);
                     }

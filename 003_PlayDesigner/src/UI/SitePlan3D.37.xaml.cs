@@ -15,11 +15,7 @@ using System.Windows.Shapes;
 using System.Xml.Linq;
 using Microsoft.Win32;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Display_Tabs;
-using PlayDesigner.Forms;
 using PlayDesigner.Utilities;
-using PlayDesigner.Utilities.Unit_Converters;
-using StrConv = PlayDesigner.Utilities.StrConv;
 using SvgColour = System.Drawing.Color;
 using SvgPointF = System.Drawing.PointF;
 using XmlNodeList = System.Xml.XmlNodeList;
@@ -805,7 +801,7 @@ namespace PlayDesigner.UI
                 #region Update Dimensions
                 // Runs after the snapshots and the serialization, so changes it makes do not
                 // appear in either.
-                UpdateSiteDimensions(true);
+                UpdateSiteDimensions(true, true);
                 #endregion
                 #region Recreate Context Menus
 

@@ -632,7 +632,7 @@ namespace PlayDesigner.UI
                         }
                     };
 
-                    UserPromptWindow prompt = new UserPromptWindow("Set Polygon Offset", $"Enter the offset in inches.\nNote: Setting the offset to zero\ncancels the offset.", fieldTypes, false, false, 0, 0);
+                    global::LibraryManager.Helpers.UserPromptWindow prompt = new global::LibraryManager.Helpers.UserPromptWindow("Set Polygon Offset", $"Enter the offset in inches.\nNote: Setting the offset to zero\ncancels the offset.", fieldTypes, false, false, 0, 0);
                     prompt.ShowDialog();
 
                     // A blank or non-numeric entry parses to 0 and is treated as a cancel. The

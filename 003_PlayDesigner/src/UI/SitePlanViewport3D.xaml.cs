@@ -5,9 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
-using PlayDesigner.PresetData;
-using PlayDesigner.ExportImport;
-using PlayDesigner.Common;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 

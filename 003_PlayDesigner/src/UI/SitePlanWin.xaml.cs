@@ -17,15 +17,15 @@ using PlayDesigner.Data_Structures;
 using PlayDesigner.UI.Helpers;
 
 using GraphicsHelper;
-using static MathHelper.VectorMath;
 using System.Windows.Threading;
+using UserPromptWindow = LibraryManager.Helpers.UserPromptWindow;
 
 namespace PlayDesigner.UI
 {
     public partial class SitePlan : System.Windows.Window, INotifyPropertyChanged
     {
         #region Draw Dimension Line
-        SketchCanvasItem DrawDimensionLine(Point Pt1, Point Pt2, double scalefactor, PlayDesignerData.DimUnitType DimUnits, System.Windows.Shapes.Line Leader1, System.Windows.Shapes.Line Leader2, double LeaderLength, double scaleamount, string tag, object linkedObject)
+        SketchCanvasItem DrawDimensionLine(Point Pt1, Point Pt2, double scalefactor, PlayDesignerData.DimUnitType DimUnits, System.Windows.Shapes.Line Leader1, System.Windows.Shapes.Line Leader2, double LeaderLength, double scaleamount, string tag, object linkedObject = null)
         {
             SketchCanvasItem dim = new SketchCanvasItem { Pt1 = Pt1, Pt2 = Pt2, LeaderLength = LeaderLength, ContentType = "Dimension", Tag = "AUTODIM" };
 

@@ -491,6 +491,124 @@ namespace PlayDesigner.UI
             }
         }
 
+        /// <summary>
+        /// Model extents grown by 72 inches on every side of the ground (X and Z); the height is
+        /// left as it is. Empty when there are no models.
+        /// </summary>
+        public Rect3D ExtentsWithOffset
+        {
+            get
+            {
+                Rect3D extents = ExtentsModels;
+                if (extents.IsEmpty)
+                    return extents;
+
+                double offset = 72.0;
+                return new Rect3D(extents.X - offset, extents.Y, extents.Z - offset,
+                    extents.SizeX + 2 * offset, extents.SizeY, extents.SizeZ + 2 * offset);
+            }
+        }
+
+        /// <summary>
+        /// Removes the marking lines drawn with the given tag (EXTENTS, DRAWINGCANVAS, USEZONE,
+        /// UNDERLAY3D); "ALL" removes the lines of all four. Lines with other tags stay.
+        /// </summary>
+        public void ClearSpecialMarkings(string tagString)
+        {
+            string[] markings = { "EXTENTS", "DRAWINGCANVAS", "USEZONE", "UNDERLAY3D" };
+            List<WireLines> temp = new List<WireLines>();
+
+            // Matches are collected first, because removing from Children while enumerating it
+            // would throw.
+            foreach (Visual3D child in Children)
+            {
+                if (child is WireLines && (child as WireLines).Tag != null)
+                {
+                    string tag = (child as WireLines).Tag.ToString();
+                    if (tag == tagString || (tagString == "ALL" && markings.Contains(tag)))
+                        temp.Add(child as WireLines);
+                }
+            }
+
+            foreach (WireLines child in temp)
+                Children.Remove(child);
+        }
+
+        /// <summary>
+        /// Lines of a path that sits in a component's canvas, placed where the component puts
+        /// them on the site canvas. 2D X maps to X and Y to Z, on the ground at y = 0.
+        /// </summary>
+        public List<WireLines> CreateLinesFromPath(Component2D component, System.Windows.Shapes.Path path, Color color, double strokeThickness)
+        {
+            GeneralTransform toSite;
+            if (component.Parent is Visual site && site.IsAncestorOf(path))
+            {
+                toSite = path.TransformToAncestor(site);
+            }
+            else
+            {
+                // Not laid out yet: the component's own transform, then its place on the canvas.
+                double left = Canvas.GetLeft(component);
+                double top = Canvas.GetTop(component);
+                TransformGroup group = new TransformGroup();
+                group.Children.Add(component.RenderTransform);
+                group.Children.Add(new TranslateTransform(double.IsNaN(left) ? 0 : left, double.IsNaN(top) ? 0 : top));
+                toSite = group;
+            }
+
+            return CreateLinesFromGeometry(path.Data, toSite, color, strokeThickness);
+        }
+
+        /// <summary>
+        /// Lines of a path whose geometry is local to it; the margin's left and top place it on the
+        /// canvas. 2D X maps to X and Y to Z, on the ground at y = 0.
+        /// </summary>
+        public List<WireLines> CreateLinesFromPath(Thickness margin, System.Windows.Shapes.Path path, Color color, double strokeThickness)
+        {
+            return CreateLinesFromGeometry(path.Data, new TranslateTransform(margin.Left, margin.Top), color, strokeThickness);
+        }
+
+        private static List<WireLines> CreateLinesFromGeometry(Geometry geometry, GeneralTransform toSite, Color color, double strokeThickness)
+        {
+            List<WireLines> lines = new List<WireLines>();
+            if (geometry == null)
+                return lines;
+
+            // Arcs and curves are flattened to straight segments; one WireLines per figure.
+            foreach (PathFigure figure in geometry.GetFlattenedPathGeometry().Figures)
+            {
+                Point3DCollection points = new Point3DCollection();
+                Point start = toSite.Transform(figure.StartPoint);
+                Point last = start;
+
+                foreach (PathSegment segment in figure.Segments)
+                {
+                    IEnumerable<Point> segmentPoints = segment is PolyLineSegment
+                        ? (segment as PolyLineSegment).Points
+                        : segment is LineSegment ? new[] { (segment as LineSegment).Point } : Enumerable.Empty<Point>();
+
+                    foreach (Point pt in segmentPoints)
+                    {
+                        Point next = toSite.Transform(pt);
+                        points.Add(new Point3D(last.X, 0, last.Y));
+                        points.Add(new Point3D(next.X, 0, next.Y));
+                        last = next;
+                    }
+                }
+
+                if (figure.IsClosed && last != start)
+                {
+                    points.Add(new Point3D(last.X, 0, last.Y));
+                    points.Add(new Point3D(start.X, 0, start.Y));
+                }
+
+                if (points.Count > 0)
+                    lines.Add(new WireLines { Lines = points, Color = color, Thickness = strokeThickness });
+            }
+
+            return lines;
+        }
+
         public void CreateModelVisual3D(ModelVisual3D model)
         {
             Children.Add(model);

@@ -125,7 +125,7 @@ namespace PlayDesigner.UI
         /// <summary>
         /// Holds locally the viewport.
         /// </summary>
-        private QuavivanViewport3D _QuavivanViewport3D = new QuavivanViewport3D();
+        private SiteViewport3D _QuavivanViewport3D = new SiteViewport3D();
 
         /// <summary>
         /// Holds a list of all the view presets.
@@ -478,7 +478,7 @@ namespace PlayDesigner.UI
         /// <summary>
         /// Public property of the QuavivanViewport3D.
         /// </summary>
-        public QuavivanViewport3D QuavivanViewport3D
+        public SiteViewport3D QuavivanViewport3D
         {
             get
             {

@@ -1,3 +1,5 @@
+using System.Windows;
+
 namespace PlayDesigner.UI
 {
     public partial class SitePlan : Window, System.ComponentModel.INotifyPropertyChanged

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Linq;
 using System.Xml.XPath;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Draw_Buddies;
 using System.Windows;
 
 using SQLTables;

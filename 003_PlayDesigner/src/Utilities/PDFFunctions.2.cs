@@ -3,15 +3,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Drawing.Imaging;
-using PlayDesigner.Design_Classes;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
 using System.Linq;
-using PlayDesigner.CAD_Functions;
-using PlayDesigner.XAML_Viewers;
-using PlayDesigner.Design_Functions;
-using PlayDesigner.Security;
 using PlayDesigner.Data_Structures;
 using Ionic.Zip;
 using System.Net.Http;
@@ -44,6 +39,42 @@ namespace PlayDesigner.Utilities
         public static PdfPage CreateTopView36x24(string DrawingName, TopViewStructureInformation tvsi, MainWindow mw, DateTime ServerTime, 
             PdfDocument document)
         {
+            return CreateTopView(DrawingName, tvsi, mw, ServerTime, document, PosterPaperSizeWidth, PosterPaperSizeHeight, PosterSizeWidth);
+        }
+
+        /// <summary>
+        /// The top view page on Letter (11 x 8.5 in, landscape), the layout of CreateTopView36x24
+        /// laid out on the smaller page.
+        /// </summary>
+        public static PdfPage CreateTopView11x85(string DrawingName, TopViewStructureInformation tvsi, MainWindow mw, DateTime ServerTime, PdfDocument document)
+        {
+            return CreateTopView(DrawingName, tvsi, mw, ServerTime, document, LetterPaperSizeWidth, LetterPaperSizeHeight, LetterSizeWidth);
+        }
+
+        /// <summary>
+        /// The top view page on Legal (14 x 8.5 in, landscape).
+        /// </summary>
+        public static PdfPage CreateTopView14x85(string DrawingName, TopViewStructureInformation tvsi, MainWindow mw, DateTime ServerTime, PdfDocument document)
+        {
+            return CreateTopView(DrawingName, tvsi, mw, ServerTime, document, LegalPaperSizeWidth, LegalPaperSizeHeight, LegalSizeWidth);
+        }
+
+        /// <summary>
+        /// The top view page on Ledger (17 x 11 in, landscape).
+        /// </summary>
+        public static PdfPage CreateTopView17x11(string DrawingName, TopViewStructureInformation tvsi, MainWindow mw, DateTime ServerTime, PdfDocument document)
+        {
+            return CreateTopView(DrawingName, tvsi, mw, ServerTime, document, LedgerPaperSizeWidth, LedgerPaperSizeHeight, LedgerSizeWidth);
+        }
+
+        /// <summary>
+        /// Lays out one top view page of paperWidth x paperHeight points. The ADA table, notes,
+        /// title block and logo are placed from the right and bottom edges, and the image is drawn
+        /// sizeWidth wide.
+        /// </summary>
+        private static PdfPage CreateTopView(string DrawingName, TopViewStructureInformation tvsi, MainWindow mw, DateTime ServerTime,
+            PdfDocument document, int paperWidth, int paperHeight, int sizeWidth)
+        {
             _MainWindow = mw;
 
             // The Quavivan logo is used only when the user class, upper-cased, equals "QUAVIVAN";
@@ -61,9 +92,9 @@ namespace PlayDesigner.Utilities
             // Create an empty page in this document.
             PdfPage page = document.AddPage();
             // Page size and all coordinates below are in PDF points, 72 per inch. The inner border
-            // of 2550 by 1688 is offset by 20 on each axis and has to fit inside these dimensions.
-            page.Width = PosterPaperSizeWidth;
-            page.Height = PosterPaperSizeHeight;
+            // is 42 by 40 smaller than the page and offset by 20 on each axis.
+            page.Width = paperWidth;
+            page.Height = paperHeight;
 
             // Get an XGraphics object for drawing on this page.
             XGraphics gfx = XGraphics.FromPdfPage(page);
@@ -88,7 +119,7 @@ namespace PlayDesigner.Utilities
             int x = Convert.ToInt32(10 + crop_x);
             int y = Convert.ToInt32(10 + crop_y);
 
-            XRect innerBorder = new XRect(x, y, 2550, 1688);
+            XRect innerBorder = new XRect(x, y, paperWidth - 42, paperHeight - 40);
             gfx.DrawRoundedRectangle(XBlackPen, innerBorder, XBlackRounded);
 
             XFont DealerFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 24, XFontStyleEx.Regular);
@@ -106,8 +137,8 @@ namespace PlayDesigner.Utilities
 
             // x_off is the left edge of the accessibility table and of the logo. y_off is the top
             // of the bottom title block, which is drawn at offsets of 0, 10 and 21 below it.
-            int x_off = 2165;
-            int y_off = 1657;
+            int x_off = paperWidth - 427;
+            int y_off = paperHeight - 71;
 
             XRect adaAccess = new XRect(x_off + crop_x, 21 + crop_y, 275, 11);
             gfx.DrawRectangle(new XSolidBrush(XTransparent), adaAccess);
@@ -251,7 +282,7 @@ namespace PlayDesigner.Utilities
                     int scan_x = Convert.ToInt32(15 + crop_x);
                     int scan_y = Convert.ToInt32(118 + crop_y);
 
-                    var targetWidth = PosterSizeWidth;
+                    var targetWidth = sizeWidth;
 
                     // CalcHeight takes the target width, then height, then width of the bitmap;
                     // Item1 is the drawn height in points and Item2 is the scale. The image is
@@ -295,7 +326,7 @@ namespace PlayDesigner.Utilities
                     int scan_x = Convert.ToInt32(15 + crop_x);
                     int scan_y = Convert.ToInt32(118 + crop_y);
 
-                    var targetWidth = PosterSizeWidth;
+                    var targetWidth = sizeWidth;
 
                     var Results_int_double = CalcHeight(targetWidth, bitmap.Height, bitmap.Width);
 
@@ -319,21 +350,21 @@ namespace PlayDesigner.Utilities
                 Console.WriteLine(ex.Message);
             }
 
-            // The notes and warning sit at x 2465, to the right of the table columns that start at
-            // x_off 2165. Their rectangles have fixed sizes, so XTextFormatter wraps the text
+            // The notes and warning sit at x_off + 300, to the right of the table columns that start at
+            // x_off. Their rectangles have fixed sizes, so XTextFormatter wraps the text
             // inside them and clips any text that does not fit.
             if (DrawingName == "TOP VIEW")
             {
                 // General Notes title
                 XFont GeneralNotesTitleFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 8, XFontStyleEx.Bold);
-                XRect GeneralNotesTitleRect = new XRect(2465 + crop_x, 69 + crop_y, 90, 11);
+                XRect GeneralNotesTitleRect = new XRect(x_off + 300 + crop_x, 69 + crop_y, 90, 11);
                 gfx.DrawRectangle(new XSolidBrush(XTransparentWhite), GeneralNotesTitleRect);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString("GENERAL NOTES", GeneralNotesTitleFont, new XSolidBrush(XRed), GeneralNotesTitleRect, XStringFormats.TopLeft);
 
                 // This conceptual plan is based on information provided prior to construction.
                 XFont ConceptualPlanFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyleEx.Regular);
-                XRect ConceptualPlanRect = new XRect(2465 + crop_x, 83 + crop_y, 94, 105);
+                XRect ConceptualPlanRect = new XRect(x_off + 300 + crop_x, 83 + crop_y, 94, 105);
                 gfx.DrawRectangle(new XSolidBrush(XTransparentWhite), ConceptualPlanRect);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString("This conceptual plan is based on information provided prior to construction. " +
@@ -342,7 +373,7 @@ namespace PlayDesigner.Utilities
                                         ConceptualPlanFont, new XSolidBrush(XRed), ConceptualPlanRect, XStringFormats.TopLeft);
 
                 XFont WARNINGFont = new XFont(PlayDesignerUserExt.DefaultOutputFont, 7, XFontStyleEx.Regular);
-                XRect WARNINGRect = new XRect(2465 + crop_x, 175 + crop_y, 84, 112);
+                XRect WARNINGRect = new XRect(x_off + 300 + crop_x, 175 + crop_y, 84, 112);
                 gfx.DrawRectangle(new XSolidBrush(XTransparentWhite), WARNINGRect);
                 tf.Alignment = XParagraphAlignment.Left;
                 tf.DrawString("WARNING: Accessible safety surfacing material is required beneath and around this equipment" +

@@ -54,7 +54,7 @@ namespace PlayDesigner.Utilities
             };
 
             string SystemType = dti.Value.DT.KCD_Data.SystemType;
-            string AgeRange = dti.Value.DT.KCD_Data.AgeRange.ConvertAgeRange();
+            string AgeRange = Utilities.ConvertAgeRange(dti.Value.DT.KCD_Data.AgeRange);
 
             // Moving and MovingHeaderDown are added to every x and y position on the page.
             // Changing either one shifts the whole layout together. Both are currently 0.

@@ -3,7 +3,6 @@ using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Pdf;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.BaseClasses;
 using PlayDesigner.UI;
 using PlayDesignerData;
 using Renci.SshNet;

@@ -10,7 +10,6 @@ using PdfSharp.Drawing.Layout;
 using Ionic.Zip;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.UI;
-using PlayDesigner.UI.Manage_Data;
 
 using HelixToolkit.Wpf;
 

@@ -18,7 +18,6 @@ using PdfSharp.Pdf;
 using PdfSharp.Pdf.Annotations;
 
 using SQLTables;
-using SraMarkupLanguageOne;
 
 using StringHelper;
 

@@ -13,7 +13,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Design_Elements;
 using PlayDesignerData;
 using System.Printing;
 using System.Windows.Markup;

@@ -7,15 +7,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using UI;
 using System.Xml.Serialization;
 using SQLTables;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Data_Structures.Properties;
 using PlayDesigner.Utilities;
 using System.Windows.Threading;
-using PlayDesignerData.Utilities;
-using PlayDesigner.AX;
 using PlayDesignerData.COLOR;
 
 namespace PlayDesigner.UI.Exports

@@ -18,7 +18,6 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Media.TextFormatting;
 using System.Xml.Linq;
-using static PlayDesigner.UI.Exports.HSBuild;
 using static PlayDesigner.Utilities.Utilities;
 
 
@@ -104,20 +103,20 @@ namespace PlayDesigner.UI.Exports
             // For the development user only: when both the customer and item CSVs are in the local
             // folder, both sync paths are pointed there. The account box then becomes editable so
             // an account can be typed in.
-            if ((PDU.Instance.User_Name == PDU.Instance.DevUser) && ((PlayDesignerUserExt.PlayCoreItemsSyncPath != jsonPath) || (PlayDesignerUserExt.PlayCoreCustSyncPath != jsonPath)))
+            if ((PDU.Instance.User_Name == PDU.Instance.DevUser) && ((PlayDesignerUserExt.ZalviRiaItemsSyncPath != jsonPath) || (PlayDesignerUserExt.ZalviRiaCustSyncPath != jsonPath)))
             {
                 if (File.Exists(jsonPath + PlayDesignerUserExt.CustCSV) && File.Exists(jsonPath + PlayDesignerUserExt.ItemCSV))
                 {
-                    PlayDesignerUserExt.PlayCoreItemsSyncPath = jsonPath; 
-                    PlayDesignerUserExt.PlayCoreCustSyncPath = jsonPath;
+                    PlayDesignerUserExt.ZalviRiaItemsSyncPath = jsonPath; 
+                    PlayDesignerUserExt.ZalviRiaCustSyncPath = jsonPath;
                     CustAccountCb.IsEditable = true;
                 }
             }
             
             // Items and customers must be loaded before the group list below is built from
             // AXCustomersDictionary.
-            DesignTabFunctions.ReadDataIntoAXItemsDictionary(PlayDesignerUserExt.ItemCSV, PlayDesignerUserExt.PlayCoreItemsSyncPath, PDU.Instance.User_Name);
-            DesignTabFunctions.ReadDataIntoAXCustomersDictionary(PlayDesignerUserExt.CustCSV, PlayDesignerUserExt.PlayCoreCustSyncPath, PDU.Instance.User_Name);
+            DesignTabFunctions.ReadDataIntoAXItemsDictionary(PlayDesignerUserExt.ItemCSV, PlayDesignerUserExt.ZalviRiaItemsSyncPath, PDU.Instance.User_Name);
+            DesignTabFunctions.ReadDataIntoAXCustomersDictionary(PlayDesignerUserExt.CustCSV, PlayDesignerUserExt.ZalviRiaCustSyncPath, PDU.Instance.User_Name);
             _SurchargeInformation = Utilities.GALMELIN_Quavivan.GetSurchargeInformation(PlayDesignerUserExt.PDA_TableName);
             // Retries with a delay until the surcharge lookup returns a result. There is no retry
             // limit, so the dialog waits here until it succeeds. The freight calculation relies on
@@ -782,7 +781,7 @@ namespace PlayDesigner.UI.Exports
                         // functions are enabled.
                         if (!dt.CleanFunctionsEnabled)
                         {
-                            DesignTabFunctions.CleanupOrphanPostCaps(dt, false, displaymessage: true);
+                            DesignTabFunctions.CleanupOrphanPostCaps(dt, false, false, true);
                             DesignTabFunctions.DeleteOrphanedPosts(dt, false);
                             DesignTabFunctions.DeleteOrphanedAttachments(dt, false);
                         }
@@ -1144,7 +1143,7 @@ namespace PlayDesigner.UI.Exports
                         DesignTab dt = ti as DesignTab;
                         if (!dt.CleanFunctionsEnabled)
                         {
-                            DesignTabFunctions.CleanupOrphanPostCaps(dt, false, displaymessage: true);
+                            DesignTabFunctions.CleanupOrphanPostCaps(dt, false, false, true);
                             DesignTabFunctions.DeleteOrphanedPosts(dt, false);
                             DesignTabFunctions.DeleteOrphanedAttachments(dt, false);
                         }
@@ -1837,7 +1836,7 @@ namespace PlayDesigner.UI.Exports
             //repopulate CustAccountCb based on selectionchange only if CustAccount CB is populated at this time.
             if (sender is ComboBox && CustAccountCb != null)
             {
-                await DesignTabFunctions.ReadDataIntoAXCustomersDictionaryAsync(PlayDesignerUserExt.CustCSV, PlayDesignerUserExt.PlayCoreCustSyncPath, PDU.Instance.User_Name);
+                await DesignTabFunctions.ReadDataIntoAXCustomersDictionaryAsync(PlayDesignerUserExt.CustCSV, PlayDesignerUserExt.ZalviRiaCustSyncPath, PDU.Instance.User_Name);
                 ComboBox LineDiscCb = (ComboBox)sender;
                 string selectedItem = (LineDiscCb.Items[LineDiscCb.SelectedIndex] as ComboBoxItem).Content.ToString();
                 if (selectedItem.ToUpper() == "SHOW ALL")

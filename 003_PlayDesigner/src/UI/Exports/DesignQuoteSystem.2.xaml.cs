@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using PdfSharp.Pdf;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Exports;
 using PlayDesigner.Utilities;
 using SQLTables;
 using System;
@@ -213,12 +212,12 @@ namespace PlayDesigner.UI.Exports
                 PhoneLbl.Content = _InternalSettings.PhoneNumberText;
                 FaxLbl.Content = _InternalSettings.FaxNumberText;
 
-                Dictionary<int, QuoteNote> dictQuoteNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes");
+                Dictionary<int, QuoteNote> dictQuoteNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
                 // Retries until the notes load, in the same way as the designer lookup.
                 while (dictQuoteNotes == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    dictQuoteNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes");
+                    dictQuoteNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
                 }
 
                 var orderedQuoteNotes = dictQuoteNotes.Values.OrderBy(note => note.SortOrder);

@@ -65,7 +65,7 @@ namespace PlayDesigner.UI.Exports
                         string sftpPassword = _MainWindow.PlayDesignerConfigSettings.IMAGES_SFTP_Password;
                         // Only the host is stored encrypted and is decrypted with the configured
                         // salt. The username and password are used as read from config.
-                        string sftpHost = Security.Decrypt(_MainWindow.PlayDesignerConfigSettings.SFTP_Host, _MainWindow.PlayDesignerConfigSettings.Salt);
+                        string sftpHost = Utilities.Security.Decrypt(_MainWindow.PlayDesignerConfigSettings.SFTP_Host, _MainWindow.PlayDesignerConfigSettings.Salt);
                         SFTPCredentials sftpCredentials = new SFTPCredentials
                         {
                             Host = sftpHost,

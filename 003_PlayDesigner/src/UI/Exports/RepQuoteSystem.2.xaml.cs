@@ -7,8 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.UI.InfoEntryForms;
-using PlayDesigner.UI.SQLForms;
 using PlayDesigner.Utilities;
 using SQLTables;
 using StringHelper;

@@ -1,4 +1,5 @@
 using GraphicsHelper;
+using LibraryManager.Helpers;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.UI.Helpers;
 using StringHelper;

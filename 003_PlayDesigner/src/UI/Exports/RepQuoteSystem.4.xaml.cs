@@ -3,12 +3,6 @@ using PdfSharp.Fonts;
 using PdfSharp.Pdf;
 using PlayDesigner.Converters;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.Scripts;
-using PlayDesigner.Snapshot;
-using PlayDesigner.UI.DataImportWindow.ProductUpdate;
-using PlayDesigner.UI.SolarSitePrep;
-using PlayDesigner.UI.Windows.SystemAssessment;
-using PlayDesigner.Update_Manager;
 using PlayDesigner.Utilities;
 using PlayDesignerData;
 using SQLTables;
@@ -23,14 +17,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using static GraphicsHelper.Converter;
-using static PlayDesigner.Data_Structures.Quote;
-using static PlayDesigner.Scripts.PackageHandling;
-using static PlayDesigner.UI.Components.ComponentSelectionScreenComponentComponent;
-using static PlayDesigner.UI.Exports.BaseQuoteSystem;
-using static PlayDesigner.Utilities.ProductFunctions;
 using static PlayDesigner.Utilities.Utilities;
 using static StringHelper.Numbers;
-using static StringHelper.Numbers.IntConverter;
 
 namespace PlayDesigner.UI.Exports
 {

@@ -17,11 +17,8 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Xml.XPath;
 
-using PlayDesigner.API;
 using PdfSharp;
-using PlayDesigner.API.Class_Extensions;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.UI.Managers;
 using PlayDesigner.Utilities;
 
 namespace PlayDesigner.UI.Exports

@@ -8,15 +8,10 @@ using PdfSharp;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Pdf;
-using PlayDesignerData.Data_Structures;
 using PlayDesigner.Data_Structures;
-using PlayDesigner.UI.DesignTab;
 using PlayDesigner.Utilities;
-using PlayDesigner.UI.Login;
-using Oc_JsonReader;
 using HelixToolkit.Wpf;
 using StringHelper;
-using static PlayDesigner.Utilities.HttpRequestFunctions;
 
 namespace PlayDesigner.UI.Exports
 {

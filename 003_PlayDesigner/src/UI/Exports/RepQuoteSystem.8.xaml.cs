@@ -13,7 +13,6 @@ using System.Speech.Synthesis;
 using System.Runtime.InteropServices;
 using Renci.SshNet;
 using Renci.SshNet.Sftp;
-using XTranslations;
 using PlayDesigner.UI;
 using PlayDesigner.Utilities;
 using StringHelper;
@@ -575,10 +574,10 @@ namespace PlayDesigner.UI.Exports
                         // for each page, and the optional items drawn below never set it.
                         if (DisplayFootnote & Non_PDI)
                         {
-                            XColor xClearWhite21 = new XColor { A = 255, R = 255, G = 255, B = 255 };
+                            xClearWhite21 = new XColor { A = 255, R = 255, G = 255, B = 255 };
                             // The footnote is in blue (0, 90, 255), and the second line is
                             // indented 10 points under the first.
-                            XColor xBlack21 = new XColor { A = 255, R = 0, G = 90, B = 255 };
+                            xBlack21 = new XColor { A = 255, R = 0, G = 90, B = 255 };
                             var tfFontNote = new XFont("Arial", 9d, XFontStyleEx.Regular);
                             // These opaque white boxes at y = 695 and 705 are drawn after the
                             // notes, which also start at y = 695. From x = 450 rightward they
@@ -587,8 +586,8 @@ namespace PlayDesigner.UI.Exports
                             tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                             tf.DrawString("** Blue line items will not be present", tfFontNote, new XSolidBrush(xBlack21), new XRect(450 + HorizontalOffset, 695 + VerticalOffset, 150, 10), PdfSharp.Drawing.XStringFormats.TopLeft);
 
-                            XColor xClearWhite19 = new XColor { A = 255, R = 255, G = 255, B = 255 };
-                            XColor xBlack19 = new XColor { A = 255, R = 0, G = 90, B = 255 };
+                            xClearWhite19 = new XColor { A = 255, R = 255, G = 255, B = 255 };
+                            xBlack19 = new XColor { A = 255, R = 0, G = 90, B = 255 };
                             var tfFontNote2 = new XFont("Arial", 9d, XFontStyleEx.Regular);
                             gfx.DrawRectangle(new XSolidBrush(xClearWhite19), new XRect(460 + HorizontalOffset, 705 + VerticalOffset, 150, 10));
                             tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;

@@ -5,11 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Xml.Linq;
-using Rule = PlayDesigner.Data_Structures.Rule;
 
 using PlayDesigner.Data_Structures;
-using PlayDesigner.GUI;
-using PlayDesigner.Objects;
 using PlayDesigner.Utilities;
 
 namespace PlayDesigner.UI.Exports

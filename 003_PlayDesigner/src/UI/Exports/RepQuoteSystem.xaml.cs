@@ -23,7 +23,6 @@ using PdfSharp.Pdf;
 using HtmlAgilityPack;
 
 using PlayDesigner.UI.Helpers;
-using PlayDesigner.Variables;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.Utilities;
 

@@ -695,9 +695,7 @@ namespace PlayDesigner.UI.RayTracing
                 {
                     dir = openFileDialog1.FileName;
 
-                    var exporter = new KerkytheaExporter();
-                    using (var stream = File.Create(dir))
-                        exporter.Export(_DesignTab._quavivanViewport3D, stream);
+                    RayTracer.Instance.ExportToKerkyThea(_DesignTab, dir, "Scene1");
                 }
             }
             catch (Exception ex) { }

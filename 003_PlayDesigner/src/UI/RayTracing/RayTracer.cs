@@ -14,7 +14,6 @@ using Microsoft.Win32;
 using System.IO;
 using PlayDesigner;
 using GraphicsHelper;
-using StringExtensionsHelper;
 using MathHelper;
 
 
@@ -39,7 +38,7 @@ namespace PlayDesigner.UI.RayTracing
             // An empty filename exports nothing.
             if (filename != string.Empty)
             {
-                QuavivanViewport3D viewport = dt._quavivanViewport3D;
+                SiteViewport3D viewport = dt._quavivanViewport3D;
                 // The render size scales the on-screen viewport, e.g. 800x600 with a multiplier of
                 // 2 gives 1600x1200.
                 int renderWidth = Convert.ToInt32(viewport.ActualWidth * dt.renderMultiplier);
@@ -77,7 +76,7 @@ namespace PlayDesigner.UI.RayTracing
         public string ExportToKerkyThea(RenderOptionsWindow RoW, string filename, string sceneName, bool xmlformat)
         {
             int selectViewInt = RoW.Viewport3DStack.SelectedIndex;
-            QuavivanViewport3D viewport = RoW.Viewport3dList[selectViewInt];
+            SiteViewport3D viewport = RoW.Viewport3dList[selectViewInt];
 
             string renderFilename = filename;
 

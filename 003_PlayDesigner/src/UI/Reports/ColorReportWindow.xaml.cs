@@ -21,10 +21,8 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Media.Media3D;
 using GraphicsHelper;
-using PlayDesigner.UI.PDFOutput;
 using System.Diagnostics;
 using Microsoft.Win32;
-using PlayDesigner.UI.FramingStructures;
 using PlayDesigner.Utilities;
 using PlayDesigner.UI.Helpers;
 using Timer = System.Windows.Forms.Timer;
@@ -1528,10 +1526,10 @@ namespace PlayDesigner.UI.Reports
 
         private static string Logo_Rep = "QuavivanLogo240x76BW.png";
         private static string Logo_Quavivan = "QuavivanLogo240x76CLR.png";
-        private static XFont _BodyFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyle.Regular);
-        private static XFont _BodyFontBold = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyle.Bold);
-        private static XFont _TitleFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 18, XFontStyle.Bold);
-        private static XFont _HeadingFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 16, XFontStyle.Bold);
+        private static XFont _BodyFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyleEx.Regular);
+        private static XFont _BodyFontBold = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyleEx.Bold);
+        private static XFont _TitleFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 18, XFontStyleEx.Bold);
+        private static XFont _HeadingFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 16, XFontStyleEx.Bold);
 
         private static string _ImageSourcePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\PlayDesigner\SUPPORT\IMAGES\";
         private static string _PDFDestinationPath = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
@@ -1657,7 +1655,7 @@ namespace PlayDesigner.UI.Reports
                 }
             }
             var pageCon = CreateColorReportPage(document, title, stackNumbers, pagenum);
-            var font = new XFont("Verdana", 10, XFontStyle.Regular);
+            var font = new XFont("Verdana", 10, XFontStyleEx.Regular);
             var format = new XStringFormat();
             format.Alignment = XStringAlignment.Center;
             format.LineAlignment = XLineAlignment.Far;
@@ -1709,28 +1707,28 @@ namespace PlayDesigner.UI.Reports
                 gfx.DrawImage(image2, 40, 10, 120, 38);
                 XColor _ContentBackColor = new XColor() { R = 255, G = 255, B = 255, A = 255 };
                 XColor _ContentBackColorfont = new XColor() { R = 0, G = 0, B = 0, A = 255 };
-                XFont _TitleFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 18, XFontStyle.Bold);
+                XFont _TitleFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 18, XFontStyleEx.Bold);
                 XRect rr = new XRect(475, 10, 120, 26);
                 gfx.DrawRectangle(new XSolidBrush(_ContentBackColor), rr);
                 tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                 tf.DrawString("Color Report", _TitleFont, new XSolidBrush(_ContentBackColorfont), rr, XStringFormats.TopLeft);
                 XColor _ContentBackColor1 = new XColor() { R = 255, G = 255, B = 255, A = 255 };
                 XColor _ContentBackColor2 = new XColor() { R = 0, G = 0, B = 0, A = 255 };
-                XFont _BodyFont1 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 14, XFontStyle.Bold);
+                XFont _BodyFont1 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 14, XFontStyleEx.Bold);
                 XRect rr1 = new XRect(40, 65, 200, 26);
                 gfx.DrawRectangle(new XSolidBrush(_ContentBackColor1), rr1);
                 tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                 tf.DrawString("Component / Prefix", _BodyFont1, new XSolidBrush(_ContentBackColor2), rr1, XStringFormats.TopLeft);
                 XColor UIRed = new XColor() { A = 255, R = 255, G = 255, B = 255 };
                 XColor UIRed2 = new XColor() { A = 255, R = 0, G = 0, B = 0 };
-                XFont HeaderFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 14, XFontStyle.Bold);
+                XFont HeaderFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 14, XFontStyleEx.Bold);
                 XRect header4 = new XRect(250, 65, 120, 26);
                 gfx.DrawRectangle(new XSolidBrush(UIRed), header4);
                 tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                 tf.DrawString("Color", HeaderFont, new XSolidBrush(UIRed2), header4, XStringFormats.TopLeft);
                 XColor UIRed5 = new XColor() { A = 255, R = 255, G = 255, B = 255 };
                 XColor UIRed6 = new XColor() { A = 255, R = 0, G = 0, B = 0 };
-                XFont HeaderFont5 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 14, XFontStyle.Bold);
+                XFont HeaderFont5 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 14, XFontStyleEx.Bold);
                 XRect header45 = new XRect(415, 65, 120, 26);
                 gfx.DrawRectangle(new XSolidBrush(UIRed5), header45);
                 tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
@@ -1746,7 +1744,7 @@ namespace PlayDesigner.UI.Reports
                     {
                         XColor _ContentBackColor3 = new XColor() { R = 255, G = 255, B = 255, A = 255 };
                         XColor _ContentBackColor22 = new XColor() { R = 0, G = 0, B = 0, A = 255 };
-                        XFont _BodyFont179 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyle.Bold);
+                        XFont _BodyFont179 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyleEx.Bold);
                         XRect rr2 = new XRect(40, _YStartPosition, 450, 23);
                         gfx.DrawRectangle(new XSolidBrush(_ContentBackColor3), rr2);
                         tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
@@ -1769,14 +1767,14 @@ namespace PlayDesigner.UI.Reports
                         //Create Left Container
                         XColor _ContentBackColor3 = new XColor() { R = 255, G = 255, B = 255, A = 255 };
                         XColor _ContentBackColor22 = new XColor() { R = 0, G = 0, B = 0, A = 255 };
-                        XFont _BodyFont179 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyle.Regular);
+                        XFont _BodyFont179 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyleEx.Regular);
                         XRect rr2 = new XRect(40, _YStartPosition, 200, 23);
                         gfx.DrawRectangle(new XSolidBrush(_ContentBackColor3), rr2);
                         tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
                         tf.DrawString(string.Format("{0}", component), _BodyFont179, new XSolidBrush(_ContentBackColor22), rr2, XStringFormats.TopLeft);
                         XColor _ContentBackCurrentColor3 = new XColor() { R = 255, G = 255, B = 255, A = 255 };
                         XColor _ContentBackCurrentColor22 = new XColor() { R = 0, G = 0, B = 0, A = 255 };
-                        XFont _BodyFontCurrent179 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 9, XFontStyle.Regular);
+                        XFont _BodyFontCurrent179 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 9, XFontStyleEx.Regular);
                         XRect rrCurrent = new XRect(250, _YStartPosition, 120, 23);
                         gfx.DrawRectangle(new XSolidBrush(_ContentBackCurrentColor3), rrCurrent);
                         tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
@@ -1786,7 +1784,7 @@ namespace PlayDesigner.UI.Reports
                         gfx.DrawRectangle(new XSolidBrush(ContentBackCurrentColor0), ContentBackCurrentColor01);
                         XColor _ContentBackAdvColor3 = new XColor() { R = 255, G = 255, B = 255, A = 255 };
                         XColor _ContentBackAdvColor22 = new XColor() { R = 0, G = 0, B = 0, A = 255 };
-                        XFont _BodyFontAdv179 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 9, XFontStyle.Regular);
+                        XFont _BodyFontAdv179 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 9, XFontStyleEx.Regular);
                         XRect rrAdv = new XRect(416, _YStartPosition, 120, 18);
                         gfx.DrawRectangle(new XSolidBrush(_ContentBackAdvColor3), rrAdv);
                         tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Left;
@@ -1799,7 +1797,7 @@ namespace PlayDesigner.UI.Reports
                         _YStartPosition += 27;
                         var page2Rect = _activePage.MediaBox.ToXRect();
                         page2Rect.Inflate(0, -10);
-                        var font2 = new XFont("Verdana", 10, XFontStyle.Regular);
+                        var font2 = new XFont("Verdana", 10, XFontStyleEx.Regular);
                         var format2 = new XStringFormat();
                         format2.Alignment = XStringAlignment.Center;
                         format2.LineAlignment = XLineAlignment.Far;

@@ -26,10 +26,10 @@ namespace PlayDesigner.UI.Reports
         #region - Static -
         static string Logo_Rep = "QuavivanLogo240x76BW.png";
         static string Logo_Quavivan = "QuavivanLogo240x76CLR.png";
-        static XFont _BodyFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyle.Regular);
-        static XFont _BodyFontBold = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyle.Bold);
-        static XFont _TitleFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 18, XFontStyle.Bold);
-        static XFont _HeadingFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 16, XFontStyle.Bold);
+        static XFont _BodyFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyleEx.Regular);
+        static XFont _BodyFontBold = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyleEx.Bold);
+        static XFont _TitleFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 18, XFontStyleEx.Bold);
+        static XFont _HeadingFont = new XFont(PlayDesignerUserExt.DefaultReportsFont, 16, XFontStyleEx.Bold);
         static string _ImageSourcePath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\" + "PlayDesigner" + "\\" + "SUPPORT" + "\\" + "IMAGES" + "\\";
         static string _PDFDestinationPath = System.Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
         static XPen _BreakLineColor = XPens.Gray;
@@ -496,7 +496,7 @@ namespace PlayDesigner.UI.Reports
                 // still appears.
                 List<PdfPage> ColorReportFile = CreateColorReportPage(document, title, CompsCols, currentPageNum);
 
-                XFont _BodyFont2 = new XFont("Verdana", 10, XFontStyle.Regular);
+                XFont _BodyFont2 = new XFont("Verdana", 10, XFontStyleEx.Regular);
                 XStringFormat format = new XStringFormat();
                 format.Alignment = XStringAlignment.Center;
                 format.LineAlignment = XLineAlignment.Far;
@@ -576,7 +576,7 @@ namespace PlayDesigner.UI.Reports
                     XColor WhiteColor = new XColor { A = 255, R = 255, G = 255, B = 255 };
                     XColor BlackColor = new XColor { A = 255, R = 0, G = 0, B = 0 };
                     //Report Title
-                    XFont _TitleFont1 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 18, XFontStyle.Bold);
+                    XFont _TitleFont1 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 18, XFontStyleEx.Bold);
                     XRect ReportTitleRect = new XRect(475, 10, 120, 26);
                     XGph.DrawRectangle(new XSolidBrush(WhiteColor), ReportTitleRect);
                     XtF.Alignment = XParagraphAlignment.Left;
@@ -585,7 +585,7 @@ namespace PlayDesigner.UI.Reports
                     //---------------------------------
                     WhiteColor = new XColor { A = 255, R = 255, G = 255, B = 255 };
                     BlackColor = new XColor { A = 255, R = 0, G = 0, B = 0 };
-                    XFont _HeadFont1 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 14, XFontStyle.Bold);
+                    XFont _HeadFont1 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 14, XFontStyleEx.Bold);
                     XRect CompPrefColorTabRect = new XRect(40, 65, 200, 26);
                     XGph.DrawRectangle(new XSolidBrush(WhiteColor), CompPrefColorTabRect);
                     XtF.Alignment = XParagraphAlignment.Left;
@@ -593,7 +593,7 @@ namespace PlayDesigner.UI.Reports
 
                     WhiteColor = new XColor { A = 255, R = 255, G = 255, B = 255 };
                     BlackColor = new XColor { A = 255, R = 0, G = 0, B = 0 };
-                    XFont _HeadFont2 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 14, XFontStyle.Bold);
+                    XFont _HeadFont2 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 14, XFontStyleEx.Bold);
                     XRect ColorTabRect = new XRect(250, 65, 120, 26);
                     XGph.DrawRectangle(new XSolidBrush(WhiteColor), ColorTabRect);
                     XtF.Alignment = XParagraphAlignment.Left;
@@ -601,7 +601,7 @@ namespace PlayDesigner.UI.Reports
 
                     WhiteColor = new XColor { A = 255, R = 255, G = 255, B = 255 };
                     BlackColor = new XColor { A = 255, R = 0, G = 0, B = 0 };
-                    XFont _HeadFont3 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 14, XFontStyle.Bold);
+                    XFont _HeadFont3 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 14, XFontStyleEx.Bold);
                     XRect OverrideColorTabRect = new XRect(415, 65, 120, 26);
                     XGph.DrawRectangle(new XSolidBrush(WhiteColor), OverrideColorTabRect);
                     XtF.Alignment = XParagraphAlignment.Left;
@@ -624,7 +624,7 @@ namespace PlayDesigner.UI.Reports
                         {
                             WhiteColor = new XColor { A = 255, R = 255, G = 255, B = 255 };
                             BlackColor = new XColor { A = 255, R = 0, G = 0, B = 0 };
-                            XFont _BodyFont12 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyle.Bold);
+                            XFont _BodyFont12 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyleEx.Bold);
                             XRect ComponentRect = new XRect(40, currentYaxis, 450, 23);
                             XGph.DrawRectangle(new XSolidBrush(WhiteColor), ComponentRect);
                             XtF.Alignment = XParagraphAlignment.Left;
@@ -655,7 +655,7 @@ namespace PlayDesigner.UI.Reports
                         #region MeshName
                         WhiteColor = new XColor { A = 255, R = 255, G = 255, B = 255 };
                         BlackColor = new XColor { A = 255, R = 0, G = 0, B = 0 };
-                        XFont _BodyFont1 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyle.Regular);
+                        XFont _BodyFont1 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyleEx.Regular);
                         XRect MeshNameRect = new XRect(40, currentYaxis, 200, 23);
                         XGph.DrawRectangle(new XSolidBrush(WhiteColor), MeshNameRect);
                         XtF.Alignment = XParagraphAlignment.Left;
@@ -665,7 +665,7 @@ namespace PlayDesigner.UI.Reports
                         #region MAC Prefix
                         WhiteColor = new XColor { A = 255, R = 255, G = 255, B = 255 };
                         BlackColor = new XColor { A = 255, R = 0, G = 0, B = 0 };
-                        XFont _BodyFont2 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyle.Regular);
+                        XFont _BodyFont2 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyleEx.Regular);
                         XRect PrefixRect = new XRect(250, currentYaxis, 120, 23);
                         XGph.DrawRectangle(new XSolidBrush(WhiteColor), PrefixRect);
                         XtF.Alignment = XParagraphAlignment.Left;
@@ -682,7 +682,7 @@ namespace PlayDesigner.UI.Reports
 
                         WhiteColor = new XColor { A = 255, R = 255, G = 255, B = 255 };
                         BlackColor = new XColor { A = 255, R = 0, G = 0, B = 0 };
-                        XFont _BodyFont3 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyle.Regular);
+                        XFont _BodyFont3 = new XFont(PlayDesignerUserExt.DefaultReportsFont, 10, XFontStyleEx.Regular);
                         XRect ColorRect = new XRect(416, currentYaxis, 120, 18);
                         XGph.DrawRectangle(new XSolidBrush(WhiteColor), ColorRect);
                         XtF.Alignment = XParagraphAlignment.Left;
@@ -710,7 +710,7 @@ namespace PlayDesigner.UI.Reports
                         var box = page.MediaBox.ToXRect();
                         box.Inflate(0, -10);
 
-                        var pageFont = new XFont("Verdana", 10, XFontStyle.Regular);
+                        var pageFont = new XFont("Verdana", 10, XFontStyleEx.Regular);
                         var pageFormat = new XStringFormat();
                         pageFormat.Alignment = XStringAlignment.Center;
                         pageFormat.LineAlignment = XLineAlignment.Far;

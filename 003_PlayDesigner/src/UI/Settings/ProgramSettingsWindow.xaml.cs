@@ -13,6 +13,9 @@ using System.Diagnostics;
 
 namespace PlayDesigner.UI.Settings
 {
+    // The class, not the Security namespace of the shared library.
+    using Security = PlayDesigner.Utilities.Security;
+
     public partial class ProgramSettingsWindow : Window
     {
         public string ErrorMessage { get; set; }

@@ -1,0 +1,484 @@
+using Microsoft.Win32;
+using PlayDesigner.Data_Structures;
+using PlayDesigner.UI;
+using PlayDesigner.UI.Settings;
+using PlayDesigner.Utilities;
+using PlayDesignerData.COLOR;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Input;
+using System.Xml.Linq;
+
+namespace PlayDesigner
+{
+    // The class, not the Security namespace of the shared library.
+    using Security = PlayDesigner.Utilities.Security;
+
+    /// <summary>
+    /// The project jobs of the main menu (new, open, save, merge) and the handlers of the
+    /// commands that MainWindow.xaml binds.
+    /// </summary>
+    public partial class MainWindow : Window, INotifyPropertyChanged
+    {
+        #region Properties
+
+        /// <summary>
+        /// The elevations tab of the output window while it is open; ClearProject drops it.
+        /// </summary>
+        public ElevationsTab Elevations { get; set; } = null;
+
+        #endregion
+
+        #region New, Open, Save
+
+        /// <summary>
+        /// Starts a new project: the open one is offered for saving and closed, the project
+        /// properties are asked for, and the first design tab is added with its design properties.
+        /// </summary>
+        private void NewProjectFunction()
+        {
+            if (IsProjectOpen)
+            {
+                MessageBoxResult result = MessageBox.Show("Would you like to save the current project before starting a new one?", "New Project", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
+                if (result == MessageBoxResult.Cancel)
+                    return;
+                if (result == MessageBoxResult.Yes)
+                    CommandSave(false, true, true);
+            }
+            CloseKCD();
+            ClearProject();
+            IsProjectOpen = false;
+
+            ProjectPropertiesWindow prjWindow = new ProjectPropertiesWindow(PDU.Instance.UserType, this);
+            if (!prjWindow.ShowDialog().GetValueOrDefault())
+                return;
+
+            Title = $"{_PlayDesignerName} ({PlayDesignerConfigSettings.CompanyName}) - {ProjectProperties.Instance.ProjectName}";
+
+            DesignTab designTab = new DesignTab(string.Empty, new StructureProperties(), this, false);
+            tabControl.Items.Add(designTab);
+            tabControl.SelectedIndex = tabControl.Items.Count - 1;
+            designTab.DesignProperties(designTab);
+
+            IsProjectOpen = true;
+            DesignTabOpenVisibility = Visibility.Visible;
+            FunctionseMenu.Visibility = Visibility.Visible;
+        }
+
+        private void CommandOpen_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            OpenFileDialog openFileDialog = new OpenFileDialog
+            {
+                Filter = "PlayDesigner Files (*.kcd)|*.kcd",
+                InitialDirectory = Directory.Exists(PlayDesignerConfigSettings.SearchDirectory) ? PlayDesignerConfigSettings.SearchDirectory : string.Empty
+            };
+            if (openFileDialog.ShowDialog(this) == true)
+                OpenPlayDesignerFile(openFileDialog.FileName, false);
+        }
+
+        /// <summary>
+        /// Opens a KCD: the open project is closed, then the BackgroundWorker parses the file
+        /// (_backgroundWorker_DoWork) and its completion adds the design tabs. With editDesignTab
+        /// only the design tab named in EditDesignTab is opened; otherwise the whole file.
+        /// </summary>
+        public void OpenPlayDesignerFile(string filename, bool editDesignTab)
+        {
+            if (_backgroundWorker.IsBusy)
+                return;
+            if (!CloseKCD())
+            {
+                MessageBox.Show("Save or close the changed DesignTabs before opening another file.", "Open", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+
+            string editTab = editDesignTab ? _EditDesignTab : string.Empty;
+            ClearProject();
+            IsProjectOpen = false;
+            _EditDesignTab = editTab;
+            _filename = filename;
+
+            WaitVisibility = Visibility.Visible;
+            WaitIndicator.Visibility = Visibility.Visible;
+            ResetWaitIndicator("Loading KCD File...");
+            tabControl.IsHitTestVisible = false;
+            Mouse.SetCursor(Cursors.Wait);
+
+            _backgroundWorker.RunWorkerAsync();
+        }
+
+        /// <summary>
+        /// The file named on the command line (App writes it to PlayDesigner.filename) is opened
+        /// once and the note deleted.
+        /// </summary>
+        private void LoadFilenameFile()
+        {
+            string filenameFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PlayDesigner", "PlayDesigner.filename");
+            if (!File.Exists(filenameFile))
+                return;
+
+            string filename = File.ReadAllText(filenameFile).Trim().Trim('"');
+            File.Delete(filenameFile);
+            if (File.Exists(filename))
+            {
+                _DoubleClickFilenames.Add(filename);
+                OpenPlayDesignerFile(filename, false);
+            }
+        }
+
+        /// <summary>
+        /// Saves the project as a KCD and returns the file name, or an empty string when nothing
+        /// was saved. The project-level elements of the opened KCD are kept and its design tabs
+        /// are written anew; with encrypt each line is written encrypted, the format
+        /// _backgroundWorker_DoWork reads. A save marked as a revision (_SaveRevision) checks the
+        /// KCD into the vault. killApp ends the program after the save.
+        /// </summary>
+        public string CommandSave(bool killApp, bool uploadKCD, bool encrypt)
+        {
+            if (SaveInProgress)
+                return string.Empty;
+
+            if (RequiredFieldsInComplete())
+            {
+                MessageBox.Show("Please fill in the required Project Properties (project name and number, sales responsible, project type, install city and zip) before saving.", "Save", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return string.Empty;
+            }
+            if (DesignTabNamesUnique())
+            {
+                MessageBox.Show("Two DesignTabs have the same name or structure number. Please rename one before saving.", "Save", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return string.Empty;
+            }
+
+            string filename = _filename;
+            if (filename == string.Empty)
+            {
+                SaveFileDialog saveFileDialog = new SaveFileDialog
+                {
+                    Filter = "PlayDesigner Files (*.kcd)|*.kcd",
+                    FileName = ProjectProperties.Instance.ProjectName,
+                    InitialDirectory = Directory.Exists(PlayDesignerConfigSettings.SearchDirectory) ? PlayDesignerConfigSettings.SearchDirectory : string.Empty
+                };
+                if (saveFileDialog.ShowDialog(this) != true)
+                    return string.Empty;
+                filename = saveFileDialog.FileName;
+            }
+
+            SaveInProgress = true;
+            try
+            {
+                XDocument document = KCD_Document.Root != null ? new XDocument(KCD_Document) : new XDocument(new XElement("PlayDesigner"));
+                List<DesignTab> designTabs = tabControl.Items.OfType<DesignTab>().ToList();
+
+                // A single design tab opened for editing replaces only its own element.
+                foreach (XElement designTabElement in document.Root.Elements("DesignTab").ToList())
+                {
+                    string header = designTabElement.Attribute("Header") != null ? designTabElement.Attribute("Header").Value : string.Empty;
+                    if (_EditDesignTab == string.Empty || header == _EditDesignTab)
+                        designTabElement.Remove();
+                }
+                foreach (DesignTab designTab in designTabs)
+                    document.Root.Add(designTab.Save(true));
+
+                if (encrypt)
+                {
+                    string key = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", GALMELIN_Quavivan.Salt);
+                    IEnumerable<string> lines = document.ToString().Split('\n').Where(line => line.Trim() != string.Empty);
+                    File.WriteAllLines(filename, lines.Select(line => Security.Encrypt(line.TrimEnd('\r'), key)));
+                }
+                else
+                {
+                    document.Save(filename);
+                }
+
+                KCD_Document = document;
+                _filename = filename;
+                SaveFilename = filename;
+                Title = $"{_PlayDesignerName} ({PlayDesignerConfigSettings.CompanyName}) - {ProjectProperties.Instance.ProjectName}";
+                if (_EditDesignTab != string.Empty) Title += $" [{_EditDesignTab}]";
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(string.Format("The project could not be saved.\n\n{0}", ex.Message), "Save", MessageBoxButton.OK, MessageBoxImage.Error);
+                return string.Empty;
+            }
+            finally
+            {
+                SaveInProgress = false;
+            }
+
+            // A save marked as a revision checks the KCD back into the vault and logs the revision.
+            if (_SaveRevision && ProjectProperties.Instance.PurchaseID != string.Empty)
+            {
+                SQLTables.PurchaseVault vault = GALMELIN_Operations.GetPurchaseVaultEntryByPurchaseID(ProjectProperties.Instance.PurchaseID, PDU.Instance.VaultTableName);
+                if (vault != null)
+                {
+                    vault.Status = "Checked-In";
+                    vault.Revision++;
+                    vault.CheckInDate = GALMELIN_Operations.GetSQLServerTime().ToShortDateString();
+                    vault.CheckIn_User = PDU.Instance.User_Name;
+                    GALMELIN_Operations.UpdatePurchaseVault(vault);
+                    GALMELIN_Operations.CreateRevisionLogEntry(ProjectProperties.Instance, filename);
+                }
+                _SaveRevision = false;
+            }
+
+            if (uploadKCD && _requireKCDSubmit)
+                SubmitKCDUsingFTP(_SubmitData);
+
+            if (killApp)
+            {
+                _CanClose = true;
+                KillApp("Save and Close");
+            }
+            return filename;
+        }
+
+        #endregion
+
+        #region Merge
+
+        /// <summary>
+        /// Merges the design tabs the user picks from a KCD into the open project.
+        /// </summary>
+        private async Task MergeDesignTab(string filename)
+        {
+            XDocument xdoc = null;
+            List<string> filetest = Utilities.Utilities.ReadTxtListFromFile(filename);
+            if (filetest[0].Substring(0, 5) != "<?xml")
+            {
+                string key = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", GALMELIN_Quavivan.Salt);
+                xdoc = AES.DecryptKCDToMemory(filename, key);
+            }
+            List<string> headers = DesignTabFunctions.GetDesignTabHeadersFromKCD(filename, xdoc);
+            List<string> selection = DesignTabFunctions.AskUserWhichDesignTabsToMerge(headers, filename);
+            foreach (string designTabName in selection.Where(name => !string.IsNullOrEmpty(name)))
+                await MergeDesignTab(filename, designTabName);
+        }
+
+        #endregion
+
+        #region Data
+
+        /// <summary>
+        /// The AX sub-assemblies and sub-components, read from their tables once.
+        /// </summary>
+        public void GetSubComponentAssemblyData(string subAssemblyTable, string subComponentTable)
+        {
+            if (_PD_SubComponentsDictionary.Count == 0)
+                _PD_SubComponentsDictionary = GALMELIN_Quavivan.GetPlayDesignerSubComponents(subComponentTable);
+            if (_PD_SubAssembliesDictionary.Count == 0)
+                _PD_SubAssembliesDictionary = GALMELIN_Quavivan.GetPlayDesignerSubAssemblies(_PD_SubComponentsDictionary, subAssemblyTable);
+        }
+
+        /// <summary>
+        /// A paper size as stored in a KCD, as the names the output tabs use: Letter, Legal,
+        /// Ledger or Arch D. Anything else is taken as Letter, the size used when none is stored.
+        /// </summary>
+        public static string ConvertPaperSize(string paperSize)
+        {
+            switch ((paperSize ?? string.Empty).Replace(" ", string.Empty).ToUpper())
+            {
+                case "LEGAL":
+                    return "Legal";
+                case "LEDGER":
+                    return "Ledger";
+                case "ARCHD":
+                    return "Arch D";
+                default:
+                    return "Letter";
+            }
+        }
+
+        #endregion
+
+        #region All design tabs
+
+        /// <summary>
+        /// Puts every design tab in 2D or in 3D mode.
+        /// </summary>
+        public void ChangeDesignTabViewMode(bool mode2D)
+        {
+            foreach (DesignTab dt in tabControl.Items.OfType<DesignTab>())
+                dt.Toggle2D3D(dt, mode2D, false, !mode2D);
+        }
+
+        /// <summary>
+        /// Gives every design tab the named ground colour; a ground stored as RGB(0,0,1) is a
+        /// texture, laid from the images folder as the tab's own ground buttons do.
+        /// </summary>
+        public void ChangeAllDesignTabGroundToColorName(string groundColorName)
+        {
+            System.Windows.Media.Color color = ColorManager.Instance.MaterialColorDictionary["Ground"][groundColorName].Value;
+            foreach (DesignTab dt in tabControl.Items.OfType<DesignTab>())
+            {
+                dt.GroundColor = color;
+                dt.GroundColorName = groundColorName;
+                if (color == System.Windows.Media.Color.FromRgb(0, 0, 1))
+                {
+                    string texturePath = PDU.Instance.Rep_ServerPath + @"IMAGES\";
+                    if (PDU.Instance.UserType.ToUpper() == "ADMINISTRATOR" && PDU.Instance.UserLibrary.ToUpper() == "AUTO")
+                        texturePath = PDU.Instance.Dev_ServerPath + @"IMAGES\";
+                    else if ((PDU.Instance.UserType.ToUpper() == "INTERNAL" || PDU.Instance.UserType.ToUpper() == "SOLD") && PDU.Instance.UserLibrary.ToUpper() == "AUTO")
+                        texturePath = PDU.Instance.Internal_ServerPath + @"IMAGES\";
+                    dt.ViewPort3d.TextureGroundPlane(texturePath, ColorManager.Instance.GetGroundTexture(groundColorName));
+                }
+                else
+                    dt.ViewPort3d.ColorGroundPlane(color);
+                DesignTabFunctions.UpdateGroundColorElements(dt);
+            }
+        }
+
+        #endregion
+
+        #region Command handlers
+
+        /// <summary>
+        /// The design tab selected in the tab control, or null on the start page.
+        /// </summary>
+        private DesignTab SelectedDesignTab
+        {
+            get { return tabControl.SelectedItem as DesignTab; }
+        }
+
+        private void CommandBOM_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (IsProjectOpen)
+                DisplayBOMWindow();
+        }
+
+        private void CommandPlayDesignerMergeTool_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            OpenFileDialog openFileDialog = new OpenFileDialog
+            {
+                Filter = "PlayDesigner Files (*.kcd)|*.kcd",
+                InitialDirectory = Directory.Exists(PlayDesignerConfigSettings.SearchDirectory) ? PlayDesignerConfigSettings.SearchDirectory : string.Empty
+            };
+            if (openFileDialog.ShowDialog(this) == true)
+                _ = MergeDesignTab(openFileDialog.FileName);
+        }
+
+        private void CommandPlayDesignerUpdate_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            AutoUpdatePlayDesignerWindow();
+        }
+
+        private void CommandRotateLeft_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            DesignTab dt = SelectedDesignTab;
+            if (dt != null)
+                dt.RotateComponents(-_rotationDegrees, dt.DesignPanel.SelectedComponent2DList);
+        }
+
+        private void CommandRotateRight_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            DesignTab dt = SelectedDesignTab;
+            if (dt != null)
+                dt.RotateComponents(_rotationDegrees, dt.DesignPanel.SelectedComponent2DList);
+        }
+
+        private void CommandRaiseComponent_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            DesignTab dt = SelectedDesignTab;
+            if (dt != null)
+                dt.AdjustSelectedComponentsHeightByIncrement(1);
+        }
+
+        private void CommandLowerComponent_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            DesignTab dt = SelectedDesignTab;
+            if (dt != null)
+                dt.AdjustSelectedComponentsHeightByIncrement(-1);
+        }
+
+        private void CommandSetComponentLayer_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            DesignTab dt = SelectedDesignTab;
+            if (dt != null)
+                DesignTabFunctions.CallLayerManager(dt);
+        }
+
+        // The number pad moves the 3D camera of the selected design tab: 8 up, 2 down, 4 and 6
+        // round the structure, 5 back to the start view.
+        private void NumPad8_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (SelectedDesignTab != null) SelectedDesignTab.CameraUpBtn_Click(sender, e);
+        }
+
+        private void NumPad2_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (SelectedDesignTab != null) SelectedDesignTab.CameraDownBtn_Click(sender, e);
+        }
+
+        private void NumPad4_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (SelectedDesignTab != null) SelectedDesignTab.RotateCameraLeft_Click(sender, e);
+        }
+
+        private void NumPad6_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (SelectedDesignTab != null) SelectedDesignTab.RotateCameraRight_Click(sender, e);
+        }
+
+        private void NumPad5_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (SelectedDesignTab != null) DesignTabFunctions.ResetCamera(SelectedDesignTab);
+        }
+
+        // F10 and F11 switch the selected design tab's 3D camera to orthographic and perspective;
+        // F12 goes back to the previous camera.
+        private void F10_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (SelectedDesignTab != null) SelectedDesignTab.SwitchOrtho3DCamera(SelectedDesignTab);
+        }
+
+        private void F11_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (SelectedDesignTab != null) SelectedDesignTab.SwitchPersp3DCamera(SelectedDesignTab);
+        }
+
+        private void F12_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (SelectedDesignTab != null) DesignTabFunctions.ResetPreviousCamera(SelectedDesignTab);
+        }
+
+        #endregion
+
+        #region Reports menu
+
+        private void ColorReport1_Click(object sender, RoutedEventArgs e)
+        {
+            if (SelectedDesignTab != null) new UI.Reports.ColorReportWindow(this, SelectedDesignTab, false).ShowDialog();
+        }
+
+        private void ColorReport2_Click(object sender, RoutedEventArgs e)
+        {
+            if (SelectedDesignTab != null) new UI.Reports.ColorReportWindow(this, SelectedDesignTab, true).ShowDialog();
+        }
+
+        private void ProjectColorReport1_Click(object sender, RoutedEventArgs e)
+        {
+            if (IsProjectOpen) new UI.Reports.ColorReportWindow(this, false).ShowDialog();
+        }
+
+        private void ProjectColorReport2_Click(object sender, RoutedEventArgs e)
+        {
+            if (IsProjectOpen) new UI.Reports.ColorReportWindow(this, true).ShowDialog();
+        }
+
+        private void RotoTubeReport_Click(object sender, RoutedEventArgs e)
+        {
+            if (SelectedDesignTab != null) UI.Reports.RotoReports.Generate_RotoTubeReport(SelectedDesignTab);
+        }
+
+        private void PostReport_Click(object sender, RoutedEventArgs e)
+        {
+            if (SelectedDesignTab != null) UI.Reports.Reporting.Generate_PostReport(SelectedDesignTab);
+        }
+
+        #endregion
+    }
+}
