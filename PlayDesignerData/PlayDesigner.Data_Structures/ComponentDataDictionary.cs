@@ -2883,6 +2883,36 @@ namespace PlayDesigner.Data_Structures
         }
 
         /// <summary>
+        /// Loads the families (upper-case names), then keeps their components made for the
+        /// system or for "ALL" systems, not obsolete, whose preferred design height for the age
+        /// range is the given height. As the automation groups them, an Age5_12 design falls back
+        /// to the Age2_5 height of a component that has none for Age5_12.
+        /// </summary>
+        public List<ComponentData> GetCompsByFamilyHeightSystem(List<string> families, int height, string systemType, string ageRange)
+        {
+            foreach (string family in families)
+                ReadFamilyFromXML(family);
+
+            IEnumerable<ComponentData> comps = from compData in Values
+                                               where families.Contains(compData.Family.ToUpper())
+                                                     && (compData.SystemType.ToUpper() == systemType.ToUpper() || compData.SystemType.ToUpper() == "ALL")
+                                                     && compData.Obsolete.ToUpper() != "YES"
+                                                     && PreferredDesignHeight(compData, ageRange) == height
+                                               select compData;
+
+            return comps.ToList();
+        }
+
+        private static int PreferredDesignHeight(ComponentData compData, string ageRange)
+        {
+            if (compData.AgeSettings.PrefDesignHeight.ContainsKey(ageRange))
+                return compData.AgeSettings.PrefDesignHeight[ageRange];
+            if (ageRange == "Age5_12" && compData.AgeSettings.PrefDesignHeight.ContainsKey("Age2_5"))
+                return compData.AgeSettings.PrefDesignHeight["Age2_5"];
+            return -1;
+        }
+
+        /// <summary>
         /// The match on part number is exact. A component with an "[OBSOLETE]" name is kept only if
         /// its Obsolete element says "NO". The result can hold one family more than once.
         /// </summary>

@@ -19,6 +19,11 @@ namespace PlayDesignerData.COLOR
         public string DefaultColor { get; set; } = string.Empty;
 
         /// <summary>
+        /// The file name of the component the item was last counted for.
+        /// </summary>
+        public string Filename { get; set; } = string.Empty;
+
+        /// <summary>
         /// The colour value chosen for the prefix where a part lists its prefixes.
         /// </summary>
         public string ColorValue { get; set; } = string.Empty;

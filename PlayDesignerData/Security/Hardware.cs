@@ -61,6 +61,23 @@ namespace Security
             }
         }
 
+        /// <summary>
+        /// The logical processors of every processor in the machine together: the most render
+        /// cores a design tab offers.
+        /// </summary>
+        public static int getLogicalCPUCores()
+        {
+            int coreCount = 0;
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT NumberOfLogicalProcessors FROM Win32_Processor"))
+            {
+                foreach (ManagementObject processor in searcher.Get())
+                {
+                    coreCount += Convert.ToInt32(processor["NumberOfLogicalProcessors"]);
+                }
+            }
+            return coreCount;
+        }
+
         #region Private
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace LibraryManager.Utilities
 	/// download, upload and link operations. The async void members return to their caller at the
 	/// first await, so callers cannot wait for them or observe their completion.
 	/// </summary>
-	class AWS
+	public class AWS
 	{
 		// Gets the Contents of an AWS Directory and Returns an AWSConnection object containing a list of S3Objects
 		public static AWSConnection GetS3DirectoryContents(string directoryPath, AWSConnection connection)

@@ -13,7 +13,7 @@ using System.Linq;
 
 namespace LibraryManager.Utilities
 {
-		class S3ObjectData
+		public class S3ObjectData
 		{
 				#region Properties
 				#region Publics
@@ -78,7 +78,7 @@ namespace LibraryManager.Utilities
 				#endregion
 				#endregion
 		}
-		class AWSConnection
+		public class AWSConnection
 		{
 				#region Properties
 				#region Publics

@@ -17,6 +17,7 @@ namespace PlayDesigner.Data_Structures
         public string PIPBox { get; set; } = string.Empty;
 
         public int Count { get; set; }
+        public string DisplayCount { get; set; } = string.Empty;
         public double Price { get; set; }
         public double Discount { get; set; }
         public double Points { get; set; }

@@ -21,7 +21,7 @@ namespace PlayDesigner.Data_Structures
     /// same point in the component's own drawing, so the element's top left corner on the panel
     /// is Position - InsertionPoint.
     /// </summary>
-    public class Component2D : ContentControl, IXmlSerializable
+    public partial class Component2D : ContentControl, IXmlSerializable
     {
         public enum Zone
         {
@@ -87,6 +87,12 @@ namespace PlayDesigner.Data_Structures
         /// </summary>
         public Dictionary<string, int> MinDesignHeight { get; set; } = new Dictionary<string, int>();
         public Dictionary<string, int> MaxDesignHeight { get; set; } = new Dictionary<string, int>();
+        public Dictionary<string, int> PrefDesignHeight { get; set; } = new Dictionary<string, int>();
+
+        /// <summary>
+        /// The age ranges the component is appropriate for ("Yes"/"No" by age range).
+        /// </summary>
+        public AgeAppropriateData AgeSettings { get; set; } = new AgeAppropriateData();
 
         public CustomComponentData CustomPanelData { get; set; } = new CustomComponentData();
 
@@ -169,7 +175,10 @@ namespace PlayDesigner.Data_Structures
         public int QtyOverride { get; set; }
         public double PriceOverride { get; set; }
 
-        public string ExportPartNumber { get; set; } = string.Empty;
+        /// <summary>
+        /// Null on a placed component; set on the stand-in a sub-part is exported through.
+        /// </summary>
+        public string ExportPartNumber { get; set; }
         public string ExportDescription { get; set; } = string.Empty;
         public string ExportPrefix { get; set; } = string.Empty;
         public string ExportColorOverride { get; set; } = string.Empty;
@@ -280,6 +289,19 @@ namespace PlayDesigner.Data_Structures
         {
             get { return _toggleTextVisibility; }
             set { _toggleTextVisibility = value; SetTextVisibility(value); }
+        }
+
+        /// <summary>
+        /// The background of the component's drawing; null when the content is no canvas.
+        /// </summary>
+        public Brush CanvasBackground
+        {
+            get { return (Content as Canvas)?.Background; }
+            set
+            {
+                if (Content is Canvas)
+                    (Content as Canvas).Background = value;
+            }
         }
         #endregion
 

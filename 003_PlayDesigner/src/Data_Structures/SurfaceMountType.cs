@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 namespace PlayDesigner.Data_Structures
 {
     /// <summary>
@@ -45,10 +48,23 @@ namespace PlayDesigner.Data_Structures
             } 
         }
 
+        /// <summary>
+        /// The components that stand on this surface mount: their ID and component name.
+        /// </summary>
+        public Dictionary<Guid, string> Dependents
+        {
+            get { return _Dependents; }
+            set
+            {
+                _Dependents = value;
+            }
+        }
+
         private string _PartNumber = "None";
         private string _Description = "None";
         private string _SystemType = "R5";
         private int _Quantity = 0;
         private double _Qty = 1;
+        private Dictionary<Guid, string> _Dependents = new Dictionary<Guid, string>();
     }
 }

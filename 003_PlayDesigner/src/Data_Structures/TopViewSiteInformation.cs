@@ -10,7 +10,7 @@ namespace PlayDesigner.Data_Structures
     /// mount-overview (MOT) and mount-locations (MLT) table settings, sketches and dimensions,
     /// the saved 3D views, the origin and the site's event counts.
     /// </summary>
-    public class TopViewSiteInformation
+    public partial class TopViewSiteInformation
     {
         private static readonly TopViewSiteInformation _Instance = new TopViewSiteInformation();
 

@@ -17,6 +17,8 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
 using MessageBox = System.Windows.Forms.MessageBox;
+using AWS = LibraryManager.Utilities.AWS;
+using AWSConnection = LibraryManager.Utilities.AWSConnection;
 
 namespace PlayDesigner.UI
 {

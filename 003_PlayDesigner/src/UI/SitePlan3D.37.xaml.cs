@@ -609,7 +609,7 @@ namespace PlayDesigner.UI
 
                     // Picks the ASTM or CSA use zones according to the project setting. Without a
                     // use-zone path, the bounds fall back to the 3D viewport's X/Z extents.
-                    var UZ = entry.AssociatedDesignTab.DesignPanel.GetSelectUseZones(ProjectProperties.Instance.ASTMUseZone ? "ASTM" : "CSA", false);
+                    var UZ = entry.AssociatedDesignTab.DesignPanel.GetSelectUseZones(ProjectProperties.Instance.ASTMUseZone ? "ASTM" : "CSA", false, false);
 
                     Rect boundRect;
 

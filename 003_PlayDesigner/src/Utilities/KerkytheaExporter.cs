@@ -1856,7 +1856,7 @@ namespace PlayDesigner.Utilities
         /// </summary>
         public void Export(DesignTab dt)
         {
-            QuavivanViewport3D viewport = dt._quavivanViewport3D;
+            SiteViewport3D viewport = dt._quavivanViewport3D;
 
             AmbientLight light = FindAmbientLight(viewport);
 

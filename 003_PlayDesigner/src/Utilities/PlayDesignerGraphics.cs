@@ -8,7 +8,7 @@ namespace PlayDesigner.Utilities
     /// <summary>
     /// Image helpers for the printed and exported views.
     /// </summary>
-    public static class PlayDesignerGraphics
+    public static partial class PlayDesignerGraphics
     {
         #region Methods
         /// <summary>

@@ -20,7 +20,7 @@ namespace PlayDesigner.Utilities
     /// Small helpers shared by the designer's windows: waits, beeps, starting programs, file and
     /// string conversions, combo box look-ups, visual tree searches and text measuring.
     /// </summary>
-    public static class Utilities
+    public static partial class Utilities
     {
         #region Fields
         private static readonly Random _random = new Random();

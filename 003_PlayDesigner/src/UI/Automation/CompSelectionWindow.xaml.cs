@@ -136,6 +136,19 @@ namespace PlayDesigner.UI.Automation
         #endregion
 
         #region "     C O N S T H U B"
+        /// <summary>
+        /// False when there is nothing to choose from (no category was asked for), so the caller
+        /// does not show the window.
+        /// </summary>
+        public bool CanOpen { get { return _SliderCounts.Count > 0; } }
+
+        /// <summary>
+        /// Opened from the design tab without the automation's counts: no category is asked for.
+        /// </summary>
+        public CompSelectionWindow(DesignTab dt) : this(dt, new Dictionary<string, double>(), new Dictionary<int, int>())
+        {
+        }
+
         public CompSelectionWindow(DesignTab dt, Dictionary<string, double> sliderCounts, Dictionary<int, int> reqHeights)
 		{
             InitializeComponent();
@@ -515,7 +528,7 @@ namespace PlayDesigner.UI.Automation
                     // filterType is the family tag carried in the height dropdown's Tag and is
                     // upper-cased before the lookup. Options are then sorted by part number for
                     // display.
-                    options = ComponentDataDictionary.Instance.GetCompsByFamilyHeightSystem(new List<string>() { filterType.ToUpper() }, selHt, activeSysType, this._DesignTab);
+                    options = ComponentDataDictionary.Instance.GetCompsByFamilyHeightSystem(new List<string>() { filterType.ToUpper() }, selHt, activeSysType, this._DesignTab.KCD_Data.AgeRange);
 
                     var orderedOptions = options.OrderBy(comp => comp.Partnumber);
                     foreach (ComponentData opt in orderedOptions) {
