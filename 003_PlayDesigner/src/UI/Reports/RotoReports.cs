@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Media.Media3D;
 using PlayDesigner.Data_Structures;
 using PlayDesignerData.ROTO;
 
@@ -15,8 +14,7 @@ namespace PlayDesigner.UI.Reports
     {
         /// <summary>
         /// Generate Report of all RotoTube (RT) components in the design tab's 2D panel: one row per
-        /// component whose file is listed in RotoData.RotoTubeDictionary, with its tube sections
-        /// and the total length of its tubes in inches and meters.
+        /// component whose file is listed in RotoData.RotoTubeDictionary, with its tube sections.
         /// </summary>
         public static void Generate_RotoTubeReport(DesignTab dt)
         {
@@ -26,9 +24,7 @@ namespace PlayDesigner.UI.Reports
             double ColumnTwo = 25;
             double ColumnThree = 45;
             double ColumnFour = 10;
-            double ColumnFive = 14;
-            double ColumnSix = 14;
-            double ColumnSeven = 70;
+            double ColumnFive = 70;
 
             // Get list of all RT Components
             List<Component2D> listOfTubes = dt.DesignPanel.Children.OfType<Component2D>().Where(c2d => RotoData.RotoTubeDictionary.ContainsKey(c2d.FileName)).ToList();
@@ -38,26 +34,6 @@ namespace PlayDesigner.UI.Reports
             foreach (Component2D c2D in listOfTubes)
             {
                 List<TubeDataClass> sections = RotoData.RotoTubeDictionary[c2D.FileName].Values.OrderBy(t => t.Tag).ToList();
-                List<string> tubePrefixes = sections.Select(t => t.Prefix).Distinct().ToList();
-
-                // The length is measured on the 3D model, whose units are inches like the design
-                // heights: every mesh whose name begins with a tube section's prefix adds the
-                // longest side of its bounds. A component with no 3D model in the viewport has 0.
-                double lengthInches = 0;
-                Component3D c3D = DesignTabFunctions.GetComponent3DFromID(dt, c2D.ID);
-                if (c3D != null && c3D.Geometry != null)
-                {
-                    foreach (KeyValuePair<MeshGeometry3D, string> mesh in c3D.Geometry)
-                    {
-                        string prefix = DesignTabFunctions.GetPrefixFromMeshName(dt.MainWindow, mesh.Value);
-                        if (prefix == null || !tubePrefixes.Contains(prefix)) continue;
-
-                        Rect3D bounds = mesh.Key.Bounds;
-                        if (bounds.IsEmpty) continue;
-                        lengthInches += Math.Max(bounds.SizeX, Math.Max(bounds.SizeY, bounds.SizeZ));
-                    }
-                }
-                double lengthMeters = lengthInches * 0.0254;
 
                 // Each section is listed by name with its trim/drill note, in section order.
                 string sectionString = string.Join(", ", sections.Select(t => t.TrimDrill != string.Empty ? string.Format("{0} ({1})", t.Name, t.TrimDrill) : t.Name));
@@ -66,11 +42,9 @@ namespace PlayDesigner.UI.Reports
                 string col2 = DesignTabFunctions.GenerateFieldValue(c2D.PartNumber, ColumnTwo);
                 string col3 = DesignTabFunctions.GenerateFieldValue(c2D.ComponentName, ColumnThree);
                 string col4 = DesignTabFunctions.GenerateFieldValue(sections.Count.ToString(), ColumnFour);
-                string col5 = DesignTabFunctions.GenerateFieldValue(Math.Round(lengthInches, 2).ToString("0.00"), ColumnFive);
-                string col6 = DesignTabFunctions.GenerateFieldValue(Math.Round(lengthMeters, 3).ToString("0.000"), ColumnSix);
-                string col7 = DesignTabFunctions.GenerateFieldValue(sectionString, ColumnSeven);
+                string col5 = DesignTabFunctions.GenerateFieldValue(sectionString, ColumnFive);
 
-                line += $"{col1}{col2}{col3}{col4}{col5}{col6}{col7}\n";
+                line += $"{col1}{col2}{col3}{col4}{col5}\n";
 
                 counter++;
             }
@@ -82,11 +56,9 @@ namespace PlayDesigner.UI.Reports
                 string col2 = DesignTabFunctions.GenerateFieldValue("Part #", ColumnTwo);
                 string col3 = DesignTabFunctions.GenerateFieldValue("Component Name", ColumnThree);
                 string col4 = DesignTabFunctions.GenerateFieldValue("Sections", ColumnFour);
-                string col5 = DesignTabFunctions.GenerateFieldValue("Length (in)", ColumnFive);
-                string col6 = DesignTabFunctions.GenerateFieldValue("Length (m)", ColumnSix);
-                string col7 = DesignTabFunctions.GenerateFieldValue("Tube Section(s)", ColumnSeven);
+                string col5 = DesignTabFunctions.GenerateFieldValue("Tube Section(s)", ColumnFive);
 
-                string theReport = $"{col1}{col2}{col3}{col4}{col5}{col6}{col7}" + $"\n{line}\n";
+                string theReport = $"{col1}{col2}{col3}{col4}{col5}" + $"\n{line}\n";
 
                 // Courier New is monospaced, which keeps the padded columns lined up.
                 UI.Helpers.ScrollerMsgBox reportWindow = new UI.Helpers.ScrollerMsgBox("RotoTube Report", theReport, "Courier New", PlayDesigner.Utilities.ColorHelper.GetBrushFromHexString("#FFEBEBEB"), 1400, 500, false);
