@@ -114,10 +114,14 @@ namespace PlayDesigner
 
             string userName = upw.Fields["UserName"].Value.Trim();
             string serialNumber = upw.Fields["SerialNumber"].Value.Trim();
-            if (userName.ToUpper() == PDU.Instance.User_Name.ToUpper() && serialNumber == PDU.Instance.SerialNumber)
+            // The pair is checked against the user row registered to this machine, not against
+            // the name just typed in the settings.
+            PlayDesignerUserExt registered = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
+            if (registered != null && userName.ToUpper() == registered.User_Name.ToUpper() && serialNumber == registered.SerialNumber)
             {
+                PDU.Instance.User_Name = registered.User_Name;
                 PlayDesignerConfigSettings.PD_Username = Security.Encrypt(PDU.Instance.User_Name, PlayDesignerConfigSettings.Salt);
-                PlayDesignerConfigSettings.PD_SerialNumber = Security.Encrypt(PDU.Instance.SerialNumber, PlayDesignerConfigSettings.Salt);
+                PlayDesignerConfigSettings.PD_SerialNumber = Security.Encrypt(registered.SerialNumber, PlayDesignerConfigSettings.Salt);
                 SavePlayDesignerConfig();
                 return true;
             }

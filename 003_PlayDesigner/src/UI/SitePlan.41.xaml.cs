@@ -295,19 +295,25 @@ namespace PlayDesigner.UI
         }
 
         /// <summary>
-        /// Centres the label on the component.
+        /// Centres the label on the middle of the component's mate points, or on the middle of the
+        /// component when it has none.
         /// </summary>
         private void PositionTextToMateCenter(Component2D component, QuavivanTextBox ptb)
         {
-            Point center = GetComponentCenter(component);
+            List<Point> points = component.MatePoints
+                .Select(mp => GetRelativeMatePoint(SitePlan2D, component, mp.Point))
+                .Where(p => !(p.X == -1 && p.Y == -1))
+                .ToList();
+            Point center = points.Count > 0 ? new Point(points.Average(p => p.X), points.Average(p => p.Y)) : GetComponentCenter(component);
             MoveLabel(ptb, center.X - ptb.Width / 2, center.Y - ptb.Height / 2);
         }
 
         /// <summary>
-        /// Puts the label just outside the component, centred below it (above it with
-        /// placeAbove).
+        /// Puts the label just outside the component: to the right of it for the component marked
+        /// "RIGHT" (the furthest roof), centred below it otherwise. showBounds also draws the
+        /// outline bounds (Dev).
         /// </summary>
-        private void PositionTextOutsideComponent(Component2D component, QuavivanTextBox ptb, bool placeAbove)
+        private void PositionTextOutsideComponent(Component2D component, QuavivanTextBox ptb, bool showBounds)
         {
             Rect bounds = GetComponentBounds(component);
             if (bounds.IsEmpty)
@@ -316,9 +322,20 @@ namespace PlayDesigner.UI
                 return;
             }
 
-            double left = bounds.X + bounds.Width / 2 - ptb.Width / 2;
-            double top = placeAbove ? bounds.Top - ptb.Height : bounds.Bottom;
-            MoveLabel(ptb, left, top);
+            if (component.ExportDescription == "RIGHT")
+                MoveLabel(ptb, bounds.Right, bounds.Top + bounds.Height / 2 - ptb.Height / 2);
+            else
+                MoveLabel(ptb, bounds.X + bounds.Width / 2 - ptb.Width / 2, bounds.Bottom);
+
+            if (showBounds)
+            {
+                Path outlinePath = GetBoundingPathFromComponent2D(component, "OUTLINE");
+                Rect localBounds = VisualTreeHelper.GetDescendantBounds(outlinePath);
+                System.Windows.Shapes.Rectangle b = DrawRectangleInComp2D(localBounds.Width, localBounds.Height, Brushes.MediumTurquoise, component);
+                Canvas.SetLeft(b, localBounds.Left);
+                Canvas.SetTop(b, localBounds.Top);
+                (component.Content as Canvas)?.Children.Add(b);
+            }
         }
 
         /// <summary>
