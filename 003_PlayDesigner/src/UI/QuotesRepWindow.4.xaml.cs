@@ -14,6 +14,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Windows;
 using System.Windows.Controls;
+using static PlayDesigner.UI.QuotesWindow;
 
 namespace PlayDesigner.UI
 {

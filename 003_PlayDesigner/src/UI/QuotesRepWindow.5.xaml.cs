@@ -23,6 +23,7 @@ using PlayDesigner.Data_Structures;
 using PlayDesigner.Utilities;
 using Point = System.Windows.Point;
 using PlayDesigner.UI;
+using static PlayDesigner.UI.QuotesWindow;
 
 namespace PlayDesigner.UI
 {

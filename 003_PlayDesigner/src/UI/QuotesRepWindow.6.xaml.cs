@@ -15,11 +15,6 @@ namespace PlayDesigner.UI
         /// </summary>
         private bool _QuavivanEnabled = true;
 
-        #region Logos
-        private static string LogoFilename_Reps = "QuavivanLogo240x76BW.png";
-        private static string LogoFilename_Quavivan = "QuavivanLogo240x76CLR.png";
-        #endregion
-
         #region Window Layout
         private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
         {
@@ -50,96 +45,110 @@ namespace PlayDesigner.UI
 
         #region PDF
         /// <summary>
-        /// Builds the order of a stored quote the same way OpenPDQuote does and writes its price
-        /// quotation to the PDF file the user picks.
+        /// Writes the price quotation of a stored quote to the PDF file the user picks.
         /// </summary>
         public void CreatePDF(PDQuotesType quote)
         {
             try
             {
-                if (quote.LineItems.Count == 0)
-                {
-                    string tableName = QuoteDataSource[quote.SourceTable]["Details"];
-                    string tableName1 = QuoteDataSource[quote.SourceTable]["Components"];
-                    string tableName2 = QuoteDataSource[quote.SourceTable]["Shipping"];
-                    quote.LineItems = Utilities.GALMELIN_Quavivan.GetPDQuoteDetails(tableName, tableName1, quote.QuoteNumber);
-                    while (quote.LineItems == null)
-                    {
-                        Utilities.Utilities.ThreadDelay();
-                        quote.LineItems = Utilities.GALMELIN_Quavivan.GetPDQuoteDetails(tableName, tableName1, quote.QuoteNumber);
-                    }
-                    quote.ShippingData = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(tableName2, quote.QuoteNumber);
-                    while (quote.ShippingData == null)
-                    {
-                        Utilities.Utilities.ThreadDelay();
-                        quote.ShippingData = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(tableName2, quote.QuoteNumber);
-                    }
-                }
-                if (quote.LineItems.Count == 0) return;
-
-                Dictionary<string, OrderDetail> details = new Dictionary<string, OrderDetail>();
-                int index = 1;
-                foreach (OrderDetail product in quote.LineItems)
-                {
-                    details.Add(index.ToString(), product);
-                    index++;
-                }
-
-                Dictionary<string, Distributor> DistributorDictionary = Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
-                while (DistributorDictionary == null)
-                {
-                    Utilities.Utilities.ThreadDelay();
-                    DistributorDictionary = Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
-                }
-
-                // Totals that do not parse stay at zero, as when the quote is opened.
-                if (quote.Freight.ToUpper() == "CALL") quote.Freight = "0";
-                quote.ShippingData.FreightCharge = 0;
-                try { quote.ShippingData.FreightCharge = Numbers.GetDoubleFromCurrency(quote.Freight.Replace("¥", "$")); } catch { }
-                double QuoteTotalRetail = 0;
-                try { QuoteTotalRetail = Numbers.GetDoubleFromCurrency(quote.TotalRetail.Replace("¥", "$")); } catch { }
-                double QuoteTotalCost = 0;
-                try { QuoteTotalCost = Numbers.GetDoubleFromCurrency(quote.TotalCost.Replace("¥", "$")); } catch { }
-                double OrderRetail = 0;
-                try { OrderRetail = Numbers.GetDoubleFromCurrency(quote.OrderRetail.Replace("¥", "$")); } catch { }
-
-                _CurrentOrder = new Order
-                {
-                    OrderID = quote.QuoteNumber,
-                    QuoteNumber = quote.QuoteNumber,
-                    QuoteDate = quote.QuoteDate,
-                    SourceTable = quote.SourceTable,
-                    ProjectName = quote.ProjectName,
-                    ProjectNumber = quote.ProjectNumber,
-                    ProjectType = quote.ProjectType,
-                    QuoteType = quote.QuoteType,
-                    DistCompanyName = quote.CompanyName,
-                    Distributor = GetDistributorFromCompanyName(quote.CompanyName, DistributorDictionary),
-                    Designer = quote.Designer,
-                    ContactName = quote.SalesContactResponsible,
-                    RetailQuoteTotal = QuoteTotalRetail,
-                    CostQuoteTotal = QuoteTotalCost,
-                    RetailSubtotal = OrderRetail,
-                    DiscountedSubtotal = QuoteTotalCost - quote.ShippingData.FreightCharge,
-                    ShippingData = quote.ShippingData,
-                    Notes = quote.Notes,
-                    OrderDetails = details,
-                    Loaded = true,
-                };
-
-                SaveFileDialog dlg = new SaveFileDialog()
-                {
-                    Filter = "PDF Files|*.pdf",
-                    RestoreDirectory = true,
-                    FileName = string.Format("{0}.pdf", quote.QuoteNumber)
-                };
-                if (dlg.ShowDialog() == true)
-                    CreateQuoteDocument(_CurrentOrder, dlg.FileName);
+                Order order = GetQuoteOrder(quote, out string filename);
+                if (order == null) return;
+                _CurrentOrder = order;
+                CreateQuoteDocument(_CurrentOrder, filename);
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "Create PDF", MessageBoxButton.OK, MessageBoxImage.Error);
             }
+        }
+
+        /// <summary>
+        /// Builds the order of a stored quote the same way OpenPDQuote does and asks for the PDF
+        /// file it goes to. Returns null when the quote has no line items or no file is picked.
+        /// QuotesWindow builds the orders of its design quotes here as well.
+        /// </summary>
+        public Order GetQuoteOrder(PDQuotesType quote, out string filename)
+        {
+            filename = null;
+            if (quote.LineItems.Count == 0)
+            {
+                string tableName = QuoteDataSource[quote.SourceTable]["Details"];
+                string tableName1 = QuoteDataSource[quote.SourceTable]["Components"];
+                string tableName2 = QuoteDataSource[quote.SourceTable]["Shipping"];
+                quote.LineItems = Utilities.GALMELIN_Quavivan.GetPDQuoteDetails(tableName, tableName1, quote.QuoteNumber);
+                while (quote.LineItems == null)
+                {
+                    Utilities.Utilities.ThreadDelay();
+                    quote.LineItems = Utilities.GALMELIN_Quavivan.GetPDQuoteDetails(tableName, tableName1, quote.QuoteNumber);
+                }
+                quote.ShippingData = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(tableName2, quote.QuoteNumber);
+                while (quote.ShippingData == null)
+                {
+                    Utilities.Utilities.ThreadDelay();
+                    quote.ShippingData = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(tableName2, quote.QuoteNumber);
+                }
+            }
+            if (quote.LineItems.Count == 0) return null;
+
+            Dictionary<string, OrderDetail> details = new Dictionary<string, OrderDetail>();
+            int index = 1;
+            foreach (OrderDetail product in quote.LineItems)
+            {
+                details.Add(index.ToString(), product);
+                index++;
+            }
+
+            Dictionary<string, Distributor> DistributorDictionary = Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
+            while (DistributorDictionary == null)
+            {
+                Utilities.Utilities.ThreadDelay();
+                DistributorDictionary = Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
+            }
+
+            // Totals that do not parse stay at zero, as when the quote is opened.
+            if (quote.Freight.ToUpper() == "CALL") quote.Freight = "0";
+            quote.ShippingData.FreightCharge = 0;
+            try { quote.ShippingData.FreightCharge = Numbers.GetDoubleFromCurrency(quote.Freight.Replace("¥", "$")); } catch { }
+            double QuoteTotalRetail = 0;
+            try { QuoteTotalRetail = Numbers.GetDoubleFromCurrency(quote.TotalRetail.Replace("¥", "$")); } catch { }
+            double QuoteTotalCost = 0;
+            try { QuoteTotalCost = Numbers.GetDoubleFromCurrency(quote.TotalCost.Replace("¥", "$")); } catch { }
+            double OrderRetail = 0;
+            try { OrderRetail = Numbers.GetDoubleFromCurrency(quote.OrderRetail.Replace("¥", "$")); } catch { }
+
+            Order order = new Order
+            {
+                OrderID = quote.QuoteNumber,
+                QuoteNumber = quote.QuoteNumber,
+                QuoteDate = quote.QuoteDate,
+                SourceTable = quote.SourceTable,
+                ProjectName = quote.ProjectName,
+                ProjectNumber = quote.ProjectNumber,
+                ProjectType = quote.ProjectType,
+                QuoteType = quote.QuoteType,
+                DistCompanyName = quote.CompanyName,
+                Distributor = GetDistributorFromCompanyName(quote.CompanyName, DistributorDictionary),
+                Designer = quote.Designer,
+                ContactName = quote.SalesContactResponsible,
+                RetailQuoteTotal = QuoteTotalRetail,
+                CostQuoteTotal = QuoteTotalCost,
+                RetailSubtotal = OrderRetail,
+                DiscountedSubtotal = QuoteTotalCost - quote.ShippingData.FreightCharge,
+                ShippingData = quote.ShippingData,
+                Notes = quote.Notes,
+                OrderDetails = details,
+                Loaded = true,
+            };
+
+            SaveFileDialog dlg = new SaveFileDialog()
+            {
+                Filter = "PDF Files|*.pdf",
+                RestoreDirectory = true,
+                FileName = string.Format("{0}.pdf", quote.QuoteNumber)
+            };
+            if (dlg.ShowDialog() != true) return null;
+            filename = dlg.FileName;
+            return order;
         }
         #endregion
     }

@@ -14,6 +14,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Button = System.Windows.Controls.Button;
 using ComboBox = System.Windows.Controls.ComboBox;
+using static PlayDesigner.UI.Exports.RepQuoteSystem;
 using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
 using MessageBox = System.Windows.MessageBox;
 using TextBox = System.Windows.Controls.TextBox;

@@ -7,6 +7,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using HtmlAgilityPack;
 using PlayDesigner.Data_Structures;
+using static PlayDesigner.UI.Exports.RepQuoteSystem;
 
 namespace PlayDesigner.UI.Exports
 {

@@ -11,105 +11,19 @@ using PlayDesigner.Converters;
 using PlayDesigner.Data_Structures;
 using StringHelper;
 using static GraphicsHelper.Converter;
+using static PlayDesigner.UI.Exports.RepQuoteSystem;
 
 namespace PlayDesigner.UI.Exports
 {
     /// <summary>
     /// Line-item handlers of the design quote. The rows are built by CreateQuoteLineItem and
     /// CreateNewQuoteLineItem with the same Tag layouts as the rep quote's rows, and these
-    /// handlers work on them the same way.
+    /// handlers work on them the same way. The handlers that touch no window state (description
+    /// restore and edit, row hover, product type list, page count) are RepQuoteSystem's own.
     /// </summary>
     public partial class DesignQuoteSystem : Window
     {
         #region Line Item Handlers
-        /// Restores a line's description from the catalogue, or rebuilds it for the custom play
-        /// system part numbers. The button's Tag must be a list of [line StackPanel, OrderDetail,
-        /// description TextBox], in that order.
-        /// </summary>
-        private void RestoreDescBtn_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                if (sender is Button)
-                {
-                    Button b = (Button)sender;
-                    if (b.Tag is List<object>)
-                    {
-                        List<object> listToReturn = b.Tag as List<object>;
-
-                        StackPanel stack = listToReturn[0] as StackPanel;
-                        OrderDetail od = listToReturn[1] as OrderDetail;
-                        TextBox prodDescTb = listToReturn[2] as TextBox;
-
-                        // Prompts only when the part has no catalogue entry or the current text
-                        // differs from the catalogue name. If the text already matches, nothing
-                        // happens.
-                        if (!ComponentDataDictionary.Instance.ContainsKey(od.Filename) ||
-                            (ComponentDataDictionary.Instance.ContainsKey(od.Filename) &&
-                             ComponentDataDictionary.Instance[od.Filename].Name != prodDescTb.Text))
-                        {
-                            MessageBoxResult result = MessageBox.Show(string.Format("Restore the original description?"), "Restore Description", MessageBoxButton.YesNo, MessageBoxImage.Question);
-
-                            if (result == MessageBoxResult.Yes)
-                            {
-                                // These part numbers have no fixed catalogue name, so their
-                                // description is rebuilt from the part number and the line's
-                                // notes.
-                                List<string> customProductsList = new List<string> { "PR-R5", "PR-R35", "PR-RH5", "PR-RH3", "PR-RV5" };
-                                if (customProductsList.Contains(od.Filename))
-                                {
-                                    // Uses the segment after the first '-'. For example, "PR-R5"
-                                    // with notes "Blue" becomes "R5 Custom Play System - Blue".
-                                    prodDescTb.Text = string.Format("{0} {1} - {2}", od.Filename.Split('-')[1], string.Format("Custom Play System"), od.Notes);
-                                }
-                                else
-                                {
-                                    // A part that is neither custom nor in the catalogue keeps its
-                                    // current text after the user confirms.
-                                    if (ComponentDataDictionary.Instance.ContainsKey(od.Filename))
-                                        prodDescTb.Text = ComponentDataDictionary.Instance[od.Filename].Name;
-                                }
-                            }
-
-                        }
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine(string.Format("{0}", ex.Message));
-            }
-        }
-
-        /// <summary>
-        /// Writes every keystroke straight into the line's OrderDetail, so the quote always holds
-        /// what is shown. The Tag layout is [StackPanel, OrderDetail, ...].
-        /// </summary>
-        private void ProductDescriptionTb_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            try
-            {
-                if (sender is TextBox)
-                {
-                    TextBox tb = (TextBox)sender;
-                    if (tb.Tag is List<object>)
-                    {
-                        List<object> listToReturn = tb.Tag as List<object>;
-
-                        StackPanel stack = listToReturn[0] as StackPanel;
-                        OrderDetail od = listToReturn[1] as OrderDetail;
-
-                        od.Description = tb.Text;
-
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine(string.Format("{0}", ex.Message));
-            }
-        }
-
         /// <summary>
         /// Moves a line one place down by swapping SortOrder with the line holding the next value.
         /// This assumes sort orders are contiguous integers.
@@ -199,43 +113,6 @@ namespace PlayDesigner.UI.Exports
             {
                 Console.WriteLine(ex.Message);
             }
-        }
-
-        /// <summary>
-        /// Builds combo items from the humanized pType names. Omissions are matched against the
-        /// humanized text, not the raw enum names.
-        /// </summary>
-        public List<ComboBoxItem> EnumToComboBoxItemsList(List<string> omitions)
-        {
-            List<ComboBoxItem> listToReturn = new List<ComboBoxItem>();
-            try
-            {
-                List<string> systemTypes = Enum.GetNames(typeof(pType)).ToList();
-                List<string> addedItems = new List<string>();
-                HumanizeConverter humanizer = new HumanizeConverter();
-                foreach (string t in systemTypes)
-                {
-                    string content = humanizer.Humanize(t);
-                    if (!omitions.Contains(content))
-                    {
-                        ComboBoxItem item = new ComboBoxItem { Content = content };
-                        // Different enum names can humanize to the same text. Only the first of
-                        // each is kept, so the list has no duplicate entries.
-                        if (!addedItems.Contains(content))
-                        {
-                            addedItems.Add(content);
-                            listToReturn.Add(item);
-                        }
-
-                    }
-                }
-
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine(ex.Message);
-            }
-            return listToReturn;
         }
 
         /// <summary>
@@ -920,10 +797,10 @@ namespace PlayDesigner.UI.Exports
                                         surchargeAmt = 0;
                                     }
                                     // The surcharge row is updated only when it has the
-                                    // eight-child layout with text boxes at positions 2, 3 and 6;
-                                    // extended cost is surcharge times the quantity, for example
+                                    // nine-child layout of CreateSurchargeLineItem, with text
+                                    // boxes at positions 2, 3 and 6; extended cost is surcharge times the quantity, for example
                                     // 125 × 2 = 250.
-                                    if (_SurchargeLineItem.Children.Count == 8 && _SurchargeLineItem.Children[2] is TextBox && _SurchargeLineItem.Children[3] is TextBox && _SurchargeLineItem.Children[6] is TextBox)
+                                    if (_SurchargeLineItem.Children.Count == 9 && _SurchargeLineItem.Children[2] is TextBox && _SurchargeLineItem.Children[3] is TextBox && _SurchargeLineItem.Children[6] is TextBox)
                                     {
                                         TextBox _Qty = (_SurchargeLineItem.Children[2] as TextBox);
                                         double q = 0.0;
@@ -946,7 +823,7 @@ namespace PlayDesigner.UI.Exports
                                     RetailTotalTb.Text = _CurrentOrder.RetailQuoteTotalText;
                                     // With no surcharge percent, the surcharge row reference is
                                     // replaced with an empty panel, so later code checking for
-                                    // eight children skips it.
+                                    // nine children skips it.
                                     _SurchargeLineItem = new StackPanel();
                                 }
                                 DiscountedSubtotalTb.Text = _CurrentOrder.DiscountedSubtotalText;
@@ -960,14 +837,6 @@ namespace PlayDesigner.UI.Exports
             {
                 Console.WriteLine(ex.Message);
             }
-        }
-
-        private void ItemsStack_MouseLeave(object sender, MouseEventArgs e)
-        {
-        }
-
-        private void ItemsStack_MouseEnter(object sender, MouseEventArgs e)
-        {
         }
 
         private void CancelBtn_Click(object sender, RoutedEventArgs e)
@@ -1026,34 +895,6 @@ namespace PlayDesigner.UI.Exports
             {
                 Console.WriteLine(ex.Message);
             }
-        }
-
-        /// <summary>
-        /// Returns 1 when all lines fit on the first page. It returns 2 when the overflow fits on
-        /// one additional page, and a computed count for anything larger. It returns 0 if the
-        /// lookup throws, for example when OrderDetails is null.
-        /// </summary>
-        private int GetTotalPagesForPQ(Order order, int MaxLinesPerFirstPage, int MaxLinesPerAdditionalPage)
-        {
-            try
-            {
-                int NumLines = order.OrderDetails.Values.Cast<OrderDetail>().Count();
-                if (NumLines <= MaxLinesPerFirstPage) return 1;
-                // For example, with 10 lines allowed on the first page and 20 on each additional
-                // page, 25 lines give 2 pages.
-                if (NumLines - MaxLinesPerFirstPage <= MaxLinesPerAdditionalPage) return 2;
-                if (NumLines - MaxLinesPerFirstPage > MaxLinesPerAdditionalPage)
-                {
-                    double RemainingSpace = NumLines - MaxLinesPerFirstPage;
-                    double AdditionalSpace = (RemainingSpace % MaxLinesPerAdditionalPage == 0) ? Convert.ToDouble(RemainingSpace / MaxLinesPerAdditionalPage) : Convert.ToDouble(RemainingSpace / MaxLinesPerAdditionalPage) + 1;
-                    return Convert.ToInt32(Math.Round(AdditionalSpace + .5, 0));
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine(ex.Message);
-            }
-            return 0;
         }
         #endregion
     }

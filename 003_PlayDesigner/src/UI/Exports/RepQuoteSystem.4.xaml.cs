@@ -32,7 +32,7 @@ namespace PlayDesigner.UI.Exports
         /// system part numbers. The button's Tag must be a list of [line StackPanel, OrderDetail,
         /// description TextBox], in that order.
         /// </summary>
-        private void RestoreDescBtn_Click(object sender, RoutedEventArgs e)
+        internal static void RestoreDescBtn_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -91,7 +91,7 @@ namespace PlayDesigner.UI.Exports
         /// Writes every keystroke straight into the line's OrderDetail, so the quote always holds
         /// what is shown. The Tag layout is [StackPanel, OrderDetail, ...].
         /// </summary>
-        private void ProductDescriptionTb_TextChanged(object sender, TextChangedEventArgs e)
+        internal static void ProductDescriptionTb_TextChanged(object sender, TextChangedEventArgs e)
         {
             try
             {
@@ -211,7 +211,7 @@ namespace PlayDesigner.UI.Exports
         /// Builds combo items from the humanized pType names. Omissions are matched against the
         /// humanized text, not the raw enum names.
         /// </summary>
-        public List<ComboBoxItem> EnumToComboBoxItemsList(List<string> omitions)
+        public static List<ComboBoxItem> EnumToComboBoxItemsList(List<string> omitions)
         {
             List<ComboBoxItem> listToReturn = new List<ComboBoxItem>();
             try

@@ -124,11 +124,11 @@ namespace PlayDesigner.UI.Exports
             }
         }
 
-        private void ItemsStack_MouseLeave(object sender, MouseEventArgs e)
+        internal static void ItemsStack_MouseLeave(object sender, MouseEventArgs e)
         {
         }
 
-        private void ItemsStack_MouseEnter(object sender, MouseEventArgs e)
+        internal static void ItemsStack_MouseEnter(object sender, MouseEventArgs e)
         {
         }
 
@@ -232,7 +232,7 @@ namespace PlayDesigner.UI.Exports
             }
         }
 
-        private int GetTotalPagesForPQ(Order order, int MaxLinesPerFirstPage, int MaxLinesPerAdditionalPage)
+        internal static int GetTotalPagesForPQ(Order order, int MaxLinesPerFirstPage, int MaxLinesPerAdditionalPage)
         {
             int _TotalPages = 0;
             try
