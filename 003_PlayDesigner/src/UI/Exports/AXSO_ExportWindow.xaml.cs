@@ -781,7 +781,7 @@ namespace PlayDesigner.UI.Exports
                         // functions are enabled.
                         if (!dt.CleanFunctionsEnabled)
                         {
-                            DesignTabFunctions.CleanupOrphanPostCaps(dt, false, false, true);
+                            DesignTabFunctions.CleanupOrphanPostCaps(dt, false, true, true);
                             DesignTabFunctions.DeleteOrphanedPosts(dt, false);
                             DesignTabFunctions.DeleteOrphanedAttachments(dt, false);
                         }
@@ -1143,7 +1143,7 @@ namespace PlayDesigner.UI.Exports
                         DesignTab dt = ti as DesignTab;
                         if (!dt.CleanFunctionsEnabled)
                         {
-                            DesignTabFunctions.CleanupOrphanPostCaps(dt, false, false, true);
+                            DesignTabFunctions.CleanupOrphanPostCaps(dt, false, true, true);
                             DesignTabFunctions.DeleteOrphanedPosts(dt, false);
                             DesignTabFunctions.DeleteOrphanedAttachments(dt, false);
                         }
