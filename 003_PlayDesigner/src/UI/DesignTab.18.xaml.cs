@@ -19,7 +19,7 @@ namespace PlayDesigner.UI
                     break;
 
                 case Key.LeftShift:
-                    shift_down = 0;
+                    LeftShiftButtonPressed = false;
                     break;
             }
         }
@@ -36,7 +36,7 @@ namespace PlayDesigner.UI
                     break;
 
                 case Key.LeftShift:
-                    shift_down = 1;
+                    LeftShiftButtonPressed = true;
                     break;
             }
         }

@@ -46,9 +46,8 @@ namespace PlayDesigner.UI
         // Thumbnail of the tab (PNG bytes), read from and written to the saved element.
         private byte[] _byteArray = null;
 
-        // 1 while the left Ctrl / Shift key is held on the tab.
+        // 1 while the left Ctrl key is held on the tab.
         private int ctrl_down = 0;
-        private int shift_down = 0;
 
         // Fires the connection check every _TimerSeconds (CheckConnectionSeconds).
         private System.Threading.Timer timer;
