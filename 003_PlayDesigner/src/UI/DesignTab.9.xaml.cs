@@ -554,7 +554,7 @@ namespace PlayDesigner.UI
 
         /// <summary>
         /// Every press is passed to the viewport first, so selection is updated before the
-        /// right-click menu reads it. The menu opens only while the design is locked.
+        /// right-click menu reads it. The menu opens only while the design is not locked.
         /// </summary>
         private void PassthroughViewport_MouseDown(object sender, MouseButtonEventArgs e)
         {
@@ -562,7 +562,7 @@ namespace PlayDesigner.UI
             
             if (e.RightButton == MouseButtonState.Pressed)
             {
-                if(DesignLock == LockState.Locked)
+                if(DesignLock != LockState.Locked)
                 {
                     var list = _quavivanViewport3D.SelectedComponents.AsEnumerable().Where(modelVisual3D => modelVisual3D is Component3D)
                     .Select(modelVisual3D => (modelVisual3D as Component3D).ID);

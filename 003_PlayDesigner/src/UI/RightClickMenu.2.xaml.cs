@@ -351,7 +351,7 @@ namespace PlayDesigner.UI
             Move3DStack.Width = Column3_Width;
 
             //  On Lock
-            if (_DesignTab.DesignLock == LockState.Unlock)
+            if (_DesignTab.DesignLock != LockState.Unlock)
             {
                 // The lock state decides whether the editing controls are disabled.
                 ToggleLockStateChanges(false);
