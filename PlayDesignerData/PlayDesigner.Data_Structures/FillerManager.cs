@@ -222,7 +222,7 @@ namespace PlayDesigner.Data_Structures
                 {
                     foreach (FillerType ftype in currGroup.Value.Values)
                     {
-                        if (!ftype.Equals(fileName) && (ftype.SystemType == "Any" || ftype.SystemType == kcdType)) // Check that the system type is also matching
+                        if (!ftype.FileName.Equals(fileName) && (ftype.SystemType == "Any" || ftype.SystemType == kcdType)) // Check that the system type is also matching
                         {
                             swaps.Add(ftype.FileName);
                         }

@@ -71,6 +71,7 @@ namespace Tests
 
                 Assert.Contains("F12-ANY-L", swaps);
                 Assert.DoesNotContain("F12-R35", swaps);
+                Assert.DoesNotContain("F12-R5", swaps);
                 Assert.Empty(FillerManager.Instance.GetSwapsForComponent("F18-R5", "R5"));
                 Assert.Equal(new[] { "F6-R5" }, FillerManager.Instance.GetSwapGroupByHeight(6));
             }
