@@ -334,6 +334,15 @@ namespace PlayDesigner.UI
 
         public void ShowCompositeZone(bool show)
         {
+            ShowCompositeZone(DesignPanel, SamplesTb, show);
+        }
+
+        /// <summary>
+        /// The composite use zone drawn on a panel, its sample count read from (and clamped into)
+        /// SamplesTb; the site plan draws its own with it too.
+        /// </summary>
+        public static void ShowCompositeZone(PanelControl2D DesignPanel, TextBox SamplesTb, bool show)
+        {
             // The Tag is read without a null check, so every Path placed directly on the panel
             // needs a non-null Tag, or ToString throws.
             IEnumerable<Path> zNLPath = DesignPanel.Children.Cast<UIElement>()

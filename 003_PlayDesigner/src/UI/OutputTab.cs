@@ -563,6 +563,11 @@ namespace PlayDesigner.UI
         /// </summary>
         private void UnselectAllObjects()
         {
+            UnselectAllObjects(OT_DesignPanel);
+        }
+
+        internal static void UnselectAllObjects(PanelControl2D OT_DesignPanel)
+        {
             if (OT_DesignPanel != null)
             {
                 foreach (UIElement element in OT_DesignPanel.Children)

@@ -25,189 +25,11 @@ namespace PlayDesigner.UI
         #region Composite use zone
 
         /// <summary>
-        /// The site plan's copy of the output site plan tab's composite use zone: the union of the
-        /// components' outlines drawn as one dashed "UseZone" path on the site canvas.
+        /// The output site plan tab's composite use zone, drawn on the site canvas.
         /// </summary>
         public void ShowCompositeZone(bool show)
         {
-            // The Tag is read without a null check, so every Path placed directly on the panel
-            // needs a non-null Tag, or ToString throws.
-            IEnumerable<Path> zNLPath = SitePlan2D.Children.Cast<UIElement>()
-                .Where(temp => temp is Path && (temp as Path).Tag.ToString() == "UseZone").Select(temp => temp as Path);
-
-            // ToArray takes a snapshot before removing, because removing children while the lazy
-            // query still enumerates them would invalidate the enumeration.
-            foreach (Path tempPath in zNLPath.ToArray())
-            {
-                SitePlan2D.Children.Remove(tempPath);
-            }
-
-            List<Path> zNLPathList = new List<Path>();
-
-            Path tempComponentShapes = new Path();
-
-            foreach (UIElement uie in SitePlan2D.Children)
-            {
-                if (uie is Component2D)
-                {
-                    Component2D component2D = uie as Component2D;
-
-                    if (component2D.Content is Canvas)
-                    {
-                        Canvas drawableCanvas = component2D.Content as Canvas;
-
-                        foreach (UIElement uie2 in drawableCanvas.Children)
-                        {
-                            if (uie2 is Path)
-                            {
-                                Path temp = uie2 as Path;
-
-                                zNLPathList.Add(temp);
-
-                                //get path data for the path and clone it
-                                Geometry g = temp.Data.Clone();
-
-                                TranslateTransform tempTrans = new TranslateTransform(Canvas.GetLeft(component2D), Canvas.GetTop(component2D));
-                                RotateTransform rotateTrans = new RotateTransform(-component2D.Rotation, component2D.Position.X, component2D.Position.Y);
-
-                                g.Transform = new MatrixTransform(g.Transform.Value * tempTrans.Value);
-                                g.Transform = new MatrixTransform(g.Transform.Value * rotateTrans.Value);
-
-                                CombinedGeometry combinedGeometry = new CombinedGeometry(GeometryCombineMode.Union, tempComponentShapes.Data, g);
-                                tempComponentShapes.Data = combinedGeometry;
-                            }
-                        }
-                    }
-                }
-            }
-
-            // With show false, only the old outlines are cleared and the component strokes are
-            // restored below.
-            if (show && tempComponentShapes.Data != null)
-            {
-                //get the outlined geometry of the combined component shapes
-                PathGeometry pathGeo = tempComponentShapes.Data.GetOutlinedPathGeometry();
-
-                List<Point> ptsList = new List<Point>();
-
-                foreach (PathFigure figure in pathGeo.Figures)
-                {
-                    Path tempPath = new Path();
-
-                    //create a new path geometry containing only this figure
-                    var figureGeo = new PathGeometry();
-                    figureGeo.Figures.Add(figure);
-
-                    Point testFirst;
-                    Point testAngle;
-
-                    int sampleCount = 1000;
-
-                    try
-                    {
-                        Int32.TryParse(SamplesTb.Text, out sampleCount);
-
-                        if (sampleCount < 5)
-                        {
-                            sampleCount = 5;
-                            SamplesTb.Text = String.Format("{0}", sampleCount);
-                        }
-                        else if (sampleCount > 1000)
-                        {
-                            sampleCount = 1000;
-                            SamplesTb.Text = String.Format("{0}", sampleCount);
-                        }
-                    }
-                    catch
-                    {
-                        sampleCount = 1000;
-                        SamplesTb.Text = String.Format("{0}", sampleCount);
-                    }
-
-                    for (int i = 0; i < sampleCount; i++)
-                    {
-                        double dist = (double)i / (sampleCount - 1);
-                        figureGeo.GetPointAtFractionLength(dist, out testFirst, out testAngle);
-
-                        ptsList.Add(testFirst);
-
-                        // These markers have a transparent stroke, so they are invisible. They are
-                        // tagged "TEMP_DOT" so that show = false can find and remove them.
-                        Line l = new Line()
-                        {
-                            X1 = testFirst.X,
-                            Y1 = testFirst.Y,
-                            X2 = testFirst.X + .1,
-                            Y2 = testFirst.Y + .1,
-                            Stroke = Brushes.Transparent,
-                            StrokeThickness = 4,
-                            Opacity = 0.5,
-                            StrokeStartLineCap = PenLineCap.Round,
-                            StrokeEndLineCap = PenLineCap.Round,
-                            Tag = "TEMP_DOT"
-                        };
-
-                        SitePlan2D.Children.Add(l);                        
-                    }
-
-                    {
-                        tempPath.Data = figureGeo;
-                        // The "UseZone" tag lets later calls find this outline, both to measure it
-                        // and to remove it.
-                        tempPath.Tag = "UseZone";
-                        tempPath.Stroke = Brushes.Black;
-                        tempPath.StrokeDashArray = new DoubleCollection { 10, 5 };
-                        tempPath.StrokeThickness = 0.5;
-                        tempPath.Opacity = 1.0;
-
-                        SitePlan2D.Children.Add(tempPath);
-                    }
-                }
-            }
-
-            // Cleanup of the TEMP_DOT and TEMP shapes sits inside this loop, so it runs only when
-            // at least one component path exists.
-            foreach(Path drawPath in zNLPathList)
-            {
-                if(show)
-                {
-                    // While the composite outline is shown, the individual component outlines are
-                    // hidden so that only the merged boundary is visible.
-                    drawPath.Stroke = Brushes.Transparent;
-                }
-                else
-                {
-                    drawPath.Stroke = Brushes.Black;
-
-                    List<Line> lineList = new List<Line>();
-                    List<Polygon> polyList = new List<Polygon>();
-
-                    foreach (object obj in SitePlan2D.Children)
-                    {
-                        if(obj is Line && (obj as Line).Tag != null && (obj as Line).Tag.ToString() == "TEMP_DOT")
-                        {
-                            lineList.Add(obj as Line);
-                        }
-
-                        if (obj is Polygon && (obj as Polygon).Tag != null && (obj as Polygon).Tag.ToString() == "TEMP")
-                        {
-                            polyList.Add(obj as Polygon);
-                        }
-                    }
-
-                    foreach(Line remLine in lineList)
-                    {
-                        SitePlan2D.Children.Remove(remLine);
-                    }
-
-                    foreach (Polygon remPoly in polyList)
-                    {
-                        SitePlan2D.Children.Remove(remPoly);
-                    }
-                }
-            }
-
-            SitePlan2D.UpdateLayout();
+            OutputSitePlanTab.ShowCompositeZone(SitePlan2D, SamplesTb, show);
         }
 
         #endregion
@@ -226,26 +48,11 @@ namespace PlayDesigner.UI
         }
 
         /// <summary>
-        /// Clears the selection glow on the panel's children and one level of nested canvas
-        /// children.
+        /// Clears the selection glow as the output tab does.
         /// </summary>
         private void UnselectAllObjects(PanelControl2D designPanel)
         {
-            if (designPanel != null)
-            {
-                foreach (UIElement element in designPanel.Children)
-                {
-                    element.Effect = null;
-                    if (element is Canvas)
-                    {
-                        Canvas c = element as Canvas;
-                        foreach (UIElement ele in c.Children)
-                        {
-                            ele.Effect = null;
-                        }
-                    }
-                }
-            }
+            OutputTab.UnselectAllObjects(designPanel);
         }
 
         /// <summary>

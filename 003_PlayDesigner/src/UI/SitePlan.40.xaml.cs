@@ -159,40 +159,7 @@ namespace PlayDesigner.UI
                 TextBox tb = GetMenuTextBox(sender);
                 if (!(tb is QuavivanTextBox) && tb.Tag != null)
                 {
-                    switch (tb.Tag.ToString().ToUpper())
-                    {
-                        case "!GENERAL":
-                            tb.Width = 105;
-                            tb.Height = 230;
-                            break;
-                        case "!BRATEDOR":
-                            tb.Width = 135;
-                            tb.Height = 99;
-                            break;
-                        case "!NOT":
-                            tb.Width = 133;
-                            tb.Height = 67;
-                            break;
-                        case "!BERM":
-                            tb.Width = 126;
-                            tb.Height = 64;
-                            break;
-                        case "!SIGNATURE":
-                            tb.Width = 190;
-                            tb.Height = 19;
-                            break;
-                        case "!SURFACING":
-                            tb.Width = 150;
-                            tb.Height = 19;
-                            break;
-                    }
-                    if (tb.FontSize > 6)
-                    {
-                        double multiplier = 1;
-                        if (tb.FontSize == 12) multiplier = 2;
-                        tb.Width = (tb.Width * multiplier);
-                        tb.Height = (tb.Height * multiplier);
-                    }
+                    OutputTab.SizeTaggedTextBox(tb);
                 }
                 else
                 {
