@@ -729,12 +729,20 @@ namespace PlayDesigner
         /// <summary>
         /// The output job: the user picks the documents (PrintDocumentsWindow), edits the chosen
         /// pages in the output window, and when the output is created there the PDF is written
-        /// (CreateOutput). Cancelling either window makes nothing.
+        /// (CreateOutput). Generate Renders Only saves the SW view render files of the design tabs
+        /// and makes no PDF. Cancelling either window makes nothing.
         /// </summary>
         public void PrintDocuments()
         {
             PrintDocumentsWindow printDocumentsWindow = new PrintDocumentsWindow(this) { Owner = this };
-            if (printDocumentsWindow.ShowDialog() != true || !printDocumentsWindow.CreateOutput)
+            if (printDocumentsWindow.ShowDialog() != true)
+                return;
+            if (printDocumentsWindow.CreateRenders)
+            {
+                PlayDesignerGraphics.CreateRenderImage(this, "SW View");
+                return;
+            }
+            if (!printDocumentsWindow.CreateOutput)
                 return;
 
             List<object> outputTabs = CreateOutputTabs();

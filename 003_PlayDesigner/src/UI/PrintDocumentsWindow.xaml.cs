@@ -153,10 +153,10 @@ namespace PlayDesigner.UI
             Uri uriSource = new Uri("../../Images/PD_Documents.jpg", UriKind.Relative);
             StandbyImage.Source = new System.Windows.Media.Imaging.BitmapImage(uriSource);
 
-            // The XAML bindings for the four top-view checkboxes go through this provider, so
-            // setting ObjectInstance here starts TwoWay binding to the ProjectOutput singleton.
-            // From then on, checking those boxes changes ProjectOutput directly, before Next or
-            // Cancel is pressed.
+            // The XAML bindings of the output checkboxes (all but Preview 3D Images and Generate
+            // Renders Only) go through this provider, so setting ObjectInstance here starts TwoWay
+            // binding to the ProjectOutput singleton. From then on, checking those boxes changes
+            // ProjectOutput directly, before Next or Cancel is pressed.
             var projOutput = FindResource("ProjectOutput") as ObjectDataProvider;
             projOutput.ObjectInstance = ProjectOutput.Instance;
 
@@ -173,8 +173,8 @@ namespace PlayDesigner.UI
             // footing output is on.
             if (!ProjectOutput.Instance.TopViewFooting && !ProjectOutput.Instance.SitePlanFooting) this.cbResetFootingPlans.Visibility = System.Windows.Visibility.Collapsed;
 
-            // This runs while cbPEMCoverPage is still unchecked in XAML, so the inner check only
-            // matters if a binding or handler has checked it by this point.
+            // cbPEMCoverPage is bound to PlaygroundEquipmentManualCover, so a cover page saved with
+            // the project is unchecked here for the feature levels that are not offered it.
             if (this.cbPEMCoverPage.IsChecked.GetValueOrDefault())
             {
                 if (PDU.Instance.UserFeatures.ToUpper() == "REP" || PDU.Instance.UserFeatures.ToUpper() == "INTERNAL") this.cbPEMCoverPage.IsChecked = false;
