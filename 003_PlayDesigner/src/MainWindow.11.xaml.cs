@@ -744,6 +744,11 @@ namespace PlayDesigner
             }
             if (!printDocumentsWindow.CreateOutput)
                 return;
+            // A confirmed Reset Top Views drops the saved top view sheets of every design tab, so
+            // the sheets open fresh.
+            if (printDocumentsWindow.ClearTopView)
+                foreach (DesignTab dt in tabControl.Items.OfType<DesignTab>())
+                    dt.TopViewStructureTabElements?.Clear();
 
             List<object> outputTabs = CreateOutputTabs();
 
@@ -791,7 +796,11 @@ namespace PlayDesigner
             }
 
             if (ProjectOutput.Instance.PrintedView3D && ProjectOutput.Instance.PreviewView3D)
+            {
+                // The preview shows the chosen 3D views, rendered here at the chosen quality.
+                Create3DImagesForPrinting(false, PrintedViews3DInformation.Instance.RenderQuality);
                 outputTabs.Add(new Output3DImagesTab(this, PrintedViews3DInformation.Instance.Views));
+            }
             if (ProjectOutput.Instance.PrintedView3DCustom)
                 outputTabs.Add(new OutputCustomRasterTab(this));
             if (ProjectOutput.Instance.ElevationRenders)
