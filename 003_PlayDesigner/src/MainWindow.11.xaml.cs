@@ -734,6 +734,7 @@ namespace PlayDesigner
         /// </summary>
         public void PrintDocuments()
         {
+            BuildPrintedViewsTree();
             PrintDocumentsWindow printDocumentsWindow = new PrintDocumentsWindow(this) { Owner = this };
             if (printDocumentsWindow.ShowDialog() != true)
                 return;
@@ -757,6 +758,28 @@ namespace PlayDesigner
 
             if (outputWindow.CreateOutput)
                 CreateOutput(outputTabs, CustomViewTabList, ElevationTabDictionary);
+        }
+
+        /// <summary>
+        /// The views the print dialog lists (ProjectOutput.MasterTreeViewItems): a node for each
+        /// design tab, keyed and headed by the tab's header, holding a check box for each of the
+        /// tab's 3D views. A structure's boxes are tagged "Structure", as the dialog's Structure and
+        /// Other pickers tell them apart.
+        /// </summary>
+        private void BuildPrintedViewsTree()
+        {
+            ProjectOutput.Instance.MasterTreeViewItems.Clear();
+            foreach (DesignTab dt in tabControl.Items.OfType<DesignTab>())
+            {
+                string header = ((dt.Header as StackPanel).Children[0] as TextBlock).Text;
+                if (ProjectOutput.Instance.MasterTreeViewItems.ContainsKey(header))
+                    continue;
+
+                TreeViewItem node = new TreeViewItem { Header = header };
+                foreach (ViewInformation view in dt.ViewList)
+                    node.Items.Add(new CheckBox { Content = view.Name, Tag = dt.KCD_Data.ProductType.ToUpper() == "STRUCTURE" ? "Structure" : null });
+                ProjectOutput.Instance.MasterTreeViewItems.Add(header, node);
+            }
         }
 
         /// <summary>
