@@ -826,8 +826,9 @@ namespace PlayDesigner
             }
             if (ProjectOutput.Instance.PrintedView3DCustom)
                 outputTabs.Add(new OutputCustomRasterTab(this));
+            // The elevations tab an earlier output window handed back (Elevations) is shown again.
             if (ProjectOutput.Instance.ElevationRenders)
-                outputTabs.Add(new ElevationsTab(this, true));
+                outputTabs.Add(Elevations ?? new ElevationsTab(this, true));
             if (ProjectOutput.Instance.PlaygroundEquipmentManualCover)
                 outputTabs.Add(new PEMCoverPageTab(this));
             if (ProjectOutput.Instance.ClientLetter)
