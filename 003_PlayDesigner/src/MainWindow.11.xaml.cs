@@ -729,13 +729,27 @@ namespace PlayDesigner
         /// <summary>
         /// The output job: the user picks the documents (PrintDocumentsWindow), edits the chosen
         /// pages in the output window, and when the output is created there the PDF is written
-        /// (CreateOutput). Cancelling either window makes nothing.
+        /// (CreateOutput). Generate Renders Only saves the SW view render files of the design tabs
+        /// and makes no PDF. Cancelling either window makes nothing.
         /// </summary>
         public void PrintDocuments()
         {
+            BuildPrintedViewsTree();
             PrintDocumentsWindow printDocumentsWindow = new PrintDocumentsWindow(this) { Owner = this };
-            if (printDocumentsWindow.ShowDialog() != true || !printDocumentsWindow.CreateOutput)
+            if (printDocumentsWindow.ShowDialog() != true)
                 return;
+            if (printDocumentsWindow.CreateRenders)
+            {
+                PlayDesignerGraphics.CreateRenderImage(this, "SW View");
+                return;
+            }
+            if (!printDocumentsWindow.CreateOutput)
+                return;
+            // A confirmed Reset Top Views drops the saved top view sheets of every design tab, so
+            // the sheets open fresh.
+            if (printDocumentsWindow.ClearTopView)
+                foreach (DesignTab dt in tabControl.Items.OfType<DesignTab>())
+                    dt.TopViewStructureTabElements?.Clear();
 
             List<object> outputTabs = CreateOutputTabs();
 
@@ -744,6 +758,28 @@ namespace PlayDesigner
 
             if (outputWindow.CreateOutput)
                 CreateOutput(outputTabs, CustomViewTabList, ElevationTabDictionary);
+        }
+
+        /// <summary>
+        /// The views the print dialog lists (ProjectOutput.MasterTreeViewItems): a node for each
+        /// design tab, keyed and headed by the tab's header, holding a check box for each of the
+        /// tab's 3D views. A structure's boxes are tagged "Structure", as the dialog's Structure and
+        /// Other pickers tell them apart.
+        /// </summary>
+        private void BuildPrintedViewsTree()
+        {
+            ProjectOutput.Instance.MasterTreeViewItems.Clear();
+            foreach (DesignTab dt in tabControl.Items.OfType<DesignTab>())
+            {
+                string header = ((dt.Header as StackPanel).Children[0] as TextBlock).Text;
+                if (ProjectOutput.Instance.MasterTreeViewItems.ContainsKey(header))
+                    continue;
+
+                TreeViewItem node = new TreeViewItem { Header = header };
+                foreach (ViewInformation view in dt.ViewList)
+                    node.Items.Add(new CheckBox { Content = view.Name, Tag = dt.KCD_Data.ProductType.ToUpper() == "STRUCTURE" ? "Structure" : null });
+                ProjectOutput.Instance.MasterTreeViewItems.Add(header, node);
+            }
         }
 
         /// <summary>
@@ -783,11 +819,16 @@ namespace PlayDesigner
             }
 
             if (ProjectOutput.Instance.PrintedView3D && ProjectOutput.Instance.PreviewView3D)
+            {
+                // The preview shows the chosen 3D views, rendered here at the chosen quality.
+                Create3DImagesForPrinting(false, PrintedViews3DInformation.Instance.RenderQuality);
                 outputTabs.Add(new Output3DImagesTab(this, PrintedViews3DInformation.Instance.Views));
+            }
             if (ProjectOutput.Instance.PrintedView3DCustom)
                 outputTabs.Add(new OutputCustomRasterTab(this));
+            // The elevations tab an earlier output window handed back (Elevations) is shown again.
             if (ProjectOutput.Instance.ElevationRenders)
-                outputTabs.Add(new ElevationsTab(this, true));
+                outputTabs.Add(Elevations ?? new ElevationsTab(this, true));
             if (ProjectOutput.Instance.PlaygroundEquipmentManualCover)
                 outputTabs.Add(new PEMCoverPageTab(this));
             if (ProjectOutput.Instance.ClientLetter)
