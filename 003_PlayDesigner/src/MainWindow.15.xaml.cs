@@ -568,9 +568,9 @@ namespace PlayDesigner
 
             LocalVersions.Clear();
 
-            // Version data is fetched only while it still equals a default VersionType, so a
-            // repeated LoadMain reuses the values already loaded.
-            if (PlayDesignerVersion == new VersionType())
+            // Version data is fetched only while it still holds a default VersionType's version,
+            // so a repeated LoadMain reuses the values already loaded.
+            if (PlayDesignerVersion.Application_Version == new VersionType().Application_Version)
             {
                 string encryptedversion = "PLKHQ+0hOgvaV3nuNRlooqfm90wn5/xC9+Huma6z+Zg=";
                 string decryptedversion = Security.Decrypt(encryptedversion, PlayDesignerConfigSettings.Salt);

@@ -86,6 +86,11 @@ namespace PlayDesigner
             }
 
             PDU.Clone(userData);
+            // The user's rights (PDM access...) are the user's row of the Permissions table; a
+            // failed read keeps the default, no access.
+            SQLTables.PlayDesignerPermissions permissions = GALMELIN_Quavivan.GetPlayDesignerPermissions(_PermissionsTableName, PDU.Instance);
+            if (permissions != null)
+                PDU.Instance.Permissions = permissions;
             _authorizedID = PDU.Instance.HardwareID;
             _TrueUserType = userData.TrueUserType;
 

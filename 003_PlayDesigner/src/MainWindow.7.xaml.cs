@@ -56,25 +56,25 @@ namespace PlayDesigner
         ///     A boolean to create a background grid in the 2D view.
         /// </summary>
         /// <returns></returns>
-        public Boolean GridBackground { get; set; } = false;
+        public Boolean GridBackground { get { return _GridBackground; } set { _GridBackground = value; } }
 
         /// <summary>
         ///     Versions on the local computer.
         /// </summary>
         /// <returns></returns>
-        public VersionList LocalVersions { get; set; }
+        public VersionList LocalVersions { get { return _LocalVersions; } set { _LocalVersions = value; } }
 
         /// <summary>
         ///     Versions on the FTP server.
         /// </summary>
         /// <returns></returns>
-        public VersionList RemoteVersions { get; set; }
+        public VersionList RemoteVersions { get { return _RemoteVersions; } set { _RemoteVersions = value; } }
 
         /// <summary>
         ///     Configuration settings.
         /// </summary>
         /// <returns></returns>
-        public PlayDesignerConfigExt PlayDesignerConfigSettings { get; set; } = new PlayDesignerConfigExt();
+        public PlayDesignerConfigExt PlayDesignerConfigSettings { get { return _PlayDesignerConfigSettings; } set { _PlayDesignerConfigSettings = value; } }
 
         #endregion Public Properties
 
