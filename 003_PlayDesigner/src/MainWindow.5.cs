@@ -34,13 +34,13 @@ namespace PlayDesigner
         #region Permissions
 
         /// <summary>
-        /// The values of the permission columns of the users' Permissions table.
+        /// The values of the permission columns of the users' Permissions table: the PDM menu
+        /// items show for a PDMAccess of 1, and their handlers ask for FULL_ACCESS.
         /// </summary>
         public enum PermissionStatus
         {
             NO_ACCESS = 0,
-            READ_ONLY = 1,
-            FULL_ACCESS = 2
+            FULL_ACCESS = 1
         }
 
         #endregion
