@@ -228,7 +228,8 @@ namespace PlayDesigner
         /// <summary>
         /// Writes the settings to %LOCALAPPDATA%\PlayDesigner\PlayDesigner.config in the layout that
         /// LoadPlayDesignerConfig reads. The server credentials and the user type override are
-        /// written encrypted with the config's salt, as they are read.
+        /// written encrypted with the config's salt, as they are read; the SFTP host and port are
+        /// held encrypted and written as held.
         /// </summary>
         public static void StaticSavePlayDesignerConfig()
         {
@@ -253,6 +254,8 @@ namespace PlayDesigner
                             new XElement("LauncherVersion", c.LauncherVersion ?? string.Empty),
                             new XElement("LauncherFilename", c.LauncherFilename ?? string.Empty)),
                         new XElement("Server",
+                            new XElement("SFTP_Host", c.SFTP_Host ?? string.Empty),
+                            new XElement("SFTP_Port", c.SFTP_Port ?? string.Empty),
                             new XElement("Update_SFTP_Username", encrypt(c.Update_SFTP_Username)),
                             new XElement("Update_SFTP_Password", encrypt(c.Update_SFTP_Password)),
                             new XElement("XML_SFTP_Username", encrypt(c.XML_SFTP_Username)),

@@ -241,6 +241,13 @@ namespace PlayDesigner
             }
 
 
+            // The SFTP server's host and port are kept as written, encrypted; they are decrypted
+            // with the salt where they are used.
+            XElement sftpHost = settingsFile.Root.Element( "Settings" ).Descendants( "Server" ).Descendants( "SFTP_Host" ).FirstOrDefault();
+            XElement sftpPort = settingsFile.Root.Element( "Settings" ).Descendants( "Server" ).Descendants( "SFTP_Port" ).FirstOrDefault();
+            if ( sftpHost != null ) _PlayDesignerConfigSettings.SFTP_Host = sftpHost.Value;
+            if ( sftpPort != null ) _PlayDesignerConfigSettings.SFTP_Port = sftpPort.Value;
+
             _PlayDesignerConfigSettings.DefaultWebsite = settingsFile.Root.Element( "Settings" ).Descendants( "WebAddresses" ).Descendants( "DefaultWebsite" ).First().Value;
             _PlayDesignerConfigSettings.DefaultWebsiteSearch = settingsFile.Root.Element( "Settings" ).Descendants( "WebAddresses" ).Descendants( "DefaultWebsiteSearch" ).First().Value;
             _PlayDesignerConfigSettings.QuavivanServerIP = settingsFile.Root.Element( "Settings" ).Descendants( "WebAddresses" ).Descendants( "QuavivanServerIP" ).First().Value;
