@@ -34,13 +34,13 @@ namespace PlayDesigner
         #region Permissions
 
         /// <summary>
-        /// The values of the permission columns of the users' Permissions table.
+        /// The values of the permission columns of the users' Permissions table: the PDM menu
+        /// items show for a PDMAccess of 1, and their handlers ask for FULL_ACCESS.
         /// </summary>
         public enum PermissionStatus
         {
             NO_ACCESS = 0,
-            READ_ONLY = 1,
-            FULL_ACCESS = 2
+            FULL_ACCESS = 1
         }
 
         #endregion
@@ -86,6 +86,11 @@ namespace PlayDesigner
             }
 
             PDU.Clone(userData);
+            // The user's rights (PDM access...) are the user's row of the Permissions table; a
+            // failed read keeps the default, no access.
+            SQLTables.PlayDesignerPermissions permissions = GALMELIN_Quavivan.GetPlayDesignerPermissions(_PermissionsTableName, PDU.Instance);
+            if (permissions != null)
+                PDU.Instance.Permissions = permissions;
             _authorizedID = PDU.Instance.HardwareID;
             _TrueUserType = userData.TrueUserType;
 
@@ -223,7 +228,8 @@ namespace PlayDesigner
         /// <summary>
         /// Writes the settings to %LOCALAPPDATA%\PlayDesigner\PlayDesigner.config in the layout that
         /// LoadPlayDesignerConfig reads. The server credentials and the user type override are
-        /// written encrypted with the config's salt, as they are read.
+        /// written encrypted with the config's salt, as they are read; the SFTP host and port are
+        /// held encrypted and written as held.
         /// </summary>
         public static void StaticSavePlayDesignerConfig()
         {
@@ -248,6 +254,8 @@ namespace PlayDesigner
                             new XElement("LauncherVersion", c.LauncherVersion ?? string.Empty),
                             new XElement("LauncherFilename", c.LauncherFilename ?? string.Empty)),
                         new XElement("Server",
+                            new XElement("SFTP_Host", c.SFTP_Host ?? string.Empty),
+                            new XElement("SFTP_Port", c.SFTP_Port ?? string.Empty),
                             new XElement("Update_SFTP_Username", encrypt(c.Update_SFTP_Username)),
                             new XElement("Update_SFTP_Password", encrypt(c.Update_SFTP_Password)),
                             new XElement("XML_SFTP_Username", encrypt(c.XML_SFTP_Username)),
