@@ -53,10 +53,12 @@ namespace PlayDesignerData
         public string PlayDesignerInstallPath { get; set; } = string.Empty;
         public string SupportPathIT { get; set; } = string.Empty;
         public string SupportPathInternal { get; set; } = string.Empty;
-        public string SupportPathReps { get; set; } = string.Empty;
+        // The reps' paths are the local support folders (as LibraryManager sets them for a rep and
+        // PDU's Rep_ServerPath holds them) until the config file names others.
+        public string SupportPathReps { get; set; } = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + @"\PlayDesigner\SUPPORT\";
         public string LibraryPathIT { get; set; } = string.Empty;
         public string LibraryPathInternal { get; set; } = string.Empty;
-        public string LibraryPathReps { get; set; } = string.Empty;
+        public string LibraryPathReps { get; set; } = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + @"\PlayDesigner\SUPPORT\LIBRARY\";
         public string SearchDirectory { get; set; } = string.Empty;
         #endregion
 
