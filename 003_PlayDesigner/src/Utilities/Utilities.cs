@@ -284,25 +284,7 @@ namespace PlayDesigner.Utilities
         /// </summary>
         public static string ConvertAgeRange(string ageRange)
         {
-            switch ((ageRange ?? string.Empty).ToUpper())
-            {
-                case "AGE6_23":
-                    return "6-23";
-                case "AGE2_5":
-                    return "2-5";
-                case "AGE5_12":
-                    return "5-12";
-                case "AGE2_12":
-                    return "2-12";
-                case "AGE9_14":
-                    return "9-14";
-                case "AGE13PLUS":
-                    return "13+";
-                case "AGE14PLUS":
-                    return "14+";
-                default:
-                    return string.Empty;
-            }
+            return new PlayDesignerData.DesignTabData { AgeRange = ageRange }.ConvertedAgeRange();
         }
         #endregion
 
