@@ -1,14 +1,10 @@
-using System;
-using System.IO;
-using System.Linq;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 using PlayDesigner.Utilities;
 
 namespace GraphicsHelper
 {
     /// <summary>
-    /// Colour, brush and image conversions. The colour work is done by PlayDesigner's ColorHelper.
+    /// Colour and brush conversions. The colour work is done by PlayDesigner's ColorHelper.
     /// </summary>
     public static class Converter
     {
@@ -56,39 +52,6 @@ namespace GraphicsHelper
         public static SolidColorBrush Convert_Color_To_SolidColorBrush(Color color)
         {
             return ColorHelper.Convert_Color_To_SolidColorBrush(color);
-        }
-
-        #endregion
-
-        #region Images
-
-        /// <summary>
-        /// An image from encoded image bytes (PNG, JPEG...). An empty array gives null; bytes that
-        /// are not an image give null and the error goes to the console.
-        /// </summary>
-        public static ImageSource ByteToImage(byte[] imageData)
-        {
-            try
-            {
-                if (imageData.Count() != 0)
-                {
-                    BitmapImage biImg = new BitmapImage();
-                    MemoryStream ms = new MemoryStream(imageData);
-                    biImg.BeginInit();
-                    biImg.StreamSource = ms;
-                    biImg.EndInit();
-                    ImageSource imgSrc = biImg as ImageSource;
-
-                    return imgSrc;
-                }
-                else
-                    return null;
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine(ex.Message);
-                return null;
-            }
         }
 
         #endregion

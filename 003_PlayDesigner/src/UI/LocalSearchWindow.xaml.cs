@@ -1775,12 +1775,12 @@ namespace PlayDesigner.UI
                 if (xrootThumbnail.Count() > 0)
                 {
                     returnDT.ByteArray = Convert.FromBase64String(thumbnailAttribs.First().Value);
-                    returnDT.StructureImage.Source = GraphicsHelper.Converter.ByteToImage(returnDT.ByteArray);
+                    returnDT.StructureImage.Source = ByteToImage(returnDT.ByteArray);
                     RenderOptions.SetBitmapScalingMode(returnDT.StructureImage, BitmapScalingMode.HighQuality);
                     _byteArrayList.Add(Convert.FromBase64String(thumbnailAttribs.First().Value));
                     // The preview is refreshed after every tab, using the image at the current
                     // index.
-                    SelectedKCDThumnailImage.Source = GraphicsHelper.Converter.ByteToImage(_byteArrayList[_currentDT]);
+                    SelectedKCDThumnailImage.Source = ByteToImage(_byteArrayList[_currentDT]);
                     RenderOptions.SetBitmapScalingMode(SelectedKCDThumnailImage, BitmapScalingMode.HighQuality);
                 }
                 else
