@@ -38,27 +38,7 @@ namespace PlayDesigner.UI
     /// Version 2 of the simplex noise effect (CreateRectangleWithSimplexNoise version 2), with the
     /// same constants as SimplexNoise. Its compiled pixel shader is missing as well.
     /// </summary>
-    public class SimplexNoiseVer2 : ShaderEffect
+    public class SimplexNoiseVer2 : SimplexNoise
     {
-        #region Dependency Properties
-        public static readonly DependencyProperty InputProperty = ShaderEffect.RegisterPixelShaderSamplerProperty("Input", typeof(SimplexNoiseVer2), 0);
-        public static readonly DependencyProperty SizeProperty = DependencyProperty.Register("Size", typeof(double), typeof(SimplexNoiseVer2), new UIPropertyMetadata(1.0, PixelShaderConstantCallback(0)));
-        public static readonly DependencyProperty IntensityProperty = DependencyProperty.Register("Intensity", typeof(double), typeof(SimplexNoiseVer2), new UIPropertyMetadata(1.0, PixelShaderConstantCallback(1)));
-        #endregion
-
-        #region Properties
-        public Brush Input { get { return (Brush)GetValue(InputProperty); } set { SetValue(InputProperty, value); } }
-        public double Size { get { return (double)GetValue(SizeProperty); } set { SetValue(SizeProperty, value); } }
-        public double Intensity { get { return (double)GetValue(IntensityProperty); } set { SetValue(IntensityProperty, value); } }
-        #endregion
-
-        #region Constructor
-        public SimplexNoiseVer2()
-        {
-            UpdateShaderValue(InputProperty);
-            UpdateShaderValue(SizeProperty);
-            UpdateShaderValue(IntensityProperty);
-        }
-        #endregion
     }
 }
