@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace PlayDesigner.Data_Structures
 {
@@ -40,12 +41,13 @@ namespace PlayDesigner.Data_Structures
         public List<BOMPage> BOMPages { get; set; } = new List<BOMPage>();
 
         /// <summary>
-        /// Adds the part to the tab's list as given. The same object may be added more than
-        /// once; the page loop turns repeated references into one row with a raised count.
+        /// Adds the part to the tab's list. A part whose item and file are already listed adds
+        /// that listed part again, so the page loop turns the repeated references into one row
+        /// with a raised count.
         /// </summary>
         public void AddPart(BOMPart part)
         {
-            Parts.Add(part);
+            Parts.Add(Parts.FirstOrDefault(p => p.Item == part.Item && p.Filename == part.Filename) ?? part);
         }
 
         #endregion
