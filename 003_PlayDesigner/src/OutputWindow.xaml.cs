@@ -800,6 +800,9 @@ namespace PlayDesigner
                 }
             }
 
+            // The save prompt is removed first, as Save and Close does: its answers clear
+            // CreateOutput, which the caller reads to make the PDF.
+            Closing -= Window_Closing;
             DialogResult = true;
             if (_MainWindow.WindowState == WindowState.Minimized)
                 _MainWindow.WindowState = WindowState.Normal;
