@@ -70,7 +70,7 @@ namespace PlayDesigner.Utilities
         /// <summary>
         /// Lays out one top view page of paperWidth x paperHeight points. The ADA table, notes,
         /// title block and logo are placed from the right and bottom edges, and the image is drawn
-        /// sizeWidth wide.
+        /// at most sizeWidth wide, narrower where it would reach the title block.
         /// </summary>
         private static PdfPage CreateTopView(string DrawingName, TopViewStructureInformation tvsi, MainWindow mw, DateTime ServerTime,
             PdfDocument document, int paperWidth, int paperHeight, int sizeWidth)
@@ -282,11 +282,12 @@ namespace PlayDesigner.Utilities
                     int scan_x = Convert.ToInt32(15 + crop_x);
                     int scan_y = Convert.ToInt32(118 + crop_y);
 
-                    var targetWidth = sizeWidth;
+                    // Narrowed where the image would run into the title block (Letter, Legal, Ledger).
+                    var targetWidth = Math.Min(sizeWidth, (int)((y_off + crop_y - 2 - scan_y) * bitmap.Width / (double)bitmap.Height));
 
                     // CalcHeight takes the target width, then height, then width of the bitmap;
                     // Item1 is the drawn height in points and Item2 is the scale. The image is
-                    // drawn at the full poster width and its height follows from the aspect ratio.
+                    // drawn at the width above and its height follows from the aspect ratio.
                     var Results_int_double = CalcHeight(targetWidth, bitmap.Height, bitmap.Width);
 
                     int targetHeight = Results_int_double.Item1;
@@ -326,7 +327,8 @@ namespace PlayDesigner.Utilities
                     int scan_x = Convert.ToInt32(15 + crop_x);
                     int scan_y = Convert.ToInt32(118 + crop_y);
 
-                    var targetWidth = sizeWidth;
+                    // Narrowed where the image would run into the title block (Letter, Legal, Ledger).
+                    var targetWidth = Math.Min(sizeWidth, (int)((y_off + crop_y - 2 - scan_y) * bitmap.Width / (double)bitmap.Height));
 
                     var Results_int_double = CalcHeight(targetWidth, bitmap.Height, bitmap.Width);
 
