@@ -344,7 +344,6 @@ namespace PlayDesigner.Utilities
                                 BOMPart part1 = new BOMPart() { Item = SMKey.Key, Filename = string.Empty, Count = Convert.ToInt32(SMKey.Value.Qty), Price = 0, Description = SMKey.Value.Description };
                                 Console.WriteLine(string.Format("Adding part {0} - {1}", part1.Item, part1.Description));
                                 information.AddPart(part1);
-                                information.MasterPartsList.Add(part1);
                             }
                         }
 
