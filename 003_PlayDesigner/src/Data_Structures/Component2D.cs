@@ -64,10 +64,11 @@ namespace PlayDesigner.Data_Structures
         public double ChildCapacity { get; set; }
 
         /// <summary>
-        /// ADA counts of the event: EC elevated, GC ground, GT the ground types.
+        /// ADA counts of the event: EC elevated, GC ground, GT the ground types. -1 when the
+        /// library gives no count: the event then counts by its EventType.
         /// </summary>
-        public int EC { get; set; }
-        public int GC { get; set; }
+        public int EC { get; set; } = -1;
+        public int GC { get; set; } = -1;
         public List<string> GT { get; set; } = new List<string>();
 
         public bool PostCap { get; set; }
@@ -350,6 +351,9 @@ namespace PlayDesigner.Data_Structures
                 new XElement("ActiveMount", ActiveMount.ToString()),
                 new XElement("QtyOverride", QtyOverride),
                 new XElement("GroundType", GroundType),
+                new XElement("AttachmentType", AttachmentType),
+                new XElement("AttachmentFilename", AttachmentFilename),
+                new XElement("IsAttachment", IsAttachment),
                 new XElement("Locked", Locked),
                 new XElement("Flag", Flag),
                 new XElement("NEPIPBOX", NEPIPBOX4 ? "4" : NEPIPBOX6 ? "6" : "0"));
@@ -362,14 +366,13 @@ namespace PlayDesigner.Data_Structures
             element.Add(new XElement("RVPostLocations", RVPostLocations.Select(p => p.Save())));
             element.Add(new XElement("AccessoryLocations", AccessoryLocations.Select(a => new XElement("AccessoryID", a.AccessoryID))));
 
-            // A mate point is written once for each filler it holds.
+            // Each mate point in order, with its top and bottom filler (an empty ID when it has
+            // none): the design tab reads them back by position.
             XElement matePoints = new XElement("MatePoints");
             foreach (MatePoint mp in MatePoints)
             {
-                if (mp.TopFillerID != Guid.Empty)
-                    matePoints.Add(new XElement("MatePoint", new XAttribute("ID", mp.ID), new XAttribute("Description", "TopFiller"), mp.TopFillerID));
-                if (mp.BottomFillerID != Guid.Empty)
-                    matePoints.Add(new XElement("MatePoint", new XAttribute("ID", mp.ID), new XAttribute("Description", "BottomFiller"), mp.BottomFillerID));
+                matePoints.Add(new XElement("MatePoint", new XAttribute("ID", mp.ID), new XAttribute("Description", "TopFiller"), mp.TopFillerID));
+                matePoints.Add(new XElement("MatePoint", new XAttribute("ID", mp.ID), new XAttribute("Description", "BottomFiller"), mp.BottomFillerID));
             }
             element.Add(matePoints);
 
@@ -430,6 +433,15 @@ namespace PlayDesigner.Data_Structures
 
             if (element.Element("GroundType") != null)
                 GroundType = element.Element("GroundType").Value;
+
+            if (element.Element("AttachmentType") != null)
+                AttachmentType = element.Element("AttachmentType").Value;
+
+            if (element.Element("AttachmentFilename") != null)
+                AttachmentFilename = element.Element("AttachmentFilename").Value;
+
+            if (element.Element("IsAttachment") != null)
+                IsAttachment = Convert.ToBoolean(element.Element("IsAttachment").Value);
 
             if (element.Element("Locked") != null)
                 Locked = Convert.ToBoolean(element.Element("Locked").Value);

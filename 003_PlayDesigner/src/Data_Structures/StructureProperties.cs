@@ -15,14 +15,20 @@ namespace PlayDesigner.Data_Structures
         public string ModelNumber { get; set; } = string.Empty;
         public string AgeRange { get; set; } = string.Empty;
         public string SystemType { get; set; } = string.Empty;
-        public string ProductType { get; set; } = string.Empty;
+        /// <summary>
+        /// Null when not given: the design tab then takes "Structure".
+        /// </summary>
+        public string ProductType { get; set; }
         public string MountingType { get; set; } = string.Empty;
         public string PostMaterial { get; set; } = string.Empty;
         public string DrawnBy { get; set; } = string.Empty;
         #endregion
 
         #region Surfacing
-        public string SurfacingType { get; set; } = string.Empty;
+        /// <summary>
+        /// Null when not given: the design tab then takes "Rubber Tile".
+        /// </summary>
+        public string SurfacingType { get; set; }
         public double SurfacingDepth { get; set; }
         public double SurfacingDepthLF { get; set; }
         #endregion

@@ -1460,8 +1460,8 @@ namespace PlayDesigner.UI
 
                                 // A deck's saved MatePoints can have TopFiller and BottomFiller
                                 // entries under the same ID. Both are merged into one MatePoint
-                                // per ID. A library mate point only takes a filler ID when its own
-                                // ID is empty.
+                                // per ID, handed to the library mate points in order. A library
+                                // mate point only takes a filler ID when its own is empty.
                                 if (component2D.MatePoints.Count > 0 && component2D.Family.ToUpper() == "DECKS")
                                 {
                                     var mtps = from mpt in c2delem.Element("MatePoints").Descendants(XName.Get("MatePoint"))
@@ -1501,6 +1501,7 @@ namespace PlayDesigner.UI
                                             mp.TopFillerID != new Guid()) component2D.MatePoints[mpCount].TopFillerID = mp.TopFillerID;
                                         if (component2D.MatePoints[mpCount].BottomFillerID == new Guid() &&
                                             mp.BottomFillerID != new Guid()) component2D.MatePoints[mpCount].BottomFillerID = mp.BottomFillerID;
+                                        mpCount++;
                                     }
 
                                     mtps = null;
