@@ -366,13 +366,14 @@ namespace PlayDesigner.Data_Structures
             element.Add(new XElement("RVPostLocations", RVPostLocations.Select(p => p.Save())));
             element.Add(new XElement("AccessoryLocations", AccessoryLocations.Select(a => new XElement("AccessoryID", a.AccessoryID))));
 
-            // Each mate point in order, with its top and bottom filler (an empty ID when it has
-            // none): the design tab reads them back by position.
+            // A mate point is written once for each filler it holds.
             XElement matePoints = new XElement("MatePoints");
             foreach (MatePoint mp in MatePoints)
             {
-                matePoints.Add(new XElement("MatePoint", new XAttribute("ID", mp.ID), new XAttribute("Description", "TopFiller"), mp.TopFillerID));
-                matePoints.Add(new XElement("MatePoint", new XAttribute("ID", mp.ID), new XAttribute("Description", "BottomFiller"), mp.BottomFillerID));
+                if (mp.TopFillerID != Guid.Empty)
+                    matePoints.Add(new XElement("MatePoint", new XAttribute("ID", mp.ID), new XAttribute("Description", "TopFiller"), mp.TopFillerID));
+                if (mp.BottomFillerID != Guid.Empty)
+                    matePoints.Add(new XElement("MatePoint", new XAttribute("ID", mp.ID), new XAttribute("Description", "BottomFiller"), mp.BottomFillerID));
             }
             element.Add(matePoints);
 

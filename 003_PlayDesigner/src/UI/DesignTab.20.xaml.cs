@@ -1460,8 +1460,8 @@ namespace PlayDesigner.UI
 
                                 // A deck's saved MatePoints can have TopFiller and BottomFiller
                                 // entries under the same ID. Both are merged into one MatePoint
-                                // per ID, handed to the library mate points in order. A library
-                                // mate point only takes a filler ID when its own is empty.
+                                // per ID and handed to the library mate point of that ID. A
+                                // library mate point only takes a filler ID when its own is empty.
                                 if (component2D.MatePoints.Count > 0 && component2D.Family.ToUpper() == "DECKS")
                                 {
                                     var mtps = from mpt in c2delem.Element("MatePoints").Descendants(XName.Get("MatePoint"))
@@ -1493,15 +1493,14 @@ namespace PlayDesigner.UI
                                         }
                                     }
 
-                                    var mpCount = 0;
-
                                     foreach (var mp in mtElements.Values)
                                     {
-                                        if (component2D.MatePoints[mpCount].TopFillerID == new Guid() &&
-                                            mp.TopFillerID != new Guid()) component2D.MatePoints[mpCount].TopFillerID = mp.TopFillerID;
-                                        if (component2D.MatePoints[mpCount].BottomFillerID == new Guid() &&
-                                            mp.BottomFillerID != new Guid()) component2D.MatePoints[mpCount].BottomFillerID = mp.BottomFillerID;
-                                        mpCount++;
+                                        var libraryMp = component2D.MatePoints.FirstOrDefault(p => p.ID == mp.ID);
+                                        if (libraryMp == null) continue;
+                                        if (libraryMp.TopFillerID == new Guid() &&
+                                            mp.TopFillerID != new Guid()) libraryMp.TopFillerID = mp.TopFillerID;
+                                        if (libraryMp.BottomFillerID == new Guid() &&
+                                            mp.BottomFillerID != new Guid()) libraryMp.BottomFillerID = mp.BottomFillerID;
                                     }
 
                                     mtps = null;
