@@ -350,6 +350,7 @@ namespace PlayDesigner.Data_Structures
                 new XElement("Layer", Layer),
                 new XElement("ActiveMount", ActiveMount.ToString()),
                 new XElement("QtyOverride", QtyOverride),
+                new XElement("EventType", EventType),
                 new XElement("GroundType", GroundType),
                 new XElement("AttachmentType", AttachmentType),
                 new XElement("AttachmentFilename", AttachmentFilename),
@@ -431,6 +432,9 @@ namespace PlayDesigner.Data_Structures
 
             if (element.Element("QtyOverride") != null)
                 QtyOverride = Convert.ToInt32(element.Element("QtyOverride").Value);
+
+            if (element.Element("EventType") != null)
+                EventType = element.Element("EventType").Value;
 
             if (element.Element("GroundType") != null)
                 GroundType = element.Element("GroundType").Value;
