@@ -89,7 +89,7 @@ namespace PlayDesigner.UI
         private string SelectedComponentName = string.Empty;
 
         /// <summary>
-        /// Event and ground type chosen in the event type dialog (empty ground type = unchanged).
+        /// Event and ground type chosen in the event type dialog (empty = unchanged).
         /// </summary>
         private string _EventType = string.Empty;
         private string _GroundType = string.Empty;
@@ -141,7 +141,8 @@ namespace PlayDesigner.UI
 
         public string ModifiedEventType
         {
-            get { return _EventType; }
+            // The owner writes this back to the part, so an unchanged event type is the part's own.
+            get { return _EventType != string.Empty ? _EventType : _component2D.EventType; }
         }
 
         public string ModifiedGroundType
