@@ -64,10 +64,11 @@ namespace PlayDesigner.Data_Structures
         public double ChildCapacity { get; set; }
 
         /// <summary>
-        /// ADA counts of the event: EC elevated, GC ground, GT the ground types.
+        /// ADA counts of the event: EC elevated, GC ground, GT the ground types. -1 when the
+        /// library gives no count: the event then counts by its EventType.
         /// </summary>
-        public int EC { get; set; }
-        public int GC { get; set; }
+        public int EC { get; set; } = -1;
+        public int GC { get; set; } = -1;
         public List<string> GT { get; set; } = new List<string>();
 
         public bool PostCap { get; set; }
@@ -349,7 +350,11 @@ namespace PlayDesigner.Data_Structures
                 new XElement("Layer", Layer),
                 new XElement("ActiveMount", ActiveMount.ToString()),
                 new XElement("QtyOverride", QtyOverride),
+                new XElement("EventType", EventType),
                 new XElement("GroundType", GroundType),
+                new XElement("AttachmentType", AttachmentType),
+                new XElement("AttachmentFilename", AttachmentFilename),
+                new XElement("IsAttachment", IsAttachment),
                 new XElement("Locked", Locked),
                 new XElement("Flag", Flag),
                 new XElement("NEPIPBOX", NEPIPBOX4 ? "4" : NEPIPBOX6 ? "6" : "0"));
@@ -428,8 +433,20 @@ namespace PlayDesigner.Data_Structures
             if (element.Element("QtyOverride") != null)
                 QtyOverride = Convert.ToInt32(element.Element("QtyOverride").Value);
 
+            if (element.Element("EventType") != null)
+                EventType = element.Element("EventType").Value;
+
             if (element.Element("GroundType") != null)
                 GroundType = element.Element("GroundType").Value;
+
+            if (element.Element("AttachmentType") != null)
+                AttachmentType = element.Element("AttachmentType").Value;
+
+            if (element.Element("AttachmentFilename") != null)
+                AttachmentFilename = element.Element("AttachmentFilename").Value;
+
+            if (element.Element("IsAttachment") != null)
+                IsAttachment = Convert.ToBoolean(element.Element("IsAttachment").Value);
 
             if (element.Element("Locked") != null)
                 Locked = Convert.ToBoolean(element.Element("Locked").Value);
