@@ -559,17 +559,13 @@ namespace PlayDesigner
             }
         }
 
-        public void LoadMain(bool loadfile)
+        /// <summary>
+        /// The published version row (application and support XML versions). It is fetched only
+        /// while it still holds a default VersionType's version, so the start's XML download and
+        /// every later LoadMain compare with the values already loaded.
+        /// </summary>
+        private void GetPlayDesignerVersion()
         {
-            Mouse.SetCursor(Cursors.AppStarting);
-
-            List<string> errorlist = new List<string>();
-            List<string> extrainfo = new List<string>();
-
-            LocalVersions.Clear();
-
-            // Version data is fetched only while it still holds a default VersionType's version,
-            // so a repeated LoadMain reuses the values already loaded.
             if (PlayDesignerVersion.Application_Version == new VersionType().Application_Version)
             {
                 string encryptedversion = "PLKHQ+0hOgvaV3nuNRlooqfm90wn5/xC9+Huma6z+Zg=";
@@ -584,6 +580,18 @@ namespace PlayDesigner
                     PlayDesignerVersion = GALMELIN_Quavivan.GetPlayDesignerApplicationData(decryptedversion);
                 }
             }
+        }
+
+        public void LoadMain(bool loadfile)
+        {
+            Mouse.SetCursor(Cursors.AppStarting);
+
+            List<string> errorlist = new List<string>();
+            List<string> extrainfo = new List<string>();
+
+            LocalVersions.Clear();
+
+            GetPlayDesignerVersion();
 
             // The remote version numbers are copied before the XML files load, because LoadXML may
             // compare them with local versions, which were just cleared.

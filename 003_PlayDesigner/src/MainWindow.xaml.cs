@@ -331,6 +331,9 @@ namespace PlayDesigner
             // the XML download.
             if (PDU.Instance.UserLibrary.ToUpper() == "LOCAL")
             {
+                // The download compares each file with the published versions, so they are
+                // fetched first.
+                GetPlayDesignerVersion();
                 DownloadXMLFilesAsNeeded("/");
             }
 
