@@ -304,7 +304,8 @@ namespace PlayDesigner
                             new XElement("SystemTypeDefault", c.SystemTypeDefault),
                             new XElement("ProductTypeDefault", c.ProductTypeDefault)),
                         new XElement("Pricing",
-                            new XElement("PriceAdjustment", c.PriceAdjustment)),
+                            // In the culture's own format, which the loader's Convert.ToDouble reads.
+                            new XElement("PriceAdjustment", c.PriceAdjustment.ToString())),
                         new XElement("Misc",
                             new XElement("UpdateLibraryTree", c.UpdateLibraryTree),
                             new XElement("RoofHeightOverride", c.RoofHeightOverride),
