@@ -429,6 +429,7 @@ namespace PlayDesigner
             ProjectColorReport1.IsEnabled = !hide;
             ProjectColorReport2.IsEnabled = !hide;
             RotoTubeReport.IsEnabled = !hide;
+            RotoTwisterReport.IsEnabled = !hide;
             PostReport.IsEnabled = !hide;
         }
 
