@@ -115,8 +115,10 @@ namespace PlayDesignerData
         #endregion
 
         #region UI
-        public Color DesignTab2DBackground { get; set; }
-        public Color DesignTab3DBackground { get; set; }
+        // The design tab backgrounds start as PlayDesigner's main window holds them (light grey 2D,
+        // white 3D) until the config file names others.
+        public Color DesignTab2DBackground { get; set; } = Color.FromArgb(255, 235, 235, 235);
+        public Color DesignTab3DBackground { get; set; } = Color.FromArgb(255, 255, 255, 255);
         public Color MainMenuBarColor { get; set; }
         public bool HWAcceleration { get; set; }
         #endregion
