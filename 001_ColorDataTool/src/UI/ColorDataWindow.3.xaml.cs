@@ -388,6 +388,13 @@ namespace ColorDataTool.UI
                 case "DELETE PREFIX":
                     if (MessageBox.Show("Delete this material prefix?", "Confirm Delete", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes) return;
                     _colorableItems.RemoveAll(ci => ci.ID.ToString() == key);
+                    // Every setting name in a scheme must be a colourable item
+                    // (GetGroupFromColorSettingName), so the settings of a deleted prefix leave the
+                    // held schemes.
+                    foreach (ColorScheme scheme in _ColorSchemeDictionary.Values.Concat(_CustomColorSchemeDictionary.Values))
+                    {
+                        scheme.RemoveAll(cs => !_colorableItems.Any(ci => ci.Name == cs.Name));
+                    }
                     UIElement prefixRow = ColorPrefixesStack.Children.OfType<StackPanel>().FirstOrDefault(sp => sp.Tag.ToString() == key);
                     if (prefixRow != null) ColorPrefixesStack.Children.Remove(prefixRow);
                     break;
