@@ -409,17 +409,6 @@ namespace ColorDataTool.UI
         }
 
         /// <summary>
-        /// Opens the swatch preview of the scheme shown in ColorSchemeStackPanel.
-        /// </summary>
-        private void PreviewSchemeBtn_Click(object sender, RoutedEventArgs e)
-        {
-            if (_ShownSchemeDictionary == null || !_ShownSchemeDictionary.ContainsKey(SchemeNameText.Text)) return;
-
-            ColorSchemePreviewWindow preview = new ColorSchemePreviewWindow(_ShownSchemeDictionary[SchemeNameText.Text]) { Owner = this };
-            preview.Show();
-        }
-
-        /// <summary>
         /// Recolours the number box of every shown scheme row whose item is in the group.
         /// </summary>
         private void UpdateColorSchemeNumbers(string group)
