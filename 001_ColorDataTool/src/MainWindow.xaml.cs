@@ -82,14 +82,12 @@ namespace ColorDataTool
         {
             string ColorFile = "ColorData.xml";
             string RepCustomFilename = "CustomColorSchemes.xml";
-            string readingFile = ColorFile;
             try
             {
                 if (File.Exists(_SupportPath + ColorFile))
                 {
                     ColorManager.Instance.ReadListFromXML(_SupportPath+ColorFile);
                 }
-                readingFile = RepCustomFilename;
                 if (File.Exists(_SupportPath + RepCustomFilename))
                 {
                     ColorManager.Instance.ReadCustomListFromXML(_SupportPath+RepCustomFilename);
@@ -97,7 +95,7 @@ namespace ColorDataTool
             }
             catch (Exception ex)
             {
-                MessageBox.Show(string.Format("There was an error reading the {2} file.\nThe program will not continue.\n{0}\n{1}", _SupportPath + readingFile, ex.Message, readingFile), "Error Reading XML File", MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(string.Format("There was an error reading the {2} file.\nThe program will not continue.\n{0}\n{1}", _SupportPath + ColorFile, ex.InnerException, "ColorData.xml"), "Error Reading XML File", MessageBoxButton.OK, MessageBoxImage.Warning);
                 KillApp();
             }
         }

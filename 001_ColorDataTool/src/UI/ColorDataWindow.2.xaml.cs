@@ -98,9 +98,9 @@ namespace ColorDataTool.UI
         {
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
-            // StreamWriter does not create missing folders, so the SUPPORT folder is made here.
+            // StreamWriter does not create missing folders, so this SUPPORT folder must already
+            // exist or the write below throws.
             folder += "\\PlayDesigner\\SUPPORT\\";
-            Directory.CreateDirectory(folder);
 
             string fullPath = folder + "CustomColorSchemes.xml";
 
@@ -199,7 +199,8 @@ namespace ColorDataTool.UI
             CreateTextBoxInStack($"{cnt}", "Number", Brushes.White, false, nsp, 27, 26, new Thickness(0, 0, 0, 0), HorizontalAlignment.Center);
             CreateTextBoxInStack($"{ci.Name}", "ColorName", Brushes.LightGray, false, nsp, 200, 26, new Thickness(5, 0, 0, 0), HorizontalAlignment.Left);
             CreateMaterialComboBoxInStack($"{ci.Material}", nsp, 150, 26, new Thickness(5, 0, 0, 0));
-            CreateColorGroupComboBoxInStack($"{ci.Group}", nsp, 150, 26, new Thickness(5, 0, 0, 0));
+            // The group combo starts on the first entry of _ListOfColoredGroups, not on ci.Group.
+            CreateColorGroupComboBoxInStack($"{_ListOfColoredGroups[0]}", nsp, 150, 26, new Thickness(5, 0, 0, 0));
             CreateTextBoxInStack($"{ci.Prefix}", "Prefix", Brushes.White, false, nsp, 240, 26, new Thickness(5, 0, 0, 0), HorizontalAlignment.Left);
             CreateComboBoxInStack("Brown", ci.Material, "Brown", nsp, 110, 26, new Thickness(5, 0, 0, 0));
 

@@ -17,8 +17,6 @@ namespace ColorDataTool.UI
     public partial class ColorDataWindow : Window
     {
         #region Variables/Properties
-        private MainWindow _MainWindow;
-
         /// <summary>
         /// The standard schemes as edited in this window; the copy and export handlers write these.
         /// </summary>
@@ -52,7 +50,6 @@ namespace ColorDataTool.UI
             InitializeComponent();
 
             // The main window stays hidden, so it is not made the Owner: ShowDialog would throw.
-            _MainWindow = mainWindow;
 
             foreach (KeyValuePair<string, ColorScheme> scheme in ColorManager.Instance.ColorSchemeDictionary)
             {
@@ -380,13 +377,11 @@ namespace ColorDataTool.UI
                     break;
 
                 case "DELETE COLORGROUP":
-                    if (MessageBox.Show($"Delete the color group {key}?", "Confirm Delete", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes) return;
                     ColorManager.Instance.ColorGroupDictionary.Remove(key);
                     PopulateColorGroupsStack();
                     break;
 
                 case "DELETE PREFIX":
-                    if (MessageBox.Show("Delete this material prefix?", "Confirm Delete", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes) return;
                     _colorableItems.RemoveAll(ci => ci.ID.ToString() == key);
                     // Every setting name in a scheme must be a colourable item
                     // (GetGroupFromColorSettingName), so the settings of a deleted prefix leave the
@@ -400,7 +395,6 @@ namespace ColorDataTool.UI
                     break;
 
                 case "DELETE COLORPAIR":
-                    if (MessageBox.Show($"Delete the color pair {key}?", "Confirm Delete", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes) return;
                     _colorPairList.RemoveAll(cp => cp.Name == key);
                     PopulateColorPairsStack();
                     if (MaterialNameText.Text == key) ColorPairDetailStack.Children.Clear();

@@ -460,7 +460,7 @@ namespace ColorDataTool.UI
 
                         string cv = (child.Children[1] as TextBox).Text;
 
-                        int colorindexitem = -1;
+                        int colorindexitem = 0;
                         if (cv == c)
                         {
                             ComboBox cb = child.Children[2] as ComboBox;

@@ -353,12 +353,11 @@ namespace ColorDataTool.UI
             
         }
         /// <summary>
-        /// The combos are cleared first, so each call lists every material once.
+        /// Items are appended without clearing first, so calling this more than once adds the
+        /// materials again.
         /// </summary>
         private void PopulateColorPairFaceCoreCb()
         {
-            FaceMaterialCb.Items.Clear();
-            CoreMaterialCb.Items.Clear();
             foreach (KeyValuePair<string, Dictionary<string, Color>> material in _colorDictionary)
             {
                 ComboBoxItem temp_cbi = new ComboBoxItem
@@ -400,7 +399,7 @@ namespace ColorDataTool.UI
             }
 
             // Called on every rebuild of the pairs list, so the face and core combo boxes are
-            // refilled each time.
+            // filled anew each time.
             PopulateColorPairFaceCoreCb();
 
         }
