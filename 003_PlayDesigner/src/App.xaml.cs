@@ -4,6 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Microsoft.Win32;
+using PdfSharp.Fonts;
 using PlayDesigner.UI;
 
 
@@ -17,8 +19,12 @@ namespace PlayDesigner
 
         protected override void OnStartup(StartupEventArgs e)
         {
-            // PDFsharp 6 loads the Windows fonts only when asked to.
-            PdfSharp.Fonts.GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+            // PDFsharp 6's core build reads fonts only through a font resolver. Its Windows font
+            // lookup, turned on here, knows only Arial, Arial Black, Times New Roman, Courier New,
+            // Verdana, Lucida Console and Symbol; PdfFontResolver reads any installed font and
+            // falls back on that lookup.
+            GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+            GlobalFontSettings.FontResolver = new PdfFontResolver();
             if (e.Args.Length > 0)
             {
                 // The path of a file given on the command line is written to a fixed file under
@@ -52,6 +58,29 @@ namespace PlayDesigner
             }
         }
     }
+    /// <summary>
+    /// Resolves the fonts the PDF pages name, as PDFsharp 1.5 did through the installed fonts: a
+    /// face the Windows font list names ("Arial Rounded MT Bold (TrueType)") is read from the
+    /// Windows fonts folder; any other takes the nearest of PDFsharp's built-in Windows families:
+    /// the one that starts with the family's first word (Arial Rounded MT Bold → Arial), else Arial.
+    /// </summary>
+    public class PdfFontResolver : IFontResolver
+    {
+        public FontResolverInfo ResolveTypeface(string familyName, bool isBold, bool isItalic)
+        {
+            string faceName = familyName + (isBold ? " Bold" : "") + (isItalic ? " Italic" : "");
+            if (Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion\Fonts", faceName + " (TrueType)", null) is string file)
+                return new FontResolverInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), file));
+            return PlatformFontResolver.ResolveTypeface(familyName.Split(' ')[0], isBold, isItalic)
+                ?? PlatformFontResolver.ResolveTypeface("Arial", isBold, isItalic);
+        }
+
+        public byte[] GetFont(string faceName)
+        {
+            return File.ReadAllBytes(faceName);
+        }
+    }
+
     public class DpiDecorator : Decorator
     {
         public DpiDecorator()
