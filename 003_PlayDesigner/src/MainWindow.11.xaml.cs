@@ -785,8 +785,8 @@ namespace PlayDesigner
         /// <summary>
         /// One tab of the output window for each chosen page: a top view and a footing top view
         /// of each design tab picked in SelectedTopViews (a design tab with nothing on it has
-        /// none), then the 3D views preview, custom views, elevations, PEM cover, client letter
-        /// and poster pages. Each top view gets a TopViewStructureInformation entry that carries
+        /// none), the site plan windows, then the 3D views preview, custom views, elevations, PEM
+        /// cover, client letter and poster pages. Each top view gets a TopViewStructureInformation entry that carries
         /// its tab's ID, which SaveTabInformation and CreateTopView look it up by.
         /// </summary>
         private List<object> CreateOutputTabs()
@@ -817,6 +817,14 @@ namespace PlayDesigner
                 }
                 topviewNum++;
             }
+
+            // The site plan pages draw the images the site plan windows save in output mode, so the
+            // output window hosts one for each: the print area for Site Plan, the MOT print area for
+            // Site Plan Footings.
+            if (ProjectOutput.Instance.TopViewSite)
+                outputTabs.Add(new SitePlan(this, new StructureProperties { ModelNumber = "Site Plan" }, _LibraryPath));
+            if (ProjectOutput.Instance.SitePlanFooting)
+                outputTabs.Add(new SitePlan(this, new StructureProperties { ModelNumber = "Site Plan", ShowPrintArea = false, ShowMOTPrintArea = true }, _LibraryPath));
 
             if (ProjectOutput.Instance.PrintedView3D && ProjectOutput.Instance.PreviewView3D)
             {
