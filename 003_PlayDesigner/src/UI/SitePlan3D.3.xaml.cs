@@ -35,6 +35,8 @@ namespace PlayDesigner.UI
         public KCDStructure SelectedStruct;
         public KCDStructure SelectedStruct2;
 
+        private ModelVisual3D _Underlay3D = null;
+
         // ReSharper disable once InconsistentNaming
         public ModelVisual3D Underlay3D
         {
@@ -44,18 +46,33 @@ namespace PlayDesigner.UI
             }
         }
 
+        private bool _RequiresSelectionBoxUpdate = false;
+
         public bool RequiresSelectionBoxUpdate
         {
             get { return _RequiresSelectionBoxUpdate; }
         }
+
+        private bool _RequiresMOTSelectionBoxUpdate = false;
 
         public bool RequiresMOTSelectionBoxUpdate
         {
             get { return _RequiresMOTSelectionBoxUpdate; }
         }
 
+        public bool HasDuplicateGuids = false;
+
+        private bool _OutputMode = false;
+
+        private bool _LineDimensionedMenuItem = false;
+
+        bool CreateDimButtonPressed = false;
+        bool CreateAlignedHDimButtonPressed = false;
+        bool CreateAlignedVDimButtonPressed = false;
 
         public string TXcomponentName;
+        public bool PaperSize2DCbSCAssigned = false;
+        public bool MOTPaperSize2DCbSCAssigned = false;
 
         /// <summary>
         /// Saved print areas wider than this are replaced on load by a default area of this width.
@@ -73,7 +90,10 @@ namespace PlayDesigner.UI
         public string TempUnderlayName;
         public string TempUnderlayType;
         public string TempUnderlayPath;
+        public Dictionary<string, UnderlayData> TempUnderlayDictionary = new Dictionary<string, UnderlayData>();
+        private bool _SitePlanSaved = false;
         private bool _CanMoveStructure = true;
+        private bool _IsOutputDocument = false;
 
         /// <summary>
         /// Corners start at (5000, 5000). ZoomToExtents overwrites all four in either mode branch.
@@ -83,25 +103,125 @@ namespace PlayDesigner.UI
         Point _BL = new Point(5000, 5000);
         Point _BR = new Point(5000, 5000);
 
+        public Point TL
+        {
+            get
+            {
+                return _TL;
+            }
+
+            set
+            {
+                _TL = value;
+            }
+        }
+
+        public Point TR
+        {
+            get
+            {
+                return _TR;
+            }
+
+            set
+            {
+                _TR = value;
+            }
+        }
+
+        public Point BL
+        {
+            get
+            {
+                return _BL;
+            }
+
+            set
+            {
+                _BL = value;
+            }
+        }
+
+        public Point BR
+        {
+            get
+            {
+                return _BR;
+            }
+
+            set
+            {
+                _BR = value;
+            }
+        }
+
+        public Dictionary<string, Line> LineDictionary = new Dictionary<string, Line>();
         public double _maxZoomFactor = 5;
         public double _minZoomFactor = .127;
         private double _rotationDegrees = 15;
         private double _UnderlayRotationDegrees = 15;
         private double _SketchScale = 1;
+        private bool _ZoomToUnderlay = false;
         public bool _CanOpen = true;
+        private bool ShowTextLabels = false;
         private bool _ConfirmSave = true;
 
         //Set Default Point Label Font Size 
+        public double _defaultFontSize = 10;
+        public double _currentFontSize = 10;
+        double _MinFontSize = 6.0;
+        double _MaxFontSize = 99.0;
+        public DataHelpers.DisplayData ActiveDisp = null;
+        public Button LastButtonPressed = null;
         public bool CreateCompositeUZ = true;  // This is a flag to determine if we need to calculate the composite zone when we load a SitePlan
+        public bool CreateCrossHairs = false;
+        private double _MOT_FontSize = 7;
+        private double _MOT_LabelFontSize = 6.5;
+        private int _MOT_Columns = 1;
+        private int _MOT_Rows = 1;
+        /// <summary>
+        /// The default table margins sit near the canvas centre of 5000, with the detail table 130
+        /// above the ordinate table (4800 - 4670).
+        /// </summary>
+        Point _MountOrdinateTableMargin = new Point(5300, 4800);
+        Point _MountDetailTableMargin = new Point(5300, 4670);
+        Thickness _MOT_Margin = new Thickness(5300, 4800, 0, 0);
+        Thickness _MLT_Margin = new Thickness(5300, 4670, 0, 0);
+        bool autolabeled = false;
         private string _applicationPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+        private bool _ShowingUseZone = false;
+        private bool _ShowingDC3D = false;
+        private bool _ShowingAllMarkings = false;
+        private bool _ShowUnderlay3D = false;
+        private bool _ShowInsertionPoints = false;
+        public bool _FootingsMode = false;
+        private bool isDragging = false;
+
+        private bool DoNotUnSelect = false;
 
         public List<UIElement> _Elements;
 
         //Create Lines and Shapes in 2D
+        public double _EllipseWidth = 0;
+        public double _EllipseHeight = 0;
+        public double _RectangleWidth = 0;
+        public double _RectangleHeight = 0;
+        public double _LineLength = 0;
 
+        public bool _addText = false;
+        public Point _textFirstPoint = new Point(0, 0);
+        public Point _textSecondPoint = new Point(0, 0);
 
+        public Point _leaderFirstPoint = new Point(0, 0);
+        public Point _leaderSecondPoint = new Point(0, 0);
+        public bool _textIsRunning = false;
+        public bool _textMoveActive = false;
+        public bool _textResizeActive = false;
+        public bool _addLeaderActive = false;
         public Path _leaderPath = new Path();
         public Path _leaderPath2 = new Path();
+        public int _addedElementIndex = 0;
+        public bool _displayBubbles = false;
 
         //Leader-Line Manipulation
         public double _ArrowYOffset = 4;
@@ -109,16 +229,44 @@ namespace PlayDesigner.UI
         public double _LeaderArrowThickness = 1;
         public double _LeaderThickness = .7;
 
+        double _Default_ArrowYOffset = 4;
+        double _Default_ArrowXOffset = 1.3;
+        double _Default_LeaderArrowThickness = 1;
+        double _Default_LeaderThickness = .7;
 
+        public double _Min_LeaderArrowLength = 4;
+        public double _Max_LeaderArrowLength = 99;
+        public double _Min_LeaderArrowWidth = 1.3;
+        public double _Max_LeaderArrowWidth = 99;
+        public double _Min_LeaderArrowThickness = 1;
+        public double _Max_LeaderArrowThickness = 12;
+        public double _Min_LeaderThickness = .7;
+        public double _Max_LeaderThickness = 10;
+        public double _LeaderOffsetDistance = 10;
 
         public Point _DragPoint = new Point(0, 0);
+        public bool _MiddleButtonDown = false;
 
         //MoveComponent Factors
         public string _Level = "0";
 
+        public double _MoveIncrement = 10;
+        public double _ScaleIncrement = 10;
+        public double _minPrintAreaWidth = 244;
+        public double _minPrintAreaHeight = 141;
 
         //MOTMoveComponent Factors
+        public double _MOTMoveIncrement = 10;
+        public double _MOTScaleIncrement = 10;
+        public double _minMOTPrintAreaWidth = 244;
+        public double _minMOTPrintAreaHeight = 141;
 
+        /// <summary>
+        /// Default output and print-area size. 973 / 664 is about 1.47, and the saved areas are
+        /// checked against the paper ratio rather than this one.
+        /// </summary>
+        public Size _OutputImageSize = new Size(973, 664);
+        public Size _OutputMOTImageSize = new Size(973, 664);
         private double _PrintAreaWidth = 973;
         private double _PrintAreaHeight = 664;
         private double _MOTPrintAreaWidth = 973;
@@ -128,32 +276,65 @@ namespace PlayDesigner.UI
         string _topviewNum = string.Empty;
         //print output placement controls
         //-------------------------------
+        public bool _MoveUnderlay = false;
 
+        public double DefaultDimFontSize = 12;
+        public double DimFontSize = 12;
+        public double MinDimFontSize = 8;
+        public double MaxDimFontSize = 16;
+        public double DefaultTxtFontSize = 12;
+        public double TxtFontSize = 12;
+        public double MinTxtFontSize = 8;
+        public double MaxTxtFontSize = 24;
+        public double FixedScaleAmount = 0;
 
+        public double MinimumHDistance = 118;
+        public double MinimumVDistance = 118;
 
         public int decimalplaces = 3;
 
         private Canvas _MOT_Table_Canvas = new Canvas();
         private Canvas _MLT_Table_Canvas = new Canvas();
+        private int _MLT_Items_Count = 0;
         //Add Footings to the Site Plan Screen
         public Dictionary<Component2D, List<FootingPoint>> _FootingPointsDictionary = new Dictionary<Component2D, List<FootingPoint>>();
         public Dictionary<Component2D, Dictionary<int, XYD>> _FootingHoleDictionary = new Dictionary<Component2D, Dictionary<int, XYD>>();
 
+        public Dictionary<string, string> FDTableDictionary = new Dictionary<string, string>();
+
         public List<FootingPoint> _FootingPoints = new List<FootingPoint>();
         public Dictionary<string, FootingPoint> uniqueFootingTypes = new Dictionary<string, FootingPoint>();
+
+        public bool _FOT_TableShown = false;
 
         public int dimMovement = 5;
 
         public double _FootingOrdinateTableFontSize = 7;
         private Point _FootingOrdinateTableMargin = new Point(5300, 4800);
         private Point _FootingDetailTableMargin = new Point(5300, 4670);
+        public bool _FOT_Shown = false;
+        public bool _DrawArrows = false;
 
         public double _FontSize = 10;
 
+        public DimUnitType DimUnits = 0;
+
         int MaxFOT_Columns = 8;
 
+        private bool _MarkingsShown = false;
+
+        public bool _MLT_TableShown = false;
+
+        public int _metricDigits = 5;
+
+        public int _imperialDigits = 5;
+        public bool _ShowInches = false;
+
+        public string SelectedButton = null;
 
         public bool First3D = true;
+
+        public Tool[] _tools;
 
         // Constructor
         // ------------------------------------------------------------------------------------------

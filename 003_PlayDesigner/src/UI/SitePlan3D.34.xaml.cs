@@ -24,6 +24,23 @@ namespace PlayDesigner.UI
     /// </summary>
     public partial class SitePlan3D : Window, INotifyPropertyChanged
     {
+        private bool CreateDimButtonPressed = false;
+
+        private bool CreateAlignedHDimButtonPressed = false;
+
+        private bool CreateAlignedVDimButtonPressed = false;
+
+        private readonly Tool[] _tools;
+
+        private Point TempPt1;
+
+        private Point TempPt2;
+
+        private bool _textMoveActive = false;
+
+        private Dictionary<string, Line> LineDictionary = new Dictionary<string, Line>();
+
+        private bool _LargeArc = false;
 
         private SweepDirection _SweepDir = SweepDirection.Counterclockwise;
 
@@ -33,11 +50,33 @@ namespace PlayDesigner.UI
 
         private Point endPoint = new Point();
 
+        private int polycount = 0;
+
+        private bool startpressed = false;
+
+        private bool secondPointSelected = false;
+
+        private bool _LeftShiftDown = false;
+
+        private bool _MoveObject = false;
+
         private PointCollection PolygonPoints = new PointCollection();
+
+        private List<UIElement> _SelectedItems = new List<UIElement>();
 
         private string _SelectedKey = string.Empty;
 
         private string _SelectedPoint = string.Empty;
+
+        private Line _SelectedLine = null;
+
+        private bool M_Pressed = false;
+
+        private List<Line> _LineGroup = new List<Line>();
+
+        public bool LeftShiftButtonPressed { get; set; } = false;
+
+        public bool CTRLButtonPressed { get; set; } = false;
 
         #region 2D Tools
 

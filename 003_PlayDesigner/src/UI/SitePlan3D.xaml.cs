@@ -29,6 +29,11 @@ namespace PlayDesigner.UI
     public partial class SitePlan3D : Window, INotifyPropertyChanged
     {
         #region Declarations
+        /// <summary>
+        /// The same window type serves as a second, output-mode instance. This reference lets one
+        /// instance reach the other. It is null until assigned.
+        /// </summary>
+        internal SitePlan3D OutputSite3DWindow;
         private ModelVisual3D _Underlay3D;
         private bool _RequiresSelectionBoxUpdate = false;
         private bool _RequiresMOTSelectionBoxUpdate = false;
@@ -44,6 +49,7 @@ namespace PlayDesigner.UI
         private bool CreateAlignedVDimButtonPressed;
         private bool PaperSize2DCbSCAssigned;
         private bool MOTPaperSize2DCbSCAssigned;
+        private double MAXPrintAreaWidth;
         /// <summary>
         /// Keyed by string, so a second Add with the same key throws ArgumentException. Use the
         /// indexer or TryGetValue when a key may repeat.
@@ -53,14 +59,30 @@ namespace PlayDesigner.UI
         /// Starts true: a freshly opened plan counts as saved until something changes it.
         /// </summary>
         private bool _SitePlanSaved=true;
+        private bool _CanMoveStructure;
         private bool _IsOutputDocument;
+        private bool CreateCompositeUZ;
+        /// <summary>
+        /// readonly fields can only be assigned in a constructor or initializer. They never change
+        /// for the life of the window.
+        /// </summary>
+        private readonly string _applicationPath;
         private readonly Tools2D.Tool[] _tools;
 
+        private Point _TL;
+        private Point _TR;
+        private Point _BL;
+        private Point _BR;
         /// <summary>
         /// A const fraction below 1. Applied twice it gives 0.95 × 0.95 = 0.9025.
         /// </summary>
         private const double _zoomFactor3D = 0.95;
 
+        /// <summary>
+        /// Set once at construction; together with the minimum below, this fixes the zoom range.
+        /// </summary>
+        private readonly double _maxZoomFactor;
+        private readonly double _minZoomFactor;
         private bool _ZoomToUnderlay;
 
         /// <summary>
@@ -84,7 +106,12 @@ namespace PlayDesigner.UI
         private Thickness _MOT_Margin = new Thickness();
         private Thickness _MLT_Margin = new Thickness();
 
+        private double _rotationDegrees;
+        private double _UnderlayRotationDegrees;
+        private double _SketchScale;
+        private bool _CanOpen;
         private bool ShowTextLabels=false;
+        private bool _ConfirmSave;
         /// <summary>
         /// Default and current font sizes both start at 24, which lies inside the 5–56 range below.
         /// </summary>
@@ -133,8 +160,14 @@ namespace PlayDesigner.UI
         private bool _textResizeActive;
         private bool _addLeaderActive;
         private OutputType _outputTabType;
+        private Path _leaderPath;
+        private Path _leaderPath2;
         private int _addedElementIndex;
         private bool _displayBubbles;
+        private double _ArrowYOffset;
+        private double _ArrowXOffset;
+        private double _LeaderArrowThickness;
+        private double _LeaderThickness;
 
         /// <summary>
         /// Leader defaults. The 2 and 3 thickness defaults sit inside their 2–15 min/max ranges
@@ -157,7 +190,9 @@ namespace PlayDesigner.UI
         private double _Min_LeaderThickness = 2;
         private double _Max_LeaderThickness = 15;
         private double _LeaderOffsetDistance = 40;
+        private Point _DragPoint;
         private bool _MiddleButtonDown;
+        private string _Level;
         /// <summary>
         /// The move step is 5 units and the scale step 0.1. A minimum print area is 500 × 500
         /// units.
@@ -180,7 +215,13 @@ namespace PlayDesigner.UI
         /// new Size() is 0 × 0 until an output size is assigned.
         /// </summary>
         private Size _OutputImageSize = new Size();
+        private double _PrintAreaWidth;
+        private double _PrintAreaHeight;
         private Size _OutputMOTImageSize = new Size();
+        private double _MOTPrintAreaWidth;
+        private double _MOTPrintAreaHeight;
+        private string _headertext;
+        private string _topviewNum;
         private bool _MoveUnderlay;
         private bool SaidIt;
 
@@ -205,6 +246,9 @@ namespace PlayDesigner.UI
         /// </summary>
         private double MinimumHDistance = 30;
         private double MinimumVDistance = 20;
+        private int decimalplaces;
+        private Canvas _MOT_Table_Canvas;
+        private Canvas _MLT_Table_Canvas;
         private int _MLT_Items_Count;
         private int ZoomedTimes;
         /// <summary>
@@ -239,10 +283,14 @@ namespace PlayDesigner.UI
         private double _UnderlayCrosshairDiameter;
         private StructureProperties _StructProperties;
         private bool _LargeArc;
+        private SweepDirection _SweepDir;
         private SweepDirection Arc1SweepDir;
         private SweepDirection Arc2SweepDir;
+        private PenLineCap CurrentPenLineCap;
         private Point start;
         private Point secondPoint;
+        private Point startPoint;
+        private Point endPoint;
         private Point temp;
         private int polycount;
         private bool startpressed;
@@ -253,6 +301,7 @@ namespace PlayDesigner.UI
         private bool _MeasurePoly;
         private bool _panDC;
         private double _ForcedLL;
+        private PointCollection PolygonPoints;
         /// <summary>
         /// Created empty, so it can be enumerated safely before anything is selected.
         /// </summary>
@@ -263,13 +312,30 @@ namespace PlayDesigner.UI
         private Dictionary<Guid, Site3DStructure> _SelectedStructures;
         private DropShadowEffect _GlowEffect;
         private Dictionary<string, string> FDTableDictionary = new Dictionary<string, string>();
+        /// <summary>
+        /// Keyed by component object. The footing maps are null until assigned.
+        /// </summary>
+        private Dictionary<Component2D, List<FootingPoint>> _FootingPointsDictionary;
+        private Dictionary<Component2D, Dictionary<int, XYD>> _FootingHoleDictionary;
+        private List<FootingPoint> _FootingPoints;
+        /// <summary>
+        /// Keyed by string, so it holds one FootingPoint per key. Duplicate keys need the indexer,
+        /// not Add.
+        /// </summary>
+        private Dictionary<string, FootingPoint> uniqueFootingTypes;
         private bool _FOT_TableShown;
+        private int dimMovement;
+        private double _FootingOrdinateTableFontSize;
+        private Point _FootingOrdinateTableMargin;
+        private Point _FootingDetailTableMargin;
         private bool _FOT_Shown;
         private bool _DrawArrows;
+        private double _FontSize;
         /// <summary>
         /// Dimension units start in feet.
         /// </summary>
         private DimUnitType DimUnits = DimUnitType.Feet;
+        private int MaxFOT_Columns;
         private bool _MarkingsShown;
         private bool _MLT_TableShown;
         private bool ProcessCompositeZone;
@@ -279,6 +345,8 @@ namespace PlayDesigner.UI
         private int _metricDigits = 2;
         private int _imperialDigits = 1;
         private bool _ShowInches;
+        private string _SelectedKey;
+        private string _SelectedPoint;
         private Line _SelectedLine;
         private bool M_Pressed = false;
         /// <summary>
@@ -286,6 +354,7 @@ namespace PlayDesigner.UI
         /// </summary>
         private List<Line> _LineGroup = new List<Line>();
         private Button SelectedButton;
+        private bool First3D;
         /// <summary>
         /// static, so one reference is shared by every SitePlan3D instance, including an
         /// output-mode copy.
@@ -300,6 +369,320 @@ namespace PlayDesigner.UI
         #endregion Declarations
 
         #region Layout
+        /// <summary>
+        /// Named controls from the window's markup. They are null until the markup is loaded, so
+        /// nothing should read them before that.
+        /// </summary>
+        internal Grid MainGrid;
+        internal Border SitePlan3DBorder;
+        internal Grid SitePlan3DGrid;
+        internal RowDefinition Row2D;
+        internal RowDefinition Row3D;
+        internal RowDefinition Row2DSiteControls;
+        internal RowDefinition RowFootings;
+        internal RowDefinition Row3DTelem;
+        internal SliderSwitch ModeSwitch2D;
+        internal StackPanel Mode2DOptions;
+        internal Button btnSave;
+        internal ToggleButton btnZoomWindow;
+        internal Button btnZoomExtents;
+        internal Border ZoomControls;
+        internal RepeatButton btnZoomIn;
+        internal RepeatButton btnZoomOut;
+        internal StackPanel PanControls;
+        internal RepeatButton btnPanLeft;
+        internal RepeatButton btnPanUp;
+        internal RepeatButton btnPanDown;
+        internal RepeatButton btnPanRight;
+        internal StackPanel MoveComponentStack;
+        internal Border MovementBorder;
+        internal TextBox MovAmtTb;
+        internal StackPanel MoveControls;
+        internal RepeatButton btnMoveLeft;
+        internal RepeatButton btnMoveUp;
+        internal RepeatButton btnMoveDown;
+        internal RepeatButton btnMoveRight;
+        internal StackPanel RotationControlsStack;
+        internal Border RotationControls;
+        internal Button btnRotateComponentDegrees;
+        internal TextBlock RotationDegrees;
+        internal Button btnRotateComponentLeft;
+        internal Button btnRotateComponentRight;
+        internal ToggleButton ToggleGuidesBtn;
+        internal ToggleButton ShowPostHeightBtn;
+        internal StackPanel UnderlayButtonStack;
+        internal ComboBox UnderlaySelectionCb;
+        internal Button ManageUnderlaysBtn;
+        internal Button btnAddUnderlay2;
+        internal StackPanel ActiveUnderlayControlsStack;
+        internal Button BtnRemoveUnderlay;
+        internal Button btnRotateUnderlayDegrees;
+        internal TextBlock UnderlayRotationDegrees;
+        internal Button btnRotLeftUnderlay;
+        internal Button btnRotRightUnderlay;
+        internal Border UnderlayMovementBorder;
+        internal TextBox UnderlayMovAmtTb;
+        internal Border UnderlayBorder;
+        internal StackPanel MoveUnderlayStack;
+        internal RepeatButton btnMoveUnderlayRight;
+        internal RepeatButton btnMoveUnderlayDown;
+        internal RepeatButton btnMoveUnderlayUp;
+        internal RepeatButton btnMoveUnderlayLeft;
+        internal Button UnderlayInformationBtn;
+        internal Button btnSetUnderlayAxis;
+        internal Button ResetUnderlayAxisBtn;
+        internal Button ResetUnderlayMarginBtn;
+        internal Button SaveUnderlayToDiskBtn;
+        internal Border MarkingControls;
+        internal SliderSwitch ModeSwitch3D;
+        internal StackPanel Mode3DOptions;
+        internal Button Save3DBtn;
+        internal StackPanel PaperSize3DStack;
+        internal ComboBox PaperSize3DCb;
+        internal Button btnZoomExtents3D;
+        internal StackPanel ZoomInOutStack;
+        internal RepeatButton btnZoomIn3D;
+        internal RepeatButton btnZoomOut3D;
+        internal RepeatButton btnRotateLeft3D;
+        internal RepeatButton btnRotateRight3D;
+        internal RepeatButton btnCameraUp;
+        internal RepeatButton btnCameraDown;
+        internal StackPanel PanControls3D;
+        internal RepeatButton btnPanLeft3D;
+        internal RepeatButton btnPanUp3D;
+        internal RepeatButton btnPanDown3D;
+        internal RepeatButton btnPanRight3D;
+        internal StackPanel ShowUnderlay3DStack;
+        internal Button ToggleUnderlay3DBtn;
+        internal Button ShowExtents3DBtn;
+        internal Button ShowDrawingCanvas3DBtn;
+        internal Button ShowAllUZ3DBtn;
+        internal Button ShowAllMarkings3DBtn;
+        internal Button btnViewManager;
+        internal Button btnSaveView;
+        internal ComboBox cmbViews;
+        internal Border TextControls;
+        internal StackPanel PaperSize2DStack;
+        internal ComboBox PaperSize2DCb;
+        internal Button CreateTextLabelsBtn;
+        internal Button DeleteAllQuavivanTextLabelsBtn;
+        internal Button btnAddTextBtn;
+        internal Button DeleteAllTextLabelsBtn;
+        internal Border CompontTextFontSizeBorder;
+        internal TextBox CompTextFontSizeTb;
+        internal Button UpdateAllPCTbFontSizeBtn;
+        internal StackPanel MoveQuavivanTextStack;
+        internal RepeatButton MoveAllTextLeft;
+        internal RepeatButton MoveAllTextUp;
+        internal RepeatButton MoveAllTextDown;
+        internal RepeatButton MoveAllTextRight;
+        internal StackPanel MoveTextBoxesStack;
+        internal RepeatButton MoveAllTextBoxesLeft;
+        internal RepeatButton MoveAllTextBoxesUp;
+        internal RepeatButton MoveAllTextBoxesDown;
+        internal RepeatButton MoveAllTextBoxesRight;
+        internal StackPanel SoldBar;
+        internal Label NotesLbl;
+        internal ComboBox SoldNotesCb;
+        internal Button btnAddUseZoneText;
+        internal Button btnAddSlideText;
+        internal Border SitePlanTextFontSizeBorder;
+        internal TextBox SitePlanTextFontSizeTb;
+        internal Button PrintAreaSep;
+        internal ToggleButton btnTogglePrintArea;
+        internal StackPanel SetPrintArea;
+        internal Button btnAutoSizePrintArea;
+        internal TextBox ZoomIncrement;
+        internal RepeatButton ScaleSelectionBoxUp;
+        internal RepeatButton ScaleSelectionBoxDown;
+        internal StackPanel PrintAreaMoveControls;
+        internal Border TranslateBorder;
+        internal TextBox TranslateIncrement;
+        internal RepeatButton MoveSelectionBoxLeft;
+        internal RepeatButton MoveSelectionBoxUp;
+        internal RepeatButton MoveSelectionBoxDown;
+        internal RepeatButton MoveSelectionBoxRight;
+        internal StackPanel FOTTableControls;
+        internal Button btnToggleInches;
+        internal StackPanel MOTPaperSize2DStack;
+        internal ComboBox MOTPaperSize2DCb;
+        internal ToggleButton ToggleMarkingsGeoBtn;
+        internal ToggleButton btnHideCompositeZone1;
+        internal StackPanel MOTControlsStack;
+        internal Button RefreshMOTBtn;
+        internal Border MOTLabelFontSizeBorder;
+        internal TextBox MOTLabelFontSizeTb;
+        internal RepeatButton MOT_FontSizeUp;
+        internal RepeatButton MOT_FontSizeDown;
+        internal Border MOTFontSizeBorder;
+        internal TextBox MOTFontSizeTb;
+        internal RepeatButton btnIncrease_MOT_TableFontSize;
+        internal RepeatButton btnDecrease_MOT_TableFontSize;
+        internal TextBox MOT_ColumnsTb;
+        internal RepeatButton MOT_ColumnsUp;
+        internal RepeatButton MOT_ColumnsDown;
+        internal TextBox MOT_RowsTb;
+        internal RepeatButton MOT_RowsUp;
+        internal RepeatButton MOT_RowsDown;
+        internal RepeatButton Move_MOT_TableLeft;
+        internal RepeatButton Move_MOT_TableUp;
+        internal RepeatButton Move_MOT_TableDown;
+        internal RepeatButton Move_MOT_TableRight;
+        internal StackPanel FT_Stack;
+        internal RepeatButton MoveMountLocationsTableLeft;
+        internal RepeatButton MoveMountLocationsTableUp;
+        internal RepeatButton MoveMountLocationsTableDown;
+        internal RepeatButton MoveMountLocationsTableRight;
+        internal CheckBox Lock_MOT_MLT;
+        internal ToggleButton btnToggleMOTPrintArea;
+        internal StackPanel SetMOTPrintArea;
+        internal Button btnAutoSizeMOTPrintArea;
+        internal TextBox MOTZoomIncrement;
+        internal RepeatButton ScaleMOTSelectionBoxUp;
+        internal RepeatButton ScaleMOTSelectionBoxDown;
+        internal StackPanel MOTPrintAreaMoveControls;
+        internal Border TranslateMOTBorder;
+        internal TextBox TranslateMOTIncrement;
+        internal RepeatButton MoveMOTSelectionBoxLeft;
+        internal RepeatButton MoveMOTSelectionBoxUp;
+        internal RepeatButton MoveMOTSelectionBoxDown;
+        internal RepeatButton MoveMOTSelectionBoxRight;
+        internal Button ToggleDimensionsBtn;
+        internal StackPanel Telem3DStack;
+        internal StackPanel TelemHeaderStack;
+        internal Button SetCameraDistBtn;
+        internal Button SetCameraAngleBtn;
+        internal Button SetCameraRotationBtn;
+        internal Button SetCameraTargetXBtn;
+        internal Button SetCameraTargetYBtn;
+        internal Button SetCameraTargetZBtn;
+        internal TextBox CameraTypeBox;
+        internal TextBox CameraDistanceBox;
+        internal TextBox CameraAngleBox;
+        internal TextBox RotationAngleBox;
+        internal TextBox TargetXBox;
+        internal TextBox TargetZBox;
+        internal TextBox TargetYBox;
+        internal TextBox X1Y1Z1TB;
+        internal TextBox X2Y2Z2TB;
+        internal Button CreateCrosshairBtn;
+        internal Button CreateLineBtn;
+        internal Button SaveSitePlan3DRender;
+        internal ColumnDefinition DrawingCanvasColumn;
+        internal StackPanel Preliminary2DButtonStack;
+        internal Button ShowFootingsBtn;
+        internal Button ToggleDevMarkingsBtn;
+        internal Button ResetAndCloseBtn;
+        internal SliderSwitch MoveStructuresSwitch2D;
+        internal SliderSwitch ZEUnderlaySwitch2D;
+        internal Expander InstructionsExp;
+        internal Expander DrawingCanvasExp;
+        internal ToggleButton DrawingCanvasBtn;
+        internal ToggleButton TextToolBtn;
+        internal ToggleButton RectangleToolBtn;
+        internal ToggleButton EllipseToolBtn;
+        internal Expander RectangleSizeExp;
+        internal TextBox RectWidthTb;
+        internal TextBox RectLengthTb;
+        internal Button BtnResetRect;
+        internal ToggleButton PolygonToolBtn;
+        internal TextBox PolyCountTb;
+        internal ToggleButton LineToolBtn;
+        internal ToggleButton ArcToolBtn;
+        internal ToggleButton Arc3ToolBtn;
+        internal ToggleButton MoveToolBtn;
+        internal ToggleButton MeasureToolBtn;
+        internal Button DeleteAllPolygonsBtn;
+        internal ToggleButton SelectionToolBtn;
+        internal TextBox MoveIncrementTb;
+        internal StackPanel MovePolyStack;
+        internal RepeatButton btnPanPolyRight;
+        internal RepeatButton btnPanPolyDown;
+        internal RepeatButton btnPanPolyUp;
+        internal RepeatButton btnPanPolyLeft;
+        internal Button ShowAllLinesInLineGroupBtn;
+        internal Button AddAllLinesToLineGroupBtn;
+        internal Button AddLineToLineGroupBtn;
+        internal Button RemoveLineFromLineGroupBtn;
+        internal Button RemoveAllLinesFromLineGroupBtn;
+        internal Button ConvertLineGroupToPolygonBtn;
+        internal Expander DimensionExp;
+        internal StackPanel DimStack;
+        internal TextBox X1Y1_2D;
+        internal TextBox X2Y2_2D;
+        internal Button CreateDimBtn;
+        internal TextBox DistanceTb;
+        internal Button GetDistanceBtn;
+        internal StackPanel DevTools2D1;
+        internal TextBox XY_2D;
+        internal Button Create2DCrosshairBtn;
+        internal Button Delete2DCrosshairsBtn;
+        internal StackPanel DimensionBar;
+        internal Button CreateAlignedHDimBtn;
+        internal Button CreateAlignedVDimBtn;
+        internal Button CreateAlignedVertHorizDimBtn;
+        internal Button CreateDimensionBtn;
+        internal Button CreateDimensionPromptsBtn;
+        internal Border LeaderDistanceBorder;
+        internal TextBox LeaderLengthTb;
+        internal Button DeleteAllDimensionsBtn;
+        internal Expander LeaderArrowsExp;
+        internal StackPanel LeaderArrowMainStack;
+        internal Button btnClearAllLeaders;
+        internal Button btnResetLeaders;
+        internal Button btnSetLeaders;
+        internal Image LeaderArrowLengthImage;
+        internal TextBox LeaderArrowLength;
+        internal RepeatButton btnIncreaseLeaderArrowLength;
+        internal RepeatButton btnDecreaseLeaderArrowLength;
+        internal Image LeaderArrowWidthImage;
+        internal TextBox LeaderArrowWidth;
+        internal RepeatButton btnIncreaseLeaderArrowWidth;
+        internal RepeatButton btnDecreaseLeaderArrowWidth;
+        internal Image LeaderArrowThicknessImage;
+        internal TextBox LeaderArrowThickness;
+        internal RepeatButton btnIncreaseLeaderArrowThickness;
+        internal RepeatButton btnDecreaseLeaderArrowThickness;
+        internal Image LeaderThicknessImage;
+        internal TextBox LeaderThickness;
+        internal RepeatButton btnIncreaseLeaderThickness;
+        internal RepeatButton btnDecreaseLeaderThickness;
+        internal Canvas ArrowPreviewCanvas;
+        internal Line ArrowheadLine1;
+        internal Line ArrowheadLine2;
+        internal Line ArrowLine;
+        internal ScrollViewer SitePlan2DScroller;
+        internal Grid SitePlan2DHostingGrid;
+        internal Canvas UnderlayCanvas;
+        internal PanelControl2D SitePlan2D;
+        internal Canvas DrawingCanvas;
+        internal Border SelectionBorder;
+        internal Border SelectionBorder3D;
+        internal Border MOTSelectionBorder;
+        internal Grid SitePlan3DHostingGrid;
+        internal SiteViewport3D SitePlanViewport3D;
+        internal Label PassthroughLabel;
+        internal Border Telemetry2D;
+        internal Label XPos;
+        internal Label YPos;
+        internal Label ZoomAmt;
+        internal StackPanel AreaSamplesStack;
+        internal Label AreaLbl;
+        internal StackPanel SamplesStack;
+        internal TextBox SamplesTb;
+        internal Button RefreshAreaEstimateBtn1;
+        internal Button RefreshAreaEstimateBtn;
+        internal ToggleButton btnShowCompositeZone;
+        internal ToggleButton btnHideCompositeZone;
+        internal TextBox SnapRadiusTb;
+        internal SliderSwitch SnapSwitch;
+        internal StackPanel FootingSnapStack;
+        internal SliderSwitch FootingSnapSwitch;
+        internal TextBox ActiveToolTb;
+        internal TextBox ActiveToolInstructionsTb;
+        internal TextBox UtilityMsgTb;
+        internal Border WaitBorder;
+        internal TextBox WaitTb;
         #endregion Layout
     }
 }
