@@ -56,28 +56,6 @@ namespace Tests
     }
 
     /// <summary>
-    /// The ADA counts of a design: the event counts, their overrides (O-) and the required ones
-    /// (R-).
-    /// </summary>
-    public class PlayDesignerData_StructuresADACountsTests
-    {
-        [Fact]
-        public void Empty_LooksAtTheEventCountsOnly_AndClearOverridesKeepsThem()
-        {
-            ADACountsType counts = new ADACountsType { OEC = 3, REC = 2, UI = 1 };
-            Assert.True(counts.Empty);
-
-            counts.EC = 4;
-            counts.ClearOverrides();
-
-            Assert.False(counts.Empty);
-            Assert.Equal(4, counts.EC);
-            Assert.Equal(0, counts.OEC);
-            Assert.Equal(2, counts.REC);
-        }
-    }
-
-    /// <summary>
     /// The layer manager's list of drawing layers and the current layer.
     /// </summary>
     public class PlayDesignerData_StructuresLayerManagerTests

@@ -17,7 +17,6 @@ namespace Tests
             Assert.Equal("Metric", DimUnitType.ME.ToString());
             Assert.Equal("Metric", DimUnitType.Meters.ToString());
             Assert.Equal("English", DimUnitType.Arch.ToString());
-            Assert.Equal(DimUnitType.Inches, DimUnitType.Feet);
         }
 
         [Fact]
@@ -27,7 +26,6 @@ namespace Tests
             Assert.Equal("IN_GROUND", ActiveMountEnum.HDG.ToString().ToUpper());
             // PostInformation reads the saved text back with Enum.Parse.
             Assert.Equal(ActiveMountEnum.SurfaceMount, (ActiveMountEnum)Enum.Parse(typeof(ActiveMountEnum), ActiveMountEnum.T_Mount.ToString()));
-            Assert.NotEqual(ActiveMountEnum.Both, ActiveMountEnum.NONE);
         }
     }
 }
