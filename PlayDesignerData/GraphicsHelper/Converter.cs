@@ -28,28 +28,7 @@ namespace GraphicsHelper
             return ColorHelper.GetColorFromHexString(hexString);
         }
 
-        /// <summary>
-        /// A new opaque brush of the brush's colour; only a SolidColorBrush is accepted.
-        /// </summary>
-        public static SolidColorBrush Convert_Brush_To_SolidColorBrush(Brush brush)
-        {
-            return ColorHelper.Convert_Brush_To_SolidColorBrush(brush);
-        }
-
-        /// <summary>
-        /// The opaque drawing colour of a SolidColorBrush.
-        /// </summary>
-        public static System.Drawing.Color Convert_Brush_To_Color(Brush brush)
-        {
-            return ColorHelper.Convert_Brush_To_Color(brush);
-        }
-
         public static SolidColorBrush Convert_Color_To_SolidColorBrush(System.Drawing.Color color)
-        {
-            return ColorHelper.Convert_Color_To_SolidColorBrush(color);
-        }
-
-        public static SolidColorBrush Convert_Color_To_SolidColorBrush(Color color)
         {
             return ColorHelper.Convert_Color_To_SolidColorBrush(color);
         }

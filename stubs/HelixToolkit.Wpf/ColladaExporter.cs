@@ -24,12 +24,6 @@ namespace HelixToolkit.Wpf
             Write(ViewportModels.GetMeshes(viewport), stream);
         }
 
-        public void Export(System.Windows.DependencyObject viewport, Stream stream)
-        {
-            Viewport3D found = ViewportModels.FindViewport(viewport);
-            Write(found != null ? ViewportModels.GetMeshes(found) : new List<ViewportMesh>(), stream);
-        }
-
         private static void Write(List<ViewportMesh> meshes, Stream stream)
         {
             CultureInfo inv = CultureInfo.InvariantCulture;

@@ -24,24 +24,6 @@ namespace HelixToolkit.Wpf
     /// </summary>
     internal static class ViewportModels
     {
-        /// <summary>
-        /// The viewport itself, or the first Viewport3D inside a control that wraps one.
-        /// </summary>
-        public static Viewport3D FindViewport(DependencyObject visual)
-        {
-            if (visual is Viewport3D viewport)
-                return viewport;
-            if (!(visual is Visual) && !(visual is Visual3D))
-                return null;
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(visual); i++)
-            {
-                Viewport3D found = FindViewport(VisualTreeHelper.GetChild(visual, i));
-                if (found != null)
-                    return found;
-            }
-            return null;
-        }
-
         public static List<ViewportMesh> GetMeshes(Viewport3D viewport)
         {
             var meshes = new List<ViewportMesh>();

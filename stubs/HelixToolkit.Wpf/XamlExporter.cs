@@ -20,10 +20,5 @@ namespace HelixToolkit.Wpf
             copy.Children.Add(new ModelVisual3D { Content = ViewportModels.GetModelGroup(viewport) });
             XamlWriter.Save(copy, stream);
         }
-
-        public void Export(System.Windows.DependencyObject viewport, Stream stream)
-        {
-            Export(ViewportModels.FindViewport(viewport) ?? new Viewport3D(), stream);
-        }
     }
 }

@@ -8,20 +8,12 @@ namespace PlayDesigner.UI
     /// <summary>
     /// One poster of the Poster Front/Back output: its title and structure, and the front, back
     /// and top view images printed on it. A saved poster view fills the fields; a new tab starts
-    /// blank. Edits are written straight into PosterViewInformation.
+    /// blank. Edits are written straight into the poster view.
     /// </summary>
     public class PosterTab : TabItem
     {
         #region Fields
         private MainWindow _MainWindow;
-        private PrintedView3DInformation _PosterViewInformation;
-        #endregion
-
-        #region Properties
-        public PrintedView3DInformation PosterViewInformation
-        {
-            get { return _PosterViewInformation; }
-        }
         #endregion
 
         #region Constructors
@@ -34,7 +26,6 @@ namespace PlayDesigner.UI
         public PosterTab(MainWindow mw, PrintedView3DInformation data, string headerName)
         {
             _MainWindow = mw;
-            _PosterViewInformation = data;
             Header = headerName;
 
             StackPanel panel = new StackPanel { Margin = new Thickness(5) };

@@ -13,13 +13,11 @@ namespace PlayDesigner.UI
     public class SimplexNoise : ShaderEffect
     {
         #region Dependency Properties
-        public static readonly DependencyProperty InputProperty = ShaderEffect.RegisterPixelShaderSamplerProperty("Input", typeof(SimplexNoise), 0);
         public static readonly DependencyProperty SizeProperty = DependencyProperty.Register("Size", typeof(double), typeof(SimplexNoise), new UIPropertyMetadata(1.0, PixelShaderConstantCallback(0)));
         public static readonly DependencyProperty IntensityProperty = DependencyProperty.Register("Intensity", typeof(double), typeof(SimplexNoise), new UIPropertyMetadata(1.0, PixelShaderConstantCallback(1)));
         #endregion
 
         #region Properties
-        public Brush Input { get { return (Brush)GetValue(InputProperty); } set { SetValue(InputProperty, value); } }
         public double Size { get { return (double)GetValue(SizeProperty); } set { SetValue(SizeProperty, value); } }
         public double Intensity { get { return (double)GetValue(IntensityProperty); } set { SetValue(IntensityProperty, value); } }
         #endregion
@@ -27,7 +25,6 @@ namespace PlayDesigner.UI
         #region Constructor
         public SimplexNoise()
         {
-            UpdateShaderValue(InputProperty);
             UpdateShaderValue(SizeProperty);
             UpdateShaderValue(IntensityProperty);
         }
