@@ -117,7 +117,8 @@ namespace PlayDesigner.UI.Exports
 
         /// <summary>
         /// Rebuilds the product picker for the chosen category. The combo's Tag must be the row
-        /// StackPanel whose first child holds the category selector.
+        /// StackPanel whose first child holds the category selector. Only CreateNewQuoteLineItem,
+        /// which nothing calls, wires this, so the picker gets no handler of its own.
         /// </summary>
         private void ProductTypeCb_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -186,160 +187,17 @@ namespace PlayDesigner.UI.Exports
                         ComboBoxItem infoToBeStored = new ComboBoxItem();
                         infoToBeStored.Content = string.Format("{0} | {1}", comp.Partnumber, comp.Name);
                         // Seven fields joined by '|': part number, name, file name, price,
-                        // discount, freight, manufacturer. ProductNumberCb_SelectionChanged reads
-                        // them by position, so the order must stay in step with it.
+                        // discount, freight, manufacturer.
                         infoToBeStored.Tag = string.Format("{0} | {1} | {2} | {3} | {4} | {5} | {6}", comp.Partnumber, comp.Name, comp.FileName, comp.Price, comp.Discount, comp.Freight, comp.Manufacturer);
 
                         ComboBoxItem cbItem = infoToBeStored;
                         newCb.Items.Add(cbItem);
                     }
-                    newCb.SelectionChanged += ProductNumberCb_SelectionChanged;
                     // Keeps the category selector at index 0 and drops any earlier product picker,
                     // so changing category does not stack pickers.
                     mainStack.Children.RemoveRange(1, mainStack.Children.Count - 1);
                     pPartnumberStack.Children.Add(newCb);
                     mainStack.Children.Add(pPartnumberStack);
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine(ex.Message);
-            }
-
-        }
-
-        /// <summary>
-        /// Turns the picked product into a new order line and replaces the temporary picker row
-        /// with a real line item.
-        /// </summary>
-        private void ProductNumberCb_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            try
-            {
-                if (sender is ComboBox && (sender as ComboBox).Tag is StackPanel)
-                {
-                    ComboBox cb = (ComboBox)sender;
-                    StackPanel mainStack = (StackPanel)cb.Tag;
-
-                    int sel = cb.SelectedIndex;
-                    // Splitting on '|' and then trimming each field undoes the " | " separators
-                    // written by ProductTypeCb_SelectionChanged.
-                    List<string> comboInfo = (cb.Items[sel] as ComboBoxItem).Tag.ToString().Split('|').ToList();
-                    string pNum = comboInfo[0].Trim();
-                    string pDesc = comboInfo[1].Trim();
-                    string pFileName = comboInfo[2].Trim();
-                    double pPrice = Convert.ToDouble(comboInfo[3].Trim());
-                    double pDiscount = Convert.ToDouble(comboInfo[4].Trim());
-                    double pFreight = Convert.ToDouble(comboInfo[5].Trim());
-                    string pManufacturer = comboInfo[6].Trim();
-                    // The tag built here has seven fields, so the manufacturer name is used for
-                    // the discount lookup unless an eighth field is present.
-                    string pManufacturerDiscountName = comboInfo.Count > 7 ? comboInfo[7].Trim() : pManufacturer;
-
-                    // Order detail keys are numeric strings. The new key is the highest existing
-                    // key plus one, so an empty order starts at "1".
-                    int lastKey = 0;
-                    foreach (var od in _CurrentOrder.OrderDetails)
-                    {
-                        int val = Convert.ToInt32(od.Key);
-                        if (lastKey < val)
-                            lastKey = val;
-                    }
-
-                    string intToBeStored = lastKey.ToString();
-                    OrderDetail od2 = new OrderDetail
-                    {
-
-                        ProductNum = pNum,
-                        ModelNumber = pNum,
-                        Description = pDesc,
-                        Filename = pFileName,
-                        Qty = 1,
-                        Discount = pDiscount != 0 ? pDiscount : DesignTabFunctions.GetDiscountForPart(pManufacturerDiscountName, "", pNum),
-                        UnitPrice = pPrice != 0 ? pPrice : DesignTabFunctions.GetPriceForPart(pNum),
-                        SortOrder = GetLastSortOrder() + 1,
-                        Freight = pFreight,
-                        Manufacturer = pManufacturer,
-                        ComponentsList = new List<string> { string.Format("{0}-{1}|{2}", pNum, pDesc, 1) },
-                        NonPDItem = true
-                    };
-
-
-                    StackPanel stack = CreateQuoteLineItem(od2);
-                    // Only a line that is not first in the dictionary gets top spacing, separating
-                    // it from the row above.
-                    if (_CurrentOrder.OrderDetails.Keys.Count > 0)
-                    {
-                        if ((lastKey + 1).ToString() != _CurrentOrder.OrderDetails.Keys.First())
-                        {
-                            stack.Margin = new Thickness(0, 5, 0, 0);
-                        }
-                    }
-                    QuoteLineItemStack.Children.Add(stack);
-                    // The picker row was only a placeholder, so it is removed once the real line
-                    // is added.
-                    QuoteLineItemStack.Children.Remove(mainStack);
-
-
-
-                    _CurrentOrder.OrderDetails.Add((lastKey + 1).ToString(), od2);
-                    // The stored totals are increased by this one line rather than recomputed. A
-                    // new line counts at quantity 1, and shipping is not added again.
-                    _CurrentOrder.RetailSubtotal += od2.UnitPrice * od2.Qty;
-                    _CurrentOrder.RetailQuoteTotal += od2.UnitPrice * od2.Qty;
-                    _CurrentOrder.DiscountedSubtotal += od2.Qty * PlayDesigner.Utilities.Utilities.GetDoubleFromCurrency(od2.DiscountPrice);
-                    _CurrentOrder.CostQuoteTotal += od2.Qty * PlayDesigner.Utilities.Utilities.GetDoubleFromCurrency(od2.DiscountPrice);
-
-                    double tempAmount = 0;
-                    // This block matches the surcharge logic in UpdateTotalsByOrderDetails. Keep
-                    // the two in step.
-                    if (_InternalSettings.SurchargePercent != 0)
-                    {
-                        tempAmount = _CurrentOrder.SurchargeAmount;
-                        // A stored surcharge of 0 is recalculated from the quote, unless the
-                        // configured quote percentage is "0", which forces the surcharge to zero.
-                        if (tempAmount == 0 && _SurchargeInformation["SurchargeQuotePercentage"].Value != "0")
-                        {
-                            tempAmount = GetSurchargeFromQuoteDetails(_CurrentOrder);
-                            _CurrentOrder.SurchargeAmount = tempAmount;
-                        }
-                        else if (_SurchargeInformation["SurchargeQuotePercentage"].Value == "0")
-                            tempAmount = 0;
-
-                        // The surcharge row built by CreateSurchargeLineItem has 9 children: the
-                        // quantity (1) at index 2, the amount at 3 and the total at 6. With any
-                        // other layout the row is left as it is.
-                        if (_SurchargeLineItem.Children.Count == 9)
-                        {
-                            if (_SurchargeLineItem.Children[2] is TextBox && _SurchargeLineItem.Children[3] is TextBox && _SurchargeLineItem.Children[6] is TextBox)
-                            {
-                                TextBox percentTb = _SurchargeLineItem.Children[2] as TextBox;
-                                // Text that cannot be parsed gives 0 for the percent, so the row
-                                // total shows zero.
-                                double.TryParse(percentTb.Text, out double percentAmount);
-                                TextBox amountTb = (TextBox)_SurchargeLineItem.Children[3];
-                                amountTb.Text = tempAmount.ConvertToCurrencyText();
-                                TextBox totalTb = (TextBox)_SurchargeLineItem.Children[6];
-                                totalTb.Text = (tempAmount * percentAmount).ConvertToCurrencyText();
-                            }
-                        }
-                        // The displayed retail figures include the surcharge, but
-                        // _CurrentOrder.RetailSubtotal does not.
-                        double tempRetailSubtotal = _CurrentOrder.RetailSubtotal + tempAmount;
-                        RetailSubtotalTb.Text = tempRetailSubtotal.ConvertToCurrencyText();
-                        RetailTotalTb.Text = (tempRetailSubtotal + _CurrentOrder.ShippingEstimate).ConvertToCurrencyText();
-                    }
-                    else
-                    {
-                        RetailSubtotalTb.Text = _CurrentOrder.RetailSubtotalText;
-                        RetailTotalTb.Text = _CurrentOrder.RetailQuoteTotalText;
-                        // With surcharges disabled the row is replaced by an empty panel. The
-                        // count check above then skips it from now on.
-                        _SurchargeLineItem = new StackPanel();
-                    }
-
-                    DiscountedSubtotalTb.Text = _CurrentOrder.DiscountedSubtotalText;
-                    CostTotalTb.Text = _CurrentOrder.CostQuoteTotalText;
                 }
             }
             catch (Exception ex)
