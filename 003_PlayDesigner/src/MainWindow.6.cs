@@ -264,14 +264,29 @@ namespace PlayDesigner
         #region Data
 
         /// <summary>
-        /// The AX sub-assemblies and sub-components, read from their tables once.
+        /// The AX sub-assemblies and sub-components, read from their tables once. A read that
+        /// fails (null) is tried again, as the other table reads are.
         /// </summary>
         public void GetSubComponentAssemblyData(string subAssemblyTable, string subComponentTable)
         {
             if (_PD_SubComponentsDictionary.Count == 0)
+            {
                 _PD_SubComponentsDictionary = GALMELIN_Quavivan.GetPlayDesignerSubComponents(subComponentTable);
+                while (_PD_SubComponentsDictionary == null)
+                {
+                    Utilities.Utilities.ThreadDelay();
+                    _PD_SubComponentsDictionary = GALMELIN_Quavivan.GetPlayDesignerSubComponents(subComponentTable);
+                }
+            }
             if (_PD_SubAssembliesDictionary.Count == 0)
+            {
                 _PD_SubAssembliesDictionary = GALMELIN_Quavivan.GetPlayDesignerSubAssemblies(_PD_SubComponentsDictionary, subAssemblyTable);
+                while (_PD_SubAssembliesDictionary == null)
+                {
+                    Utilities.Utilities.ThreadDelay();
+                    _PD_SubAssembliesDictionary = GALMELIN_Quavivan.GetPlayDesignerSubAssemblies(_PD_SubComponentsDictionary, subAssemblyTable);
+                }
+            }
         }
 
         /// <summary>
