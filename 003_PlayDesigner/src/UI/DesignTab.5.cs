@@ -8,7 +8,6 @@ using System.Windows.Documents;
 using GraphicsHelper;
 
 using SQLTables;
-using KCD_Data = PlayDesigner.Data_Structures.KCD;
 using PDU = PlayDesigner.Data_Structures.PDU;
 using CDD = PlayDesigner.Data_Structures.ComponentDataDictionary;
 
@@ -182,41 +181,41 @@ namespace PlayDesigner.UI
                 // Age filtering is skipped for site furnishings and the listed families. A part is
                 // hidden only when its flag for the kit age range reads NO; an age range not
                 // listed here filters nothing.
-                if ((Data_Structures.KCD.ProductType.ToUpper() != "SITE_FURNISHINGS") && !excludedFamilies.Contains(cd.Family.ToUpper()))
+                if ((KCD_Data.ProductType.ToUpper() != "SITE_FURNISHINGS") && !excludedFamilies.Contains(cd.Family.ToUpper()))
                 {
                     // The AgeAppropriateFor indexer is expected to hold every key used below for
                     // parts reaching this check.
-                    if ((Data_Structures.KCD.AgeRange.ToUpper() == "AGE6_23") && (cd.AgeSettings.AgeAppropriateFor["Age6_23"].ToUpper() == "NO"))
+                    if ((KCD_Data.AgeRange.ToUpper() == "AGE6_23") && (cd.AgeSettings.AgeAppropriateFor["Age6_23"].ToUpper() == "NO"))
                     {
                         continue;
                     }
 
-                    if ((Data_Structures.KCD.AgeRange.ToUpper() == "AGE2_5") && (cd.AgeSettings.AgeAppropriateFor["Age2_5"].ToUpper() == "NO"))
+                    if ((KCD_Data.AgeRange.ToUpper() == "AGE2_5") && (cd.AgeSettings.AgeAppropriateFor["Age2_5"].ToUpper() == "NO"))
                     {
                         continue;
                     }
 
-                    if ((Data_Structures.KCD.AgeRange.ToUpper() == "AGE2_12") && (cd.AgeSettings.AgeAppropriateFor["Age2_12"].ToUpper() == "NO"))
+                    if ((KCD_Data.AgeRange.ToUpper() == "AGE2_12") && (cd.AgeSettings.AgeAppropriateFor["Age2_12"].ToUpper() == "NO"))
                     {
                         continue;
                     }
 
-                    if ((Data_Structures.KCD.AgeRange.ToUpper() == "AGE5_12") && (cd.AgeSettings.AgeAppropriateFor["Age5_12"].ToUpper() == "NO"))
+                    if ((KCD_Data.AgeRange.ToUpper() == "AGE5_12") && (cd.AgeSettings.AgeAppropriateFor["Age5_12"].ToUpper() == "NO"))
                     {
                         continue;
                     }
 
-                    if ((Data_Structures.KCD.AgeRange.ToUpper() == "AGE9_14") && (cd.AgeSettings.AgeAppropriateFor["Age9_14"].ToUpper() == "NO"))
+                    if ((KCD_Data.AgeRange.ToUpper() == "AGE9_14") && (cd.AgeSettings.AgeAppropriateFor["Age9_14"].ToUpper() == "NO"))
                     {
                         continue;
                     }
 
-                    if ((Data_Structures.KCD.AgeRange.ToUpper() == "AGE13PLUS") && (cd.AgeSettings.AgeAppropriateFor["Age13plus"].ToUpper() == "NO"))
+                    if ((KCD_Data.AgeRange.ToUpper() == "AGE13PLUS") && (cd.AgeSettings.AgeAppropriateFor["Age13plus"].ToUpper() == "NO"))
                     {
                         continue;
                     }
 
-                    if ((Data_Structures.KCD.AgeRange.ToUpper() == "AGE14PLUS") && (cd.AgeSettings.AgeAppropriateFor["Age14plus"].ToUpper() == "NO"))
+                    if ((KCD_Data.AgeRange.ToUpper() == "AGE14PLUS") && (cd.AgeSettings.AgeAppropriateFor["Age14plus"].ToUpper() == "NO"))
                     {
                         continue;
                     }
@@ -228,17 +227,17 @@ namespace PlayDesigner.UI
 
                     // With a kit type other than RH5 or RH3 the part type must match exactly;
                     // parts typed ALL pass every kit type.
-                    if ((Data_Structures.KCD.SystemType.ToUpper() != "RH5") && (Data_Structures.KCD.SystemType.ToUpper() != "RH3") && (cd.SystemType.ToUpper() != Data_Structures.KCD.SystemType.ToUpper()))
+                    if ((KCD_Data.SystemType.ToUpper() != "RH5") && (KCD_Data.SystemType.ToUpper() != "RH3") && (cd.SystemType.ToUpper() != KCD_Data.SystemType.ToUpper()))
                     {
                         continue;
                     }
 
-                    if ((Data_Structures.KCD.SystemType.ToUpper() == "RH5") && (!r5.Contains(cd.SystemType.ToUpper())))
+                    if ((KCD_Data.SystemType.ToUpper() == "RH5") && (!r5.Contains(cd.SystemType.ToUpper())))
                     {
                         continue;
                     }
 
-                    if ((Data_Structures.KCD.SystemType.ToUpper() == "RH3") && (!r3.Contains(cd.SystemType.ToUpper())))
+                    if ((KCD_Data.SystemType.ToUpper() == "RH3") && (!r3.Contains(cd.SystemType.ToUpper())))
                     {
                         continue;
                     }
