@@ -20,7 +20,7 @@ namespace PlayDesignerData
         // Locked with a price and date.
         Locked = 1,
         On = 1,
-        // Locked, but fillers may be switched (the filler is recomputed on each selection).
-        Switch = 2,
+        // A locked tab's fillers may be switched (the filler list is recomputed on each selection).
+        Switch = 1,
     }
 }

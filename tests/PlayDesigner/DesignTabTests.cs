@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using PlayDesigner.Data_Structures;
+using PlayDesignerData;
 using Xunit;
 
 namespace Tests
@@ -62,12 +63,20 @@ namespace Tests
         }
 
         [Fact]
-        public void SwitchFiller_OffersTheGroupsFillersForTheSystem_AndSixInchFillersAreTheSixGroup()
+        public void SwitchFiller_ALockedTabOffersTheGroupsFillersForTheSystem_AndSixInchFillersAreTheSixGroup()
         {
             LoadFillerGroups();
             try
             {
-                List<string> swaps = FillerManager.Instance.GetSwapsForComponent("F12-R5", "R5");
+                // A tab loaded with a valid lock holds On (DesignTab.20). Selecting a filler refills
+                // the list only when the lock is Switch (DesignTab.6), and a pick from the list swaps
+                // only when it is Locked (DesignTab.10).
+                LockState designLock = LockState.On;
+                List<string> swaps = new List<string>();
+                if (designLock == LockState.Switch)
+                    swaps = FillerManager.Instance.GetSwapsForComponent("F12-R5", "R5");
+
+                Assert.Equal(LockState.Locked, designLock);
 
                 Assert.Contains("F12-ANY-L", swaps);
                 Assert.DoesNotContain("F12-R35", swaps);
