@@ -404,6 +404,9 @@ namespace PlayDesigner
             }
             Elevations = null;
             ElevationTabDictionary.Clear();
+            TempElevationTabDictionary.Clear();
+            CustomViewTabList = new List<PrintedView3DInformation>();
+            PosterViewTabList = new List<PrintedView3DInformation>();
 
             GC.Collect();
         }

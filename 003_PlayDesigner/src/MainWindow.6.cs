@@ -132,15 +132,22 @@ namespace PlayDesigner
 
         /// <summary>
         /// Saves the project as a KCD and returns the file name, or an empty string when nothing
-        /// was saved. The project-level elements of the opened KCD are kept and its design tabs
-        /// are written anew; with encrypt each line is written encrypted, the format
-        /// _backgroundWorker_DoWork reads. A save marked as a revision (_SaveRevision) checks the
-        /// KCD into the vault. killApp ends the program after the save.
+        /// was saved. Every element _backgroundWorker_DoWork reads is built from the project as it
+        /// stands, in the shape that reader reads it, and each design tab by its own Save; with a
+        /// single design tab opened for editing, the opened file's other design tabs are kept.
+        /// With encrypt each line is written encrypted with the hidden KCD key, and the file is
+        /// left as it was when that key cannot be read. The design tabs count as changed (IsDirty)
+        /// until the file is written, so CloseKCD keeps them after a save that did not happen. A
+        /// save marked as a revision (_SaveRevision) checks the KCD into the vault. killApp ends
+        /// the program after the save.
         /// </summary>
         public string CommandSave(bool killApp, bool uploadKCD, bool encrypt)
         {
             if (SaveInProgress)
                 return string.Empty;
+
+            List<DesignTab> designTabs = tabControl.Items.OfType<DesignTab>().ToList();
+            designTabs.ForEach(designTab => designTab.IsDirty = true);
 
             if (RequiredFieldsInComplete())
             {
@@ -170,30 +177,108 @@ namespace PlayDesigner
             SaveInProgress = true;
             try
             {
-                XDocument document = KCD_Document.Root != null ? new XDocument(KCD_Document) : new XDocument(new XElement("PlayDesigner"));
-                List<DesignTab> designTabs = tabControl.Items.OfType<DesignTab>().ToList();
+                ProjectProperties pp = ProjectProperties.Instance;
+                TopViewSiteInformation site = TopViewSiteInformation.Instance;
+                ProjectOutput output = ProjectOutput.Instance;
+                Func<string, object, XAttribute> attribute = (name, value) => new XAttribute(name, value ?? string.Empty);
+                // Internal notes are stored encrypted with the key the reader decrypts them with.
+                Func<AttachmentNotes, string, string> noteText = (note, text) => note.NoteType == "Internal" ? Security.Encrypt(text, "<NOTE_DECRYPTION_KEY>") : text;
+                Func<System.Windows.Shapes.Line, string> leaderLine = line => line == null ? string.Empty : string.Format("{0},{1},{2},{3}", Math.Round(line.X1, 3), Math.Round(line.Y1, 3), Math.Round(line.X2, 3), Math.Round(line.Y2, 3));
+                Func<PrintedView3DInformation, XAttribute[]> printedView = view => new[] { attribute("DesignTab", view.DesignTab), attribute("Title", view.Title),
+                    attribute("StructureNumber", view.StructureNumber), attribute("SystemType", view.SystemType), attribute("AgeRange", view.AgeRange) };
 
-                // A single design tab opened for editing replaces only its own element.
-                foreach (XElement designTabElement in document.Root.Elements("DesignTab").ToList())
-                {
-                    string header = designTabElement.Attribute("Header") != null ? designTabElement.Attribute("Header").Value : string.Empty;
-                    if (_EditDesignTab == string.Empty || header == _EditDesignTab)
-                        designTabElement.Remove();
-                }
-                foreach (DesignTab designTab in designTabs)
-                    document.Root.Add(designTab.Save(true));
+                XDocument document = new XDocument(new XElement("PlayDesigner",
+                    // The reader looks a Purchase ID up until the database returns it, so a project without one writes none.
+                    pp.PurchaseID != string.Empty ? attribute("PurchaseID", pp.PurchaseID) : null,
+                    attribute("Rev", pp.Rev), attribute("RevDate", pp.RevDate), attribute("RevBy", pp.RevBy), attribute("RevNotes", pp.RevNotes),
+                    new XElement("ProjectProperties",
+                        attribute("ProjectName", pp.ProjectName), attribute("ProjectNumber", pp.ProjectNumber), attribute("PlayGrndAdv", PDU.Instance.AgentsOfDiscovery ? "Yes" : "No"),
+                        attribute("Budget", pp.Budget), attribute("CustomerName", pp.CustomerName), attribute("Zone", pp.ASTMUseZone),
+                        attribute("AccountNum", pp.AccountNum), attribute("CustGroup", pp.CustGroup), attribute("ProjectNotes", pp.ProjectNotes), attribute("ProjectType", pp.ProjectType),
+                        attribute("RequestedShipDate", pp.RequestedShipDate), attribute("RequestedRecieptDate", pp.RequestedRecieptDate), attribute("SalesOriginId", pp.SalesOriginId),
+                        attribute("DlvMode", pp.DlvMode), attribute("DlvTerm", pp.DlvTerm), attribute("PaymentTerms", pp.PaymentTerms), attribute("PayMode", pp.PayMode),
+                        attribute("SalesResponsibleFirstName", pp.SalesResponsibleFirstName), attribute("SalesResponsibleLastName", pp.SalesResponsibleLastName),
+                        attribute("SalesTakerFirstName", pp.SalesTakerFirstName), attribute("SalesTakerLastName", pp.SalesTakerLastName), attribute("Freight", pp.Freight),
+                        // The reader's second pass sets Contract to "None" and the site plan counts to 0 when their elements are missing.
+                        new XElement("Contract", pp.Contract),
+                        new XElement("SP_OEC", SP_ADA_Counts.OEC), new XElement("SP_OAC", SP_ADA_Counts.OAC), new XElement("SP_ORC", SP_ADA_Counts.ORC),
+                        new XElement("SP_OGC", SP_ADA_Counts.OGC), new XElement("SP_OTC", SP_ADA_Counts.OTC),
+                        new XElement("AttachmentNotes", pp.AttachmentNotesDictionary.Values.Select(note => new XElement("AttachmentNote",
+                            attribute("LineNumber", note.LineNumber), attribute("NoteType", note.NoteType),
+                            new XElement("Note", noteText(note, note.Note)), new XElement("Memo", noteText(note, note.Memo))))),
+                        new XElement("GlobalSettings", attribute("AutoCalc", AutoCalcSitePlanCounts), attribute("MetricUnits", MetricUnits),
+                            attribute("UserOriginPoint", site.UserOriginPoint.ToString()), attribute("UserOriginPointXY", site.UserOriginPointXY.ToString()),
+                            attribute("OriginStructureName", site.OriginStructureName), attribute("RoofHeightOverride", PlayDesignerConfigSettings.RoofHeightOverride)),
+                        // The distributor the project is saved with; opening it offers to switch to that one.
+                        new XElement("DealerInformation", attribute("CompanyName", DealerInformation.Instance.CompanyName),
+                            attribute("RepAbbrev", DealerInformation.Instance.RepAbbrev), attribute("SalesContactName", DealerInformation.Instance.SalesContactName)),
+                        new XElement("CustomerAddress", attribute("Line1", pp.CustomerAddressLine1), attribute("Line2", pp.CustomerAddressLine2), attribute("City", pp.CustomerAddressCity),
+                            attribute("State", pp.CustomerAddressState), attribute("Zip", pp.CustomerAddressZip), attribute("Country", pp.CustomerCountry),
+                            attribute("Phone", pp.CustomerAddressPhone), attribute("Contact", pp.CustomerAddressContact)),
+                        new XElement("Shipping", attribute("Name", pp.DeliveryLocationName), attribute("StreetAddress", pp.DeliveryStreetAddress), attribute("StreetAddress2", pp.DeliveryStreetAddress2),
+                            attribute("City", pp.DeliveryCity), attribute("State", pp.DeliveryState), attribute("Zip", pp.DeliveryZip), attribute("Country", pp.DeliveryCountry),
+                            attribute("Contact", pp.DeliveryContact), attribute("Phone", pp.DeliveryContactPhone)),
+                        new XElement("Installation", attribute("SameAsShipping", pp.InstallSameAsShipping), attribute("TBD", pp.InstallToBeDetermined), attribute("Name", pp.InstallLocationName),
+                            attribute("StreetAddress", pp.InstallStreetAddress), attribute("StreetAddress2", pp.InstallStreetAddress2), attribute("City", pp.InstallCity), attribute("State", pp.InstallState),
+                            attribute("Zip", pp.InstallZip), attribute("Country", pp.InstallCountry), attribute("Phone", pp.InstallContactPhone), attribute("Contact", pp.InstallContact))),
+                    new XElement("Underlays", PDU.Instance.UnderlayDictionary.Values.Select(underlay => new XElement("Underlay",
+                        new XElement("UnderlayName", underlay.UnderlayName), new XElement("UnderlayFilename", underlay.UnderlayFilename),
+                        new XElement("UnderlayImagePath", underlay.UnderlayImagePath), new XElement("UnderlayFileSize", underlay.UnderlayFileSize),
+                        new XElement("ImageStream", underlay.UnderlayImageValue), new XElement("UnderlaySortOrder", underlay.UnderlaySortOrder),
+                        new XElement("ScaleFactor", underlay.UnderlayScaleFactor), new XElement("Opacity", underlay.UnderlayOpacity),
+                        new XElement("UnderlayWidth", underlay.UnderlayWidth), new XElement("UnderlayHeight", underlay.UnderlayHeight),
+                        new XElement("UnderlayMargin", underlay.UnderlayMargin.ToString()), new XElement("UnderlayAxis", underlay.UnderlayAxis.ToString()),
+                        new XElement("UnderlayRotation", underlay.UnderlayRotation), new XElement("UnderlayTransform", underlay.UnderlayTransformValue)))),
+                    site.DimensionsXML,
+                    new XElement("DrawingCanvas", site.DrawingCanvasXElements),
+                    new XElement("ClientLetter", attribute("Date", ClientLetterInformation.Instance.Date)),
+                    new XElement("ManualCoverPage", new XElement("PurchaseID", output.PurchaseID), new XElement("SONumber", output.SONumber),
+                        new XElement("PONumber", output.PONumber), new XElement("OrderDate", output.OrderDate)),
+                    new XElement("Custom3DViews", CustomViewTabList.Select(view => new XElement("Custom3DView", printedView(view), attribute("ImageFilename", view.ImageFilename)))),
+                    new XElement("Poster3DViews", PosterViewTabList.Select(view => new XElement("Poster3DView", printedView(view), attribute("FrontImageFilename", view.FrontImageFilename),
+                        attribute("BackImageFilename", view.BackImageFilename), attribute("TopViewImageFilename", view.TopViewImageFilename)))),
+                    // The elevations as the output window left them, or as opened while it has not run.
+                    new XElement("Elevation3DViews", (Elevations != null ? ElevationTabDictionary : TempElevationTabDictionary).Values.Select(elevation => new XElement("Elevation",
+                        new XElement("StructureNumber", elevation.StructureNumber), new XElement("ElevationName", elevation.ElevationName), new XElement("PaperSize", elevation.PaperSize),
+                        new XElement("SingleImageSize", elevation.SingleImageSize), new XElement("ProductType", elevation.ProductType),
+                        new XElement("Dimensions", elevation.Dimensions.Select(dimension => new XElement("Dimension",
+                            new XElement("Pt1", dimension.Pt1.ToString()), new XElement("Pt2", dimension.Pt2.ToString()), new XElement("DimText", dimension.DimTextBox.Text.Trim()),
+                            new XElement("DimUnits", dimension.DimUnits.ToString()), new XElement("Direction", dimension.Direction), new XElement("ScaleFactor", dimension.ScaleFactor),
+                            new XElement("ScaleAmount", dimension.ScaleAmount), new XElement("LeaderLength", dimension.LeaderLength), new XElement("LeaderLine1", leaderLine(dimension.LeaderLine1)),
+                            new XElement("LeaderLine2", leaderLine(dimension.LeaderLine2)), new XElement("Tag", dimension.Tag))))))),
+                    new XElement("GeneralOutput",
+                        new XElement("OutputReports", attribute("PlayDesignerVersion", $"{_appName} {AppVersion}"),
+                            attribute("BOM", output.BillOfMaterials), attribute("ClientLetter", output.ClientLetter), attribute("ComplianceListing", output.ComplianceListing),
+                            attribute("DesignSummary", output.DesignSummaryDocument), attribute("OrderForm", output.OrderForm), attribute("PEMCoverPage", output.PlaygroundEquipmentManualCover),
+                            attribute("PrintedView3D", output.PrintedView3D), attribute("PrintedView3DCustom", output.PrintedView3DCustom), attribute("RepPriceQuote", output.RepPriceQuoteDocument),
+                            attribute("TopViewSite", output.TopViewSite), attribute("TopViewStructure", output.TopViewStructure), attribute("TopViewFooting", output.TopViewFooting),
+                            attribute("SitePlanFooting", output.SitePlanFooting), attribute("TopViewSite3D", output.TopViewSite3D),
+                            new XElement("PrintedView3D", output.Selected3DViews.Count > 0 ? attribute("SelectedView", string.Join("|", output.Selected3DViews)) : null)),
+                        new XElement("TopViewSite", site.OutputKCDInformation,
+                            new XElement("SitePlan3DViews", attribute("ShowUseZone3D", site.ShowSitePlan3DUZ), attribute("ShowDrawingCanvas3D", site.ShowSitePlan3DDrawingCanvas),
+                                attribute("ShowSitePlan3DUnderlay", site.ShowSitePlan3DUnderlay), site.ViewInformation3D != null ? attribute("ActiveView", site.ViewInformation3D.Name) : null,
+                                site.SitePlan3DViewsXML?.Elements("AlternateView")))),
+                    _EditDesignTab == string.Empty ? null : KCD_Document.Root.Elements("DesignTab").Where(element => (string)element.Attribute("Header") != _EditDesignTab),
+                    designTabs.Select(designTab => designTab.Save(true))));
 
                 if (encrypt)
                 {
                     string key = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", GALMELIN_Quavivan.Salt);
-                    IEnumerable<string> lines = document.ToString().Split('\n').Where(line => line.Trim() != string.Empty);
-                    File.WriteAllLines(filename, lines.Select(line => Security.Encrypt(line.TrimEnd('\r'), key)));
+                    List<string> lines = document.ToString().Split('\n').Where(line => line.Trim() != string.Empty).Select(line => Security.Encrypt(line.TrimEnd('\r'), key)).ToList();
+                    // With no key every line encrypts to nothing: the file on disk is not touched.
+                    if (lines.Contains(string.Empty))
+                    {
+                        MessageBox.Show("The project could not be saved: the key of the encrypted KCD could not be read, so the file was left as it was.", "Save", MessageBoxButton.OK, MessageBoxImage.Error);
+                        return string.Empty;
+                    }
+                    File.WriteAllLines(filename, lines);
                 }
                 else
                 {
                     document.Save(filename);
                 }
 
+                designTabs.ForEach(designTab => designTab.IsDirty = false);
                 KCD_Document = document;
                 _filename = filename;
                 SaveFilename = filename;

@@ -3,8 +3,9 @@ namespace PlayDesigner.UI
     public partial class DesignTab
     {
         /// <summary>
-        /// True while the tab holds changes that are not saved; CloseKCD leaves the tabs open while
-        /// one is set, so the save prompt can deal with it.
+        /// True while a save of the project was asked for and has not written the KCD: CommandSave
+        /// sets it on every design tab and clears it once the file is written. CloseKCD leaves the
+        /// tabs open while one is set, so New and Open keep the work the save prompt could not save.
         /// </summary>
         public bool IsDirty { get; set; }
 
