@@ -37,20 +37,19 @@ namespace PlayDesigner
         #region New, Open, Save
 
         /// <summary>
-        /// Starts a new project: the open one is offered for saving and closed, the project
-        /// properties are asked for, and the first design tab is added with its design properties.
+        /// Starts a new project: the open one is offered for saving (SaveProjectPrompt) and closed,
+        /// unless a save asked for did not happen; the project properties are asked for, and the
+        /// first design tab is added with its design properties.
         /// </summary>
         private void NewProjectFunction()
         {
             if (IsProjectOpen)
+                SaveProjectPrompt();
+            if (!CloseKCD())
             {
-                MessageBoxResult result = MessageBox.Show("Would you like to save the current project before starting a new one?", "New Project", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
-                if (result == MessageBoxResult.Cancel)
-                    return;
-                if (result == MessageBoxResult.Yes)
-                    CommandSave(false, true, true);
+                MessageBox.Show("Save or close the changed DesignTabs before starting a new project.", "New Project", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
             }
-            CloseKCD();
             ClearProject();
             IsProjectOpen = false;
 
@@ -82,24 +81,26 @@ namespace PlayDesigner
         }
 
         /// <summary>
-        /// Opens a KCD: the open project is closed, then the BackgroundWorker parses the file
+        /// Opens a KCD: the open project is offered for saving (SaveProjectPrompt) and closed,
+        /// unless a save asked for did not happen; then the BackgroundWorker parses the file
         /// (_backgroundWorker_DoWork) and its completion adds the design tabs. With editDesignTab
-        /// only the design tab named in EditDesignTab is opened; otherwise the whole file.
+        /// only the design tab named designTabName is opened; otherwise the whole file.
         /// </summary>
-        public void OpenPlayDesignerFile(string filename, bool editDesignTab)
+        public void OpenPlayDesignerFile(string filename, bool editDesignTab, string designTabName = "")
         {
             if (_backgroundWorker.IsBusy)
                 return;
+            if (IsProjectOpen)
+                SaveProjectPrompt();
             if (!CloseKCD())
             {
                 MessageBox.Show("Save or close the changed DesignTabs before opening another file.", "Open", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
-            string editTab = editDesignTab ? _EditDesignTab : string.Empty;
             ClearProject();
             IsProjectOpen = false;
-            _EditDesignTab = editTab;
+            _EditDesignTab = editDesignTab ? designTabName : string.Empty;
             _filename = filename;
 
             WaitVisibility = Visibility.Visible;

@@ -315,15 +315,8 @@ namespace PlayDesigner
             lsw.ShowDialog();
             if (lsw.OpenFile && lsw.Filename != string.Empty && File.Exists(lsw.Filename))
             {
-                if (lsw.OpenSelect)
-                {
-                    // The design tab the search window shows is the one opened. A refused open (a
-                    // file still loading, changed design tabs) keeps the open project's own.
-                    string editing = _EditDesignTab;
-                    if (!_backgroundWorker.IsBusy) _EditDesignTab = lsw.TabNameTb.Text;
-                    OpenPlayDesignerFile(lsw.Filename, true);
-                    if (!_backgroundWorker.IsBusy) _EditDesignTab = editing;
-                }
+                // The design tab the search window shows is the one opened.
+                if (lsw.OpenSelect) OpenPlayDesignerFile(lsw.Filename, true, lsw.TabNameTb.Text);
                 else OpenPlayDesignerFile(lsw.Filename, false);
             }
             // Open and merge are checked separately, so both can run if the window sets both
