@@ -487,48 +487,50 @@ namespace PlayDesigner
                 DesignTabFunctions.CallLayerManager(dt);
         }
 
-        // The number pad moves the 3D camera of the selected design tab: 8 up, 2 down, 4 and 6
-        // round the structure, 5 back to the start view.
+        // The number pad moves the selected components of the selected design tab (8 up, 2 down,
+        // 4 left, 6 right, as the right-click menu's arrows do); 5 asks for the step of the moves.
         private void NumPad8_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (SelectedDesignTab != null) SelectedDesignTab.CameraUpBtn_Click(sender, e);
+            if (SelectedDesignTab != null) SelectedDesignTab.MoveComponentByKey(Key.NumPad8);
         }
 
         private void NumPad2_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (SelectedDesignTab != null) SelectedDesignTab.CameraDownBtn_Click(sender, e);
+            if (SelectedDesignTab != null) SelectedDesignTab.MoveComponentByKey(Key.NumPad2);
         }
 
         private void NumPad4_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (SelectedDesignTab != null) SelectedDesignTab.RotateCameraLeft_Click(sender, e);
+            if (SelectedDesignTab != null) SelectedDesignTab.MoveComponentByKey(Key.NumPad4);
         }
 
         private void NumPad6_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (SelectedDesignTab != null) SelectedDesignTab.RotateCameraRight_Click(sender, e);
+            if (SelectedDesignTab != null) SelectedDesignTab.MoveComponentByKey(Key.NumPad6);
         }
 
         private void NumPad5_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (SelectedDesignTab != null) DesignTabFunctions.ResetCamera(SelectedDesignTab);
+            if (SelectedDesignTab != null) SelectedDesignTab.NumPad5_Custom();
         }
 
-        // F10 and F11 switch the selected design tab's 3D camera to orthographic and perspective;
-        // F12 goes back to the previous camera.
-        private void F10_Executed(object sender, ExecutedRoutedEventArgs e)
-        {
-            if (SelectedDesignTab != null) SelectedDesignTab.SwitchOrtho3DCamera(SelectedDesignTab);
-        }
-
+        // F11 pops the selected design tab's 3D view out into a window of its own (maximized), so
+        // the 2D plan and the 3D view show at the same time; closing that window docks it again.
         private void F11_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (SelectedDesignTab != null) SelectedDesignTab.SwitchPersp3DCamera(SelectedDesignTab);
+            DesignTab dt = SelectedDesignTab;
+            if (dt != null && dt.Viewport3DPopupWindow == null)
+            {
+                dt.CaptureViewport3D(dt, 0, 0);
+                dt.ViewPortPopup = true;
+            }
         }
 
+        // F12 toggles the selected design tab between 2D and 3D, as its 2D and 3D buttons do.
         private void F12_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (SelectedDesignTab != null) DesignTabFunctions.ResetPreviousCamera(SelectedDesignTab);
+            DesignTab dt = SelectedDesignTab;
+            if (dt != null) dt.Toggle2D3D(dt, !dt.Mode2D, dt.Mode2D, true);
         }
 
         #endregion
