@@ -67,6 +67,7 @@ namespace PlayDesigner
             IsProjectOpen = true;
             DesignTabOpenVisibility = Visibility.Visible;
             FunctionseMenu.Visibility = Visibility.Visible;
+            CreateRepQuoteFunction.Visibility = Visibility.Visible;
         }
 
         private void CommandOpen_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -318,6 +318,10 @@ namespace PlayDesigner
 
             _appName = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
 
+            // The developer user is decrypted before the security check and permissions, which
+            // compare the user name with it, as LibraryManager's start does.
+            PDU.Instance.DevUser = Utilities.Security.Decrypt("dAvbEkWqwL12CmrhoTE0Rw==", PlayDesignerConfigSettings.Salt);
+
             // Security and permissions are processed only after the design managers and pricing
             // data are loaded.
             InitializeSecurityCheck(true, true);
