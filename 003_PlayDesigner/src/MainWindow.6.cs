@@ -44,7 +44,11 @@ namespace PlayDesigner
         private void NewProjectFunction()
         {
             if (IsProjectOpen)
+            {
+                // Only a save asked for at this prompt that does not happen keeps the project open.
+                tabControl.Items.OfType<DesignTab>().ToList().ForEach(designTab => designTab.IsDirty = false);
                 SaveProjectPrompt();
+            }
             if (!CloseKCD())
             {
                 MessageBox.Show("Save or close the changed DesignTabs before starting a new project.", "New Project", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -92,7 +96,11 @@ namespace PlayDesigner
             if (_backgroundWorker.IsBusy)
                 return;
             if (IsProjectOpen)
+            {
+                // Only a save asked for at this prompt that does not happen keeps the project open.
+                tabControl.Items.OfType<DesignTab>().ToList().ForEach(designTab => designTab.IsDirty = false);
                 SaveProjectPrompt();
+            }
             if (!CloseKCD())
             {
                 MessageBox.Show("Save or close the changed DesignTabs before opening another file.", "Open", MessageBoxButton.OK, MessageBoxImage.Warning);
