@@ -51,13 +51,15 @@ namespace PlayDesignerData
 
         #region Paths
         public string PlayDesignerInstallPath { get; set; } = string.Empty;
-        public string SupportPathIT { get; set; } = string.Empty;
-        public string SupportPathInternal { get; set; } = string.Empty;
+        // The developers' and internal users' paths are the ones PlayDesigner's settings window
+        // shows for them (PDU's Dev_ and Internal_ server paths) until the config file names others.
+        public string SupportPathIT { get; set; } = PlayDesigner.Data_Structures.PDU.Instance.Dev_ServerPath;
+        public string SupportPathInternal { get; set; } = PlayDesigner.Data_Structures.PDU.Instance.Internal_ServerPath;
         // The reps' paths are the local support folders (as LibraryManager sets them for a rep and
         // PDU's Rep_ServerPath holds them) until the config file names others.
         public string SupportPathReps { get; set; } = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + @"\PlayDesigner\SUPPORT\";
-        public string LibraryPathIT { get; set; } = string.Empty;
-        public string LibraryPathInternal { get; set; } = string.Empty;
+        public string LibraryPathIT { get; set; } = PlayDesigner.Data_Structures.PDU.Instance.Dev_LibraryServerPath;
+        public string LibraryPathInternal { get; set; } = PlayDesigner.Data_Structures.PDU.Instance.Internal_LibraryServerPath;
         public string LibraryPathReps { get; set; } = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + @"\PlayDesigner\SUPPORT\LIBRARY\";
         public string SearchDirectory { get; set; } = string.Empty;
         #endregion
