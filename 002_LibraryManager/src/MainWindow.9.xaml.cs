@@ -542,15 +542,14 @@ namespace LibraryManager
         }
 
         /// <summary>
-        /// The Library Manager check: this machine's component data against the server's
-        /// ComponentData.xml (fetched like the other support XML files). A component the server
-        /// lists and this machine lacks is new; one whose revision differs is updated. Both lists
-        /// fill the status boxes and the download queues.
+        /// The Library Manager check: the installed library (the local library Install writes to,
+        /// read as the audit reads it: family folders and the revision in each component's 2D
+        /// XAML) against the server's ComponentData.xml (fetched like the other support XML
+        /// files). A component the server lists and the library lacks is new; one whose installed
+        /// revision is older is updated. Both lists fill the status boxes and the download queues.
         /// </summary>
         private void CheckLibrary()
         {
-            GetLocalComponentData(true);
-
             string remotePath = $"{ApplicationDataLocalPath}\\Temp\\PlayDesigner\\REMOTE\\";
             Directory.CreateDirectory(remotePath);
             if (!DownloadXML(XMLFilenames.First().Value, remotePath))
@@ -560,6 +559,7 @@ namespace LibraryManager
             }
             ComponentDataDictionary.Remote.Clear();
             ComponentDataDictionary.Remote.ReadComponentDataXML(remotePath + XMLFilenames.First().Value);
+            SearchLibraryForFiles("All", ApplicationDataLocalPath + @"\PlayDesigner\SUPPORT\LIBRARY\");
 
             _RemoteComponents = new Dictionary<string, string>();
             NewComponentCue.Clear();
@@ -569,17 +569,20 @@ namespace LibraryManager
             foreach (ComponentData remote in ComponentDataDictionary.Remote.Values.Where(c => c.Obsolete != "Yes").OrderBy(c => c.FileName))
             {
                 _RemoteComponents.Add(remote.FileName, remote.Name + "|" + remote.Revision + "|" + remote.Family);
-                if (!_LocalComponents.ContainsKey(remote.FileName))
+                if (!_LocalComponentFiles.ContainsKey(remote.FileName))
                 {
                     NewComponentCue.Add(remote.FileName);
                     NewStatusStack.Children.Add(new Label() { Content = $"{remote.FileName} ({remote.Family})", FontSize = 11 });
+                    continue;
                 }
-                else if (_LocalComponents[remote.FileName].Split('|')[1] != remote.Revision)
+                string localRevision = _LocalComponentFiles[remote.FileName].Split('|')[1];
+                if (int.TryParse(localRevision, out int local) && int.TryParse(remote.Revision, out int server) && local < server)
                 {
                     UpdatedComponentCue.Add(remote.FileName);
-                    UpdatedStatusStack.Children.Add(new Label() { Content = $"{remote.FileName} (rev {_LocalComponents[remote.FileName].Split('|')[1]} > {remote.Revision})", FontSize = 11 });
+                    UpdatedStatusStack.Children.Add(new Label() { Content = $"{remote.FileName} (rev {localRevision} > {remote.Revision})", FontSize = 11 });
                 }
             }
+            LocalCompCount.Content = _LocalComponentFiles.Count;
             RemoteCompCount.Content = _RemoteComponents.Count;
             NewCompCount.Content = NewComponentCue.Count;
             UpdatedCompCount.Content = UpdatedComponentCue.Count;
@@ -587,22 +590,30 @@ namespace LibraryManager
         }
 
         /// <summary>
-        /// Fetches one component package (&lt;file name&gt;.zip) into the folder Install reads. A
-        /// package that cannot be fetched is named on the console and left out.
+        /// Fetches one component package (&lt;file name&gt;.zip) into the folder Install reads.
+        /// client_ProgressChanged moves the bar and client_DownloadFileCompleted marks the package
+        /// done; the window keeps handling its events until then, so the loop's next package
+        /// starts after this one. A package that cannot be fetched is named on the console and
+        /// left out.
         /// </summary>
         private void DownloadComponentPackage(string fileSource, string filename, string destination)
         {
-            try
+            System.Windows.Threading.DispatcherFrame frame = new System.Windows.Threading.DispatcherFrame();
+            System.Net.WebClient client = new System.Net.WebClient();
+            client.DownloadProgressChanged += client_ProgressChanged;
+            client.DownloadFileCompleted += client_DownloadFileCompleted;
+            client.DownloadFileCompleted += (sender, e) =>
             {
-                using (System.Net.WebClient client = new System.Net.WebClient())
+                if (e.Error != null)
                 {
-                    client.DownloadFile(new Uri(fileSource + filename + ".zip"), destination + filename + ".zip");
+                    Console.WriteLine($"Cannot download {filename}.zip: {e.Error.Message}");
+                    File.Delete(destination + filename + ".zip");
                 }
-            }
-            catch (System.Net.WebException ex)
-            {
-                Console.WriteLine($"Cannot download {filename}.zip: {ex.Message}");
-            }
+                frame.Continue = false;
+            };
+            client.DownloadFileAsync(new Uri(fileSource + filename + ".zip"), destination + filename + ".zip");
+            System.Windows.Threading.Dispatcher.PushFrame(frame);
+            client.Dispose();
         }
 
         #endregion

@@ -349,8 +349,7 @@ namespace LibraryManager
                 foreach (string filename in NewComponentCue)
                 {
                     // Each file's reset is queued synchronously through the Dispatcher. FileSource
-                    // is overwritten each time, so after the loop it holds only the last file's
-                    // family folder.
+                    // then names this file's family folder, which its package is fetched from.
                     Dispatcher.Invoke(new Action(() =>
                         {
                             _DownloadComplete = false;
