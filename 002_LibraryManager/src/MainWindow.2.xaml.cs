@@ -392,11 +392,15 @@ namespace LibraryManager
             }
             else if (servertype == PlayDesigner.Data_Structures.ServerType.S3)
             {
-                AWSConnection access = GetVaultConnection();
+                AWSConnection access = new AWSConnection
+                {
+                    BucketName = "playdesignervault",
+                    Region = RegionEndpoint.USEast1
+                };
 
                 string itemplatepath = remotepath.Substring(1, remotepath.Length - 1);
                 string flist = itemplatepath + filename;
-                AmazonS3Client s3Client = new AmazonS3Client(access.Credentials, access.Config);
+                AmazonS3Client s3Client = new AmazonS3Client(access.Credentials, access.Region);
 
                 await AWS.S3DownloadFileAsync(s3Client, access.BucketName, flist, destination + filename);
 

@@ -276,24 +276,17 @@ namespace LibraryManager
         #region S3 Tools
 
         /// <summary>
-        /// The library vault: the bucket and service address come from the settings when they are
-        /// set (S3.bucketName, S3.serviceURL), else the vault's own bucket and region stand.
+        /// The bucket the S3 tools list: the one that AWS.cs's rename and delete on these lists
+        /// act on and list again.
         /// </summary>
-        private AWSConnection GetVaultConnection()
+        private AWSConnection GetMediaBucketConnection()
         {
-            AWSConnection connection = new AWSConnection
-            {
-                BucketName = "playdesignervault",
-                Region = Amazon.RegionEndpoint.USEast1
-            };
-            if (S3.bucketName != string.Empty) connection.BucketName = S3.bucketName;
-            if (S3.serviceURL != string.Empty) connection.ServiceURL = S3.serviceURL;
-            return connection;
+            return new AWSConnection() { BucketName = "example-media-bucket", Region = Amazon.RegionEndpoint.USEast1 };
         }
 
         private void CheckS3Vault_Click(object sender, RoutedEventArgs e)
         {
-            AWS.ListViewS3DirectoryContents(string.Empty, GetVaultConnection());
+            AWS.ListViewS3DirectoryContents(string.Empty, GetMediaBucketConnection());
         }
 
         /// <summary>
@@ -304,12 +297,12 @@ namespace LibraryManager
         {
             await ReadVaultThumbs();
             int count = _S3Dictionary.Values.Sum(folder => folder.Count);
-            MessageBox.Show($"{count} Thumbs.db files found in {_S3Dictionary.Count} folders of the vault.", "Check S3 Vault For Thumbs.db", MessageBoxButton.OK, MessageBoxImage.Information);
+            MessageBox.Show($"{count} Thumbs.db files found in {_S3Dictionary.Count} folders of the bucket.", "Check S3 Vault For Thumbs.db", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         private async Task ReadVaultThumbs()
         {
-            AWSConnection connection = await AWS.GetAllS3BucketContents(GetVaultConnection());
+            AWSConnection connection = await AWS.GetAllS3BucketContents(GetMediaBucketConnection());
             _S3Dictionary.Clear();
             foreach (S3ObjectData data in connection.S3Objects)
             {
@@ -329,13 +322,13 @@ namespace LibraryManager
             UserPromptWindow upw = new UserPromptWindow("Read Remote S3 Directory", fieldTypes, false, true);
             upw.ShowDialog();
             if (!upw.Cancel && upw.Fields["RemotePath"].Value != string.Empty)
-                AWS.ListViewS3DirectoryContents(upw.Fields["RemotePath"].Value, GetVaultConnection());
+                AWS.ListViewS3DirectoryContents(upw.Fields["RemotePath"].Value, GetMediaBucketConnection());
         }
 
         private async void ManageThumbsDBFiles_Click(object sender, RoutedEventArgs e)
         {
             if (_S3Dictionary.Count == 0) await ReadVaultThumbs();
-            AWS.ListViewS3DictionaryContents(_S3Dictionary, GetVaultConnection());
+            AWS.ListViewS3DictionaryContents(_S3Dictionary, GetMediaBucketConnection());
         }
 
         #endregion
