@@ -233,7 +233,7 @@ namespace LibraryManager
                 HDD_Name = hardwarecredentials.HDD_Name,
                 HDD_Serial = hardwarecredentials.HDD_Serial,
                 BIOS_SM = hardwarecredentials.BIOS_SM,
-                BIOS_Serial = hardwarecredentials.BIOS_Serial,
+                BIOS_Serial = hardwarecredentials.HDD_Serial,
                 BIOS_Caption = hardwarecredentials.BIOS_Caption,
                 BIOS_Maker = hardwarecredentials.BIOS_Maker
             };

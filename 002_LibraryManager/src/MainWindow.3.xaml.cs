@@ -95,11 +95,9 @@ namespace LibraryManager
                 if (document.Root.Element("Settings").Descendants("Server").Descendants("IMAGES_SFTP_Password").Count() > 0)
                 { var encrypted = (document.Root.Element("Settings").Descendants("Server").Descendants("IMAGES_SFTP_Password").First().Value); if (encrypted.Contains("=")) { _PlayDesignerConfigSettings.IMAGES_SFTP_Password = Crypto.Decrypt(encrypted, salt); if (_PlayDesignerConfigSettings.IMAGES_SFTP_Password.Contains("=")) _PlayDesignerConfigSettings.IMAGES_SFTP_Password = Crypto.Decrypt(EncryptionStringValues.IMAGES_SFTP_Password, salt); } else _PlayDesignerConfigSettings.IMAGES_SFTP_Password = Crypto.Decrypt(EncryptionStringValues.IMAGES_SFTP_Password, salt); }
 
-                // The SFTP server's host and port stay encrypted; they are decrypted where they are used.
+                // The SFTP server's host stays encrypted; it is decrypted where it is used.
                 if (document.Root.Element("Settings").Descendants("Server").Descendants("SFTP_Host").Count() > 0)
                     _PlayDesignerConfigSettings.SFTP_Host = document.Root.Element("Settings").Descendants("Server").Descendants("SFTP_Host").First().Value;
-                if (document.Root.Element("Settings").Descendants("Server").Descendants("SFTP_Port").Count() > 0)
-                    _PlayDesignerConfigSettings.SFTP_Port = document.Root.Element("Settings").Descendants("Server").Descendants("SFTP_Port").First().Value;
 
                 _PlayDesignerConfigSettings.DefaultWebsite = document.Root.Element("Settings").Descendants("WebAddresses").Descendants("DefaultWebsite").First().Value;
                 _PlayDesignerConfigSettings.DefaultWebsiteSearch = document.Root.Element("Settings").Descendants("WebAddresses").Descendants("DefaultWebsiteSearch").First().Value;

@@ -57,7 +57,7 @@ namespace LibraryManager
                             // The location is recorded before the file is read, so a later click
                             // against the same source will not read it again.
                             _supportpathlocation = "Design";
-                            this.Title = string.Format("Library Manager {0} (Design)",programVersion);
+                            this.Title = string.Format("Libary Manager {0} (Design)",programVersion);
                             ComponentDataDictionary.Instance.ReadComponentDataXML(componentDatafilePath);
                         }
                         else
@@ -76,13 +76,11 @@ namespace LibraryManager
                         if (result == MessageBoxResult.Yes)
                         {
                             CheckLibrary(((System.Windows.Controls.ComboBoxItem)FamilyFilterCb.SelectedValue).Content.ToString(), LibraryPath);
-                            AdjustButtons = true;
                         }
                     }
                     else if (FamilyFilterCb.SelectedItem != null)
                     {
                         CheckLibrary(((System.Windows.Controls.ComboBoxItem)FamilyFilterCb.SelectedValue).Content.ToString(), LibraryPath);
-                        AdjustButtons = true;
                     }
 
                 }), DispatcherPriority.ContextIdle);
@@ -139,7 +137,7 @@ namespace LibraryManager
                         {
                             Console.WriteLine("Reading Local ComponentData.xml file...");
                             _supportpathlocation = "Local";
-                            this.Title = string.Format("Library Manager {0} (Local)", programVersion);
+                            this.Title = string.Format("Libary Manager {0} (Local)", programVersion);
                             ComponentDataDictionary.Instance.ReadComponentDataXML(componentDatafilePath);
                         }
                         else

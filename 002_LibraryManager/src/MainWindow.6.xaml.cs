@@ -373,7 +373,7 @@ namespace LibraryManager
                     foreach (KeyValuePair<string, string> item in _LocalComponentFiles)
                     {
                         LibraryFiles libFile = new LibraryFiles();
-                        if (GetLibraryFile(item).NAME != string.Empty) libFile = GetLibraryFile(item);
+                        if (GetLibraryFile(item) != new LibraryFiles()) libFile = GetLibraryFile(item);
                         else
                         {
                             continue;

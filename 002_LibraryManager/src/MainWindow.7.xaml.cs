@@ -499,7 +499,7 @@ namespace LibraryManager
 
         /// <summary>
         /// Extracts the given images archive into SUPPORT\IMAGES, creating the folder first if
-        /// needed. When it finishes it sets _ImgCb.
+        /// needed. When it finishes it sets _TemCb, not _ImgCb.
         /// </summary>
         public void ExtractImages(string imagesSourceFilename)
         {
@@ -534,7 +534,7 @@ namespace LibraryManager
                         MessageBox.Show($"Error extracting PlayDesigner Images\n\n" + Ex.Message);
                     }
 
-                    _ImgCb.IsChecked = true;
+                    _TemCb.IsChecked = true;
                 }
                 catch (Exception Ex)
                 {

@@ -40,16 +40,10 @@ namespace LibraryManager
         }
 
         /// <summary>
-        /// Nothing is written on the way out: revision notes are saved by their own window. A
-        /// download that is still running is only left when the user says so.
+        /// Nothing is written on the way out: revision notes are saved by their own window.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (!_DownloadComplete)
-            {
-                MessageBoxResult result = MessageBox.Show("A download is still running. Close the Library Manager anyway?", _SolutionName, MessageBoxButton.YesNo, MessageBoxImage.Question);
-                if (result != MessageBoxResult.Yes) e.Cancel = true;
-            }
         }
 
         private void FitStatusScroller()

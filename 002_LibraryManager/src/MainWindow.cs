@@ -663,7 +663,7 @@ namespace LibraryManager
                         {
                             Console.WriteLine("Reading IT ComponentData.xml file...");
                             _supportpathlocation = "IT";
-                            Title = String.Format("Library Manager {0} (IT)", programVersion);
+                            Title = String.Format("Libary Manager {0} (IT)", programVersion);
                             ComponentDataDictionary.Instance.ReadComponentDataXML(componentDatafilePath);
 
                         }

@@ -345,7 +345,7 @@ namespace LibraryManager
             _InstallProgressBar = InstallProgressBar;
             _InstallProgressBarLbl = InstallProgressBarLbl;
 
-            Title = string.Format("Library Manager {0} ({1})", programVersion + _alpha, _supportpathlocation);
+            Title = string.Format("Libary Manager {0} ({1})", programVersion + _alpha, _supportpathlocation);
 
             // FamilyNames must be filled before the combo box loop runs. Families with no current
             // components have already been removed from it.
