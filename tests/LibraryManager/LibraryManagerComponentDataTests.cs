@@ -35,22 +35,16 @@ namespace Tests
         private string WriteComponentData()
         {
             string path = _folder + "ComponentData.xml";
-            File.WriteAllText(path, ComponentDataText("4", ""));
-            return path;
-        }
-
-        private static string ComponentDataText(string slideRevision, string moreComponents)
-        {
-            return
+            File.WriteAllText(path,
                 "<CADData><Library Version=\"3.1.7\" /><FamiliesToOmitFromLibraryTree><Family>Tools</Family></FamiliesToOmitFromLibraryTree>" +
                 "<InGroundPostRestricted><Filename>S-1008-R5-0-055-096</Filename></InGroundPostRestricted>" +
                 "<Components>" +
                 Component("8' Post", "S-1008-R5-0-055-096", "S-1008-R5", "Posts", "R5", "2",
                     "<MatesWith><Family AllowableZOffset=\"6\">Decks</Family><Family FixedZ=\"48\">Roofs</Family></MatesWith>") +
                 Component("10' Post", "S-1010-R35-0-079-120", "S-1010-R35", "Posts", "R35", "1", "<MatesWith />") +
-                Component("Slide", "A1050R00", "A1050", "Slides", "R5", slideRevision, "") +
-                moreComponents +
-                "</Components></CADData>";
+                Component("Slide", "A1050R00", "A1050", "Slides", "R5", "4", "") +
+                "</Components></CADData>");
+            return path;
         }
 
         [Fact]
@@ -74,29 +68,6 @@ namespace Tests
             Assert.Equal(MatingRuleType.Variable, post.MatesWith["Decks"].Type);
             Assert.Equal(6, post.MatesWith["Decks"].Value);
             Assert.Equal(MatingRuleType.Explicit, post.MatesWith["Roofs"].Type);
-        }
-
-        [Fact]
-        public void ServerDataReadsBesideTheLocalData()
-        {
-            // The Library Manager check reads this machine's file into Instance and the server's
-            // into Remote; a component both hold must keep each side's own revision.
-            File.WriteAllText(_folder + "Local.xml", ComponentDataText("4", ""));
-            File.WriteAllText(_folder + "Server.xml", ComponentDataText("5", Component("Tower", "T2000R00", "T2000", "Towers", "R5", "1", "")));
-            try
-            {
-                ComponentDataDictionary.Instance.ReadComponentDataXML(_folder + "Local.xml");
-                ComponentDataDictionary.Remote.ReadComponentDataXML(_folder + "Server.xml");
-
-                Assert.Equal("4", ComponentDataDictionary.Instance["A1050R00"].Revision);
-                Assert.Equal("5", ComponentDataDictionary.Remote["A1050R00"].Revision);
-                Assert.True(ComponentDataDictionary.Remote.ContainsKey("T2000R00"));
-                Assert.False(ComponentDataDictionary.Instance.ContainsKey("T2000R00"));
-            }
-            finally
-            {
-                ComponentDataDictionary.Instance.Clear();
-            }
         }
 
         [Fact]

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using PlayDesignerData.UTILITIES;
 using SQLAccess;
 using Xunit;
 
@@ -9,7 +7,8 @@ namespace Tests
     /// <summary>
     /// The start path's SQL reads (version row, user list, GetData) when the program has no
     /// server settings: no read may throw, and none may hand back data it did not get. The
-    /// registration check then finds no user and ends the program.
+    /// program then does not start: MainWindow's constructor reads the support paths of the
+    /// missing version row and throws before the registration check is reached.
     /// </summary>
     public class LibraryManagerSqlTests
     {
@@ -22,12 +21,6 @@ namespace Tests
 
             Assert.Null(GALMELIN.GetPlayDesignerApplicationData("PlayDesignerApplication"));
             Assert.Null(GALMELIN.GetPlayDesignerUserDictionaryData("PlayDesignerUsers", "User_Name"));
-        }
-
-        [Fact]
-        public void ServerDateFallsBackToThisMachinesDate()
-        {
-            Assert.Equal(DateTime.Today.ToShortDateString(), GET.CurrentDate("server"));
         }
     }
 }

@@ -9,8 +9,9 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The family zips of Create Family Zip (DotNetZip.CompressFolder) and the library archives
-    /// that Install New / Updated and Download And Extract Library unpack (DotNetZip.UnZipFile).
+    /// The family zips of Create Family Zip (DotNetZip.CompressFolder) and the archives that
+    /// Download And Extract Library and Install DWG Library unpack (DotNetZip.UnZipFile). Install
+    /// New / Updated unpack their packages with DotNetZip.ExtractFiles, which is not run here.
     /// </summary>
     public class LibraryManagerZipTests : IDisposable
     {
