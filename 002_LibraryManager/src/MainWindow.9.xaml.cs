@@ -40,16 +40,10 @@ namespace LibraryManager
         }
 
         /// <summary>
-        /// Nothing is written on the way out: revision notes are saved by their own window. A
-        /// download that is still running is only left when the user says so.
+        /// Nothing is written on the way out: revision notes are saved by their own window.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (!_DownloadComplete)
-            {
-                MessageBoxResult result = MessageBox.Show("A download is still running. Close the Library Manager anyway?", _SolutionName, MessageBoxButton.YesNo, MessageBoxImage.Question);
-                if (result != MessageBoxResult.Yes) e.Cancel = true;
-            }
         }
 
         private void FitStatusScroller()
@@ -276,24 +270,17 @@ namespace LibraryManager
         #region S3 Tools
 
         /// <summary>
-        /// The library vault: the bucket and service address come from the settings when they are
-        /// set (S3.bucketName, S3.serviceURL), else the vault's own bucket and region stand.
+        /// The bucket the S3 tools list: the one that AWS.cs's rename and delete on these lists
+        /// act on and list again.
         /// </summary>
-        private AWSConnection GetVaultConnection()
+        private AWSConnection GetMediaBucketConnection()
         {
-            AWSConnection connection = new AWSConnection
-            {
-                BucketName = "playdesignervault",
-                Region = Amazon.RegionEndpoint.USEast1
-            };
-            if (S3.bucketName != string.Empty) connection.BucketName = S3.bucketName;
-            if (S3.serviceURL != string.Empty) connection.ServiceURL = S3.serviceURL;
-            return connection;
+            return new AWSConnection() { BucketName = "example-media-bucket", Region = Amazon.RegionEndpoint.USEast1 };
         }
 
         private void CheckS3Vault_Click(object sender, RoutedEventArgs e)
         {
-            AWS.ListViewS3DirectoryContents(string.Empty, GetVaultConnection());
+            AWS.ListViewS3DirectoryContents(string.Empty, GetMediaBucketConnection());
         }
 
         /// <summary>
@@ -304,12 +291,12 @@ namespace LibraryManager
         {
             await ReadVaultThumbs();
             int count = _S3Dictionary.Values.Sum(folder => folder.Count);
-            MessageBox.Show($"{count} Thumbs.db files found in {_S3Dictionary.Count} folders of the vault.", "Check S3 Vault For Thumbs.db", MessageBoxButton.OK, MessageBoxImage.Information);
+            MessageBox.Show($"{count} Thumbs.db files found in {_S3Dictionary.Count} folders of the bucket.", "Check S3 Vault For Thumbs.db", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         private async Task ReadVaultThumbs()
         {
-            AWSConnection connection = await AWS.GetAllS3BucketContents(GetVaultConnection());
+            AWSConnection connection = await AWS.GetAllS3BucketContents(GetMediaBucketConnection());
             _S3Dictionary.Clear();
             foreach (S3ObjectData data in connection.S3Objects)
             {
@@ -329,13 +316,13 @@ namespace LibraryManager
             UserPromptWindow upw = new UserPromptWindow("Read Remote S3 Directory", fieldTypes, false, true);
             upw.ShowDialog();
             if (!upw.Cancel && upw.Fields["RemotePath"].Value != string.Empty)
-                AWS.ListViewS3DirectoryContents(upw.Fields["RemotePath"].Value, GetVaultConnection());
+                AWS.ListViewS3DirectoryContents(upw.Fields["RemotePath"].Value, GetMediaBucketConnection());
         }
 
         private async void ManageThumbsDBFiles_Click(object sender, RoutedEventArgs e)
         {
             if (_S3Dictionary.Count == 0) await ReadVaultThumbs();
-            AWS.ListViewS3DictionaryContents(_S3Dictionary, GetVaultConnection());
+            AWS.ListViewS3DictionaryContents(_S3Dictionary, GetMediaBucketConnection());
         }
 
         #endregion
@@ -542,15 +529,14 @@ namespace LibraryManager
         }
 
         /// <summary>
-        /// The Library Manager check: this machine's component data against the server's
-        /// ComponentData.xml (fetched like the other support XML files). A component the server
-        /// lists and this machine lacks is new; one whose revision differs is updated. Both lists
-        /// fill the status boxes and the download queues.
+        /// The Library Manager check: the installed library (the local library Install writes to,
+        /// read as the audit reads it: family folders and the revision in each component's 2D
+        /// XAML) against the server's ComponentData.xml (fetched like the other support XML
+        /// files). A component the server lists and the library lacks is new; one whose installed
+        /// revision is older is updated. Both lists fill the status boxes and the download queues.
         /// </summary>
         private void CheckLibrary()
         {
-            GetLocalComponentData(true);
-
             string remotePath = $"{ApplicationDataLocalPath}\\Temp\\PlayDesigner\\REMOTE\\";
             Directory.CreateDirectory(remotePath);
             if (!DownloadXML(XMLFilenames.First().Value, remotePath))
@@ -560,6 +546,7 @@ namespace LibraryManager
             }
             ComponentDataDictionary.Remote.Clear();
             ComponentDataDictionary.Remote.ReadComponentDataXML(remotePath + XMLFilenames.First().Value);
+            SearchLibraryForFiles("All", ApplicationDataLocalPath + @"\PlayDesigner\SUPPORT\LIBRARY\");
 
             _RemoteComponents = new Dictionary<string, string>();
             NewComponentCue.Clear();
@@ -569,17 +556,20 @@ namespace LibraryManager
             foreach (ComponentData remote in ComponentDataDictionary.Remote.Values.Where(c => c.Obsolete != "Yes").OrderBy(c => c.FileName))
             {
                 _RemoteComponents.Add(remote.FileName, remote.Name + "|" + remote.Revision + "|" + remote.Family);
-                if (!_LocalComponents.ContainsKey(remote.FileName))
+                if (!_LocalComponentFiles.ContainsKey(remote.FileName))
                 {
                     NewComponentCue.Add(remote.FileName);
                     NewStatusStack.Children.Add(new Label() { Content = $"{remote.FileName} ({remote.Family})", FontSize = 11 });
+                    continue;
                 }
-                else if (_LocalComponents[remote.FileName].Split('|')[1] != remote.Revision)
+                string localRevision = _LocalComponentFiles[remote.FileName].Split('|')[1];
+                if (int.TryParse(localRevision, out int local) && int.TryParse(remote.Revision, out int server) && local < server)
                 {
                     UpdatedComponentCue.Add(remote.FileName);
-                    UpdatedStatusStack.Children.Add(new Label() { Content = $"{remote.FileName} (rev {_LocalComponents[remote.FileName].Split('|')[1]} > {remote.Revision})", FontSize = 11 });
+                    UpdatedStatusStack.Children.Add(new Label() { Content = $"{remote.FileName} (rev {localRevision} > {remote.Revision})", FontSize = 11 });
                 }
             }
+            LocalCompCount.Content = _LocalComponentFiles.Count;
             RemoteCompCount.Content = _RemoteComponents.Count;
             NewCompCount.Content = NewComponentCue.Count;
             UpdatedCompCount.Content = UpdatedComponentCue.Count;
@@ -587,22 +577,30 @@ namespace LibraryManager
         }
 
         /// <summary>
-        /// Fetches one component package (&lt;file name&gt;.zip) into the folder Install reads. A
-        /// package that cannot be fetched is named on the console and left out.
+        /// Fetches one component package (&lt;file name&gt;.zip) into the folder Install reads.
+        /// client_ProgressChanged moves the bar and client_DownloadFileCompleted marks the package
+        /// done; the window keeps handling its events until then, so the loop's next package
+        /// starts after this one. A package that cannot be fetched is named on the console and
+        /// left out.
         /// </summary>
         private void DownloadComponentPackage(string fileSource, string filename, string destination)
         {
-            try
+            System.Windows.Threading.DispatcherFrame frame = new System.Windows.Threading.DispatcherFrame();
+            System.Net.WebClient client = new System.Net.WebClient();
+            client.DownloadProgressChanged += client_ProgressChanged;
+            client.DownloadFileCompleted += client_DownloadFileCompleted;
+            client.DownloadFileCompleted += (sender, e) =>
             {
-                using (System.Net.WebClient client = new System.Net.WebClient())
+                if (e.Error != null)
                 {
-                    client.DownloadFile(new Uri(fileSource + filename + ".zip"), destination + filename + ".zip");
+                    Console.WriteLine($"Cannot download {filename}.zip: {e.Error.Message}");
+                    File.Delete(destination + filename + ".zip");
                 }
-            }
-            catch (System.Net.WebException ex)
-            {
-                Console.WriteLine($"Cannot download {filename}.zip: {ex.Message}");
-            }
+                frame.Continue = false;
+            };
+            client.DownloadFileAsync(new Uri(fileSource + filename + ".zip"), destination + filename + ".zip");
+            System.Windows.Threading.Dispatcher.PushFrame(frame);
+            client.Dispose();
         }
 
         #endregion
