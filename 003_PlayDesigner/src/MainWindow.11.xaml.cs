@@ -755,6 +755,11 @@ namespace PlayDesigner
 
             OutputWindow outputWindow = new OutputWindow(this, outputTabs, false, false) { Owner = this };
             outputWindow.ShowDialog();
+            // Handing back the elevations tab empties ElevationTabDictionary (a new ElevationsTab
+            // clears it), so it is filled again from that tab for the PDF and for Save.
+            if (Elevations != null)
+                foreach (ElevationTab et in Elevations.ElevationTabControl.Items.OfType<ElevationTab>())
+                    ElevationTabDictionary[et.ElevationInfo.ID] = et.ElevationInfo;
 
             if (outputWindow.CreateOutput)
                 CreateOutput(outputTabs, CustomViewTabList, ElevationTabDictionary);

@@ -11,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml.Linq;
 
@@ -247,7 +248,8 @@ namespace PlayDesigner
                     new XElement("Custom3DViews", CustomViewTabList.Select(view => new XElement("Custom3DView", printedView(view), attribute("ImageFilename", view.ImageFilename)))),
                     new XElement("Poster3DViews", PosterViewTabList.Select(view => new XElement("Poster3DView", printedView(view), attribute("FrontImageFilename", view.FrontImageFilename),
                         attribute("BackImageFilename", view.BackImageFilename), attribute("TopViewImageFilename", view.TopViewImageFilename)))),
-                    // The elevations as the output window left them, or as opened while it has not run.
+                    // Once an output window has handed back its elevations tab (Elevations), the views that tab holds,
+                    // which PrintDocuments puts back in ElevationTabDictionary; before that, the ones read from the file.
                     new XElement("Elevation3DViews", (Elevations != null ? ElevationTabDictionary : TempElevationTabDictionary).Values.Select(elevation => new XElement("Elevation",
                         new XElement("StructureNumber", elevation.StructureNumber), new XElement("ElevationName", elevation.ElevationName), new XElement("PaperSize", elevation.PaperSize),
                         new XElement("SingleImageSize", elevation.SingleImageSize), new XElement("ProductType", elevation.ProductType),
@@ -268,7 +270,8 @@ namespace PlayDesigner
                             new XElement("SitePlan3DViews", attribute("ShowUseZone3D", site.ShowSitePlan3DUZ), attribute("ShowDrawingCanvas3D", site.ShowSitePlan3DDrawingCanvas),
                                 attribute("ShowSitePlan3DUnderlay", site.ShowSitePlan3DUnderlay), site.ViewInformation3D != null ? attribute("ActiveView", site.ViewInformation3D.Name) : null,
                                 site.SitePlan3DViewsXML?.Elements("AlternateView")))),
-                    _EditDesignTab == string.Empty ? null : KCD_Document.Root.Elements("DesignTab").Where(element => (string)element.Attribute("Header") != _EditDesignTab),
+                    _EditDesignTab == string.Empty ? null : KCD_Document.Root.Elements("DesignTab").Where(element => (string)element.Attribute("Header") != _EditDesignTab
+                        && !designTabs.Any(designTab => ((designTab.Header as StackPanel).Children[0] as TextBlock).Text == (string)element.Attribute("Header"))),
                     designTabs.Select(designTab => designTab.Save(true))));
 
                 if (encrypt)
