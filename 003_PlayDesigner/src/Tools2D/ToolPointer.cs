@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,15 +15,18 @@ namespace PlayDesigner.Tools2D
     /// The default tool of a design canvas: a left click selects the component under the mouse. A
     /// plain click selects only that component, Ctrl+click adds it to the selection or takes it out,
     /// and a plain click on empty canvas clears the selection. On a design tab open for editing the
-    /// selected component is dragged with the mouse and snapped where it is released.
+    /// selected component is dragged with the mouse, snapped where it is released, and the tab is
+    /// brought up to date as after a keypad move (posts, dependents, attachments, pricing).
     /// </summary>
     public class ToolPointer : Tool
     {
         /// <summary>
-        /// The component being dragged (null when none) and its position when it was pressed.
+        /// The component being dragged (null when none), its position when it was pressed and the
+        /// dependents of its posts, gathered then as the keypad move gathers them before a move.
         /// </summary>
         private Component2D _draggedComponent;
         private Point _coordinatesOnClick;
+        private Dictionary<Guid, Component2D> _dependentsOnClick;
 
         public override void OnMouseDown(Canvas drawingCanvas, MouseButtonEventArgs e)
         {
@@ -56,6 +61,7 @@ namespace PlayDesigner.Tools2D
                 {
                     _draggedComponent = hit;
                     _coordinatesOnClick = hit.Position;
+                    _dependentsOnClick = DesignTabFunctions.GetAllDependentsForPosts(panel.ParentTab, hit, new Dictionary<Guid, Component2D>(), out _);
                     hit.Tag = hit.Position - e.GetPosition(drawingCanvas);
                     drawingCanvas.CaptureMouse();
                 }
@@ -72,8 +78,10 @@ namespace PlayDesigner.Tools2D
 
         /// <summary>
         /// Snaps the dragged component where it is released (snapping on, as for the keypad move;
-        /// Shift held on the tab gives it the height of the part it mates to) and refreshes the tab
-        /// when it moved.
+        /// Shift held on the tab gives it the height of the part it mates to) and, when it moved,
+        /// runs the tab's UpdateAfterComponentMoved as the keypad move does: accessories, fillers,
+        /// posts of the part and its dependents, orphaned posts, attachments (with the angle the
+        /// snap left pending), pricing and the ground plane.
         /// </summary>
         public override void OnMouseUp(Canvas drawingCanvas, MouseButtonEventArgs e)
         {
@@ -89,7 +97,7 @@ namespace PlayDesigner.Tools2D
             // The grab offset belongs to this drag only; later snaps of the part start without it.
             component.Tag = null;
             if (moved)
-                panel.InvokeComponentModified(component);
+                panel.ParentTab.UpdateAfterComponentMoved(component, _dependentsOnClick);
         }
 
         public override void SetCursor(Canvas drawingCanvas)

@@ -420,99 +420,111 @@ namespace PlayDesigner.UI
                             break;
                     }
                     if (hasMovedComponent)
+                        UpdateAfterComponentMoved(component, componentsToSLIDE);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Brings the tab up to date after a component has moved, by the keypad or by a drag of
+        /// the pointer: a post insertable takes its accessories along, the fillers (when shown),
+        /// its posts and those of the dependents gathered before the move are rebuilt, orphaned
+        /// posts are deleted, its attachments are rebuilt (applying the angle a snap left
+        /// pending), and the pricing and the ground plane (when a 3D view shows) are refreshed.
+        /// </summary>
+        /// <param name="component">The component that moved.</param>
+        /// <param name="componentsToSLIDE">The dependents of its posts, gathered before the move.</param>
+        public void UpdateAfterComponentMoved(Component2D component, Dictionary<Guid, Component2D> componentsToSLIDE)
+        {
+            DesignPanel.InvokeComponentModified(component);
+
+            if (component.Family.ToUpper() == "POST INSERTABLE")
+            {
+                if (component.AccessoryLocations.Count > 0)
+                {
+                    foreach (var accPt in component.AccessoryLocations)
                     {
-                        DesignPanel.InvokeComponentModified(component);
-
-                        if (component.Family.ToUpper() == "POST INSERTABLE")
+                        Component2D post_component = DesignTabFunctions.GetComponent2DFromID(this, accPt.AccessoryID);
+                        if (post_component != null)
                         {
-                            if (component.AccessoryLocations.Count > 0)
-                            {
-                                foreach (var accPt in component.AccessoryLocations)
-                                {
-                                    Component2D post_component = DesignTabFunctions.GetComponent2DFromID(this, accPt.AccessoryID);
-                                    if (post_component != null)
-                                    {
-                                        post_component.Position = component.Position;
-                                        // The third dash-separated part of the file name selects
-                                        // the height: R5 and R35 use the full post height, other
-                                        // parts use it less 2.
-                                        string[] name = component.FileName.Split('-');
-                                        if (name[2] == "R5" || name[2] == "R35")
-                                            post_component.DesignHeight = Utilities.GetPostHeightfromFilename(component.FileName);
-                                        else post_component.DesignHeight = Utilities.GetPostHeightfromFilename(component.FileName) - 2;
-                                        post_component.UpdateLayout();
-                                        PanelControl2D parentPanel = DesignPanel;
-                                        parentPanel.InvokeComponentModified(post_component);
-                                    }
-                                }
-                            }
+                            post_component.Position = component.Position;
+                            // The third dash-separated part of the file name selects
+                            // the height: R5 and R35 use the full post height, other
+                            // parts use it less 2.
+                            string[] name = component.FileName.Split('-');
+                            if (name[2] == "R5" || name[2] == "R35")
+                                post_component.DesignHeight = Utilities.GetPostHeightfromFilename(component.FileName);
+                            else post_component.DesignHeight = Utilities.GetPostHeightfromFilename(component.FileName) - 2;
+                            post_component.UpdateLayout();
+                            PanelControl2D parentPanel = DesignPanel;
+                            parentPanel.InvokeComponentModified(post_component);
                         }
-                        if (DesignPanel.ShowFillers)
-                            DesignTabFunctions.UpdateFillersByDeck(this, component);
-
-                        //Remove Posts
-                        var isMated = Utilities.IsMated(component, this);
-                        bool attachment = false;
-                        // A mated component with an attachment keeps its inherited posts;
-                        // otherwise one or two inherited posts are deleted and the list cleared.
-                        if (isMated && component.AttachmentType != "No Attachment") attachment = true;
-                        if (!attachment)
-                            if (component.InherittedPosts.Count > 0 &&
-                                component.InherittedPosts.Count <= 2)
-                            {
-                                foreach (PostInformation postInformation in component.InherittedPosts)
-                                {
-                                    DesignTabFunctions.DeleteComponentByGUID(this, postInformation.PostID, false, false);
-                                }
-                                component.InherittedPosts.Clear();
-                            }
-
-                        // Components in the fixed-post list keep their post locations, so their
-                        // posts are deleted only through the rebuild below rather than here.
-                        bool hasFixedPosts = PlayDesigner.Data_Structures.ComponentDataDictionary.Instance
-                                .CompsWithFixedPostLocations.Contains(component.FileName);
-                        if (!hasFixedPosts && component.HasAttachments && component.PostLocations.Count > 0)
-                        {
-                            foreach (PostInformation postLocation in component.PostLocations)
-                            {
-                                DesignTabFunctions.DeleteComponentByGUID(this, postLocation.PostID, false, false);
-                            }
-                        }
-
-                        //Replace Posts
-                        if (component.PostLocations.Count > 0)
-                        {
-                            // Posts are replaced and heights updated before the dependents are
-                            // rebuilt, because the earlier deletion may have removed posts they
-                            // shared.
-                            DesignPanel.UpdatePosts(component, true, 1);
-                            DesignPanel.UpdatePostHeights(DesignPanel, component, string.Empty);
-                            //we need to rebuild anything that might have had a post that got killed
-                            List<Component2D> componentsToRebuildPostsOn = new List<Component2D>();
-                            if (componentsToSLIDE.Count > 0)
-                            {
-                                foreach (var item in componentsToSLIDE.Values)
-                                    componentsToRebuildPostsOn.Add(item); // we killed posts in this object
-                            }
-                            if (hasFixedPosts)
-                                componentsToRebuildPostsOn.Add(component); //we killed posts in this object
-                            DesignTabFunctions.RebuildPosts(this, componentsToRebuildPostsOn, false);//false==showMessage
-                            DesignTabFunctions.RecolorAllPosts(this);
-                        }
-
-                        // Runs after the rebuild so posts left without an owner by the move are
-                        // cleared.
-                        DesignTabFunctions.DeleteOrphanedPosts(this, false);
-
-                        //Rebuild Attachments + Another check on if component is specified with fixed attachment points
-                        UpdateComponentWithAttachment(this, component);
-                        BtnRefreshPricing_Click(null, null);
-                        // The ground plane is rebuilt only when a 3D view is showing.
-                        if (ViewPortPopup || !Mode2D)
-                            DesignTabFunctions.ClearAndCreateGroundPlane(this, GroundPlaneOffset);
                     }
                 }
             }
+            if (DesignPanel.ShowFillers)
+                DesignTabFunctions.UpdateFillersByDeck(this, component);
+
+            //Remove Posts
+            var isMated = Utilities.IsMated(component, this);
+            bool attachment = false;
+            // A mated component with an attachment keeps its inherited posts;
+            // otherwise one or two inherited posts are deleted and the list cleared.
+            if (isMated && component.AttachmentType != "No Attachment") attachment = true;
+            if (!attachment)
+                if (component.InherittedPosts.Count > 0 &&
+                    component.InherittedPosts.Count <= 2)
+                {
+                    foreach (PostInformation postInformation in component.InherittedPosts)
+                    {
+                        DesignTabFunctions.DeleteComponentByGUID(this, postInformation.PostID, false, false);
+                    }
+                    component.InherittedPosts.Clear();
+                }
+
+            // Components in the fixed-post list keep their post locations, so their
+            // posts are deleted only through the rebuild below rather than here.
+            bool hasFixedPosts = PlayDesigner.Data_Structures.ComponentDataDictionary.Instance
+                    .CompsWithFixedPostLocations.Contains(component.FileName);
+            if (!hasFixedPosts && component.HasAttachments && component.PostLocations.Count > 0)
+            {
+                foreach (PostInformation postLocation in component.PostLocations)
+                {
+                    DesignTabFunctions.DeleteComponentByGUID(this, postLocation.PostID, false, false);
+                }
+            }
+
+            //Replace Posts
+            if (component.PostLocations.Count > 0)
+            {
+                // Posts are replaced and heights updated before the dependents are
+                // rebuilt, because the earlier deletion may have removed posts they
+                // shared.
+                DesignPanel.UpdatePosts(component, true, 1);
+                DesignPanel.UpdatePostHeights(DesignPanel, component, string.Empty);
+                //we need to rebuild anything that might have had a post that got killed
+                List<Component2D> componentsToRebuildPostsOn = new List<Component2D>();
+                if (componentsToSLIDE.Count > 0)
+                {
+                    foreach (var item in componentsToSLIDE.Values)
+                        componentsToRebuildPostsOn.Add(item); // we killed posts in this object
+                }
+                if (hasFixedPosts)
+                    componentsToRebuildPostsOn.Add(component); //we killed posts in this object
+                DesignTabFunctions.RebuildPosts(this, componentsToRebuildPostsOn, false);//false==showMessage
+                DesignTabFunctions.RecolorAllPosts(this);
+            }
+
+            // Runs after the rebuild so posts left without an owner by the move are
+            // cleared.
+            DesignTabFunctions.DeleteOrphanedPosts(this, false);
+
+            //Rebuild Attachments + Another check on if component is specified with fixed attachment points
+            UpdateComponentWithAttachment(this, component);
+            BtnRefreshPricing_Click(null, null);
+            // The ground plane is rebuilt only when a 3D view is showing.
+            if (ViewPortPopup || !Mode2D)
+                DesignTabFunctions.ClearAndCreateGroundPlane(this, GroundPlaneOffset);
         }
 
         /// <summary>
