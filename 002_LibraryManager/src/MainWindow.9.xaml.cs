@@ -284,8 +284,8 @@ namespace LibraryManager
         }
 
         /// <summary>
-        /// Reads the whole vault and keeps every Thumbs.db object, grouped by its folder, for
-        /// Manage Thumbs.db Files.
+        /// Lists every key of the media bucket (GetMediaBucketConnection) and keeps each Thumbs.db
+        /// object, grouped by its folder, for Manage Thumbs.db Files.
         /// </summary>
         private async void CheckVaultForThumbsData_Click(object sender, RoutedEventArgs e)
         {

@@ -21,8 +21,8 @@ namespace PlayDesigner
         {
             // PDFsharp 6's core build reads fonts only through a font resolver. Its Windows font
             // lookup, turned on here, knows only Arial, Arial Black, Times New Roman, Courier New,
-            // Verdana, Lucida Console and Symbol; PdfFontResolver reads any installed font and
-            // falls back on that lookup.
+            // Verdana, Lucida Console and Symbol; PdfFontResolver reads the TrueType file the Windows
+            // font list names for a face and falls back on that lookup for any other face.
             GlobalFontSettings.UseWindowsFontsUnderWindows = true;
             GlobalFontSettings.FontResolver = new PdfFontResolver();
             if (e.Args.Length > 0)

@@ -51,8 +51,8 @@ namespace PlayDesignerData
 
         #region Paths
         public string PlayDesignerInstallPath { get; set; } = string.Empty;
-        // The developers' and internal users' paths are the ones PlayDesigner's settings window
-        // shows for them (PDU's Dev_ and Internal_ server paths) until the config file names others.
+        // The IT and Internal support and library paths (these two and the two library ones below)
+        // stay PDU's Dev_ and Internal_ server paths: no loader reads them from the config file.
         public string SupportPathIT { get; set; } = PlayDesigner.Data_Structures.PDU.Instance.Dev_ServerPath;
         public string SupportPathInternal { get; set; } = PlayDesigner.Data_Structures.PDU.Instance.Internal_ServerPath;
         // The reps' paths are the local support folders (as LibraryManager sets them for a rep and

@@ -49,7 +49,8 @@ namespace ColorDataTool.UI
         {
             InitializeComponent();
 
-            // The main window stays hidden, so it is not made the Owner: ShowDialog would throw.
+            // mainWindow is not made the Owner: it opens this window from its constructor before it
+            // is ever shown, and WPF throws on an Owner that has not been shown.
 
             foreach (KeyValuePair<string, ColorScheme> scheme in ColorManager.Instance.ColorSchemeDictionary)
             {

@@ -655,10 +655,10 @@ namespace PlayDesigner.UI
                     }
                     // The required counts are derived from the summed elevated count. The RGC and
                     // RTC calls also take RC and UI, but UI is never summed in this loop.
-                    adaCounts.RAC = Utilities.Utilities.GetReqAccessibleEvents(adaCounts.EC);
-                    adaCounts.RRC = Utilities.Utilities.GetReqRampAccessibleEvents(adaCounts.EC);
-                    adaCounts.RGC = Utilities.Utilities.GetReqGroundEvents(adaCounts.EC, adaCounts.RC, adaCounts.UI);
-                    adaCounts.RTC = Utilities.Utilities.GetReqGroundTypes(adaCounts.EC, adaCounts.RC, adaCounts.UI);
+                    adaCounts.RAC = _MainWindow.GetReqAccessibleEvents(adaCounts.EC);
+                    adaCounts.RRC = _MainWindow.GetReqRampAccessibleEvents(adaCounts.EC);
+                    adaCounts.RGC = _MainWindow.GetReqGroundEvents(adaCounts.EC, adaCounts.RC, adaCounts.UI);
+                    adaCounts.RTC = _MainWindow.GetReqGroundTypes(adaCounts.EC, adaCounts.RC, adaCounts.UI);
 
 
                     TopViewSiteInformation.Instance.ElevatedEventCount = adaCounts.EC;
