@@ -578,12 +578,12 @@ namespace PlayDesigner.UI
                         }
                     }
 
-                    ADACounts.RAC = Utilities.Utilities.GetReqAccessibleEvents(ADACounts.EC);
-                    ADACounts.RRC = Utilities.Utilities.GetReqRampAccessibleEvents(ADACounts.EC);
+                    ADACounts.RAC = _MainWindow.GetReqAccessibleEvents(ADACounts.EC);
+                    ADACounts.RRC = _MainWindow.GetReqRampAccessibleEvents(ADACounts.EC);
                     // ADACounts.UI is never set in this loop, so it keeps whatever value the new
                     // ADACountsType holds by default.
-                    ADACounts.RGC = Utilities.Utilities.GetReqGroundEvents(ADACounts.EC, ADACounts.RC, ADACounts.UI);
-                    ADACounts.RTC = Utilities.Utilities.GetReqGroundTypes(ADACounts.EC, ADACounts.RC, ADACounts.UI);
+                    ADACounts.RGC = _MainWindow.GetReqGroundEvents(ADACounts.EC, ADACounts.RC, ADACounts.UI);
+                    ADACounts.RTC = _MainWindow.GetReqGroundTypes(ADACounts.EC, ADACounts.RC, ADACounts.UI);
 
                     TopViewSiteInformation.Instance.ElevatedEventCount = ADACounts.EC;
                     TopViewSiteInformation.Instance.AccessibleEventCount = ADACounts.AC;

@@ -187,68 +187,6 @@ namespace PlayDesigner.Utilities
         }
         #endregion
 
-        #region ADA counts
-        // The site plan's required counts, by the same rules as MainWindow.Calc_ReqADA uses for
-        // one design tab: EC is the elevated count, RC the ramp-accessible count and
-        // uniqueItems the number of different ground items.
-
-        /// <summary>
-        /// Elevated events that must be accessible: a quarter from 20 elevated events on, else
-        /// half (rounded half up).
-        /// </summary>
-        public static int GetReqAccessibleEvents(int EC)
-        {
-            if (EC >= 20)
-                return (int)Math.Round((double)EC / 4);
-            return (int)Math.Floor(EC / 2.0 + 0.5);
-        }
-
-        /// <summary>
-        /// Elevated events that must be reached by ramp: a quarter from 20 elevated events on,
-        /// else none.
-        /// </summary>
-        public static int GetReqRampAccessibleEvents(int EC)
-        {
-            if (EC >= 20)
-                return (int)Math.Round((double)EC / 4);
-            return 0;
-        }
-
-        /// <summary>
-        /// Ground events required: none when more than half the elevated events are on ramps and
-        /// there are at least 3 different ground items, else one per 3 elevated events past the
-        /// first.
-        /// </summary>
-        public static int GetReqGroundEvents(int EC, int RC, int uniqueItems)
-        {
-            if (RC > EC / 2 && uniqueItems >= 3)
-                return 0;
-            return (int)Math.Ceiling((double)(EC - 1) / 3);
-        }
-
-        /// <summary>
-        /// Different ground event types required, by the elevated count (0 up to 1, 1 up to 4,
-        /// 2 up to 7, 3 up to 19, 4 up to 25, 5 above), with the same ramp exception as
-        /// GetReqGroundEvents.
-        /// </summary>
-        public static int GetReqGroundTypes(int EC, int RC, int uniqueItems)
-        {
-            if (RC > EC / 2 && uniqueItems >= 3)
-                return 0;
-            if (EC <= 1)
-                return 0;
-            if (EC <= 4)
-                return 1;
-            if (EC <= 7)
-                return 2;
-            if (EC <= 19)
-                return 3;
-            if (EC <= 25)
-                return 4;
-            return 5;
-        }
-        #endregion
-
         #region Units
         /// <summary>
         /// Inches as feet and inches, e.g. 360 gives 30'-0". With wholeInches the inches are
