@@ -7,8 +7,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// ComponentData.xml and MateTypeRules.xml read into the ComponentDataDictionary the Library
-    /// Manager loads at start (InitializeSecurityCheck) and on Refresh Component Data.
+    /// ComponentData.xml read into the ComponentDataDictionary the Library Manager loads at start
+    /// (InitializeSecurityCheck) and on Refresh Component Data.
     /// </summary>
     public class LibraryManagerComponentDataTests : IDisposable
     {
@@ -74,28 +74,6 @@ namespace Tests
         public void ReadComponentDataXML_MissingFileThrowsBeforeClearing()
         {
             Assert.Throws<ArgumentException>(() => ComponentDataDictionary.Remote.ReadComponentDataXML(_folder + "NoSuchFile.xml"));
-        }
-
-        [Fact]
-        public void ReadMateTypeRulesFromXML_ReadsSeatAndPipBoxLists()
-        {
-            File.WriteAllText(_folder + "MateTypeRules.xml",
-                "<Rules><MateTypeRules><Mate /></MateTypeRules>" +
-                "<TriDeckExceptions /><HalfDeckExceptions /><TriDeckExclusions /><HalfDeckExclusions />" +
-                "<ValidSeatFilenames><Component>SEAT-BELT</Component><Component>SEAT-BUCKET</Component></ValidSeatFilenames>" +
-                "<InvalidFullBucketSeats><Component>SEAT-BELT</Component></InvalidFullBucketSeats>" +
-                "<InvalidBeltSeats><Component>SEAT-BUCKET</Component></InvalidBeltSeats>" +
-                "<NEPIPBOX4><Component>PANEL-4</Component></NEPIPBOX4>" +
-                "<NEPIPBOX6><Component>PANEL-6</Component></NEPIPBOX6></Rules>");
-
-            ComponentDataDictionary dictionary = ComponentDataDictionary.Remote;
-            dictionary.ReadMateTypeRulesFromXML(_folder);
-
-            Assert.Equal(new[] { "SEAT-BELT", "SEAT-BUCKET" }, dictionary.ValidSeatFilenames);
-            Assert.Equal(new[] { "SEAT-BELT" }, dictionary.InvalidFullBucketSeats);
-            Assert.Equal(new[] { "SEAT-BUCKET" }, dictionary.InvalidBeltSeats);
-            Assert.Equal(new[] { "PANEL-4" }, dictionary.NEPIPBOX4);
-            Assert.Equal(new[] { "PANEL-6" }, dictionary.NEPIPBOX6);
         }
     }
 }

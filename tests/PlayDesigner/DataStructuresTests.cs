@@ -56,6 +56,38 @@ namespace Tests
     }
 
     /// <summary>
+    /// The install address the Installation Address window's "Same as Shipping" box fills.
+    /// </summary>
+    public class PlayDesignerData_StructuresProjectPropertiesTests
+    {
+        [Fact]
+        public void InstallSameAsShipping_CopiesTheDeliveryAddressIntoTheInstallAddress()
+        {
+            ProjectProperties p = ProjectProperties.Instance;
+            try
+            {
+                p.DeliveryLocationName = "North Park";
+                p.DeliveryStreetAddress = "12 Elm St";
+                p.DeliveryCity = "Dayton";
+                p.DeliveryState = "OH";
+                p.DeliveryZip = "45402";
+                p.DeliveryCountry = "USA";
+                p.DeliveryContact = "J. Smith";
+                p.DeliveryContactPhone = "937-555-0100";
+
+                p.InstallSameAsShipping = true;
+
+                Assert.Equal(new[] { "North Park", "12 Elm St", "Dayton", "OH", "45402", "USA", "J. Smith", "937-555-0100" },
+                    new[] { p.InstallLocationName, p.InstallStreetAddress, p.InstallCity, p.InstallState, p.InstallZip, p.InstallCountry, p.InstallContact, p.InstallContactPhone });
+            }
+            finally
+            {
+                p.ClearProperties();
+            }
+        }
+    }
+
+    /// <summary>
     /// The layer manager's list of drawing layers and the current layer.
     /// </summary>
     public class PlayDesignerData_StructuresLayerManagerTests

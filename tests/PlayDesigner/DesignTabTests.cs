@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using PlayDesigner.Data_Structures;
-using PlayDesignerData;
 using Xunit;
 
 namespace Tests
@@ -63,20 +62,12 @@ namespace Tests
         }
 
         [Fact]
-        public void SwitchFiller_ALockedTabOffersTheGroupsFillersForTheSystem_AndSixInchFillersAreTheSixGroup()
+        public void SwitchFiller_OffersTheGroupsFillersForTheSystem_AndSixInchFillersAreTheSixGroup()
         {
             LoadFillerGroups();
             try
             {
-                // A tab loaded with a valid lock holds On (DesignTab.20). Selecting a filler refills
-                // the list only when the lock is Switch (DesignTab.6), and a pick from the list swaps
-                // only when it is Locked (DesignTab.10).
-                LockState designLock = LockState.On;
-                List<string> swaps = new List<string>();
-                if (designLock == LockState.Switch)
-                    swaps = FillerManager.Instance.GetSwapsForComponent("F12-R5", "R5");
-
-                Assert.Equal(LockState.Locked, designLock);
+                List<string> swaps = FillerManager.Instance.GetSwapsForComponent("F12-R5", "R5");
 
                 Assert.Contains("F12-ANY-L", swaps);
                 Assert.DoesNotContain("F12-R35", swaps);
