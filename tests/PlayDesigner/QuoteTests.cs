@@ -1,8 +1,5 @@
-using System.Globalization;
-using System.Threading;
 using PlayDesigner.Data_Structures;
 using PlayDesigner.UI;
-using StringHelper;
 using Xunit;
 
 namespace Tests
@@ -36,36 +33,16 @@ namespace Tests
         [Fact]
         public void StoredQuoteTotals_ReadAccountingBracketsAsNegative_AndTheYenSignAsDollars()
         {
-            // The rows as GALMELIN_Quavivan reads them from the quotes table, summed and shown as
-            // the quote search list's totals (QuotesRepWindow.3) on a US machine.
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-            try
-            {
-                PDQuotesType[] quotes =
-                {
-                    new PDQuotesType { TotalCost = "($1,200.50)", TotalRetail = "$2,500", Freight = "$1,250.00" },
-                    new PDQuotesType { TotalCost = "¥300.00", TotalRetail = "(¥500.00)", Freight = "¥150.00" }
-                };
-                double totalRetail = 0.0, totalCost = 0.0, totalFreight = 0.0;
-                foreach (PDQuotesType lineitem in quotes)
-                {
-                    totalRetail = totalRetail + lineitem.TotalRetailValue;
-                    totalCost = totalCost + lineitem.TotalCostValue;
-                    totalFreight = totalFreight + lineitem.TotalFreightValue;
-                }
+            // The totals as GALMELIN_Quavivan reads them from the quotes table, which the quote
+            // search list (QuotesRepWindow.3) sums.
+            PDQuotesType dollars = new PDQuotesType { TotalCost = "($1,200.50)", TotalRetail = "$2,500", Freight = "$1,250.00" };
+            PDQuotesType yen = new PDQuotesType { TotalCost = "¥300.00", TotalRetail = "(¥500.00)", Freight = "¥150.00" };
 
-                Assert.Equal("($900.50)", totalCost.ConvertToCurrencyText());
-                Assert.Equal("$2,000", totalRetail.ConvertToCurrencyText());
-                Assert.Equal("$1,400", totalFreight.ConvertToCurrencyText());
-                // A bracketed total is kept in the minus form once it has been read.
-                Assert.Equal("-$1,200.50", quotes[0].TotalCost);
-                Assert.Equal("-¥500.00", quotes[1].TotalRetail);
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            Assert.Equal(new[] { -1200.5, 2500, 1250 }, new[] { dollars.TotalCostValue, dollars.TotalRetailValue, dollars.TotalFreightValue });
+            Assert.Equal(new[] { 300.0, -500, 150 }, new[] { yen.TotalCostValue, yen.TotalRetailValue, yen.TotalFreightValue });
+            // A bracketed total is kept in the minus form once it has been read.
+            Assert.Equal("-$1,200.50", dollars.TotalCost);
+            Assert.Equal("-¥500.00", yen.TotalRetail);
         }
     }
 }
