@@ -6,7 +6,7 @@ namespace Tests
 {
     /// <summary>
     /// Quote jobs whose rules sit outside the windows: the freight codes the rep quote folds in
-    /// before it asks for a rate.
+    /// before it asks for a rate, and the totals the quote search list sums from the stored quotes.
     /// </summary>
     public class PlayDesignerQuoteTests
     {
@@ -28,6 +28,21 @@ namespace Tests
             Assert.Equal(3000, mounds);
             Assert.Equal(8000, minus);
             Assert.Equal("[B-1] Bench\n[M-1] Mound\n[S-1] Shade\n", items);
+        }
+
+        [Fact]
+        public void StoredQuoteTotals_ReadAccountingBracketsAsNegative_AndTheYenSignAsDollars()
+        {
+            // The totals as GALMELIN_Quavivan reads them from the quotes table, which the quote
+            // search list (QuotesRepWindow.3) sums.
+            PDQuotesType dollars = new PDQuotesType { TotalCost = "($1,200.50)", TotalRetail = "$2,500", Freight = "$1,250.00" };
+            PDQuotesType yen = new PDQuotesType { TotalCost = "¥300.00", TotalRetail = "(¥500.00)", Freight = "¥150.00" };
+
+            Assert.Equal(new[] { -1200.5, 2500, 1250 }, new[] { dollars.TotalCostValue, dollars.TotalRetailValue, dollars.TotalFreightValue });
+            Assert.Equal(new[] { 300.0, -500, 150 }, new[] { yen.TotalCostValue, yen.TotalRetailValue, yen.TotalFreightValue });
+            // A bracketed total is kept in the minus form once it has been read.
+            Assert.Equal("-$1,200.50", dollars.TotalCost);
+            Assert.Equal("-¥500.00", yen.TotalRetail);
         }
     }
 }
