@@ -98,8 +98,8 @@ namespace ColorDataTool.UI
         {
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
-            // StreamWriter does not create missing folders, so this SUPPORT folder must already
-            // exist or the write below throws.
+            // StreamWriter does not create missing folders, so this SUPPORT folder is created
+            // before the write below.
             folder += "\\PlayDesigner\\SUPPORT\\";
 
             string fullPath = folder + "CustomColorSchemes.xml";
@@ -141,6 +141,8 @@ namespace ColorDataTool.UI
             clip += "</ColorData>";
 
             StringBuilder sb = new StringBuilder();
+
+            Directory.CreateDirectory(folder);
 
             // Passing false truncates any existing file. This constructor writes UTF-8 without a
             // byte order mark, which matches the encoding in the declaration.
@@ -418,8 +420,14 @@ namespace ColorDataTool.UI
 
             Clipboard.SetData(DataFormats.Text, insert);
 
-            // The shared dictionary is cleared only after the clipboard is set. Add throws on a
-            // duplicate name and leaves the dictionary holding only the groups added before it.
+            // The shared dictionary is cleared only after the clipboard is set, and only when
+            // every group name is distinct.
+            if (cgtlist.Select(c => c.Name).Distinct().Count() != cgtlist.Count)
+            {
+                MessageBox.Show("Each color group needs a distinct name.", "Duplicate Name", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+
             ColorManager.Instance.ColorGroupDictionary.Clear();
 
             foreach (ColorGroupType cgt in cgtlist)
