@@ -271,9 +271,9 @@ namespace ColorDataTool.UI
                 int offset = 0;
                 int limitsOffset = 0;
 
-                // Only a Tag holding a boxed int counts. A string Tag such as one set in XAML
-                // leaves offset at 0.
-                if (fieldTb.Tag is int) offset = Convert.ToInt32(fieldTb.Tag.ToString());
+                // A Tag holding an int, or a string of one such as set in XAML, gives the offset.
+                // Any other Tag leaves offset at 0.
+                bool hasIntTag = fieldTb.Tag != null && int.TryParse(fieldTb.Tag.ToString(), out offset);
 
                 // Limit 5 with text "abcdefg" cuts it to "abcde". Setting Text raises this handler
                 // again, but the second pass fits and stops.
@@ -286,7 +286,7 @@ namespace ColorDataTool.UI
                     fieldTb.SelectionStart = fieldTb.Text.Length;
                 }
 
-                if (fieldTb.Tag is int && FieldDictionary.ContainsKey(offset))
+                if (hasIntTag && FieldDictionary.ContainsKey(offset))
                 {
                     FieldDictionary[Convert.ToInt32(fieldTb.Tag.ToString())] = fieldTb.Text;
                 }
