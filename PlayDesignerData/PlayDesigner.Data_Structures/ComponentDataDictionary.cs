@@ -1869,8 +1869,8 @@ namespace PlayDesigner.Data_Structures
                 }
 
                 // These sequences are deferred queries over the loaded document, and they are null
-                // when their section is missing. Callers must check for null. OmitFamilies and
-                // ValidCategories are used unguarded during preload.
+                // when their section is missing. Callers must check for null. ValidCategories is
+                // used unguarded during preload.
                 ProductTypes = ComponentDataXML.Root.Element("ProductTypes") != null ? from elem in ComponentDataXML.Root.Element("ProductTypes").Elements("ProductType") select elem.Value : null;
                 OmitFamilies = ComponentDataXML.Root.Element("FamiliesToOmitFromLibraryTree") != null ? from elem in ComponentDataXML.Root.Element("FamiliesToOmitFromLibraryTree").Elements("Family") select elem.Value : null;
                 CompsWithFixedPostLocations = ComponentDataXML.Root.Element("CompsWithFixedPostLocations") != null ? from elem in ComponentDataXML.Root.Element("CompsWithFixedPostLocations").Elements("Filename") select elem.Value : null;
@@ -2147,8 +2147,8 @@ namespace PlayDesigner.Data_Structures
                         }
                         else
                         {
-                            // A GT value with no comma, for example "2", leaves EventType_GT as it
-                            // already was. Only comma lists are split, and each entry is trimmed:
+                            // A GT value with no comma, for example "2", gives a one-entry list.
+                            // Comma lists are split, and each entry is trimmed:
                             // "A, B" gives ["A", "B"].
                             if (gt.Contains(","))
                             {
@@ -2159,6 +2159,10 @@ namespace PlayDesigner.Data_Structures
                                     gtypescleaned.Add(gtype.Trim());
                                 }
                                 componentData.EventType_GT = gtypescleaned;
+                            }
+                            else
+                            {
+                                componentData.EventType_GT = new List<string> { gt };
                             }
                         }
                     }
@@ -2328,11 +2332,11 @@ namespace PlayDesigner.Data_Structures
             // The NoneItems list overrides whatever MountingType the library file gives for those
             // exact file names. The match is exact and case-sensitive.
             if (NoneItems.Contains(componentData.FileName)) componentData.MountingType = "None";
-            // Unlike PostCapsRequired above, PostCap is matched case-insensitively. It also needs
-            // the PostCap element to exist, or this line throws out of the method.
-            if (component.Element("PostCap").Value.ToString().ToUpper() == "TRUE")
+            // Unlike PostCapsRequired above, PostCap is matched case-insensitively. A missing
+            // PostCap element leaves PostCap at its default.
+            if (component.Element("PostCap") != null && component.Element("PostCap").Value.ToString().ToUpper() == "TRUE")
                 componentData.PostCap = true;
-            else if (component.Element("PostCap").Value.ToString().ToUpper() == "FALSE")
+            else if (component.Element("PostCap") != null && component.Element("PostCap").Value.ToString().ToUpper() == "FALSE")
                 componentData.PostCap = false;
 
             // For R5, R35 and RV5 posts, a family list at the library root replaces the post's own
@@ -2449,16 +2453,20 @@ namespace PlayDesigner.Data_Structures
                         mrule.Type = MatingRuleType.FixedHeight;
                         mrule.Value = Convert.ToDouble(matingrule.Attribute("FixedZ").Value);
                     }
-                    componentData.MatesWith.Add(matingrule.Value, mrule);
+                    if (matingrule.Value.ToUpper() == "POST INSERTABLE" && componentData.MatesWith.ContainsKey(matingrule.Value))
+                        componentData.MatesWith[matingrule.Value] = mrule;
+                    else
+                        componentData.MatesWith.Add(matingrule.Value, mrule);
 
                     // Bug 664 PDU Update (add Post Insertable to mate rules where [Posts] are listed)
                     if (matingrule.Value.ToUpper() == "POSTS")
                     {
                         // Any rule naming "Posts" is copied to "Post Insertable", so parts that
                         // mate with posts also mate with insertable posts. Both keys hold the same
-                        // MatingRule object. A component that already lists "Post Insertable"
-                        // after "Posts" throws on its own Add below.
-                        componentData.MatesWith.Add("Post Insertable", mrule); // {Post Insertable, <mrule>}
+                        // MatingRule object. A component that also lists "Post Insertable" keeps
+                        // its own rule for that key.
+                        if (!componentData.MatesWith.ContainsKey("Post Insertable"))
+                            componentData.MatesWith.Add("Post Insertable", mrule); // {Post Insertable, <mrule>}
                     }
                 }
             }
@@ -2614,7 +2622,7 @@ namespace PlayDesigner.Data_Structures
 
 
             // Check for specific omit families overriding specific ones.
-            if (OmitFamilies.Contains(componentData.Family) || done)
+            if ((OmitFamilies != null && OmitFamilies.Contains(componentData.Family)) || done)
                 componentData.OmitFromTreeView = true;
             else
                 componentData.OmitFromTreeView = false;
@@ -2936,7 +2944,7 @@ namespace PlayDesigner.Data_Structures
             // This replaces the list object, so a reference taken from FamilyNames before the call
             // keeps the old names. Sorting before Distinct leaves the result in family-name order.
             _familyNames = (from comp in ComponentDataXML.Root.Element("Components").Descendants("Component").OrderBy(comp => comp.Element("Family").Value)
-                            where !OmitFamilies.Contains(comp.Element("Family").Value)
+                            where OmitFamilies == null || !OmitFamilies.Contains(comp.Element("Family").Value)
                             select comp.Element("Family").Value).Distinct().ToList();
 
             return _familyNames;
@@ -2947,7 +2955,7 @@ namespace PlayDesigner.Data_Structures
             // Passing true includes the families listed to be left out of the library tree.
             if (!allfamilies)
                 _familyNames = (from comp in ComponentDataXML.Root.Element("Components").Descendants("Component").OrderBy(comp => comp.Element("Family").Value)
-                                where !OmitFamilies.Contains(comp.Element("Family").Value)
+                                where OmitFamilies == null || !OmitFamilies.Contains(comp.Element("Family").Value)
                                 select comp.Element("Family").Value).Distinct().ToList();
             else
                 _familyNames = (from comp in ComponentDataXML.Root.Element("Components").Descendants("Component").OrderBy(comp => comp.Element("Family").Value)
