@@ -98,7 +98,7 @@ namespace LibraryManager
                                     // elements. Only the first and last attributes are shown, so a
                                     // child with one attribute shows it twice.
                                     var attributes1 = from inspt in insertionPointElm.Elements() select inspt.Attributes();
-                                    if (attributes1.First() != null)
+                                    if (attributes1.FirstOrDefault() != null && attributes1.First().Any())
                                     {
                                         var attributesElm = attributes1.First();
                                         insptInfo = string.Format("{0}, {1}", attributesElm.First(), attributesElm.Last());
