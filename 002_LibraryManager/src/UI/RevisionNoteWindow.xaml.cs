@@ -1233,13 +1233,13 @@ namespace LibraryManager.UI
             }
             else // This should never happen, this would be FirstNote
             {
-                if (!_MainWindow.GlobalRevisionNotes.ContainsKey(Component.FileName))
+                if (!string.IsNullOrEmpty(Component.FileName) && !_MainWindow.GlobalRevisionNotes.ContainsKey(Component.FileName))
                     _MainWindow.GlobalRevisionNotes.Add(Component.FileName, Component);
             }
 
             // The button colour and tooltip update only when this file has component notes. Mesh
             // notes alone leave them unchanged.
-            if (Component.ComponentNotesDictionary.ContainsKey(Component.FileName))
+            if (!string.IsNullOrEmpty(Component.FileName) && Component.ComponentNotesDictionary.ContainsKey(Component.FileName))
             {
                 if (_SenderBtn.Background != Brushes.LightGreen)
                     _SenderBtn.Background = Brushes.LightGreen;
