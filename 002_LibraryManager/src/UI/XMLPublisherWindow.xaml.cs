@@ -227,7 +227,7 @@ namespace LibraryManager.UI
                 // example, "1.2.3.4.9" becomes 12349 + 1 = 12350, which shows as "1.2.3.5.0".
                 TextBox newITversion = new TextBox()
                 {
-                    Text = ConvertVersionIntToString(ConvertVersionToInt(internalDevITversion, 9) + 1)
+                    Text = IncrementVersion(internalDevITversion, 9)
                     ,
                     Width = 60
                     ,
@@ -407,28 +407,28 @@ namespace LibraryManager.UI
             switch (key)
             {
                 case "ComponentData":
-                    ver = ConvertVersionIntToString(ConvertVersionToInt(_MainWindow.PlayDesignerVersion.ComponentDataVersion, 9) + 1);
+                    ver = IncrementVersion(_MainWindow.PlayDesignerVersion.ComponentDataVersion, 9);
                     break;
                 case "FillerData":
-                    ver = ConvertVersionIntToString(ConvertVersionToInt(_MainWindow.PlayDesignerVersion.FillerDataVersion, 9) + 1);
+                    ver = IncrementVersion(_MainWindow.PlayDesignerVersion.FillerDataVersion, 9);
                     break;
                 case "ColorData":
-                    ver = ConvertVersionIntToString(ConvertVersionToInt(_MainWindow.PlayDesignerVersion.ColorDataVersion, 9) + 1);
+                    ver = IncrementVersion(_MainWindow.PlayDesignerVersion.ColorDataVersion, 9);
                     break;
                 case "MateTypeRules":
-                    ver = ConvertVersionIntToString(ConvertVersionToInt(_MainWindow.PlayDesignerVersion.MateTypeRulesVersion, 9) + 1);
+                    ver = IncrementVersion(_MainWindow.PlayDesignerVersion.MateTypeRulesVersion, 9);
                     break;
                 case "ReplacementLog":
-                    ver = ConvertVersionIntToString(ConvertVersionToInt(_MainWindow.PlayDesignerVersion.ReplacementLogVersion, 9) + 1);
+                    ver = IncrementVersion(_MainWindow.PlayDesignerVersion.ReplacementLogVersion, 9);
                     break;
                 case "RevisionNotes":
-                    ver = ConvertVersionIntToString(ConvertVersionToInt(_MainWindow.PlayDesignerVersion.RevisionNotesVersion, 9) + 1);
+                    ver = IncrementVersion(_MainWindow.PlayDesignerVersion.RevisionNotesVersion, 9);
                     break;
                 case "RotoData":
-                    ver = ConvertVersionIntToString(ConvertVersionToInt(_MainWindow.PlayDesignerVersion.RotoDataITVersion, 9) + 1);
+                    ver = IncrementVersion(_MainWindow.PlayDesignerVersion.RotoDataITVersion, 9);
                     break;
                 case "AXData":
-                    ver = ConvertVersionIntToString(ConvertVersionToInt(_MainWindow.PlayDesignerVersion.AXDataVersion, 9) + 1);
+                    ver = IncrementVersion(_MainWindow.PlayDesignerVersion.AXDataVersion, 9);
                     break;
             }
 
@@ -475,6 +475,18 @@ namespace LibraryManager.UI
             }
 
             return version;
+        }
+
+        /// <summary>
+        /// Adds one to the last digit and keeps the number of parts, including leading zeros.
+        /// </summary>
+        private static string IncrementVersion(string numberstring, int length)
+        {
+            if (numberstring.Length < length)
+                numberstring += ".0";
+
+            string digits = (ConvertVersionToInt(numberstring, numberstring.Length) + 1).ToString().PadLeft(numberstring.Split('.').Length, '0');
+            return string.Join<char>(".", digits);
         }
 
 
@@ -652,7 +664,7 @@ namespace LibraryManager.UI
                                     // attribute, and RotoData keeps it as an attribute on
                                     // Components.
                                     string oldversion = xmlDoc.Root.Element("Version").Value;
-                                    string newversion = ConvertVersionIntToString(ConvertVersionToInt(oldversion, oldversion.Length) + 1);
+                                    string newversion = IncrementVersion(oldversion, oldversion.Length);
 
                                     XMLFileVersionsUpdate.AXDataVersion = newversion;
                                     XMLFileVersionsUpdate.AXDataInternalVersion = newversion;
@@ -720,7 +732,7 @@ namespace LibraryManager.UI
                                         XDocument xmlDocDev = XDocument.Load(developerFullPath);
 
                                         string oldDevVerstion = xmlDocDev.Root.Element("Version").Value;
-                                        string newDevVersion = ConvertVersionIntToString(ConvertVersionToInt(oldDevVerstion, oldDevVerstion.Length) + 1);
+                                        string newDevVersion = IncrementVersion(oldDevVerstion, oldDevVerstion.Length);
 
                                         XMLFileVersionsUpdate.AXDataITVersion = newDevVersion;
 
@@ -850,7 +862,7 @@ namespace LibraryManager.UI
                                     // but written to the Version attribute, so Version must be the
                                     // first attribute on Components.
                                     string rotoInternalVersion = xmlDoc.Element("Components").FirstAttribute.Value;
-                                    string destinationRotoVersion = ConvertVersionIntToString(ConvertVersionToInt(rotoInternalVersion, rotoInternalVersion.Length) + 1);
+                                    string destinationRotoVersion = IncrementVersion(rotoInternalVersion, rotoInternalVersion.Length);
 
                                     XMLFileVersionsUpdate.RotoDataVersion = destinationRotoVersion;
                                     XMLFileVersionsUpdate.RotoDataInternalVersion = destinationRotoVersion;
@@ -905,12 +917,12 @@ namespace LibraryManager.UI
                                         XDocument xmlDocDev = XDocument.Load(developerFullPath);
 
                                         string oldDevVerstion = xmlDocDev.Element("Components").FirstAttribute.Value;
-                                        string newDevVersion = ConvertVersionIntToString(ConvertVersionToInt(oldDevVerstion, oldDevVerstion.Length) + 1);
+                                        string newDevVersion = IncrementVersion(oldDevVerstion, oldDevVerstion.Length);
 
                                         XMLFileVersionsUpdate.RotoDataITVersion = newDevVersion;
 
                                         UpdateProgressStack(string.Format("Updating the {0} XML file in memory.", xmlfile), Brushes.LightGreen);
-                                        xmlDocDev.Element("Components").Attribute("Version").Value = destinationRotoVersion;
+                                        xmlDocDev.Element("Components").Attribute("Version").Value = newDevVersion;
 
                                         // Save Changes...
                                         if (savechanges)
@@ -1050,7 +1062,7 @@ namespace LibraryManager.UI
             // FirstAttribute is read but Attribute("Version") is written, so Version must be the
             // first attribute on Library.
             string oldversion = xmlDoc.Root.Element("Library").FirstAttribute.Value;
-            string newversion = ConvertVersionIntToString(ConvertVersionToInt(oldversion, oldversion.Length) + 1);       
+            string newversion = IncrementVersion(oldversion, oldversion.Length);
                         
             UpdateProgressStack(string.Format("Updating the {0} XML file in memory.", key), Brushes.LightGreen);
             xmlDoc.Root.Element("Library").Attribute("Version").Value = newversion;
@@ -1104,7 +1116,7 @@ namespace LibraryManager.UI
                 XDocument xmlDocDev = XDocument.Load(devfullpath);
 
                 string oldDevVerstion = xmlDocDev.Root.Element("Library").FirstAttribute.Value;
-                developerversion = ConvertVersionIntToString(ConvertVersionToInt(oldDevVerstion, oldDevVerstion.Length) + 1);
+                developerversion = IncrementVersion(oldDevVerstion, oldDevVerstion.Length);
                 UpdateProgressStack(string.Format("Updating the {0} XML file in memory.", key), Brushes.LightGreen);
                 xmlDocDev.Root.Element("Library").Attribute("Version").Value = developerversion;
 
