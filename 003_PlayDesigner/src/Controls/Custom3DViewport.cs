@@ -661,6 +661,12 @@ namespace PlayDesigner.Controls
                     }
                 }
                 _selectedComponents.Remove(modelVisual3D);
+                foreach (ModelVisual3D remaining in _selectedComponents.Keys.ToList())
+                {
+                    System.Windows.Media.Color boxColor = _selectedComponents[remaining].Color;
+                    _selectedComponents.Remove(remaining);
+                    BoxModel(remaining, boxColor);
+                }
             }
         }
         /// <summary>
