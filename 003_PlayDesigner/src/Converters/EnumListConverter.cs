@@ -26,15 +26,15 @@ namespace PlayDesigner.Converters
         }
         
         /// <summary>
-        /// Returns the position, in Enum.GetValues order, of the value whose name matches the bound
-        /// value's text, or 0 if none matches.
+        /// Returns the position, in Enum.GetValues order with values named None left out, of the
+        /// value whose name matches the bound value's text, or 0 if none matches.
         /// </summary>
         public object Convert(object value, System.Type targetType, object parameter, CultureInfo culture)
         {       
             // An empty string skips the search and falls through to position 0.
             if ((value as string) != string.Empty)
             {                
-                System.Array names = System.Enum.GetValues(typeof(TEnumType));
+                System.Array names = System.Enum.GetValues(typeof(TEnumType)).Cast<object>().Where(v => v.ToString().ToUpper() != "NONE").ToArray();
                 for (int i = 0; i < names.Length; i++)
                 {
                     if (names.GetValue(i).ToString() == value.ToString())
@@ -52,7 +52,7 @@ namespace PlayDesigner.Converters
         {
             int valueAsInt = (int)value;
 
-            System.Array names = System.Enum.GetValues(typeof(TEnumType));
+            System.Array names = System.Enum.GetValues(typeof(TEnumType)).Cast<object>().Where(v => v.ToString().ToUpper() != "NONE").ToArray();
             // A negative or too-large position, such as -1 from an empty selection, falls back to
             // the first enum value.
             if (valueAsInt < 0 || valueAsInt >= names.Length) valueAsInt = 0;
