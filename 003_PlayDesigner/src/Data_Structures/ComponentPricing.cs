@@ -10,12 +10,14 @@ namespace PlayDesigner.Data_Structures
         public static Dictionary<string, LeadTimes > ComponentLeadTimes  = new Dictionary<string, LeadTimes>  ();
 
         /// <summary>
-        /// Only ComponentPrices is cleared here, so discounts and lead times from an earlier call
-        /// are kept rather than replaced.
+        /// Prices, discounts and lead times are all cleared here, so data from an earlier call
+        /// is replaced.
         /// </summary>
         public static void AddList( List<PlayDesignerPricingExt> prices)
         {
             ComponentPrices.Clear ();
+            ComponentDiscounts.Clear ();
+            ComponentLeadTimes.Clear ();
 
             // For a repeated part number the first row wins. A null Part_Number throws in
             // ContainsKey.
