@@ -111,7 +111,7 @@ namespace PlayDesigner.Data_Structures
 					}
 					if (fq == "Manual") { shipping = string.Format("Call"); Group = group; Amount = "---"; }
 					if (fq.Contains("$")) { shipping = fq; Group = group; Amount = fq; }
-					if (fq.Contains("."))
+					else if (fq.Contains("."))
 					{
 						double amount = (price * Convert.ToDouble(fq));
 						// The rate result is raised by 50 and rounded to whole hundreds: 0.08 on
@@ -156,7 +156,7 @@ namespace PlayDesigner.Data_Structures
 					}
 					if (fq == "Manual") { Group = group; Amount = "---"; }
 					if (fq.Contains("$")) { shipping = StringHelper.Numbers.GetDoubleFromCurrency(fq); Group = group; Amount = fq; }
-					if (fq.Contains("."))
+					else if (fq.Contains("."))
 					{
 						double amount = (price * Convert.ToDouble(fq));
 						// Same hundreds rounding as the equipment quote, with no fixed freight
@@ -168,7 +168,7 @@ namespace PlayDesigner.Data_Structures
 					}
 				}
 			}
-			if(addAmount != 0)
+			if(addAmount != 0 && shipping != -1)
 			{
 				double total = shipping + addAmount;
 				return total; 
