@@ -239,7 +239,7 @@ namespace PlayDesigner.Data_Structures
                         // identically and differ only in the log text.
                         if (((cvs != null) ? cvs.Parent : null) is Component2D parentComp2D)
                         {
-                            if (line.Tag.ToString() == "DevMarkings")
+                            if (line.Tag?.ToString() == "DevMarkings")
                             {
                                 logManager.Log("Found DevMarkings Line", LogLevel.Debug);
                                 await RenderLineAsync(line, gfx, scale, translateX, translateY, parentComp2D.Rotation, parentComp2D.InsertionPoint, logManager);
@@ -304,7 +304,7 @@ namespace PlayDesigner.Data_Structures
                 throw new ArgumentException("contentCanvas must not be null.");
             }
 
-            bool debug = true;
+            bool debug = logManager != null;
 
             _canvasWidth = contentCanvas.ActualWidth;
             _canvasHeight = contentCanvas.ActualHeight;
@@ -355,7 +355,7 @@ namespace PlayDesigner.Data_Structures
             }
 
             // Adjust selectionBounds using ScrollViewer offsets if valid
-            bool useScrollViewerAdjustment = scroller != null && offsetX != 0 && offsetY != 0;
+            bool useScrollViewerAdjustment = scroller != null && (offsetX != 0 || offsetY != 0);
             Rect adjustedSelectionBounds;
             if (useScrollViewerAdjustment)
             {
