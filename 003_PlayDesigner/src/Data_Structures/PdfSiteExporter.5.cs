@@ -426,7 +426,7 @@ namespace PlayDesigner.Data_Structures
             string textContent = textBox.Text;
             bool hasText = !string.IsNullOrEmpty(textContent);
 
-            logManager.Log($"TextBox Text: '{textContent}', HasText: {hasText}", LogLevel.Info);
+            logManager?.Log($"TextBox Text: '{textContent}', HasText: {hasText}", LogLevel.Info);
 
             if (!hasText)
                 return;
@@ -445,7 +445,7 @@ namespace PlayDesigner.Data_Structures
                 Point rotatedPosition = RotatePoint(new Point(left, top), parentRotationCenter, parentRotationAngle);
                 left = rotatedPosition.X;
                 top = rotatedPosition.Y;
-                logManager.Log($"Applied rotation of {parentRotationAngle} degrees, new position: X={left}, Y={top}", LogLevel.Debug);
+                logManager?.Log($"Applied rotation of {parentRotationAngle} degrees, new position: X={left}, Y={top}", LogLevel.Debug);
             }
 
             // Get font properties with adjustments
@@ -482,15 +482,16 @@ namespace PlayDesigner.Data_Structures
             pdfX = translateX + pdfX * scale;
             pdfY = translateY + pdfY * scale;
 
-            logManager.Log($"TextBox Render Position (points): X={pdfX}, Y={pdfY}", LogLevel.Debug);
+            logManager?.Log($"TextBox Render Position (points): X={pdfX}, Y={pdfY}", LogLevel.Debug);
 
             // Get box dimensions
             double boxWidth = textBox.ActualWidth * scale;
             double boxHeight = textBox.ActualHeight * scale;
 
-            // Handle NaN or negative values
+            // Handle NaN or negative values: an unmeasured box takes the text's own width plus the
+            // 20 percent WrapText adds, so the text stays on one line and alignment stays on the box.
             if (double.IsNaN(boxWidth) || boxWidth <= 0)
-                boxWidth = double.MaxValue;
+                boxWidth = gfx.MeasureString(textContent, font).Width * 1.20 / (_FontSizeModifier * TextBoxWidthAdjustmentFactor);
             // A box with no measured height gets room for one line at the current font size.
             if (double.IsNaN(boxHeight) || boxHeight <= 0)
                 boxHeight = fontSize * _FontSizeAdjustment; // Minimal height for one line
@@ -501,7 +502,7 @@ namespace PlayDesigner.Data_Structures
 
             // Adjust width for text wrapping calculation
             double wrapWidth = boxWidth * TextBoxWidthAdjustmentFactor;
-            logManager.Log($"TextBox Adjusted Width: Original={boxWidth / _FontSizeModifier}, AfterFontSizeModifier={boxWidth}, " +
+            logManager?.Log($"TextBox Adjusted Width: Original={boxWidth / _FontSizeModifier}, AfterFontSizeModifier={boxWidth}, " +
                           $"Adjusted={wrapWidth}, Factor={TextBoxWidthAdjustmentFactor}", LogLevel.Debug);
 
             // Default padding (in WPF units)
@@ -568,7 +569,7 @@ namespace PlayDesigner.Data_Structures
                 // modifier 1, line 0 sits at 60.
                 yPosition += fontSize * _FontSizeModifier + lineSpacing;
 
-                logManager.Log($"Rendering Line {i + 1}: '{line}' at X={xPosition}, Y={yPosition}", LogLevel.Debug);
+                logManager?.Log($"Rendering Line {i + 1}: '{line}' at X={xPosition}, Y={yPosition}", LogLevel.Debug);
 
                 // Draw the text
                 gfx.DrawString(line, font, textBrush, xPosition, yPosition);
@@ -598,7 +599,7 @@ namespace PlayDesigner.Data_Structures
             string textContent = quavivanTextBox.Text;
             bool hasText = !string.IsNullOrEmpty(textContent);
 
-            logManager.Log($"QuavivanTextBox Text: '{textContent}', HasText: {hasText}", LogLevel.Info);
+            logManager?.Log($"QuavivanTextBox Text: '{textContent}', HasText: {hasText}", LogLevel.Info);
 
             if (!hasText)
                 return;
@@ -615,7 +616,7 @@ namespace PlayDesigner.Data_Structures
                 Point rotatedPosition = RotatePoint(new Point(left, top), parentRotationCenter, parentRotationAngle);
                 left = rotatedPosition.X;
                 top = rotatedPosition.Y;
-                logManager.Log($"Applied rotation of {parentRotationAngle} degrees, new position: X={left}, Y={top}", LogLevel.Debug);
+                logManager?.Log($"Applied rotation of {parentRotationAngle} degrees, new position: X={left}, Y={top}", LogLevel.Debug);
             }
 
             // Get font properties with adjustments
@@ -648,15 +649,15 @@ namespace PlayDesigner.Data_Structures
             pdfX = translateX + pdfX * scale;
             pdfY = translateY + pdfY * scale;
 
-            logManager.Log($"QuavivanTextBox Render Position (points): X={pdfX}, Y={pdfY}", LogLevel.Debug);
+            logManager?.Log($"QuavivanTextBox Render Position (points): X={pdfX}, Y={pdfY}", LogLevel.Debug);
 
             // Get box dimensions
             double boxWidth = quavivanTextBox.ActualWidth * scale;
             double boxHeight = quavivanTextBox.ActualHeight * scale;
 
-            // Handle NaN or negative values
+            // Handle NaN or negative values; an unmeasured box is sized to its text as in RenderTextBox
             if (double.IsNaN(boxWidth) || boxWidth <= 0)
-                boxWidth = double.MaxValue;
+                boxWidth = gfx.MeasureString(textContent, font).Width * 1.20 / (_FontSizeModifier * TextBoxWidthAdjustmentFactor);
             if (double.IsNaN(boxHeight) || boxHeight <= 0)
                 boxHeight = fontSize * _FontSizeAdjustment;
 
@@ -666,7 +667,7 @@ namespace PlayDesigner.Data_Structures
 
             // Adjust width for text wrapping calculation
             double wrapWidth = boxWidth * TextBoxWidthAdjustmentFactor;
-            logManager.Log($"QuavivanTextBox Adjusted Width: Original={boxWidth / _FontSizeModifier}, AfterFontSizeModifier={boxWidth}, " +
+            logManager?.Log($"QuavivanTextBox Adjusted Width: Original={boxWidth / _FontSizeModifier}, AfterFontSizeModifier={boxWidth}, " +
                            $"Adjusted={wrapWidth}, Factor={TextBoxWidthAdjustmentFactor}", LogLevel.Debug);
 
             // Draw text box background
@@ -711,7 +712,7 @@ namespace PlayDesigner.Data_Structures
                 // Unlike plain text boxes, no extra line spacing is added here.
                 yPosition += fontSize * _FontSizeModifier;
 
-                logManager.Log($"Rendering Line {i + 1}: '{line}' at X={xPosition}, Y={yPosition}", LogLevel.Debug);
+                logManager?.Log($"Rendering Line {i + 1}: '{line}' at X={xPosition}, Y={yPosition}", LogLevel.Debug);
 
                 // Draw the text
                 gfx.DrawString(line, font, textBrush, xPosition, yPosition);
@@ -720,7 +721,7 @@ namespace PlayDesigner.Data_Structures
             // Render the leader if present
             if (quavivanTextBox.Leader != null)
             {
-                logManager.Log($"Rendering Leader for QuavivanTextBox: BasePoint=({quavivanTextBox.Leader.BasePoint.X}, {quavivanTextBox.Leader.BasePoint.Y}), " +
+                logManager?.Log($"Rendering Leader for QuavivanTextBox: BasePoint=({quavivanTextBox.Leader.BasePoint.X}, {quavivanTextBox.Leader.BasePoint.Y}), " +
                                $"ArrowPoint=({quavivanTextBox.Leader.ArrowPoint.X}, {quavivanTextBox.Leader.ArrowPoint.Y})", LogLevel.Info);
                 // The leader uses the same rotation, scale and offsets as the text, so both stay
                 // aligned.
@@ -760,12 +761,12 @@ namespace PlayDesigner.Data_Structures
             // Apply parent rotation if necessary
             if (parentRotationAngle != 0)
             {
-                Point rotatedBase = RotatePoint(new Point(pdfBaseX, pdfBaseY), parentRotationCenter, parentRotationAngle);
-                Point rotatedArrow = RotatePoint(new Point(pdfArrowX, pdfArrowY), parentRotationCenter, parentRotationAngle);
-                pdfBaseX = rotatedBase.X;
-                pdfBaseY = rotatedBase.Y;
-                pdfArrowX = rotatedArrow.X;
-                pdfArrowY = rotatedArrow.Y;
+                Point rotatedBase = RotatePoint(new Point(leader.BasePoint.X, leader.BasePoint.Y), parentRotationCenter, parentRotationAngle);
+                Point rotatedArrow = RotatePoint(new Point(leader.ArrowPoint.X, leader.ArrowPoint.Y), parentRotationCenter, parentRotationAngle);
+                pdfBaseX = ConvertToPoints(rotatedBase.X);
+                pdfBaseY = ConvertToPoints(rotatedBase.Y);
+                pdfArrowX = ConvertToPoints(rotatedArrow.X);
+                pdfArrowY = ConvertToPoints(rotatedArrow.Y);
                 logManager?.Log($"Applied rotation of {parentRotationAngle} degrees, new coordinates: " +
                                 $"BasePoint=({pdfBaseX}, {pdfBaseY}), ArrowPoint=({pdfArrowX}, {pdfArrowY})", LogLevel.Debug);
             }
