@@ -306,14 +306,16 @@ namespace PlayDesigner.Data_Structures
                             // as 0 so the text sits at the component origin.
                             if (double.IsNaN(x)) x = 0;
                             if (double.IsNaN(y)) y = 0;
-                            x += component.Position.X - component.InsertionPoint.X;
-                            y += component.Position.Y - component.InsertionPoint.Y;
+                            x -= component.InsertionPoint.X;
+                            y -= component.InsertionPoint.Y;
                             if (totalRotationAngle != 0)
                             {
                                 var rotatedPoint = RotatePoint(new Point(x, y), rotationCenter, totalRotationAngle);
                                 x = rotatedPoint.X;
                                 y = rotatedPoint.Y;
                             }
+                            x += component.Position.X;
+                            y += component.Position.Y;
 
                             double x_ = ConvertToPoints(x);
                             double y_ = ConvertToPoints(y);
@@ -345,7 +347,7 @@ namespace PlayDesigner.Data_Structures
 
             string text = textBox.Text;
             bool hasText = !string.IsNullOrEmpty(text);
-            await logManager.LogAsync($"TextBox Text: '{text}', HasText: {hasText}", LogLevel.Info);
+            if (logManager != null) await logManager.LogAsync($"TextBox Text: '{text}', HasText: {hasText}", LogLevel.Info);
 
             if (!hasText)
                 return;
@@ -362,7 +364,7 @@ namespace PlayDesigner.Data_Structures
                 var rotatedPoint = RotatePoint(new Point(textX, textY), parentRotationCenter, parentRotationAngle);
                 textX = rotatedPoint.X;
                 textY = rotatedPoint.Y;
-                await logManager.LogAsync($"Applied rotation of {parentRotationAngle} degrees, new position: X={textX}, Y={textY}", LogLevel.Debug);
+                if (logManager != null) await logManager.LogAsync($"Applied rotation of {parentRotationAngle} degrees, new position: X={textX}, Y={textY}", LogLevel.Debug);
             }
 
             // fontSize already includes _FontSizeModifier, and the width and height below are
@@ -390,15 +392,15 @@ namespace PlayDesigner.Data_Structures
             // bounds origin is subtracted.
             x = translateX + (x * scale);
             y = translateY + (y * scale);
-            await logManager.LogAsync($"TextBox Render Position (points): X={x}, Y={y}", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"TextBox Render Position (points): X={x}, Y={y}", LogLevel.Debug);
 
             double textBoxWidth = textBox.ActualWidth * scale;
             double textBoxHeight = textBox.ActualHeight * scale;
-            // An unmeasured box (zero or NaN ActualWidth) is treated as unbounded width, which in
-            // practice keeps each wrapped line whole. A missing height falls back to one line
-            // height.
+            // An unmeasured box (zero or NaN ActualWidth) takes the text's own width plus the 20
+            // percent WrapTextAsync adds, which keeps the text whole and the alignment on the box.
+            // A missing height falls back to one line height.
             if (double.IsNaN(textBoxWidth) || textBoxWidth <= 0)
-                textBoxWidth = double.MaxValue;
+                textBoxWidth = gfx.MeasureString(text, font).Width * 1.20 / (_FontSizeModifier * TextBoxWidthAdjustmentFactor);
             if (double.IsNaN(textBoxHeight) || textBoxHeight <= 0)
                 textBoxHeight = fontSize * _FontSizeAdjustment;
 
@@ -408,7 +410,7 @@ namespace PlayDesigner.Data_Structures
             // Only the wrap width uses TextBoxWidthAdjustmentFactor. The background and the
             // alignment use the unadjusted textBoxWidth.
             double effectiveTextBoxWidth = textBoxWidth * TextBoxWidthAdjustmentFactor;
-            await logManager.LogAsync($"TextBox Adjusted Width: Original={textBoxWidth / _FontSizeModifier}, AfterFontSizeModifier={textBoxWidth}, Adjusted={effectiveTextBoxWidth}, Factor={TextBoxWidthAdjustmentFactor}", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"TextBox Adjusted Width: Original={textBoxWidth / _FontSizeModifier}, AfterFontSizeModifier={textBoxWidth}, Adjusted={effectiveTextBoxWidth}, Factor={TextBoxWidthAdjustmentFactor}", LogLevel.Debug);
 
             double xmodifier = 0;
             double ymodifier = 0;
@@ -463,7 +465,7 @@ namespace PlayDesigner.Data_Structures
                 // gives a size of 11 and an offset of 12.1.
                 lineY += (fontSize * _FontSizeModifier) + ymodifier;
 
-                await logManager.LogAsync($"Rendering Line {i + 1}: '{line}' at X={lineX}, Y={lineY}", LogLevel.Debug);
+                if (logManager != null) await logManager.LogAsync($"Rendering Line {i + 1}: '{line}' at X={lineX}, Y={lineY}", LogLevel.Debug);
                 gfx.DrawString(line, font, brush, lineX, lineY);
             }
         }
@@ -483,7 +485,7 @@ namespace PlayDesigner.Data_Structures
 
             string text = quavivanTextBox.Text;
             bool hasText = !string.IsNullOrEmpty(text);
-            await logManager.LogAsync($"QuavivanTextBox Text: '{text}', HasText: {hasText}", LogLevel.Info);
+            if (logManager != null) await logManager.LogAsync($"QuavivanTextBox Text: '{text}', HasText: {hasText}", LogLevel.Info);
 
             if (!hasText)
                 return;
@@ -498,7 +500,7 @@ namespace PlayDesigner.Data_Structures
                 var rotatedPoint = RotatePoint(new Point(textX, textY), parentRotationCenter, parentRotationAngle);
                 textX = rotatedPoint.X;
                 textY = rotatedPoint.Y;
-                await logManager.LogAsync($"Applied rotation of {parentRotationAngle} degrees, new position: X={textX}, Y={textY}", LogLevel.Debug);
+                if (logManager != null) await logManager.LogAsync($"Applied rotation of {parentRotationAngle} degrees, new position: X={textX}, Y={textY}", LogLevel.Debug);
             }
 
             double fontSize = quavivanTextBox.FontSize * scale * _FontSizeModifier;
@@ -521,12 +523,12 @@ namespace PlayDesigner.Data_Structures
             double y = ConvertToPoints(textY);
             x = translateX + (x * scale);
             y = translateY + (y * scale);
-            await logManager.LogAsync($"QuavivanTextBox Render Position (points): X={x}, Y={y}", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"QuavivanTextBox Render Position (points): X={x}, Y={y}", LogLevel.Debug);
 
             double textBoxWidth = quavivanTextBox.ActualWidth * scale;
             double textBoxHeight = quavivanTextBox.ActualHeight * scale;
             if (double.IsNaN(textBoxWidth) || textBoxWidth <= 0)
-                textBoxWidth = double.MaxValue;
+                textBoxWidth = gfx.MeasureString(text, font).Width * 1.20 / (_FontSizeModifier * TextBoxWidthAdjustmentFactor);
             if (double.IsNaN(textBoxHeight) || textBoxHeight <= 0)
                 textBoxHeight = fontSize * _FontSizeAdjustment;
 
@@ -534,7 +536,7 @@ namespace PlayDesigner.Data_Structures
             textBoxHeight *= _FontSizeModifier;
 
             double effectiveTextBoxWidth = textBoxWidth * TextBoxWidthAdjustmentFactor;
-            await logManager.LogAsync($"QuavivanTextBox Adjusted Width: Original={textBoxWidth / _FontSizeModifier}, AfterFontSizeModifier={textBoxWidth}, Adjusted={effectiveTextBoxWidth}, Factor={TextBoxWidthAdjustmentFactor}", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"QuavivanTextBox Adjusted Width: Original={textBoxWidth / _FontSizeModifier}, AfterFontSizeModifier={textBoxWidth}, Adjusted={effectiveTextBoxWidth}, Factor={TextBoxWidthAdjustmentFactor}", LogLevel.Debug);
 
             if (logManager != null)
             {
@@ -566,7 +568,7 @@ namespace PlayDesigner.Data_Structures
 
                 double lineY = y + (i * lineHeight);
                 lineY += (fontSize * _FontSizeModifier);
-                await logManager.LogAsync($"Rendering Line {i + 1}: '{line}' at X={lineX}, Y={lineY}", LogLevel.Debug);
+                if (logManager != null) await logManager.LogAsync($"Rendering Line {i + 1}: '{line}' at X={lineX}, Y={lineY}", LogLevel.Debug);
                 gfx.DrawString(line, font, brush, lineX, lineY);
             }
 
@@ -574,7 +576,7 @@ namespace PlayDesigner.Data_Structures
             // so it is painted over the background rectangle.
             if (quavivanTextBox.Leader != null)
             {
-                await logManager.LogAsync($"Rendering Leader for QuavivanTextBox: BasePoint=({quavivanTextBox.Leader.BasePoint.X}, {quavivanTextBox.Leader.BasePoint.Y}), ArrowPoint=({quavivanTextBox.Leader.ArrowPoint.X}, {quavivanTextBox.Leader.ArrowPoint.Y})", LogLevel.Info);
+                if (logManager != null) await logManager.LogAsync($"Rendering Leader for QuavivanTextBox: BasePoint=({quavivanTextBox.Leader.BasePoint.X}, {quavivanTextBox.Leader.BasePoint.Y}), ArrowPoint=({quavivanTextBox.Leader.ArrowPoint.X}, {quavivanTextBox.Leader.ArrowPoint.Y})", LogLevel.Info);
                 await RenderLeaderLineAsync(quavivanTextBox.Leader, gfx, scale, translateX, translateY, parentRotationAngle, parentRotationCenter, logManager);
             }
         }
@@ -592,16 +594,15 @@ namespace PlayDesigner.Data_Structures
             }
 
             // Log raw WPF coordinates
-            await logManager?.LogAsync($"Leader WPF Coordinates: BasePoint=({leader.BasePoint.X}, {leader.BasePoint.Y}), ArrowPoint=({leader.ArrowPoint.X}, {leader.ArrowPoint.Y})", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"Leader WPF Coordinates: BasePoint=({leader.BasePoint.X}, {leader.BasePoint.Y}), ArrowPoint=({leader.ArrowPoint.X}, {leader.ArrowPoint.Y})", LogLevel.Debug);
 
             // Use WPF coordinates directly (now in canvas coordinates)
-            double baseX = ConvertToPoints(leader.BasePoint.X);
-            // Leader points are converted to points before rotation, so here parentRotationAngle
-            // rotates them about parentRotationCenter in point space. This differs from the text
-            // box, which rotates in canvas units.
-            double baseY = ConvertToPoints(leader.BasePoint.Y);
-            double arrowX = ConvertToPoints(leader.ArrowPoint.X);
-            double arrowY = ConvertToPoints(leader.ArrowPoint.Y);
+            double baseX = leader.BasePoint.X;
+            // Leader points are rotated about parentRotationCenter in canvas units, like the text
+            // box, and converted to points afterwards.
+            double baseY = leader.BasePoint.Y;
+            double arrowX = leader.ArrowPoint.X;
+            double arrowY = leader.ArrowPoint.Y;
 
             // Apply rotation if needed
             if (parentRotationAngle != 0)
@@ -612,15 +613,20 @@ namespace PlayDesigner.Data_Structures
                 baseY = rotatedBase.Y;
                 arrowX = rotatedArrow.X;
                 arrowY = rotatedArrow.Y;
-                await logManager?.LogAsync($"Applied rotation of {parentRotationAngle} degrees, new coordinates: BasePoint=({baseX}, {baseY}), ArrowPoint=({arrowX}, {arrowY})", LogLevel.Debug);
+                if (logManager != null) await logManager.LogAsync($"Applied rotation of {parentRotationAngle} degrees, new coordinates: BasePoint=({baseX}, {baseY}), ArrowPoint=({arrowX}, {arrowY})", LogLevel.Debug);
             }
+
+            baseX = ConvertToPoints(baseX);
+            baseY = ConvertToPoints(baseY);
+            arrowX = ConvertToPoints(arrowX);
+            arrowY = ConvertToPoints(arrowY);
 
             // Apply scaling and translation
             baseX = translateX + (baseX * scale);
             baseY = translateY + (baseY * scale);
             arrowX = translateX + (arrowX * scale);
             arrowY = translateY + (arrowY * scale);
-            await logManager?.LogAsync($"Leader PDF Coordinates (after rotation, scale, and translation): BasePoint=({baseX}, {baseY}), ArrowPoint=({arrowX}, {arrowY})", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"Leader PDF Coordinates (after rotation, scale, and translation): BasePoint=({baseX}, {baseY}), ArrowPoint=({arrowX}, {arrowY})", LogLevel.Debug);
 
             // Calculate arrowhead angle directly from the leader's direction
             Vector leaderVec = new Point(arrowX, arrowY) - new Point(baseX, baseY);
@@ -630,7 +636,7 @@ namespace PlayDesigner.Data_Structures
             // arrowhead.
             if (leaderLength < 0.000001) // Avoid division by zero
             {
-                await logManager?.LogAsync($"Leader length is too small, skipping rendering.", LogLevel.Warning);
+                if (logManager != null) await logManager.LogAsync($"Leader length is too small, skipping rendering.", LogLevel.Warning);
                 return;
             }
 
@@ -639,14 +645,14 @@ namespace PlayDesigner.Data_Structures
 
             // Convert angle to degrees for logging
             double angle = angleRad * 180 / Math.PI;
-            await logManager?.LogAsync($"Arrowhead Angle (from leader vector): {angle} degrees", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"Arrowhead Angle (from leader vector): {angle} degrees", LogLevel.Debug);
 
             // ArrowYOffset is the arrowhead length measured back from the tip, and ArrowXOffset is
             // the half-width on each side. For a leader pointing along +X with offsets of 4 and 2
             // points, the wings end 4 points behind the tip and 2 points above and below it.
             double arrowXOffset = ConvertToPoints(leader.ArrowXOffset) * scale;
             double arrowYOffset = ConvertToPoints(leader.ArrowYOffset) * scale;
-            await logManager?.LogAsync($"Arrow Offsets (PDF points): XOffset={arrowXOffset}, YOffset={arrowYOffset}", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"Arrow Offsets (PDF points): XOffset={arrowXOffset}, YOffset={arrowYOffset}", LogLevel.Debug);
 
             // Calculate the unit vector of the leader
             Vector unitLeaderVec = leaderVec / leaderLength;
@@ -672,7 +678,7 @@ namespace PlayDesigner.Data_Structures
                 arrowBase.Y - (perpVec.Y * arrowXOffset)
             );
 
-            await logManager?.LogAsync($"Arrowhead Points: Left=({leftArrowPoint.X}, {leftArrowPoint.Y}), Right=({rightArrowPoint.X}, {rightArrowPoint.Y})", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"Arrowhead Points: Left=({leftArrowPoint.X}, {leftArrowPoint.Y}), Right=({rightArrowPoint.X}, {rightArrowPoint.Y})", LogLevel.Debug);
 
             // Render the arrowhead
             double modifier = 0.7;
@@ -682,21 +688,21 @@ namespace PlayDesigner.Data_Structures
             arrowPen.LineCap = XLineCap.Round;
 
             // Draw arrowhead lines from the arrowhead tip (arrowX, arrowY) to the endpoints
-            await logManager?.LogAsync($"Drawing arrowhead from ({arrowX}, {arrowY}) to Left=({leftArrowPoint.X}, {leftArrowPoint.Y}) and Right=({rightArrowPoint.X}, {rightArrowPoint.Y})", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"Drawing arrowhead from ({arrowX}, {arrowY}) to Left=({leftArrowPoint.X}, {leftArrowPoint.Y}) and Right=({rightArrowPoint.X}, {rightArrowPoint.Y})", LogLevel.Debug);
             // The arrowhead is drawn as two open strokes from the tip rather than as a filled
             // triangle. Round caps make the joins at the tip look continuous.
             gfx.DrawLine(arrowPen, arrowX, arrowY, leftArrowPoint.X, leftArrowPoint.Y);
             gfx.DrawLine(arrowPen, arrowX, arrowY, rightArrowPoint.X, rightArrowPoint.Y);
-            await logManager?.LogAsync($"Drew arrowhead lines with thickness {scale}", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"Drew arrowhead lines with thickness {scale}", LogLevel.Debug);
 
             // Render the leader line
             XPen leaderPen = new XPen(XColors.Black, scale * modifier);
             leaderPen.LineCap = XLineCap.Round;
-            await logManager?.LogAsync($"Drawing leader line from ({baseX}, {baseY}) to ({arrowX}, {arrowY})", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"Drawing leader line from ({baseX}, {baseY}) to ({arrowX}, {arrowY})", LogLevel.Debug);
             // The leader line ends exactly at the tip, so it meets the two arrowhead strokes
             // there.
             gfx.DrawLine(leaderPen, baseX, baseY, arrowX, arrowY);
-            await logManager?.LogAsync($"Drew leader line with thickness {scale}", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"Drew leader line with thickness {scale}", LogLevel.Debug);
         }
     }
 }
