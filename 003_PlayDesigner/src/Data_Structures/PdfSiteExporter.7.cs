@@ -26,14 +26,14 @@ namespace PlayDesigner.Data_Structures
     LogManager logManager = null)
         {
             // A LogManager is created here only when the caller passed none and an output file
-            // name is set. Otherwise logManager stays null and the ?. calls below skip logging.
+            // name is set. Otherwise logManager stays null and the logging below is skipped.
             if (logManager == null && !string.IsNullOrEmpty(OutputFileName))
             {
                 logManager = new LogManager(System.IO.Path.Combine(OutputDirectory, OutputFileName), false);
             }
 
             // Step 1: Log original WPF coordinates
-            await logManager?.LogAsync($"Line WPF Coordinates: X1={line.X1}, Y1={line.Y1}, X2={line.X2}, Y2={line.Y2}", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"Line WPF Coordinates: X1={line.X1}, Y1={line.Y1}, X2={line.X2}, Y2={line.Y2}", LogLevel.Debug);
 
             // Step 2: Convert WPF coordinates to PDF points
             double x1 = ConvertToPoints(line.X1);
@@ -41,14 +41,15 @@ namespace PlayDesigner.Data_Structures
             double x2 = ConvertToPoints(line.X2);
             double y2 = ConvertToPoints(line.Y2);
 
-            // Step 3: Apply rotation
+            // Step 3: Apply rotation about parentRotationCenter in WPF units, like the text, then
+            // convert the rotated points
             if (parentRotationAngle != 0)
             {
-                Point p1 = RotatePoint(new Point(x1, y1), parentRotationCenter, parentRotationAngle);
-                Point p2 = RotatePoint(new Point(x2, y2), parentRotationCenter, parentRotationAngle);
-                x1 = p1.X; y1 = p1.Y;
-                x2 = p2.X; y2 = p2.Y;
-                await logManager?.LogAsync($"Applied rotation of {parentRotationAngle} degrees, new coordinates: X1={x1}, Y1={y1}, X2={x2}, Y2={y2}", LogLevel.Debug);
+                Point p1 = RotatePoint(new Point(line.X1, line.Y1), parentRotationCenter, parentRotationAngle);
+                Point p2 = RotatePoint(new Point(line.X2, line.Y2), parentRotationCenter, parentRotationAngle);
+                x1 = ConvertToPoints(p1.X); y1 = ConvertToPoints(p1.Y);
+                x2 = ConvertToPoints(p2.X); y2 = ConvertToPoints(p2.Y);
+                if (logManager != null) await logManager.LogAsync($"Applied rotation of {parentRotationAngle} degrees, new coordinates: X1={x1}, Y1={y1}, X2={x2}, Y2={y2}", LogLevel.Debug);
             }
 
             // Step 4: Apply scaling and translation
@@ -56,7 +57,7 @@ namespace PlayDesigner.Data_Structures
             y1 = translateY + y1 * scale;
             x2 = translateX + x2 * scale;
             y2 = translateY + y2 * scale;
-            await logManager?.LogAsync($"Line PDF Coordinates (after rotation, scale, and translation): X1={x1}, Y1={y1}, X2={x2}, Y2={y2}", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"Line PDF Coordinates (after rotation, scale, and translation): X1={x1}, Y1={y1}, X2={x2}, Y2={y2}", LogLevel.Debug);
 
             // Step 5: Determine stroke color based on parent
             XColor penColor = XColors.Black;
@@ -82,7 +83,7 @@ namespace PlayDesigner.Data_Structures
                 LineCap = XLineCap.Round
             };
             gfx.DrawLine(linePen, x1, y1, x2, y2);
-            await logManager?.LogAsync($"Drew line with thickness {scale}", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"Drew line with thickness {scale}", LogLevel.Debug);
         }
 
         /// <summary>
@@ -104,7 +105,7 @@ namespace PlayDesigner.Data_Structures
     LogManager logManager = null)
         {
             // Step 1: Log original WPF coordinates
-            await logManager?.LogAsync($"[TransformDevMarkingsLineAsync] Line WPF Coordinates: X1={line.X1}, Y1={line.Y1}, X2={line.X2}, Y2={line.Y2}", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"[TransformDevMarkingsLineAsync] Line WPF Coordinates: X1={line.X1}, Y1={line.Y1}, X2={line.X2}, Y2={line.Y2}", LogLevel.Debug);
 
             // Step 2: Compute coordinates relative to parent’s InsertionPoint
             double x1 = line.X1 - parentInsertionPoint.X;
@@ -115,13 +116,13 @@ namespace PlayDesigner.Data_Structures
             // Step 3: Apply parent’s rotation around InsertionPoint
             if (parentRotationAngle != 0)
             {
-                Point p1 = await RotatePointAsync(new Point(x1, y1), parentInsertionPoint, parentRotationAngle);
-                Point p2 = await RotatePointAsync(new Point(x2, y2), parentInsertionPoint, parentRotationAngle);
+                Point p1 = await RotatePointAsync(new Point(x1, y1), new Point(0, 0), parentRotationAngle);
+                Point p2 = await RotatePointAsync(new Point(x2, y2), new Point(0, 0), parentRotationAngle);
                 x1 = p1.X;
                 y1 = p1.Y;
                 x2 = p2.X;
                 y2 = p2.Y;
-                await logManager?.LogAsync($"[TransformDevMarkingsLineAsync] Applied rotation of {parentRotationAngle} degrees: X1={x1}, Y1={y1}, X2={x2}, Y2={y2}", LogLevel.Debug);
+                if (logManager != null) await logManager.LogAsync($"[TransformDevMarkingsLineAsync] Applied rotation of {parentRotationAngle} degrees: X1={x1}, Y1={y1}, X2={x2}, Y2={y2}", LogLevel.Debug);
             }
 
             // Step 4: Add base offset
@@ -146,7 +147,7 @@ namespace PlayDesigner.Data_Structures
             // floating-point noise.
             var start = new XPoint(Math.Round(x1, 3), Math.Round(y1, 3));
             var end = new XPoint(Math.Round(x2, 3), Math.Round(y2, 3));
-            await logManager?.LogAsync($"[TransformDevMarkingsLineAsync] Line PDF Coordinates: Start=({start.X}, {start.Y}), End=({end.X}, {end.Y})", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"[TransformDevMarkingsLineAsync] Line PDF Coordinates: Start=({start.X}, {start.Y}), End=({end.X}, {end.Y})", LogLevel.Debug);
 
             return (start, end);
         }
@@ -209,10 +210,10 @@ namespace PlayDesigner.Data_Structures
                 {
                     polygonTag = "[" + polygon.Tag.ToString() + "] ";
                 }
-                await logManager?.LogAsync($"Rendered DrawingCanvas Polygon with " +
+                if (logManager != null) await logManager.LogAsync($"Rendered DrawingCanvas Polygon with " +
                     (xBrush != null ? "[fill]" : "") +
                     (xPen != null ? " [stroke]" : ""), LogLevel.Debug);
-                await logManager?.LogAsync($"{polygonTag}Polygon Points:\n{PointsTxt}", LogLevel.Debug);
+                if (logManager != null) await logManager.LogAsync($"{polygonTag}Polygon Points:\n{PointsTxt}", LogLevel.Debug);
             }
         }
 
@@ -224,7 +225,7 @@ namespace PlayDesigner.Data_Structures
         {
             if (string.IsNullOrEmpty(text) || maxWidth <= 0)
             {
-                await logManager?.LogAsync($"WrapText: Input='{text}', maxWidth={maxWidth}, Lines=[{text}]", LogLevel.Debug);
+                if (logManager != null) await logManager.LogAsync($"WrapText: Input='{text}', maxWidth={maxWidth}, Lines=[{text}]", LogLevel.Debug);
                 return new List<string> { text };
             }
 
@@ -244,7 +245,7 @@ namespace PlayDesigner.Data_Structures
                 // The measured width is inflated by 20% as a safety margin. For example, a raw
                 // width of 50 counts as 60 against maxWidth.
                 double adjustedWidth = rawWidth * 1.2;
-                await logManager?.LogAsync($"WrapText: Measuring '{testLine}', RawWidth={rawWidth}, AdjustedWidth={adjustedWidth}, maxWidth={maxWidth}", LogLevel.Debug);
+                if (logManager != null) await logManager.LogAsync($"WrapText: Measuring '{testLine}', RawWidth={rawWidth}, AdjustedWidth={adjustedWidth}, maxWidth={maxWidth}", LogLevel.Debug);
 
                 // The last word gets one extra point of slack so that a near-fit final word is not
                 // pushed onto its own line.
@@ -277,7 +278,7 @@ namespace PlayDesigner.Data_Structures
                 lines.Add(currentLine);
             }
 
-            await logManager?.LogAsync($"WrapText: Input='{text}', maxWidth={maxWidth}, Lines=[{string.Join(" | ", lines)}]", LogLevel.Debug);
+            if (logManager != null) await logManager.LogAsync($"WrapText: Input='{text}', maxWidth={maxWidth}, Lines=[{string.Join(" | ", lines)}]", LogLevel.Debug);
             return lines;
         }
 
@@ -302,9 +303,8 @@ namespace PlayDesigner.Data_Structures
 
             if (component.Content is Canvas componentCanvas)
             {
-                // logManager is dereferenced without a null check here, so this throws when no
-                // logger was passed and OutputFileName is empty.
-                if (debug) await logManager.LogAsync($"Component Rotation: Original={totalRotationAngle}, Adjusted={totalRotationAngle}, " +
+                // Logging is skipped when no logger was passed and OutputFileName is empty.
+                if (debug && logManager != null) await logManager.LogAsync($"Component Rotation: Original={totalRotationAngle}, Adjusted={totalRotationAngle}, " +
                     $"Component.Rotation={component.Rotation}", LogLevel.Debug);
 
                 var sortedCanvasChildren = componentCanvas.Children
@@ -444,14 +444,16 @@ namespace PlayDesigner.Data_Structures
                         // back to the canvas origin.
                         if (double.IsNaN(textX)) textX = 0;
                         if (double.IsNaN(textY)) textY = 0;
-                        textX += (component.Position.X - component.InsertionPoint.X);
-                        textY += (component.Position.Y - component.InsertionPoint.Y);
+                        textX -= component.InsertionPoint.X;
+                        textY -= component.InsertionPoint.Y;
                         if (totalRotationAngle != 0)
                         {
                             Point rotatedPoint = RotatePoint(new Point(textX, textY), rotationCenter, totalRotationAngle);
                             textX = rotatedPoint.X;
                             textY = rotatedPoint.Y;
                         }
+                        textX += component.Position.X;
+                        textY += component.Position.Y;
                         double x = ConvertToPoints(textX);
                         double y = ConvertToPoints(textY);
                         x = translateX + (x - boundsX) * scale;
@@ -486,11 +488,12 @@ namespace PlayDesigner.Data_Structures
     double borderLeft,
     double borderTop,
     double borderRight,
-    double borderBottom)
+    double borderBottom,
+    bool nested = false)
         {
-            // This starts as an empty-like rectangle at infinity, so the first Union takes the
+            // This starts as Rect.Empty, so the first Union takes the
             // first component's bounds.
-            Rect bounds = new Rect(double.PositiveInfinity, double.PositiveInfinity, 0, 0);
+            Rect bounds = Rect.Empty;
             bool hasContent = false;
 
             foreach (UIElement child in canvas.Children)
@@ -527,7 +530,7 @@ namespace PlayDesigner.Data_Structures
 
                         if (component.Content is Canvas nestedCanvas)
                         {
-                            Rect nestedBounds = CalculateContentBoundsForCanvas(nestedCanvas, logManager, selectionBorder, left, top, borderLeft, borderTop, borderRight, borderBottom);
+                            Rect nestedBounds = CalculateContentBoundsForCanvas(nestedCanvas, logManager, selectionBorder, left, top, borderLeft, borderTop, borderRight, borderBottom, true);
                             if (!nestedBounds.IsEmpty)
                             {
                                 componentBounds.Union(nestedBounds);
@@ -540,11 +543,11 @@ namespace PlayDesigner.Data_Structures
             }
 
             // With no qualifying children the size falls back to the border's size, and never
-            // below 100.
-            if (double.IsInfinity(bounds.Width) || double.IsNaN(bounds.Width) || bounds.Width <= 0) bounds.Width = Math.Max(selectionBorder.Width, 100);
-            if (double.IsInfinity(bounds.Height) || double.IsNaN(bounds.Height) || bounds.Height <= 0) bounds.Height = Math.Max(selectionBorder.Height, 100);
+            // below 100; a nested canvas with none gives Rect.Empty.
+            if (!bounds.IsEmpty && (double.IsInfinity(bounds.Width) || double.IsNaN(bounds.Width) || bounds.Width <= 0)) bounds.Width = Math.Max(selectionBorder.Width, 100);
+            if (!bounds.IsEmpty && (double.IsInfinity(bounds.Height) || double.IsNaN(bounds.Height) || bounds.Height <= 0)) bounds.Height = Math.Max(selectionBorder.Height, 100);
 
-            return bounds.IsEmpty ? new Rect(borderLeft, borderTop, Math.Max(selectionBorder.Width, 100), Math.Max(selectionBorder.Height, 100)) : bounds;
+            return bounds.IsEmpty && !nested ? new Rect(borderLeft, borderTop, Math.Max(selectionBorder.Width, 100), Math.Max(selectionBorder.Height, 100)) : bounds;
         }
 
         /// <summary>
