@@ -52,7 +52,7 @@ namespace PlayDesigner.Data_Structures
 
             #region Test
 
-            string destinationPath = @"C:\Users\jdoe\Desktop\OUTPUT\";
+            string destinationPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), "OUTPUT");
             string filename1 = "outputsite1";
             string outputFilePath = Path.Combine(destinationPath, filename1 + ".pdf");
             string exportLogPath = Path.Combine(destinationPath, filename1 + "Log.txt");
@@ -221,7 +221,7 @@ namespace PlayDesigner.Data_Structures
 
 
             // Apply ScrollViewer offset to SelectionBorder coordinates (if ScrollViewer is found)            
-            bool useScrollViewerAdjustment = scroller != null && offsetX != 0 && offsetY != 0;
+            bool useScrollViewerAdjustment = scroller != null && (offsetX != 0 || offsetY != 0);
             Rect adjustedSelectionBounds;
             if (useScrollViewerAdjustment)
             {
@@ -498,7 +498,7 @@ namespace PlayDesigner.Data_Structures
             }
 
             // Apply ScrollViewer offset to SelectionBorder coordinates if ScrollViewer is found
-            bool useScrollViewerAdjustment = scroller != null && offsetX != 0 && offsetY != 0;
+            bool useScrollViewerAdjustment = scroller != null && (offsetX != 0 || offsetY != 0);
             Rect adjustedSelectionBounds;
             if (useScrollViewerAdjustment)
             {
@@ -648,12 +648,12 @@ namespace PlayDesigner.Data_Structures
             // NaN and infinity come from a zero selection size, where the division gives Infinity
             // or NaN. A scale below 0.5 means the selection is more than twice the viewport on
             // both axes.
-            if (scale < 0.5 || double.IsNaN(scale) || double.IsInfinity(scale)) // Minimum scale is 0.5
+            if (scale < 0.5 || double.IsNaN(scale) || double.IsInfinity(scale)) // Below 0.5 the selection is fitted whole
             {
-                // The fallback never goes below 1.0. Example: a 4000 x 2000 point selection in 790
-                // x 610 gives 0.1975 and 0.305, so the scale becomes 1.0 and most of the drawing
-                // falls outside the page.
-                scale = Math.Max(1.0, Math.Min(scaleX, scaleY)); // Use a minimum scale of 1.0 if too small
+                // Below 0.5 the smaller ratio is used so the whole selection fits. Example: a 4000 x
+                // 2000 point selection in 790 x 610 gives 0.1975 and 0.305, so the scale becomes
+                // 0.1975. Other invalid scales fall back to at least 1.0.
+                scale = scale < 0.5 ? Math.Min(scaleX, scaleY) : Math.Max(1.0, Math.Min(scaleX, scaleY));
                 if (debug) Console.WriteLine($"Scale adjusted to minimum: {scale}");
             }
 
@@ -682,7 +682,8 @@ namespace PlayDesigner.Data_Structures
             translateY = translateY - 180;
             // Draw the selection bounds rectangle
             bool DrawSelectionBounds = true;
-            if (DrawSelectionBounds)
+            if (DrawSelectionBounds && selectionBorder != null &&
+                !double.IsNaN(selectionBorder.Width) && !double.IsNaN(selectionBorder.Height))
             {
                 // The pen width equals the scale, so the frame thickens as the drawing is
                 // enlarged.
