@@ -1,5 +1,6 @@
 namespace PlayDesigner.Data_Structures {
 	using System;
+	using System.Globalization;
 	using System.Windows;
 	using System.Xml.Linq;
 	using PlayDesigner.Interfaces;
@@ -60,7 +61,7 @@ namespace PlayDesigner.Data_Structures {
 		public XElement Save() {
 			XElement tempElem = new XElement("PostInformation",
 				new XElement("Filename", Filename),
-				new XElement("Position", Position),
+				new XElement("Position", Position.ToString(CultureInfo.InvariantCulture)),
 				new XElement("PostID", PostID),
 				new XElement("HeightOffset", HeightOffset),
 				new XElement("PostOverrideColor", PostOverrideColor),
