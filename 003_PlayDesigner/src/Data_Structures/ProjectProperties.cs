@@ -450,8 +450,8 @@ namespace PlayDesigner.Data_Structures
         }
 
         /// <summary>
-        /// Raises its own change first, then copies eight delivery fields into the matching install
-        /// fields, and each install setter raises its own notification. The copy is one-time: later
+        /// Raises its own change first, then, when turned on, copies eight delivery fields into the
+        /// matching install fields, and each install setter raises its own notification. The copy is one-time: later
         /// delivery edits are not mirrored into install.
         /// </summary>
         bool _installSameAsShipping = false;
@@ -462,14 +462,17 @@ namespace PlayDesigner.Data_Structures
             { 
                 this._installSameAsShipping = value;
                 this.NotifyPropertyChanged("InstallSameAsShipping");
-                this.InstallLocationName = this.DeliveryLocationName;
-                this.InstallStreetAddress = this.DeliveryStreetAddress;
-                this.InstallCity = this.DeliveryCity;
-                this.InstallState = this.DeliveryState;
-                this.InstallZip = this.DeliveryZip;
-                this.InstallCountry = this.DeliveryCountry;
-                this.InstallContact = this.DeliveryContact;
-                this.InstallContactPhone = this.DeliveryContactPhone;
+                if (value)
+                {
+                    this.InstallLocationName = this.DeliveryLocationName;
+                    this.InstallStreetAddress = this.DeliveryStreetAddress;
+                    this.InstallCity = this.DeliveryCity;
+                    this.InstallState = this.DeliveryState;
+                    this.InstallZip = this.DeliveryZip;
+                    this.InstallCountry = this.DeliveryCountry;
+                    this.InstallContact = this.DeliveryContact;
+                    this.InstallContactPhone = this.DeliveryContactPhone;
+                }
                 
             }
         }
@@ -673,9 +676,8 @@ namespace PlayDesigner.Data_Structures
 
         /// <summary>
         /// Resets the shared instance for a new project. Notifying setters raise their events, so
-        /// bound views refresh. The delivery fields are cleared before InstallSameAsShipping is
-        /// set, so that assignment copies empty values into the install fields. The install fields
-        /// are then cleared again explicitly.
+        /// bound views refresh. InstallSameAsShipping is set to false, which copies nothing, and
+        /// the install fields are then cleared explicitly.
         /// </summary>
         public void ClearProperties()
         {
@@ -686,6 +688,7 @@ namespace PlayDesigner.Data_Structures
             this.RevNotes = string.Empty;
             this.ProjectName = string.Empty;            
             this.ProjectNumber = string.Empty;
+            this.ProjectNotes = string.Empty;
             this.ProjectType = string.Empty;
             this.CustomerName = string.Empty;
             this.DealerInformation = string.Empty;
@@ -728,6 +731,7 @@ namespace PlayDesigner.Data_Structures
             this.InstallCity = string.Empty;
             this.InstallState = string.Empty;
             this.InstallZip = string.Empty;
+            this.InstallCountry = string.Empty;
             this.InstallContact = string.Empty;
             this.InstallContactPhone = string.Empty;
 
