@@ -397,16 +397,16 @@ namespace PlayDesigner.Data_Structures
                 // = 0.
                 double S = Math.Sqrt(trace + 1.0) * 2; // S=4*qa 
                 qa = 0.25 * S;
-                qb = (matrix.M32 - matrix.M23) / S;
-                qc = (matrix.M13 - matrix.M31) / S;
-                qd = (matrix.M21 - matrix.M12) / S;
+                qb = (matrix.M23 - matrix.M32) / S;
+                qc = (matrix.M31 - matrix.M13) / S;
+                qd = (matrix.M12 - matrix.M21) / S;
             }
             else if ((matrix.M11 > matrix.M22) && (matrix.M11 > matrix.M33))
             {
                 // For 180 degrees about X (M11 1, M22 -1, M33 -1): trace -1, S = sqrt(4) * 2 = 4,
                 // qb = 1, and the other terms are 0.
                 double S = Math.Sqrt(1.0 + matrix.M11 - matrix.M22 - matrix.M33) * 2; // S=4*qb 
-                qa = (matrix.M32 - matrix.M23) / S;
+                qa = (matrix.M23 - matrix.M32) / S;
                 qb = 0.25 * S;
                 qc = (matrix.M12 + matrix.M21) / S;
                 qd = (matrix.M13 + matrix.M31) / S;
@@ -414,7 +414,7 @@ namespace PlayDesigner.Data_Structures
             else if (matrix.M22 > matrix.M33)
             {
                 double S = Math.Sqrt(1.0 + matrix.M22 - matrix.M11 - matrix.M33) * 2; // S = 4*c
-                qa = (matrix.M13 - matrix.M31) / S;
+                qa = (matrix.M31 - matrix.M13) / S;
                 qb = (matrix.M12 + matrix.M21) / S;
                 qc = 0.25 * S;
                 qd = (matrix.M23 + matrix.M32) / S;
@@ -422,7 +422,7 @@ namespace PlayDesigner.Data_Structures
             else
             {
                 double S = Math.Sqrt(1.0 + matrix.M33 - matrix.M11 - matrix.M22) * 2; // S = 4*d
-                qa = (matrix.M21 - matrix.M12) / S;
+                qa = (matrix.M12 - matrix.M21) / S;
                 qb = (matrix.M13 + matrix.M31) / S;
                 qc = (matrix.M23 + matrix.M32) / S;
                 qd = 0.25 * S;
