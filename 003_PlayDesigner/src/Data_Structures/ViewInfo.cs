@@ -1,6 +1,7 @@
 using PlayDesigner.Interfaces;
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows.Media.Media3D;
 using System.Xml.Linq;
 
@@ -23,6 +24,7 @@ namespace PlayDesigner.Data_Structures
             {
                 if (value != _name)
                 {
+                    _name = value;
                     NotifyPropertyChanged("Name");
                 }
                 _name = value;
@@ -107,12 +109,13 @@ namespace PlayDesigner.Data_Structures
 
         
         /// <summary>
-        /// Fields are joined by ';' in the order name, target, distance, angle, rotation. Numbers
-        /// use the current culture.
+        /// Fields are joined by ';' in the order name, target, distance, angle, rotation. Target
+        /// uses the invariant culture, so its separators never add a ';'; the other numbers use
+        /// the current culture.
         /// </summary>
         public override string ToString()
         {
-            return Name + ";" + Target.ToString()
+            return Name + ";" + Target.ToString(CultureInfo.InvariantCulture)
                 + ";" + CameraDistance.ToString()
                 + ";" + CameraAngle.ToString()
                 + ";" + RotationAngle.ToString();
@@ -145,7 +148,7 @@ namespace PlayDesigner.Data_Structures
                             new XElement("Name", Name),
                             new XElement("Render", Render),
                             new XElement("Resolution", Resolution),
-                            new XElement("Target", Target),
+                            new XElement("Target", Target.ToString(CultureInfo.InvariantCulture)),
                             new XElement("CameraDistance", CameraDistance),
                             new XElement("CameraAngle", CameraAngle),
                             new XElement("RotationAngle", RotationAngle));
@@ -170,11 +173,11 @@ namespace PlayDesigner.Data_Structures
                 if (element.Element("Target") != null)
                     Target = Point3D.Parse(element.Element("Target").Value);
                 if (element.Element("CameraDistance") != null)
-                    CameraDistance = double.Parse(element.Element("CameraDistance").Value);
+                    CameraDistance = double.Parse(element.Element("CameraDistance").Value, CultureInfo.InvariantCulture);
                 if (element.Element("CameraAngle") != null)
-                    CameraAngle = double.Parse(element.Element("CameraAngle").Value);
+                    CameraAngle = double.Parse(element.Element("CameraAngle").Value, CultureInfo.InvariantCulture);
                 if (element.Element("RotationAngle") != null)
-						RotationAngle = double.Parse(element.Element("RotationAngle").Value);
+						RotationAngle = double.Parse(element.Element("RotationAngle").Value, CultureInfo.InvariantCulture);
             }
             catch (Exception)
 			{ }
