@@ -25,12 +25,13 @@ namespace PlayDesigner.Data_Structures
         public string Name
         {
             get { return _name; }
-            // The event is raised before the field is stored, so handlers that read Name during it
-            // still see the old value.
+            // The field is stored before the event is raised, so handlers that read Name during it
+            // see the new value.
             set
             {
                 if (value != _name)
                 {
+                    _name = value;
                     NotifyPropertyChanged("Name");
                 }
                 _name = value;
@@ -129,7 +130,7 @@ namespace PlayDesigner.Data_Structures
         /// </summary>
         public override string ToString()
         {
-            return Name + ";" + Target.ToString() + ";" + CameraDistance.ToString() + ";" + CameraAngle.ToString() + ";" +
+            return Name + ";" + Target.ToString(CultureInfo.InvariantCulture) + ";" + CameraDistance.ToString() + ";" + CameraAngle.ToString() + ";" +
                 RotationAngle.ToString();
         }
 
