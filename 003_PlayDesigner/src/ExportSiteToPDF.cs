@@ -38,9 +38,9 @@ public class ExportSiteToPDF
         // Bounds are in canvas units; the negated origin below shifts the leftmost and topmost
         // drawn content onto the page origin.
         Rect canvasBounds = CalculateCanvasBounds();
-        // PDF user space is 72 units per inch and the canvas is 96, so 96/72 (about 1.333)
-        // enlarges each canvas unit; a 72-unit line becomes 96 units on the page.
-        double scale = 96.0 / 72.0; // Scale to match screen rendering (96 DPI)
+        // PDF user space is 72 units per inch and the canvas is 96, so 72/96 (0.75)
+        // shrinks each canvas unit; a 96-unit line becomes 72 units on the page.
+        double scale = 72.0 / 96.0; // Scale to match screen rendering (96 DPI)
         double xOffset = -canvasBounds.X;
         double yOffset = -canvasBounds.Y;
 
@@ -54,16 +54,16 @@ public class ExportSiteToPDF
             using (PdfDocument pdfDoc = new PdfDocument())
             {
                 PdfPage page = pdfDoc.AddPage();
+                // Set page size to match canvas bounds
+                page.Width = ConvertToPoints(_panelControl2D.ActualWidth);
+                // Page size comes from the panel's actual size, not from the computed bounds;
+                // content outside that size after scaling and translation falls off the page.
+                page.Height = ConvertToPoints(_panelControl2D.ActualHeight);
                 using (XGraphics g = XGraphics.FromPdfPage(page))
                 {
-                    // Set page size to match canvas bounds
-                    page.Width = ConvertToPoints(_panelControl2D.ActualWidth);
-                    // Page size comes from the panel's actual size, not from the computed bounds;
-                    // content outside that size after scaling and translation falls off the page.
-                    page.Height = ConvertToPoints(_panelControl2D.ActualHeight);
 
                     // Apply scale transformation when drawing in PDF
-                    g.ScaleTransform(scale); // Scale up to match screen
+                    g.ScaleTransform(scale); // Scale to match screen
 
                     // Translate to start from (0, 0)
                     g.TranslateTransform(xOffset, yOffset);
@@ -193,6 +193,8 @@ public class ExportSiteToPDF
     // Process individual UI elements (Base Canvas, Component, or Nested Component)
     private void ProcessElement(UIElement element, XGraphics g, BoundsTracker boundsTracker)
     {
+        if (element.Visibility != Visibility.Visible) return;
+
         if (element is Component2D component)
         {
             bool hasGeometry = HasGeometry(component);
@@ -200,16 +202,38 @@ public class ExportSiteToPDF
 
             _logManager.Log($"Processing Component2D, Tag={component.Tag}, HasGeometry={hasGeometry}, HasNestedComponent={hasNestedComponent}", LogLevel.Info);
 
-            // A component is flattened through ProcessElement only when it holds both shapes and
-            // nested components; with nested components alone, nothing inside it is drawn.
-            if (hasGeometry && hasNestedComponent)
+            // A component is flattened through ProcessElement whenever it holds nested components.
+            XGraphicsState state = g.Save();
+            ApplyComponentTransform(component, g);
+            if (hasNestedComponent)
                 ProcessElementsForGfx(component, g, boundsTracker);
             else
                 ProcessComponentForGfx(component, g, boundsTracker);
+            g.Restore(state);
         }
         else if (element is Shape shape)
         {
             DrawShape(shape, g, boundsTracker);
+        }
+    }
+
+    // Map a component's local coordinates to its canvas position and render transform
+    private void ApplyComponentTransform(Component2D component, XGraphics g)
+    {
+        double left = Canvas.GetLeft(component);
+        double top = Canvas.GetTop(component);
+        if (double.IsNaN(left)) left = 0;
+        if (double.IsNaN(top)) top = 0;
+        g.TranslateTransform(left, top);
+
+        Matrix m = (component.RenderTransform ?? Transform.Identity).Value;
+        if (!m.IsIdentity)
+        {
+            double originX = component.RenderTransformOrigin.X * component.ActualWidth;
+            double originY = component.RenderTransformOrigin.Y * component.ActualHeight;
+            g.TranslateTransform(originX, originY);
+            g.MultiplyTransform(new XMatrix(m.M11, m.M12, m.M21, m.M22, m.OffsetX, m.OffsetY));
+            g.TranslateTransform(-originX, -originY);
         }
     }
 
@@ -282,7 +306,16 @@ public class ExportSiteToPDF
 
             if (xPen != null)
             {
+                // Path shapes are drawn at their Canvas offsets; converted shapes already include them.
+                double offsetX = shape is Path ? Canvas.GetLeft(shape) : 0;
+                double offsetY = shape is Path ? Canvas.GetTop(shape) : 0;
+                if (double.IsNaN(offsetX)) offsetX = 0;
+                if (double.IsNaN(offsetY)) offsetY = 0;
+
+                XGraphicsState state = g.Save();
+                g.TranslateTransform(offsetX, offsetY);
                 g.DrawPath(xPen, xGeometry);
+                g.Restore(state);
                 // Geometry bounds are recorded without Canvas offsets or stroke width; the tracker
                 // is not read after drawing.
                 boundsTracker.UpdateBounds(path.Data.Bounds);
@@ -313,6 +346,24 @@ public class ExportSiteToPDF
             double centerY = top + ellipse.Height / 2;
             path.Data = new EllipseGeometry(new Point(centerX, centerY), ellipse.Width / 2, ellipse.Height / 2);
         }
+        else if (shape is Rectangle rectangle)
+        {
+            path.Data = new RectangleGeometry(new Rect(left, top, rectangle.ActualWidth, rectangle.ActualHeight), rectangle.RadiusX, rectangle.RadiusY);
+        }
+        else if (shape is Polygon || shape is Polyline)
+        {
+            PointCollection points = shape is Polygon polygon ? polygon.Points : ((Polyline)shape).Points;
+            var figure = new PathFigure { IsClosed = shape is Polygon };
+            for (int i = 0; i < points.Count; i++)
+            {
+                var point = new Point(points[i].X + left, points[i].Y + top);
+                if (i == 0)
+                    figure.StartPoint = point;
+                else
+                    figure.Segments.Add(new LineSegment(point, true));
+            }
+            path.Data = new PathGeometry(new[] { figure });
+        }
 
         // Copy appearance properties
         path.Stroke = shape.Stroke ?? Brushes.Black;
@@ -329,8 +380,11 @@ public class ExportSiteToPDF
         XGraphicsPath xGeometry = new XGraphicsPath();
         float startX = 0, startY = 0;
 
-        // Only line segments are carried over; arcs and curves in a figure are dropped, so the
-        // next line starts from the last line's end.
+        // Other geometries are flattened so arcs, curves, rectangles and streams become line and
+        // polyline segments; each line starts from the previous line's end.
+        if (!(geometry is EllipseGeometry) && !(geometry is LineGeometry))
+            geometry = geometry.GetFlattenedPathGeometry();
+
         if (geometry is PathGeometry pathGeometry)
         {
             foreach (var figure in pathGeometry.Figures)
@@ -359,6 +413,15 @@ public class ExportSiteToPDF
 
                         startX = endX;
                         startY = endY;
+                    }
+                    else if (segment is PolyLineSegment polyLineSegment)
+                    {
+                        foreach (Point point in polyLineSegment.Points)
+                        {
+                            xGeometry.AddLine(startX, startY, (float)point.X, (float)point.Y);
+                            startX = (float)point.X;
+                            startY = (float)point.Y;
+                        }
                     }
                 }
 
@@ -400,7 +463,7 @@ public class ExportSiteToPDF
             ? XColor.FromArgb(brush.Color.A, brush.Color.R, brush.Color.G, brush.Color.B)
             : XColors.Black;
 
-        // Example: a stroke of 2 gives a 1.5-wide pen before the 96/72 scale, so about 2 units on
+        // Example: a stroke of 2 gives a 1.5-wide pen before the 72/96 scale, so about 1.1 units on
         // the page.
         return new XPen(color, path.StrokeThickness * _penLineWeightModifier);
     }
