@@ -343,7 +343,7 @@ namespace PlayDesigner
                                                 // This is the plain mean of the misc line discounts,
                                                 // not one weighted by price. For example, discounts
                                                 // of 10 and 30 give 20.
-                                                double miscDiscount = miscDiscountSum / miscDiscountList.Count;
+                                                double miscDiscount = miscDiscountList.Count > 0 ? miscDiscountSum / miscDiscountList.Count : 0.0;
                                                 // The expected misc value is the tab price minus the
                                                 // summed part prices.
                                                 expectedMiscPrice = DesignTabTotal - structureTotalPrice;
@@ -356,15 +356,18 @@ namespace PlayDesigner
 
                                                 discountedTotal = miscAdjustedPrice * (100.00 - miscDiscount) / 100.00;
 
-                                                discountList.Add(miscDiscount);
-                                                discountSum += miscDiscount;
+                                                if (miscDiscountList.Count > 0)
+                                                {
+                                                    discountList.Add(miscDiscount);
+                                                    discountSum += miscDiscount;
+                                                }
                                                 structureTotalDiscounted += discountedTotal;
 
                                                 // The structure line's discount is the plain mean of
-                                                // every part discount plus the misc mean, each
+                                                // every part discount plus the misc mean (when there are misc lines), each
                                                 // counted once. For example, parts at 10 and 20 with
                                                 // a misc mean of 30 give (10 + 20 + 30) / 3 = 20.
-                                                double discountAmount = discountSum / discountList.Count();
+                                                double discountAmount = discountList.Count() > 0 ? discountSum / discountList.Count() : 0.0;
 
                                                 // PIP box value is taken off the structure price.
                                                 // The boxes are quoted as their own lines, so
@@ -446,9 +449,10 @@ namespace PlayDesigner
                                                 // Components are merged by file name. The first one
                                                 // seen keeps the count by having its QtyOverride
                                                 // raised for each later copy, and that changes the
-                                                // component object itself. Running the merge twice
-                                                // on the same tab would count the copies again.
+                                                // component object itself. The raised counts are
+                                                // taken back once the tab's lines are built.
                                                 Dictionary<string, Data_Structures.Component2D> Unique2DComponents = new Dictionary<string, Data_Structures.Component2D>();
+                                                Dictionary<string, int> AddedQty = new Dictionary<string, int>();
                                                 foreach (var childItem in designTab.DesignPanel.Children)
                                                 {
                                                     if (childItem is Data_Structures.Component2D)
@@ -461,6 +465,7 @@ namespace PlayDesigner
                                                         else if (Unique2DComponents.ContainsKey(comp.FileName))
                                                         {
                                                             Unique2DComponents[comp.FileName].QtyOverride++;
+                                                            AddedQty[comp.FileName] = (AddedQty.ContainsKey(comp.FileName) ? AddedQty[comp.FileName] : 0) + 1;
                                                         }
                                                     }
                                                 }
@@ -609,6 +614,9 @@ namespace PlayDesigner
                                                     }
                                                 }
 
+                                                foreach (var added in AddedQty)
+                                                    Unique2DComponents[added.Key].QtyOverride -= added.Value;
+
                                                 // Misc pricing lines are numbered after the tab's
                                                 // component lines. Null entries are skipped and use
                                                 // no number.
@@ -729,6 +737,7 @@ namespace PlayDesigner
                         catch (Exception ex)
                         {
                             Console.WriteLine(ex.Message);
+                            MessageBox.Show(ex.Message, "Cannot Create Quote", MessageBoxButton.OK, MessageBoxImage.Error);
                         }
 
                     }
