@@ -27,8 +27,8 @@ namespace PlayDesigner
         /// 
         private Data_Structures.Order CreateNewQuoteFromScratch(Data_Structures.Order order)
         {
-            // If building the order throws, the message is written to the console and null is
-            // returned.
+            // If building the order throws, the message is written to the console and shown,
+            // and null is returned.
             try
             {
 
@@ -125,6 +125,8 @@ namespace PlayDesigner
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                WaitBorder.Visibility = Visibility.Hidden;
+                MessageBox.Show(ex.Message, "Cannot Create Quote", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             return null;
@@ -416,11 +418,10 @@ namespace PlayDesigner
                                                 MSCDlist.Add(detail.Discount);
                                             }
 
-                                            // If GetMiscPricingComponents returns no lines, this
-                                            // is 0.0 / 0, which in double arithmetic is NaN rather
-                                            // than an exception. That NaN then spreads into the
+                                            // If GetMiscPricingComponents returns no lines, the
+                                            // average is taken as 0 and is left out of the
                                             // structure line's discount.
-                                            double MSCavgDiscount = MSCdiscount / MSCDlist.Count;
+                                            double MSCavgDiscount = MSCDlist.Count > 0 ? MSCdiscount / MSCDlist.Count : 0;
 
                                             // This is the part of the structure price not
                                             // explained by its listed components. It is used only
@@ -441,12 +442,15 @@ namespace PlayDesigner
 
                                             mscDiscountedPrice = MSCprice * (100 - MSCavgDiscount) / 100;
 
-                                            MSCDiscountList.Add(MSCavgDiscount);
-                                            mscDiscountPercentTotal += MSCavgDiscount;
+                                            if (MSCDlist.Count > 0)
+                                            {
+                                                MSCDiscountList.Add(MSCavgDiscount);
+                                                mscDiscountPercentTotal += MSCavgDiscount;
+                                            }
                                             mscDiscountActual += mscDiscountedPrice;
                                             // The structure line's discount is the unweighted mean
                                             // of each component's discount plus one entry for the
-                                            // misc average, with no weighting by price. For
+                                            // misc average when there are misc lines, with no weighting by price. For
                                             // example, components at 20 and 30 and a misc average
                                             // of 30 give (20 + 30 + 30) / 3 = 26.67 after
                                             // rounding.
@@ -527,8 +531,10 @@ namespace PlayDesigner
                                             // Components are grouped by FileName. Later copies
                                             // raise QtyOverride on the first instance instead of
                                             // adding lines, so Qty = QtyOverride + 1 covers the
-                                            // whole group.
+                                            // whole group. The raised counts are taken back once
+                                            // the tab's lines are built.
                                             Dictionary<string, Data_Structures.Component2D> tempComponentsList = new Dictionary<string, Data_Structures.Component2D>();
+                                            Dictionary<string, int> AddedQty = new Dictionary<string, int>();
 
                                             double componentsPrice = dt_copy.Price;
                                             (List<Data_Structures.OrderDetail> mscPricingList, double mscCharge) result2 = DesignTabFunctions.GetMiscPricingComponents(dt_copy, componentsPrice, false);
@@ -550,6 +556,7 @@ namespace PlayDesigner
                                                         // This changes QtyOverride on the component element
                                                         // itself, not on a copy.
                                                         tempComponentsList[comp2d.FileName].QtyOverride++;
+                                                        AddedQty[comp2d.FileName] = (AddedQty.ContainsKey(comp2d.FileName) ? AddedQty[comp2d.FileName] : 0) + 1;
                                                     }
                                                 }
                                             }
@@ -668,6 +675,9 @@ namespace PlayDesigner
                                                     }
                                                 }
                                             }
+
+                                            foreach (var added in AddedQty)
+                                                tempComponentsList[added.Key].QtyOverride -= added.Value;
 
                                             // Misc pricing lines go after the tab's components and
                                             // take fresh sort numbers. Null entries are skipped.
@@ -795,6 +805,7 @@ namespace PlayDesigner
                     catch (Exception rqex)
                     {
                         Console.WriteLine(rqex.Message);
+                        MessageBox.Show(rqex.Message, "Cannot Create Quote", MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                 }
 
