@@ -575,10 +575,16 @@ namespace PlayDesigner
                 string decryptedversion = Security.Decrypt(encryptedversion, PlayDesignerConfigSettings.Salt);
                 PlayDesignerVersion = GALMELIN_Quavivan.GetPlayDesignerApplicationData(decryptedversion);
 
-                // This loop retries with a delay until version data arrives and has no upper
-                // limit, so startup waits here as long as the data service gives no answer.
+                // This loop retries with a delay until version data arrives; each time no answer
+                // comes, the user chooses whether to keep waiting or close PlayDesigner.
                 while (PlayDesignerVersion == null)
                 {
+                    if (MessageBox.Show("Unable to get PlayDesigner version data. Try again?", "Version Data", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
+                    {
+                        _CanClose = true;
+                        KillApp("Version Data Close");
+                        return;
+                    }
                     Utilities.Utilities.ThreadDelay();
                     PlayDesignerVersion = GALMELIN_Quavivan.GetPlayDesignerApplicationData(decryptedversion);
                 }
