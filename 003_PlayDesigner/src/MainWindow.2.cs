@@ -261,8 +261,8 @@ namespace PlayDesigner
                 string fonts = Environment.GetFolderPath(Environment.SpecialFolder.Fonts) + @"\";
 
                 // When the font is missing, the user is told and the copy in the images folder is
-                // opened so Windows can install it. That copy must already have been downloaded
-                // there, or Process.Start will fail.
+                // opened so Windows can install it. If that copy has not been downloaded there,
+                // the viewer is not opened.
                 if (!File.Exists(fonts + "segmdl2.ttf"))
                 {
                     System.Windows.MessageBox.Show(string.Format("Your operating system is missing the font Segoe MDL2 Assets. PlayDesigner needs this font to function properly. After clicking okay, Windows will open the FontViewer so that you can install this required font. Please click the Install button in the Font Viewer to install the font."), "Missing Font Detected", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
@@ -270,7 +270,8 @@ namespace PlayDesigner
                     {
                         FileName = imagePath + "segmdl2.ttf",
                     };
-                    Process.Start(info);
+                    if (File.Exists(info.FileName))
+                        Process.Start(info);
                 }
 
                 #endregion Fonts
