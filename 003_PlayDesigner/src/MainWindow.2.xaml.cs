@@ -57,7 +57,8 @@ namespace PlayDesigner
                     IEnumerable<XText> guidStrings = designTab.DescendantNodes()
                         .OfType<XText>()
                         .Where(node => node.Value.Length == 36 &&
-                                       Guid.TryParse(node.Value, out _));
+                                       Guid.TryParse(node.Value, out _) &&
+                                       !currentReplacements.ContainsValue(node.Value));
 
                     // Replace GUIDs
                     foreach (XText guidNode in guidStrings)
@@ -130,10 +131,10 @@ namespace PlayDesigner
                 }
 
                 // Check element values
-                foreach (XElement elem in element.Elements())
+                foreach (XText elem in element.Elements().DescendantNodes().OfType<XText>().ToList())
                 {
-                    // Value is the concatenated text of elem and all its descendants. Assigning it
-                    // back leaves elem holding that single text.
+                    // Each text node below the child elements is updated in place, so nested
+                    // markup is kept.
                     string updatedValue = elem.Value;
                     foreach (var structureReplacements in replacedGuids)
                     {
@@ -175,7 +176,8 @@ namespace PlayDesigner
                     IEnumerable<XText> guidStrings = modifiedXml.DescendantNodes()
                         .OfType<XText>()
                         .Where(node => node.Value.Length == 36 &&
-                                       Guid.TryParse(node.Value, out _));
+                                       Guid.TryParse(node.Value, out _) &&
+                                       !currentReplacements.ContainsValue(node.Value));
 
                     // Replace GUIDs
                     foreach (XText guidNode in guidStrings)
@@ -244,10 +246,10 @@ namespace PlayDesigner
                 }
 
                 // Check element values
-                foreach (XElement elem in element.Elements())
+                foreach (XText elem in element.Elements().DescendantNodes().OfType<XText>().ToList())
                 {
-                    // Value joins the text of all descendants. Writing it back leaves elem holding
-                    // only that text.
+                    // Each text node below the child elements is updated in place, so nested
+                    // markup is kept.
                     string updatedValue = elem.Value;
                     foreach (var structureReplacements in replacedGuids)
                     {
