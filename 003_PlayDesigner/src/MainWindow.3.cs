@@ -174,15 +174,23 @@ namespace PlayDesigner
             PlayDesignerUserExt dbUserData = null;
             PlayDesignerUserExt userData = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
 
-            // The lookup is retried with a delay, with no upper bound. This method does not return
-            // until the user record arrives.
+            // The lookup is retried with a delay while the user chooses to try again. When the
+            // user stops, the program closes, as at start, after offering to save an open project.
             while (userData == null)
             {
                 Utilities.Utilities.ThreadDelay();
                 userData = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
+                if (userData == null && MessageBox.Show("The user record could not be retrieved. Try again?", "Program Settings", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
+                {
+                    if (tabControl.Items.Count > 1) SaveWorkAndKillApp(true);
+                    _CanClose = true;
+                    KillApp("User data not available");
+                    break;
+                }
             }
 
-            // This is always true after the loop above, which exits only on a non-null record.
+            // This is always true after the loop above, which exits without a record only by
+            // closing the program.
             if (userData != null)
             {
                 dbUserData = userData;
