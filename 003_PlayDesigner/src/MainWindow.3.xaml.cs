@@ -44,7 +44,7 @@ namespace PlayDesigner
             #endregion            
             try
             {
-                if (e.Result.ToString() == null)
+                if (e.Result == null)
                 {
                     ProjectProperties.Instance.ProjectName = string.Empty;
                     Title = string.Format("{0} ({1})", _PlayDesignerName, PlayDesignerConfigSettings.CompanyName);
