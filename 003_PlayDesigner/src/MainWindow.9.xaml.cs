@@ -397,7 +397,7 @@ namespace PlayDesigner
             }
         }
 
-        public void DownloadXMLFile(string DestinationPath, string filename)
+        public bool DownloadXMLFile(string DestinationPath, string filename)
         {
             var creds = new SFTPCredentials
             {
@@ -427,6 +427,7 @@ namespace PlayDesigner
             {
                 Console.WriteLine(string.Format("Update Failed: You may need to update the XML files manually."));
             }
+            return downloaded;
         }
         public void GetLatestXMLFiles()
         {
@@ -435,14 +436,26 @@ namespace PlayDesigner
             {
                 foreach (var filename in PDU.Instance.XMLFilenames.Values)
                 {
-                    // The local copy is deleted before downloading. If the download fails, the
-                    // file stays missing. An exception stops the loop for the remaining files and
-                    // is only logged.
+                    // The local copy is deleted before downloading. If the download fails (it
+                    // leaves an empty or partial file), the previous copy is restored. An
+                    // exception stops the loop for the remaining files and is only logged.
                     if (File.Exists(PDPath + filename))
                     {
+                        string backupFile = PDPath + filename + ".bak";
+                        File.Copy(PDPath + filename, backupFile, true);
                         File.Delete(PDPath + filename);
                         //file deleted, now download a new one.
-                        DownloadXMLFile(PDPath, filename);
+                        bool downloaded = false;
+                        try
+                        {
+                            downloaded = DownloadXMLFile(PDPath, filename);
+                        }
+                        finally
+                        {
+                            if (!downloaded)
+                                File.Copy(backupFile, PDPath + filename, true);
+                            File.Delete(backupFile);
+                        }
                     }
                     else
                     {
