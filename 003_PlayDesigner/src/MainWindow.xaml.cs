@@ -241,22 +241,34 @@ namespace PlayDesigner
             if (IsInternetAvailable)
             {
                 _DesignMgrs = GALMELIN_Quavivan.GetDesignMgrs(PlayDesignerUserExt.PDA_TableName);
-                // This retries until the lookup returns non-null, with no limit. A null result is
-                // treated as a transient database failure. It blocks the UI thread, so start-up
-                // hangs for as long as the server keeps returning null.
+                // This retries until the lookup returns non-null. A null result is treated as a
+                // transient database failure. After each failed retry the user may choose to close
+                // the application instead of waiting.
                 while (_DesignMgrs == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     _DesignMgrs = GALMELIN_Quavivan.GetDesignMgrs(PlayDesignerUserExt.PDA_TableName);
+                    if (_DesignMgrs == null && MessageBox.Show("PlayDesigner could not load the design manager data.\nTry again?", "Data Not Available", MessageBoxButton.YesNo) == MessageBoxResult.No)
+                    {
+                        _CanClose = true;
+                        KillApp("Design manager data not available");
+                        break;
+                    }
                 }
 
                 _PriceIncreaseInformation = GALMELIN_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
                 // This retries the same way as the design-manager lookup. An empty dictionary is
-                // accepted at once, while null is retried indefinitely.
+                // accepted at once, while null is retried until the user chooses to close.
                 while (_PriceIncreaseInformation == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     _PriceIncreaseInformation = GALMELIN_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
+                    if (_PriceIncreaseInformation == null && MessageBox.Show("PlayDesigner could not load the price increase data.\nTry again?", "Data Not Available", MessageBoxButton.YesNo) == MessageBoxResult.No)
+                    {
+                        _CanClose = true;
+                        KillApp("Price increase data not available");
+                        break;
+                    }
                 }
 
                 // An empty result means no notice is configured. The label is then collapsed in
@@ -307,13 +319,19 @@ namespace PlayDesigner
                 PriceQuoteLabel2.Visibility = Visibility.Collapsed;
             }
 
-            // This is another unbounded retry on null, like the lookups above. It must finish
-            // before the security check and permissions run.
+            // This is another retry on null, like the lookups above. It must finish before the
+            // security check and permissions run.
             CompExtDictionary = GALMELIN_Quavivan.GetChildCapFallHeight(PDU.Instance.PlayDesignerPricingTable);
             while (CompExtDictionary == null)
             {
                 Utilities.Utilities.ThreadDelay();
                 CompExtDictionary = GALMELIN_Quavivan.GetChildCapFallHeight(PDU.Instance.PlayDesignerPricingTable);
+                if (CompExtDictionary == null && MessageBox.Show("PlayDesigner could not load the fall height data.\nTry again?", "Data Not Available", MessageBoxButton.YesNo) == MessageBoxResult.No)
+                {
+                    _CanClose = true;
+                    KillApp("Fall height data not available");
+                    break;
+                }
             }
 
             _appName = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
