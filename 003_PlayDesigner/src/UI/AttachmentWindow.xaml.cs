@@ -233,6 +233,7 @@ namespace PlayDesigner.UI
                 if (AttachmentStack.Children.Count > 1)
                     itemStack.Margin = new Thickness(5, 5, 0, 0);
                 AttachmentStack.Children.Add(itemStack);
+                index++;
             }
         }
 
