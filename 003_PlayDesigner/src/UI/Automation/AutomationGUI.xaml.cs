@@ -892,11 +892,11 @@ namespace PlayDesigner.UI.Automation
                 }
             }
             // CanAutomate is true when the transfer station switch is on, when any of climbers,
-            // plastic slides or elevated panels has a selection, or when a transfer station
-            // candidate was found. Metal slides and roofs are not part of this test, so a layout
-            // with only metal slides or only roofs selected leaves CanAutomate false.
+            // plastic slides, metal slides or elevated panels has a selection, or when a transfer station
+            // candidate was found. Roofs are not part of this test, so a layout
+            // with only roofs selected leaves CanAutomate false.
             if (!(!TransferStationSwitch.IsChecked.GetValueOrDefault() && _SelectedClimbers.Count <= 0 && _SelectedSlidesPlastic.Count <= 0 &&
-                _SelectedPanelsElevated.Count <= 0) || _TransferStationDictionary.Count > 0)
+                _SelectedSlidesMetal.Count <= 0 && _SelectedPanelsElevated.Count <= 0) || _TransferStationDictionary.Count > 0)
                 CanAutomate = true;
             else
                 CanAutomate = false;
