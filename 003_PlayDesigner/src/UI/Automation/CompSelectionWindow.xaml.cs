@@ -91,7 +91,7 @@ namespace PlayDesigner.UI.Automation
             set { _Ok = value; }
         }
         private int ActiveHeight = 0;
-        private bool _Ok = true;
+        private bool _Ok = false;
 
         public Dictionary<string, double> SliderCounts {
             get { return _SliderCounts; }
@@ -501,9 +501,7 @@ namespace PlayDesigner.UI.Automation
                     int selHt = 0;
                     int.TryParse(ht_text, out selHt);
                     // ActiveHeight is window-wide state: it holds the height of the most recently
-                    // picked row, and later steps (the new CompData's Height, the height shown on
-                    // the line item and the required-count decrement) read it rather than the
-                    // height stored on the product item.
+                    // picked row. Later steps read the height stored on the product item instead.
                     ActiveHeight = selHt;
 
                     string activeSysType = this._DesignTab.KCD_Data.SystemType;
@@ -589,7 +587,7 @@ namespace PlayDesigner.UI.Automation
                     CompData currentCompData = new CompData() {
                         Name = CompName,
                         ProductNum = ProdNum,
-                        Height = ActiveHeight,
+                        Height = selHt,
                         Family = Family,
                         Key = KeyCounter.ToString(),
                         Filename = fileName,
@@ -607,12 +605,12 @@ namespace PlayDesigner.UI.Automation
                     }
 
                     // Reduce remaining component height count - only if height greater than 0
-                    if (ActiveHeight > 0 && HeightDictionary.ContainsKey(ActiveHeight)) {
+                    if (selHt > 0 && HeightDictionary.ContainsKey(selHt)) {
                         // Never lets the remaining count for a height go below zero, although the
                         // dropdown only offers heights whose remaining count is above zero when a
                         // row is created.
-                        if( (HeightDictionary[ActiveHeight] - 1) >= 0) {
-                            HeightDictionary[ActiveHeight] = HeightDictionary[ActiveHeight] - 1;
+                        if( (HeightDictionary[selHt] - 1) >= 0) {
+                            HeightDictionary[selHt] = HeightDictionary[selHt] - 1;
                             CreateMateHeights(HeightDictionary);
                         }
                     }
@@ -621,10 +619,10 @@ namespace PlayDesigner.UI.Automation
                         case "CLIMBERS":
                             int tempClimberCount = 0;
                             int.TryParse(ClimbersCountTb.Text, out tempClimberCount);
-                            // The family counter is decremented without a floor. The Add button
+                            // The family counter is decremented but never below zero. The Add button
                             // only checks for the exact text "0", so it blocks new rows once the
                             // count reaches zero.
-                            ClimbersCountTb.Text = (tempClimberCount - 1).ToString();
+                            ClimbersCountTb.Text = Math.Max(tempClimberCount - 1, 0).ToString();
                             
                             // The selection lists are keyed by height and hold the shared
                             // ComponentData entry looked up by file name. When the file is not in
@@ -647,7 +645,7 @@ namespace PlayDesigner.UI.Automation
                         case "SLIDES - PLASTIC":
                             int tempSlPlasticCount = 0;
                             int.TryParse(SlidesPlasticCountTb.Text, out tempSlPlasticCount);
-                            SlidesPlasticCountTb.Text = (tempSlPlasticCount - 1).ToString();
+                            SlidesPlasticCountTb.Text = Math.Max(tempSlPlasticCount - 1, 0).ToString();
 
                             if (ComponentDataDictionary.Instance.ContainsKey(fileName)) {
 
@@ -663,7 +661,7 @@ namespace PlayDesigner.UI.Automation
                         case "SLIDES - METAL":
                             int tempSlMetalCount = 0;
                             int.TryParse(SlidesMetalCountTb.Text, out tempSlMetalCount);
-                            SlidesMetalCountTb.Text = (tempSlMetalCount - 1).ToString();
+                            SlidesMetalCountTb.Text = Math.Max(tempSlMetalCount - 1, 0).ToString();
 
                             if (ComponentDataDictionary.Instance.ContainsKey(fileName)) {
 
@@ -679,7 +677,7 @@ namespace PlayDesigner.UI.Automation
                         case "PANELS - ELEVATED":
                             int tempPanElCount = 0;
                             int.TryParse(PanelsElevatedCountTb.Text, out tempPanElCount);
-                            PanelsElevatedCountTb.Text = (tempPanElCount - 1).ToString();
+                            PanelsElevatedCountTb.Text = Math.Max(tempPanElCount - 1, 0).ToString();
 
                             if (ComponentDataDictionary.Instance.ContainsKey(fileName)) {
 
@@ -838,7 +836,7 @@ namespace PlayDesigner.UI.Automation
                 TextBox HeightTextBox = new TextBox() {
                     Width = CompHeightLbl1.Width,
                     Height = LineItemRowHeight,
-                    Text = ActiveHeight.ToString(),
+                    Text = lineItem.Height.ToString(),
                     FontWeight = FontWeights.Normal,
                     FontFamily = new FontFamily("Courier New"),
                     FontSize = 11,
@@ -1012,6 +1010,7 @@ namespace PlayDesigner.UI.Automation
                                         ClimbersCountTb.Text = (tempClimberCount + 1).ToString();
                                     }
                                     ComponentsStack1.Children.Remove(sp);
+                                    RemoveFromSelected(SelectedClimbers, cd);
                                     break;
                                 case "SLIDES - PLASTIC":
                                     int tempSlPlasticCount = 0;
@@ -1020,6 +1019,7 @@ namespace PlayDesigner.UI.Automation
                                         SlidesPlasticCountTb.Text = (tempSlPlasticCount + 1).ToString();
                                     }
                                     ComponentsStack2.Children.Remove(sp);
+                                    RemoveFromSelected(SelectedSlidesPlastic, cd);
                                     break;
                                 case "SLIDES - METAL":
                                     int tempSlMetalCount = 0;
@@ -1028,6 +1028,7 @@ namespace PlayDesigner.UI.Automation
                                         SlidesMetalCountTb.Text = (tempSlMetalCount + 1).ToString();
                                     }
                                     ComponentsStack3.Children.Remove(sp);
+                                    RemoveFromSelected(SelectedSlidesMetal, cd);
                                     break;
                                 case "PANELS - ELEVATED":
                                     int tempPanElCount = 0;
@@ -1036,6 +1037,7 @@ namespace PlayDesigner.UI.Automation
                                         PanelsElevatedCountTb.Text = (tempPanElCount + 1).ToString();
                                     }
                                     ComponentsStack4.Children.Remove(sp);
+                                    RemoveFromSelected(SelectedPanelsElevated, cd);
                                     break;
                             }
                             // Restore remaining component height count
@@ -1050,8 +1052,8 @@ namespace PlayDesigner.UI.Automation
                             }
                             
                             // The entry is found by reference and not by key, because the line
-                            // item only carries its CompData. Entries in the Selected*
-                            // dictionaries are left in place here.
+                            // item only carries its CompData. Its Selected* entry was removed in
+                            // the family switch above.
                             string keyToDelete = string.Empty;
                             foreach (KeyValuePair<string, CompData> kvp in _CurrentOrder.CompDictionary) {
                                 if (kvp.Value == cd) {
@@ -1080,6 +1082,12 @@ namespace PlayDesigner.UI.Automation
             }
             return lastOrder;
         }
+        private void RemoveFromSelected(Dictionary<int, List<ComponentData>> selected, CompData cd) {
+            if (ComponentDataDictionary.Instance.ContainsKey(cd.Filename) && selected.ContainsKey(cd.Height)) {
+                selected[cd.Height].Remove(ComponentDataDictionary.Instance[cd.Filename]);
+                if (selected[cd.Height].Count == 0) selected.Remove(cd.Height);
+            }
+        }
         private void SubmitBtn_Click(object sender, RoutedEventArgs e) {
             bool allFilled = true;
             // Submit only closes once every required height has its remaining count at exactly
@@ -1090,9 +1098,10 @@ namespace PlayDesigner.UI.Automation
                     break;
                 }
             }
-            if(allFilled)
+            if(allFilled) {
+                _Ok = true;
                 Close();
-            else
+            } else
                 Console.Beep();
         }
         private void ResetBtn_Click(object sender, RoutedEventArgs e) {
@@ -1109,8 +1118,13 @@ namespace PlayDesigner.UI.Automation
                 }
                 CreateMateHeights(ReqHeights);
 
-                // Clears only the visible rows. _CurrentOrder, the Selected* dictionaries,
+                // Clears the visible rows, _CurrentOrder and the Selected* dictionaries.
                 // KeyCounter and ActiveHeight keep their values across a reset.
+                _CurrentOrder.CompDictionary.Clear();
+                SelectedClimbers.Clear();
+                SelectedSlidesPlastic.Clear();
+                SelectedSlidesMetal.Clear();
+                SelectedPanelsElevated.Clear();
                 ComponentsStack1.Children.Clear();
                 ComponentsStack2.Children.Clear();
                 ComponentsStack3.Children.Clear();
@@ -1138,8 +1152,8 @@ namespace PlayDesigner.UI.Automation
         private void CancelSelectionBtn_Click(object sender, RoutedEventArgs e) {
             MessageBoxResult result = MessageBox.Show("Cancel Component Selection?","Cancel", MessageBoxButton.YesNo, MessageBoxImage.Question);
             if(result == MessageBoxResult.Yes) {
-                // Callers read Ok to tell a cancel from a submit. Ok starts out true, so closing
-                // the window any other way than this button also leaves it true.
+                // Callers read Ok to tell a cancel from a submit. Ok is only set true by a
+                // completed submit, so closing the window any other way leaves it false.
                 _Ok = false;
                 Close();
             }
