@@ -215,12 +215,9 @@ namespace PlayDesigner.UI
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // After any failure in showing the dialog or copying, the dialog opens again
-                    // with an empty name. What the user picks there is not acted on.
-                    saveFileDialog1.FileName = string.Empty;
-                    saveFileDialog1.ShowDialog();
+                    MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             else
@@ -252,32 +249,31 @@ namespace PlayDesigner.UI
                         System.Drawing.Bitmap bmp;
 
 
-                        // The memory stream is disposed as soon as the Bitmap has been constructed
-                        // from it.
+                        // The memory stream is disposed once the Bitmap built from it has been
+                        // saved.
                         using (outStream)
                         {
                             bmp = new System.Drawing.Bitmap(outStream);
 
-                        }
-                        if (!System.IO.File.Exists(saveFileDialog1.FileName))
-                        {
-                            if (bmp != null)
-                                bmp.Save(saveFileDialog1.FileName);
-                        }
-                        else
-                        {
-                            // As in the JPG branch, an existing target is deleted before the
-                            // bitmap is saved under that name.
-                            System.IO.File.Delete(saveFileDialog1.FileName);
-                            if (bmp != null)
-                                bmp.Save(saveFileDialog1.FileName);
+                            if (!System.IO.File.Exists(saveFileDialog1.FileName))
+                            {
+                                if (bmp != null)
+                                    bmp.Save(saveFileDialog1.FileName);
+                            }
+                            else
+                            {
+                                // As in the JPG branch, an existing target is deleted before the
+                                // bitmap is saved under that name.
+                                System.IO.File.Delete(saveFileDialog1.FileName);
+                                if (bmp != null)
+                                    bmp.Save(saveFileDialog1.FileName);
+                            }
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-                    saveFileDialog1.FileName = string.Empty;
-                    saveFileDialog1.ShowDialog();
+                    MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
 
                 }
