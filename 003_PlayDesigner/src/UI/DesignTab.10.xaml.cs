@@ -510,11 +510,11 @@ namespace PlayDesigner.UI
                             }
                         }
                     }
-                    // If no post lists this cap among its accessory locations, the cap is given an
-                    // empty "Posts_" override.
+                    // If no post lists this cap among its accessory locations, or that post has no
+                    // colour override, the cap is given an empty "Posts_" override.
                     string color = string.Empty;
 
-                    if (found)
+                    if (found && parentPost.ColorOverrides.Count > 0)
                     {
                         // The cap takes the first override of the post that carries it, not the
                         // value it held before the swap.
