@@ -81,7 +81,10 @@ namespace PlayDesigner.UI
                 {
                     // Only a STRUCTURE product keeps a chosen system type; any other product type
                     // is reset to "None", which also keeps the system type display below hidden.
-                    if (designTab.KCD_Data.ProductType.ToUpper() == "STRUCTURE")
+                    bool forcedFitness = designTab.KCD_Data.AgeRange.ToUpper() == "AGE13PLUS" || designTab.KCD_Data.AgeRange.ToUpper() == "AGE14PLUS";
+                    string newProductType = !dpw.ProductTypeCanChange ? designTab.KCD_Data.ProductType
+                        : forcedFitness ? "FITNESS_EQUIPMENT" : dpw.StructProperties.ProductType;
+                    if (newProductType.ToUpper() == "STRUCTURE")
                     {
                         if (designTab.KCD_Data.SystemType != dpw.NewSystemType)
                             kcdNeeds_SystemType_Platform_ProductType_Saved = true;
@@ -172,6 +175,8 @@ namespace PlayDesigner.UI
                                         }
                                     }
                                 }
+                                // A prefix still without a colour name keeps following the base scheme.
+                                if (ColorName == string.Empty) continue;
                                 // Get the color from the dictionary
                                 string color = colorDictionary[ColorName].FullName;
 
@@ -193,6 +198,7 @@ namespace PlayDesigner.UI
                         {
                             designTab.KCD_Data.ColorScheme.UpdateScheme(prefix_category.Key, prefix_category.Value);
                         }
+                        designTab.KCD_Data.BaseColorScheme = dpw.BaseColorScheme;
                     }
                 }
 
