@@ -91,7 +91,8 @@ namespace PlayDesigner.UI
 
                                                 string imagefile = $"{rep}{exeFolder}";
 
-                                                (rep, exeFolder, imagefile) = UpdatePathByCredential(paths, textureName);
+                                                var credentialPaths = UpdatePathByCredential(paths, textureName);
+                                                if (credentialPaths.rep != string.Empty) (rep, exeFolder, imagefile) = credentialPaths;
 
                                                 if (File.Exists(imagefile))
                                                 {
@@ -314,8 +315,7 @@ namespace PlayDesigner.UI
                                         }
                                         else
                                         {
-                                            System.Console.Beep(600, 40);
-                                            scheme = ColorManager.Instance.DefaultColorScheme;
+                                            scheme = ColorManager.Instance.DefaultColorScheme.Clone() as ColorScheme;
 
                                         }
                                         // When the scheme has no colour for this prefix but a
