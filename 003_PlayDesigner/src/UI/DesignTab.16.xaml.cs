@@ -500,7 +500,7 @@ namespace PlayDesigner.UI
                     FileInfo fi = new FileInfo(SelectedFile);
                     string ReadAllText = $"{File.ReadAllText(SelectedFile)}";
                     string toBeReplaced = $"mtllib ./{ mtlFile}";
-                    string replace = $"mtllib {fi.Name.Split('.')[0].Trim()}.mtl";
+                    string replace = $"mtllib {System.IO.Path.GetFileNameWithoutExtension(fi.Name).Trim()}.mtl";
                     if (ReadAllText.Contains(toBeReplaced))
                     {
                         string textToSave = ReadAllText;
