@@ -614,11 +614,14 @@ namespace PlayDesigner.UI
                 }
 
                 // The chosen system type is kept only when the product type is STRUCTURE. Any
-                // other product type forces "None". This check uses the product type as it was
-                // before the change further below.
+                // other product type forces "None". This check uses the product type as the change
+                // further below sets it.
                 if (propertiesWindow.NewSystemType != string.Empty)
                 {
-                    if (designTab.KCD_Data.ProductType.ToUpper() == "STRUCTURE")
+                    bool forcedFitness = designTab.KCD_Data.AgeRange.ToUpper() == "AGE13PLUS" || designTab.KCD_Data.AgeRange.ToUpper() == "AGE14PLUS";
+                    string newProductType = !propertiesWindow.ProductTypeCanChange ? designTab.KCD_Data.ProductType
+                        : forcedFitness ? "FITNESS_EQUIPMENT" : propertiesWindow.StructProperties.ProductType;
+                    if (newProductType.ToUpper() == "STRUCTURE")
                     {
                         // Only a real change to the system type requests a reload. Assigning the
                         // same value again does not.
@@ -701,8 +704,10 @@ namespace PlayDesigner.UI
                                         if (scheme.Prefix == prefix) { ColorName = scheme.ColorName; break; }
                                 }
 
+                                // A prefix still without a colour name keeps following the base scheme.
+                                if (ColorName == string.Empty) continue;
                                 var dict = ColorManager.Instance.GetColorDictionaryForMaterial(MatCred.First().Material);
-                                var PlayName = dict[ColorName].FullName;
+                                var PlayName = dict.ContainsKey(ColorName) ? dict[ColorName].FullName : null;
                                 if (!mapPrefixToColor.ContainsKey(prefix)) mapPrefixToColor.Add(prefix, ColorName);
                             }
 
@@ -722,6 +727,7 @@ namespace PlayDesigner.UI
                         {
                             designTab.KCD_Data.ColorScheme.UpdateScheme(KeyValue.Key, KeyValue.Value);
                         }
+                        designTab.KCD_Data.BaseColorScheme = propertiesWindow.BaseColorScheme;
                     }
                 }
             }
