@@ -408,6 +408,7 @@ namespace PlayDesigner.UI
                 }
                 catch (Exception ex)
                 {
+                    _MainWindow.WaitBorder.Visibility = Visibility.Hidden;
                     Console.WriteLine(ex.Message);                   
                 }
             }
