@@ -48,7 +48,7 @@ namespace PlayDesigner.UI
 
 			foreach (var component in components)
 			{
-				component.Visibility = Visibility.Collapsed;
+				component.Visibility = Visibility.Hidden;
 			}
 		}
 
