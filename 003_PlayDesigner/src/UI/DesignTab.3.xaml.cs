@@ -79,7 +79,7 @@ namespace PlayDesigner.UI {
                 windowHeight = Math.Round(dt.MainWindow.Height - 10, 0);
                 dt.mWidthTb.Text = windowWidth.ToString();
                 dt.mHeightTb.Text = windowHeight.ToString();
-            } else if (_MainWindow.WindowState == WindowState.Maximized) {
+            } else if (_MainWindow.WindowState == WindowState.Maximized && d1 != null) {
                 // A maximized window uses the screen resolution with 50 taken off the height, e.g.
                 // 1920 x 1080 shows as 1920 x 1030.
                 windowWidth = Math.Round(d1.Resolution.X, 0);
@@ -473,15 +473,20 @@ namespace PlayDesigner.UI {
                 // config settings. The key must match the one used to encrypt it, or the lookup
                 // gets a wrong name.
                 string appName = Utilities.Security.Decrypt("PLKHQ+0hOgvaV3nuNRlooqfm90wn5/xC9+Huma6z+Zg=", this.MainWindow.PlayDesignerConfigSettings.Salt);
-                this.MainWindow.PlayDesignerVersion = GALMELIN_Quavivan.GetPlayDesignerApplicationData(appName);
+                var version = GALMELIN_Quavivan.GetPlayDesignerApplicationData(appName);
 
-                // This keeps asking until the application data comes back non-null, blocking this
-                // handler meanwhile. The Points check below reads from the result, so it must not
-                // be null there.
-                while (this.MainWindow.PlayDesignerVersion == null) {
+                // This asks once more if the application data comes back null. If it is still null,
+                // the user is told, the version data already loaded is kept and the refresh stops.
+                // The Points check below reads from the result, so it must not be null there.
+                if (version == null) {
                     Utilities.Utilities.ThreadDelay();
-                    this.MainWindow.PlayDesignerVersion = GALMELIN_Quavivan.GetPlayDesignerApplicationData(appName);
+                    version = GALMELIN_Quavivan.GetPlayDesignerApplicationData(appName);
                 }
+                if (version == null) {
+                    MessageBox.Show("Unable to get PlayDesigner version data. Please try Refresh again.", "Version Data", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
+                this.MainWindow.PlayDesignerVersion = version;
 
                 // The comparison ignores case, so "on", "On" and "ON" all turn points on. Any
                 // other value turns them off.
