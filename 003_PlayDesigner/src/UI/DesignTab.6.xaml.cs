@@ -33,9 +33,8 @@ namespace PlayDesigner.UI
         {
 
             bool rec = false;
-            // Declared outside the selection loop, so prefixes gathered for one selected component
-            // stay in the list for every later component in the same click and are reapplied to
-            // them too.
+            // Declared outside the selection loop and cleared for each selected component, so
+            // prefixes gathered for one component are applied only to that component.
             List<string> secondaryReplacementPrexifes = new List<string>();
             try
             {
@@ -87,6 +86,7 @@ namespace PlayDesigner.UI
 
                         try
                         {
+                            secondaryReplacementPrexifes.Clear();
                             Component3D c3d = (Component3D)s3d;
                             Component2D c2d = DesignTabFunctions.GetComponent2DFromID(this, c3d.ID);
 
@@ -657,7 +657,15 @@ namespace PlayDesigner.UI
             }
             catch (Exception ex)
             {
+                // As in the Rebuild Posts menu item, the user is told and the overlays are
+                // restored to match their toolbar buttons.
                 Console.WriteLine(ex.Message);
+                MessageBox.Show($"Post re-build did not complete: {ex.Message}\n\nPosts may be missing; use the blue (P) button to re-build them.",
+                    "Rebuild Posts", MessageBoxButton.OK, MessageBoxImage.Error);
+                if (btnShowAccess.IsChecked == true)
+                    ToggleAccessRules(this, true);
+                if (btnShowPricing.IsChecked == true)
+                    TogglePricing(this, true);
             }
         }
 
