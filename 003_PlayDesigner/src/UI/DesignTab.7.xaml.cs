@@ -444,8 +444,15 @@ namespace PlayDesigner.UI
                 }
                 catch (Exception ex)
                 {
-                    // An exception is only written to the console; no message reaches the user.
+                    // An exception is written to the console and shown to the user, and the
+                    // overlays are restored to match their toolbar buttons.
                     Console.WriteLine(ex.Message);
+                    MessageBox.Show($"Post re-build did not complete: {ex.Message}\n\nPosts may be missing; use the blue (P) button to re-build them.",
+                        "Rebuild Posts", MessageBoxButton.OK, MessageBoxImage.Error);
+                    if (btnShowAccess.IsChecked == true)
+                        ToggleAccessRules(this, true);
+                    if (btnShowPricing.IsChecked == true)
+                        TogglePricing(this, true);
                 }
 
             }
