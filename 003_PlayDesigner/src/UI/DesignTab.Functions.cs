@@ -41,12 +41,11 @@ namespace PlayDesigner.UI
                 triNormal = positions[i3] - positions[i1];
                 var crossProduct = Vector3D.CrossProduct(normal, triNormal);
                 // A degenerate triangle with collinear corners gives a zero cross product.
-                // Normalize then yields NaN components, and these spread into the normals of every
-                // vertex that triangle touches.
-                crossProduct.Normalize();
+                // That vector is left at zero, so it adds nothing to the normals of its vertices.
+                if (crossProduct.LengthSquared > 0) crossProduct.Normalize();
                 // Each face normal is added unweighted to its three corners, so a vertex shared by
                 // four faces gets the sum of four unit vectors, which is normalised after the
-                // loop. A vertex that no triangle uses keeps a zero vector.
+                // loop. A vertex that no triangle but degenerate ones uses keeps a zero vector.
                 normals[i1] += crossProduct;
                 normals[i2] += crossProduct;
                 normals[i3] += crossProduct;
@@ -66,17 +65,16 @@ namespace PlayDesigner.UI
                 var nY = Math.Round(crossProduct.Y, 2);
                 var nZ = Math.Round(crossProduct.Z, 2);
 
-                // The X-facing and Y-facing branches both project onto the X/Z plane, so on
-                // X-facing faces every vertex shares almost the same U and the texture is
-                // stretched into streaks.
+                // X-facing faces project onto the Y/Z plane, and Y-facing faces onto the X/Z
+                // plane.
                 if ((nX == 1 || nX == -1) && nY == 0 && nZ == 0)
                 {
                     // The V axis is offset by boundingBox.Y but scaled by SizeZ, so the result
                     // spans 0..1 only when that Y origin matches the Z minimum. U runs 0..1 across
-                    // the X extent, e.g. X=3 in a box from 1 with SizeX 4 gives u=0.5.
-                    u0 = (positions[i1].X - boundingBox.X) / boundingBox.SizeX;
-                    u1 = (positions[i2].X - boundingBox.X) / boundingBox.SizeX;
-                    u2 = (positions[i3].X - boundingBox.X) / boundingBox.SizeX;
+                    // the Y extent, e.g. Y=3 in a box from 1 with SizeY 4 gives u=0.5.
+                    u0 = (positions[i1].Y - boundingBox.Y) / boundingBox.SizeY;
+                    u1 = (positions[i2].Y - boundingBox.Y) / boundingBox.SizeY;
+                    u2 = (positions[i3].Y - boundingBox.Y) / boundingBox.SizeY;
                     v0 = (positions[i1].Z - boundingBox.Y) / boundingBox.SizeZ;
                     v1 = (positions[i2].Z - boundingBox.Y) / boundingBox.SizeZ;
                     v2 = (positions[i3].Z - boundingBox.Y) / boundingBox.SizeZ;
@@ -159,7 +157,7 @@ namespace PlayDesigner.UI
 
             for (int i = 0; i < normals.Length; i++)
             {
-                normals[i].Normalize();
+                if (normals[i].LengthSquared > 0) normals[i].Normalize();
             }
 
             // Both arrays are the same length as positions, so the returned collections line up
