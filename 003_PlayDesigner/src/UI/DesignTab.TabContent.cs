@@ -110,7 +110,7 @@ namespace PlayDesigner.UI
                             attachment.DesignHeight = dependent.DesignHeight;
 
                             //Add completed attachment to the Design view
-                            if (attachment != null && attachment.Position.X != double.NaN && attachment.Position.Y != double.NaN)
+                            if (attachment != null && !double.IsNaN(attachment.Position.X) && !double.IsNaN(attachment.Position.Y))
                             {
                                 // The snap angle is applied once and then cleared so that a later
                                 // rotation does not apply it again.
@@ -382,7 +382,7 @@ namespace PlayDesigner.UI
                             attachment.DesignHeight = dependent.DesignHeight;
 
                             //Add completed attachment to the Design view
-                            if (attachment != null && attachment.Position.X != double.NaN && attachment.Position.Y != double.NaN)
+                            if (attachment != null && !double.IsNaN(attachment.Position.X) && !double.IsNaN(attachment.Position.Y))
                             {
                                 panelControl2D.RotateComponent(attachment, attachment.SnapAngle);
                                 attachment.SnapAngle = 0;
