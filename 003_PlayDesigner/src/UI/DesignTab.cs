@@ -916,13 +916,11 @@ public partial class DesignTab : TabItem, INotifyPropertyChanged
 
                             var name = ColorManager.Instance.GetColorableItemByPrefix(item).Name;
                             // Once a prefix that was missing gets a colour, its expander's warning
-                            // style is cleared. This assumes the swatch is directly inside a
-                            // WrapPanel that sits in an Expander.
+                            // style is cleared on the expander that holds the swatch.
                             if (_MissingPrefixes.ContainsKey(name))
                             {
                                 _MissingPrefixes.Remove(name);
-                                var wrapPanel = control.Parent as WrapPanel;
-                                var expdr = wrapPanel.Parent as Expander;
+                                var expdr = expander;
                                 expdr.Foreground = Brushes.Black;
                                 expdr.FontWeight = FontWeights.Normal;
                             }
@@ -956,8 +954,7 @@ public partial class DesignTab : TabItem, INotifyPropertyChanged
                         if (_MissingPrefixes.ContainsKey(name))
                         {
                             _MissingPrefixes.Remove(name);
-                            var wrapPanel = control.Parent as WrapPanel;
-                            var expdr = wrapPanel.Parent as Expander;
+                            var expdr = expander;
                             expdr.Foreground = Brushes.Black;
                             expdr.FontWeight = FontWeights.Normal;
                         }
@@ -987,8 +984,7 @@ public partial class DesignTab : TabItem, INotifyPropertyChanged
                     if (_MissingPrefixes.ContainsKey(name))
                     {
                         _MissingPrefixes.Remove(name);
-                        var wrapPanel = control.Parent as WrapPanel;
-                        var expdr = wrapPanel.Parent as Expander;
+                        var expdr = expander;
                         expdr.Foreground = Brushes.Black;
                         expdr.FontWeight = FontWeights.Normal;
                     }
