@@ -343,7 +343,7 @@ namespace PlayDesigner.UI
                 {
                     var backgroundImage = new ImageBrush
                     {
-                        ImageSource = new BitmapImage(new Uri(gridImage, UriKind.Relative)),
+                        ImageSource = new BitmapImage(new Uri(gridImage, UriKind.RelativeOrAbsolute)),
                         TileMode = System.Windows.Media.TileMode.Tile,
                         ViewportUnits = BrushMappingMode.Absolute,
                         Viewport = new Rect(0, 0, 64, 64),
