@@ -101,20 +101,23 @@ namespace PlayDesigner.UI
 
                     try
                     {
-                        // Any saved camera list is replaced with a single default view each time
-                        // 3D mode is entered, so earlier saved views are discarded.
-                        design.currentSaveableUser.cams = new List<Designer.Camera>();
-                        // Position (125, 14, 120) looking at (0, -25, 0) with Y up is the default
-                        // 3D start view; SetCameraValues below reads it.
-                        design.currentSaveableUser.cams.Add(new Designer.Camera
+                        // A single default view is created only when no camera views are saved
+                        // yet, so earlier saved views are kept when 3D mode is entered again.
+                        if (design.currentSaveableUser.cams == null || !design.currentSaveableUser.cams.Any())
                         {
-                            ViewMode = Designer.Camera.ViewEnum._viewDefault,
-                            Position = new System.Windows.Media.Media3D.Point3D(125, 14, 120),
-                            CameraTarget = new System.Windows.Media.Media3D.Point3D(0, -25, 0),
-                            UpDirection = new System.Windows.Media.Media3D.Vector3D(0, 1, 0),
-                            RotationAngle = 20,
-                            CameraAngle = 100
-                        });
+                            design.currentSaveableUser.cams = new List<Designer.Camera>();
+                            // Position (125, 14, 120) looking at (0, -25, 0) with Y up is the default
+                            // 3D start view; SetCameraValues below reads it.
+                            design.currentSaveableUser.cams.Add(new Designer.Camera
+                            {
+                                ViewMode = Designer.Camera.ViewEnum._viewDefault,
+                                Position = new System.Windows.Media.Media3D.Point3D(125, 14, 120),
+                                CameraTarget = new System.Windows.Media.Media3D.Point3D(0, -25, 0),
+                                UpDirection = new System.Windows.Media.Media3D.Vector3D(0, 1, 0),
+                                RotationAngle = 20,
+                                CameraAngle = 100
+                            });
+                        }
                     }
                     catch (Exception) { }
 
@@ -1109,9 +1112,19 @@ namespace PlayDesigner.UI
 
             if (show)
             {
-                // An empty or hidden budget means a budget of 0; text that is not a number throws
-                // a FormatException here.
-                design.playDoc.TotalBudget = (this.BudgetFilterStack.Visibility == Visibility.Visible && BudgetFilterTb.Text != "") ? Convert.ToDouble(this.BudgetFilterTb.Text) : 0.0;
+                // An empty or hidden budget means a budget of 0; text that is not a number stops
+                // the request with a message.
+                try
+                {
+                    design.playDoc.TotalBudget = (this.BudgetFilterStack.Visibility == Visibility.Visible && BudgetFilterTb.Text != "") ? Convert.ToDouble(this.BudgetFilterTb.Text) : 0.0;
+                }
+                catch (FormatException)
+                {
+                    LoadingIndicator.Visibility = Visibility.Hidden;
+                    LoadingIndicator.IsIndeterminate = false;
+                    MessageBox.Show("The budget must be a number.", "Error");
+                    return;
+                }
                 design.design.RemoveAllComponents3D();
 
                 List<ContentDesignerWorker.Source> sources = new();
