@@ -31,7 +31,7 @@ namespace PlayDesigner.UI
                 ObservableCollection<object> row = new ObservableCollection<object>();
                 row.Add(dataGridSwitcher.SelectedItem as object);
 
-                if (row != null)
+                if (row[0] != null)
                 {
                     // The selected row is expected to be a DataRowView with a Button in its "Part"
                     // column, and the button's Tag is the drag payload.
