@@ -37,9 +37,9 @@ namespace PlayDesigner.UI
             design.playDoc.DesignDtabTabLocked = design.playDoc.ScenePlan.IsLocked == "Yes";
             var timeStamp = DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss");
 
-            // The suffix is removed only when the content ends with the suffix plus "***";
+            // The suffix is removed only when the content ends with the suffix;
             // otherwise the suffix is appended.
-            if (btn.Content is string content && content.EndsWith(removeSuffix + "***", System.StringComparison.OrdinalIgnoreCase))
+            if (btn.Content is string content && content.EndsWith(removeSuffix, System.StringComparison.OrdinalIgnoreCase))
             {
                 btn.Content = content.Substring(0, content.Length - removeSuffix.Length);
                 btn.Foreground = Brushes.Black;
