@@ -131,8 +131,8 @@ namespace PlayDesigner.UI
                     var composite = string.Empty;
 
                     // The file name is the key, so parts sharing a file collapse into one quote
-                    // line. Only the first part seen sets price, discount and quantity for that
-                    // line.
+                    // line. Only the first part seen sets price and discount for that line; each
+                    // part adds its own units to the quantity.
                     var outLineItemID = string.Format("{0}", c2D.FileName); // NOTE: This ensures no drops get added twice! 
 
                     if (!uniqueComponent2D.ContainsKey(outLineItemID)) //doesnt contain (first drop)
@@ -144,9 +144,10 @@ namespace PlayDesigner.UI
                     else if (uniqueComponent2D.ContainsKey(outLineItemID))
                     {
                         var compCount = uniqueComponent2D[outLineItemID];
-                        // Later duplicates only raise Count. SalesQty is not built from Count, so
-                        // a repeated part does not change the exported quantity.
+                        // Later duplicates raise Count and add their units to Qty, which is the
+                        // exported quantity.
                         compCount.Count++;
+                        compCount.Qty += salesQty;
                     }
                     
                 }
@@ -170,9 +171,9 @@ namespace PlayDesigner.UI
                     xSalesQuotationLine.Add(new XElement("Size", ""));
                     xSalesQuotationLine.Add(new XElement("Color", ""));
                     xSalesQuotationLine.Add(new XElement("Style", ""));
-                    // Quantity comes from the first part's QtyOverride plus one. Example: an
-                    // override of 2 exports 3.
-                    xSalesQuotationLine.Add(new XElement("SalesQty", 1 + all2DComps.Component2D.QtyOverride));
+                    // Quantity is the sum over all copies of QtyOverride plus one. Example: a
+                    // single copy with an override of 2 exports 3.
+                    xSalesQuotationLine.Add(new XElement("SalesQty", all2DComps.Qty));
                     xSalesQuotationLine.Add(new XElement("SalesPrice", Math.Round(all2DComps.SalesPriceValue, 2)));
                     xSalesQuotationLine.Add(new XElement("CostPrice", "0"));
                     xSalesQuotationLine.Add(new XElement("SalesUnit", "EA"));
@@ -310,9 +311,9 @@ namespace PlayDesigner.UI
                     }
 
                     xSalesQuotationTable.Add(structureSalesQuotationLine); // Adds each Supply Section (or fully assembled structure) as its own line
-                    // The structure line takes number count, and count itself is returned, so the
-                    // caller's next line reuses the same number unless the caller advances it.
-                    return count;
+                    // The structure line takes number count, and count + 1, the next free line
+                    // number, is returned.
+                    return count + 1;
                 }
 
                 int cnt = 0;
