@@ -40,9 +40,9 @@ namespace PlayDesigner.UI
             catch
             {
                 // If the dialog throws, it is shown again with an empty file name. Its result is
-                // not stored, so result stays false and nothing is exported.
+                // stored, so a file picked there is exported.
                 filedilog.FileName = string.Empty;
-                filedilog.ShowDialog();
+                result = filedilog.ShowDialog();
             }
 
             string filepath = string.Empty;
