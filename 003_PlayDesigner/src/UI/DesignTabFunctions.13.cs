@@ -418,10 +418,10 @@ namespace PlayDesigner.UI
                                 totalPriceOverrides += item.Override;
                             }
 
-                            // Unlike LockSpecificStructureDT, this path keeps the upcharges inside
-                            // LockPrice. The report built below still adds them again for its
+                            // As in LockSpecificStructureDT, the upcharges are taken out of
+                            // LockPrice. The report built below adds them back for its
                             // total line.
-                            dt.LockPrice = dt.Price + totalPriceOverrides;
+                            dt.LockPrice = dt.Price + totalPriceOverrides - dt.PowdercoatFinishUpcharge - dt.PowdercoatUpcharge - dt.PlayTuffUpcharge;
                             dt.LockDate = GetSQLTime();
                             // The override line appears in the tooltip only when the total is
                             // positive. A net negative override is left out of the tooltip.
