@@ -321,10 +321,9 @@ namespace PlayDesigner.UI
             }
             if (ReqElevatedEvents > 25)
             {
-                // The overflow term uses EC alone, not ReqElevatedEvents (EC + OEC), so a nonzero
-                // OEC shifts the threshold. Example: EC 31 gives (31-25)/3 = 2, so 8 + 2 = 10
-                // ground-level events; EC 26 gives ceil(0.33) = 1, so 9.
-                double extra = (dt.KCD_Data.ADA_Counts.EC - 25) / 3.0;
+                // The overflow term uses ReqElevatedEvents (EC + OEC). Example: 31 gives
+                // (31-25)/3 = 2, so 8 + 2 = 10 ground-level events; 26 gives ceil(0.33) = 1, so 9.
+                double extra = (ReqElevatedEvents - 25) / 3.0;
                 ReqGroundLevelEvents = 8 + Math.Ceiling(extra);
                 ReqGroundTypes = 5;
             }
@@ -757,7 +756,7 @@ namespace PlayDesigner.UI
             }
             if (ReqElevatedEvents > 25)
             {
-                double extra = (dt.KCD_Data.ADA_Counts.EC - 25) / 3.0;
+                double extra = (ReqElevatedEvents - 25) / 3.0;
                 ReqGroundLevelEvents = 8 + Math.Ceiling(extra);
                 ReqGroundTypes = 5;
             }
