@@ -231,7 +231,8 @@ namespace PlayDesigner.UI
                     if (bUpcharge_Powder || bUpcharge_Override)
                     {
                         // A total of zero or less matches no band, so PowdercoatFinishUpcharge
-                        // keeps whatever value it had before.
+                        // stays 0.
+                        dt.PowdercoatFinishUpcharge = 0.0;
                         if (totalPrice > 0 && totalPrice <= 5000)
                         {
                             double newPrice = GetPriceForPart("UC_Metaluxe5k");
