@@ -71,14 +71,15 @@ namespace PlayDesigner.UI
             {
                 if (filler.DependentComponents.Count > 0)
                 {
-                    // fillerFound is set once per filler, not once per deck. After one deck has
-                    // claimed the filler, later decks cannot flag it.
+                    // fillerFound is reset for each deck, so any deck that does not claim the
+                    // filler can flag it.
                     bool fillerFound = true;
                     var diffDeckList = new List<Component2D>();
                     foreach (var guID in filler.DependentComponents)
                     {
                         if (decksDic.ContainsKey(guID))
                         {
+                            fillerFound = true;
                             foreach (var mp in decksDic[guID].MatePoints)
                             {
                                 if (mp.TopFillerID == filler.ID || mp.BottomFillerID == filler.ID)
@@ -282,8 +283,8 @@ namespace PlayDesigner.UI
             }
         }
         /// <summary>
-        /// A post is deleted when it has no dependents at all. It is also deleted when exactly one
-        /// of its dependents is missing, or has attachments but no post locations. Finally, it is
+        /// A post is deleted when it has no dependents at all. It is also deleted when all of its
+        /// dependents are missing, or have attachments but no post locations. Finally, it is
         /// deleted when any dependent has post locations that do not include this post. Nothing
         /// runs while loading.
         /// </summary>
@@ -328,9 +329,9 @@ namespace PlayDesigner.UI
                                 if (!posts.Contains(post.ID)) deleteList.Add(post.ID);
                             }
                         }
-                        // With two or more bad dependents, the post is kept and only those
+                        // When only some dependents are bad, the post is kept and only those
                         // references are stripped from it.
-                        if (deleteCount == 1) deleteList.Add(post.ID);
+                        if (deleteCount == post.DependentComponents.Count) deleteList.Add(post.ID);
                         else {
                             foreach (Guid remGuid in removeList)
                             {
@@ -639,8 +640,8 @@ namespace PlayDesigner.UI
                 }
                 currentIndex++;
             }
-            // Each tab with overrides is brought into view and the user is asked about it. These
-            // tabs never receive the new scheme here, even when the user answers yes.
+            // Each tab with overrides is brought into view and the user is asked about it. When
+            // the user answers yes, the overrides are cleared and the tab receives the new scheme.
             if (overRideTabs.Count > 0)
             {
                 foreach (var item in overRideTabs)
@@ -648,7 +649,11 @@ namespace PlayDesigner.UI
                     mw.tabControl.SelectedIndex = item.Key;
                     item.Value.Toggle2D3D(item.Value, false, !item.Value.Mode2D, true);
                     MessageBoxResult answer = MessageBox.Show($"The DesignTab - {item.Value.KCD_Data.HeaderName} contains color overrides. Would you like to remove all color overrides from this DesignTab before changing your color scheme?", "Color Overrides", MessageBoxButton.YesNo, MessageBoxImage.Question);
-                    if (answer == MessageBoxResult.Yes) item.Value.ClearDTColorOverrides(item.Value, false);
+                    if (answer == MessageBoxResult.Yes)
+                    {
+                        item.Value.ClearDTColorOverrides(item.Value, false);
+                        defaultTabs.Add(item.Key, item.Value);
+                    }
                 }
             }
             if (defaultTabs.Count > 0)
