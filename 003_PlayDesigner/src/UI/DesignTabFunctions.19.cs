@@ -85,7 +85,7 @@ namespace PlayDesigner.UI
                                 {
                                     savedcoloroverride = comp2d.ColorOverrides[cs.Prefix];
                                 }
-                                RecolorComponentByPrefix(dt, component3D, cs.Prefix, cs.ColorName); //use the default color
+                                RecolorComponentByPrefix(dt, component3D, cs.Prefix, savedcoloroverride == string.Empty ? cs.ColorName : savedcoloroverride); //use the saved override or the default color
                             }                                
                             else
                                 RecolorComponentByPrefix(dt, component3D, cs.Prefix, savedcoloroverride); //override the default color
