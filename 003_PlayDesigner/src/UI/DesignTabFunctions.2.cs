@@ -44,10 +44,10 @@ namespace PlayDesigner.UI
                     string filenameJpg = dt.LibraryPath + String.Format(@"{0}\{1}\{1}", familyName, fileName) + ".jpg";
 
                     // Refetch when the local revision is older than the catalogue one or either
-                    // XAML file is missing. A missing JPG forces a refetch on its own. For
+                    // XAML file is missing. A missing JPG, outside POSTS families, forces a refetch. For
                     // example, local revision 3 against catalogue revision 4 triggers a download
                     // even if every file exists.
-                    if (!(localcomponentVersion >= componentdataVersion && File.Exists(filename2D) && File.Exists(filename3D)) || !File.Exists(filenameJpg))
+                    if (!(localcomponentVersion >= componentdataVersion && File.Exists(filename2D) && File.Exists(filename3D)) || (!familyName.ToUpper().Contains("POSTS") && !File.Exists(filenameJpg)))
                     {
                         result = true;
 
