@@ -452,8 +452,7 @@ namespace PlayDesigner.UI
 
         /// <summary>
         /// Lowers the selected posts one step with the same roof and canopy check. This check
-        /// covers standard and revolution posts only, while ModifyPostHeight still steps selected
-        /// post insertables.
+        /// covers standard posts, post insertables and revolution posts.
         /// </summary>
         public static void DecreasePostSize(DesignTab dt)
         {
@@ -465,7 +464,7 @@ namespace PlayDesigner.UI
                                        where modelVisual3D is Component3D && DesignTabFunctions.GetComponent2DFromID(dt, (modelVisual3D as Component3D).ID).Family.ToUpper() == "POSTS - REVOLUTION"
                                        select (modelVisual3D as Component3D).ID;
             List<Guid> revPostsList = query2.ToList<Guid>();
-            IEnumerable<Guid> guidList = postsList.Union(revPostsList);
+            IEnumerable<Guid> guidList = postsList.Union(DesignTabFunctions.GetPostInsListFromViewport3D(dt, dt._quavivanViewport3D.SelectedComponents.AsEnumerable())).Union(revPostsList);
             bool shouldExecute = true;
             foreach (Guid postID in guidList)
             {
