@@ -279,7 +279,7 @@ namespace PlayDesigner.UI
                     // whole feet.
                     int baseLength = 39;
 
-                    if (dt.GALREDOR_Data.MountingType.ToUpper() == "IN_GROUND")
+                    if (cutBaseUri != string.Empty && dt.GALREDOR_Data.MountingType.ToUpper() == "IN_GROUND")
                     {
                         // Index 2 of the catalog post name is read as the profile code; a name
                         // with fewer than three dash-separated parts throws here. Profiles other
@@ -301,7 +301,7 @@ namespace PlayDesigner.UI
                             cutBaseUri = "S-1" + ((originalFinalHeight + baseLength + tenInchSwing) / 12).ToString("000") + "-R35F-" + tenInchSwing.ToString() + "-" + originalFinalHeight.ToString("000") + "-" + (originalFinalHeight + baseLength).ToString("000");
                         }
                     }
-                    else if (dt.GALREDOR_Data.MountingType.ToUpper() == "SURFACE_MOUNT")
+                    else if (cutBaseUri != string.Empty && dt.GALREDOR_Data.MountingType.ToUpper() == "SURFACE_MOUNT")
                     {
                         double tmpOriginalHeight = originalFinalHeight;
                         // Surface mount takes 36" off the deck height before the length math, but
