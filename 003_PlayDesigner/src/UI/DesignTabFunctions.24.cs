@@ -40,11 +40,10 @@ namespace PlayDesigner.UI
 
             Canvas tempCanvas2 = component2D.Content as Canvas;
 
-            // Posts are dimmed before the null check below, so a Content that is not a Canvas
-            // throws here for post families instead of being skipped. Only the children present at
-            // this point are dimmed, and the marks added afterwards keep their own opacity. Family
-            // must not be null, since ToUpper is called on it.
-            if (component2D.Family.ToUpper().Contains("POSTS") || component2D.Family.ToUpper() == "POST INSERTABLE")
+            // Posts are dimmed only when Content is a Canvas, and any other Content is skipped.
+            // Only the children present at this point are dimmed, and the marks added afterwards
+            // keep their own opacity. Family must not be null, since ToUpper is called on it.
+            if (tempCanvas2 != null && (component2D.Family.ToUpper().Contains("POSTS") || component2D.Family.ToUpper() == "POST INSERTABLE"))
                 foreach (UIElement element in tempCanvas2.Children)
                     element.Opacity = 0.5;
 
@@ -317,9 +316,8 @@ namespace PlayDesigner.UI
                         if (isMeshBed && footingPoint.FootingType == "EF12" && component2D.ActiveMount == ActiveMountEnum.T_Mount)
                         {
                             // This is the three-footing T-mount case, where the midpoint is taken
-                            // between the two EF12 footings. It relies on the classification above
-                            // having found exactly two EF12 footings, and would throw if there
-                            // were fewer.
+                            // between the two EF12 footings. With fewer than two EF12 footings
+                            // the symbol stays at its own point.
                             if (!(component2D.FootingPoints.Count == 2) & isTMount)
                             {
                                 if (component2D.FootingPoints.Count == 3)
@@ -330,8 +328,11 @@ namespace PlayDesigner.UI
                                         if (point.FootingType == "EF12")
                                             ef12points.Add(point);
 
-                                    var centerX = (ef12points[0].Point.X + ef12points[1].Point.X) / 2.0;
-                                    tempPoint = new WpfPoint(centerX, footingPoint.Point.Y);
+                                    if (ef12points.Count >= 2)
+                                    {
+                                        var centerX = (ef12points[0].Point.X + ef12points[1].Point.X) / 2.0;
+                                        tempPoint = new WpfPoint(centerX, footingPoint.Point.Y);
+                                    }
                                 }
                             }
                             else
