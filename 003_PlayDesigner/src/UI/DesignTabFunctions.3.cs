@@ -472,16 +472,19 @@ namespace PlayDesigner.UI
                                                     str_Override_ColorValue = GetTrueColorForDTPrefix(dt, C2D, strRotoPrefix);
                                                 }
                                             // Unlike the tube branch, this overwrites any Prefix
-                                            // or ColorValue already on the sub-component. The
+                                            // or ColorValue on its copy of the sub-component. The
                                             // ColorOverrides dictionary is shared with C2D, not
                                             // copied.
-                                            subcomponent.Prefix = strRotoPrefix;
-                                            subcomponent.ColorValue = str_Override_ColorValue;
-                                            if (C2D.ColorOverrides.ContainsKey(strRotoPrefix)) subcomponent.ColorValue = C2D.ColorOverrides[strRotoPrefix];
-                                            subcomponent.ColorOverrides = C2D.ColorOverrides;
+                                            var rotor_subcomponent = new PlayDesignerSubComponents(subcomponent)
+                                            {
+                                                Prefix = strRotoPrefix,
+                                                ColorValue = str_Override_ColorValue
+                                            };
+                                            if (C2D.ColorOverrides.ContainsKey(strRotoPrefix)) rotor_subcomponent.ColorValue = C2D.ColorOverrides[strRotoPrefix];
+                                            rotor_subcomponent.ColorOverrides = C2D.ColorOverrides;
                                             // Sub-components without a part number are left out of
                                             // the export but still appear in Dictionary_Data.
-                                            if (subcomponent.PartNumber != string.Empty) List_Rotor_Components.Add(subcomponent);
+                                            if (rotor_subcomponent.PartNumber != string.Empty) List_Rotor_Components.Add(rotor_subcomponent);
                                             // The Dictionary_Data row has tab-separated fields:
                                             // qty, part number with "(CLR)" removed, prefix,
                                             // color. Empty fields are written as "---". For
@@ -573,12 +576,13 @@ namespace PlayDesigner.UI
                                                     strRotoPrefix = "Crawl_Tube_LDPE_, Misc_HDPE_Solid_";
                                                     str_Override_ColorValue = GetTrueColorForDTPrefix(dt, C2D, strRotoPrefix);
                                                 }
-                                            // The tube branch keeps any prefix or color the
-                                            // sub-component already has and only fills empty ones.
-                                            if (subcomponent.Prefix == string.Empty) subcomponent.Prefix = strRotoPrefix;
-                                            if (subcomponent.ColorValue == string.Empty) subcomponent.ColorValue = str_Override_ColorValue;
-                                            subcomponent.ColorOverrides = C2D.ColorOverrides;
-                                            List_Crawltube_Components.Add(subcomponent);
+                                            // The copy starts with no prefix or color, so it
+                                            // takes the ones found above.
+                                            var tube_subcomponent = new PlayDesignerSubComponents(subcomponent);
+                                            if (tube_subcomponent.Prefix == string.Empty) tube_subcomponent.Prefix = strRotoPrefix;
+                                            if (tube_subcomponent.ColorValue == string.Empty) tube_subcomponent.ColorValue = str_Override_ColorValue;
+                                            tube_subcomponent.ColorOverrides = C2D.ColorOverrides;
+                                            List_Crawltube_Components.Add(tube_subcomponent);
                                             if (RotoData.TubeNameFromPN.ContainsKey(str_FirstPartNumber) && dt.MainWindow.RotoTubePrefixDictionary.ContainsKey(C2D.FileName))
                                             {
                                                 var DictPrefixForTube = dt.MainWindow.RotoTubePrefixDictionary[C2D.FileName];
@@ -847,9 +851,9 @@ namespace PlayDesigner.UI
                         }
                     if (comments)
                     {
-                        // In comment mode only groups that begin with a comment are added. Groups
-                        // without a leading comment, such as the PA sign group, are dropped from
-                        // the output.
+                        // In comment mode a group's leading comment is moved in front of it.
+                        // Groups without a leading comment, such as the PA sign group, are added
+                        // as they are.
                         foreach (var xe_comp_group in ListXML_ComponentGroups) if (xe_comp_group.FirstNode is XComment) // If the first node is a comment - We want to take the comment out of component element, so that the comment appears before the element.
                             {
                                 var str_C2D_Name = (xe_comp_group.FirstNode as XComment).Value;
@@ -857,6 +861,7 @@ namespace PlayDesigner.UI
                                 XML_StructureItem.Add(new XComment(str_C2D_Name));
                                 XML_StructureItem.Add(xe_comp_group);
                             }
+                            else XML_StructureItem.Add(xe_comp_group);
                     }
                     else
                     {
