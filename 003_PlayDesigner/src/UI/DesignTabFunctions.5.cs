@@ -149,12 +149,12 @@ namespace PlayDesigner.UI
                 {
                     string appData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
-                    // These folders are created directly under local application data. The copy
-                    // targets below sit under the PlayDesigner folder.
-                    if(!Directory.Exists(appData + "\\SUPPORT")) 
-                        Directory.CreateDirectory(appData + "\\SUPPORT");
-                    if (!Directory.Exists(appData + "\\SUPPORT\\AX"))
-                        Directory.CreateDirectory(appData + "\\SUPPORT\\AX");
+                    // These folders are created under the PlayDesigner folder in local application
+                    // data, where the copy targets below sit.
+                    if(!Directory.Exists(appData + "\\PlayDesigner\\SUPPORT")) 
+                        Directory.CreateDirectory(appData + "\\PlayDesigner\\SUPPORT");
+                    if (!Directory.Exists(appData + "\\PlayDesigner\\SUPPORT\\AX"))
+                        Directory.CreateDirectory(appData + "\\PlayDesigner\\SUPPORT\\AX");
                     string appname = "PlayDesigner";
                     
                     string name = string.Format("\\{0}\\SUPPORT\\{1}", appname, string.Format("{0}_{1}.csv", AXFN.Substring(0, AXFN.Length - 4), username));
@@ -191,6 +191,8 @@ namespace PlayDesigner.UI
                                 if (dataSplitter.Count != 78)
                                     Console.WriteLine(string.Format("Parsing error: AccountNum: {0} (Columns: {1})",
                                         dataSplitter[(int)AXCUSTOMERCOLUMNENUM.ACCOUNTNUM], dataSplitter.Count()));
+                                if (dataSplitter.Count < 78)
+                                    continue;
 
                                 AXCustomer axc = new AXCustomer()
                                 {
