@@ -44,7 +44,7 @@ namespace PlayDesigner.UI
                 catch
                 {
                     dlg.FileName = string.Empty;
-                    dlg.ShowDialog();
+                    selectedFormat = dlg.ShowDialog();
                 }
 
                 string filename = string.Empty;
