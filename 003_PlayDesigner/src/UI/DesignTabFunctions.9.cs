@@ -375,8 +375,8 @@ namespace PlayDesigner.UI
                     };
                     configRow.Children.Add(configNameLabel);
 
-                    // Configuration name and value boxes have no IsReadOnly setting, so they stay
-                    // editable even when readonlyTb is set.
+                    // Configuration name and value boxes follow readonlyTb like the other editable
+                    // boxes.
                     TextBox configNameTb = new TextBox
                     {
                         Text = configItem.name,
@@ -388,6 +388,7 @@ namespace PlayDesigner.UI
                         HorizontalAlignment = HorizontalAlignment.Left,
                         FontWeight = FontWeights.Normal,
                         BorderThickness = new Thickness(0),
+                        IsReadOnly = readonlyTb,
                         Tag = configItem.nameObj
                     };
                     configNameTb.TextChanged += Textbox_TextChanged;
@@ -416,6 +417,7 @@ namespace PlayDesigner.UI
                         HorizontalAlignment = HorizontalAlignment.Left,
                         FontWeight = FontWeights.Normal,
                         BorderThickness = new Thickness(0),
+                        IsReadOnly = readonlyTb,
                         Tag = configItem.valueObj
                     };
                     configValueTb.TextChanged += Textbox_TextChanged;
