@@ -54,10 +54,11 @@ namespace PlayDesigner.UI
                 {
                     Component2D comp2D = uiElem as Component2D;
 
-                    // If no 3D component is found for this ID, this returns null and the Geometry
-                    // access below throws. This method has no null check, unlike the other
-                    // helpers.
+                    // If no 3D component is found for this ID, this returns null and the
+                    // component is skipped.
                     Component3D comp3D = GetComponent3DFromID(dt, comp2D.ID);
+                    if (comp3D == null)
+                        continue;
 
                     // Meshes are sorted by name so the first mesh seen for a prefix is decided by
                     // name order. Later meshes with the same prefix are ignored.
@@ -113,13 +114,14 @@ namespace PlayDesigner.UI
 
         /// <summary>
         /// Reloads all data sources in a fixed order, or only pricing when RefreshPricingOnly is
-        /// set. Any exception is written to the console and swallowed, so the wait indicator can
-        /// stay visible after a failure.
+        /// set. Any exception is written to the console, shown to the user and swallowed, and the
+        /// wait indicator is hidden.
         /// </summary>
         public static void RefreshData(MainWindow mw, bool RefreshPricingOnly, bool ShowProgress)
         {
             // This is to prevent adding multiple sets in Component Library
-            ComponentDataDictionary.Instance.ComponentGroupDictionary.Clear();
+            if (!RefreshPricingOnly)
+                ComponentDataDictionary.Instance.ComponentGroupDictionary.Clear();
 
             SolidColorBrush Default = Brushes.White;
 
@@ -302,6 +304,9 @@ namespace PlayDesigner.UI
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                mw.ResetWaitIndicator("");
+                mw.WaitIndicator.Visibility = Visibility.Hidden;
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -620,10 +625,10 @@ namespace PlayDesigner.UI
                         }
                         else if (((post2D.Family == "Posts") && (post2D.FileName.Contains("F"))))
                         {
-                            // Unlike the dictionary branch, this appends "F" once for every
-                            // attached part that has no dictionary entry, so several such parts
-                            // produce repeated "F"s.
-                            post_suffix = post_suffix + "F";
+                            // Like the dictionary branch, "F" is appended only if it is not
+                            // already in the running suffix.
+                            if (!post_suffix.Contains("F"))
+                                post_suffix = post_suffix + "F";
                         }
                     }
 
