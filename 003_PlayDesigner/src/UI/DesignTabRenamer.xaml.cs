@@ -426,7 +426,8 @@ namespace PlayDesigner.UI
         /// <summary>
         /// Reads every row back into a map from structure number to (name, tab, number box, name
         /// box). A number used by only one row is its own key. A number shared by several rows is
-        /// split into keys "number\1", "number\2" and so on, in row order. For example, three rows
+        /// split into keys "number\1", "number\2" and so on, in row order, skipping any key already
+        /// taken by another row. For example, three rows
         /// all reading "X" become "X\1", "X\2" and "X\3". Running this again on those boxes finds
         /// no repeats, so the keys stay the same.
         /// </summary>
@@ -486,6 +487,11 @@ namespace PlayDesigner.UI
                         foreach (var s in SN_Dups)
                         {
                             string sn = $"{s.StructNum}\\{dupNum}";
+                            while (SN_SN_TB_TB.ContainsKey(sn) || tupList.Any(t => t.StructNum == sn))
+                            {
+                                dupNum++;
+                                sn = $"{s.StructNum}\\{dupNum}";
+                            }
                             dupNum++;
                             SN_SN_TB_TB.Add(sn, (s.StructName, s.Tab, s.StructNumTextBox, s.StructNameTextBox));
                         }
