@@ -195,9 +195,9 @@ namespace PlayDesigner.UI
                                 case "Pt2":
                                     if (movewithinparameters == "RIGHT" && sketchedline.Pt2.X + movementvalue <= maxRightPixel)
                                     {
-                                        // DistanceXY is decreased here, the same as every Pt1
-                                        // case.
-                                        sketchedline.DistanceXY -= movementvalue;
+                                        // DistanceXY is increased here, the opposite of the Pt1
+                                        // cases.
+                                        sketchedline.DistanceXY += movementvalue;
                                         sketchedline.LeaderLine2.X1 += movementvalue;
                                         sketchedline.LeaderLine2.X2 += movementvalue;
                                         sketchedline.ArrowLines2[0].X1 += movementvalue;
@@ -228,7 +228,7 @@ namespace PlayDesigner.UI
                                     }
                                     else if (movewithinparameters == "LEFT" && sketchedline.Pt2.X + movementvalue >= minLeftPixel)
                                     {
-                                        // Unlike the other horizontal branches, DistanceXY is
+                                        // As in the Pt2 RIGHT case, DistanceXY is
                                         // increased here. With a negative step, this moves it the
                                         // opposite way from the RIGHT case.
                                         sketchedline.DistanceXY += movementvalue;
