@@ -256,10 +256,9 @@ namespace PlayDesigner.UI
                         // positive value. Example: font 12 gives 24.
                         var newoffset = (-YOffset * -2.00);
                         
-                        // This margin leaves out Pt1.X and the line's Y, so the label is placed
-                        // from the canvas origin, half the line length across and twice the font
-                        // size down.
-                        Tx.Margin = new Thickness(((Can.ScaledXYDistance / 2.00) - XOffset), newoffset, 0.00, 0.0);
+                        // This margin places the label over the line's midpoint, twice the font
+                        // size above the line.
+                        Tx.Margin = new Thickness((Pt1.X + (Can.ScaledXYDistance / 2.00) - XOffset), Can.DimLine.Y1 - newoffset, 0.00, 0.0);
                         
                         Can.Children.Add(Tx);
                     }
@@ -422,11 +421,11 @@ namespace PlayDesigner.UI
                         Can.Children.Add(Tx1);
                     else
                     {
-                        // This is the same fallback as the top case: the label is placed twice the
-                        // font size below the canvas origin.
+                        // This mirrors the top case's fallback: the label is placed at the line's
+                        // midpoint, twice the font size below the line.
                         var newoffset1 = (-YOffset * -2.00);
                         
-                        Tx1.Margin = new Thickness(((Can.ScaledXYDistance / 2.00) - XOffset1), newoffset1, 0.00, 0.00);
+                        Tx1.Margin = new Thickness((Pt1.X + (Can.ScaledXYDistance / 2.00) - XOffset1), Can.DimLine.Y1 + newoffset1, 0.00, 0.00);
                         
                         Can.Children.Add(Tx1);
                     }
