@@ -188,7 +188,7 @@ namespace PlayDesigner.UI
                 {
                     image.Width = SingleImageBorder.Width - scaleValue;
                     double d = image.ActualWidth / image.ActualHeight;
-                    image.Height = image.Width * d;
+                    image.Height = image.Width / d;
 
                 }
                 else if (image.ActualHeight > image.ActualWidth && image.Height.ToString() == "NaN" && image.ActualHeight - scaleValue > scaleValue && image.ActualHeight - scaleValue < SingleImageBorder.Height)
