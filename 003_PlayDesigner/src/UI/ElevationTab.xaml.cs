@@ -154,6 +154,7 @@ namespace PlayDesigner.UI
             StackPanel tabstack = new StackPanel();
             tabstack.Orientation = System.Windows.Controls.Orientation.Horizontal;
             var tabtitle = new TextBlock();
+            tabtitle.Text = headerName;
             tabstack.Children.Add(tabtitle);
 
             this.Header = tabstack;
@@ -236,6 +237,7 @@ namespace PlayDesigner.UI
             StackPanel tabstack = new StackPanel();
             tabstack.Orientation = System.Windows.Controls.Orientation.Horizontal;
             var tabtitle = new TextBlock();
+            tabtitle.Text = headerName;
             tabstack.Children.Add(tabtitle);
 
             this.Header = tabstack;
