@@ -134,12 +134,17 @@ namespace PlayDesigner.UI.Exports
                 QData = new AXQuoteData(_MainWindow);
 
                 _QuavivanDesigners = GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
-                // Blocks the UI thread until the designer list is non-null. The number of retries
-                // has no limit.
-                while (_QuavivanDesigners == null)
+                // Retries once after a delay if the lookup returns null; a second null shows the
+                // connection error.
+                if (_QuavivanDesigners == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     _QuavivanDesigners = GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
+                }
+                if (_QuavivanDesigners == null)
+                {
+                    MessageBox.Show("Unable to connect to the Quavivan database. Please try again later.", "Connection Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                 }
 
                 PopulateFields(false);
@@ -239,7 +244,7 @@ namespace PlayDesigner.UI.Exports
                 if (QData.ShipToAddress2 == string.Empty && QData.ShipToZipCode == string.Empty 
                     && QData.ShipToZipCode == string.Empty && QData.ShipToCity == string.Empty 
                     && QData.ShipToCity == string.Empty && QData.ShipToCountry == string.Empty 
-                    && GetAXCustomerFromCompanyName(DealerInformation.Instance.CompanyName) != new AXCustomer())
+                    && !string.IsNullOrEmpty(GetAXCustomerFromCompanyName(DealerInformation.Instance.CompanyName).AccountNum))
                 {
                     // attempt to set the values to the user's company address
                     var axcust = GetAXCustomerFromCompanyName(DealerInformation.Instance.CompanyName);
@@ -1390,12 +1395,12 @@ namespace PlayDesigner.UI.Exports
             int count = 1;
             if (ProjectProperties.Instance.AttachmentNotesDictionary.Count > 0)
             {
-                // The next line number is the last entry's LineNumber plus one, taken in
-                // enumeration order. For example, notes 1, 2 and 5 give 6.
-                count = Convert.ToInt32(ProjectProperties.Instance.AttachmentNotesDictionary.Last().Value.LineNumber) + 1;
+                // The next line number is the highest LineNumber plus one. For example, notes
+                // 1, 2 and 5 give 6.
+                count = ProjectProperties.Instance.AttachmentNotesDictionary.Values.Max(v => Convert.ToInt32(v.LineNumber)) + 1;
             }
             // The limit of 30 applies to the line number, not to the number of notes. After
-            // deletions a last entry numbered 30 still blocks new notes.
+            // deletions a note numbered 30 still blocks new notes.
             if (count <= maxNotes)
             {
                 AttachmentNotes AN = new AttachmentNotes()
@@ -1429,7 +1434,7 @@ namespace PlayDesigner.UI.Exports
             int count = 1;
             if (ProjectProperties.Instance.AttachmentNotesDictionary.Count > 0)
             {
-                count = Convert.ToInt32(ProjectProperties.Instance.AttachmentNotesDictionary.Last().Value.LineNumber) + 1;
+                count = ProjectProperties.Instance.AttachmentNotesDictionary.Values.Max(v => Convert.ToInt32(v.LineNumber)) + 1;
             }
             if (count <= maxNotes)
             {
@@ -1740,6 +1745,7 @@ namespace PlayDesigner.UI.Exports
                                                 finishUpcharge += dt.PowdercoatFinishUpcharge;
                                                 // Get the total number of unique components.
                                                 Dictionary<string, Component2D> UniqueComponents = new Dictionary<string, Component2D>();
+                                                Dictionary<string, int> ExtraCopies = new Dictionary<string, int>();
                                                 foreach (var c in dt.DesignPanel.Children)
                                                 {
                                                     if (c is Component2D)
@@ -1747,16 +1753,16 @@ namespace PlayDesigner.UI.Exports
                                                         Component2D component = c as Component2D;
                                                         // The first instance of each FileName stands for the
                                                         // group. Each further instance adds one to its
-                                                        // QtyOverride, so Qty = QtyOverride + 1. For
-                                                        // example, three copies with QtyOverride 0 give Qty
-                                                        // 3.
+                                                        // count in ExtraCopies, so Qty = QtyOverride + 1
+                                                        // + that count. For example, three copies with
+                                                        // QtyOverride 0 give Qty 3.
                                                         if (!UniqueComponents.ContainsKey(component.FileName))
                                                         {
                                                             UniqueComponents.Add(component.FileName, component);
                                                         }
                                                         else if (UniqueComponents.ContainsKey(component.FileName))
                                                         {
-                                                            UniqueComponents[component.FileName].QtyOverride += 1;
+                                                            ExtraCopies[component.FileName] = (ExtraCopies.ContainsKey(component.FileName) ? ExtraCopies[component.FileName] : 0) + 1;
                                                         }
                                                     }
                                                 }
@@ -1764,6 +1770,7 @@ namespace PlayDesigner.UI.Exports
                                                 foreach (var component in UniqueComponents.Values)
                                                 {
                                                     var component3D = GetComponent3DFromID(dt, component.ID);
+                                                    int extra = ExtraCopies.ContainsKey(component.FileName) ? ExtraCopies[component.FileName] : 0;
                                                     if (GetPrefixListForComponent(component3D).Count == 0)
                                                     {
                                                         double unitprice = DesignTabFunctions.GetPriceForPart(dt, component) * dist.PriceAdjustment;
@@ -1776,12 +1783,12 @@ namespace PlayDesigner.UI.Exports
                                                             BasePrice = unitprice,
                                                             UnitPrice = unitprice,
                                                             Discount = DesignTabFunctions.GetDiscountForPart(dt.GALREDOR_Data.ProductType,component, dt),
-                                                            Qty = component.QtyOverride + 1,
+                                                            Qty = component.QtyOverride + 1 + extra,
                                                             Notes = dt.GALREDOR_Data.StructureNumber
                                                         };
                                                         OrderLineItems.Add(lineNum.ToString(), od);
                                                         lineNum++;
-                                                        ProductTotalPrice += (component.QtyOverride + 1) * unitprice;
+                                                        ProductTotalPrice += (component.QtyOverride + 1 + extra) * unitprice;
                                                     }
                                                     else if (component.PartNumber.Substring(0, 2) == "S-" || GetPrefixListForComponent(component3D).Count > 0)
                                                     {
@@ -1795,12 +1802,12 @@ namespace PlayDesigner.UI.Exports
                                                             BasePrice = unitprice,
                                                             UnitPrice = unitprice,
                                                             Discount = DesignTabFunctions.GetDiscountForPart(dt.GALREDOR_Data.ProductType, component, dt),
-                                                            Qty = component.QtyOverride + 1,
+                                                            Qty = component.QtyOverride + 1 + extra,
                                                             Notes = dt.GALREDOR_Data.StructureNumber
                                                         };
                                                         OrderLineItems.Add(lineNum.ToString(), od);
                                                         lineNum++;
-                                                        PCMTotalPrice += (component.QtyOverride + 1) * unitprice;
+                                                        PCMTotalPrice += (component.QtyOverride + 1 + extra) * unitprice;
                                                     }
                                                 }
                                             }
@@ -1904,7 +1911,7 @@ namespace PlayDesigner.UI.Exports
             // Skips the six-digit account number and the space that PopulateCustAccounts puts
             // before the name. For example, "123456 Name" gives "Name".
             string distributorName = CustAccountCb.SelectionBoxItem.ToString().Substring(7, CustAccountCb.SelectionBoxItem.ToString().Length - 7);
-            if (distributorName != null && GetAXCustomerFromCompanyName(distributorName) != new AXCustomer())
+            if (distributorName != null && !string.IsNullOrEmpty(GetAXCustomerFromCompanyName(distributorName).AccountNum))
             {
                 // attempt to set the values to the user's company address
                 var axcust = GetAXCustomerFromCompanyName(distributorName);
