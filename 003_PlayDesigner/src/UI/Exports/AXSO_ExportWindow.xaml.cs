@@ -788,7 +788,7 @@ namespace PlayDesigner.UI.Exports
                         List<string> prefix = new List<string>();
                         
                         bool hasMissingPrefixes = false;
-                        foreach (var c in dt.DesignPanel.Children)
+                        foreach (var c in dt._quavivanViewport3D.Children)
                         {
                             if (c is Component3D)
                             {
@@ -886,7 +886,7 @@ namespace PlayDesigner.UI.Exports
                                 if (dt.GALREDOR_Data.ETE_HW_Count > 0)
                                 {
                                     string partnumber = "1236-H2";
-                                    terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * (dt.GALREDOR_Data.EHW_Count + dt.GALREDOR_Data.ETE_HW_Count);
+                                    terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * dt.GALREDOR_Data.ETE_HW_Count;
                                     terrainlist += string.Format("[{0}] {1}\n", partnumber, "ErectorRock-to-ErectorRock Hardware");
                                 }
                                 foreach (Component2D c2d in dt.StructureComponents2D)
@@ -1534,9 +1534,9 @@ namespace PlayDesigner.UI.Exports
             int lineNumber = 1;
             if (ProjectProperties.Instance.AttachmentNotesDictionary.Count > 0)
             {
-                // The next line number is one more than the LineNumber of the last entry in
-                // enumeration order; for example, a last line of 7 gives 8.
-                lineNumber = Convert.ToInt32(ProjectProperties.Instance.AttachmentNotesDictionary.Last().Value.LineNumber) + 1;
+                // The next line number is one more than the highest LineNumber in the
+                // dictionary; for example, a highest line of 7 gives 8.
+                lineNumber = ProjectProperties.Instance.AttachmentNotesDictionary.Values.Max(v => Convert.ToInt32(v.LineNumber)) + 1;
             }
             if (lineNumber <= maxAttachments)
             {
@@ -1719,7 +1719,7 @@ namespace PlayDesigner.UI.Exports
                 int lineNumber = 1;
                 if (ProjectProperties.Instance.AttachmentNotesDictionary.Count > 0)
                 {
-                    lineNumber = Convert.ToInt32(ProjectProperties.Instance.AttachmentNotesDictionary.Last().Value.LineNumber) + 1;
+                    lineNumber = ProjectProperties.Instance.AttachmentNotesDictionary.Values.Max(v => Convert.ToInt32(v.LineNumber)) + 1;
                 }
                 if (lineNumber <= maxAttachments)
                 {
