@@ -16,6 +16,9 @@ namespace PlayDesigner.UI.Exports
     /// </summary>
     public partial class DesignQuoteSystem : Window
     {
+        // OrderDetail items whose UnitPrice has already had the structure price override taken out.
+        private readonly HashSet<OrderDetail> _OverrideAdjustedItems = new HashSet<OrderDetail>();
+
         #region Methods
         private StackPanel CreateSurchargeLineItem(double surcharge)
         {
@@ -324,13 +327,13 @@ namespace PlayDesigner.UI.Exports
                 // any later text change, including one made by code.
                 qtyTb.TextChanged += new TextChangedEventHandler(QtyTb_TextChanged);
 
-                if (lineItem.ProductType == "Structure" && lineItem.PriceOverride > 0)
+                if (lineItem.ProductType == "Structure" && lineItem.PriceOverride > 0 && _OverrideAdjustedItems.Add(lineItem))
                 {
                     // For a "Structure" item with a positive override, the override is taken out
                     // of the stored UnitPrice, and later steps add it back for display. For
                     // example, UnitPrice 1200 with PriceOverride 200 is stored as 1000, and shown
-                    // again as 1000 + 200 = 1200. Because this changes lineItem itself, each call
-                    // on the same OrderDetail subtracts the override once more.
+                    // again as 1000 + 200 = 1200. This is done only once per OrderDetail, so later
+                    // calls on the same item leave its UnitPrice as it is.
                     lineItem.UnitPrice -= lineItem.PriceOverride;
                 }
                 string unitPrice = lineItem.UnitPrice.ToString();
