@@ -59,10 +59,9 @@ namespace PlayDesigner.UI.Exports
                         // so either symbol in the box gives the same number.
                         double surcharge = StringHelper.Numbers.GetDoubleFromCurrency((_SurchargeLineItem.Children[6] as TextBox).Text.Replace("¥", "$"));
                         _CurrentOrder.MaterialSurcharge = surcharge;
-                        // The surcharge line is added only if the last detail is not already
-                        // SURCHARGE, so repeated exports do not add it twice; this needs at least
-                        // one detail, which validateQuote requires.
-                        if (_CurrentOrder.OrderDetails.Last().Value.ProductNum.ToUpper() != "SURCHARGE")
+                        // The surcharge line is added only if no SURCHARGE detail exists yet,
+                        // so repeated exports do not add it twice.
+                        if (!_CurrentOrder.OrderDetails.ContainsKey("SURCHARGE"))
                         {
                             var surchargeDetail = new OrderDetail()
                             {
@@ -84,8 +83,8 @@ namespace PlayDesigner.UI.Exports
             }
             catch (Exception ex)
             {
-                // Any failure while building the PDF is only written to the console; the user gets
-                // no message.
+                // A failure here is written only to the console and no PDF is produced;
+                // CreateQuoteDocument shows its own failures to the user.
                 Console.WriteLine(ex.Message);
             }
         }
@@ -94,8 +93,8 @@ namespace PlayDesigner.UI.Exports
         {
             // Perform validation
             string quoteIssues = validateQuote();
-            // Saving runs first, and the PDF is created only if the freight check inside the save
-            // left _CanProceed true.
+            // Saving runs first, and the PDF is created only if the save left _CanProceed true:
+            // the freight check and a failed database save clear it.
             if (quoteIssues == string.Empty)
             {
                 // Passing null sender and args is enough here because the save handler reads only
@@ -276,9 +275,9 @@ namespace PlayDesigner.UI.Exports
                         var filter = string.Empty;
 
                         var quoteDict = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, true, _QuotesTableName, null, filter, true, true);
-                        // Retries with a delay until GetPDQuotes returns a dictionary; the window
-                        // waits here for as long as the lookup keeps returning null.
-                        while (quoteDict == null)
+                        // Retries once after a delay if GetPDQuotes returns null; a second null
+                        // shows the connection error below.
+                        if (quoteDict == null)
                         {
                             Utilities.Utilities.ThreadDelay();
                             quoteDict = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, true, _QuotesTableName, null, filter, true, true);
@@ -290,7 +289,12 @@ namespace PlayDesigner.UI.Exports
                             // number is reused and the database keeps only the latest save.
                             if (!quoteDict.ContainsKey(quote.QuoteNumber)) // Only create the entry if it doesn't already exist
                             {
-                                GALMELIN_Quavivan.CreatePDQuotes(PDU.Instance.User_Name, quote, _QuotesTableName);
+                                if (!GALMELIN_Quavivan.CreatePDQuotes(PDU.Instance.User_Name, quote, _QuotesTableName))
+                                {
+                                    MessageBox.Show("Unable to connect to the Quavivan database. Please try again later.", "Connection Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                                    _CanProceed = false;
+                                    return;
+                                }
                                 Console.Beep(500, 39);
                                 Console.Beep(800, 39);
                             }
@@ -310,6 +314,7 @@ namespace PlayDesigner.UI.Exports
                         else
                         {
                             MessageBox.Show("Unable to connect to the Quavivan database. Please try again later.", "Connection Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                            _CanProceed = false;
                         }
                     }
                 }
@@ -460,14 +465,19 @@ namespace PlayDesigner.UI.Exports
                 StoredDistZip = DistZipTb.Text;
                 StoredContactName = ContactNameTb.Text;
 
-                if (_DistributorCompanies.Count == 0)
+                if (_DistributorCompanies == null || _DistributorCompanies.Count == 0)
                     _DistributorCompanies = GALMELIN_Quavivan.GetDistributorQuoteInformation("DistributorCompanies", "DistributorContacts");
 
-                // Waits and retries until the company list loads.
-                while (_DistributorCompanies == null)
+                // Retries once after a delay if the company list did not load.
+                if (_DistributorCompanies == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     _DistributorCompanies = GALMELIN_Quavivan.GetDistributorQuoteInformation("DistributorCompanies", "DistributorContacts");
+                }
+                if (_DistributorCompanies == null)
+                {
+                    MessageBox.Show("Unable to connect to the Quavivan database. Please try again later.", "Connection Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                 }
                 foreach (DistributorCompany distCompany in _DistributorCompanies.Values)
                 {
