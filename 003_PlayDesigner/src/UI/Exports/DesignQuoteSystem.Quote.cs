@@ -71,8 +71,8 @@ namespace PlayDesigner.UI.Exports
 
                     // Create a new PDF page 
                     PdfPage newWorksheetPage = document.AddPage();
-                    // The page is added to the document before drawing, so even a failed page
-                    // remains in the document.
+                    // The page is added to the document before drawing. A failed page is removed
+                    // from the document again.
                     try
                     {
 
@@ -229,15 +229,14 @@ namespace PlayDesigner.UI.Exports
                         tf.DrawString("Disc. Price Ea.", xFont_A10B, new XSolidBrush(XColors.Black), new XRect(445 + xoffset, 138 + yoffset, 70, 15), XStringFormats.TopLeft);
 
                         var currentAvailNotes = PlayDesigner.Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
-                        // Retries without limit until GetQuoteNotes returns something other than
-                        // null, pausing with ThreadDelay between attempts. If the call keeps
-                        // returning null, the page build never finishes.
-                        while (currentAvailNotes == null)
+                        // Retries once after a ThreadDelay pause when GetQuoteNotes returns null.
+                        // If it is still null, the page is built without notes.
+                        if (currentAvailNotes == null)
                         {
                             Utilities.Utilities.ThreadDelay();
                             currentAvailNotes = PlayDesigner.Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
                         }
-                        if (currentAvailNotes.Count > 0)
+                        if (currentAvailNotes != null && currentAvailNotes.Count > 0)
                         {
                             // Notes are printed in SortOrder, not in dictionary key order.
                             var quoteNotesSortedEnumerable = currentAvailNotes.OrderBy(note => note.Value.SortOrder);
@@ -544,10 +543,11 @@ namespace PlayDesigner.UI.Exports
                     }
                     catch (Exception ex)
                     {
-                        // A drawing failure only writes to the console. The page was already added
-                        // to the document but stays out of the returned list, so the document and
-                        // the list can disagree.
+                        // A drawing failure writes to the console, removes the page from the
+                        // document and passes the error on to the caller.
                         System.Console.WriteLine(ex.Message);
+                        document.Pages.Remove(newWorksheetPage);
+                        throw;
                     }
                 }
             }
