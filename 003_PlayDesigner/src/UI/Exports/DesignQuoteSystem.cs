@@ -197,16 +197,16 @@ namespace PlayDesigner.UI.Exports
 
                 //Draw Quote Notes
                 var dictionaryResult = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
-                // Blocks until the notes lookup returns non-null, pausing between attempts. A
-                // source that keeps returning null stalls page generation indefinitely.
-                while (dictionaryResult == null)
+                // Retries the notes lookup once after a pause when it returns null. If it is
+                // still null, no notes are drawn.
+                if (dictionaryResult == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     dictionaryResult = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
                 }
 
-                // An empty result draws no notes. The notes area then stays blank.
-                if (dictionaryResult.Count > 0)
+                // An empty or missing result draws no notes. The notes area then stays blank.
+                if (dictionaryResult != null && dictionaryResult.Count > 0)
                 {
                     //Text Box
                     XColor xcWhiteClear = XColor.FromArgb(0, 255, 255, 255);
