@@ -442,7 +442,7 @@ namespace PlayDesigner.UI.Exports
                     detail.Value.UnitPrice = ((detail.Value.UnitPrice * (_QuotePriceIncrease / 100))) + (detail.Value.UnitPrice);
                     var DiscPrice = (detail.Value.UnitPrice * (1 - ((detail.Value.Discount) / 100)));
                     var DiscXQty = ((DiscPrice) * detail.Value.Qty);
-                    tPrice += detail.Value.UnitPrice;
+                    tPrice += detail.Value.UnitPrice * detail.Value.Qty;
                     tDiscPrice += DiscXQty;
 
                 }
