@@ -192,10 +192,8 @@ namespace PlayDesigner.UI.Exports
                     {
                         try
                         {
-                            // Works out to SurchargeAmount * Qty when BasePrice is nonzero.
-                            // Floating-point division by zero does not throw, so the catch runs
-                            // only if the expression itself throws.
-                            result += (detailPair.Value.SurchargeAmount / detailPair.Value.BasePrice) * (detailPair.Value.BasePrice * detailPair.Value.Qty);
+                            // The stored amount already includes the quantity.
+                            result += detailPair.Value.SurchargeAmount;
                         }
                         catch
                         {
@@ -204,7 +202,7 @@ namespace PlayDesigner.UI.Exports
                     }
                     else if (!detailPair.Value.ProductNum.Contains("PR-") && (detailPair.Value.SurchargePercent != 0.0) && (detailPair.Value.SurchargeAmount != 0.0))
                     {
-                        detailPair.Value.SurchargePercent = _InternalSettings.SurchargePercent;
+                        // Recalculated at the line's stored percent, which is kept.
                         detailPair.Value.SurchargeAmount = (detailPair.Value.UnitPrice + detailPair.Value.PriceOverride) * detailPair.Value.Qty * (detailPair.Value.SurchargePercent / 100.0);
 
                         result += detailPair.Value.SurchargeAmount;
