@@ -43,9 +43,9 @@ namespace PlayDesigner.UI.Exports
                         // 210 * (1 - 0.3) = 147 per unit.
                         var price = detail.Value.UnitPrice * (1.0 - detail.Value.Discount / 100.0);
                         var subtotal = price * detail.Value.Qty;
-                        // The retail total adds UnitPrice once per line and does not multiply by
-                        // Qty, while the discounted total below does use Qty.
-                        retailTot += detail.Value.UnitPrice;
+                        // The retail total adds UnitPrice times Qty for each line, like the
+                        // discounted total below.
+                        retailTot += detail.Value.UnitPrice * detail.Value.Qty;
                         discountTot += subtotal;
                     }
 
@@ -251,12 +251,17 @@ namespace PlayDesigner.UI.Exports
             try
             {
                 var designerList = GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
-                // Like the reminder lookup, this waits without a limit until the server returns a
-                // list.
-                while (designerList == null)
+                // Retries once after a delay if the lookup returns null; a second null shows the
+                // connection error.
+                if (designerList == null)
                 {
                     PlayDesigner.Utilities.Utilities.ThreadDelay();
                     designerList = GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
+                }
+                if (designerList == null)
+                {
+                    MessageBox.Show("Unable to connect to the Quavivan database. Please try again later.", "Connection Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return false;
                 }
 
                 if (designerList.Count != 0 && _SurchargeInformation.Count != 0)
@@ -351,10 +356,11 @@ namespace PlayDesigner.UI.Exports
                     else
                     {
                         var QuoteStyleNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
-                        while (QuoteStyleNotes == null)
+                        // Retried once after a pause; if it is still null, no notes are shown.
+                        if (QuoteStyleNotes == null)
                         {
                             PlayDesigner.Utilities.Utilities.ThreadDelay();
-                            QuoteStyleNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                            QuoteStyleNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false) ?? new Dictionary<int, PlayDesigner.Data_Structures.QuoteNote>();
                         }
 
                         // Add in the sort order detail as the index is based on only when it is added
