@@ -467,8 +467,8 @@ namespace PlayDesigner.UI.Exports
                         _SurchargeLineItem = new StackPanel();
                     }
 
-                    DiscountedSubtotalTb.Text = _CurrentOrder.DiscountedSubtotalText;
-                    CostTotalTb.Text = _CurrentOrder.CostQuoteTotalText;
+                    DiscountedSubtotalTb.Text = (StringHelper.Numbers.GetDoubleFromCurrency(_CurrentOrder.DiscountedSubtotalText.Replace("¥", "$")) + tempAmount).ConvertToCurrencyText();
+                    CostTotalTb.Text = (StringHelper.Numbers.GetDoubleFromCurrency(_CurrentOrder.CostQuoteTotalText.Replace("¥", "$")) + tempAmount).ConvertToCurrencyText();
                 }
             }
             catch (Exception ex)
@@ -516,13 +516,13 @@ namespace PlayDesigner.UI.Exports
                             // Empty or non-numeric text parses to 0.
                             double.TryParse(qtyTb.Text, out double outCheck);
                             _CurrentOrder.OrderDetails[detailKey].Qty = outCheck != 0 ? outCheck : 1;
-                            od.Qty = outCheck;
+                            od.Qty = _CurrentOrder.OrderDetails[detailKey].Qty;
                             // Applies the discount to the unit price plus any override. For
                             // example, with 200 + 0 at 25%, the unit price is 150; at quantity 3
                             // the line total is 450.
                             double pricePer = (od.UnitPrice + od.PriceOverride) * (100 - od.Discount) / 100;
                             priceTb.Text = pricePer.ConvertToCurrencyText();
-                            double lineItemTotal = pricePer * outCheck;
+                            double lineItemTotal = pricePer * od.Qty;
                             totalTb.Text = lineItemTotal.ConvertToCurrencyText();
 
                             UpdateTotalsByOrderDetails(_CurrentOrder.OrderDetails);
