@@ -111,8 +111,8 @@ namespace PlayDesigner.UI.Exports
                                     // eight children skips it.
                                     _SurchargeLineItem = new StackPanel();
                                 }
-                                DiscountedSubtotalTb.Text = _CurrentOrder.DiscountedSubtotalText;
-                                CostTotalTb.Text = _CurrentOrder.CostQuoteTotalText;
+                                DiscountedSubtotalTb.Text = StringHelper.Numbers.ConvertToCurrencyText(discountSubTotal + surchargeAmt);
+                                CostTotalTb.Text = StringHelper.Numbers.ConvertToCurrencyText(costQuoteTotal + surchargeAmt);
                             }
                         }
                     }
@@ -255,7 +255,7 @@ namespace PlayDesigner.UI.Exports
                         // per page gives 15 / 6 = 2.5 plus 1 = 3.5, then 4.0, so 4 is returned.
                         // Division by zero is not guarded.
                         double remPages = remItems % MaxLinesPerAdditionalPage == 0 ? Convert.ToDouble(remItems / MaxLinesPerAdditionalPage) : Convert.ToDouble(remItems / MaxLinesPerAdditionalPage) + 1;
-                        return Convert.ToInt32(Math.Round(remPages + 0.5, 0));
+                        return Convert.ToInt32(Math.Round(remPages + 0.5, 0, MidpointRounding.AwayFromZero));
                     }
                 }
             }
@@ -315,7 +315,7 @@ namespace PlayDesigner.UI.Exports
                     int MaxNumberOfNotes = 30;
                     int NextLineIndex = 1;
                     if (ProjectProperties.Instance.AttachmentNotesDictionary.Count > 0)
-                        NextLineIndex = Convert.ToInt32(ProjectProperties.Instance.AttachmentNotesDictionary.Last().Value.LineNumber) + 1;
+                        NextLineIndex = ProjectProperties.Instance.AttachmentNotesDictionary.Values.Max(v => Convert.ToInt32(v.LineNumber)) + 1;
                     // At most thirty notes are allowed; a new memo note is created only while the
                     // next line number is within that limit.
                     if (NextLineIndex <= MaxNumberOfNotes)
@@ -476,10 +476,12 @@ namespace PlayDesigner.UI.Exports
                                             {
                                                 continue;
                                             }
-                                            // The component part number is looked up with the
-                                            // indexer, so a part missing from the pricing
-                                            // dictionary throws and aborts the whole freight
-                                            // calculation.
+                                            // A component part missing from the pricing
+                                            // dictionary is skipped and adds no freight.
+                                            if (!_MainWindow.PlayDesignerPricingDictionary.ContainsKey(partnum))
+                                            {
+                                                continue;
+                                            }
                                             PlayDesignerPricingExt pricing = _MainWindow.PlayDesignerPricingDictionary[partnum];
                                             if (pricing.FreightOverride != string.Empty && pricing.FreightOverride != "0")
                                             {
