@@ -248,7 +248,7 @@ namespace PlayDesigner.UI.Exports
                                             string subString = Numbers.ConvertToCurrencyText(fq.RetailTotal - moundsPrice);
                                             if (PDU.Instance.UserClass.ToUpper() == "QUAVIVAN")
                                                 ShipEstBtn.ToolTip = string.Format("Shipping estimate based on the retail total: {0} - {1} = {2}\n{3}[{4} + {5}] > {6}", rtString, moundsPrice, fqString,
-                                                    fq.Group, returnPrice, terrainFees, Numbers.ConvertToCurrencyText((Convert.ToDouble(returnPrice) + Convert.ToDouble(terrainFees))));
+                                                    fq.Group, returnPrice, terrainFees, Numbers.ConvertToCurrencyText((returnDouble + Convert.ToDouble(terrainFees))));
                                         }
                                         else
                                         {
@@ -257,7 +257,7 @@ namespace PlayDesigner.UI.Exports
                                             string subString = Numbers.ConvertToCurrencyText(fq.RetailTotal - moundsPrice);
                                             if (PDU.Instance.UserClass.ToUpper() == "QUAVIVAN")
                                                 ShipEstBtn.ToolTip = string.Format("Shipping estimate based on the retail total: {0} - {1} = {2}\n{3}[{4}] + {5} +Freight({6}) > {7}", rtString, moundsPrice, fqString,
-                                                    fq.Group, returnPrice, terrainFees, fq.PlusFreight, Numbers.ConvertToCurrencyText((Convert.ToDouble(returnPrice) + Convert.ToDouble(terrainFees))));
+                                                    fq.Group, returnPrice, terrainFees, fq.PlusFreight, Numbers.ConvertToCurrencyText((returnDouble + Convert.ToDouble(terrainFees))));
                                         }
                                     }
                                     else
@@ -268,7 +268,7 @@ namespace PlayDesigner.UI.Exports
                                             string subString = Numbers.ConvertToCurrencyText(fq.RetailTotal - moundsPrice);
                                             if (PDU.Instance.UserClass.ToUpper() == "QUAVIVAN")
                                                 ShipEstBtn.ToolTip = string.Format("Shipping estimate based on the retail total: {0} - {1} = {2}\n{3}[{4} + {5}] > {6}", rtString, moundsPrice, subString,
-                                                    fq.Group, returnPrice, terrainFees, Numbers.ConvertToCurrencyText((Convert.ToDouble(returnPrice) + Convert.ToDouble(terrainFees))));
+                                                    fq.Group, returnPrice, terrainFees, Numbers.ConvertToCurrencyText((returnDouble + Convert.ToDouble(terrainFees))));
                                         }
                                         else
                                         {
@@ -276,7 +276,7 @@ namespace PlayDesigner.UI.Exports
                                             string subString = Numbers.ConvertToCurrencyText(fq.RetailTotal - moundsPrice);
                                             if (PDU.Instance.UserClass.ToUpper() == "QUAVIVAN")
                                                 ShipEstBtn.ToolTip = string.Format("Shipping estimate based on the retail total: {0} - {1} = {2}\n{3}[{4} + {5} +Freight({6}] > {7}", rtString, moundsPrice, subString,
-                                                    fq.Group, returnPrice, terrainFees, fq.PlusFreight, Numbers.ConvertToCurrencyText((Convert.ToDouble(returnPrice) + Convert.ToDouble(terrainFees))));
+                                                    fq.Group, returnPrice, terrainFees, fq.PlusFreight, Numbers.ConvertToCurrencyText((returnDouble + Convert.ToDouble(terrainFees))));
                                         }
                                     }
                                 }
@@ -394,17 +394,19 @@ namespace PlayDesigner.UI.Exports
 
         public void CreateQuoteDocument(Order order, string filename, bool hasUnlockedStructures)
         {
+            bool surchargeApplied = false;
             try
             {
                 // The material surcharge is folded into the three totals only for rendering and
                 // taken back out after the document opens, so the order object is left as it was.
-                // If any step in between throws, the catch skips the subtraction and the totals
-                // stay inflated.
+                // If any step in between throws, the catch takes the surcharge back out of the
+                // totals.
                 if (order.MaterialSurcharge != 0)
                 {
                     order.CostQuoteTotal += order.MaterialSurcharge;
                     order.DiscountedSubtotal += order.MaterialSurcharge;
                     order.RetailSubtotal += order.MaterialSurcharge;
+                    surchargeApplied = true;
                 }
 
                 // The page count is computed before any page exists so each page can print its
@@ -442,6 +444,7 @@ namespace PlayDesigner.UI.Exports
                 order.CostQuoteTotal -= order.MaterialSurcharge;
                 order.DiscountedSubtotal -= order.MaterialSurcharge;
                 order.RetailSubtotal -= order.MaterialSurcharge;
+                surchargeApplied = false;
 
                 // A trailing detail with product number SURCHARGE is dropped after the document is
                 // written. Only the last entry is checked, and Last throws on an empty
@@ -450,9 +453,16 @@ namespace PlayDesigner.UI.Exports
             }
             catch (Exception ex)
             {
-                // Any failure in building, saving or opening the quote is only written to the
-                // console, so the user sees no error.
+                // Any failure in building, saving or opening the quote is written to the
+                // console and shown to the user.
+                if (surchargeApplied)
+                {
+                    order.CostQuoteTotal -= order.MaterialSurcharge;
+                    order.DiscountedSubtotal -= order.MaterialSurcharge;
+                    order.RetailSubtotal -= order.MaterialSurcharge;
+                }
                 Console.WriteLine(ex.Message);
+                MessageBox.Show(ex.Message);
             }
         }
     }
