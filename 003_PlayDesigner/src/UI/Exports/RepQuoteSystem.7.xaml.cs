@@ -867,17 +867,17 @@ namespace PlayDesigner.UI.Exports {
 
                 // Remarks
                 {
-                    // This blocks the calling thread until the note query returns a non-null list.
-                    // If it never does, the method never returns.
+                    // The note query is retried once if it returns null. If it is still null,
+                    // the notes are skipped.
                     var noteList = Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
-                    while (noteList == null)
+                    if (noteList == null)
                     {
                         Utilities.Utilities.ThreadDelay();
                         noteList = Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
                     }
                     // An empty note list skips both the notes and the preliminary-quote
                     // disclaimer, even when the order has unlocked items.
-                    if (noteList.Count > 0)
+                    if (noteList != null && noteList.Count > 0)
                     {
                         PdfSharp.Drawing.XColor backColor23 = new PdfSharp.Drawing.XColor() { A = 0.0, R = 255, G = 255, B = 255 };
                         PdfSharp.Drawing.XColor foreColor23 = new PdfSharp.Drawing.XColor() { A = 255.0, R = 0, G = 0, B = 0 };
@@ -928,7 +928,7 @@ namespace PlayDesigner.UI.Exports {
                     string kcdMessage1 = "** Blue line items will not be present";
                     string kcdMessage2 = "in the audited KCD.";
                     {
-                        PdfSharp.Drawing.XColor backColor = new PdfSharp.Drawing.XColor() { A = 255.0, R = 255, G = 255, B = 255 };
+                        PdfSharp.Drawing.XColor backColor = new PdfSharp.Drawing.XColor() { A = 0.0, R = 255, G = 255, B = 255 };
                         PdfSharp.Drawing.XColor foreColor = new PdfSharp.Drawing.XColor() { A = 255.0, R = 0, G = 90, B = 255 };
                         PdfSharp.Drawing.XFont kcdWarningFont = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyleEx.Regular);
                         // The warning sits at a fixed position (695 and 705) on the right side.
@@ -939,7 +939,7 @@ namespace PlayDesigner.UI.Exports {
                         tf.DrawString(kcdMessage1, kcdWarningFont, new PdfSharp.Drawing.XSolidBrush(foreColor), rect, PdfSharp.Drawing.XStringFormats.TopLeft);
                     }
                     {
-                        PdfSharp.Drawing.XColor backColor = new PdfSharp.Drawing.XColor() { A = 255.0, R = 255, G = 255, B = 255 };
+                        PdfSharp.Drawing.XColor backColor = new PdfSharp.Drawing.XColor() { A = 0.0, R = 255, G = 255, B = 255 };
                         PdfSharp.Drawing.XColor foreColor = new PdfSharp.Drawing.XColor() { A = 255.0, R = 0, G = 90, B = 255 };
                         PdfSharp.Drawing.XFont kcdWarningFont = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyleEx.Regular);
                         PdfSharp.Drawing.XRect rect = new PdfSharp.Drawing.XRect(460.0 + x, 705.0 + y, 150.0, 10.0);
