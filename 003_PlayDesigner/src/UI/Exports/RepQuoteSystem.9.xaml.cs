@@ -66,7 +66,7 @@ namespace PlayDesigner.UI.Exports
                     _CurrentOrder.MaterialSurcharge = surchargeValue;
 
                     // Check if there is already a surcharge product
-                    if (_CurrentOrder.OrderDetails.Last().Value.ProductNum.ToUpper() != "SURCHARGE")
+                    if (!_CurrentOrder.OrderDetails.ContainsKey("SURCHARGE"))
                     {
                         // Create the surcharge order detail
                         OrderDetail surcharge = new OrderDetail
@@ -88,8 +88,8 @@ namespace PlayDesigner.UI.Exports
             }
             catch (Exception ex)
             {
-                // Any failure, including inside CreateQuoteDocument, is written only to the
-                // console. The user sees no message and no PDF is produced.
+                // A failure here is written only to the console and no PDF is produced;
+                // CreateQuoteDocument shows its own failures to the user.
                 Console.WriteLine(ex.Message);
             }
         }
@@ -295,16 +295,23 @@ namespace PlayDesigner.UI.Exports
                         Dictionary<string, PDQuotesType> pdQuotes = GALMELIN_Quavivan
                             .GetPDQuotes( _MainWindow, false, _QuotesTableName, criteria, projectNum, true, true );
 
-                        // GetPDQuotes signals failure with null, so this loop retries until a
-                        // result arrives. It has no limit and no cancel: if the server stays
-                        // unreachable, the save never returns and the window stays blocked.
-                        while ( pdQuotes == null )
+                        // GetPDQuotes signals failure with null, so it is retried once after a
+                        // pause; a second null shows the connection error and cancels the save.
+                        if ( pdQuotes == null )
                         {
                             // Pause before trying again
                             Utilities.Utilities.ThreadDelay();
                             // Try to get quotes again
                             pdQuotes = GALMELIN_Quavivan
                                 .GetPDQuotes( _MainWindow, false, _QuotesTableName, criteria, projectNum, true, true );
+                        }
+                        if ( pdQuotes == null )
+                        {
+                            System.Windows.MessageBox.Show(
+                                string.Format( "Unable to access the Quavivan Database Server.\nPlease wait and try again later." ),
+                                "Unable to save Quote", MessageBoxButton.OK, MessageBoxImage.Hand );
+                            _CanProceed = false;
+                            return;
                         }
 
                         // When we make a Rev or a "T" doc, we need to update the files, else we just create a new one
@@ -350,7 +357,7 @@ namespace PlayDesigner.UI.Exports
                                 // returnAll == true, collect all quotes
                                 .GetPDQuotes( _MainWindow, true, _QuotesTableName, null, projectNum, true, true );
 
-                                while ( pdQuotes == null )
+                                if ( pdQuotes == null )
                                 {
                                     // Pause before trying again
                                     Utilities.Utilities.ThreadDelay();
@@ -359,14 +366,22 @@ namespace PlayDesigner.UI.Exports
                                     // returnAll == true, collect all quotes
                                     .GetPDQuotes( _MainWindow, true, _QuotesTableName, null, projectNum, true, true );
                                 }
+                                if ( pdQuotes == null )
+                                {
+                                    System.Windows.MessageBox.Show(
+                                        string.Format( "Unable to access the Quavivan Database Server.\nPlease wait and try again later." ),
+                                        "Unable to save Quote", MessageBoxButton.OK, MessageBoxImage.Hand );
+                                    _CanProceed = false;
+                                    return;
+                                }
 
                                 // If the pdQuotes doesn't have that Quote key then we can create a new entry
                                 if ( !pdQuotes.ContainsKey( quote.QuoteNumber ) )
                                 {
                                     // create the quote header for Quote server
                                     bool success = GALMELIN_Quavivan.CreatePDQuotes( PDU.Instance.User_Name, quote, _QuotesTableName );
-                                    // Only this create path checks the return value of
-                                    // CreatePDQuotes. The other create calls in this method beep
+                                    // The new-entry create paths check the return value of
+                                    // CreatePDQuotes. The replace paths in this method beep
                                     // no matter what they return.
                                     if ( success )
                                     {
@@ -422,10 +437,10 @@ namespace PlayDesigner.UI.Exports
                             // returnAll == true, collect all quotes
                             .GetPDQuotes( _MainWindow, true, _QuotesTableName, null, projectNum, true, true );
 
-                            // This is the same unlimited retry as above. The lookup here uses
+                            // This is the same single retry as above. The lookup here uses
                             // returnAll true with no criteria, so every quote number in the table
                             // is searched, not just this company's.
-                            while ( pdQuotes == null )
+                            if ( pdQuotes == null )
                             {
                                 // Pause before trying again
                                 Utilities.Utilities.ThreadDelay();
@@ -434,15 +449,34 @@ namespace PlayDesigner.UI.Exports
                                 // returnAll == true, collect all quotes
                                 .GetPDQuotes( _MainWindow, true, _QuotesTableName, null, projectNum, true, true );
                             }
+                            if ( pdQuotes == null )
+                            {
+                                System.Windows.MessageBox.Show(
+                                    string.Format( "Unable to access the Quavivan Database Server.\nPlease wait and try again later." ),
+                                    "Unable to save Quote", MessageBoxButton.OK, MessageBoxImage.Hand );
+                                _CanProceed = false;
+                                return;
+                            }
 
                             // If the pdQuotes doesn't have that Quote key then we can create a new entry
                             if ( !pdQuotes.ContainsKey( quote.QuoteNumber ) )
                             {
                                 // create the quote header for Quote server
-                                GALMELIN_Quavivan.CreatePDQuotes( PDU.Instance.User_Name, quote, _QuotesTableName );
-                                // These two beeps indicate a success
-                                Console.Beep( 500, 39 );
-                                Console.Beep( 800, 39 );
+                                bool success = GALMELIN_Quavivan.CreatePDQuotes( PDU.Instance.User_Name, quote, _QuotesTableName );
+                                if ( success )
+                                {
+                                    // These two beeps indicate a success
+                                    Console.Beep( 500, 39 );
+                                    Console.Beep( 800, 39 );
+                                }
+                                else
+                                {
+                                    System.Windows.MessageBox.Show(
+                                        string.Format( "Unable to access the Quavivan Database Server.\nPlease wait and try again later." ),
+                                        "Unable to save Quote", MessageBoxButton.OK, MessageBoxImage.Hand );
+                                    _CanProceed = false;
+                                    return;
+                                }
                             }
                             else
                             {
@@ -635,17 +669,22 @@ namespace PlayDesigner.UI.Exports
 
                 // The distributor list is fetched only once. After that the cached dictionary is
                 // reused.
-                if (_DistributorCompanies.Count == 0)
+                if (_DistributorCompanies == null || _DistributorCompanies.Count == 0)
                     _DistributorCompanies = GALMELIN_Quavivan.GetDistributorQuoteInformation( "DistributorCompanies", "DistributorContacts" );
 
-                // This retries without limit until the distributor query returns something other
-                // than null.
-                while ( _DistributorCompanies == null )
+                // This retries once if the distributor query returns null. If it is still null,
+                // the connection error is shown and edit mode does not open.
+                if ( _DistributorCompanies == null )
                 {
                     // Delay before trying again
                     Utilities.Utilities.ThreadDelay();
                     // Get ready to try again
                     _DistributorCompanies = GALMELIN_Quavivan.GetDistributorQuoteInformation( "DistributorCompanies", "DistributorContacts" );
+                }
+                if ( _DistributorCompanies == null )
+                {
+                    System.Windows.MessageBox.Show( "Unable to connect to the Quavivan database. Please try again later.", "Connection Error", MessageBoxButton.OK, MessageBoxImage.Error );
+                    return;
                 }
 
                 // Company names are added every time edit mode opens. The combo box is never
