@@ -134,10 +134,9 @@ namespace PlayDesigner.UI.Exports
                         {
                             try
                             {
-                                // This equals SurchargeAmount * Qty when BasePrice is non-zero;
-                                // dividing doubles by zero gives Infinity or NaN rather than an
-                                // exception, so the catch below is not reached that way.
-                                var recalcedEa = (item.Value.SurchargeAmount / item.Value.BasePrice) * ((item.Value.BasePrice) * item.Value.Qty);
+                                // The stored amount already includes the quantity, so it is used
+                                // as it is.
+                                var recalcedEa = item.Value.SurchargeAmount;
                                 avpr.Add(recalcedEa);
                                 returnvalue = returnvalue + recalcedEa;
                             }
@@ -152,12 +151,10 @@ namespace PlayDesigner.UI.Exports
                     else if (!item.Value.ProductNum.Contains("PR-")) //Playground Part
                     {
                         // A line that already carries both a percent and an amount is recalculated
-                        // at the internal percent, which replaces any percent stored with a loaded
-                        // quote.
+                        // at its stored percent, which is kept from a loaded quote.
                         if (item.Value.SurchargePercent != 0.00 && item.Value.SurchargeAmount != 0.00 
                             && item.Value.Discount != 100.00) //We have already used and stored this value before (i.e. loaded a quote)
                         {
-                            item.Value.SurchargePercent = _InternalSettings.SurchargePercent;
                             // Example: UnitPrice 100, PriceOverride 20, Qty 2 and 10 percent give
                             // 120 * 2 * 0.10 = 24.
                             item.Value.SurchargeAmount = ((item.Value.UnitPrice) + item.Value.PriceOverride) * item.Value.Qty * (item.Value.SurchargePercent / 100.00);
