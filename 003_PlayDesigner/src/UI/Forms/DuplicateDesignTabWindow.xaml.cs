@@ -14,9 +14,9 @@ namespace PlayDesigner.UI.Forms
         }
 
         /// <summary>
-        /// Stays false when the window is closed by the Duplicate button; only Cancel sets it.
+        /// Starts true so any close other than the Duplicate button counts as a cancel; only Duplicate clears it.
         /// </summary>
-        private bool _CancelDuplicate = false;
+        private bool _CancelDuplicate = true;
 
         public bool CancelDuplicate
         {
@@ -80,6 +80,7 @@ namespace PlayDesigner.UI.Forms
 
         private void DuplicateBtn_Click(object sender, RoutedEventArgs e)
         {
+            CancelDuplicate = false;
             Close();
         }
 
