@@ -514,7 +514,8 @@ namespace PlayDesigner.UI.Forms
                     String users = RowStack.Children[5] is TextBox ? (RowStack.Children[5] as TextBox).Text : String.Empty;
 
                     String fontSizeStr = RowStack.Children[6] is TextBox ? (RowStack.Children[6] as TextBox).Text : String.Empty;
-                    int.TryParse(fontSizeStr, out Int32 fontSize);
+                    if (!int.TryParse(fontSizeStr, out Int32 fontSize))
+                        fontSize = (Int32)pda.FontSize;
 
                     String fontWeightStr = RowStack.Children[7] is TextBox ? (RowStack.Children[7] as TextBox).Text : String.Empty;
                     String fontColorStr = RowStack.Children[8] is TextBox ? (RowStack.Children[8] as TextBox).Text : String.Empty;
@@ -1081,7 +1082,8 @@ namespace PlayDesigner.UI.Forms
                     int.TryParse(heightStr, out Int32 height);
 
                     String fontSizeStr = RowStack.Children[9] is TextBox ? (RowStack.Children[9] as TextBox).Text : String.Empty;
-                    int.TryParse(fontSizeStr, out Int32 fontSize);
+                    if (!int.TryParse(fontSizeStr, out Int32 fontSize))
+                        fontSize = (Int32)pda.FontSize;
 
                     String fontWeightStr = RowStack.Children[10] is TextBox ? (RowStack.Children[10] as TextBox).Text : String.Empty;
                     String fontColorStr = RowStack.Children[11] is TextBox ? (RowStack.Children[11] as TextBox).Text : String.Empty;
@@ -1150,10 +1152,9 @@ namespace PlayDesigner.UI.Forms
                     {
                         GALMELIN_Quavivan.CreateSubAnnouncement(_AnnouncementsSubTable, pda);
 
-                        List<PD_Announcement_Subdata> newSubData = new List<PD_Announcement_Subdata>();
                         if (_AnnouncementSubdata.ContainsKey(pda.Key))
                         {
-                            _AnnouncementSubdata[pda.Key] = newSubData;
+                            _AnnouncementSubdata[pda.Key].Add(pda);
                         }
 
                         if (_AnnouncementSubdata.ContainsKey(pda.Key))
