@@ -182,8 +182,8 @@ namespace PlayDesigner.UI.Forms
 
         /// <summary>
         /// With tree data, returns only the cached deck-mating components, ordered by Name. If the
-        /// family is missing from MasterTreeViewItems or from the cache, the list is empty, so a
-        /// family known only from ThemeTreeViewItems yields nothing. SystemType and GetObsolete are
+        /// family is missing from both MasterTreeViewItems and ThemeTreeViewItems, or from the cache,
+        /// the list is empty. SystemType and GetObsolete are
         /// used only in the other branch.
         /// </summary>
         private List<ComponentData> GetComponents(in string family, in string SystemType, in bool UseTreeViewData, in bool GetObsolete)
@@ -191,7 +191,7 @@ namespace PlayDesigner.UI.Forms
             List<ComponentData> components = new List<ComponentData>();
             if (UseTreeViewData)
             {
-                if (MasterTreeViewItems.ContainsKey(family))
+                if (MasterTreeViewItems.ContainsKey(family) || ThemeTreeViewItems.ContainsKey(family))
                 {
                     if(PDU.Instance.ComponentsThatMateWithDecks.ContainsKey(family))
                     {
