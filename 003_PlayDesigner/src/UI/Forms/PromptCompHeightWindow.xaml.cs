@@ -49,6 +49,9 @@ namespace PlayDesigner.UI.Forms
 
         private void ShowComponentHeights_Click(object sender, RoutedEventArgs e)
         {
+            this.CompName.Children.Clear();
+            this.CompHeight.Children.Clear();
+            this.NewCompHeight.Children.Clear();
             int rowCounter = 0;
             foreach (Component2D comp in SelectedComponentsList)
             {
