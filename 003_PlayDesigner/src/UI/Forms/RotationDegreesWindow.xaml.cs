@@ -91,6 +91,7 @@ namespace PlayDesigner.UI.Forms
             {
 
             }
+            Close();
 
         }
     }
