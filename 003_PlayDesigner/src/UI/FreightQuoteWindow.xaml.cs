@@ -243,6 +243,7 @@ namespace PlayDesigner.UI
             if (mboxresult == MessageBoxResult.Yes)
             {
                 SaveChangesToDatabase();
+                RefreshData();
             }
         }
 
@@ -431,6 +432,7 @@ namespace PlayDesigner.UI
                 if (cbIndex == -1 || FreightRowDataStack == null) return;
 
                 UpdateFreightGroupStack(cb, cbIndex);
+                if (SaveBtn != null && SaveBtn.Visibility == Visibility.Visible) EditBtn_Click(EditBtn, e);
             }
 
         }
@@ -969,7 +971,7 @@ namespace PlayDesigner.UI
                     }
 
                     // For example, a stored rate of "0.035" multiplies the order total by 0.035.
-                    if (rate.Contains("."))
+                    if (rate.Contains(".") && !rate.Contains("$"))
                     {
                         double FreightTotal = OrderTotal * Convert.ToDouble(rate);
                         // Adds 50, divides by 100, rounds, then multiplies by 100. For example,
@@ -1151,7 +1153,7 @@ namespace PlayDesigner.UI
 
                     }
 
-                    if (rate.Contains("."))
+                    if (rate.Contains(".") && !rate.Contains("$"))
                     {
                         double FreightTotal = OrderTotal * Convert.ToDouble(rate);
                         // Same rounding as CalculateFreight: 420 becomes (470 / 100) rounded,
@@ -1410,9 +1412,10 @@ namespace PlayDesigner.UI
                             FRD_Dictionary.Add(_Data.Value.ID, _Data.Value);
                         }
                     }
-                    else if (_Data.Value.ID == -1)
+                    else if (_Data.Value.ID == -1 && DB_FreightData.ContainsKey(kvp.Key))
                     {
-                        FRD_Dictionary.Add(_Data.Value.ID, _Data.Value);
+                        if (!FRD_AddToDatabase.ContainsKey(kvp.Key)) FRD_AddToDatabase.Add(kvp.Key, new List<FreightRepData>());
+                        FRD_AddToDatabase[kvp.Key].Add(_Data.Value);
                     }
                 }
             }
@@ -1456,6 +1459,11 @@ namespace PlayDesigner.UI
                         else PlayDesigner.Utilities.GALMELIN_Quavivan.UpdateFreightRepData(_Data);
                     }
                 Console.Beep(1200, 40);
+            }
+
+            foreach (List<FreightRepData> list in FRD_AddToDatabase.Values)
+            {
+                foreach (FreightRepData _Data in list) PlayDesigner.Utilities.GALMELIN_Quavivan.CreateFreightRepData(_Data);
             }
 
             if (_FreightRepDataToDelete.Count > 0)
