@@ -47,6 +47,7 @@ namespace PlayDesigner.UI
         /// before closing.
         /// </summary>
         private string _SelectedFile = string.Empty; // selected file that is found from the search result
+        private string _SelectedFullname = string.Empty; // full path recorded for the selected list entry
         private int _currentDT = 0; // current DesignTab
         private bool _OpenFile = false;
         public bool OpenFile
@@ -299,9 +300,9 @@ namespace PlayDesigner.UI
                     string Fullname = string.Empty;
                     foreach (string foundFile in _MatchingFullnames)
                     {
-                        // The selected entry is only a file name, so it is matched by substring
-                        // against full paths. When several paths contain it, the last one wins.
-                        if (foundFile.Contains(_SelectedFile))
+                        // The selected entry is only a file name, so the full path recorded for
+                        // the selected list position is used.
+                        if (foundFile == _SelectedFullname)
                         {
                             Fullname = foundFile;
                         }
@@ -328,18 +329,8 @@ namespace PlayDesigner.UI
                 if (_SelectedFile != string.Empty)
                 {
 
-                    string directory = string.Empty;
-                    foreach (var file in _FileTreeDictionary)
-                    {
-                        // The directory and file name are joined with no separator. The test still
-                        // works because it only checks whether the result contains the selected
-                        // name.
-                        string fullname = file.Value + file.Key;
-                        if (fullname.Contains(_SelectedFile))
-                        {
-                            directory = file.Value;
-                        }
-                    }
+                    // The folder of the full path recorded for the selected list entry.
+                    string directory = _SelectedFullname != string.Empty ? Path.GetDirectoryName(_SelectedFullname) : string.Empty;
 
                     if (Directory.Exists(directory))
                     {
@@ -372,7 +363,7 @@ namespace PlayDesigner.UI
                         string Fullname = string.Empty;
                         foreach (string foundFile in _MatchingFullnames)
                         {
-                            if (foundFile.Contains(_SelectedFile))
+                            if (foundFile == _SelectedFullname)
                             {
                                 Fullname = foundFile;
                             }
@@ -606,6 +597,7 @@ namespace PlayDesigner.UI
                         if (currentLB.Items.Count != 0 && currentLB.SelectedItem.ToString() != string.Empty)
                         {
                             _SelectedFile = currentLB.SelectedItem.ToString();
+                            _SelectedFullname = currentLB.SelectedIndex < _MatchingFullnames.Count && Path.GetFileName(_MatchingFullnames[currentLB.SelectedIndex]) == _SelectedFile ? _MatchingFullnames[currentLB.SelectedIndex] : string.Empty;
 
                             // Every newly selected file starts its preview at the first DesignTab.
                             _currentDT = 0;
@@ -614,7 +606,7 @@ namespace PlayDesigner.UI
                             string Fullname = string.Empty;
                             foreach (string foundFile in _MatchingFullnames)
                             {
-                                if (foundFile.Contains(_SelectedFile))
+                                if (foundFile == _SelectedFullname)
                                 {
                                     Fullname = foundFile;
                                 }
@@ -1991,7 +1983,7 @@ namespace PlayDesigner.UI
                         fileNameRevision2 = foundComp.Revision;
 
                     // PULL FAMILY
-                    string family = ComponentDataDictionary.Instance[fileName2].Family;
+                    string family = ComponentDataDictionary.Instance.ContainsKey(fileName2) ? ComponentDataDictionary.Instance[fileName2].Family : string.Empty;
 
                     // PULL ACTIVEMOUNTENUM
                     string tempMount = comp.Element("ActiveMount").Value;
@@ -2029,6 +2021,12 @@ namespace PlayDesigner.UI
                         fileName2 = _MainWindow.ReplacementLogXML[fileName2].NewFileName;
 
                     var returnComp = foundComp;
+
+                    if (returnComp == null)
+                    {
+                        System.Windows.MessageBox.Show(string.Format("Cannot find the file: {0}. This KCD file contains invalid or discontinued files.", fileName2));
+                        continue;
+                    }
 
                     if (ame == ActiveMountEnum.SURFACE_MOUNT)
                     {
@@ -2747,7 +2745,7 @@ namespace PlayDesigner.UI
                     string Fullname = string.Empty;
                     foreach (string foundFile in _MatchingFullnames)
                     {
-                        if (foundFile.Contains(_SelectedFile))
+                        if (foundFile == _SelectedFullname)
                         {
                             Fullname = foundFile;
                         }
