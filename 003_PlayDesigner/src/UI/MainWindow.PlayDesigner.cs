@@ -28,7 +28,7 @@ namespace PlayDesigner.UI
 
             // The list is replaced before the fetch. If a fetch throws before anything is
             // assigned, or _TableCbSelection matches no case, the list stays empty. In that case
-            // the count check below skips drawing rows and updating the totals.
+            // no rows are drawn and the totals and count show zero.
             _ReportLinetems = new List<PDQuotesType>();
             QuotesLineItemStack.Children.Clear();
             CloseDetailsRow();
@@ -103,7 +103,7 @@ namespace PlayDesigner.UI
                                 List<PDQuotesType> pdQuotesType1 = _ReportLinetems;
 
                                 // DateTime.Parse uses the current culture. If any QuoteDate cannot
-                                // be parsed, the exception lands in the empty catch below before
+                                // be parsed, the exception lands in the catch below before
                                 // the assignment on the next line. The merged list is then kept in
                                 // fetch order, not date order.
                                 IOrderedEnumerable<PDQuotesType> pdQuotesTypes = from ln in pdQuotesType1
@@ -165,8 +165,9 @@ namespace PlayDesigner.UI
                                 break;
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        MessageBox.Show(ex.Message);
                     }
                 }
                 else
@@ -249,13 +250,14 @@ namespace PlayDesigner.UI
                                 break;
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        MessageBox.Show(ex.Message);
                     }
                 }
 
                 // Totals cover every matched record, not only the rows on the current page.
-                if (_ReportLinetems.Count > 0)
+                if (_ReportLinetems != null)
                 {
                     double total_retail = 0.0;
                     double total_cost = 0.0;
@@ -447,7 +449,7 @@ namespace PlayDesigner.UI
                     // 25 shows "20 [95]".
                     Quotes_CountTb.Text = string.Format("{0} [{1}]", qtcount.ToString(), _RecordCount);
                     
-                    // This is reached only when at least one record matched.
+                    // This is reached after every rebuild, even when no record matched.
                     SizeChanged += Window_SizeChanged;
                 }
             }
