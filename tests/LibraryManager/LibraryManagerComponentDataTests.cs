@@ -71,6 +71,32 @@ namespace Tests
         }
 
         [Fact]
+        public void ReadComponentDataXML_WithNoOmitList_LoadsEachComponentWithItsGroundTypeAndPostRules()
+        {
+            string path = _folder + "ComponentData.xml";
+            File.WriteAllText(path,
+                "<CADData><Library Version=\"3.1.7\" /><Components>" +
+                Component("Slide", "A1050R00", "A1050", "Slides", "R5", "4", "<EventType GT=\"2\">Slide</EventType>").Replace("<PostCap>True</PostCap>", "") +
+                Component("Deck", "D100R00", "D100", "Decks", "R5", "1",
+                    "<MatesWith><Family AllowableZOffset=\"6\">Posts</Family><Family FixedZ=\"48\">Post Insertable</Family></MatesWith>") +
+                Component("Deck", "D200R00", "D200", "Decks", "R5", "1",
+                    "<MatesWith><Family FixedZ=\"48\">Post Insertable</Family><Family AllowableZOffset=\"6\">Posts</Family></MatesWith>") +
+                "</Components></CADData>");
+
+            ComponentDataDictionary dictionary = ComponentDataDictionary.Remote;
+            dictionary.ReadComponentDataXML(path);
+
+            // With no FamiliesToOmitFromLibraryTree section no family is left out.
+            Assert.Equal(new[] { "Decks", "Slides" }, dictionary.FamilyNames);
+            // The slide has no PostCap element and still loads; its single ground type is a list of one.
+            Assert.Equal(new[] { "2" }, dictionary["A1050R00"].EventType_GT);
+            // Post Insertable listed after or before Posts keeps its own rule.
+            Assert.Equal(MatingRuleType.Variable, dictionary["D100R00"].MatesWith["Posts"].Type);
+            Assert.Equal(MatingRuleType.FixedZ, dictionary["D100R00"].MatesWith["Post Insertable"].Type);
+            Assert.Equal(MatingRuleType.FixedZ, dictionary["D200R00"].MatesWith["Post Insertable"].Type);
+        }
+
+        [Fact]
         public void ReadComponentDataXML_MissingFileThrowsBeforeClearing()
         {
             Assert.Throws<ArgumentException>(() => ComponentDataDictionary.Remote.ReadComponentDataXML(_folder + "NoSuchFile.xml"));

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Windows;
 using System.Xml.Linq;
@@ -53,6 +55,27 @@ namespace Tests
             Assert.Equal("New", post.Filename);
             Assert.Equal(oldID, post.PostID);
         }
+
+        [Fact]
+        public void Save_ThenLoad_UnderADecimalCommaCulture_GivesThePostBack()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                PostInformation post = new PostInformation { Position = new Point(12.5, 48.25), HeightOffset = 6 };
+
+                PostInformation loaded = new PostInformation();
+                loaded.Load(post.Save());
+
+                Assert.Equal(new Point(12.5, 48.25), loaded.Position);
+                Assert.Equal(6, loaded.HeightOffset);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
     }
 
     /// <summary>
@@ -84,6 +107,42 @@ namespace Tests
             {
                 p.ClearProperties();
             }
+        }
+
+        [Fact]
+        public void InstallSameAsShipping_Unchecked_KeepsTheInstallAddress()
+        {
+            ProjectProperties p = ProjectProperties.Instance;
+            try
+            {
+                p.DeliveryCity = "Dayton";
+                p.InstallCity = "Xenia";
+
+                p.InstallSameAsShipping = false;
+
+                Assert.Equal("Xenia", p.InstallCity);
+            }
+            finally
+            {
+                p.ClearProperties();
+            }
+        }
+    }
+
+    /// <summary>
+    /// The pricing table RefreshSQLPricing loads into the prices, discounts and lead times.
+    /// </summary>
+    public class PlayDesignerData_StructuresComponentPricingTests
+    {
+        [Fact]
+        public void AddList_Again_ReplacesDiscountsAndLeadTimes()
+        {
+            ComponentPricing.AddList(new List<PlayDesignerPricingExt> { new PlayDesignerPricingExt { Part_Number = "A1050", Price = 900, Discount = 0.1, LeadTime = "4 weeks" } });
+            ComponentPricing.AddList(new List<PlayDesignerPricingExt> { new PlayDesignerPricingExt { Part_Number = "A1050", Price = 950, Discount = 0.2, LeadTime = "6 weeks" } });
+
+            Assert.Equal(950, ComponentPricing.ComponentPrices["A1050"]);
+            Assert.Equal(0.2, ComponentPricing.ComponentDiscounts["A1050"]);
+            Assert.Equal("6 weeks", ComponentPricing.ComponentLeadTimes["A1050"].LeadTime);
         }
     }
 
