@@ -14,6 +14,9 @@ namespace PlayDesigner.UI.Exports
 {
     public partial class RepQuoteSystem : Window
     {
+        // OrderDetail items whose UnitPrice has already had the "PR-" price override taken out.
+        private readonly HashSet<OrderDetail> _OverrideAdjustedItems = new HashSet<OrderDetail>();
+
         #region --------------------------------------------- GENERATE ORDER
 
         /// <summary>
@@ -106,7 +109,7 @@ namespace PlayDesigner.UI.Exports
         /// <summary>
         /// Builds one product row from an OrderDetail and stores that OrderDetail in the row's Tag.
         /// This method also writes to the OrderDetail: it fills in the surcharge and may lower
-        /// UnitPrice. Calling it twice on the same item can therefore change that item's values.
+        /// UnitPrice, the latter only on the first call for that item.
         /// </summary>
         StackPanel CreateQuoteLineItem(OrderDetail lineItem)
         {
@@ -149,8 +152,9 @@ namespace PlayDesigner.UI.Exports
                 // For "PR-" items with a positive override, the override is taken off UnitPrice.
                 // The list price shown below is UnitPrice + PriceOverride, so after this step it
                 // equals the unit price the item had before. Example: unit 150, override 30 leaves
-                // UnitPrice 120, and the row shows 150. This change is saved on the item.
-                if (lineItem.ProductNum.Contains("PR-") && lineItem.PriceOverride > 0)
+                // UnitPrice 120, and the row shows 150. This change is saved on the item and is
+                // made only once per OrderDetail, so later calls leave its UnitPrice as it is.
+                if (lineItem.ProductNum.Contains("PR-") && lineItem.PriceOverride > 0 && _OverrideAdjustedItems.Add(lineItem))
                 {
                     lineItem.UnitPrice -= lineItem.PriceOverride;
                 }
