@@ -245,13 +245,13 @@ namespace PlayDesigner.UI.Exports
                             // Empty or non-numeric text parses to 0.
                             double.TryParse(qtyTb.Text, out double outCheck);
                             _CurrentOrder.OrderDetails[detailKey].Qty = outCheck != 0 ? outCheck : 1;
-                            od.Qty = outCheck;
+                            od.Qty = _CurrentOrder.OrderDetails[detailKey].Qty;
                             // Applies the discount to the unit price plus any override. For
                             // example, with 200 + 0 at 25%, the unit price is 150; at quantity 3
                             // the line total is 450.
                             double pricePer = (od.UnitPrice + od.PriceOverride) * (100 - od.Discount) / 100;
                             priceTb.Text = pricePer.ConvertToCurrencyText();
-                            double lineItemTotal = pricePer * outCheck;
+                            double lineItemTotal = pricePer * od.Qty;
                             totalTb.Text = lineItemTotal.ConvertToCurrencyText();
 
                             UpdateTotalsByOrderDetails(_CurrentOrder.OrderDetails);
@@ -684,8 +684,8 @@ namespace PlayDesigner.UI.Exports
                                     // nine children skips it.
                                     _SurchargeLineItem = new StackPanel();
                                 }
-                                DiscountedSubtotalTb.Text = _CurrentOrder.DiscountedSubtotalText;
-                                CostTotalTb.Text = _CurrentOrder.CostQuoteTotalText;
+                                DiscountedSubtotalTb.Text = StringHelper.Numbers.ConvertToCurrencyText(discountSubTotal + surchargeAmt);
+                                CostTotalTb.Text = StringHelper.Numbers.ConvertToCurrencyText(costQuoteTotal + surchargeAmt);
                             }
                         }
                     }
@@ -721,8 +721,7 @@ namespace PlayDesigner.UI.Exports
         #region PDF Creation
         /// <summary>
         /// Builds the price quotation, saves it to filename and opens it with the shell's default
-        /// handler for the file type. Any failure is written to the console and nothing is shown to
-        /// the user.
+        /// handler for the file type. Any failure is written to the console and shown to the user.
         /// </summary>
         public void CreateQuoteDocument(Order order, string filename)
         {
@@ -752,6 +751,7 @@ namespace PlayDesigner.UI.Exports
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                MessageBox.Show(ex.Message);
             }
         }
         #endregion
