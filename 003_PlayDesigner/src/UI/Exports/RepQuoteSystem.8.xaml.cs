@@ -75,7 +75,7 @@ namespace PlayDesigner.UI.Exports
                     IEnumerable<OrderDetail> subitems1 = ods1.Skip(MaxLinesPerFirstPage + ((i - 1) * MaxLinesPerAdditionalPage)).Take(MaxLinesPerAdditionalPage);
 
                     // The page is added to the document before drawing starts. If drawing then
-                    // throws, the page stays in the document but is left out of the returned list.
+                    // throws, the page is removed from the document again.
                     PdfPage page = document.AddPage();
                     try
                     {
@@ -244,12 +244,12 @@ namespace PlayDesigner.UI.Exports
                         tf.DrawString("Disc. Price Ea.", xFont_A10B, new XSolidBrush(xBlack19), new XRect(445 + HorizontalOffset, 138 + VerticalOffset, 70, 15), PdfSharp.Drawing.XStringFormats.TopLeft);
 
                         Dictionary<int, QuoteNote> Notes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
-                        // This retries with no limit while the notes query returns null, so page
-                        // building blocks until the lookup succeeds. It runs again for every page.
-                        while (Notes == null)
+                        // Retried once after a pause; if it is still null, no notes are drawn. It
+                        // runs again for every page.
+                        if (Notes == null)
                         {
                             PlayDesigner.Utilities.Utilities.ThreadDelay();
-                            Notes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                            Notes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false) ?? new Dictionary<int, QuoteNote>();
                         }
 
                         if (Notes.Count > 0)
@@ -599,9 +599,11 @@ namespace PlayDesigner.UI.Exports
                     }
                     catch (Exception ex)
                     {
-                        // The exception is only written to the console. The loop goes on to the
-                        // next page, so the returned list can be shorter than TotalPages - 1.
+                        // A drawing failure writes to the console, removes the page from the
+                        // document and passes the error on to the caller.
                         Console.WriteLine(ex.Message);
+                        document.Pages.Remove(page);
+                        throw;
                     }
                 }
             }
