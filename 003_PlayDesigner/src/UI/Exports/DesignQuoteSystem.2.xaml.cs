@@ -158,12 +158,17 @@ namespace PlayDesigner.UI.Exports
                 }
 
                 List<QuavivanDesigner> quavivanDesigners = GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
-                // Retries until the lookup returns a list. If it keeps returning null, the window
-                // waits here indefinitely.
-                while (quavivanDesigners == null)
+                // Retries once after a delay if the lookup returns null; a second null shows the
+                // connection error.
+                if (quavivanDesigners == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     quavivanDesigners = GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
+                }
+                if (quavivanDesigners == null)
+                {
+                    MessageBox.Show("Unable to connect to the Quavivan database. Please try again later.", "Connection Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                 }
 
                 DesignerCb.Items.Clear();
@@ -214,11 +219,11 @@ namespace PlayDesigner.UI.Exports
                 FaxLbl.Content = _InternalSettings.FaxNumberText;
 
                 Dictionary<int, QuoteNote> dictQuoteNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
-                // Retries until the notes load, in the same way as the designer lookup.
-                while (dictQuoteNotes == null)
+                // Retried once after a pause; if it is still null, no notes are shown.
+                if (dictQuoteNotes == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    dictQuoteNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                    dictQuoteNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false) ?? new Dictionary<int, QuoteNote>();
                 }
 
                 var orderedQuoteNotes = dictQuoteNotes.Values.OrderBy(note => note.SortOrder);
