@@ -357,11 +357,8 @@ namespace PlayDesigner.UI
                     if (_MissingPrefixes.ContainsKey(key))
                     {
                         _MissingPrefixes.Remove(key);
-                        // Assumes the button sits directly in a WrapPanel whose parent is the
-                        // expander; grass buttons nested in a StackPanel fail this, and the empty
-                        // catch swallows the exception so the header keeps its highlight.
-                        WrapPanel wp = passedButton.Parent as WrapPanel;
-                        Expander expnd = wp.Parent as Expander;
+                        // The highlight is cleared on the expander that holds the button.
+                        Expander expnd = expander;
                         expnd.Foreground = Brushes.Black;
                         expnd.FontWeight = FontWeights.Normal;
                     }
