@@ -598,7 +598,7 @@ namespace PlayDesigner.UI
                 Vector3D edge1 = positions[i1] - positions[i0];
                 Vector3D edge2 = positions[i2] - positions[i0];
                 Vector3D normal = Vector3D.CrossProduct(edge1, edge2);
-                normal.Normalize();
+                if (normal.LengthSquared > 0) normal.Normalize();
 
                 // Unit face normals are added onto each corner vertex, so a vertex shared by
                 // several triangles ends up with their average direction once it is normalized at
@@ -736,7 +736,7 @@ namespace PlayDesigner.UI
             // Normalize all normals
             for (int i = 0; i < normals.Length; i++)
             {
-                normals[i].Normalize();
+                if (normals[i].LengthSquared > 0) normals[i].Normalize();
             }
 
             return (new Vector3DCollection(normals), new PointCollection(textureCoordinates));
@@ -761,7 +761,7 @@ namespace PlayDesigner.UI
                 Vector3D edge1 = positions[i1] - positions[i0];
                 Vector3D edge2 = positions[i2] - positions[i0];
                 Vector3D normal = Vector3D.CrossProduct(edge1, edge2);
-                normal.Normalize();
+                if (normal.LengthSquared > 0) normal.Normalize();
 
                 normals[i0] += normal;
                 normals[i1] += normal;
@@ -783,7 +783,7 @@ namespace PlayDesigner.UI
             // Normalize all normals
             for (int i = 0; i < normals.Length; i++)
             {
-                normals[i].Normalize();
+                if (normals[i].LengthSquared > 0) normals[i].Normalize();
             }
 
             return (new Vector3DCollection(normals), new PointCollection(textureCoordinates));
@@ -808,7 +808,7 @@ namespace PlayDesigner.UI
                 Vector3D edge1 = positions[i1] - positions[i0];
                 Vector3D edge2 = positions[i2] - positions[i0];
                 Vector3D normal = Vector3D.CrossProduct(edge1, edge2);
-                normal.Normalize();
+                if (normal.LengthSquared > 0) normal.Normalize();
 
                 normals[i0] += normal;
                 normals[i1] += normal;
@@ -831,7 +831,7 @@ namespace PlayDesigner.UI
             // Normalize all normals
             for (int i = 0; i < normals.Length; i++)
             {
-                normals[i].Normalize();
+                if (normals[i].LengthSquared > 0) normals[i].Normalize();
             }
 
             return (new Vector3DCollection(normals), new PointCollection(textureCoordinates));
