@@ -238,7 +238,7 @@ namespace PlayDesigner.UI
 					int heightToDeduct = MinDesignHeight - 12;
 
 					#endregion Height Settings
-					if (component2D != null && component2D.Position.X != double.NaN && component2D.Position.Y != double.NaN)
+					if (component2D != null && !double.IsNaN(component2D.Position.X) && !double.IsNaN(component2D.Position.Y))
 					{
 						// The snap angle is applied once and then cleared, so a later drop does
 						// not rotate the part again.
