@@ -355,6 +355,9 @@ namespace PlayDesigner.UI
                     //Upcharge for Metaluxe
                     if (PowdercoatAnodized || ColorOverride_Anodized)
                     {
+                        // A total of zero or less matches no band, so PowdercoatFinishUpcharge
+                        // stays 0.
+                        dt.PowdercoatFinishUpcharge = 0;
                         //Upcharge for 0 - 5k
                         if (TotalPrice > 0 && TotalPrice <= 5000)
                         {
