@@ -155,10 +155,11 @@ namespace PlayDesigner.UI
                     {
                         Canvas c = component2D.Content as Canvas;
                         // Post visuals get their full opacity back when the markings are cleared.
-                        foreach (UIElement child in c.Children)
-                        {
-                            child.Opacity = 1;
-                        }
+                        if (c != null)
+                            foreach (UIElement child in c.Children)
+                            {
+                                child.Opacity = 1;
+                            }
                     }
                 }
 
