@@ -312,7 +312,7 @@ namespace PlayDesigner.Data_Structures
                 // Select is deferred, so these three sequences are re-read from ComponentDataXML
                 // each time they are enumerated, not copied here. Every Contains call on them
                 // walks the XML again.
-                _omitFamilies = ComponentDataXML.Root.Element("FamiliesToOmitFromLibraryTree").Elements("Family").Select(elem => elem.Value);
+                _omitFamilies = ComponentDataXML.Root.Element("FamiliesToOmitFromLibraryTree")?.Elements("Family").Select(elem => elem.Value) ?? Enumerable.Empty<string>();
                 _ValidCategories = ComponentDataXML.Root.Element("ValidCategories").Elements("Category").Select(elem => elem.Value);
                 _ValidThemes = ComponentDataXML.Root.Element("ValidThemes").Elements("Theme").Select(elem => elem.Value);
                 //populate data dictionary
