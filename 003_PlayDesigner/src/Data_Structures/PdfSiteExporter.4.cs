@@ -426,7 +426,7 @@ namespace PlayDesigner.Data_Structures
             }
 
             // Check if ScrollViewer adjustment is feasible
-            bool useScrollViewerAdjustment = scroller != null && offsetX != 0 && offsetY != 0;
+            bool useScrollViewerAdjustment = scroller != null && (offsetX != 0 || offsetY != 0);
 
             // Adjusted selectionBounds in Canvas coordinates (WPF units)
             Rect adjustedSelectionBounds;
