@@ -11,8 +11,9 @@ namespace PlayDesigner
     {
         /// <summary>
         /// Loads the pricing table, using altTable instead of the user's default table when it is
-        /// not empty. Retries until the lookup returns non-null. On an exception it shows the
-        /// error, then saves work and shuts the application down.
+        /// not empty. Retries until the lookup returns non-null, or closes the application when
+        /// the user stops retrying, after offering to save an open project. On an exception it
+        /// shows the error, then saves work and shuts the application down.
         /// </summary>
         private List<PlayDesignerPricingExt> GetPricingTable(string altTable)
         {
@@ -24,12 +25,19 @@ namespace PlayDesigner
                 System.Diagnostics.Stopwatch s = new System.Diagnostics.Stopwatch();
                 s.Start();
                 PlayDesignerPricingDictionary = GALMELIN_Quavivan.GetPlayDesignerPricing(pricingTableName, false);
-                // A null result is treated as not ready yet, so the loop waits and retries with no
-                // upper bound.
+                // A null result is treated as not ready yet, so the loop waits and retries until the
+                // user chooses to close.
                 while (PlayDesignerPricingDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     PlayDesignerPricingDictionary = GALMELIN_Quavivan.GetPlayDesignerPricing(pricingTableName, false);
+                    if (PlayDesignerPricingDictionary == null && System.Windows.MessageBox.Show("PlayDesigner could not load the pricing data.\nTry again?", "Data Not Available", System.Windows.MessageBoxButton.YesNo) == System.Windows.MessageBoxResult.No)
+                    {
+                        if (tabControl.Items.Count > 1) SaveWorkAndKillApp(true);
+                        _CanClose = true;
+                        KillApp("Pricing data not available");
+                        break;
+                    }
                 }
                 s.Stop();
                 PlayDesigner.Utilities.Utilities.WriteTimeToConsole(s, "GetPricingTable");
@@ -55,11 +63,19 @@ namespace PlayDesigner
                 {
                     PlayDesignerUserExt userData = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
 
-                    // Null is retried indefinitely, as with the pricing table.
+                    // Null is retried until the user chooses to close, as with the pricing table.
+                    // The program never goes on without the user record.
                     while (userData == null)
                     {
                         Utilities.Utilities.ThreadDelay();
                         userData = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
+                        if (userData == null && System.Windows.MessageBox.Show("PlayDesigner could not load the user data.\nTry again?", "Data Not Available", System.Windows.MessageBoxButton.YesNo) == System.Windows.MessageBoxResult.No)
+                        {
+                            if (tabControl.Items.Count > 1) SaveWorkAndKillApp(true);
+                            _CanClose = true;
+                            KillApp("User data not available");
+                            break;
+                        }
                     }
 
                     if (userData != null)
