@@ -160,6 +160,12 @@ namespace PlayDesigner
             {
                 Utilities.Utilities.ThreadDelay();
                 _EULA = GALMELIN_Quavivan.Get_PD_EULA();
+                if (_EULA == null && MessageBox.Show("PlayDesigner could not load the EULA data.\nTry again?", "Data Not Available", MessageBoxButton.YesNo) == MessageBoxResult.No)
+                {
+                    _CanClose = true;
+                    KillApp("EULA data not available");
+                    break;
+                }
             }
             stopwatch.Stop();
             if (showTime) Utilities.Utilities.WriteTimeToConsole(stopwatch, "GetPlayDesignerEULA");
@@ -174,12 +180,24 @@ namespace PlayDesigner
             {
                 Utilities.Utilities.ThreadDelay();
                 _Announcements = GALMELIN_Quavivan.Get_PD_Announcements(PDU.Instance.AnnouncementsTable);
+                if (_Announcements == null && MessageBox.Show("PlayDesigner could not load the announcements data.\nTry again?", "Data Not Available", MessageBoxButton.YesNo) == MessageBoxResult.No)
+                {
+                    _CanClose = true;
+                    KillApp("Announcements data not available");
+                    break;
+                }
             }
             _AnnouncementSubdata = GALMELIN_Quavivan.Get_PD_Announcement_Subdata(PDU.Instance.AnnouncementsSubTable);
             while (_AnnouncementSubdata == null)
             {
                 Utilities.Utilities.ThreadDelay();
                 _AnnouncementSubdata = GALMELIN_Quavivan.Get_PD_Announcement_Subdata(PDU.Instance.AnnouncementsSubTable);
+                if (_AnnouncementSubdata == null && MessageBox.Show("PlayDesigner could not load the announcement detail data.\nTry again?", "Data Not Available", MessageBoxButton.YesNo) == MessageBoxResult.No)
+                {
+                    _CanClose = true;
+                    KillApp("Announcement detail data not available");
+                    break;
+                }
             }
             stopwatch.Stop();
             if (showTime) Utilities.Utilities.WriteTimeToConsole(stopwatch, "GetPlayDesignerAnnouncements");
