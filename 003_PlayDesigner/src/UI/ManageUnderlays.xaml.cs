@@ -127,7 +127,7 @@ namespace PlayDesigner.UI
 
                     System.Windows.Controls.Image rowImage = new System.Windows.Controls.Image
                     {
-                        Name = row.Value.UnderlayName,
+                        Name = string.Format("ImageRow{0}", rows),
                         Width = 190,
                         Source = bitmapImage,
                         Stretch = Stretch.UniformToFill,
@@ -273,7 +273,7 @@ namespace PlayDesigner.UI
 
                             System.Windows.Controls.Image rowImage = new System.Windows.Controls.Image
                             {
-                                Name = underlayData.UnderlayName,
+                                Name = "ImagePreview",
                                 Source = bitmapImage,
                                 Stretch = Stretch.UniformToFill,
                                 IsHitTestVisible = false,
@@ -525,8 +525,14 @@ namespace PlayDesigner.UI
 
                     // change name in dictionary key
                     UnderlayData underlayDictionaryValue = _UnderlayDictionary[key];
+                    if (underlayDictionaryValue.UnderlayName != key && _UnderlayDictionary.ContainsKey(underlayDictionaryValue.UnderlayName))
+                    {
+                        System.Windows.MessageBox.Show(string.Format("An underlay named {0} already exists.", underlayDictionaryValue.UnderlayName), "Edit Underlay");
+                        underlayDictionaryValue.UnderlayName = key;
+                        nameTb.Text = key;
+                    }
                     // The entry is removed before it is added back, so keeping the same name
-                    // works. A new name that matches another entry makes Add throw.
+                    // works. A new name that matches another entry keeps the old name.
                     _UnderlayDictionary.Remove(key);
                     _UnderlayDictionary.Add(underlayDictionaryValue.UnderlayName, underlayDictionaryValue);
 
@@ -657,13 +663,15 @@ namespace PlayDesigner.UI
                                 // The file is reread from the path the underlay window returns,
                                 // which may differ from the one picked here. The file size shown
                                 // still comes from the first pick.
-                                FileStream image = File.OpenRead(underlayWindow.UnderlayFilename);
-                                Bitmap bitmap = new Bitmap(image);
                                 MemoryStream stream = new MemoryStream();
-                                // The image is always re-encoded as JPEG before it is stored.
-                                // Transparency in a PNG is therefore not kept, and the stored
-                                // bytes can differ in size from the file on disk.
-                                bitmap.Save(stream, ImageFormat.Jpeg);
+                                using (FileStream image = File.OpenRead(underlayWindow.UnderlayFilename))
+                                using (Bitmap bitmap = new Bitmap(image))
+                                {
+                                    // The image is always re-encoded as JPEG before it is stored.
+                                    // Transparency in a PNG is therefore not kept, and the stored
+                                    // bytes can differ in size from the file on disk.
+                                    bitmap.Save(stream, ImageFormat.Jpeg);
+                                }
 
                                 BitmapImage bitmapImage = new BitmapImage();
                                 bitmapImage.BeginInit();
