@@ -312,7 +312,14 @@ namespace PlayDesigner.UI
 
                         var dataArray = from data in embeddedDataList.Descendants("ByteArray").Attributes()
                                         select data;
-                        _byteArrayList.Add(System.Convert.FromBase64String(dataArray.First().Value));
+                        if (dataArray.Any())
+                        {
+                            _byteArrayList.Add(System.Convert.FromBase64String(dataArray.First().Value));
+                        }
+                        else
+                        {
+                            clearthumbnail();
+                        }
                     }
                     else
                     {
@@ -357,11 +364,17 @@ namespace PlayDesigner.UI
                                 break;
 
                             case "UseZoneLength":
-                                designTabData0.UseZoneLength = (System.Math.Round(System.Convert.ToDouble(data.Value), 0)).ToString() + " FT";
+                                if (double.TryParse(data.Value, out double useZoneLength))
+                                {
+                                    designTabData0.UseZoneLength = (System.Math.Round(useZoneLength, 0)).ToString() + " FT";
+                                }
                                 break;
 
                             case "UseZoneWidth":
-                                designTabData0.UseZoneWidth = (System.Math.Round(System.Convert.ToDouble(data.Value), 0)).ToString() + " FT";
+                                if (double.TryParse(data.Value, out double useZoneWidth))
+                                {
+                                    designTabData0.UseZoneWidth = (System.Math.Round(useZoneWidth, 0)).ToString() + " FT";
+                                }
                                 break;
 
                             case "ElevatedCount":
@@ -409,7 +422,7 @@ namespace PlayDesigner.UI
                                 break;
                         }
                     }
-                    designTabData0.Header = item.Attribute("Header").Value;
+                    designTabData0.Header = item.Attribute("Header")?.Value ?? string.Empty;
                     designTabData0.LockState = "Unlocked";
                     _DesignTabData.Add(designTabData0);
                     try
