@@ -65,10 +65,10 @@ namespace PlayDesigner.UI
                     }
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
                 dlg.FileName = string.Empty;
-                dlg.ShowDialog();
+                MessageBox.Show(ex.Message, "Save Underlay", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
     }
