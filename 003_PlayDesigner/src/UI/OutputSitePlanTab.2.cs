@@ -120,15 +120,12 @@ namespace PlayDesigner.UI
 			}
 
 
-			foreach (Component2D child in DesignPanel.Children)
+			foreach (UIElement child in ((DesignPanel.Children[0]) as Canvas).Children)
 			{
-				foreach (var c2d in ((child.Content) as Canvas).Children)
+				if (child is Component2D)
 				{
-					if (c2d is Component2D)
-					{
-						Component2D ptemp = c2d as Component2D;
-						pcall2ds.Add(ptemp);
-					}
+					Component2D ptemp = child as Component2D;
+					pcall2ds.Add(ptemp);
 				}
 			}
 
@@ -190,7 +187,7 @@ namespace PlayDesigner.UI
 		}
 		private double GetDistanceFromPoints(Point Pt1, Point Pt2, int digits)
 		{
-			double distanceInInches = GetDistance(Pt1, Pt2) * _SketchScale;
+			double distanceInInches = GetDistance(Pt1, Pt2);
 			double distanceInFeet = distanceInInches / 12;
 
 
@@ -240,9 +237,9 @@ namespace PlayDesigner.UI
 			double CONVERSION = 1;
 
 			// Both loops treat the last vertex as the closing repeat of the first, and the
-			// determinant loop adds no wrap-around term. Lists shorter than five entries report an
+			// determinant loop adds no wrap-around term. Lists shorter than four entries report an
 			// area of 0 and add no overlay.
-			if (vertices.Count < 5)
+			if (vertices.Count < 4)
 			{
 				return 0;
 			}
@@ -385,7 +382,7 @@ namespace PlayDesigner.UI
 					double FDT_top = fdt_table.Margin.Top;
 					double FDT_right = fdt_table.Margin.Right;
 					double FDT_bottom = fdt_table.Margin.Bottom;
-					double moveIncrement = Convert.ToDouble(TranslateIncrement.Text);
+					double moveIncrement = FOT_moveIncrement;
 					switch (btn.Tag.ToString())
 					{
 						case "Up":
@@ -455,7 +452,8 @@ namespace PlayDesigner.UI
 				double top = fdt_table.Margin.Top;
 				double right = fdt_table.Margin.Right;
 				double bottom = fdt_table.Margin.Bottom;
-				double moveIncrement = Convert.ToDouble(TranslateIncrement.Text);
+				double moveIncrement = 0;
+				double.TryParse(TranslateIncrement.Text.Trim(), out moveIncrement);
 				switch (btn.Tag.ToString())
 				{
 					case "Up":
@@ -620,7 +618,7 @@ namespace PlayDesigner.UI
 		{
 			if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Polygon)
 			{
-				if (_SelectedItems.First() is Polygon)
+				if (_SelectedItems.Count > 0 && _SelectedItems.First() is Polygon)
 				{
 					Polygon poly = ((sender as MenuItem).Parent as ContextMenu).Tag as Polygon;
 					Polygon selectedPoly = null;
@@ -648,7 +646,7 @@ namespace PlayDesigner.UI
 			}
 			else if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Line)
 			{
-				if (_SelectedItems.First() is Line)
+				if (_SelectedItems.Count > 0 && _SelectedItems.First() is Line)
 				{
 					Line line = ((sender as MenuItem).Parent as ContextMenu).Tag as Line;
 					Line selectedLine = null;
@@ -671,7 +669,7 @@ namespace PlayDesigner.UI
 			}
 			else if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Ellipse)
 			{
-				if (_SelectedItems.First() is Ellipse)
+				if (_SelectedItems.Count > 0 && _SelectedItems.First() is Ellipse)
 				{
 					Ellipse ellipse = ((sender as MenuItem).Parent as ContextMenu).Tag as Ellipse;
 					Ellipse selectedEllipse = null;
@@ -694,7 +692,7 @@ namespace PlayDesigner.UI
 			}
 			else if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is System.Windows.Shapes.Path)
 			{
-				if (_SelectedItems.First() is System.Windows.Shapes.Path)
+				if (_SelectedItems.Count > 0 && _SelectedItems.First() is System.Windows.Shapes.Path)
 				{
 					System.Windows.Shapes.Path path = ((sender as MenuItem).Parent as ContextMenu).Tag as System.Windows.Shapes.Path;
 					System.Windows.Shapes.Path selectedPath = null;
