@@ -176,14 +176,15 @@ namespace PlayDesigner.UI
                         }
                         else
                         {
-                            FileStream fs = File.OpenRead(underlay.UnderlayFilename);
-                            System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(fs);
-
                             MemoryStream myMemoryStream = new MemoryStream();
                             // The image is re-encoded as JPEG into memory, and the BitmapImage is
                             // built from a copy of those bytes. The BitmapImage therefore does not
                             // read from the file stream it was loaded from.
-                            bitmap.Save(myMemoryStream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            using (FileStream fs = File.OpenRead(underlay.UnderlayFilename))
+                            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(fs))
+                            {
+                                bitmap.Save(myMemoryStream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            }
 
                             BitmapImage myBitmapImage = new BitmapImage();
                             myBitmapImage.BeginInit();
@@ -596,17 +597,17 @@ namespace PlayDesigner.UI
             double possibleZoomX = 1.0;
             double possibleZoomY = 1.0;
 
-            // Each pass multiplies by ZoomFactor while the zoomed width still fits the viewport.
-            // The result is therefore one step past the fit, and Zoom's clamp then caps it at
+            // Each pass multiplies by ZoomFactor while the next zoomed width still fits the viewport.
+            // The result is therefore the last step that fits, and Zoom's clamp then caps it at
             // MaxZoomFactor.
-            for (double zoom = this.CurrentZoomFactor; (clientWidth * zoom) < Scroller.ViewportWidth; zoom = zoom * ZoomFactor)
+            for (double zoom = this.CurrentZoomFactor; (clientWidth * zoom * ZoomFactor) < Scroller.ViewportWidth && zoom < this.MaxZoomFactor; zoom = zoom * ZoomFactor)
             {
                 possibleZoomX = possibleZoomX * ZoomFactor;
             }
 
             // The same stepping is used for height. Taking the smaller of the two factors below
             // keeps both dimensions in view as far as the steps allow.
-            for (double zoom = this.CurrentZoomFactor; (clientHeight * zoom) < Scroller.ViewportHeight; zoom = zoom * ZoomFactor)
+            for (double zoom = this.CurrentZoomFactor; (clientHeight * zoom * ZoomFactor) < Scroller.ViewportHeight && zoom < this.MaxZoomFactor; zoom = zoom * ZoomFactor)
             {
                 possibleZoomY = possibleZoomY * ZoomFactor;
             }
@@ -765,6 +766,7 @@ namespace PlayDesigner.UI
                 {
                     Component2D FirstUiElement = uiElement as Component2D;
                     Canvas Content = FirstUiElement.Content as Canvas;
+                    if (Content == null) continue;
                     foreach (UIElement SecondUiElement in Content.Children)
                     {
                         if (SecondUiElement is Component2D) comps.Add(SecondUiElement as Component2D);
@@ -788,7 +790,7 @@ namespace PlayDesigner.UI
 
         private void ToggleMarkings()
         {
-            Dictionary<Point, Component2D> pntDict = new Dictionary<Point, Component2D>();
+            List<KeyValuePair<Point, Component2D>> pntDict = new List<KeyValuePair<Point, Component2D>>();
 
             foreach (UIElement uiElement in DesignPanel.Children)
             {
@@ -829,12 +831,12 @@ namespace PlayDesigner.UI
                         this.InsertionPointLines.Add(lineVertical);
 
                     }
+                    if (Content == null) continue;
                     foreach (UIElement SecondUiElement in Content.Children)
                     {
-                        // The key is the parent's CanvasTopLeft, so a second nested component
-                        // under the same parent, or two parents at the same corner, would make
-                        // Dictionary.Add throw.
-                        if (SecondUiElement is Component2D) pntDict.Add(FirstUiElement.CanvasTopLeft, SecondUiElement as Component2D);
+                        // The key is the parent's CanvasTopLeft; a list keeps every nested
+                        // component, also several under the same parent or at the same corner.
+                        if (SecondUiElement is Component2D) pntDict.Add(new KeyValuePair<Point, Component2D>(FirstUiElement.CanvasTopLeft, SecondUiElement as Component2D));
                     }
                 }
             }

@@ -91,7 +91,7 @@ namespace PlayDesigner.UI
         /// the footing collections and marks the given components, using each component's own
         /// insertion point and rotation.
         /// </summary>
-        public void ShowAllMarkings(Dictionary<Point, Component2D> component2DList)
+        public void ShowAllMarkings(List<KeyValuePair<Point, Component2D>> component2DList)
         {
             _FootingPointsList.Clear();
             _FootingPoints.Clear();
@@ -197,7 +197,7 @@ namespace PlayDesigner.UI
         /// <summary>
         /// Post families have their child opacity restored to 1 after their markings are removed.
         /// </summary>
-        public void RemoveAllMarkings(Dictionary<Point, Component2D> component2DList)
+        public void RemoveAllMarkings(List<KeyValuePair<Point, Component2D>> component2DList)
         {
             foreach (KeyValuePair<Point, Component2D> pair in component2DList)
             {
