@@ -255,6 +255,7 @@ namespace PlayDesigner.UI
                 int surfaceMountPostFootingCount = 0;
                 foreach (FootingPoint _fp in component2D.FootingPoints)
                 {
+                    footingHook_Brush = Brushes.Orange;
                     Point center = new System.Windows.Point();
                     ////Rotate SurveyPoint around origin and add CanvasTopLeft
                     if (component2D.Rotation != 0)
@@ -318,9 +319,8 @@ namespace PlayDesigner.UI
                         _fp.FootingType.ToUpper() == "EF44"
                      )
                     {
-                        // footingHook_Brush is declared outside the footing loop, so a colour
-                        // chosen here stays in effect for later footings in the same call unless
-                        // it is reassigned.
+                        // footingHook_Brush is reset to orange at the start of each footing, so a
+                        // colour chosen here applies only to this footing.
                         if (_fp.FootingType.ToUpper() != "EVENTFOOTING" && _fp.FootingType.ToUpper() != "EF12")
                             footingHook_Brush = footingHook_BlockBrush;
                         if (_fp.SM_PartNumber == "FS-1702-4-DS-SM")
