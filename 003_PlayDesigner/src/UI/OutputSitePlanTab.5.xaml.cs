@@ -5,6 +5,7 @@ using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -59,7 +60,7 @@ namespace PlayDesigner.UI
                             // example "id|12.5,40". The part after '|' is parsed back into a Point
                             // further down, so this key layout and that parsing must change
                             // together.
-                            string footingIDstrPlusCanvasTopLeft = string.Format("{0}|{1}", footingIDstr, canvasTopLeft);
+                            string footingIDstrPlusCanvasTopLeft = string.Format(CultureInfo.InvariantCulture, "{0}|{1}", footingIDstr, canvasTopLeft);
 
                             ID_to_Component.Add(footingIDstrPlusCanvasTopLeft, component2DChild);
                         }
@@ -76,7 +77,7 @@ namespace PlayDesigner.UI
                         // it gives Point(12.5, 40).
                         string pointStr = pair.Key.ToString().Split('|')[1];
                         string[] pointStrSplit = pointStr.Split(',');
-                        Point canvasTopLeftChild = new Point(Convert.ToDouble(pointStrSplit[0]), Convert.ToDouble(pointStrSplit[1]));
+                        Point canvasTopLeftChild = new Point(Convert.ToDouble(pointStrSplit[0], CultureInfo.InvariantCulture), Convert.ToDouble(pointStrSplit[1], CultureInfo.InvariantCulture));
 
                         // Each child is marked using its parent's insertion point and rotation,
                         // not its own.
@@ -121,7 +122,7 @@ namespace PlayDesigner.UI
                     Point canvasTopLeft = component2D.CanvasTopLeft;
 
                     string footingIDstr = component2D.ID.ToString();
-                    string footingIDstrPlusCanvasTopLeft = string.Format("{0}|{1}", footingIDstr, canvasTopLeft);
+                    string footingIDstrPlusCanvasTopLeft = string.Format(CultureInfo.InvariantCulture, "{0}|{1}", footingIDstr, canvasTopLeft);
 
                     ID_to_Component.Add(footingIDstrPlusCanvasTopLeft, component2D);
                 }
@@ -134,7 +135,7 @@ namespace PlayDesigner.UI
 
                 string pointStr = pair.Key.ToString().Split('|')[1];
                 string[] pointStrSplit = pointStr.Split(',');
-                Point canvasTopLeftChild = new Point(Convert.ToDouble(pointStrSplit[0]), Convert.ToDouble(pointStrSplit[1]));
+                Point canvasTopLeftChild = new Point(Convert.ToDouble(pointStrSplit[0], CultureInfo.InvariantCulture), Convert.ToDouble(pointStrSplit[1], CultureInfo.InvariantCulture));
 
                 CreateMarkings(pair.Value, canvasTopLeftChild, pair.Value.InsertionPoint, pair.Value.Rotation, FootingsOnly);
             }
@@ -508,6 +509,9 @@ namespace PlayDesigner.UI
                 List<string> columnAlphabet = new List<string>();
                 for (char letter = 'A'; letter <= 'Z'; letter++)
                     columnAlphabet.Add(letter.ToString());
+                for (char first = 'A'; first <= 'Z'; first++)
+                    for (char second = 'A'; second <= 'Z'; second++)
+                        columnAlphabet.Add($"{first}{second}");
 
                 foreach (PlayDesigner.Data_Structures.FootingPoint item in _FootingPoints)
                 {
@@ -583,8 +587,7 @@ namespace PlayDesigner.UI
 
                 stackPanel.Children.Add(ordinates);
 
-                // j indexes the letters A to Z, so there can be at most 26 groups. A 27th group
-                // would index past the end of columnAlphabet and throw.
+                // j indexes the letters A to Z, then AA to ZZ.
                 int j = 0;
                 foreach (KeyValuePair<string, FootingPoint> item in uniqueFootingTypes)
                 {
