@@ -326,6 +326,8 @@ namespace PlayDesigner.UI
                     if (indexCount == 1) xYDPart = part1; else if (indexCount == 2) xYDPart = part2;
                     else if (indexCount == 3) xYDPart = part3;
                     else if (indexCount == 4) xYDPart = part4;
+                    else if (indexCount == 5) xYDPart = part5;
+                    else if (indexCount == 6) xYDPart = part6;
                     foreach (KeyValuePair<int, XYD> xydKeyPair in xYDPart)
                     {
                         StackPanel myStackPanel = new StackPanel()
