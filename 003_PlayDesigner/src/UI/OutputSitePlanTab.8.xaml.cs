@@ -189,7 +189,7 @@ namespace PlayDesigner.UI
                         DrawingCanvas.IsHitTestVisible = true;
                         // Only the Measure tool sets this flag here; it is cleared again when
                         // Measure is unchecked.
-                        _MeasurePoly = true;
+                        _MeasurePoly = MeasureToolBtn.IsChecked.GetValueOrDefault();
                         break;
                     case "Move":
                         // Click fires after the toggle has flipped, so checked here means the user
