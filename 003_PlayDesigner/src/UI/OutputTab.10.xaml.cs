@@ -234,6 +234,7 @@ namespace PlayDesigner.UI
                                         foreach (FootingPoint footingPoint1 in component2D.FootingPoints)
                                             if (footingPoint1.FootingType.ToUpper()=="EF12")
                                                 roundedFootingPoints.Add(footingPoint1);
+                                        if (roundedFootingPoints.Count >= 2)
                                         point2 = new Point(
                                             (roundedFootingPoints[0].Point.X + roundedFootingPoints[1].Point.X) / 2, 
                                             footingPoint.Point.Y);
