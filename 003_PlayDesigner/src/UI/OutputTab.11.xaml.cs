@@ -79,10 +79,12 @@ namespace PlayDesigner.UI
                         _OutputSettings[outputTabHeader].MOT_Margin = Get_FOT_TableCanvas(OT_DesignPanel).Margin;
                         _OutputSettings[outputTabHeader].FT_Margin = GetFootingDetailTableCanvas(OT_DesignPanel).Margin;
 
-                        // Convert.ToInt32 on the text box contents throws FormatException for
-                        // non-numeric text, and this happens outside the try block.
-                        _OutputSettings[outputTabHeader].FOT_Columns = Convert.ToInt32(MOT_ColumnsTb.Text);
-                        _OutputSettings[outputTabHeader].FOT_Rows = Convert.ToInt32(MOT_RowsTb.Text);
+                        // Empty or non-numeric text in either box leaves the earlier count in place.
+                        int fotColumns, fotRows;
+                        if (int.TryParse(MOT_ColumnsTb.Text, out fotColumns))
+                            _OutputSettings[outputTabHeader].FOT_Columns = fotColumns;
+                        if (int.TryParse(MOT_RowsTb.Text, out fotRows))
+                            _OutputSettings[outputTabHeader].FOT_Rows = fotRows;
                         _OutputSettings[outputTabHeader].FOT_FontSize = _MountOrdinateTableFontSize;
 
                     }
@@ -105,8 +107,8 @@ namespace PlayDesigner.UI
                         FontSize = _currentFontSize
                     };
 
-                    // The new entry is stored under _headertext, not under outputTabHeader.
-                    _OutputSettings.Add(_headertext, temp);
+                    // The new entry is stored under outputTabHeader.
+                    _OutputSettings.Add(outputTabHeader, temp);
 
                 }
             }
