@@ -676,13 +676,12 @@ namespace PlayDesigner.UI
                                     if (obj is Component2D comp2d && !(CorrectMatingFamilyTypes.Contains(comp2d.Family)) && comp2d.ID == ptb.DependentComponent)
                                     {
 
-                                        // outlinePath is measured before the null check below, so
-                                        // a component without an OUTLINE path throws here before
-                                        // that check is reached.
+                                        // outlinePath is measured only when it exists; a component
+                                        // without an OUTLINE path is skipped by the check below.
                                         Path outlinePath = GetBoundingPathFromComponent2D(comp2d, "OUTLINE");
                                         Label comp2dLbl = GetLabelFromComponent2D(comp2d);
-                                        outlinePath.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                                        outlinePath.Arrange(new Rect(outlinePath.DesiredSize));
+                                        outlinePath?.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                                        outlinePath?.Arrange(new Rect(outlinePath.DesiredSize));
                                         bool? giveRotation = false;
 
                                         foreach (string s in comp2d.MatesWith.Keys)
