@@ -234,9 +234,9 @@ namespace PlayDesigner.UI
 
             ptb.ContextMenu.Items.Add(verticalAlignItem);
 
-            // The double-click handler is added on every call, and every rebuild of the menu calls
-            // this method again, so a label whose menu has been rebuilt n times carries n
-            // subscriptions.
+            // Every rebuild of the menu calls this method again, so any earlier double-click
+            // subscription is removed first and the label keeps exactly one.
+            ptb.MouseDoubleClick -= new MouseButtonEventHandler(Textbox_MouseDoubleClick);
             ptb.MouseDoubleClick += new MouseButtonEventHandler(Textbox_MouseDoubleClick);
         }
 
