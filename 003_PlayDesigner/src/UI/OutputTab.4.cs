@@ -94,9 +94,9 @@ namespace PlayDesigner.UI {
                 string dictionaryKey = $"{footingType}|{tableString}";
 
                 if (!uniqueFootingTypes.ContainsKey(dictionaryKey)) {
-                    // A new group starts at Qty 1, except for this one key, which keeps the Qty it
-                    // already carries.
-                    if (dictionaryKey != "AE-1025|12x24x25") fp.Qty = 1;
+                    // A new group starts at its SM_Qty when surface-mounted, otherwise at Qty 1,
+                    // except for this one key, which keeps the Qty it already carries.
+                    if (dictionaryKey != "AE-1025|12x24x25") fp.Qty = fp.MountingType == ActiveMountEnum.DS_SM ? Int32.Parse(fp.SM_Qty) : 1;
                     uniqueFootingTypes.Add(dictionaryKey, fp);
                 } else {
                     // Later points in the group add SM_Qty when surface-mounted, otherwise their
@@ -116,9 +116,9 @@ namespace PlayDesigner.UI {
                 if (this._FootingPoints.Count > 0) {
 
                     List<string> listOfLetters = new List<string>();
-                    // Row letters run from A to Z and are picked by row index, so there are 26
-                    // letters to assign.
+                    // Row letters run from A to Z, then AA to ZZ, and are picked by row index.
                     for (char letter = 'A'; letter <= 'Z'; letter++) listOfLetters.Add(letter.ToString());
+                    for (char first = 'A'; first <= 'Z'; first++) for (char second = 'A'; second <= 'Z'; second++) listOfLetters.Add($"{first}{second}");
 
                     UpdateUniqueFootingTypes();
 
