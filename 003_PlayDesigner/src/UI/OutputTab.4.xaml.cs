@@ -405,6 +405,8 @@ namespace PlayDesigner.UI
                         // Set the Pt2 if we detect it was pressed once already, then allow the user to release the shift key
                         Pt2 = e.GetPosition(PaperSpace);
                         Pt2m = e.GetPosition(this);
+                        // Refresh Pt1m from Pt1 so both points use the current pan and zoom.
+                        Pt1m = PaperSpace.TranslatePoint(Pt1, this);
                         Pt1Pressed = false;
 
 
@@ -457,9 +459,9 @@ namespace PlayDesigner.UI
                         // the rest as inches. Ins can come out as 0 through 11.
                         double Feet = Math.Truncate(Inches / 12);
                         double Ins = Math.Round(Inches - (Feet * 12), 0);
-                        // Meters come from whole feet only, so leftover inches are dropped. 10'-6"
-                        // gives 120 * 0.0254, which rounds to 3.0 m, not 3.2 m.
-                        double Meters = Math.Round(((Feet * 12) * 0.0254), 1);
+                        // Meters come from the total inches. 10'-6" gives 126 * 0.0254, which
+                        // rounds to 3.2 m.
+                        double Meters = Math.Round((Inches * 0.0254), 1);
 
 
                         MeasureBox.Text = "Distance: " + Feet.ToString() + "'-" + Ins.ToString() + "\" (Inches: "+ Inches.ToString() + "\"  Meters: " + Meters + "m) - Left-Click or Press Esc to Remove";
