@@ -306,9 +306,8 @@ namespace PlayDesigner.UI
                     }
                     #endregion
 
-                    // ColType counts along with x, so column x takes the x-th bucket. Only buckets
-                    // 1 to 4 are ever drawn. Past the fourth column the holder stays empty, and
-                    // the fifth and sixth buckets are built but not displayed.
+                    // ColType counts along with x, so column x takes the x-th bucket. Buckets
+                    // 1 to 8 are drawn, as many as MaxFOT_Columns allows.
                     var ColType = 1;//this will identify which column is created
                     for (var x = 1; x <= InputColumns; x++)
                     {
@@ -419,6 +418,10 @@ namespace PlayDesigner.UI
                         else if (ColType == 2) holeCollectionAdd = secondColumnHoleCollection;
                         else if (ColType == 3) holeCollectionAdd = thirdColumnHoleCollection;
                         else if (ColType == 4) holeCollectionAdd = fourthColumnHoleCollection;
+                        else if (ColType == 5) holeCollectionAdd = fifthColumnHoleCollection;
+                        else if (ColType == 6) holeCollectionAdd = sixthColumnHoleCollection;
+                        else if (ColType == 7) holeCollectionAdd = finalHoleCollection.Where(hole => hole.Key >= ((FOT_MaxRows * 6) + 1) && hole.Key <= (FOT_MaxRows * 7)).ToDictionary(hole => hole.Key, hole => hole.Value);
+                        else if (ColType == 8) holeCollectionAdd = finalHoleCollection.Where(hole => hole.Key >= ((FOT_MaxRows * 7) + 1) && hole.Key <= (FOT_MaxRows * 8)).ToDictionary(hole => hole.Key, hole => hole.Value);
 
                         foreach (var hole in holeCollectionAdd)
                         {
