@@ -422,8 +422,8 @@ namespace PlayDesigner.UI
         {
             // look through each child in OT_DesignPanel and return the first Canvas whose Tag is "OUTPUTCANVAS"
             Canvas? outputCanvas = DesignPanel.Children.Cast<UIElement>()
-                .Where(child => child is Canvas canvas && canvas.Tag.ToString() == "OUTPUTCANVAS")
-                .First() as Canvas;
+                .Where(child => child is Canvas canvas && canvas.Tag?.ToString() == "OUTPUTCANVAS")
+                .FirstOrDefault() as Canvas;
             return outputCanvas;
         }
         private IEnumerable<Canvas> GetAllOutputCanvas(PanelControl2D DesignPanel)
@@ -433,7 +433,7 @@ namespace PlayDesigner.UI
             IEnumerable<Canvas?>? canvases = DesignPanel.Children.Cast<UIElement>()
                 .Where(uie =>
                 {
-                    if (uie is Canvas canvas && canvas.Tag.ToString() == "OUTPUTCANVAS")
+                    if (uie is Canvas canvas && canvas.Tag?.ToString() == "OUTPUTCANVAS")
                     {
                         return true;
                     }
