@@ -264,12 +264,16 @@ namespace PlayDesigner.UI
                         }
                         else if (fp.FootingType.ToUpper() == c.FootingType.ToUpper() && ComponentDataDictionary.Instance.ContainsKey(fp.Filename) && ComponentDataDictionary.Instance[fp.Filename].Family.ToUpper().Contains("SLIDE"))
                         {
-                            // Here any matching-type slide entry whose part number contains "FS"
-                            // sets the letter, with no part-number comparison. The last one found
-                            // wins, because the loop does not stop.
+                            // Here a matching-type slide entry whose part number contains "FS"
+                            // and equals the footing's part number sets the letter, and the loop
+                            // stops.
                             if (c.SM_PartNumber.Contains("FS"))
                             {
-                                legendLetter.Text = string.Format("{0}{1}", (index + 1).ToString(), c.Letter);
+                                if (fp.SM_PartNumber == c.SM_PartNumber)
+                                {
+                                    legendLetter.Text = string.Format("{0}{1}", (index + 1).ToString(), c.Letter);
+                                    break;
+                                }
                             }
                         }
                     }
