@@ -569,7 +569,7 @@ public partial class OutputTab : TabItem
     }
     private double GetDistanceFromPoints(Point Pt1, Point Pt2, int digits)
     {
-        double lengthInInches = GetDistance(Pt1, Pt2) * _SketchScale;
+        double lengthInInches = GetDistance(Pt1, Pt2);
         // Dividing by 12 gives feet, rounded to the requested number of digits.
         double lengthInFeet = (lengthInInches / 12);
         return Math.Round(lengthInFeet, digits);
@@ -615,7 +615,8 @@ public partial class OutputTab : TabItem
             double right = MountOrdTable.Margin.Right;
             double bottom = MountOrdTable.Margin.Bottom;
 
-            double increment = Convert.ToDouble(TranslateIncrement.Text);
+            if (!double.TryParse(TranslateIncrement.Text, out double increment))
+                return;
 
             //If the two tables are "locked" we'll move them together otherwise they move independently
             if (Lock_FOT_FDT.IsChecked == false)
@@ -742,7 +743,8 @@ public partial class OutputTab : TabItem
             double right = MountDetailTable.Margin.Right;
             double bottom = MountDetailTable.Margin.Bottom;
 
-            double increment = Convert.ToDouble(TranslateIncrement.Text);
+            if (!double.TryParse(TranslateIncrement.Text, out double increment))
+                return;
 
 
             switch (rb.Tag.ToString())
@@ -953,14 +955,15 @@ public partial class OutputTab : TabItem
         }
         else
         {
-            // For a single column, the rows box is reset to the total footing count. The out value
-            // rows keeps the parsed number.
+            // For a single column, the rows box and the out value rows are reset to the total
+            // footing count.
             int Footingcount = 0;
             foreach (var f in _FootingPointsDictionary)
             {
                 Footingcount += f.Value.Count();
             }
 
+            rows = Footingcount;
             MOT_RowsTb.Text = Footingcount.ToString();
         }
 
@@ -988,7 +991,7 @@ public partial class OutputTab : TabItem
             // is returned, or null when none is found.
             if (item is Canvas canvas
                 && (canvas as Canvas).Tag != null
-                && (canvas as Canvas).Tag.ToString() == "FOOTINGDETAILTABLE")
+                && (canvas as Canvas).Tag.ToString() == "FOTTABLE")
             {
                 result.Add(canvas as Canvas);
             }
