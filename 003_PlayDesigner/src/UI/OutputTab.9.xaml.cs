@@ -239,6 +239,7 @@ namespace PlayDesigner.UI
                 //USE THE FRONT LABEL CODE HOWEVER THIS TIME HAVE A LABEL IN THE BACK AND FRONT
                 foreach (object con in OT_DesignPanel.Children)
                 {
+                    if (!(con is Canvas)) continue;
                     foreach (var uie in (con as Canvas).Children)
                     {
                         if (uie is Component2D)
@@ -296,6 +297,7 @@ namespace PlayDesigner.UI
                         //USE THE FRONT LABEL CODE HOWEVER THIS TIME HAVE A LABEL IN THE BACK AND FRONT
                         foreach (object con in OT_DesignPanel.Children)
                         {
+                            if (!(con is Canvas)) continue;
                             foreach (var uie in (con as Canvas).Children)
                             {
                                 if (uie is Component2D)
