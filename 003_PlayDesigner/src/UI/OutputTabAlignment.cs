@@ -79,21 +79,21 @@ namespace PlayDesigner.UI
                 // proportion than the print area, in which case it is sized by width; a 20-unit
                 // buffer is added to the governing side. E.g. a ratio of 1.5 with a 400 x 200
                 // drawing (ratio 2) gives a width of 420 and a height of 280.
-                if (roundedImageBounds.Width == roundedImageBounds.Height)
+                if (roundedImageBounds.Width == roundedImageBounds.Height && printArea_AspectRatio >= 1)
                 {
                     if (speechOn) Speech.Say("Width equals height", 1);
 
                     SelectionBorder.Height = roundedImageBounds.Height + buffer;
                     SelectionBorder.Width = SelectionBorder.Height * printArea_AspectRatio;
                 }
-                else if (roundedImageBounds.Width < roundedImageBounds.Height)
+                else if (roundedImageBounds.Width < roundedImageBounds.Height && printArea_AspectRatio >= roundedImageBounds.Width / roundedImageBounds.Height)
                 {
                     if (speechOn) Speech.Say("Taller than Wide", 1);
 
                     SelectionBorder.Height = roundedImageBounds.Height + buffer;
                     SelectionBorder.Width = SelectionBorder.Height * printArea_AspectRatio;
                 }
-                else if (roundedImageBounds.Height < roundedImageBounds.Width)
+                else
                 {
                     if (speechOn) Speech.Say("Wider than Tall", 1);
 
@@ -132,15 +132,14 @@ namespace PlayDesigner.UI
                 {
 
                     double xShiftFromCenter = 0;
-                    // Both branches give bbxCenter minus 5000 with the sign flipped for the
-                    // right-hand side, so the shift is always zero or negative, e.g. a centre X of
-                    // 4800 gives -200 and one of 5300 gives -300.
+                    // Both branches give bbxCenter minus 5000, so the shift points toward the
+                    // drawing, e.g. a centre X of 4800 gives -200 and one of 5300 gives 300.
                     if (bbxCenter.X < 5000) xShiftFromCenter = bbxCenter.X - 5000;
-                    if (bbxCenter.X > 5000) xShiftFromCenter = 5000 - bbxCenter.X;
+                    if (bbxCenter.X > 5000) xShiftFromCenter = bbxCenter.X - 5000;
 
                     double yShiftFromCenter = 0;
                     if (bbxCenter.Y < 5000) yShiftFromCenter = bbxCenter.Y - 5000;
-                    if (bbxCenter.Y > 5000) yShiftFromCenter = 5000 - bbxCenter.Y;
+                    if (bbxCenter.Y > 5000) yShiftFromCenter = bbxCenter.Y - 5000;
 
 
                     if (_oType == OutputType.SITEPLAN)
@@ -357,8 +356,8 @@ namespace PlayDesigner.UI
                     // Each loop counts how many ZoomFactor steps fit before the window fills the
                     // viewport in that direction; the smaller of the two keeps the whole window
                     // visible. A zero or negative width or height ends the loop at once.
-                    for (double i = this.CurrentZoomFactor; w * i < this.Scroller.ViewportWidth; i *= ZoomFactor) wFactor *= ZoomFactor;
-                    for (double i = this.CurrentZoomFactor; h * i < this.Scroller.ViewportHeight; i *= ZoomFactor) hFactor *= ZoomFactor;
+                    for (double i = this.CurrentZoomFactor; w * i * ZoomFactor < this.Scroller.ViewportWidth; i *= ZoomFactor) wFactor *= ZoomFactor;
+                    for (double i = this.CurrentZoomFactor; h * i * ZoomFactor < this.Scroller.ViewportHeight; i *= ZoomFactor) hFactor *= ZoomFactor;
 
                     this.Zoom(Math.Min(wFactor, hFactor));
 
@@ -389,8 +388,8 @@ namespace PlayDesigner.UI
                     double wFactor = 1;
                     double hFactor = 1;
 
-                    for (double i = this.CurrentZoomFactor; w * i < this.Scroller.ViewportWidth; i *= ZoomFactor) wFactor *= ZoomFactor;
-                    for (double i = this.CurrentZoomFactor; h * i < this.Scroller.ViewportHeight; i *= ZoomFactor) hFactor *= ZoomFactor;
+                    for (double i = this.CurrentZoomFactor; w * i * ZoomFactor < this.Scroller.ViewportWidth; i *= ZoomFactor) wFactor *= ZoomFactor;
+                    for (double i = this.CurrentZoomFactor; h * i * ZoomFactor < this.Scroller.ViewportHeight; i *= ZoomFactor) hFactor *= ZoomFactor;
 
                     this.Zoom(Math.Min(wFactor, hFactor), scroll);
                 }
