@@ -2236,7 +2236,7 @@ namespace PlayDesigner.UI
                     dt.KCD_Data.ADA_Counts.RRC = Calc_Required_Count("RC", dt.KCD_Data.ADA_Counts.EC + dt.KCD_Data.ADA_Counts.OEC, dt.KCD_Data.ADA_Counts.RC + dt.KCD_Data.ADA_Counts.ORC, dt.KCD_Data.ADA_Counts.UI);
                     dt.KCD_Data.ADA_Counts.RGC = Calc_Required_Count("GC", dt.KCD_Data.ADA_Counts.EC + dt.KCD_Data.ADA_Counts.OEC, dt.KCD_Data.ADA_Counts.RC + dt.KCD_Data.ADA_Counts.ORC, dt.KCD_Data.ADA_Counts.UI);
                     dt.KCD_Data.ADA_Counts.RTC = Calc_Required_Count("TC", dt.KCD_Data.ADA_Counts.EC + dt.KCD_Data.ADA_Counts.OEC, dt.KCD_Data.ADA_Counts.RC + dt.KCD_Data.ADA_Counts.ORC, dt.KCD_Data.ADA_Counts.UI);
-                    DT_Counts_Dictionary.Add(dt.KCD_Data.HeaderName, dt.KCD_Data.ADA_Counts);
+                    DT_Counts_Dictionary.Add(dt.KCD_Data.HeaderName, JsonConvert.DeserializeObject<ADACountsType>(JsonConvert.SerializeObject(dt.KCD_Data.ADA_Counts)));
                     if (dt.PricingOverrides.Count > 0)
                         _PricingOverridesDictionary.Add(dt.KCD_Data.HeaderName, dt.PricingOverrides);
                 }
@@ -3390,15 +3390,17 @@ namespace PlayDesigner.UI
                 {
                     DesignTab DT = tabItem as DesignTab;
                     if (NewPricingOverridesDictionary.ContainsKey(DT.KCD_Data.HeaderName))
-                        DT.PricingOverrides = NewPricingOverridesDictionary[DT.KCD_Data.HeaderName];
-                    // A locked design tab is unlocked so the new overrides can be applied. The
-                    // user is told first.
-                    if (DT.DesignLock == PlayDesignerData.LockState.Locked)
                     {
-                        var promptCaption = $"Submit Pricing Override(s)";
-                        System.Windows.MessageBox.Show($"In order to add or modify pricing overrides, PlayDesigner must unlock the DesignTab: {DT.KCD_Data.HeaderName}", promptCaption, MessageBoxButton.OK);
-                        DesignTabFunctions.UnlockSpecificDesignTab(DT);
-                    }    
+                        DT.PricingOverrides = NewPricingOverridesDictionary[DT.KCD_Data.HeaderName];
+                        // A locked design tab is unlocked so the new overrides can be applied. The
+                        // user is told first.
+                        if (DT.DesignLock == PlayDesignerData.LockState.Locked)
+                        {
+                            var promptCaption = $"Submit Pricing Override(s)";
+                            System.Windows.MessageBox.Show($"In order to add or modify pricing overrides, PlayDesigner must unlock the DesignTab: {DT.KCD_Data.HeaderName}", promptCaption, MessageBoxButton.OK);
+                            DesignTabFunctions.UnlockSpecificDesignTab(DT);
+                        }
+                    }
                 }
             }
         }
@@ -3428,7 +3430,8 @@ namespace PlayDesigner.UI
             _MainWindow.SP_ADA_Counts = SP_Counts_Temp;
             _MainWindow.AutoCalcSitePlanCounts = _AutoCalcSitePlanCounts;
 
-            // Area counts are pushed back before the pricing, which also unlocks any locked tabs.
+            // Area counts are pushed back before the pricing, which also unlocks the locked tabs it
+            // gives overrides to.
             UpdateAllDesignTabCounts();
             UpdateAllDesignTabPricingOverrides();
 
