@@ -344,7 +344,7 @@ namespace PlayDesigner.UI {
                                                     // Keyed by unrounded X only to skip points that
                                                     // share an X; each point is then stored under its
                                                     // rounded panel X, and a second point with the same
-                                                    // rounded X would make Add throw.
+                                                    // rounded X is skipped.
                                                     Dictionary<double, PlayDesigner.Data_Structures.MatePoint> OtherSwingMatePointsDict = new Dictionary<double, MatePoint>();
 
                                                     foreach (PlayDesigner.Data_Structures.MatePoint mp in MatePointsOrdered.ToList())
@@ -359,7 +359,8 @@ namespace PlayDesigner.UI {
                                                             double roundMissedMpY = Math.Round(missedMp.Y, 2);
                                                             mp.TranslatedPoint = new Point(roundMissedMpX, roundMissedMpY);
                                                             mp.Parent = component2D;
-                                                            OtherSwingMatePointsDict.Add(roundMissedMpX, mp);
+                                                            if (!OtherSwingMatePointsDict.ContainsKey(roundMissedMpX))
+                                                                OtherSwingMatePointsDict.Add(roundMissedMpX, mp);
                                                         }
                                                     }
 
@@ -374,13 +375,13 @@ namespace PlayDesigner.UI {
                                                         keys.Add(key);
                                                     }
                                                     
-                                                    // Aggregate throws when keys is empty, that is when
-                                                    // the swing piece has no mate point X other than
-                                                    // this seat's. On equal distance the later key is
-                                                    // kept.
-                                                    double closest = keys.Aggregate((x, y) => Math.Abs(x - targetX) < Math.Abs(y - targetX) ? x : y);
+                                                    // When keys is empty, that is when the swing piece
+                                                    // has no mate point X other than this seat's, no
+                                                    // spot is checked. On equal distance the later key
+                                                    // is kept.
+                                                    double closest = keys.Count > 0 ? keys.Aggregate((x, y) => Math.Abs(x - targetX) < Math.Abs(y - targetX) ? x : y) : targetX;
 
-                                                    if (OtherSwingMatePointsDict.ContainsKey(closest))
+                                                    if (keys.Count > 0 && OtherSwingMatePointsDict.ContainsKey(closest))
                                                     {
                                                         MatePoint mp = OtherSwingMatePointsDict[closest];
 
