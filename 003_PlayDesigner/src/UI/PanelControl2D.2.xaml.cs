@@ -497,9 +497,9 @@ namespace PlayDesigner.UI
 									{
 										Component2D pickedDefault = invalidSwings.First();
 										// Mate points are sorted by X and deduplicated by local X.
-										// The dictionary is keyed by the rounded panel X, so two
-										// points mapping to the same rounded panel X make Add
-										// throw.
+										// The dictionary is keyed by the rounded panel X, so only
+										// the first point mapping to a given rounded panel X is
+										// kept.
 										var sortedp = pickedDefault.MatePoints.OrderBy(mp => mp.Point.X).Select(mp => mp);
 										Dictionary<double, MatePoint> mpDict = new Dictionary<double, MatePoint>();
 										foreach (MatePoint mp in sortedp.ToList())
@@ -516,7 +516,8 @@ namespace PlayDesigner.UI
 
 												mp.TranslatedPoint = new Point(pickedDefaultMpLeft, pickedDefaultMpTop);
 												mp.Parent = comp2d;
-												mpDict.Add(pickedDefaultMpLeft, mp);
+												if (!mpDict.ContainsKey(pickedDefaultMpLeft))
+													mpDict.Add(pickedDefaultMpLeft, mp);
 											}
 										}
 
@@ -528,13 +529,13 @@ namespace PlayDesigner.UI
 										{
 											// The point exactly at the seat's own X is excluded,
 											// so the nearest other point is chosen. An empty idC
-											// makes Aggregate throw.
+											// leaves no point to check.
 											if (idd == targetX) continue;
 											idC.Add(idd);
 										}
 
-										double closest = idC.Aggregate((x, y) => Math.Abs(x - targetX) < Math.Abs(y - targetX) ? x : y);
-										if (mpDict.ContainsKey(closest))
+										double closest = idC.Count > 0 ? idC.Aggregate((x, y) => Math.Abs(x - targetX) < Math.Abs(y - targetX) ? x : y) : targetX;
+										if (idC.Count > 0 && mpDict.ContainsKey(closest))
 										{
 											MatePoint targetMatePoint_o = mpDict[closest];
 
