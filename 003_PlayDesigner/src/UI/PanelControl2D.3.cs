@@ -101,7 +101,7 @@ namespace PlayDesigner.UI
                                 // totalheight so both sides compare the same way. For example, a
                                 // dependent of height 48 with offset 12 (60) beats one of 56 with
                                 // no offset (56).
-                                if (newTotalHeight > tallest.DesignHeight + totalheight) // Finds the tallest dependent component
+                                if (tallest == null || newTotalHeight > tallest.DesignHeight + totalheight) // Finds the tallest dependent component
                                 {
                                     tallest = dependent;
                                     totalheight = OffsetHeight;
@@ -155,11 +155,10 @@ namespace PlayDesigner.UI
 
                 string mountType = "In_Ground";
 
-                // The restricted flag is turned into a forced mount here and then cleared.
+                // The restricted flag is turned into a forced mount here.
                 if (FoundRestriced)
                 {
                     forceMountingType = "In_Ground";
-                    FoundRestriced = false;
                 }
 
 
@@ -674,7 +673,7 @@ namespace PlayDesigner.UI
                 }
                 pcount--;
             }
-            catch { }
+            catch { pcount--; }
         }
         // Add multiple version so it updates the post twice, which avoids issues where the datagrid doesn't properly update the height value for the shorter post.
         public void UpdatePosts(Component2D component2D, bool Execute, int multiple)
