@@ -188,7 +188,11 @@ namespace PlayDesigner.UI
                         }
                     }
                     catch
-                    { }
+                    {
+                        Data_Structures.Errors.Instance.AddError($"Component {ap.Filename} failed to load.  Please update your PlayDesigner Library.");
+                        if (DesignTabFunctions.GetComponent2DFromID(ParentTab, ap.ID) == null)
+                            ap.ID = new Guid();
+                    }
                 }
             }
         }
@@ -317,7 +321,9 @@ namespace PlayDesigner.UI
                         }
                     }
                     catch
-                    { }
+                    {
+                        Data_Structures.Errors.Instance.AddError($"Component {ap.Filename} failed to load.  Please update your PlayDesigner Library.");
+                    }
                 }
             }
 
