@@ -198,7 +198,7 @@ namespace PlayDesigner.UI
                             {
                                 var c2d = DesignTabFunctions.GetComponent2DFromID(this.ParentTab, ap.ID);
                                 if (c2d == null) { continue; }
-                                if ((c2d.DesignHeight - (increment * component2D.Increment)) == component2D.DesignHeight)
+                                if ((c2d.DesignHeight + (increment * component2D.Increment)) == component2D.DesignHeight)
                                     AdjustComponentHeightByInches(c2d, (component2D.Increment * -1));
                             }
                         }
@@ -353,14 +353,14 @@ namespace PlayDesigner.UI
                         {
                             var c2d = DesignTabFunctions.GetComponent2DFromID(this.ParentTab, ap.ID);
                             if (c2d == null) { continue; }
-                            // Attachments are gathered per selected part with no de-duplication. A
-                            // part that is both selected and attached, or attached to two selected
-                            // parts, appears more than once in the list and is moved each time it
-                            // appears.
+                            // Attachments are gathered per selected part. A part that is both
+                            // selected and attached, or attached to two selected parts, is reduced
+                            // to one entry before anything is moved.
                             modifiedComponent2DLists.Add(c2d);
                         }
                     }
                 }
+                modifiedComponent2DLists = modifiedComponent2DLists.Distinct().ToList();
                 // Move the position of Single Special Case i.e. POSTS
                 // This will handle when posts are selected/rotated on their own by themselves
                 foreach (Component2D c in modifiedComponent2DLists)
@@ -460,9 +460,10 @@ namespace PlayDesigner.UI
             modifiedComponent2DLists.Add(component);
             foreach (AttachmentPoint ap in component.AttachmentPoints)
             {
-                // Attachments are added without a null check, so every attachment ID must resolve
-                // on this tab before this loop reads their positions.
-                modifiedComponent2DLists.Add(DesignTabFunctions.GetComponent2DFromID(this.ParentTab, ap.ID));
+                // An attachment ID that no longer resolves to a part on this tab is skipped.
+                var attached = DesignTabFunctions.GetComponent2DFromID(this.ParentTab, ap.ID);
+                if (attached != null)
+                    modifiedComponent2DLists.Add(attached);
             }
 
             // Move the position of Single Special Case i.e. POSTS
