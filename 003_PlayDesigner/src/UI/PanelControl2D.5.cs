@@ -516,8 +516,7 @@ namespace PlayDesigner.UI
 
         /// <summary>
         /// Walks the same mate-type rules as the snap search, using the given flag in place of the
-        /// allowed-families step. The result it returns is matePointFound, and MatePossible changes
-        /// only the local copy.
+        /// allowed-families step. It returns MatePossible as updated by the matching rules.
         /// </summary>
         public bool CheckIfMatePossible(Component2D component2D, bool UseAllowedFamiliesRule, string componentToTestMateType, string component_2dMateType, bool MatePossible)
         {
@@ -616,7 +615,7 @@ namespace PlayDesigner.UI
 
                 }
             }
-            return matePointFound;
+            return MatePossible;
         }
 
         /// <summary>
