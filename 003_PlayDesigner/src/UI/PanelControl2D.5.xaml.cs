@@ -858,6 +858,12 @@ namespace PlayDesigner.UI
                         Component2D newPost = new Component2D();
 
                         newPost = Utilities.Utilities.LoadComponent2D(swapPost, _parentTab.LibraryPath);
+                        if (newPost == null)
+                        {
+                            // The removed post is put back when its replacement cannot be loaded.
+                            InvokeComponentAdded(post);
+                            return false;
+                        }
                         if (newPost != null)
                         {
                             newPost.ID = post.ID;
@@ -894,8 +900,7 @@ namespace PlayDesigner.UI
                             }
                         }
 
-                        // If loading fails, nothing replaces the post that was removed, yet the
-                        // method still returns true.
+                        // A failed load has already returned above, with the old post put back.
                         if (newPost != null)
                             InvokeComponentAdded(newPost);
 
