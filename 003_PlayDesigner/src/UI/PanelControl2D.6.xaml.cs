@@ -352,7 +352,7 @@ namespace PlayDesigner.UI
         {
             var result = from child in this.Children.Cast<UIElement>()
                          where (child is Component2D &&
-                         ((child as Component2D).Family.ToUpper().Contains("ROOFS") || (child as Component2D).Family.ToUpper().Contains("CANOPIES")))
+                         (child as Component2D).Family != null && ((child as Component2D).Family.ToUpper().Contains("ROOFS") || (child as Component2D).Family.ToUpper().Contains("CANOPIES")))
                          select child as Component2D;
             return result;
         }
