@@ -378,8 +378,8 @@ namespace PlayDesigner.UI
             {
                 try
                 {
-                    // Any failure in loading or setting up the new part is swallowed. The old part
-                    // is already deleted at that point, so it is simply gone.
+                    // Any failure in loading or setting up the new part is recorded as an error. The
+                    // old part is already deleted at that point, so it is gone.
                     Component2D newComponent = Utilities.Utilities.LoadComponent2D(fileName, ParentTab.LibraryPath);
                     newComponent.Position = oldComponent.Position;
                     newComponent.DesignHeight = oldComponent.DesignHeight;
@@ -422,6 +422,7 @@ namespace PlayDesigner.UI
                 }
                 catch
                 {
+                    Errors.Instance.AddError(String.Format("Component {0} failed to load.  Please update your PlayDesigner Library.", fileName));
                 }
             }
         }
