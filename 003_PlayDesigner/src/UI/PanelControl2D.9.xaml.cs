@@ -269,7 +269,7 @@ namespace PlayDesigner.UI
 						if(ComponentDataDictionary.Instance[DependentComponent.FileName].PostCapsRequired
 							& AddCaps)
 						{
-							AddDefaultPostCap(post, "DOME");
+							AddDefaultPostCap(posts[0], "DOME");
 						}
 						else
 						{
@@ -509,7 +509,7 @@ namespace PlayDesigner.UI
 				//Remove and delete existing post cap
 				Component2D comp = DesignTabFunctions.GetComponent2DFromID(ParentTab, post.AccessoryLocations[0].AccessoryID);
 				post.AccessoryLocations.RemoveAt(0);
-				DesignTabFunctions.DeleteComponentByGUID(ParentTab, comp.ID, false, false);
+				if(comp != null) DesignTabFunctions.DeleteComponentByGUID(ParentTab, comp.ID, false, false);
 			}
 			if(ParentTab.KCD_Data.SystemType.ToUpper() == "R5" || ParentTab.KCD_Data.SystemType.ToUpper() == "RH5")
 			{
