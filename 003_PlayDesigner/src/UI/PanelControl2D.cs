@@ -325,9 +325,9 @@ namespace PlayDesigner.UI
                                                         mp.Parent = component2D;
 
                                                         // The key is the rounded panel X of the point, so
-                                                        // two local X values that round to the same panel X
-                                                        // would make Add throw.
-                                                        swingCandidates.Add(adjust_child_x, mp);
+                                                        // only the first point at each rounded panel X
+                                                        // is kept.
+                                                        if (!swingCandidates.ContainsKey(adjust_child_x)) swingCandidates.Add(adjust_child_x, mp);
 
                                                     }
                                                 }
@@ -344,7 +344,7 @@ namespace PlayDesigner.UI
                                                     continue;
                                                 }
                                                 // Picks the key closest to the target position, excluding the target itself.
-                                                double nearestPoint = differences.Aggregate((x, y) => Math.Abs(x - targetX) < Math.Abs(y - targetX) ? x : y);
+                                                double nearestPoint = differences.Count > 0 ? differences.Aggregate((x, y) => Math.Abs(x - targetX) < Math.Abs(y - targetX) ? x : y) : double.NaN;
                                                 if (swingCandidates.ContainsKey(nearestPoint))
                                                 {
                                                     MatePoint candidate = swingCandidates[nearestPoint];
@@ -379,7 +379,7 @@ namespace PlayDesigner.UI
                                                     if (FullBucketSeatsList.Count() > 0)
                                                     {
                                                         bool test = false;
-                                                        foreach (Component2D FBS in FullBucketChains)
+                                                        foreach (Component2D FBS in fullBucketChains)
                                                         {
                                                             if (FBS.ComponentName.ToUpper().Contains("FULL BUCKET"))
                                                             {
