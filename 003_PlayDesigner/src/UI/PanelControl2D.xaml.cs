@@ -86,6 +86,7 @@ namespace PlayDesigner.UI
 
         #region fields
         private bool _isDropping;
+        private bool _leavePending;
         private bool _ShowErrors;
         private List<string> OmitFamilies = new List<string>() { "Posts", "Post Caps", "Fillers" };
         const int _heightIncrement = 6;
@@ -353,6 +354,7 @@ namespace PlayDesigner.UI
 
                 // Only one part may be in flight at a time; a repeated DragEnter while a part is
                 // already on the canvas is ignored so a second copy is not added.
+                _leavePending = false;
                 if (_isDropping) return;
 
                 _isDropping = true;
@@ -423,20 +425,29 @@ namespace PlayDesigner.UI
 
         private void Canvas_DragLeave(object sender, DragEventArgs e)
         {
-            // A DragLeave raised by a child rather than by the canvas itself is ignored, since the
-            // pointer has not left the surface.
-            if (_isDropping && e.Source != sender)
+            // WPF raises DragLeave on the element the pointer was last over, by the canvas or by
+            // a part, also when the pointer only moves between the bare canvas and a part (the
+            // dragged part among them). Such a move raises a DragEnter inside the canvas straight
+            // after, which clears _leavePending, so the part is removed only once the pointer has
+            // left the surface.
+            if (_isDropping)
             {
-                try
+                _leavePending = true;
+                Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    _isDropping = false;
-                    // The part added on DragEnter is assumed to be the last child, so removing at
-                    // Count - 1 drops it; anything appended to Children during the drag would be
-                    // removed instead.
-                    this.Children.RemoveAt(this.Children.Count - 1);
-                    e.Handled = true;
-                }
-                catch (Exception) { }
+                    if (!_leavePending || !_isDropping) return;
+                    _leavePending = false;
+                    try
+                    {
+                        _isDropping = false;
+                        // The part added on DragEnter is assumed to be the last child, so removing
+                        // at Count - 1 drops it; anything appended to Children during the drag
+                        // would be removed instead.
+                        this.Children.RemoveAt(this.Children.Count - 1);
+                    }
+                    catch (Exception) { }
+                }));
+                e.Handled = true;
             }
         }
 
