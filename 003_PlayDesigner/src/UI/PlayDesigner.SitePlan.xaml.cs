@@ -392,11 +392,17 @@ namespace PlayDesigner.UI
             try
             {
                 // Ensure the points are properly ordered
-                if (ll.X > ur.X || ll.Z > ur.Z)
+                if (ll.X > ur.X)
                 {
-                    var temp = ll;
-                    ll = ur;
-                    ur = temp;
+                    var temp = ll.X;
+                    ll.X = ur.X;
+                    ur.X = temp;
+                }
+                if (ll.Z > ur.Z)
+                {
+                    var temp = ll.Z;
+                    ll.Z = ur.Z;
+                    ur.Z = temp;
                 }
 
                 // Apply the offset
@@ -518,8 +524,8 @@ namespace PlayDesigner.UI
             foreach (System.Windows.Point p in poly.Points)
             {
                 m.Positions.Add(new Point3D(p.X, 0, p.Y));
-                // Texture coordinates are the raw plan coordinates. Together with the absolute
-                // tileSize viewport, this makes the image repeat every tileSize plan units.
+                // Texture coordinates are the raw plan coordinates. The viewport is relative to
+                // their bounds, so a tileSize of 0.25 repeats the image 4 by 4 over the polygon.
                 m.TextureCoordinates.Add(new System.Windows.Point(p.X, p.Y));
             }
 
