@@ -374,10 +374,10 @@ namespace PlayDesigner.UI
 
             // Calculate the camera's position and direction given the object's bounding box size
             double theta = cameraDirection * System.Math.PI / 180;
-            double cameraX = objectCenter.X + cameraDistance * System.Math.Sin(theta);
-            // Y takes the sine of the pitch, while X uses only the yaw. With pitch 0 and yaw 0,
-            // the camera sits straight along +Z from the centre.
-            double cameraY = objectCenter.Y + cameraDistance * System.Math.Cos(theta) * System.Math.Sin(cameraAngle * System.Math.PI / 180);
+            double cameraX = objectCenter.X + cameraDistance * System.Math.Cos(cameraAngle * System.Math.PI / 180) * System.Math.Sin(theta);
+            // Y takes the sine of the pitch, while X and Z scale the yaw by the cosine of the
+            // pitch. With pitch 0 and yaw 0, the camera sits straight along +Z from the centre.
+            double cameraY = objectCenter.Y + cameraDistance * System.Math.Sin(cameraAngle * System.Math.PI / 180);
             double cameraZ = objectCenter.Z + cameraDistance * System.Math.Cos(cameraAngle * System.Math.PI / 180) * System.Math.Cos(theta);
             var cameraPosition = new System.Windows.Media.Media3D.Point3D(cameraX, cameraY, cameraZ);
             var cameraDirectionPoint = objectCenter;
