@@ -739,8 +739,8 @@ namespace PlayDesigner.UI
             // The tree is rebuilt from Selected3DViews, so that set decides the final check
             // states; the direct IsChecked changes above are replaced by the rebuild.
             Build3DViewsTree();
-            BuildTopViewsListView();
-            BuildCoverPageTopViewsListView();
+            RebuildKeepingChecks(tvTopViews, BuildTopViewsListView);
+            RebuildKeepingChecks(tvCoverPageTopViews, BuildCoverPageTopViewsListView);
         }
 
         private void OtherSelectCb_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -823,8 +823,25 @@ namespace PlayDesigner.UI
             }
 
             Build3DViewsTree();
-            BuildTopViewsListView();
-            BuildCoverPageTopViewsListView();
+            RebuildKeepingChecks(tvTopViews, BuildTopViewsListView);
+            RebuildKeepingChecks(tvCoverPageTopViews, BuildCoverPageTopViewsListView);
+        }
+
+        private void RebuildKeepingChecks(ItemsControl list, Action rebuild)
+        {
+            Dictionary<string, bool?> states = new Dictionary<string, bool?>();
+            foreach (var item in list.Items)
+            {
+                CheckBox cb = (item is ListViewItem) ? (item as ListViewItem).Content as CheckBox : null;
+                if (cb != null && cb.Content != null) states[cb.Content.ToString()] = cb.IsChecked;
+            }
+            rebuild();
+            foreach (var item in list.Items)
+            {
+                CheckBox cb = (item is ListViewItem) ? (item as ListViewItem).Content as CheckBox : null;
+                bool? state;
+                if (cb != null && cb.Content != null && states.TryGetValue(cb.Content.ToString(), out state)) cb.IsChecked = state;
+            }
         }
 
         private void SelectAllTopViewsBtn_Click(object sender, RoutedEventArgs e)
