@@ -123,27 +123,21 @@ namespace PlayDesigner.UI
                         // load line items
                         string detailsTable = QuoteDataSource[quote.SourceTable]["Details"];
                         string componentsTable = QuoteDataSource[quote.SourceTable]["Components"];
-                        quote.LineItems = GALMELIN_Quavivan.GetPDQuoteDetails(detailsTable, componentsTable, quote.QuoteNumber);
-
-                        // The lookup is repeated with a delay for as long as it returns null, so a
-                        // null result is treated as "not ready yet" rather than as "no details".
-                        // An empty list is not null and ends the loop.
-                        while (quote.LineItems == null)
-                        {
-                            Utilities.Utilities.ThreadDelay();
-                            quote.LineItems = GALMELIN_Quavivan.GetPDQuoteDetails(detailsTable, componentsTable, quote.QuoteNumber);
-                        }
+                        var lineItems = GALMELIN_Quavivan.GetPDQuoteDetails(detailsTable, componentsTable, quote.QuoteNumber);
 
                         // load shipping data
                         quote.ShippingData = GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[quote.SourceTable]["Shipping"], quote.QuoteNumber);
 
-                        // Shipping data follows the same rule as the line items: null means retry,
-                        // and anything else, including empty data, is kept.
-                        while (quote.ShippingData == null)
+                        // A null result from either lookup means the database did not answer. The
+                        // details row is closed and the quote keeps its empty list, so a later
+                        // selection tries again. An empty list or empty shipping data is kept.
+                        if (lineItems == null || quote.ShippingData == null)
                         {
-                            Utilities.Utilities.ThreadDelay();
-                            quote.ShippingData = GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[quote.SourceTable]["Shipping"], quote.QuoteNumber);
+                            CloseDetailsRow();
+                            WaitBorder.Visibility = Visibility.Hidden;
+                            return;
                         }
+                        quote.LineItems = lineItems;
                     }
 
                     // if error on load no line items
@@ -258,11 +252,14 @@ namespace PlayDesigner.UI
 
                         } // adding detail rows to StackPanel
 
+                        bool detailsAlreadyOpen = DetailsRow.Height.IsAbsolute && DetailsRow.Height.Value == 229;
+
                         // expand the details row
                         DetailsRow.Height = new GridLength(229);
 
                         // shrink the quotes list height
-                        QuotesLineItemStack.Height = QuotesLineItemStack.Height - 229;
+                        if (!detailsAlreadyOpen)
+                            QuotesLineItemStack.Height = QuotesLineItemStack.Height - 229;
 
                         UpdateLayout();
                     }
