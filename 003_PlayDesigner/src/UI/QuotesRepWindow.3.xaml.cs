@@ -399,20 +399,12 @@ namespace PlayDesigner.UI
                 string componentsTableName = QuoteDataSource[lineitem.SourceTable]["Components"];
                 string shippingTableName = QuoteDataSource[lineitem.SourceTable]["Shipping"];
 
-                lineitem.LineItems = Utilities.GALMELIN_Quavivan.GetPDQuoteDetails(detailsTableName, componentsTableName, lineitem.QuoteNumber);
-                // A null result counts as a failed query and is retried after ThreadDelay with no
-                // retry limit, so this call does not return until the database answers.
-                while (lineitem.LineItems == null)
-                {
-                    Utilities.Utilities.ThreadDelay();
-                    lineitem.LineItems = Utilities.GALMELIN_Quavivan.GetPDQuoteDetails(detailsTableName, componentsTableName, lineitem.QuoteNumber);
-                }
+                var lineItems = Utilities.GALMELIN_Quavivan.GetPDQuoteDetails(detailsTableName, componentsTableName, lineitem.QuoteNumber);
                 lineitem.ShippingData = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(shippingTableName, lineitem.QuoteNumber);
-                while (lineitem.ShippingData == null)
-                {
-                    Utilities.Utilities.ThreadDelay();
-                    lineitem.ShippingData = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(shippingTableName, lineitem.QuoteNumber);
-                }
+                // A null result from either query means the database did not answer: nothing is
+                // opened and the quote keeps its empty list, so a later load queries again.
+                if (lineItems == null || lineitem.ShippingData == null) return;
+                lineitem.LineItems = lineItems;
             }
 
             Dictionary<string, OrderDetail> itemsMade = new Dictionary<string, OrderDetail>();
@@ -433,11 +425,8 @@ namespace PlayDesigner.UI
             if (lineitem.LineItems.Count > 0)
             {
                 var DistributorDictionary = Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
-                while (DistributorDictionary == null)
-                {
-                    Utilities.Utilities.ThreadDelay();
-                    DistributorDictionary = Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
-                }
+                // A null result opens nothing, as above.
+                if (DistributorDictionary == null) return;
                 var distributor = GetDistributorFromCompanyName(lineitem.CompanyName, DistributorDictionary);
                 // create order object as plain string(then we'll convert it with .ToCurrency()), or else we will get symbol from db conversion already in culture.
                 if (lineitem.Freight.ToUpper() == "CALL")
@@ -674,7 +663,7 @@ namespace PlayDesigner.UI
         /// <summary>
         /// Builds the price-quotation PDF: the first page always, plus the additional pages when
         /// the line count needs them. The file is saved to filename and opened in the default
-        /// viewer. Errors are only written to the console.
+        /// viewer. Errors are written to the console and shown to the user.
         /// </summary>
         public void CreateQuoteDocument(Order order, string filename)
         {
@@ -710,6 +699,7 @@ namespace PlayDesigner.UI
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -737,7 +727,7 @@ namespace PlayDesigner.UI
                     double calc = numPages % MaxLinesPerAdditionalPage == 0
                         ? Convert.ToDouble((Convert.ToDouble(numPages) / MaxLinesPerAdditionalPage))
                         : Convert.ToDouble((Convert.ToDouble(numPages) / MaxLinesPerAdditionalPage) + 1);
-                    return Convert.ToInt32(Math.Round(calc + 0.5, 0));
+                    return Convert.ToInt32(Math.Round(calc + 0.5, 0, MidpointRounding.AwayFromZero));
                 }
             }
             catch (Exception ex)
