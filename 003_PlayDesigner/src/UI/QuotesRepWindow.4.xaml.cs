@@ -23,9 +23,9 @@ namespace PlayDesigner.UI
         /// <summary>
         /// Draws page one of a printable price quote onto a new page appended to the document. It
         /// covers the header, the bill-to and ship-to boxes, the line-item table, the totals, the
-        /// notes and the footer. The page is always added and returned, even if drawing throws
-        /// partway, because the catch block only logs the message. A failure therefore leaves a
-        /// partly drawn page in the document rather than no page. TotalPages is printed in the
+        /// notes and the footer. If drawing throws partway, the catch block logs the message,
+        /// removes the page from the document and rethrows. A failure therefore leaves no partly
+        /// drawn page in the document. TotalPages is printed in the
         /// footer, and it also decides whether optional lines can fit on this page.
         /// </summary>
         private PdfPage CreatePriceQuote_FirstPage(PdfDocument document, Order order, bool ShowDates, int TotalPages)
@@ -33,8 +33,8 @@ namespace PlayDesigner.UI
             // Create an empty page
             PdfPage page = document.AddPage();
 
-            // Any exception from here on is written to the console and swallowed. The caller gets
-            // the page back with whatever was drawn before the failure.
+            // Any exception from here on is written to the console, the page is removed from the
+            // document and the exception is passed on to the caller.
             try
             {
                 // Prepare for using PDFSharp
@@ -1856,11 +1856,10 @@ namespace PlayDesigner.UI
                     }
                 }
 
-                // This comes from the database on every call. Null is treated as not ready yet,
-                // and the loop waits and asks again with no limit, so a source that always returns
-                // null makes this call hang.
+                // This comes from the database on every call. A null result is asked for once
+                // more after a delay; if it is still null, no notes are drawn.
                 IEnumerable<KeyValuePair<int, QuoteNote>> QuoteNotes = Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
-                while (QuoteNotes == null)
+                if (QuoteNotes == null)
                 {
                     Utilities.Utilities.ThreadDelay();
                     QuoteNotes = Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
@@ -1868,7 +1867,7 @@ namespace PlayDesigner.UI
 
                 // When there are no notes at all, the preliminary disclaimer is skipped as well,
                 // even for an unlocked order.
-                if(QuoteNotes.Count() > 0)
+                if(QuoteNotes != null && QuoteNotes.Count() > 0)
                 {
                     //Type text color
                     XColor quote_type_color = new XColor
@@ -2043,10 +2042,11 @@ namespace PlayDesigner.UI
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                document.Pages.Remove(page);
+                throw;
             }
 
-            // This return is reached after a swallowed exception too, so callers cannot tell a
-            // complete page from a partial one.
+            // This return is reached only when the whole page was drawn.
             return page;
         }
     }
