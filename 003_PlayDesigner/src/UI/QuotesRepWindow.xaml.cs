@@ -133,15 +133,15 @@ namespace PlayDesigner.UI
             // Distributor companies come from a remote lookup, and the window cannot fill the
             // company filter without them.
             _DistributorCompanies = GALMELIN_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
-            // Retries with a delay for as long as the lookup returns null, blocking the UI thread
-            // inside the constructor. If the lookup keeps failing, the window never opens.
-            while (_DistributorCompanies == null)
+            // Retries once with a delay if the lookup returns null, so a failing lookup cannot
+            // keep the window from opening.
+            if (_DistributorCompanies == null)
             {
                 Utilities.Utilities.ThreadDelay();
                 _DistributorCompanies = GALMELIN_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
             }
 
-            // After the loop the dictionary cannot be null. Any non-null result, even an empty
+            // The dictionary is still null if the retry also failed. Any non-null result, even an empty
             // one, leaves just the blank entry in the list.
             if (_DistributorCompanies != null)
             {
