@@ -141,24 +141,28 @@ namespace PlayDesigner.UI
                         string detailTableA = QuoteDataSource[quote.SourceTable]["Details"];
                         string detailTableB = QuoteDataSource[quote.SourceTable]["Components"];
 
-                        quote.LineItems = GALMELIN_Quavivan.GetPDQuoteDetails(detailTableA, detailTableB, quote.QuoteNumber);
-                        // A null result is retried after a delay until the database returns a
-                        // list. This loop does not exit while the call keeps returning null.
-                        while (quote.LineItems == null)
+                        var lineItems = GALMELIN_Quavivan.GetPDQuoteDetails(detailTableA, detailTableB, quote.QuoteNumber);
+                        // A null result means the database did not return a list. The details row
+                        // is closed and the quote keeps its empty list, so a later selection tries again.
+                        if (lineItems == null)
                         {
-                            Utilities.Utilities.ThreadDelay();
-                            quote.LineItems = GALMELIN_Quavivan.GetPDQuoteDetails(detailTableA, detailTableB, quote.QuoteNumber);
+                            CloseDetailsRow();
+                            WaitBorder.Visibility = Visibility.Collapsed;
+                            return;
                         }
 
                         string shippingTable = QuoteDataSource[quote.SourceTable]["Shipping"];
 
                         quote.ShippingData = GALMELIN_Quavivan.GetPDQuotesShipping(shippingTable, quote.QuoteNumber);
-                        // Shipping data is retried in the same way until it is non-null.
-                        while (quote.ShippingData == null)
+                        // A null shipping result is handled in the same way, before the line items
+                        // are kept.
+                        if (quote.ShippingData == null)
                         {
-                            Utilities.Utilities.ThreadDelay();
-                            quote.ShippingData = GALMELIN_Quavivan.GetPDQuotesShipping(shippingTable, quote.QuoteNumber);
+                            CloseDetailsRow();
+                            WaitBorder.Visibility = Visibility.Collapsed;
+                            return;
                         }
+                        quote.LineItems = lineItems;
                     }
 
                     // If the quote still has no line items after the fetch, the details row is
@@ -248,9 +252,12 @@ namespace PlayDesigner.UI
                             idx++;
                         }
                         // The details row takes a fixed 229 units, and the quote list shrinks by
-                        // that same amount so the two fit together.
+                        // that same amount when the row opens so the two fit together.
+                        if (DetailsRow.Height.Value != 229)
+                        {
+                            QuotesLineItemStack.Height -= 229;
+                        }
                         DetailsRow.Height = new GridLength(229);
-                        QuotesLineItemStack.Height -= 229;
                         UpdateLayout();
 
                     }
