@@ -76,25 +76,15 @@ namespace PlayDesigner.UI
                 string tableName = QuoteDataSource[lineitem.SourceTable]["Details"];
                 string tableName1 = QuoteDataSource[lineitem.SourceTable]["Components"];
                 string tableName2 = QuoteDataSource[lineitem.SourceTable]["Shipping"];
-                lineitem.LineItems = GALMELIN_Quavivan.GetPDQuoteDetails(tableName, tableName1, lineitem.QuoteNumber);
-                
-                // A null result is treated as a failed fetch and retried after a delay with no
-                // limit, so this blocks until the database answers. An empty list is accepted and
-                // ends the loop.
-                while (lineitem.LineItems == null)
-                {
-                    Utilities.Utilities.ThreadDelay();
-                    lineitem.LineItems = GALMELIN_Quavivan.GetPDQuoteDetails(tableName, tableName1, lineitem.QuoteNumber);
-                }
+                var lineItems = GALMELIN_Quavivan.GetPDQuoteDetails(tableName, tableName1, lineitem.QuoteNumber);
                 
                 lineitem.ShippingData = GALMELIN_Quavivan.GetPDQuotesShipping(tableName2, lineitem.QuoteNumber);
-                // Same unbounded retry for the shipping record. It must be non-null because
+                // A null result from either fetch means the database did not answer: nothing is
+                // opened and the quote keeps its empty list, so a later load fetches again. An
+                // empty list is accepted. The shipping record must be non-null because
                 // FreightCharge is written to it below.
-                while (lineitem.ShippingData == null)
-                {
-                    Utilities.Utilities.ThreadDelay();
-                    lineitem.ShippingData = GALMELIN_Quavivan.GetPDQuotesShipping(tableName2, lineitem.QuoteNumber);
-                }
+                if (lineItems == null || lineitem.ShippingData == null) return;
+                lineitem.LineItems = lineItems;
             }
             Dictionary<string, OrderDetail> NonPDDetails = new Dictionary<string, OrderDetail>();
             if (lineitem.LineItems.Count > 0)
@@ -114,13 +104,9 @@ namespace PlayDesigner.UI
             if (lineitem.LineItems.Count > 0)
             {
                 Dictionary<string, Distributor> DistributorDictionary = GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
-                // The whole distributor table is fetched again for each quote opened, with the
-                // same unbounded retry on null.
-                while (DistributorDictionary == null)
-                {
-                    Utilities.Utilities.ThreadDelay();
-                    DistributorDictionary = GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
-                }
+                // The whole distributor table is fetched again for each quote opened. A null
+                // result opens nothing, as above.
+                if (DistributorDictionary == null) return;
                 Distributor CompanyDistributor = GetDistributorFromCompanyName(lineitem.CompanyName, DistributorDictionary);
                
                 // A freight value of "CALL" in any case is read as zero freight.
@@ -316,10 +302,9 @@ namespace PlayDesigner.UI
         private void SearchQuotesBtn_Click(object sender, RoutedEventArgs e)
         {
             bool open = false;
-            // The search panel opens only when it is currently collapsed. ToggleInterface(false)
-            // sets Hidden rather than Collapsed, so after a close this test no longer sees the
-            // panel as collapsed.
-            if (TopSearchStack != null &&  TopSearchStack.Visibility == Visibility.Collapsed) open = true;
+            // The search panel opens only when it is not currently visible, whether collapsed or
+            // hidden by ToggleInterface(false).
+            if (TopSearchStack != null &&  TopSearchStack.Visibility != Visibility.Visible) open = true;
             ToggleInterface(open);
         }
 
@@ -356,8 +341,7 @@ namespace PlayDesigner.UI
 
         /// <summary>
         /// Builds the price quotation, saves it to filename and opens it with the shell's default
-        /// handler for the file type. Any failure is written to the console and nothing is shown to
-        /// the user.
+        /// handler for the file type. Any failure is written to the console and shown to the user.
         /// </summary>
         public void CreateQuoteDocument(Order order, string filename)
         {
@@ -387,6 +371,7 @@ namespace PlayDesigner.UI
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -408,7 +393,7 @@ namespace PlayDesigner.UI
                 {
                     double RemainingSpace = NumLines - MaxLinesPerFirstPage;
                     double AdditionalSpace = (RemainingSpace % MaxLinesPerAdditionalPage == 0) ? Convert.ToDouble(RemainingSpace / MaxLinesPerAdditionalPage) : Convert.ToDouble(RemainingSpace / MaxLinesPerAdditionalPage) + 1;
-                    return Convert.ToInt32(Math.Round(AdditionalSpace + .5, 0));
+                    return Convert.ToInt32(Math.Round(AdditionalSpace + .5, 0, MidpointRounding.AwayFromZero));
                 }
             }
             catch (Exception ex)
