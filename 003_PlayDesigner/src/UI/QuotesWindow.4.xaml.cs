@@ -21,8 +21,8 @@ namespace PlayDesigner.UI
     {
         /// <summary>
         /// Adds one US Letter page (612 x 792 points) to the document and draws the whole first
-        /// page of the quote on it. The page is returned even when drawing throws part way, so the
-        /// caller can get a partly drawn page. ShowDates is not read here.
+        /// page of the quote on it. If drawing throws part way, the page is removed from the
+        /// document and the exception is passed on to the caller. ShowDates is not read here.
         /// </summary>
         PdfPage CreatePriceQuote_FirstPage(PdfDocument document, Order order, Boolean ShowDates, int TotalPages)
         {
@@ -329,15 +329,14 @@ namespace PlayDesigner.UI
                 // starts at 759, so six notes fill 695 to 755 before they reach it.
                 int YPosition = 695;
                 var allQuoteNotes = Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
-                // A null result makes this retry after ThreadDelay, with no limit, until
-                // GetQuoteNotes returns a list. An empty list is not null: it ends the loop and
-                // simply draws no notes.
-                while (allQuoteNotes == null) {
+                // A null result makes this retry once after ThreadDelay. If GetQuoteNotes still
+                // returns null, or returns an empty list, no notes are drawn.
+                if (allQuoteNotes == null) {
                     Utilities.Utilities.ThreadDelay();
                     allQuoteNotes = Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
                 }
 
-                if (allQuoteNotes.Count > 0) {
+                if (allQuoteNotes != null && allQuoteNotes.Count > 0) {
                     XColor bgColor20 = new XColor();
                     bgColor20.A = 00f;
                     bgColor20.R = 255;
@@ -1481,9 +1480,11 @@ namespace PlayDesigner.UI
                 tf.DrawString(string.Format("Page {0} of {1}", intPageNumber, TotalPages), xFont_A10, new XSolidBrush(boreColor53), rectColor53, XStringFormats.TopLeft);
 
             } catch (Exception ex) {
-                // Any exception while drawing is written to the console and swallowed. Everything
-                // drawn before the failure stays on the page.
+                // Any exception while drawing is written to the console, the page is removed from
+                // the document and the exception is passed on to the caller.
                 Console.WriteLine(ex.Message);
+                document.Pages.Remove(page);
+                throw;
             }
 
             return page;
