@@ -296,8 +296,8 @@ namespace PlayDesigner.UI
                     }
                 }
 
-                // On an empty result the totals, count text and export buttons keep the values
-                // from the previous search, because this whole block is skipped.
+                // On an empty result this block is skipped and the else branch below resets the
+                // totals, count text and export buttons.
                 if (_ReportLinetems.Count > 0)
                 {
                     double retail = 0;
@@ -505,6 +505,16 @@ namespace PlayDesigner.UI
                     // Shown as "rows on this page [total matches]". For example 20 [45] on page 1
                     // and 5 [45] on page 3.
                     Quotes_CountTb.Text = $"{qtcount.ToString()} [{_RecordCount}]";
+                }
+                else
+                {
+                    _RecordCount = 0;
+                    RetailTotalTb.Text = Numbers.ConvertToCurrencyText(0);
+                    CostTotalTb.Text = Numbers.ConvertToCurrencyText(0);
+                    FreightTotalTb.Text = Numbers.ConvertToCurrencyText(0);
+                    ExportStack.Opacity = 0.5;
+                    ExportStack.IsHitTestVisible = false;
+                    Quotes_CountTb.Text = $"0 [{_RecordCount}]";
                 }
             
                 // Reattached only when the method reaches this point. Together with the detach at
