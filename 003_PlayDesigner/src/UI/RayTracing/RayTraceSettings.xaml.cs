@@ -269,6 +269,7 @@ namespace PlayDesigner.UI.RayTracing
             KDGS.BackgroundType.PropertyValue = BackgroundTypeTb.Text.Trim();
             KDGS.ComputeVolumeTransfer.PropertyValue = ComputeVolTransferTb.Text.Trim();
             KDGS.TransferRecursionDepth.PropertyValue = TransferRecursionDepthTb.Text.Trim();
+            KDGS.SkyIntensity.PropertyValue = SkyIntensityTb.Text.Trim();
             KDGS.SkyFrame.PropertyValue = SkyFrameTb.Text.Trim();
 
             KL.NumberOfLights.PropertyValue = LightsTb.Text.Trim();
