@@ -197,8 +197,10 @@ namespace PlayDesigner.UI.RayTracing
             if(dbFilenameWithPath != string.Empty)
                 results.Add(dbFilenameWithPath);
 
-            // Searches every subfolder of the per-user VirtualStore for output.png. A missing
-            // VirtualStore folder makes EnumerateFiles throw.
+            // Searches every subfolder of the per-user VirtualStore for output.png. A missing or
+            // unreadable VirtualStore folder ends the search with the candidates found so far.
+            try
+            {
             foreach (string file in Directory.EnumerateFiles(SearchPath, FilenamePattern, SearchOption.AllDirectories))
             {
                 // Copies found under the renderer's own install folder are left out of the
@@ -208,6 +210,13 @@ namespace PlayDesigner.UI.RayTracing
                 }
                 else
                     results.Add(file);                
+            }
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
             }
 
             return results;
@@ -273,7 +282,7 @@ namespace PlayDesigner.UI.RayTracing
                     string UserProfilePathx86 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
 
                     string args = string.Format("{0}", PDU.Instance.BinariesPath + "Kerkythea.exe");
-                    Process.Start(args, xmlfile);
+                    Process.Start(args, "\"" + xmlfile + "\"");
 
                     Process[] proc = Process.GetProcessesByName("Kerkythea");
                     bool running = true;
@@ -320,12 +329,13 @@ namespace PlayDesigner.UI.RayTracing
                     if (File.Exists(copyPath1))
                     {
                         string copyPath2 = dlg.FileName;
+                        MessageBoxResult optimise = MessageBoxResult.Yes;
 
                         if (!File.Exists(copyPath2))
                             File.Copy(copyPath1, copyPath2);
                         else
                         {
-                            MessageBoxResult optimise = MessageBox.Show(string.Format("The file {0} already exists. Overwrite it?", Path.GetFileName(copyPath2)), "Overwrite File", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                            optimise = MessageBox.Show(string.Format("The file {0} already exists. Overwrite it?", Path.GetFileName(copyPath2)), "Overwrite File", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
                             if (optimise == MessageBoxResult.Yes)
                             {
@@ -337,7 +347,7 @@ namespace PlayDesigner.UI.RayTracing
                         }
 
                         // Now delete the original file, as we don't need it anymore.
-                        if (File.Exists(copyPath1) && File.Exists(copyPath2))
+                        if (optimise == MessageBoxResult.Yes && File.Exists(copyPath1) && File.Exists(copyPath2))
                         {
                             File.Delete(copyPath1);
                         }
