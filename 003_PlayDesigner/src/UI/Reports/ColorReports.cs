@@ -492,8 +492,8 @@ namespace PlayDesigner.UI.Reports
                 }
 
                 // The pages are added straight to document, so the returned list is not needed for
-                // saving. A layout failure inside the page builder is only logged, and the dialog
-                // still appears.
+                // saving. A layout failure inside the page builder is logged and passed on, so the
+                // dialog does not appear and no partial PDF is saved.
                 List<PdfPage> ColorReportFile = CreateColorReportPage(document, title, CompsCols, currentPageNum);
 
                 XFont _BodyFont2 = new XFont("Verdana", 10, XFontStyleEx.Regular);
@@ -730,6 +730,7 @@ namespace PlayDesigner.UI.Reports
             catch (System.Exception er)
             {
                 System.Console.WriteLine(er.Message);
+                throw;
             }
             return ColorReportFile;
         }
