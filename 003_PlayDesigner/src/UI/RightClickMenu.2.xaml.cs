@@ -55,9 +55,10 @@ namespace PlayDesigner.UI
             if (PlayDesigner.Data_Structures.ComponentDataDictionary.Instance.ContainsKey(_component2D.FileName))
                 _ComponentData = PlayDesigner.Data_Structures.ComponentDataDictionary.Instance[_component2D.FileName];
 
-            // The component data dictionary must hold this file name. The indexer throws if it
-            // does not, even though the lookup just above guards the same key.
-            _Revision = PlayDesigner.Data_Structures.ComponentDataDictionary.Instance[_component2D.FileName].Revision;
+            // The revision is read only when the component data dictionary holds this file name,
+            // using the same key guard as the lookup just above.
+            if (PlayDesigner.Data_Structures.ComponentDataDictionary.Instance.ContainsKey(_component2D.FileName))
+                _Revision = PlayDesigner.Data_Structures.ComponentDataDictionary.Instance[_component2D.FileName].Revision;
 
             // Check the user and set the Visibility of the buttons
             if ((PlayDesigner.Data_Structures.PDU.Instance.Dev == true) ||
