@@ -405,8 +405,8 @@ namespace PlayDesigner.UI
                 btnSubmit.IsEnabled = false;
             }
             
-            // An exception anywhere in this block is swallowed. Every step after the failing one
-            // is skipped silently, which leaves the window placement and the fields below
+            // An exception anywhere in this block is written to the trace output. Every step after
+            // the failing one is skipped, which leaves the window placement and the fields below
             // unfilled.
             try
             {
@@ -551,7 +551,7 @@ namespace PlayDesigner.UI
                 // The event type button is enabled only for library entries marked OPTIONAL, and
                 // the ground type button only for OPTIONALG. An OPTIONALG entry also reads the
                 // ground type through GroundTypeGetter.
-                if (ComponentDataDictionary.Instance[_component2D.FileName].EventType.ToUpper() == "OPTIONAL" || ComponentDataDictionary.Instance[_component2D.FileName].EventType.ToUpper() == "OPTIONALG")
+                if (ComponentDataDictionary.Instance.ContainsKey(_component2D.FileName) && (ComponentDataDictionary.Instance[_component2D.FileName].EventType.ToUpper() == "OPTIONAL" || ComponentDataDictionary.Instance[_component2D.FileName].EventType.ToUpper() == "OPTIONALG"))
                 {
                     EventTypeBtn.IsEnabled = true;
 
@@ -579,7 +579,10 @@ namespace PlayDesigner.UI
 
                 GetMatePointsInfo();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.TraceError("RightClickMenu: {0}", ex);
+            }
 
             // The convert button's Tag holds the component ID for post families. For every other
             // family it holds an empty string. This check is case-sensitive, unlike most family
