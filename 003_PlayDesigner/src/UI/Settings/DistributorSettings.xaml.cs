@@ -70,8 +70,7 @@ namespace PlayDesigner.UI.Settings
         /// <summary>
         /// Snapshot taken after InitializeComponent has bound the boxes to DealerInformation, so it
         /// holds the values in effect when the window opened. Cancel restores from it. The snapshot
-        /// is taken only in the controlName constructor; the validation constructor leaves the
-        /// empty default backup in place.
+        /// is taken in both constructors.
         /// </summary>
         private void BackupInitialSettings()
         {
@@ -136,6 +135,8 @@ namespace PlayDesigner.UI.Settings
             ProtectFields();
 
             ColorValidationFields(validationList);
+
+            BackupInitialSettings();
         }
         #endregion
 
@@ -232,16 +233,19 @@ namespace PlayDesigner.UI.Settings
 
         private void PopulateCbDistributors()
         {
-            // Retries until the service returns a non-null dictionary, waiting with ThreadDelay
-            // between attempts. The loop ends only when a result arrives, so the window's
-            // construction waits on the service.
-            DistributorCompanies = GALMELIN_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
-            while(DistributorCompanies == null)
+            // Retries once with a ThreadDelay if the service returns null, so a failing service
+            // cannot keep the window from opening. If the retry also fails, the shared dictionary
+            // keeps what it held and the list stays empty.
+            var distributorCompanies = GALMELIN_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
+            if(distributorCompanies == null)
             {
                 Utilities.Utilities.ThreadDelay();
 
-                DistributorCompanies = GALMELIN_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
+                distributorCompanies = GALMELIN_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
             }
+            if (distributorCompanies == null)
+                return;
+            DistributorCompanies = distributorCompanies;
 
             // Keys are company names and the combo box holds only names, so later lookups by the
             // selected text match these keys directly.
@@ -357,8 +361,8 @@ namespace PlayDesigner.UI.Settings
 
             // Apply global markup adjustments from service
             var Companies = GALMELIN_Quavivan.GetDistributorCompanies("DistributorCompanies");
-            // Same wait as when loading the distributor list: the adjustments below need a
-            // non-null company map, so this keeps asking until one is returned.
+            // Unlike the distributor list load, which retries once, this keeps asking until a
+            // company map is returned, because the adjustments below need a non-null one.
             while(Companies == null)
             {
                 Utilities.Utilities.ThreadDelay();
