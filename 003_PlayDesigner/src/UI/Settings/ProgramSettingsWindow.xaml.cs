@@ -635,10 +635,10 @@ namespace PlayDesigner.UI.Settings
                     {
                         _MainWindow.PlayDesignerConfigSettings.UserTypeOverride = userType;
                     }
-                    // This retries until user data comes back, with a delay between tries. It
-                    // blocks the UI thread and never ends if the lookup keeps returning null.
+                    // This retries once, after a delay, if no user data comes back. A second null
+                    // leaves the fetched data unapplied.
                     PlayDesignerUserExt pdue = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, _MainWindow);
-                    while (pdue == null)
+                    if (pdue == null)
                     {
                         Utilities.Utilities.ThreadDelay();
                         pdue = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, _MainWindow);
@@ -881,7 +881,7 @@ namespace PlayDesigner.UI.Settings
             pdt.PD_Username = PD_Username.Password;
             Username = PD_Username.Password;
             // The roof height box is kept within 0 to 3 by its TextChanged handler.
-            pdt.RoofHeightOverride = Convert.ToInt32(RoofHeightOverrideTb.Text);
+            pdt.RoofHeightOverride = Convert.ToInt32(Convert.ToDouble(RoofHeightOverrideTb.Text));
             _MainWindow.RoofHeightOverride = pdt.RoofHeightOverride;
             _MainWindow.PlayDesignerConfigSettings.RoofHeightOverride = pdt.RoofHeightOverride;
 
