@@ -210,6 +210,7 @@ namespace PlayDesigner.UI.Settings
         public ProjectPropertiesWindow(List<bool> validationList)
         {
             _ValidationList = validationList;
+            _MainWindow = Application.Current.Windows.OfType<MainWindow>().First();
             RunCommonTasks();
             ColorValidationFields(_ValidationList);
 
