@@ -229,9 +229,10 @@ namespace PlayDesigner.UI
                             }
                             else
                             {
-                                // In the typed-size path the clicked start point is not snapped;
-                                // only the opposite corner goes through GetClosestPoint.
+                                // In the typed-size path both the start point and the opposite
+                                // corner go through GetClosestPoint.
                                 start = e.GetPosition(DrawingCanvas);
+                                start = GetClosestPoint(start);
                                 // This is so we can pass the point around to other components
                                 startPoint = new System.Windows.Point(start.X, start.Y);
                                 startpressed = true;
@@ -436,8 +437,9 @@ namespace PlayDesigner.UI
                                             double d2 = GetDistanceFromPoints(newStartPt, start, 1);
                                             // Whichever of the footing point and the shape snap
                                             // point lies nearer the raw click is used; a tie keeps
-                                            // the shape snap point.
-                                            if (_FootingHoleDictionary.Count > 0 && d1 > d2)
+                                            // the shape snap point. With no shape snap point (the
+                                            // click came back unchanged) the footing point is used.
+                                            if (_FootingHoleDictionary.Count > 0 && (start == newStartPt || d1 < d2))
                                             {
                                                 start = footingStartPt;
                                             }
@@ -481,7 +483,7 @@ namespace PlayDesigner.UI
                                             double d2 = GetDistanceFromPoints(newEndPt, endPoint, 1);
                                             // This uses the same nearest-candidate rule as for the
                                             // start point.
-                                            if (_FootingHoleDictionary.Count > 0 && d1 > d2)
+                                            if (_FootingHoleDictionary.Count > 0 && (endPoint == newEndPt || d1 < d2))
                                             {
                                                 endPoint = footingEndPt;
                                             }
