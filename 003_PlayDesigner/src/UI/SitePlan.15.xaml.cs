@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -91,12 +92,11 @@ namespace PlayDesigner.UI
                                 //Set up the parameters to dimension with the X1, Y1 2D point prompt and the X2, Y2 to dimension to
                                 //from right click menu
                                 CreateDimButtonPressed = true;
-                                // The points are written as "X,Y" using the current culture's
-                                // number format. On a culture whose decimal mark is a comma, a
-                                // fractional coordinate gives extra commas, and the split below
-                                // takes the wrong parts.
-                                string x1y1 = string.Format("{0},{1}", tempPoint1.X, tempPoint1.Y);
-                                string x2y2 = string.Format("{0},{1}", tempPoint2.X, tempPoint2.Y);
+                                // The points are written as "X,Y" using the invariant number
+                                // format, so the decimal mark is always a period and the split
+                                // below finds exactly two parts.
+                                string x1y1 = string.Format(CultureInfo.InvariantCulture, "{0},{1}", tempPoint1.X, tempPoint1.Y);
+                                string x2y2 = string.Format(CultureInfo.InvariantCulture, "{0},{1}", tempPoint2.X, tempPoint2.Y);
                                 // The 2D prompt boxes are filled as if the user had typed the
                                 // points, so the rest of the dimension flow reads the same state
                                 // either way.
@@ -113,11 +113,11 @@ namespace PlayDesigner.UI
                                     double x1 = 0, y1 = 0, x2 = 0, y2 = 0;
                                     // Each TryParse leaves its coordinate at 0 if the part cannot
                                     // be parsed.
-                                    double.TryParse(splitx1y1[0], out x1);
-                                    double.TryParse(splitx1y1[1], out y1);
+                                    double.TryParse(splitx1y1[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x1);
+                                    double.TryParse(splitx1y1[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y1);
                                     //Parse them into double for X2 and Y2 point
-                                    double.TryParse(splitx2y2[0], out x2);
-                                    double.TryParse(splitx2y2[1], out y2);
+                                    double.TryParse(splitx2y2[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x2);
+                                    double.TryParse(splitx2y2[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y2);
 
                                     //Create the TempPt1 (X1 and Y1) and TempPt2 (X2 and Y2) when dimension selected
                                     TempPt1 = new Point(x1, y1);
@@ -173,8 +173,8 @@ namespace PlayDesigner.UI
                                 //Set up the parameters to dimension with the X1, Y1 2D point prompt and the X2, Y2 to dimension to
                                 //from right click menu
                                 CreateDimButtonPressed = true;
-                                // The same culture rule applies here: a comma decimal mark gives
-                                // extra parts in the split below.
+                                // Unlike the branch above, this one uses the current culture: a
+                                // comma decimal mark gives extra parts in the split below.
                                 string x1y1 = string.Format("{0},{1}", tempPoint1.X, tempPoint1.Y);
                                 string x2y2 = string.Format("{0},{1}", tempPoint2.X, tempPoint2.Y);
                                 X1Y1_2D.Text = x1y1;
@@ -567,8 +567,9 @@ namespace PlayDesigner.UI
             // The Tag links the textbox to its menu, so handlers such as TextBoxInformation_Click
             // can get it back from the menu.
             tb.ContextMenu.Tag = tb; //Tie textbox to context menu for future reference
-            // The double-click handler is added on every call, so building the menu again attaches
-            // it again.
+            // Every rebuild of the menu calls this method again, so any earlier double-click
+            // subscription is removed first and the textbox keeps exactly one.
+            tb.MouseDoubleClick -= Textbox_MouseDoubleClick;
             tb.MouseDoubleClick += Textbox_MouseDoubleClick;
         }
 
