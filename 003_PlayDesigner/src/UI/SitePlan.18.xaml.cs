@@ -358,7 +358,7 @@ namespace PlayDesigner.UI
                     }
 
                     //Split Dictionary into Columns and Rows
-                    Dictionary<int, XYD> Column_1 = GetColumnHoles(colHoles, 1, Convert.ToInt32(requiredRows));
+                    Dictionary<int, XYD> Column_1 = GetColumnHoles(colHoles, 1, reqRows);
                     // Column k covers hole numbers (k - 1) * reqRows + 1 to k * reqRows. For
                     // example, with reqRows 20, column 2 holds holes 21 to 40. Only eight ranges
                     // are prepared, so any column past 8 stays empty.
