@@ -377,10 +377,9 @@ namespace PlayDesigner.UI
 
                                     // The formatters return unsigned text, so the sign is added
                                     // here. A hole left of the origin gets a minus sign on its X.
-                                    // The comparison uses the raw local footingPoints[0] against
-                                    // the converted p2, so the two values are in different frames
-                                    // unless the transform is the identity.
-                                    if (footingPoints[0].X > p2.X && xDist != string.Format("0'-0\" ")) //closer than local zero
+                                    // The comparison uses the converted origin p1 against the
+                                    // converted p2, so both values are in the same frame.
+                                    if (p1.X > p2.X && xDist != string.Format("0'-0\" ")) //closer than local zero
                                     {
                                         xDist = string.Format("-{0}", xDist);
                                         xDistMetric = string.Format("-{0}", xDistMetric);
@@ -390,7 +389,7 @@ namespace PlayDesigner.UI
                                     // the origin and gets a minus sign. A zero reading is left
                                     // unsigned to avoid showing "-0'-0\"". The inch text is never
                                     // given a sign.
-                                    if (footingPoints[0].Y < p2.Y && yDist != string.Format("0'-0\" ")) //closer than local zero
+                                    if (p1.Y < p2.Y && yDist != string.Format("0'-0\" ")) //closer than local zero
                                     {
                                         yDist = string.Format("-{0}", yDist);
                                         yDistMetric = string.Format("-{0}", yDistMetric);
@@ -450,12 +449,11 @@ namespace PlayDesigner.UI
                                 rows = Footing_Hole_Dictionary.Last().Key;
                             }
 
-                            // The first column is sliced using newRowCount, but the later columns
-                            // use rows. When GetTableRowsAndColumns changed rows, the column
-                            // boundaries come from two different sizes. Holes past rows*8 fall in
+                            // Every column is sliced using rows, so the column boundaries come
+                            // from one size. Holes past rows*8 fall in
                             // none of the slices, which matches the eight-column limit in the
                             // switch below.
-                            var col1 = this.GetColumnHoles(Footing_Hole_Dictionary, 1, Convert.ToInt32(newRowCount));
+                            var col1 = this.GetColumnHoles(Footing_Hole_Dictionary, 1, rows);
                             var col2 = this.GetColumnHoles(Footing_Hole_Dictionary, rows + 1, rows * 2);
                             var col3 = this.GetColumnHoles(Footing_Hole_Dictionary, rows * 2 + 1, rows * 3);
                             var col4 = this.GetColumnHoles(Footing_Hole_Dictionary, rows * 3 + 1, rows * 4);
@@ -802,11 +800,12 @@ namespace PlayDesigner.UI
 
                 if (!this.uniqueFootingTypes.ContainsKey(totalKey))
                 {
-                    // The first footing of a key has its quantity reset to 1 before counting
-                    // starts. The one key excluded here keeps whatever Qty it came with, and this
-                    // changes the stored FootingPoint itself.
+                    // The first footing of a key has its quantity reset to its SM quantity when
+                    // surface-mounted, otherwise to 1, before counting starts. The one key excluded
+                    // here keeps whatever Qty it came with, and this changes the stored
+                    // FootingPoint itself.
                     if (totalKey != "AE-1025|12x24x25") //fixes DUPLICATE QTY ERROR - AE-1025 is not supposed to have qty>1
-                        fp.Qty = 1;
+                        fp.Qty = fp.MountingType == ActiveMountEnum.SM ? (int.Parse(fp.SM_Qty)) : 1;
 
                     this.uniqueFootingTypes.Add(totalKey, fp);
                 }
