@@ -318,13 +318,11 @@ namespace PlayDesigner.UI
 
                                     if (footerElement.Attribute("MOT_FontSize") != null)
                                     {
-                                        // MOT_FontSize is parsed as an integer here, so a
-                                        // fractional value throws. That throw is not caught
-                                        // locally, and it aborts the rest of this design's
-                                        // placement read into the fallback position. The MOT
+                                        // MOT_FontSize is parsed as a double here, so a
+                                        // fractional value is accepted. The MOT
                                         // element further down parses the same attribute as a
                                         // double.
-                                        double motFontSize = Convert.ToInt32(footerElement.Attribute("MOT_FontSize").Value);
+                                        double motFontSize = Convert.ToDouble(footerElement.Attribute("MOT_FontSize").Value);
                                         TopViewSiteInformation.Instance.MOTFontSize = motFontSize;
                                     }
 
@@ -668,10 +666,10 @@ namespace PlayDesigner.UI
 
                         var siteComponent2DContent = new List<UIElement>();
 
-                        // Both truncated coordinates must differ from the canvas centre for the
-                        // insertion-point branch to run. An insertion point that matches the
-                        // centre on either axis falls through to the centre-based translation.
-                        bool containsDifferentInsertPoint = (InsPntX != CenterX && InsPntY != CenterY);
+                        // A difference from the canvas centre on either truncated coordinate
+                        // takes the insertion-point branch. Without a saved insertion point all
+                        // four values stay 0, so the centre-based translation is used.
+                        bool containsDifferentInsertPoint = (InsPntX != CenterX || InsPntY != CenterY);
 
                         if (containsDifferentInsertPoint)
                         {
