@@ -197,16 +197,17 @@ namespace PlayDesigner.UI
                 // gives 1 < 5, so it becomes 6, then 7, and so on.
                 if (lastNum < fnum)
                     lastNum = fnum;
-                else if (fnum < lastNum)
+                else if (fnum <= lastNum)
                 {
                     fnum = (lastNum + 1);
                     lastNum = fnum;
                 }
 
                 double MOTLabelFontSize;
-                // If the size box does not parse, MOTLabelFontSize stays 0 and the number labels
-                // get a font size of 0.
+                // A blank, non-numeric or non-positive font size falls back to the system font
+                // size.
                 double.TryParse(MOTLabelFontSizeTb.Text.Trim(), out MOTLabelFontSize);
+                if (!(MOTLabelFontSize > 0)) MOTLabelFontSize = System.Windows.SystemFonts.MessageFontSize;
 
                 var tb1 = new TextBlock()
                 {
@@ -483,7 +484,7 @@ namespace PlayDesigner.UI
                     // The picked structure is found by Name, and only the first structure with
                     // that name goes into FirstFootingsDictionary. Any others with the same name
                     // are numbered as other structures.
-                    if (!FirstFootingsDictionary.ContainsKey(ftp.Key) && lastSelectedPoint.Structure2D.Name == ftp.Key.Name)
+                    if (FirstFootingsDictionary.Count == 0 && lastSelectedPoint.Structure2D.Name == ftp.Key.Name)
                     {
                         // The picked point becomes the head of the reordered list and takes its
                         // data from whichever footing shares its position.
