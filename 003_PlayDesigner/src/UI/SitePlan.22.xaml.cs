@@ -214,7 +214,7 @@ namespace PlayDesigner.UI
 					var margin_left_1 = detailContainer.Margin.Top;
 					var margin_right_1 = detailContainer.Margin.Right;
 					var margin_bottom_1 = detailContainer.Margin.Bottom;
-					var Multiplier = Convert.ToDouble(MovAmtTb.Text);
+					var Multiplier = amt;
 
 					switch (button.Tag.ToString())
 					{
@@ -339,7 +339,8 @@ namespace PlayDesigner.UI
 				var margin_left = tableContainer.Margin.Top;
 				var margin_right = tableContainer.Margin.Right;
 				var margin_bottom = tableContainer.Margin.Bottom;
-				var Multiplier = Convert.ToDouble(MovAmtTb.Text);
+				double Multiplier;
+				Double.TryParse(MovAmtTb.Text.Trim(), out Multiplier);
 
 
 				switch (button.Tag.ToString())
