@@ -360,6 +360,7 @@ namespace PlayDesigner.UI
                             else if (i is System.Windows.Controls.TextBox)
                             {
                                 string n = string.Empty;
+                                continue;
                             }
                             else
                             {
@@ -531,10 +532,13 @@ namespace PlayDesigner.UI
             else
             {
                 int Count = 0;
+                // A user origin is one more hole in the table, as CreateMOT_Table counts it.
+                if (_UserOriginPoint != new Point(0, 0)) Count = 1;
                 foreach (KeyValuePair<Component2D, List<FootingPoint>> kvp in _FootingPointsDictionary)
                 {
                     Count += kvp.Value.Count();
                 }
+                rows = Count;
                 MOT_RowsTb.Text = Count.ToString();
             }
 
@@ -579,8 +583,8 @@ namespace PlayDesigner.UI
         }
 
         /// <summary>
-        /// Only the whole feet enter the meter value, and leftover inches are dropped. For example,
-        /// 100 gives 8 ft, 96 × 0.0254 = 2.4384, which is shown as "2.438m".
+        /// Whole feet and leftover inches both enter the meter value. For example, 100 gives
+        /// 100 × 0.0254 = 2.54, which is shown as "2.54m".
         /// </summary>
         private string GetMetricMeasurementFromXYDistance(double XYDistance, int decimalplaces)
         {
@@ -593,7 +597,7 @@ namespace PlayDesigner.UI
             double inches = Math.Round((double)(x - (feet * 12)), 0);// arch bld measure
 
 
-            double Meters = Math.Round(feet * 12 * 0.02540, decimalplaces);
+            double Meters = Math.Round(((feet * 12) + inches) * 0.02540, decimalplaces);
             return Meters.ToString() + "m";
         }
 
