@@ -127,10 +127,10 @@ namespace PlayDesigner.UI
                 foreach (PathFigure pf in (path.Data as PathGeometry).Figures)
                 {
                     Point start = pf.StartPoint;
-                    // The end point is read from the last two comma-separated fields of the
-                    // figure's text form. It depends on that text ending in x,y. If parsing fails,
-                    // TryParse leaves 0, so the end point becomes (0,0).
-                    List<string> list = pf.ToString().Split(',').ToList();
+                    // The end point is read from the last two numeric fields of the figure's text
+                    // form. It depends on that text ending in x,y. If parsing fails, TryParse
+                    // leaves 0, so the end point becomes (0,0).
+                    List<string> list = pf.ToString().Split(new char[] { ',', ' ', 'M', 'L', 'C', 'Q', 'A', 'z' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                     Double.TryParse(list[list.Count - 2], out double xParsed);
                     Double.TryParse(list[list.Count - 1], out double yParsed);
                     Point end = new Point(xParsed, yParsed);
@@ -190,7 +190,7 @@ namespace PlayDesigner.UI
             double MeasurementConverter = 1;
 
             //No Vertices No Area Based Calculations!
-            if (vertices.Count < 5)
+            if (vertices.Count < 4)
             {
                 return 0;
             }
@@ -415,9 +415,9 @@ namespace PlayDesigner.UI
 
         private double GetDistanceFromPoints(Point Pt1, Point Pt2, int digits)
         {
-            // GetDistance already multiplies by _SketchScale, so the scale is applied twice here
-            // before dividing by 12 to get feet.
-            double distance = GetDistance(Pt1, Pt2) * _SketchScale / 12;
+            // GetDistance already multiplies by _SketchScale, so its inches are divided by 12 to
+            // get feet.
+            double distance = GetDistance(Pt1, Pt2) / 12;
             return Math.Round(distance, digits);
         }
 
@@ -471,7 +471,7 @@ namespace PlayDesigner.UI
             string metersStr = metersValue.ToString("0." + new string('#', digits), System.Globalization.CultureInfo.InvariantCulture);
             
             // Trim trailing zeros and trailing decimal point if present
-            metersStr = metersStr.TrimEnd('0').TrimEnd('.');
+            if (metersStr.Contains(".")) metersStr = metersStr.TrimEnd('0').TrimEnd('.');
             
             // Return formatted string with "-" sign if negative
             return (isNegative ? "-" : "") + metersStr + "m";
