@@ -526,7 +526,7 @@ namespace PlayDesigner.UI
                             // The value taken is the Y part of the saved first point. The new
                             // first point combines the click's X with that Y, so the second
                             // preview runs from (click X, first Y) to the click.
-                            var vpX = Convert.ToDouble(X1Y1_2D.Text.Split(',').ToList()[1]);
+                            var vpX = Convert.ToDouble(X1Y1_2D.Text.Split(X1Y1_2D.Text.Contains(";") ? ';' : ',').ToList()[1]);
                             X1Y1_2D.Text = new Point(pClick.X, vpX).ToString();
                             X2Y2_2D.Text = ptInit2D.ToString();
                             pt1 = X1Y1_2D.Text.Trim();
