@@ -130,7 +130,7 @@ namespace PlayDesigner.UI
 
         public void ToggleMOTSelectionBorder()
         {
-            if ((SelectionBorder.Width == 0) && (SelectionBorder.Height == 0))
+            if ((MOTSelectionBorder.Width == 0) && (MOTSelectionBorder.Height == 0))
                 AutoResizePrintArea("MOT");
             if (MOTSelectionBorder.Visibility == System.Windows.Visibility.Visible)
                 TogglePrintArea(SetMOTPrintArea, MOTSelectionBorder, false);
