@@ -202,6 +202,9 @@ namespace PlayDesigner.UI
                 }
             }
 
+            // With no Component2D there are no equipment bounds, so only the underlay can be framed.
+            if (LeftEquipment == Double.MaxValue && !(this.ZoomToUnderlay && SelectedImage != null && SelectedImage.Source != null)) return;
+
             // With no underlay selected, the rotation and axis come from a freshly constructed
             // UnderlayData.
             fileData = new UnderlayData();
@@ -447,7 +450,7 @@ namespace PlayDesigner.UI
                         double newOffsetY = points.offsetY;
 
                         SelectionBorder.Width = GetDistance(newTopLeftU, newTopRightU);
-                        double newStructureH = GetDistance(newTopLeftS, newBottomLeftS);
+                        double newStructureH = GetDistance(newTopLeftU, newBottomLeftU);
                         SelectionBorder.Height = SelectionBorder.Width * SizeRatio;
                         newOffsetY = ((newStructureH > SelectionBorder.Height ?
                              newStructureH : SelectionBorder.Height)
