@@ -310,14 +310,15 @@ namespace PlayDesigner.UI
                         UnderlaySelectionCb.Items.Add(underlay_cbi);
                     UnderlaySelectionCb.SelectedIndex = Utilities.Utilities.GetSelectedIndexFromTagText(UnderlaySelectionCb, underlayWindow.UnderlayData.UnderlayName);
 
-                    var imageStream = File.OpenRead(underlayWindow.UnderlayFilename);
-                    var bitmap = new System.Drawing.Bitmap(imageStream);
-
                     MemoryStream ms = new MemoryStream();
-                    // The bitmap is re-encoded as JPEG whatever its source format. Transparency in
-                    // PNG or BMP files is lost, and the stored image value is this JPEG data, not
-                    // the file's original bytes.
-                    bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    using (var imageStream = File.OpenRead(underlayWindow.UnderlayFilename))
+                    using (var bitmap = new System.Drawing.Bitmap(imageStream))
+                    {
+                        // The bitmap is re-encoded as JPEG whatever its source format. Transparency in
+                        // PNG or BMP files is lost, and the stored image value is this JPEG data, not
+                        // the file's original bytes.
+                        bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    }
                     var bimg = new System.Windows.Media.Imaging.BitmapImage();
                     
                     bimg.BeginInit();
