@@ -405,7 +405,7 @@ namespace PlayDesigner.UI
                             if (element is QuavivanTextBox)
                             {
                                 QuavivanTextBox ptb = element as QuavivanTextBox;
-                                if (ptb.Leader != null && ptb.Leader != new LeaderInformation())
+                                if (ptb.Leader != null && ptb.Leader != new LeaderInformation() && ptb.Leader.Arrow != null)
                                 {
                                     // The current window sizes are written onto the old leader
                                     // first, so the copy below picks them up together with its
