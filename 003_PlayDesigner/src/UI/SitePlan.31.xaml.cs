@@ -289,11 +289,10 @@ namespace PlayDesigner.UI
 
                                 foreach (var key in LineDictionary.Keys)
                                 {
-                                    // The match is a substring test on Point.ToString(). Its text
-                                    // depends on the current culture, so it must stay in the same
-                                    // format as the dictionary keys. A short point string can also
-                                    // match inside a longer coordinate.
-                                    if (key.Contains(mousePt.ToString()))
+                                    // Each end point in the key is compared in full with
+                                    // Point.ToString(). Its text depends on the current culture, so
+                                    // it must stay in the same format as the dictionary keys.
+                                    if (key.Split('|').Contains(mousePt.ToString()))
                                     {
                                         _SelectedKey = key;
                                         _SelectedPoint = mousePt.ToString();
@@ -408,6 +407,11 @@ namespace PlayDesigner.UI
                                 // line now matches another line exactly.
                                 LineDictionary.Add(newKey, movedLine);
                                 DrawingCanvas.Children.Add(movedLine);
+                                if (_LineGroup.Contains(_SelectedLine))
+                                {
+                                    _LineGroup.Remove(_SelectedLine);
+                                    _LineGroup.Add(movedLine);
+                                }
                                 RemoveTempElements("TEMP");
                                 DrawingCanvas.UpdateLayout();
                                 UpdateLayout();
@@ -649,11 +653,12 @@ namespace PlayDesigner.UI
                         if (item is Line)
                         {
                             var l = item as Line;
-                            var tl = (l.X1, l.Y1, l.X2, l.Y2);
-                            // The canvas line tuples hold unrounded coordinates, while
-                            // SelectedLines came from rounded ones. So a line with fractional
-                            // coordinates never matches, and it is marked for removal.
-                            if (!SelectedLines.Contains(tl))
+                            var tl = (Math.Round(l.X1, 0), Math.Round(l.Y1, 0), Math.Round(l.X2, 0), Math.Round(l.Y2, 0));
+                            // SelectedLines holds the unattached lines (GetUnattachedLines4's
+                            // first list). Only group lines are marked for removal, and their
+                            // coordinates are rounded the same way as SelectedLines, so a group
+                            // line used for the polygon is marked and other lines are left.
+                            if (_LineGroup.Contains(l) && !SelectedLines.Contains(tl))
                             {
                                 l.Stroke = Brushes.DeepSkyBlue;
                                 _selectedLinesForRemoval.Add(l);
