@@ -42,8 +42,9 @@ namespace PlayDesigner.UI
             //Pan 2D screen
             if (e.MiddleButton == MouseButtonState.Pressed && SitePlan2DScroller != null)
             {
-                // The anchor is captured once per press, so later moves in the same drag do not
-                // reset it.
+                // The anchor is captured once per press. The 2D pan keeps it until release, so
+                // later moves measure from that first point; the 3D pan moves it to each pointer
+                // location.
                 if (!_panDC)
                 {
                     _panDC = true;
@@ -95,6 +96,7 @@ namespace PlayDesigner.UI
                         // The offset change is the delta scaled by CurrentZoomFactor. With a
                         // factor of 2, a 10-unit drag scrolls 20.
                         SitePlan2DScroller.ScrollToVerticalOffset(SitePlan2DScroller.VerticalOffset + (deltaY * CurrentZoomFactor));
+                        temp = pointerLocation;
                     }
                     else
                     {
@@ -202,11 +204,11 @@ namespace PlayDesigner.UI
             foreach (Component2D component in components)
             {
                 // Tag matching ignores case. Content must be a Canvas, and a Path with a null Tag
-                // throws here.
+                // is skipped.
                 IEnumerable<Path> useZones =
                  from temp in (component.Content as Canvas).Children.Cast<UIElement>()
                  where temp is Path
-                 && temp is Path && ((temp as Path).Tag.ToString().ToUpper() == "USEZONE" || (temp as Path).Tag.ToString().ToUpper() == "OUTLINE")
+                 && temp is Path && ((temp as Path).Tag?.ToString().ToUpper() == "USEZONE" || (temp as Path).Tag?.ToString().ToUpper() == "OUTLINE")
                  select temp as Path;
 
                 // A component with no matching paths keeps a default Rect at (0,0) with size 0.
@@ -274,8 +276,8 @@ namespace PlayDesigner.UI
                     double widthFeet = Math.Ceiling(width / 12);
                     double lengthFeet = Math.Ceiling(length / 12);
 
-                    double widthMeters = Math.Round(width * 0.3048, 3);
-                    double lengthMeters = Math.Round(length * 0.3048, 3);
+                    double widthMeters = Math.Round(width / 12 * 0.3048, 3);
+                    double lengthMeters = Math.Round(length / 12 * 0.3048, 3);
 
                     // Format: architectural text, whole feet and metres for width, then the same
                     // for length. Any conversion error leaves the previous message in place.
@@ -458,6 +460,9 @@ namespace PlayDesigner.UI
             // Bounds are already in SitePlan2D space here, so no further mapping is applied.
             foreach ((Component2D component, Rect zoneBounds) in components2DDimensions_List)
             {
+                if (zoneBounds.IsEmpty)
+                    continue;
+
                 overallMinX = Math.Min(overallMinX, zoneBounds.X);
                 overallMaxX = Math.Max(overallMaxX, zoneBounds.X + zoneBounds.Width);
 
@@ -479,8 +484,8 @@ namespace PlayDesigner.UI
                     double widthFeet = Math.Ceiling(width / 12);
                     double lengthFeet = Math.Ceiling(length / 12);
 
-                    double widthMeters = Math.Round(width * 0.3048, 3);
-                    double lengthMeters = Math.Round(length * 0.3048, 3);
+                    double widthMeters = Math.Round(width / 12 * 0.3048, 3);
+                    double lengthMeters = Math.Round(length / 12 * 0.3048, 3);
 
                     UtilityMsgTb.Text = String.Format("{0} ({1}' / {2}m) W x {3} ({4}' / {5}m) L", widthText, widthFeet, widthMeters, lengthText, lengthFeet, lengthMeters);
                 }
@@ -690,6 +695,8 @@ namespace PlayDesigner.UI
             // space.
             foreach (var (component, zoneBounds) in components2DDimensions_List)
             {
+                if (zoneBounds.IsEmpty)
+                    continue;
                 overallMinX = Math.Min(overallMinX, zoneBounds.X);
                 overallMaxX = Math.Max(overallMaxX, zoneBounds.X + zoneBounds.Width);
                 overallMinY = Math.Min(overallMinY, zoneBounds.Y);
@@ -708,8 +715,8 @@ namespace PlayDesigner.UI
                     string lengthText = Numbers.ConvertToArchitecturalText(length, 1);
                     double widthFeet = Math.Ceiling(width / 12);
                     double lengthFeet = Math.Ceiling(length / 12);
-                    double widthMeters = Math.Round(width * 0.3048, 3);
-                    double lengthMeters = Math.Round(length * 0.3048, 3);
+                    double widthMeters = Math.Round(width / 12 * 0.3048, 3);
+                    double lengthMeters = Math.Round(length / 12 * 0.3048, 3);
                     UtilityMsgTb.Text = string.Format("{0} ({1}' / {2}m) W x {3} ({4}' / {5}m) L",
                         widthText, widthFeet, widthMeters, lengthText, lengthFeet, lengthMeters);
                 }
