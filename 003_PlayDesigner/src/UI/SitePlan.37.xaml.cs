@@ -98,13 +98,22 @@ namespace PlayDesigner.UI
                             // save.
                             PDU.Instance.UnderlayDictionary = _UnderlayDictionary;
 
-                            SaveSitePlan2D3D(true);
-
-                            // The config file is written only when the coordinate setting changed.
-                            if (_MainWindow.PlayDesignerConfigSettings.MOT_XY_to_0 != _ShowXYto0)
+                            try
                             {
-                                _MainWindow.PlayDesignerConfigSettings.MOT_XY_to_0 = _ShowXYto0;
-                                _MainWindow.SavePlayDesignerConfig();
+                                SaveSitePlan2D3D(true);
+
+                                // The config file is written only when the coordinate setting changed.
+                                if (_MainWindow.PlayDesignerConfigSettings.MOT_XY_to_0 != _ShowXYto0)
+                                {
+                                    _MainWindow.PlayDesignerConfigSettings.MOT_XY_to_0 = _ShowXYto0;
+                                    _MainWindow.SavePlayDesignerConfig();
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                MessageBox.Show("Saving failed: " + ex.Message, "Site Plan", MessageBoxButton.OK, MessageBoxImage.Error);
+                                e.Cancel = true;
+                                return;
                             }
 
                             // DialogResult can only be set on a window opened with ShowDialog;
