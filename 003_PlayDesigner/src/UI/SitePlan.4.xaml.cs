@@ -522,14 +522,14 @@ namespace PlayDesigner.UI
                     double viewportYZoomIn = 1;
 
                     // Counts how many ZoomFactor steps from the current zoom still keep the window
-                    // narrower than the viewport. Example: width 200, viewport 800, zoom 1,
-                    // ZoomFactor 2: 200 and 400 fit, 800 does not, so viewportXZoomIn is 4. If
+                    // within the viewport. Example: width 200, viewport 800, zoom 1,
+                    // ZoomFactor 2: 400 and 800 fit, 1600 does not, so viewportXZoomIn is 4. If
                     // ZoomFactor were 1 or less, this loop would never end.
-                    for (double localZoomFactorX = CurrentZoomFactor; windowWidth * localZoomFactorX < viewPortWidthLocal; localZoomFactorX *= ZoomFactor)
+                    for (double localZoomFactorX = CurrentZoomFactor; windowWidth * localZoomFactorX * ZoomFactor <= viewPortWidthLocal; localZoomFactorX *= ZoomFactor)
                     {
                         viewportXZoomIn *= ZoomFactor;
                     }
-                    for (double localZoomFactorY = CurrentZoomFactor; windowHeight * localZoomFactorY < viewPortHeightLocal; localZoomFactorY *= ZoomFactor)
+                    for (double localZoomFactorY = CurrentZoomFactor; windowHeight * localZoomFactorY * ZoomFactor <= viewPortHeightLocal; localZoomFactorY *= ZoomFactor)
                     {
                         viewportYZoomIn *= ZoomFactor;
                     }
@@ -669,7 +669,7 @@ namespace PlayDesigner.UI
                         maxY = lowerRight.Y;
 
                         // Perform the zoom to window
-                        Zoom(MinZoomFactor);
+                        Zoom(MinZoomFactor / CurrentZoomFactor);
 
                         // 40 units of padding keep the underlay edges off the viewport border.
                         double padding = 40;
@@ -707,7 +707,7 @@ namespace PlayDesigner.UI
                         }
 
                         // Perform the zoom to window
-                        Zoom(MinZoomFactor);
+                        Zoom(MinZoomFactor / CurrentZoomFactor);
                         ZoomWindow(upperLeft, lowerRight, 0, 0);
                         return (BL, BR, TL, TR);
                     }
