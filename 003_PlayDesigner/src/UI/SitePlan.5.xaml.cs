@@ -348,12 +348,10 @@ namespace PlayDesigner.UI
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // On any failure the dialog is shown again with an empty name. Its result is
-                    // not used, so nothing is saved from this second dialog.
-                    dlg.FileName = string.Empty;
-                    dlg.ShowDialog();
+                    System.Console.WriteLine(ex.Message);
+                    MessageBox.Show(ex.Message);
                 }
             }
         }
@@ -514,10 +512,8 @@ namespace PlayDesigner.UI
                         {
                             Component2D child2D = child as Component2D;
                             Component3D component3D = GetComponent3DFromID(child2D.ID);
-                            // This line runs before the type test on the next line, so a child
-                            // with no matching 3D model throws here and the catch abandons the
-                            // whole update rather than skipping that child.
-                            component3D.Comp2D = child2D;
+                            // A child with no matching 3D model is skipped.
+                            if (component3D != null) component3D.Comp2D = child2D;
 
                             if (component3D is Component3D) components3D.Add(component3D);
                         }
@@ -555,7 +551,7 @@ namespace PlayDesigner.UI
                         transform.Children.Add(_3DTranslation);
 
                         //Create a rotation transformation on the 3D Component
-                        double degrees = ComponentRotation;
+                        double degrees = -ComponentRotation;
                         // The structure's rotation is applied after the translation and pivots
                         // about the structure's Position on the ground plane, so every child
                         // swings around the same point and keeps its spacing.
@@ -591,18 +587,17 @@ namespace PlayDesigner.UI
                             transform.Children.Add(comp.Transform);
 
                             //Determine the Rotation Axis of the 3D Component, subtract the 2D Component's Rotation
-                            List<string> v3DArray = comp.Transform.Value.ToString().Split(',').ToList();
+                            List<string> v3DArray = comp.Transform.Value.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(',').ToList();
                             double x;
-                            double.TryParse(v3DArray[12].Trim(), out x);
+                            double.TryParse(v3DArray[12].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x);
                             double y;
-                            double.TryParse(v3DArray[13].Trim(), out y);
+                            double.TryParse(v3DArray[13].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y);
                             double z;
-                            double.TryParse(v3DArray[14].Trim(), out z);
+                            double.TryParse(v3DArray[14].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out z);
                             // Matrix3D.ToString lists M11..M14, M21..M24, M31..M34, then OffsetX,
                             // OffsetY, OffsetZ, M44, so indexes 12, 13 and 14 are the translation.
-                            // The split on ',' assumes the current culture formats numbers with
-                            // '.' and separates values with ','; under a culture that uses ',' as
-                            // the decimal mark the indexes shift and TryParse leaves 0.
+                            // The invariant culture is used for both formatting and parsing, so
+                            // numbers use '.' and values are separated with ',' on any machine.
                             Point _rotationPoint = new Point(x, z);
                             Console.WriteLine(string.Format("Rotation: {0}", comp.Comp2D.Rotation));
                             Console.WriteLine(string.Format("Rotation Axis: {0}, {1}", Math.Round(_rotationPoint.X,0), Math.Round(_rotationPoint.Y, 0)));
