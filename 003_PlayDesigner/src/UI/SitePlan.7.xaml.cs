@@ -75,9 +75,9 @@ namespace PlayDesigner.UI
             Canvas canvas = component2D.Content as Canvas;
 
             // Post families are dimmed to 30% before any marking is added, so only the component's
-            // existing content fades. This runs before the null check below, so a component whose
-            // Content is not a Canvas throws here when its family names posts.
-            if (component2D.Family.ToUpper().Contains("POSTS") || component2D.Family.ToUpper().Contains("POST INSERTABLE"))
+            // existing content fades. A component whose Content is not a Canvas skips the dimming
+            // and returns at the null check below.
+            if (canvas != null && (component2D.Family.ToUpper().Contains("POSTS") || component2D.Family.ToUpper().Contains("POST INSERTABLE")))
             {
                 // Family is upper-cased with no null check. A null Family throws here and in every
                 // later family test.
