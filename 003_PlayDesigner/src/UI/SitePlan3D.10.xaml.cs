@@ -61,7 +61,7 @@ namespace PlayDesigner.UI
                 minLengthOrWidth = Math.Truncate(widthStructure);
                 isVertical = false;
             }
-            else if (Math.Truncate(widthStructure) > Math.Truncate(lengthStructure))
+            else if (Math.Truncate(widthStructure) >= Math.Truncate(lengthStructure))
             {
                 maxLengthOrWidth = Math.Truncate(widthStructure);
                 minLengthOrWidth = Math.Truncate(lengthStructure);
