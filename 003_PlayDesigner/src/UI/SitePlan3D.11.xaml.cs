@@ -295,12 +295,10 @@ namespace PlayDesigner.UI
                         // 10 and X = 30 both draw at X = 20, one on top of the other.
                         if (hasFootings && footingPoint.FootingType == "EF12" && component2D.ActiveMount == ActiveMountEnum.ATRACK)
                         {
-                            // The three-point case with an overlap averages only the first two
-                            // EF12 points in list order. The else branch covers two footings, or
-                            // three footings without an overlap. It averages FootingPoints[0] and
-                            // [1] whatever their types, so with three points it can include the
-                            // EFO.
-                            if (!(component2D.FootingPoints.Count == 2) && hasFootingsOverlap)
+                            // The three-point case averages only the first two EF12 points in
+                            // list order, when there are at least two. The else branch covers two
+                            // footings. It averages FootingPoints[0] and [1] whatever their types.
+                            if (component2D.FootingPoints.Count == 3)
                             {
                                 if (component2D.FootingPoints.Count == 3)
                                 {
@@ -309,8 +307,11 @@ namespace PlayDesigner.UI
                                     foreach (FootingPoint fp in component2D.FootingPoints.ToList())
                                         if (fp.FootingType == "EF12") ff.Add(fp);
 
-                                    var avg = (ff[0].Point.X + ff[1].Point.X) / 2;
-                                    FP = new Point(avg, footingPoint.Point.Y);
+                                    if (ff.Count > 1)
+                                    {
+                                        var avg = (ff[0].Point.X + ff[1].Point.X) / 2;
+                                        FP = new Point(avg, footingPoint.Point.Y);
+                                    }
                                 }
                             }
                             else
