@@ -53,7 +53,7 @@ namespace PlayDesigner.UI
 
             // Every existing child of a post component is dimmed to 30% opacity. Markers added
             // afterwards keep their own opacity.
-            if (component2D.Family.ToUpper().Contains("POSTS") || component2D.Family.ToUpper().Contains("POST INSERTABLE"))
+            if (structure2D_Canvas != null && (component2D.Family.ToUpper().Contains("POSTS") || component2D.Family.ToUpper().Contains("POST INSERTABLE")))
             {
                 foreach (UIElement element in structure2D_Canvas.Children)
                 {             
@@ -303,7 +303,7 @@ namespace PlayDesigner.UI
                                     {
                                         double max = Math.Max(point1.Y, point2.Y);
                                         double min = Math.Min(point1.Y, point2.Y);
-                                        double distance = max;
+                                        double distance = max - min;
                                         double middle = min;
                                         double center = (middle + distance / 2);
                                         mp.Point = new Point(point1.X, center);
