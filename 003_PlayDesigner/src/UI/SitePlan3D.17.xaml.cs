@@ -198,9 +198,10 @@ namespace PlayDesigner.UI
                             }
                             else
                             {
-                                // In the preset path the start corner is the raw click position.
-                                // Only the computed opposite corner goes through GetClosestPoint.
+                                // In the preset path both the start corner and the computed
+                                // opposite corner go through GetClosestPoint.
                                 start = e.GetPosition(DrawingCanvas);
+                                start = GetClosestPoint(start);
                                 startPoint = new Point(start.X, start.Y);
 
                                 startpressed = true;
