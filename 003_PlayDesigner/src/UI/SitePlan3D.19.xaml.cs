@@ -400,12 +400,17 @@ namespace PlayDesigner.UI
 			try
 			{
 				//Bound points to ensure not upside down
-				if (ll.X > ur.X || ll.Z > ur.Z)
+				if (ll.X > ur.X)
 				{
-					Point3D temp = ll;
-					Point3D ur2 = ur;
-					ur = temp;
-					ll = ur2;
+					double temp = ll.X;
+					ll.X = ur.X;
+					ur.X = temp;
+				}
+				if (ll.Z > ur.Z)
+				{
+					double temp = ll.Z;
+					ll.Z = ur.Z;
+					ur.Z = temp;
 				}
 				// Each side grows by offset. Example: ll (0,0,0), ur (10,0,20), offset 2 give X
 				// -2..12 and Z -2..22.
