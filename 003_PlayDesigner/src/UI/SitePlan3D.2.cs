@@ -346,8 +346,8 @@ namespace PlayDesigner.UI
                     #region Bounds Dimensions
                     (Point, Point, Point, Point) _Extremum = FindExtremumPoints(_Vertices);
 
-                    // Leader starts are set this many units below or to the right of the extreme
-                    // vertices.
+                    // Leader starts are set this many units below, to the right of or to the left
+                    // of the extreme vertices.
                     double _DimLineOffset = 10;
 
                     // Bottom edge, left to right. LeaderLine1 follows the far-left vertex and
@@ -358,11 +358,20 @@ namespace PlayDesigner.UI
                     // Linking by reference lets RemoveDimensionsForPolygon find these items later.
                     item1.LinkedObject = _Polygon;
 
-                    // Right edge, bottom to top. LeaderLine1 follows the far-bottom vertex and
-                    // LeaderLine2 the far-top one.
-                    SketchCanvasItem item2 = CreateDimension(_BottomRight, _TopRight);
-                    item2.LeaderLine2.X1 = _Extremum.Item3.X + _DimLineOffset;
-                    item2.LeaderLine1.X1 = _Extremum.Item4.X + _DimLineOffset;
+                    // Right edge, bottom to top, where LeaderLine1 follows the far-bottom vertex
+                    // and LeaderLine2 the far-top one. With swapPoints, left edge, top to bottom,
+                    // where LeaderLine1 follows the far-top vertex and LeaderLine2 the far-bottom one.
+                    SketchCanvasItem item2 = swapPoints ? CreateDimension(_TopLeft, _BottomLeft) : CreateDimension(_BottomRight, _TopRight);
+                    if (swapPoints)
+                    {
+                        item2.LeaderLine1.X1 = _Extremum.Item3.X - _DimLineOffset;
+                        item2.LeaderLine2.X1 = _Extremum.Item4.X - _DimLineOffset;
+                    }
+                    else
+                    {
+                        item2.LeaderLine2.X1 = _Extremum.Item3.X + _DimLineOffset;
+                        item2.LeaderLine1.X1 = _Extremum.Item4.X + _DimLineOffset;
+                    }
                     item2.LinkedObject = _Polygon;
                     #endregion
                 }
