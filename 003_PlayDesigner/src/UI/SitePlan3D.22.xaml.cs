@@ -225,12 +225,12 @@ namespace PlayDesigner.UI
                             // (larger screen Y). A zero distance is never signed, so "-0'-0""
                             // cannot appear. Only the feet-inch and metric texts get the sign; the
                             // inch text stays unsigned.
-                            if (points[0].X > p2.X && xdist1Imp != $"0'-0\" ")
+                            if (p1.X > p2.X && xdist1Imp != $"0'-0\" ")
                             {
                                 xdist1Imp = $"-{xdist1Imp}";
                                 xdist1MetText = $"-{xdist1MetText}";
                             }
-                            if (points[0].Y < p2.Y && ydist1Imp != $"0'-0\" ")
+                            if (p1.Y < p2.Y && ydist1Imp != $"0'-0\" ")
                             {
                                 ydist1Imp = $"-{ydist1Imp}";
                                 ydist1MetText = $"-{ydist1MetText}";
@@ -290,10 +290,10 @@ namespace PlayDesigner.UI
                         MRows = mountPoints.Last().Key;
                     }
 
-                    // Column 1 takes holes 1 to newRows. Column n takes holes (n−1)·MRows+1 to
+                    // Column 1 takes holes 1 to MRows. Column n takes holes (n−1)·MRows+1 to
                     // n·MRows. For example, with MRows = 7, column 2 holds holes 8–14. Only eight
                     // columns are mapped; any column after the eighth gets no holes.
-                    var col1Holes = GetColumnHoles(mountPoints, 1, System.Convert.ToInt32(newRows));
+                    var col1Holes = GetColumnHoles(mountPoints, 1, MRows);
                     var col2Holes = GetColumnHoles(mountPoints, MRows + 1, MRows * 2);
                     var col3Holes = GetColumnHoles(mountPoints, (MRows * 2) + 1, MRows * 3);
                     var col4Holes = GetColumnHoles(mountPoints, (MRows * 3) + 1, MRows * 4);
