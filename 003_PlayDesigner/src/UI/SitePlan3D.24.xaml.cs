@@ -89,18 +89,19 @@ namespace PlayDesigner.UI
                 // Keeps numbering running across structures: if an earlier structure already used
                 // numbers up to lastNum, this footing takes lastNum+1. Example: lastNum 7, i 0
                 // gives number 1, which becomes 8 and lastNum becomes 8. When number equals
-                // lastNum it is kept unchanged.
+                // lastNum it also takes lastNum+1.
                 if (lastNum < number) lastNum = number;
-                else if (number < lastNum)
+                else if (number <= lastNum)
                 {
                     number = lastNum+1;
                     lastNum = number;
                 }
 
                 double fsize;
-                // A blank or non-numeric font size leaves fsize at 0, so the label gets FontSize
-                // 0.
+                // A blank, non-numeric or non-positive font size falls back to the system font
+                // size.
                 double.TryParse(MOTLabelFontSizeTb.Text.Trim(), out fsize);
+                if (!(fsize > 0)) fsize = SystemFonts.MessageFontSize;
 
                 TextBlock text1 = new()
                 {
@@ -661,7 +662,7 @@ namespace PlayDesigner.UI
                 double right = marginVal.Right;
                 double bottom = marginVal.Bottom;
 
-                double amount = Convert.ToDouble(MovAmtTb.Text);
+                double.TryParse(MovAmtTb.Text.Trim(), out double amount);
 
                 switch (rpButton.Tag.ToString())
                 {
