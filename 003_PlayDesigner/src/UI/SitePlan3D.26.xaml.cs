@@ -467,6 +467,13 @@ namespace PlayDesigner.UI
                         }
 
 
+                        if (poly.Points.Count > 2 && poly.Points[0] != poly.Points[poly.Points.Count - 1])
+                        {
+                            Point3D firstPoint3D = new Point3D(poly.Points[0].X, 0, poly.Points[0].Y);
+                            Point3D lastPoint3D = new Point3D(poly.Points[poly.Points.Count - 1].X, 0, poly.Points[poly.Points.Count - 1].Y);
+                            SitePlanViewport3D.CreateWireline(lastPoint3D, firstPoint3D, System.Windows.Media.Colors.Black, 1.5, "DRAWINGCANVAS");
+                        }
+
                         if (poly.Tag is string && poly.Tag.ToString().Contains("GROUNDTEXTURE|"))
                         {
                             //if the data contains a ground texture reference create the model visual 3d
@@ -688,6 +695,7 @@ namespace PlayDesigner.UI
                             else if (child is System.Windows.Controls.TextBox)
                             {
                                 string strDb = String.Empty;
+                                continue;
                             }
                             else
                             {
@@ -835,6 +843,7 @@ namespace PlayDesigner.UI
                 } // for
 
                 MOT_RowsTb.Text = newRows.ToString();
+                rows = newRows;
             }
             else // if multiple columns, replace whatever they entered for columns as appropriate
             {
