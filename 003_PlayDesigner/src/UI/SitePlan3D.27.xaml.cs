@@ -63,9 +63,9 @@ namespace PlayDesigner.UI
             //  How many inches are left over?
             var RemainingInches = Math.Round(XYDistanceInches - WholeFeet * 12, 0);
 
-            // Only whole feet reach the metric value. For 138, that is 11 feet, 132 × 0.0254 =
-            // 3.3528, shown as 3.353m at three places. The six leftover inches do not appear.
-            return Math.Round(WholeFeet * 12 * 0.0254, decimalplaces).ToString() + "m";
+            // Whole feet and leftover inches both reach the metric value. For 138, 138 × 0.0254 =
+            // 3.5052, shown as 3.505m at three places.
+            return Math.Round(((WholeFeet * 12) + RemainingInches) * 0.0254, decimalplaces).ToString() + "m";
         }
 
         double GetDist(Point Pt1, Point Pt2, double scalefactor)
@@ -258,7 +258,7 @@ namespace PlayDesigner.UI
             }
 
             // Only these two flat caps are lowered by HeightModifier. Every other component sits
-            // at DesignHeight, whatever HeightModifier was passed in or set above.
+            // at its base height, whatever HeightModifier was passed in or set above.
             if (component2D.FileName.ToUpper() == "FLATCAP-R5F" || component2D.FileName.ToUpper() == "FLATCAP-R35F")
             {
                  matrix3D.Translate(new Vector3D(component2D.Position.X + xOffset,
@@ -268,9 +268,9 @@ namespace PlayDesigner.UI
             else
             {
                 // Plan X maps to 3D X and plan Y maps to 3D Z. Height comes only from
-                // DesignHeight.
+                // the base height.
                 matrix3D.Translate(new Vector3D(component2D.Position.X + xOffset,
-                                       component2D.DesignHeight,
+                                       baseHeight,
                                        component2D.Position.Y + zOffset));
             }
 
@@ -674,9 +674,9 @@ namespace PlayDesigner.UI
             double result = 0.0;
             double calibrationfactor = 1;
 
-            // Fewer than five entries returns 0. The last entry is treated as the closing repeat
+            // Fewer than four entries returns 0. The last entry is treated as the closing repeat
             // of the first, so four is the smallest ring that still counts.
-            if (vertices.Count < 5)
+            if (vertices.Count < 4)
             {
                 return 0.0;
             }
@@ -835,7 +835,7 @@ namespace PlayDesigner.UI
         double GetDistanceFromPoints(Point Pt1, Point Pt2, int digits)
         {
             // The result is rounded to the requested number of digits after scaling.
-            double DistanceInFeet = GetDistance(Pt1, Pt2) * _SketchScale / 12;
+            double DistanceInFeet = GetDistance(Pt1, Pt2) / 12;
             return Math.Round(DistanceInFeet, digits);
         }
 
