@@ -244,10 +244,10 @@ namespace PlayDesigner.UI
 
                 clickPosition = GetClosestPoint(clickPosition);
 
-                // DimPt1.X, the left/right test line, sits half the point distance to the right of
-                // the smaller X. Example: (100, 50) and (160, 130) are 100 apart, giving X = 150.
+                // DimPt1.X, the left/right test line, sits halfway between the two X values.
+                // Example: (100, 50) and (160, 130) give X = 130.
                 // When both X are equal it is that shared X.
-                var DimLength = this.GetDistance(TempPt1, TempPt2);
+                var DimLength = Math.Abs(TempPt1.X - TempPt2.X);
                 var DimPt1 = new Point();
                 var DimPt2 = new Point();
                 if(TempPt1.X < TempPt2.X)
@@ -504,10 +504,10 @@ namespace PlayDesigner.UI
 
                 clickPosition = GetClosestPoint(clickPosition);
 
-                // DimPt1.Y lies half the point distance below the smaller Y. Example: (40, 100)
-                // and (120, 160) are 100 apart, giving Y = 150. When both Y are equal it is that
+                // DimPt1.Y lies halfway between the two Y values. Example: (40, 100)
+                // and (120, 160) give Y = 130. When both Y are equal it is that
                 // shared Y.
-                var DimLength = this.GetDistance(TempPt1, TempPt2);
+                var DimLength = Math.Abs(TempPt1.Y - TempPt2.Y);
                 var DimPt1 = new Point();
                 var DimPt2 = new Point();
                 if(TempPt1.Y < TempPt2.Y)
@@ -757,7 +757,12 @@ namespace PlayDesigner.UI
             {
                 foreach (var item in DrawingCanvas.Children)
                 {
-                    clickPosition = this.GetSnapPoint(item, snapRadius, pt);
+                    var snapped = this.GetSnapPoint(item, snapRadius, pt);
+                    if (snapped != pt)
+                    {
+                        clickPosition = snapped;
+                        break;
+                    }
                 }
 
             }
