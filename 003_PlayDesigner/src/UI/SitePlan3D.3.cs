@@ -338,17 +338,17 @@ namespace PlayDesigner.UI
                                 var d_distmeasurement = GetMetricMeasurementFromDistance(_diagDistance, _metricDigits);
 
 
-                                // The X texts get a minus when the point is left of this
-                                // structure's first point. The Y texts get a minus when the point
-                                // has the larger Y. Only a feet-inches text exactly equal to 0'-0"
+                                // The X texts get a minus when the point is left of the reference
+                                // point. The Y texts get a minus when the point has the larger Y
+                                // than the reference point. Only a feet-inches text exactly equal to 0'-0"
                                 // followed by a space escapes the sign. The inch-only texts are
                                 // never signed.
-                                if (removeDups2Points[0].X > p1.X && x_dist != string.Format("0'-0\" "))
+                                if (p2.X > p1.X && x_dist != string.Format("0'-0\" "))
                                 {
                                     x_dist = string.Format("-{0}", x_dist);
                                     x_distmeasurement = string.Format("-{0}", x_distmeasurement);
                                 }
-                                if (removeDups2Points[0].Y < p1.Y && y_dist != string.Format("0'-0\" "))
+                                if (p2.Y < p1.Y && y_dist != string.Format("0'-0\" "))
                                 {
                                     y_dist = string.Format("-{0}", y_dist);
                                     y_distmeasurement = string.Format("-{0}", y_distmeasurement);
@@ -408,9 +408,9 @@ namespace PlayDesigner.UI
                         }
                         // Columns 2 to 8 are asked for hole ranges in blocks of _MaxRows. For
                         // example, with _MaxRows 10, column 2 asks for holes 11 to 20 and column 3
-                        // for holes 21 to 30. Column 1 instead uses perColumns as its upper bound.
+                        // for holes 21 to 30. Column 1 asks for holes 1 to _MaxRows.
                         // Holes past eight blocks fall in no column.
-                        var column1 = GetColumnHoles(footingPointXYD, 1, Convert.ToInt32(perColumns));
+                        var column1 = GetColumnHoles(footingPointXYD, 1, _MaxRows);
                         var column2 = GetColumnHoles(footingPointXYD, _MaxRows + 1, _MaxRows * 2);
                         var column3 = GetColumnHoles(footingPointXYD, (_MaxRows * 2) + 1, _MaxRows * 3);
                         var column4 = GetColumnHoles(footingPointXYD, (_MaxRows * 3) + 1, _MaxRows * 4);
