@@ -173,6 +173,9 @@ namespace PlayDesigner.UI
             }
 
 
+            // With no Component2D there are no equipment bounds, so only the underlay can be framed.
+            if (Xmin == double.MaxValue && !(ZoomToUnderlay && underlayImage != null && underlayImage.Source != null)) return;
+
             // Without an underlay, a fresh UnderlayData supplies the rotation and axis, so the
             // equipment corners still pass through RotatePoint.
             data = new UnderlayData();
@@ -347,8 +350,8 @@ namespace PlayDesigner.UI
                         else
                         {
                             adjustMarY6 -= heightDiff6;
-                            if (dX < SelectionBorder.Width)
-                                adjustMarX6 = (SelectionBorder.Width - dX) / 2;
+                            if (dX < MOTSelectionBorder.Width)
+                                adjustMarX6 = (MOTSelectionBorder.Width - dX) / 2;
                             MOTSelectionBorder.Margin = new Thickness((Xmin) - adjustMarX6, (Ymin) - adjustMarY6, 0, 0);
                         }
                         SelectionBorder.UpdateLayout();
@@ -363,7 +366,7 @@ namespace PlayDesigner.UI
                         double adjustMarX6 = adjustMar2X; double adjustMarY6 = adjustMar2Y;
 
                         SelectionBorder.Width = GetDistance(topLeftImage, topRightImage);
-                        var newHeight2 = GetDistance(topLeftBounds, bottomLeftBounds);
+                        var newHeight2 = GetDistance(topLeftImage, bottomLeftImage);
                         SelectionBorder.Height = SelectionBorder.Width * aspectRatio;
                         adjustMarY6 = ((Math.Max(newHeight2, SelectionBorder.Height) - Math.Min(newHeight2, SelectionBorder.Height)) / 2);
                         SelectionBorder.Margin = new Thickness((XminImage) + offsetX - adjustMarX6, (YminImage) + offsetY - adjustMarY6, 0, 0);
@@ -609,12 +612,12 @@ namespace PlayDesigner.UI
                 if (center.X < 5000)
                     DeltaVarLeftWidth = center.X - 5000;
                 if (center.X > 5000)
-                    DeltaVarLeftWidth = 5000 - center.X;
+                    DeltaVarLeftWidth = center.X - 5000;
                 double DeltaVarTopHeight = 0;
                 if (center.Y < 5000)
                     DeltaVarTopHeight = center.Y - 5000;
                 if (center.Y > 5000)
-                    DeltaVarTopHeight = 5000 - center.Y;
+                    DeltaVarTopHeight = center.Y - 5000;
 
                 var gap = 0;
                 var topOff = -50;
