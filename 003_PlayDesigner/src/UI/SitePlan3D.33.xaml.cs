@@ -41,7 +41,7 @@ namespace PlayDesigner.UI
         {
             // The item's Tag is always "AUTODIM". The tag argument is applied only to the lines
             // drawn here, not to the item.
-            Data_Structures.SketchCanvasItem sci    =  new Data_Structures.SketchCanvasItem() {Pt1=Pt1, Pt2 = Pt2, LeaderLength = LeaderLength, ContentType= "Dimension", Tag = "AUTODIM" };
+            Data_Structures.SketchCanvasItem sci    =  new Data_Structures.SketchCanvasItem() {Pt1=Pt1, Pt2 = Pt2, LeaderLength = LeaderLength, ContentType= "Dimension", Tag = "AUTODIM", DimUnits = DimUnits };
             // A leader passed in is reused as-is. The styling and positioning block below is
             // skipped for it, so it keeps its own coordinates.
             if (Leader1 != null)        sci.LeaderLine1 = Leader1;
@@ -199,6 +199,7 @@ namespace PlayDesigner.UI
                 Background              = Brushes.White,
                 Foreground              = fontColor,
                 FontFamily              = new System.Windows.Media.FontFamily(fontFamily), // Font family for the text
+                FontSize                = DimFontSize,
                 BorderThickness         = new Thickness(0),  // No border for the TextBox
                 HorizontalAlignment     = HorizontalAlignment.Center, // Align text to center horizontally
                 VerticalAlignment       = VerticalAlignment.Center,   // Align text to center vertically
