@@ -316,10 +316,10 @@ namespace PlayDesigner.UI
                                     }
                                     foreach (string key in LineDictionary.Keys)
                                     {
-                                        // This is a substring match on Point.ToString(). A point
-                                        // such as "1,2" is also found inside a key containing
-                                        // "11,22", so the first key in enumeration order wins.
-                                        if (key.Contains(closestPoint.ToString()))
+                                        // Each end point in the key is compared in full with
+                                        // Point.ToString(), and the first key in enumeration
+                                        // order wins.
+                                        if (key.Split('|').Contains(closestPoint.ToString()))
                                         {
                                             _SelectedKey = key;
                                             _SelectedPoint = closestPoint.ToString();
@@ -727,10 +727,10 @@ namespace PlayDesigner.UI
                             (double, double, double, double) lineVal = (X1, Y1, X2, Y2);
                             // Canvas lines are compared by their exact coordinates. The entries in
                             // uaLines were built from rounded values, so a line with fractional
-                            // end points never matches one. Every canvas line that is not found in
-                            // uaLines is recoloured and queued for removal, including lines
-                            // outside the group.
-                            if (uaLines.Contains(lineVal) == false)
+                            // end points never matches one. Every group line that is not found in
+                            // uaLines is recoloured and queued for removal. Lines outside the
+                            // group are left alone.
+                            if (_LineGroup.Contains(line) && uaLines.Contains(lineVal) == false)
                             {
                                 line.Stroke = Brushes.DeepSkyBlue;
                                 removeLines.Add(line);
