@@ -46,9 +46,10 @@ namespace PlayDesigner.UI
             {
                 if (this.SitePlan2DScroller != null)
                 {
-                    // The anchor is taken only on the first move with the middle button down and
-                    // kept until release, so later moves measure from that first point. On that
-                    // first move the pan block below sees zero change.
+                    // The anchor is taken only on the first move with the middle button down. The
+                    // 2D pan keeps it until release, so later moves measure from that first point;
+                    // the 3D pan moves it to each end point. On that first move the pan block
+                    // below sees zero change.
                     if (_panDC == false)
                     {
                         _panDC = true;
@@ -78,6 +79,7 @@ namespace PlayDesigner.UI
                             double yChange = end.Y > temp.Y ? -1 * (end.Y - temp.Y) : temp.Y - end.Y;
                             this.SitePlan2DScroller.ScrollToHorizontalOffset(this.SitePlan2DScroller.HorizontalOffset + xChange * this.CurrentZoomFactor);
                             this.SitePlan2DScroller.ScrollToVerticalOffset(this.SitePlan2DScroller.VerticalOffset + yChange * this.CurrentZoomFactor);
+                            temp = end;
                         }
                         else
                         {
@@ -158,7 +160,7 @@ namespace PlayDesigner.UI
                     .Where((UIElement temp) =>
                         temp is Path &&
                         temp is Path &&
-                        (temp as Path).Tag.ToString().ToUpper() != null &&
+                        (temp as Path).Tag != null &&
                         ((temp as Path).Tag.ToString().ToUpper() == "USEZONE" ||
                         (temp as Path).Tag.ToString().ToUpper() == "OUTLINE")
                     )
@@ -604,7 +606,7 @@ namespace PlayDesigner.UI
                 {
                     // Hidden rather than Collapsed, so the zones keep their layout space and
                     // UnHideCompositeZone can show them again.
-                    if (element is Path && (element as Path).Tag.ToString() == "UseZone")
+                    if (element is Path && (element as Path).Tag != null && (element as Path).Tag.ToString() == "UseZone")
                     {
                         (element as Path).Visibility = System.Windows.Visibility.Hidden;
                     }
@@ -636,7 +638,7 @@ namespace PlayDesigner.UI
                 {
                     // Only the paths inside play sets are restored; loose zones removed by
                     // HideCompositeZone stay gone.
-                    if (element is Path && (element as Path).Tag.ToString() == "UseZone")
+                    if (element is Path && (element as Path).Tag != null && (element as Path).Tag.ToString() == "UseZone")
                     {
                         (element as Path).Visibility = System.Windows.Visibility.Visible;
                     }
