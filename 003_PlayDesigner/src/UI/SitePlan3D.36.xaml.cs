@@ -213,14 +213,14 @@ namespace PlayDesigner.UI
                             {
                                 PolyDup.Add(PolyID, tmpPoly);
 
-                                DrawingCanvasElements.Add(tmpPoly);
+                                siteplan.DrawingCanvasElements.Add(tmpPoly);
 
                                 System.Xml.Linq.XElement polyObj = new System.Xml.Linq.XElement("Polygon",
                                                                     new System.Xml.Linq.XElement("ID", tmpObj.Tag),
                                                                     new System.Xml.Linq.XElement("Margin", poly.Margin.ToString()),
                                                                     new System.Xml.Linq.XElement("Points", tmpObj.Points.ToString()));
 
-                                DrawingCanvasXElements.Add(polyObj);
+                                siteplan.DrawingCanvasXElements.Add(polyObj);
                             }
                         }
                         else if (child is System.Windows.Shapes.Line)
@@ -250,7 +250,7 @@ namespace PlayDesigner.UI
                             {
                                 LineDup.Add(LineID, tmpLine);
 
-                                DrawingCanvasElements.Add(tmpLine);
+                                siteplan.DrawingCanvasElements.Add(tmpLine);
 
                                 System.Xml.Linq.XElement lineObj = new System.Xml.Linq.XElement("Line",
                                                                     new System.Xml.Linq.XElement("ID", tmpObj.Tag.ToString()),
@@ -260,7 +260,7 @@ namespace PlayDesigner.UI
                                                                     new System.Xml.Linq.XElement("X2", tmpLine.X2.ToString()),
                                                                     new System.Xml.Linq.XElement("Y2", tmpLine.Y2.ToString()));
 
-                                DrawingCanvasXElements.Add(lineObj);
+                                siteplan.DrawingCanvasXElements.Add(lineObj);
                             }
                         }
                         else if (child is System.Windows.Shapes.Ellipse)
@@ -287,16 +287,16 @@ namespace PlayDesigner.UI
                             };
 
                             System.Windows.Shapes.Ellipse tmpEllipse = ellipse;
-                            // The key is width, height and margin only. Ellipses that differ just
-                            // in RenderTransform or Tag collapse to the first one met. Example: a
-                            // 20 by 10 ellipse at margin 5,5,0,0 gives "20,10|5,5,0,0".
-                            string EllipseID = string.Format("{0},{1}|{2}", tmpEllipse.Width, tmpEllipse.Height, tmpEllipse.Margin.ToString());
+                            // The key is width, height, margin and transform. Ellipses that differ
+                            // just in Tag collapse to the first one met. Example: a 20 by 10
+                            // ellipse at margin 5,5,0,0 gives "20,10|5,5,0,0|" then its serialized transform.
+                            string EllipseID = string.Format("{0},{1}|{2}|{3}", tmpEllipse.Width, tmpEllipse.Height, tmpEllipse.Margin.ToString(), transform);
 
                             if (!EllipseDup.ContainsKey(EllipseID))
                             {
                                 EllipseDup.Add(EllipseID, tmpEllipse);
 
-                                DrawingCanvasElements.Add(tmpEllipse);
+                                siteplan.DrawingCanvasElements.Add(tmpEllipse);
 
                                 System.Xml.Linq.XElement ellipseObj = new System.Xml.Linq.XElement("Ellipse",
                                                                     new System.Xml.Linq.XElement("ID", tmpObj.Tag.ToString()),
@@ -305,7 +305,7 @@ namespace PlayDesigner.UI
                                                                     new System.Xml.Linq.XElement("Height", tmpEllipse.Height.ToString()),
                                                                     new System.Xml.Linq.XElement("Transform", transform));
 
-                                DrawingCanvasXElements.Add(ellipseObj);
+                                siteplan.DrawingCanvasXElements.Add(ellipseObj);
                             }
                         }
                         else if (child is System.Windows.Shapes.Path)
@@ -394,7 +394,7 @@ namespace PlayDesigner.UI
                             {
                                 ArcDup.Add(ArcID, tmpArc);
 
-                                DrawingCanvasElements.Add(tmpArc);
+                                siteplan.DrawingCanvasElements.Add(tmpArc);
 
                                 //Serialize arc render transform
                                 //
@@ -417,7 +417,7 @@ namespace PlayDesigner.UI
                                                                     new System.Xml.Linq.XElement("RotationAngle", arcSegment1.RotationAngle),
                                                                     new System.Xml.Linq.XElement("Transform", arctransform));
 
-                                DrawingCanvasXElements.Add(arcObj);
+                                siteplan.DrawingCanvasXElements.Add(arcObj);
                             }
                         }
                     }
@@ -563,7 +563,7 @@ namespace PlayDesigner.UI
                     if (sitefootingplan != null)
                     {
                         // The output-mode footing image is captured with no underlay canvas.
-                        TopViewSiteInformation.Instance.SitePlanFootingImage = Utilities.Utilities.CanvasSnapShot(_MainWindow, sitefootingplan.SitePlan2D, null, DrawingCanvas, sitefootingplan.MOTSelectionBorder, true, PaperSizeFooting);
+                        TopViewSiteInformation.Instance.SitePlanFootingImage = Utilities.Utilities.CanvasSnapShot(_MainWindow, sitefootingplan.SitePlan2D, null, sitefootingplan.DrawingCanvas, sitefootingplan.MOTSelectionBorder, true, PaperSizeFooting);
                     }
                 }
 
@@ -591,7 +591,7 @@ namespace PlayDesigner.UI
                     }
                     else if (sitefootingplan != null)
                     {
-                        if (sitefootingplan.SitePlanViewport3D.Visibility == Visibility.Collapsed) sitefootingplan.SwitchMode(siteplan);
+                        if (sitefootingplan.SitePlanViewport3D.Visibility == Visibility.Collapsed) sitefootingplan.SwitchMode(sitefootingplan);
 
                         Dispatcher.Invoke(() =>
                         {
@@ -703,11 +703,13 @@ namespace PlayDesigner.UI
                 //---------------------------------------------------------------------------------------
                 // Create Generic UIElement List and move over any text boxes
                 //---------------------------------------------------------------------------------------
+                Exception uiSaveError = null;
                 try
                 {
-                    // Any exception in this block is swallowed. Entries merged before the failure
+                    // Any exception in this block is held. Entries merged before the failure
                     // stay in OutputKCDInformation and later ones are lost. The dimension update
-                    // and the context-menu rebuild after the block still run.
+                    // and the context-menu rebuild after the block still run, and the exception
+                    // is then rethrown to the caller.
                     XElement UIElements = new XElement("UIElements");
 
                     XElement pri;
@@ -884,8 +886,9 @@ namespace PlayDesigner.UI
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    uiSaveError = ex;
                 }
 
                 //-----------------------------------------------------------------------
@@ -917,6 +920,9 @@ namespace PlayDesigner.UI
                         }
                     }
                 }
+
+                if (uiSaveError != null)
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(uiSaveError).Throw();
             }, System.Windows.Threading.DispatcherPriority.ContextIdle);
         }
     }
