@@ -132,7 +132,14 @@ namespace PlayDesigner.UI
                     MessageBoxResult msbR = MessageBox.Show("Save changes before hiding footings?", "Save Changes", MessageBoxButton.YesNo, MessageBoxImage.Question);
                     if (msbR == MessageBoxResult.Yes)
                     {
-                        SaveSitePlan2D3D(false);
+                        try
+                        {
+                            SaveSitePlan2D3D(false);
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show("Saving failed: " + ex.Message, "Site Plan", MessageBoxButton.OK, MessageBoxImage.Error);
+                        }
                     }
                 }
 
@@ -430,7 +437,14 @@ namespace PlayDesigner.UI
 
         private void BtnSave_Click(object sender, RoutedEventArgs e)
         {
-            SaveSitePlan2D3D(true);
+            try
+            {
+                SaveSitePlan2D3D(true);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Saving failed: " + ex.Message, "Site Plan", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
         #endregion
 

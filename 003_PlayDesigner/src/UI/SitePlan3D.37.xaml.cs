@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Printing;
+using System.Runtime.ExceptionServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -265,10 +266,9 @@ namespace PlayDesigner.UI
 
                         Ellipse ellipse = newEllipse;
 
-                        // The key leaves out the transform. Two ellipses of the same size and
-                        // margin that are only rotated differently will collapse into one saved
-                        // ellipse.
-                        string key = String.Format("{0},{1}|{2}", ellipse.Width, ellipse.Height, ellipse.Margin.ToString());
+                        // The key includes the transform, so two ellipses of the same size and
+                        // margin that are rotated differently are both saved.
+                        string key = String.Format("{0},{1}|{2}|{3}", ellipse.Width, ellipse.Height, ellipse.Margin.ToString(), TransformData);
 
                         if (!ellipseStacker.ContainsKey(key))
                         {
@@ -650,9 +650,10 @@ namespace PlayDesigner.UI
                 #region Save UI
 
                 // Any exception in text-box serialization, the print-area sections or the KCD
-                // merge is swallowed. Sections handled before the failure stay merged and the rest
-                // are skipped silently, but the dimension update and the context-menu rebuild
-                // below still run.
+                // merge is held. Sections handled before the failure stay merged and the rest
+                // are skipped, the dimension update and the context-menu rebuild below still
+                // run, and the exception is then rethrown to the caller.
+                Exception uiSaveError = null;
                 try
                 {
                     XElement UIElements = new XElement("UIElements");
@@ -794,8 +795,9 @@ namespace PlayDesigner.UI
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    uiSaveError = ex;
                 }
                 #endregion
                 #region Update Dimensions
@@ -826,6 +828,9 @@ namespace PlayDesigner.UI
                     }
                 }
                 #endregion
+
+                if (uiSaveError != null)
+                    ExceptionDispatchInfo.Capture(uiSaveError).Throw();
             }), System.Windows.Threading.DispatcherPriority.ContextIdle);
 
         }
