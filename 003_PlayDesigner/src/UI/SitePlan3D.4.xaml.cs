@@ -684,12 +684,14 @@ namespace PlayDesigner.UI
 
                 }), DispatcherPriority.ContextIdle);
 
-                WaitBorder.Visibility = Visibility.Hidden;
-
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+            }
+            finally
+            {
+                WaitBorder.Visibility = Visibility.Hidden;
             }
         }
 
