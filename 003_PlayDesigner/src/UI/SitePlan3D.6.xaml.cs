@@ -513,14 +513,14 @@ namespace PlayDesigner.UI
                 double factorY = 1;
                 double tmpZoom = CurrentZoomFactor;
                 // Both loops end only if the rectangle has positive width and height and
-                // ZoomFactor is greater than 1. Each counts whole ZoomFactor steps until that side
-                // of the rectangle covers the viewport. For example, with CurrentZoomFactor 1,
+                // ZoomFactor is greater than 1. Each counts the whole ZoomFactor steps for which that
+                // side of the rectangle still fits in the viewport. For example, with CurrentZoomFactor 1,
                 // ZoomFactor 2, a 100×50 rectangle and a 400×400 view, factorX is 4 and factorY is
                 // 8. A rectangle already larger than the view gives 1, so this method never zooms
                 // out by itself.
-                while (zoomRectWidth * tmpZoom < viewWidth) { factorX *= ZoomFactor; tmpZoom *= ZoomFactor; }
+                while (zoomRectWidth * tmpZoom * ZoomFactor <= viewWidth) { factorX *= ZoomFactor; tmpZoom *= ZoomFactor; }
                 tmpZoom = CurrentZoomFactor;
-                while (zoomRectHeight * tmpZoom < viewHeight) { factorY *= ZoomFactor; tmpZoom *= ZoomFactor; }
+                while (zoomRectHeight * tmpZoom * ZoomFactor <= viewHeight) { factorY *= ZoomFactor; tmpZoom *= ZoomFactor; }
 
                 // Taking the smaller factor lets the side that needs less zoom decide. In the
                 // example above the zoom is 4: the width exactly fills the view and the height
@@ -654,7 +654,7 @@ namespace PlayDesigner.UI
 
                         // ZoomWindow only multiplies the zoom by factors of at least 1. The view
                         // is zoomed out here first so that the window can then zoom in to fit.
-                        Zoom(MinZoomFactor);
+                        Zoom(MinZoomFactor / CurrentZoomFactor);
                         double offset = 40;
                         // The underlay fit is padded by 40 on each side.
                         ZoomWindow(new Point(minX - offset, minY - offset), new Point(maxX + offset, maxY + offset), 0, 0);
@@ -699,7 +699,7 @@ namespace PlayDesigner.UI
                         {
                             DrawZEBoundsToSitePlan2D(Z1, Z2, Z3, Z4, (lowerLeft, upperRight));
                         }
-                        Zoom(MinZoomFactor);
+                        Zoom(MinZoomFactor / CurrentZoomFactor);
                         ZoomWindow(lowerLeft, upperRight, 0, 0);
                         return (Z1, Z2, Z3, Z4);
                     }
