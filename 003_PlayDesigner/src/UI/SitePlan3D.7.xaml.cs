@@ -275,7 +275,7 @@ namespace PlayDesigner.UI
 
                 // Zoom starts from MinZoomFactor before ZoomWindow fits the padded extents into
                 // the vpW x vpH viewport.
-                Zoom(MinZoomFactor);
+                Zoom(MinZoomFactor / CurrentZoomFactor);
 
                 // This margin, in canvas units, is added on every side so edge components are not
                 // flush with the view.
@@ -381,16 +381,18 @@ namespace PlayDesigner.UI
                     if (!UnderlaySelectionCb.Items.Contains(underlayWindow.UnderlayData.UnderlayName))
                         UnderlaySelectionCb.Items.Add(item);
                     UnderlaySelectionCb.SelectedIndex = Utilities.Utilities.GetSelectedIndexFromTagText(UnderlaySelectionCb, underlayWindow.UnderlayData.UnderlayName);
-                    FileStream fs = File.OpenRead(underlayWindow.UnderlayFilename);
-                    var image = new System.Drawing.Bitmap(fs);
+                    BitmapImage bmi = new BitmapImage();
+                    using (FileStream fs = File.OpenRead(underlayWindow.UnderlayFilename))
+                    using (var image = new System.Drawing.Bitmap(fs))
                     // The bitmap is re-encoded as JPEG in memory, so PNG transparency is lost. The
                     // BitmapImage reads from a separate copy of the bytes, not the file.
-                    MemoryStream ms = new MemoryStream();
-                    image.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
-                    BitmapImage bmi = new BitmapImage();
-                    bmi.BeginInit();
-                    bmi.StreamSource = new MemoryStream(ms.ToArray());
-                    bmi.EndInit();
+                    using (MemoryStream ms = new MemoryStream())
+                    {
+                        image.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        bmi.BeginInit();
+                        bmi.StreamSource = new MemoryStream(ms.ToArray());
+                        bmi.EndInit();
+                    }
                     double scaleFactor = underlayWindow.UnderlayScaleFactor;
 
                     Image selectedUnderlay = SelectedUnderlayImage(true);
