@@ -356,10 +356,10 @@ namespace PlayDesigner.UI
                         
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-                    dialog.FileName = string.Empty;
-                    dialog.ShowDialog();
+                    Console.WriteLine(ex.Message);
+                    MessageBox.Show(ex.Message);
                 }
             }
         }
@@ -507,7 +507,7 @@ namespace PlayDesigner.UI
                             // children are placed in 3D, and other children are collected in
                             // components2D.
                             Component3D comp3D = GetComponent3DFromID(comp2D.ID);
-                            comp3D.Comp2D = comp2D;
+                            if (comp3D != null) comp3D.Comp2D = comp2D;
 
                             if (comp3D != null) components3D.Add(comp3D);
                         }
@@ -550,7 +550,7 @@ namespace PlayDesigner.UI
                         // The translate is added first, so the rotation applies to the already
                         // placed point. It turns the point about the structure's Position at Y =
                         // 0. Swapping the order would turn the offset about the origin.
-                        double deg = structureRotation;
+                        double deg = -structureRotation;
                         RotateTransform3D rotateTransform3D = new RotateTransform3D(new AxisAngleRotation3D(new Vector3D(0, 1, 0), deg),
                             new Point3D(structureCenterPoint.X, 0, structureCenterPoint.Y));
 
