@@ -187,6 +187,7 @@ namespace PlayDesigner.UI
                                 DesignTabFunctions.DeleteComponentByGUID(designTab, c.ID, true, true);
 
                             CalculateMergedZones(designTab, out ZoneList, out ZonePath);
+                            R = ZonePath.Data.Bounds;
                         }
 
                         // Centre of the zone bounds in design-panel coordinates. Bounds at
@@ -587,11 +588,10 @@ namespace PlayDesigner.UI
                         topViewStructure.Background = Brushes.Transparent;
 
                         List<UIElement> CanvasChildren = new List<UIElement>();
-                        // Both truncated coordinates must differ for this branch; a change on only
-                        // one axis goes to the else branch. Without a saved
+                        // Either truncated coordinate differing takes this branch. Without a saved
                         // TopViewSiteComponentElement all four values stay 0, so the else branch
                         // is taken.
-                        if (InsertionPointX != testX && InsertionPointY != testY)
+                        if (InsertionPointX != testX || InsertionPointY != testY)
                         {
                             // if there are differences in the . locations, then we need to fix the measurement lines....
                             // measurements should appear 6'6" +- 3" of the insertion point....
@@ -838,9 +838,8 @@ namespace PlayDesigner.UI
                                         }
                                     }
                                     // The first loaded object is kept as the zone model only if it
-                                    // is a Component3D. An empty result throws, and the outer
-                                    // catch then ends the whole build.
-                                    ASTM_Zones = ViewObjects[0] as Component3D;
+                                    // is a Component3D. An empty result leaves it null.
+                                    ASTM_Zones = ViewObjects.Count > 0 ? ViewObjects[0] as Component3D : null;
 
                                     if (list.Count > 0 && !post3DPlayMat.ContainsKey(c.ID))
                                     {
