@@ -4,6 +4,7 @@ using StringHelper;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -95,8 +96,8 @@ namespace PlayDesigner.UI
 
                                 CreateDimButtonPressed = true;
 
-                                string Point1 = string.Format("{0},{1}", SP_Pt1.X, SP_Pt1.Y);
-                                string Point2 = string.Format("{0},{1}", SP_Pt2.X, SP_Pt2.Y);
+                                string Point1 = string.Format(CultureInfo.InvariantCulture, "{0},{1}", SP_Pt1.X, SP_Pt1.Y);
+                                string Point2 = string.Format(CultureInfo.InvariantCulture, "{0},{1}", SP_Pt2.X, SP_Pt2.Y);
                                 //Add variables to the fields
                                 X1Y1_2D.Text = Point1;
                                 X2Y2_2D.Text = Point2;
@@ -112,13 +113,13 @@ namespace PlayDesigner.UI
                                     List<string> Pt2 = Point2.Split(',').ToList();
 
                                     double dPt1X;
-                                    double.TryParse(Pt1[0], out dPt1X);
+                                    double.TryParse(Pt1[0], NumberStyles.Float, CultureInfo.InvariantCulture, out dPt1X);
                                     double dPt1Y;
-                                    double.TryParse(Pt1[1], out dPt1Y);
+                                    double.TryParse(Pt1[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dPt1Y);
                                     double dPt2X;
-                                    double.TryParse(Pt2[0], out dPt2X);
+                                    double.TryParse(Pt2[0], NumberStyles.Float, CultureInfo.InvariantCulture, out dPt2X);
                                     double dPt2Y;
-                                    double.TryParse(Pt2[1], out dPt2Y);
+                                    double.TryParse(Pt2[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dPt2Y);
 
                                     // TempPt1 and TempPt2 keep the endpoints for use after this
                                     // handler returns, once the user clicks to choose the side.
