@@ -42,9 +42,8 @@ namespace PlayDesigner.UI
             // item must also have that type, or nothing happens.
             if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Polygon)
             {
-                // First() throws when _SelectedItems is empty; unlike the other handlers, this one
-                // has no Count check.
-                if (_SelectedItems.First() is Polygon)
+                // The Count check keeps First() from throwing when _SelectedItems is empty.
+                if (_SelectedItems.Count > 0 && _SelectedItems.First() is Polygon)
                 {
                     Polygon pCopy = ((sender as MenuItem).Parent as ContextMenu).Tag as Polygon;
                     Polygon pActual = null;
@@ -73,7 +72,7 @@ namespace PlayDesigner.UI
             }
             else if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is System.Windows.Shapes.Line)
             {
-                if (_SelectedItems.First() is System.Windows.Shapes.Line)
+                if (_SelectedItems.Count > 0 && _SelectedItems.First() is System.Windows.Shapes.Line)
                 {
                     System.Windows.Shapes.Line l = ((sender as MenuItem).Parent as ContextMenu).Tag as System.Windows.Shapes.Line;
                     System.Windows.Shapes.Line copy = null;
@@ -96,7 +95,7 @@ namespace PlayDesigner.UI
             }
             else if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Ellipse)
             {
-                if (_SelectedItems.First() is Ellipse)
+                if (_SelectedItems.Count > 0 && _SelectedItems.First() is Ellipse)
                 {
                     Ellipse e1 = ((sender as MenuItem).Parent as ContextMenu).Tag as Ellipse;
                     Ellipse copy = null;
@@ -119,7 +118,7 @@ namespace PlayDesigner.UI
             }
             else if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Path)
             {
-                if (_SelectedItems.First() is Path)
+                if (_SelectedItems.Count > 0 && _SelectedItems.First() is Path)
                 {
                     Path p1 = ((sender as MenuItem).Parent as ContextMenu).Tag as Path;
                     Path copy = null;
@@ -229,10 +228,9 @@ namespace PlayDesigner.UI
                         inches.Add(distance.ToString());
                         archInches.Add(Numbers.ConvertToArchitecturalText(distance, 1));
                         // The trailing comma is stripped again where the meters list is formatted.
-                        // The value is inches × 0.3048 with no division by 12 first, so it is not
-                        // metres: a 120-inch side gives 36.576 here, against 3.048 for the
-                        // perimeter.
-                        meters.Add($"{(distance * 0.3048)},");
+                        // The value is inches divided by 12 to give feet, then multiplied by
+                        // 0.3048: a 120-inch side gives 3.048 here, as for the perimeter.
+                        meters.Add($"{((distance / 12) * 0.3048)},");
                         perimeterInches += distance;
                     }
 
