@@ -47,8 +47,8 @@ namespace PlayDesigner.UI
 			double headheight = 0;
 			double heightViewportVerticalObject = 0;
 
-			// If the truncated width and depth are equal, neither branch runs. The sides then stay
-			// 0, WiderThanTall stays false, and divideValue becomes 0.
+			// If the truncated width and depth are equal, the else branch runs. Both sides then
+			// take that value, WiderThanTall is true, and divideValue becomes 0.
 			if (Math.Truncate(tempObjHeight2) > Math.Truncate(tempObjWidth2))
 			{
 				objLongestSide = Math.Truncate(tempObjHeight2);
@@ -57,7 +57,7 @@ namespace PlayDesigner.UI
 
 
 			}
-			else if (Math.Truncate(tempObjWidth2) > Math.Truncate(tempObjHeight2))
+			else
 			{
 				objLongestSide = Math.Truncate(tempObjWidth2);
 				objShortestSide = Math.Truncate(tempObjHeight2);
