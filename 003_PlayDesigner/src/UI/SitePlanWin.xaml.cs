@@ -27,7 +27,7 @@ namespace PlayDesigner.UI
         #region Draw Dimension Line
         SketchCanvasItem DrawDimensionLine(Point Pt1, Point Pt2, double scalefactor, PlayDesignerData.DimUnitType DimUnits, System.Windows.Shapes.Line Leader1, System.Windows.Shapes.Line Leader2, double LeaderLength, double scaleamount, string tag, object linkedObject = null)
         {
-            SketchCanvasItem dim = new SketchCanvasItem { Pt1 = Pt1, Pt2 = Pt2, LeaderLength = LeaderLength, ContentType = "Dimension", Tag = "AUTODIM" };
+            SketchCanvasItem dim = new SketchCanvasItem { Pt1 = Pt1, Pt2 = Pt2, LeaderLength = LeaderLength, DimUnits = DimUnits, ContentType = "Dimension", Tag = "AUTODIM" };
 
             if (Leader1 != null)
                 dim.LeaderLine1 = Leader1;
@@ -274,6 +274,7 @@ namespace PlayDesigner.UI
                 Background = Brushes.White,
                 Foreground = fontColor,
                 FontFamily = new FontFamily(fontFamily),
+                FontSize = DimFontSize,
                 BorderThickness = new Thickness(0),
                 HorizontalAlignment = HorizontalAlignment.Center,
                 VerticalAlignment = VerticalAlignment.Center,
