@@ -55,7 +55,7 @@ namespace PlayDesigner.UI
         {
             // The old visual is removed first, and a new Component3D with the given id takes its
             // place, so callers must drop their reference to the old instance.
-            Children.Remove(component3D);
+            DeleteComponent3D(component3D);
 
             Rect3D extents = Rect3D.Empty;
 
@@ -315,7 +315,7 @@ namespace PlayDesigner.UI
             if(component3D != null)
             {
                 Matrix3D newMatrix3D = Matrix3D.Multiply(matrixParent, childMatrix3D);
-                component3D.Transform = new MatrixTransform3D(matrixParent);
+                component3D.Transform = new MatrixTransform3D(newMatrix3D);
 
                 if(_selectedComponents.ContainsKey(component3D))
                 {
