@@ -290,9 +290,9 @@ namespace PlayDesigner.UI
                 try
                 {
                     UnderlayFilename = _FilePath;
-                    // The return value is not checked. Text that cannot be parsed leaves the
-                    // measurement at 0, which then gives a scale factor of 0.
-                    double.TryParse(textMeasurement.Text.Trim(), out var measurement);
+                    // Text that cannot be parsed leaves the dialog open without saving.
+                    if (!double.TryParse(textMeasurement.Text.Trim(), out var measurement))
+                        return;
 
                     Measurement = measurement;
                     Units = cbUnits.Text;
@@ -341,10 +341,10 @@ namespace PlayDesigner.UI
                     if (Units == "Meters")
                         F = 0.3048;
 
-                    // Inches per image unit when the entry is in feet: 12 / 1 * 6 / 600 = 0.12.
+                    // Inches per image unit when the entry is in feet: 12 / 1 * 10 / 1000 = 0.12.
                     // With "Meters", 12 / 0.3048 turns each metre into about 39.37 inches.
                     // "Inches" and "Centimeters" get no factor here and are handled as feet.
-                    UnderlayScaleFactor = (12 / F) * measureXDistance / scaledXDistance;
+                    UnderlayScaleFactor = (12 / F) * Measurement / (System.Math.Sqrt(xDistance * xDistance + yDistance * yDistance) * scaleFactor);
 
                     string underlayName = UnderlayNameTb.Text;
 
@@ -407,10 +407,12 @@ namespace PlayDesigner.UI
                     {
                         Close();
                     }
-                    // _UnderlayData still holds the file name, path and size of the image passed
-                    // to the constructor. Only the shown image and UnderlayFilename change here.
+                    // The shown image and the stored file name, path and size follow the new file.
                     _bitmapImage = new BitmapImage(new Uri(_FilePath));
                     imageUnderlay.Source = _bitmapImage;
+                    _UnderlayData.UnderlayFilename = System.IO.Path.GetFileName(_FilePath);
+                    _UnderlayData.UnderlayImagePath = _FilePath;
+                    _UnderlayData.UnderlayFileSize = Math.Round(Convert.ToDouble(new FileInfo(_FilePath).Length) / 1000000, 2).ToString();
                 }
             }
         }
@@ -488,6 +490,7 @@ namespace PlayDesigner.UI
                         break;
                 }
 
+                Reset();
                 CenterWindow();
                 // Lets the user place new points after choosing a preset size, since resizing was
                 // locked when point 1 was set.
