@@ -52,20 +52,21 @@ namespace PlayDesigner.Utilities
         #endregion
 
         /// <summary>
-        /// Zips every path in fullpathList into filename and tracks progress under that name. An
+        /// Zips every path in fullpathList into filename and tracks progress under its bare file name. An
         /// empty list still saves an archive with no entries.
         /// </summary>
         public static void ZipFiles(List<string> fullpathList, string filename)
         {
             using (ZipFile zip = new ZipFile())
             {
-                if (!ZipProgressDictionary.ContainsKey(filename))
-                    ZipProgressDictionary.Add(filename, 0);
+                var onlyfilename = Path.GetFileName(filename);
+                if (!ZipProgressDictionary.ContainsKey(onlyfilename))
+                    ZipProgressDictionary.Add(onlyfilename, 0);
                 else
                 {
                     // Reusing a filename resets its progress to 0 so a finished earlier run does
                     // not read as 100 before this save starts.
-                    ZipProgressDictionary[filename] = 0;
+                    ZipProgressDictionary[onlyfilename] = 0;
                 }
 
                 // Subscribe before Save, since Save is what raises the progress events.
@@ -88,9 +89,7 @@ namespace PlayDesigner.Utilities
             {
                 var ProgressZip = sender as ZipFile;
 
-                // Progress is keyed by the bare file name. ZipFiles seeds the key with the
-                // filename exactly as passed, so when that includes a folder the seeded entry and
-                // the updated entry are different keys.
+                // Progress is keyed by the bare file name, the same key ZipFiles seeds.
                 var onlyfilename = Path.GetFileName(ProgressZip.Name);
 
                 // Adds the key on first event, so a reader may see an entry appear that ZipFiles
