@@ -468,12 +468,11 @@ namespace PlayDesigner.Utilities
                                                     LeadTime = (reader["LeadTime"] != null) ? reader["LeadTime"].ToString().Trim() : "Quavivan",
                                                     FreightOverride = (reader["FreightOverride"] != null) ? reader["FreightOverride"].ToString().Trim() : string.Empty,
                                                 };
-                                                // The 999999 fallback applies only if the indexer
-                                                // returns null. Text that does not parse, including
-                                                // "" from a NULL column, gives 0 through TryParse.
-                                                // For example, "12.50" becomes 12.5, and "" becomes
-                                                // 0.
-                                                if (reader["Price"] != null)
+                                                // The 999999 fallback applies when the column is
+                                                // NULL. Text that does not parse gives 0 through
+                                                // TryParse. For example, "12.50" becomes 12.5, and
+                                                // "" becomes 0.
+                                                if (!(reader["Price"] is DBNull))
                                                 {
                                                     double value = 0;
                                                     // TryParse uses the current culture, so a decimal
@@ -516,7 +515,7 @@ namespace PlayDesigner.Utilities
                                                     FallHeightAdj = reader["FallHeightAdj"] != null ? reader["FallHeightAdj"].ToString().Trim() : string.Empty,
                                                     ElevHeight = reader["ElevHeight"] != null ? reader["ElevHeight"].ToString().Trim() : string.Empty,
                                                 };
-                                                if (reader["Price"] != null)
+                                                if (!(reader["Price"] is DBNull))
                                                 {
                                                     double value = 0;
                                                     double.TryParse(reader["Price"].ToString().Trim(), out value);
@@ -689,7 +688,7 @@ namespace PlayDesigner.Utilities
                                                     LeadTime = (reader["LeadTime"] != null) ? reader["LeadTime"].ToString().Trim() : "Quavivan",
                                                     FreightOverride = (reader["FreightOverride"] != null) ? reader["FreightOverride"].ToString().Trim() : string.Empty,
                                                 };
-                                                if (reader["Price"] != null)
+                                                if (!(reader["Price"] is DBNull))
                                                 {
                                                     double value = 0;
                                                     double.TryParse(reader["Price"].ToString().Trim(), out value);
@@ -722,7 +721,7 @@ namespace PlayDesigner.Utilities
                                                     FreightOverride = reader["FreightOverride"] != null ? reader["FreightOverride"].ToString().Trim() : string.Empty,
                                                     Surcharge = reader["Surcharge"] != null ? reader["Surcharge"].ToString().Trim() : string.Empty,
                                                 };
-                                                if (reader["Price"] != null)
+                                                if (!(reader["Price"] is DBNull))
                                                 {
                                                     double value = 0;
                                                     double.TryParse(reader["Price"].ToString().Trim(), out value);
