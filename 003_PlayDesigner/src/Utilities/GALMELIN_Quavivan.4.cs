@@ -233,15 +233,15 @@ namespace PlayDesigner.Utilities
                                                     ? reader["Company_Email"].ToString().Trim()
                                                     : string.Empty,
 
-                                                PriceAdjustment = (reader["PriceAdjustment"] != null)
+                                                PriceAdjustment = (reader["PriceAdjustment"] != DBNull.Value)
                                                     ? Convert.ToDouble(reader["PriceAdjustment"].ToString().Trim())
                                                     : 1.0d,
 
-                                                DiscountAdjustment = (reader["DiscountAdjustment"] != null)
+                                                DiscountAdjustment = (reader["DiscountAdjustment"] != DBNull.Value)
                                                     ? Convert.ToDouble(reader["DiscountAdjustment"].ToString().Trim())
                                                     : 1.0d,
 
-                                                SFDiscountAdjustment = (reader["SFDiscountAdjustment"] != null)
+                                                SFDiscountAdjustment = (reader["SFDiscountAdjustment"] != DBNull.Value)
                                                     ? Convert.ToDouble(reader["SFDiscountAdjustment"].ToString().Trim())
                                                     : 1.0d,
 
@@ -334,8 +334,8 @@ namespace PlayDesigner.Utilities
                                 if (reader != null)
                                 {
                                     // If more than one active row has the name, the last one read
-                                    // wins. A row that fails to convert is skipped and leaves the
-                                    // previous result in place. With no match the method returns
+                                    // wins. A row that fails to convert is logged and null is
+                                    // returned. With no match the method returns
                                     // an empty Distributor rather than null.
                                     while (reader.Read())
                                     {
@@ -389,15 +389,15 @@ namespace PlayDesigner.Utilities
                                                     ? reader["Company_Email"].ToString().Trim()
                                                     : string.Empty,
 
-                                                PriceAdjustment = (reader["PriceAdjustment"] != null)
+                                                PriceAdjustment = (reader["PriceAdjustment"] != DBNull.Value)
                                                     ? Convert.ToDouble(reader["PriceAdjustment"].ToString().Trim())
                                                     : 1.0d,
 
-                                                DiscountAdjustment = (reader["DiscountAdjustment"] != null)
+                                                DiscountAdjustment = (reader["DiscountAdjustment"] != DBNull.Value)
                                                     ? Convert.ToDouble(reader["DiscountAdjustment"].ToString().Trim())
                                                     : 1.0d,
 
-                                                SFDiscountAdjustment = (reader["SFDiscountAdjustment"] != null)
+                                                SFDiscountAdjustment = (reader["SFDiscountAdjustment"] != DBNull.Value)
                                                     ? Convert.ToDouble(reader["SFDiscountAdjustment"].ToString().Trim())
                                                     : 1.0d,
 
@@ -424,8 +424,10 @@ namespace PlayDesigner.Utilities
                                                 Inactive = ((reader["Active"] != null) ? (reader["Active"].ToString() == "0" ? 1 : 0) : 1) != 0
                                             };
                                         }
-                                        catch
+                                        catch (Exception ex)
                                         {
+                                            Console.WriteLine(string.Format("GetDistributor Error:\n\n{0}", ex.Message));
+                                            return null;
                                         }
                                     }
                                 }
@@ -483,7 +485,7 @@ namespace PlayDesigner.Utilities
                                     {
                                         try
                                         {
-                                            double DiscountAdjustment = (reader["DiscountAdjustment"] != null)
+                                            double DiscountAdjustment = (reader["DiscountAdjustment"] != DBNull.Value)
                                                 ? Convert.ToDouble(reader["DiscountAdjustment"].ToString().Trim())
                                                 : 1.0d;
 
@@ -549,7 +551,7 @@ namespace PlayDesigner.Utilities
                                     {
                                         try
                                         {
-                                            double SFDiscountAdjustment = (reader["SFDiscountAdjustment"] != null)
+                                            double SFDiscountAdjustment = (reader["SFDiscountAdjustment"] != DBNull.Value)
                                                 ? Convert.ToDouble(reader["SFDiscountAdjustment"].ToString().Trim())
                                                 : 1.0d;
 
