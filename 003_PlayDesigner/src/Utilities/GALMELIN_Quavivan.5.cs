@@ -660,19 +660,19 @@ namespace PlayDesigner.Utilities
                                         part.Description = reader["Description"] != null
                                             ? reader["Description"].ToString().Trim()
                                             : string.Empty;
-                                        part.Price = reader["Price"] != null
+                                        part.Price = reader["Price"] != DBNull.Value
                                             ? Convert.ToDouble(reader["Price"].ToString().Trim())
                                             : 0;
-                                        part.Weight = reader["Weight"] != null
+                                        part.Weight = reader["Weight"] != DBNull.Value
                                             ? Convert.ToDouble(reader["Weight"].ToString().Trim())
                                             : 0;
-                                        part.Discount = reader["Discount"] != null
+                                        part.Discount = reader["Discount"] != DBNull.Value
                                             ? Convert.ToDouble(reader["Discount"].ToString().Trim())
                                             : 0;
-                                        part.MaxQty = reader["MaxQty"] != null
+                                        part.MaxQty = reader["MaxQty"] != DBNull.Value
                                             ? Convert.ToDouble(reader["MaxQty"].ToString().Trim())
                                             : 0;
-                                        part.Qty = reader["Qty"] != null
+                                        part.Qty = reader["Qty"] != DBNull.Value
                                             ? Convert.ToDouble(reader["Qty"].ToString().Trim())
                                             : 0;
                                         part.Material = reader["Material"] != null
@@ -758,16 +758,15 @@ namespace PlayDesigner.Utilities
                                         part.Material = reader["Material"] != null
                                             ? reader["Material"].ToString().Trim()
                                             : string.Empty;
-                                        part.Weight = reader["Weight"] != null
+                                        part.Weight = reader["Weight"] != DBNull.Value
                                             ? Convert.ToDouble(reader["Weight"].ToString().Trim())
                                             : 0;
-                                        // Qty is parsed as an integer here, so a decimal such as
-                                        // "1.5" throws.
-                                        part.Qty = reader["Qty"] != null ? Convert.ToInt32(reader["Qty"].ToString().Trim()) : 0;
-                                        part.MSRP = reader["Price"] != null
+                                        // Qty is read as a number and rounded to an integer here.
+                                        part.Qty = reader["Qty"] != DBNull.Value ? Convert.ToInt32(Convert.ToDouble(reader["Qty"].ToString().Trim())) : 0;
+                                        part.MSRP = reader["Price"] != DBNull.Value
                                             ? Convert.ToDouble(reader["Price"].ToString().Trim())
                                             : 0;
-                                        part.Discount = reader["Discount"] != null
+                                        part.Discount = reader["Discount"] != DBNull.Value
                                             ? Convert.ToDouble(reader["Discount"].ToString().Trim())
                                             : 0;
 
