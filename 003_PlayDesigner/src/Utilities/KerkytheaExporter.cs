@@ -541,6 +541,7 @@ namespace PlayDesigner.Utilities
 
         public void ExportLight(Light l)
         {
+            bool lightOpen = false;
             try
             {
                 if (l is AmbientLight) return;
@@ -581,6 +582,7 @@ namespace PlayDesigner.Utilities
                     // same identifier on every pass.
                     string identifier = GetUniqueName(l, "Light");
                     WriteStartObject("./Lights/" + identifier, "Default Light", identifier, "Light");
+                    lightOpen = true;
                     string light_property = ok ? "Spot Light" : "Omni Light";
                     WriteStartObject(light_property, light_property, "", "Emittance");
                     WriteStartObject("./Radiance/Constant Texture", "Constant Texture", "", "Texture");
@@ -629,7 +631,7 @@ namespace PlayDesigner.Utilities
                         y = (_Viewport3D as Custom3DViewport).Center.Y + 100;
                         z = (_Viewport3D as Custom3DViewport).Center.Z;
                         Point3D vlight = new Point3D(x, y, z);
-                        transfom3D = CreateTransform(vlight, directional.Direction, upDirection);
+                        transfom3D = CreateTransform(vlight, spot.Direction, upDirection);
                     }
                     else
                     {
@@ -687,7 +689,7 @@ namespace PlayDesigner.Utilities
                                 z = _viewport.Center.Z + yV;
                             }
                             vlight = new Point3D(x, y, z);
-                            transfom3D = CreateTransform(vlight, directional.Direction, upDirection);
+                            transfom3D = CreateTransform(vlight, directional != null ? directional.Direction : c.LookDirection, upDirection);
                         }
                         else
                         {
@@ -697,7 +699,7 @@ namespace PlayDesigner.Utilities
                             y = point.Y + zV;
                             z = point.Z + yV;
                             vlight = new Point3D(x, y, z);
-                            transfom3D = CreateTransform(vlight, directional.Direction, upDirection);
+                            transfom3D = CreateTransform(vlight, directional != null ? directional.Direction : c.LookDirection, upDirection);
                         }
 
                     }
@@ -717,10 +719,13 @@ namespace PlayDesigner.Utilities
                     WriteParameter("Shadow Color", "RGB", ShadowColor.ToKerkytheaString());
 
                     WriteEndObject();
+                    lightOpen = false;
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Debug.WriteLine(ex);
+                if (lightOpen) WriteEndObject();
                 if (l is AmbientLight) return;
                 DirectionalLight directional = l as DirectionalLight;
                 SpotLight spot = l as SpotLight;
@@ -756,7 +761,7 @@ namespace PlayDesigner.Utilities
                     double x, y, z;
                     x = point.X; y = point.Y; z = point.Z;
                     Point3D vlight = new Point3D(x, y, z);
-                    transfom3D = CreateTransform(vlight, directional.Direction, upDirection);
+                    transfom3D = CreateTransform(vlight, directional != null ? directional.Direction : c.LookDirection, upDirection);
                 }
                 ExportTransform(transfom3D, false);
                 WriteParameter("Multiplier", "Real", "1.0");
@@ -840,8 +845,7 @@ namespace PlayDesigner.Utilities
         /// <summary>
         /// Writes twelve values in the order shown, as three groups of four, each group ending with
         /// OffsetX, OffsetY or OffsetZ. Six decimals and the invariant culture keep the separator a
-        /// dot in every locale. Mirroring appears only as a leading minus sign on the first value's
-        /// text.
+        /// dot in every locale. Mirroring appears only as the negated first value.
         /// </summary>
         public void ExportTransform(Matrix3D m, bool mirrored)
         {
@@ -853,8 +857,8 @@ namespace PlayDesigner.Utilities
             }
             else
             {
-                var value = string.Format(CultureInfo.InvariantCulture, "-{0:0.000000} {1:0.000000} {2:0.000000} {3:0.000000} {4:0.000000} {5:0.000000} {6:0.000000} {7:0.000000} {8:0.000000} {9:0.000000} {10:0.000000} {11:0.000000}",
-                m.M11, m.M12, m.M31, m.OffsetX, m.M21, m.M22, m.M23, m.OffsetY, m.M13, m.M32, m.M33, m.OffsetZ);
+                var value = string.Format(CultureInfo.InvariantCulture, "{0:0.000000} {1:0.000000} {2:0.000000} {3:0.000000} {4:0.000000} {5:0.000000} {6:0.000000} {7:0.000000} {8:0.000000} {9:0.000000} {10:0.000000} {11:0.000000}",
+                -m.M11, m.M12, m.M31, m.OffsetX, m.M21, m.M22, m.M23, m.OffsetY, m.M13, m.M32, m.M33, m.OffsetZ);
                 WriteParameter("Frame", "Transform", value);
             }
         }
@@ -872,8 +876,8 @@ namespace PlayDesigner.Utilities
             }
             else
             {
-                var value = string.Format(CultureInfo.InvariantCulture, "-{0:0.000000} {1:0.000000} {2:0.000000} {3:0.000000} {4:0.000000} {5:0.000000} {6:0.000000} {7:0.000000} {8:0.000000} {9:0.000000} {10:0.000000} {11:0.000000}",
-                m.M11, m.M12, m.M31, m.OffsetX, m.M21, m.M22, m.M23, m.OffsetY, m.M13, m.M32, m.M33, m.OffsetZ);
+                var value = string.Format(CultureInfo.InvariantCulture, "{0:0.000000} {1:0.000000} {2:0.000000} {3:0.000000} {4:0.000000} {5:0.000000} {6:0.000000} {7:0.000000} {8:0.000000} {9:0.000000} {10:0.000000} {11:0.000000}",
+                -m.M11, m.M12, m.M31, m.OffsetX, m.M21, m.M22, m.M23, m.OffsetY, m.M13, m.M32, m.M33, m.OffsetZ);
                 WriteParameter("Frame", "Transform", value);
             }
         }
@@ -1229,7 +1233,7 @@ namespace PlayDesigner.Utilities
                     if (e != null) if (e.Color == Color.FromRgb(0xC6, 0xF0, 0xFF))
                             e = new SolidColorBrush(Color.FromRgb(0xE8, 0xEC, 0xF2));
 
-                    string identifier = e.Color.ToKerkytheaString();
+                    string identifier = e != null ? e.Color.ToKerkytheaString() : colorbrush.Color.ToKerkytheaString();
 
                     // Glass gets a white Fresnel reflection and a tinted Fresnel refraction with
                     // index 1.52 and no dispersion.
