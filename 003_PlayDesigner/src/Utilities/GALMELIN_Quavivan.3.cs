@@ -645,8 +645,8 @@ namespace PlayDesigner.Utilities
                                     d.Company_Name = SQLRDR1["Company_Name"].ToString().Trim();
                                     d.Company_Name_Abbrev = SQLRDR1["Company_Name_Abbrev"].ToString().Trim();
                                     d.Company_Logo_Filename = SQLRDR1["Company_Logo_Filename"].ToString().Trim();
-                                    d.DiscountAdjustment = SQLRDR1["DiscountAdjustment"] != null ? Convert.ToDouble(SQLRDR1["DiscountAdjustment"].ToString().Trim()) : 1;
-                                    d.SFDiscountAdjustment = SQLRDR1["SFDiscountAdjustment"] != null ? Convert.ToDouble(SQLRDR1["SFDiscountAdjustment"].ToString().Trim()) : 1;
+                                    d.DiscountAdjustment = SQLRDR1["DiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(SQLRDR1["DiscountAdjustment"].ToString().Trim()) : 1;
+                                    d.SFDiscountAdjustment = SQLRDR1["SFDiscountAdjustment"] != DBNull.Value ? Convert.ToDouble(SQLRDR1["SFDiscountAdjustment"].ToString().Trim()) : 1;
 
                                     if (!DistributorDictionary.ContainsKey(d.Company_Name))
                                         DistributorDictionary.Add(d.Company_Name, d);
