@@ -219,6 +219,7 @@ namespace PlayDesigner.UI
             tb.ContextMenu.Items.Add(fontAlignmentHorizontalRightItem);
             #endregion
 
+            tb.MouseDoubleClick -= Textbox_MouseDoubleClick;
             tb.MouseDoubleClick += Textbox_MouseDoubleClick;
         }
 
