@@ -451,7 +451,7 @@ namespace PlayDesigner.UI
                     if (_oType == OutputType.TOPVIEW || _oType == OutputType.TOPVIEWFOOTINGS)
                         components.AddRange((OT_DesignPanel.Children[0] as Canvas).Children.OfType<Component2D>());
                     else if (_oType == OutputType.SITEPLANFOOTINGS)
-                        foreach (object con in OT_DesignPanel.Children)
+                        foreach (object con in OT_DesignPanel.Children.OfType<Canvas>())
                             components.AddRange((con as Canvas).Children.OfType<Component2D>());
 
                     OutputWindow outputWindow = Window.GetWindow(this) as OutputWindow;
