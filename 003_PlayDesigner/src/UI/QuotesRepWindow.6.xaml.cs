@@ -64,7 +64,8 @@ namespace PlayDesigner.UI
 
         /// <summary>
         /// Builds the order of a stored quote the same way OpenPDQuote does and asks for the PDF
-        /// file it goes to. Returns null when the quote has no line items or no file is picked.
+        /// file it goes to. Returns null when the quote has no line items, the database does not
+        /// answer or no file is picked.
         /// QuotesWindow builds the orders of its design quotes here as well.
         /// </summary>
         public Order GetQuoteOrder(PDQuotesType quote, out string filename)
@@ -75,18 +76,12 @@ namespace PlayDesigner.UI
                 string tableName = QuoteDataSource[quote.SourceTable]["Details"];
                 string tableName1 = QuoteDataSource[quote.SourceTable]["Components"];
                 string tableName2 = QuoteDataSource[quote.SourceTable]["Shipping"];
-                quote.LineItems = Utilities.GALMELIN_Quavivan.GetPDQuoteDetails(tableName, tableName1, quote.QuoteNumber);
-                while (quote.LineItems == null)
-                {
-                    Utilities.Utilities.ThreadDelay();
-                    quote.LineItems = Utilities.GALMELIN_Quavivan.GetPDQuoteDetails(tableName, tableName1, quote.QuoteNumber);
-                }
+                var lineItems = Utilities.GALMELIN_Quavivan.GetPDQuoteDetails(tableName, tableName1, quote.QuoteNumber);
                 quote.ShippingData = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(tableName2, quote.QuoteNumber);
-                while (quote.ShippingData == null)
-                {
-                    Utilities.Utilities.ThreadDelay();
-                    quote.ShippingData = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(tableName2, quote.QuoteNumber);
-                }
+                // A null result from either query means the database did not answer: no order is
+                // built and the quote keeps its empty list, so a later call queries again.
+                if (lineItems == null || quote.ShippingData == null) return null;
+                quote.LineItems = lineItems;
             }
             if (quote.LineItems.Count == 0) return null;
 
@@ -99,11 +94,7 @@ namespace PlayDesigner.UI
             }
 
             Dictionary<string, Distributor> DistributorDictionary = Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
-            while (DistributorDictionary == null)
-            {
-                Utilities.Utilities.ThreadDelay();
-                DistributorDictionary = Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
-            }
+            if (DistributorDictionary == null) return null;
 
             // Totals that do not parse stay at zero, as when the quote is opened.
             if (quote.Freight.ToUpper() == "CALL") quote.Freight = "0";
