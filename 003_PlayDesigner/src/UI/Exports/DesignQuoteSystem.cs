@@ -17,14 +17,14 @@ namespace PlayDesigner.UI.Exports
     public partial class DesignQuoteSystem : Window
     {
         /// <summary>
-        /// Draws page one of a quote onto a new page of the document and always returns that page.
+        /// Draws page one of a quote onto a new page of the document and returns that page.
         /// TotalPages only sets the footer count and decides whether optional items may be listed
         /// here. ShowDates is not read in this method.
         /// </summary>
         private PdfPage CreatePriceQuote_FirstPage(PdfDocument document, Order order, bool ShowDates, int TotalPages)
         {
-            // The page is added before the try block, so it stays in the document and is returned
-            // even when drawing fails partway.
+            // The page is added before the try block; if drawing fails partway it is removed from
+            // the document again and the exception is passed on to the caller.
             PdfPage page = document.AddPage();		//Create a page
 
             try
@@ -831,9 +831,11 @@ namespace PlayDesigner.UI.Exports
             }
             catch (Exception e)
             {
-                // Any exception is written to the console and swallowed. The caller still gets the
-                // page, possibly only partly drawn, and is not told about the failure.
+                // Any exception is written to the console, the page is removed from the document
+                // and the exception is passed on to the caller.
                 Console.WriteLine(e.Message);
+                document.Pages.Remove(page);
+                throw;
             }
 
             return page;
