@@ -15,7 +15,8 @@ namespace PlayDesigner.UI.Exports {
         /// <summary>
         /// Draws page one of a rep price quote onto a new Letter page added to the document.
         /// Coordinates are in points from the top-left corner. The page is added before the try
-        /// block, so it stays in the document and is returned even if drawing fails partway.
+        /// block; if drawing fails partway it is removed from the document again and the
+        /// exception is passed on to the caller.
         /// </summary>
         private PdfSharp.Pdf.PdfPage CreatePriceQuote_FirstPage(PdfSharp.Pdf.PdfDocument document, Data_Structures.Order order, bool ShowDates, int TotalPages)
         {
@@ -26,8 +27,8 @@ namespace PlayDesigner.UI.Exports {
             // changing them shifts the whole layout at once.
             double x, y;
 
-            // Any exception here is only written to the console. The caller still gets the page,
-            // possibly half drawn, with no error signal.
+            // Any exception here is written to the console, the page is removed from the document
+            // and the exception is passed on to the caller.
             try
             {
                 // Set the page size = Letter
@@ -978,6 +979,8 @@ namespace PlayDesigner.UI.Exports {
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                document.Pages.Remove(page);
+                throw;
             }
             return page;
 
