@@ -89,7 +89,7 @@ namespace PlayDesigner.UI
         {
             if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Polygon)
             {
-                if (_SelectedItems.First() is Polygon)
+                if (_SelectedItems.Count > 0 && _SelectedItems.First() is Polygon)
                 {
                     var draggedPolygon = ((sender as MenuItem).Parent as ContextMenu).Tag as Polygon;
 
@@ -116,7 +116,7 @@ namespace PlayDesigner.UI
             }
             else if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Line)
             {
-                if (_SelectedItems.First() is Line)
+                if (_SelectedItems.Count > 0 && _SelectedItems.First() is Line)
                 {
                     var draggedLine = ((sender as MenuItem).Parent as ContextMenu).Tag as Line;
 
@@ -140,7 +140,7 @@ namespace PlayDesigner.UI
             }
             else if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Ellipse)
             {
-                if (_SelectedItems.First() is Ellipse)
+                if (_SelectedItems.Count > 0 && _SelectedItems.First() is Ellipse)
                 {
                     var draggedEllipse = ((sender as MenuItem).Parent as ContextMenu).Tag as Ellipse;
 
@@ -164,7 +164,7 @@ namespace PlayDesigner.UI
             }
             else if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Path)
             {
-                if (_SelectedItems.First() is Path)
+                if (_SelectedItems.Count > 0 && _SelectedItems.First() is Path)
                 {
                     var draggedPath = ((sender as MenuItem).Parent as ContextMenu).Tag as Path;
 
@@ -196,7 +196,7 @@ namespace PlayDesigner.UI
         {
             if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Polygon)
             {
-                if (_SelectedItems.First() is Polygon)
+                if (_SelectedItems.Count > 0 && _SelectedItems.First() is Polygon)
                 {
                     var draggedPolygon = ((sender as MenuItem).Parent as ContextMenu).Tag as Polygon;
 
@@ -221,7 +221,7 @@ namespace PlayDesigner.UI
             }
             else if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Line)
             {
-                if (_SelectedItems.First() is Line)
+                if (_SelectedItems.Count > 0 && _SelectedItems.First() is Line)
                 {
                     var draggedLine = ((sender as MenuItem).Parent as ContextMenu).Tag as Line;
 
@@ -245,7 +245,7 @@ namespace PlayDesigner.UI
             }
             else if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Ellipse)
             {
-                if (_SelectedItems.First() is Ellipse)
+                if (_SelectedItems.Count > 0 && _SelectedItems.First() is Ellipse)
                 {
                     var draggedEllipse = ((sender as MenuItem).Parent as ContextMenu).Tag as Ellipse;
 
@@ -269,7 +269,7 @@ namespace PlayDesigner.UI
             }
             else if (sender is MenuItem && (sender as MenuItem).Parent is ContextMenu && ((sender as MenuItem).Parent as ContextMenu).Tag is Path)
             {
-                if (_SelectedItems.First() is Path)
+                if (_SelectedItems.Count > 0 && _SelectedItems.First() is Path)
                 {
                     var draggedPath = ((sender as MenuItem).Parent as ContextMenu).Tag as Path;
 
