@@ -251,8 +251,8 @@ namespace PlayDesigner.UI
 
         /// <summary>
         /// Draws a temporary blue line with a text label on every edge between consecutive points.
-        /// It then builds a bottom dimension and a right-side dimension across the polygon's
-        /// bounding box.
+        /// It then builds a bottom dimension and a right-side dimension (left-side with
+        /// swapPoints) across the polygon's bounding box.
         /// </summary>
         private void DimensionElementBounds(object sender, bool swapPoints)
         {
@@ -363,10 +363,20 @@ namespace PlayDesigner.UI
                     item1.LinkedObject = p;
 
                     // This is the vertical dimension along the right edge of the box. Its leaders
-                    // start to the right of the bottom-most and top-most points.
-                    SketchCanvasItem item2 = CreateDimension(bottomRight, topRight);
-                    item2.LeaderLine2.X1 = extremumPoints.Item3.X + leaderLen;
-                    item2.LeaderLine1.X1 = extremumPoints.Item4.X + leaderLen;
+                    // start to the right of the bottom-most and top-most points. With swapPoints
+                    // it runs along the left edge, top to bottom, and its leaders start to the
+                    // left of the top-most and bottom-most points.
+                    SketchCanvasItem item2 = swapPoints ? CreateDimension(topLeft, bottomLeft) : CreateDimension(bottomRight, topRight);
+                    if (swapPoints)
+                    {
+                        item2.LeaderLine1.X1 = extremumPoints.Item3.X - leaderLen;
+                        item2.LeaderLine2.X1 = extremumPoints.Item4.X - leaderLen;
+                    }
+                    else
+                    {
+                        item2.LeaderLine2.X1 = extremumPoints.Item3.X + leaderLen;
+                        item2.LeaderLine1.X1 = extremumPoints.Item4.X + leaderLen;
+                    }
                     item2.LinkedObject = p;
                 }
             }
