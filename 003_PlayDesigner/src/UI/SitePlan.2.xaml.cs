@@ -682,11 +682,14 @@ namespace PlayDesigner.UI
 
                 }), System.Windows.Threading.DispatcherPriority.ContextIdle);
 
-                WaitBorder.Visibility = Visibility.Collapsed;
             }
             catch (System.Exception ex)
             {
                 Console.WriteLine(ex.Message + "");
+            }
+            finally
+            {
+                WaitBorder.Visibility = Visibility.Collapsed;
             }
         }
 
