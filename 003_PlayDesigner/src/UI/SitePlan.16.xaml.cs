@@ -295,8 +295,9 @@ namespace PlayDesigner.UI
                 // parent, so they carry the box in their own Tag instead.
                 ptb.ContextMenu.Tag = ptb;
 
-                // This is attached on every call, so building the menu twice fires the
-                // double-click handler twice.
+                // Every rebuild of the menu calls this method again, so any earlier double-click
+                // subscription is removed first and the label keeps exactly one.
+                ptb.MouseDoubleClick -= Textbox_MouseDoubleClick;
                 ptb.MouseDoubleClick += Textbox_MouseDoubleClick;
 
             }
