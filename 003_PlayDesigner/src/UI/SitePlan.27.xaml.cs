@@ -231,10 +231,9 @@ namespace PlayDesigner.UI
                 var currentPoint = e.GetPosition(SitePlan2D);
                 currentPoint = GetClosestPoint(currentPoint);
 
-                // The midpoint X is the leftmost X plus half the straight-line distance between
-                // the points, not half the X gap. For example, (0,0) and (30,40) give a distance
-                // of 50 and a reference X of 25.
-                var distance = GetDistance(TempPt1, TempPt2);
+                // The midpoint X is the leftmost X plus half the X gap, halfway between the two X
+                // values. For example, (0,0) and (30,40) give a reference X of 15.
+                var distance = Math.Abs(TempPt1.X - TempPt2.X);
 
                 var firstPt = new Point();
                 var secondPt = new Point();
@@ -487,9 +486,9 @@ namespace PlayDesigner.UI
                 var currentPoint = e.GetPosition(SitePlan2D);
                 currentPoint = GetClosestPoint(currentPoint);
 
-                // The reference Y is the smaller Y plus half the straight-line distance. For
-                // example, (0,10) and (30,50) give a distance of 50 and a reference Y of 35.
-                var distance = GetDistance(TempPt1, TempPt2);
+                // The reference Y is the smaller Y plus half the Y gap, halfway between the two Y
+                // values. For example, (0,10) and (30,50) give a reference Y of 30.
+                var distance = Math.Abs(TempPt1.Y - TempPt2.Y);
 
                 var firstPt = new Point();
                 var secondPt = new Point();
@@ -740,11 +739,16 @@ namespace PlayDesigner.UI
             // IsChecked is a nullable bool, so an indeterminate switch counts as off.
             if (SnapSwitch.IsChecked == true)
             {
-                // Each pass replaces returnPoint, so the result comes from the last child checked.
-                // With no children the click passes through unchanged.
+                // The first child that snaps the click gives the result. With no children, or
+                // none within the radius, the click passes through unchanged.
                 foreach (var child in DrawingCanvas.Children)
                 {
-                    returnPoint = GetSnapPoint(child, snap, pt);
+                    var snapped = GetSnapPoint(child, snap, pt);
+                    if (snapped != pt)
+                    {
+                        returnPoint = snapped;
+                        break;
+                    }
                 }
             }
 
