@@ -218,11 +218,10 @@ namespace PlayDesigner.UI
                             if (!polygonLookup.ContainsKey(key))
                             {
                                 polygonLookup.Add(key, poly);
-                                // These Add calls go to this window's DrawingCanvasElements and
-                                // DrawingCanvasXElements, while the cleared and stored collections
-                                // belong to siteplan. Both refer to the same lists only when
-                                // siteplan is this.
-                                DrawingCanvasElements.Add(poly);
+                                // These Add calls go to siteplan's DrawingCanvasElements and
+                                // DrawingCanvasXElements, the collections cleared above and stored
+                                // below.
+                                siteplan.DrawingCanvasElements.Add(poly);
 
                                 XElement xPoly = new XElement("Polygon",
                                     new XElement("ID", p1.Tag),
@@ -230,7 +229,7 @@ namespace PlayDesigner.UI
                                     new XElement("Points", p1.Points.ToString())
                                 );
 
-                                DrawingCanvasXElements.Add(xPoly);
+                                siteplan.DrawingCanvasXElements.Add(xPoly);
                             }
                         }
                         else if (element is Line)
@@ -260,7 +259,7 @@ namespace PlayDesigner.UI
                             if (!lineLookup.ContainsKey(key))
                             {
                                 lineLookup.Add(key, l);
-                                DrawingCanvasElements.Add(l);
+                                siteplan.DrawingCanvasElements.Add(l);
 
                                 // Tag.ToString() throws when a line has no Tag. Drawn lines are
                                 // expected to carry an ID tag.
@@ -273,7 +272,7 @@ namespace PlayDesigner.UI
                                     new XElement("Y2", l.Y2.ToString())
                                 );
 
-                                DrawingCanvasXElements.Add(xLine);
+                                siteplan.DrawingCanvasXElements.Add(xLine);
                             }
                         }
                         else if (element is Ellipse)
@@ -298,15 +297,15 @@ namespace PlayDesigner.UI
                             e2.Tag = e1.Tag;
                             Ellipse e = e2;
 
-                            // The ellipse key uses only size and margin, so two same-sized
-                            // ellipses with the same margin but different transforms are treated
-                            // as duplicates.
-                            string key = string.Format("{0},{1}|{2}", e.Width, e.Height, e.Margin.ToString());
+                            // The ellipse key uses size, margin and transform, so two same-sized
+                            // ellipses with the same margin but different transforms are both
+                            // saved.
+                            string key = string.Format("{0},{1}|{2}|{3}", e.Width, e.Height, e.Margin.ToString(), transforms);
 
                             if (!ellipseLookup.ContainsKey(key))
                             {
                                 ellipseLookup.Add(key, e);
-                                DrawingCanvasElements.Add(e);
+                                siteplan.DrawingCanvasElements.Add(e);
 
                                 XElement xEllipse = new XElement("Ellipse",
                                     new XElement("ID", e1.Tag.ToString()),
@@ -316,7 +315,7 @@ namespace PlayDesigner.UI
                                     new XElement("Transform", transforms)
                                 );
 
-                                DrawingCanvasXElements.Add(xEllipse);
+                                siteplan.DrawingCanvasXElements.Add(xEllipse);
                             }
                         }
                         else if (element is Path)
@@ -403,7 +402,7 @@ namespace PlayDesigner.UI
                             if (!arcLookup.ContainsKey(key))
                             {
                                 arcLookup.Add(key, path);
-                                DrawingCanvasElements.Add(path);
+                                siteplan.DrawingCanvasElements.Add(path);
 
                                 // The transform is stored as an XML string inside the element, or
                                 // as empty text when the serializer returns null.
@@ -428,7 +427,7 @@ namespace PlayDesigner.UI
                                     new XElement("Transform", serializedTransform)
                                 );
 
-                                DrawingCanvasXElements.Add(xArc);
+                                siteplan.DrawingCanvasXElements.Add(xArc);
                             }
                         }
                     }
@@ -576,8 +575,8 @@ namespace PlayDesigner.UI
                     if (sitefootingplan != null)
                     {
                         // In output mode, the footing snapshot passes null for the underlay and
-                        // uses this window's DrawingCanvas.
-                        TopViewSiteInformation.Instance.SitePlanFootingImage = Utilities.Utilities.CanvasSnapShot(_MainWindow, sitefootingplan.SitePlan2D, null, DrawingCanvas, sitefootingplan.MOTSelectionBorder, true, psfootings, false);
+                        // uses the footing plan's DrawingCanvas.
+                        TopViewSiteInformation.Instance.SitePlanFootingImage = Utilities.Utilities.CanvasSnapShot(_MainWindow, sitefootingplan.SitePlan2D, null, sitefootingplan.DrawingCanvas, sitefootingplan.MOTSelectionBorder, true, psfootings, false);
                     }
                 }
 
@@ -747,8 +746,10 @@ namespace PlayDesigner.UI
                 // Both totals are divided by 12. For example, a total width of 240 becomes 20.
                 TopViewSiteInformation.Instance.Length = totalHeight / 12;
 
-                // Any exception from here to the end of the merge is swallowed, which leaves the
-                // output XML partly updated with no error.
+                // Any exception from here to the end of the merge is held, which leaves the
+                // output XML partly updated; the dimension update and the context-menu rebuild
+                // below still run, and the user is then told that the save failed.
+                Exception uiSaveError = null;
                 try
                 {
                     //Save user controls
@@ -916,9 +917,10 @@ namespace PlayDesigner.UI
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
                     //Could not update XML
+                    uiSaveError = ex;
                 }
 
                 //Update siteplan bounds
@@ -946,6 +948,9 @@ namespace PlayDesigner.UI
                         }
                     }
                 }
+
+                if (uiSaveError != null)
+                    MessageBox.Show("Saving failed: " + uiSaveError.Message, "Site Plan", MessageBoxButton.OK, MessageBoxImage.Error);
             }, System.Windows.Threading.DispatcherPriority.ContextIdle);
         }
     }
