@@ -81,7 +81,7 @@ namespace PlayDesigner.UI
                         {
                             QuavivanTextBox ptb = element as QuavivanTextBox;
 
-                            if (ptb.Leader != null && ptb.Leader != new LeaderInformation())
+                            if (ptb.Leader != null && ptb.Leader != new LeaderInformation() && ptb.Leader.Arrow != null)
                             {
                                 // The current sizes are written onto the existing leader before it
                                 // is copied, so the copy below picks them up.
