@@ -504,9 +504,8 @@ namespace PlayDesigner.UI
                                 return;
                             }
 
-                            FileStream fs = System.IO.File.OpenRead(uw.UnderlayFilename);
-                            System.Drawing.Bitmap img = new System.Drawing.Bitmap(fs);
-
+                            using (FileStream fs = System.IO.File.OpenRead(uw.UnderlayFilename))
+                            using (System.Drawing.Bitmap img = new System.Drawing.Bitmap(fs))
                             using (var memory = new MemoryStream())
                             {
                                 // The image is re-encoded as JPEG into memory. The BitmapImage
