@@ -316,9 +316,9 @@ namespace PlayDesigner.UI
 
             double wZoomFactor = 1;
             double hZoomFactor = 1;
-            for(double i = this.CurrentZoomFactor; (width*i < Scroller.ViewportWidth); i *= this.ZoomFactor)
+            for(double i = this.CurrentZoomFactor; (width*i*this.ZoomFactor < Scroller.ViewportWidth); i *= this.ZoomFactor)
                 wZoomFactor *= this.ZoomFactor;
-            for (double i = this.CurrentZoomFactor; (height * i < Scroller.ViewportHeight); i *= this.ZoomFactor)
+            for (double i = this.CurrentZoomFactor; (height * i * this.ZoomFactor < Scroller.ViewportHeight); i *= this.ZoomFactor)
                 hZoomFactor *= this.ZoomFactor;
 
             this.Zoom(Math.Min(wZoomFactor, hZoomFactor));
