@@ -52,13 +52,14 @@ namespace PlayDesigner.UI
         }
 
         /// <summary>
-        /// Only whole feet are converted, so any leftover inches are dropped: 30 inches gives 2
-        /// feet, 24 × 0.0254 = 0.6096, which prints as "0.61m" at two decimal places.
+        /// Whole feet and leftover inches are both converted: 30 inches gives 2 feet 6 inches,
+        /// 30 × 0.0254 = 0.762, which prints as "0.76m" at two decimal places.
         /// </summary>
         string GetMetricMeasurementFromXYDistance(double XYDistance, int decimalplaces) {
             double XYCount = Math.Round(XYDistance, 0);
             double MajorCount = Math.Truncate(XYCount / 12);
-            return Math.Round(((MajorCount * 12) * 0.0254), decimalplaces).ToString() + @"m";
+            double MinorCount = Math.Round(XYCount - (MajorCount * 12), 0);
+            return Math.Round((((MajorCount * 12) + MinorCount) * 0.0254), decimalplaces).ToString() + @"m";
         }
 
         /// <summary>
