@@ -318,7 +318,7 @@ namespace PlayDesigner.UI
                             // This is the three-footing T-mount case, where the midpoint is taken
                             // between the two EF12 footings. With fewer than two EF12 footings
                             // the symbol stays at its own point.
-                            if (!(component2D.FootingPoints.Count == 2) & isTMount)
+                            if (component2D.FootingPoints.Count == 3)
                             {
                                 if (component2D.FootingPoints.Count == 3)
                                 {
