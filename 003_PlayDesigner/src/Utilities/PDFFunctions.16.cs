@@ -141,22 +141,24 @@ namespace PlayDesigner.Utilities
             Image ElevationLeft = elevView.ElevationImages.Values.ToList()[2];
             Image ElevationRight = elevView.ElevationImages.Values.ToList()[3];
 
-            double ElevationFront_Width = ElevationFront.Width;
-            double ElevationFront_Height = ElevationFront.Height;
-            double ElevationBack_Width = ElevationBack.Width;
-            double ElevationBack_Height = ElevationBack.Height;
-            double ElevationLeft_Width = ElevationLeft.Width;
-            double ElevationLeft_Height = ElevationLeft.Height;
-            double ElevationRight_Width = ElevationRight.Width;
-            double ElevationRight_Height = ElevationRight.Height;
+            double ElevationFront_Width = ElevationFront?.Width ?? 0;
+            double ElevationFront_Height = ElevationFront?.Height ?? 0;
+            double ElevationBack_Width = ElevationBack?.Width ?? 0;
+            double ElevationBack_Height = ElevationBack?.Height ?? 0;
+            double ElevationLeft_Width = ElevationLeft?.Width ?? 0;
+            double ElevationLeft_Height = ElevationLeft?.Height ?? 0;
+            double ElevationRight_Width = ElevationRight?.Width ?? 0;
+            double ElevationRight_Height = ElevationRight?.Height ?? 0;
 
             // When the front view is taller than the left, or the back is taller than the right,
             // the front/back pair moves to the lower row and the left/right pair to the upper row.
-            // The titles still read Front/Back on top, and the later null checks still test the
-            // original list positions.
-            if (ElevationFront.Height > ElevationLeft.Height || ElevationBack.Height > ElevationRight.Height)
+            // The titles follow the images, and the later null checks test the images as
+            // placed.
+            bool swappedRows = false;
+            if (ElevationFront_Height > ElevationLeft_Height || ElevationBack_Height > ElevationRight_Height)
             {
                 // need to swap display places to avoid problems
+                swappedRows = true;
                 var tG = ElevationFront;
                 var tH = ElevationBack;
                 var tI = ElevationLeft;
@@ -173,14 +175,13 @@ namespace PlayDesigner.Utilities
                 ElevationRight = tH2;
             }
 
-            // The null check reads the original list position, while the image drawn may be the
-            // swapped one.
-            if (elevView.ElevationImages.Values.ToList()[0] != null)
+            // The null check reads the image as placed after any swap.
+            if (ElevationFront != null)
             {
                 XRect titleRect2 = new XRect(frontX, frontY - 14, width, 14);
                 gfx.DrawRectangle(new XSolidBrush(XTransparent), titleRect2);
                 tf.Alignment = XParagraphAlignment.Left;
-                string SetText2 = "Front Elevation";
+                string SetText2 = swappedRows ? "Left Elevation" : "Front Elevation";
                 tf.DrawString(
                     SetText2,
                     _BoldFont_Arial12,
@@ -323,12 +324,12 @@ namespace PlayDesigner.Utilities
                 );
             }
 
-            if (elevView.ElevationImages.Values.ToList()[1] != null)
+            if (ElevationBack != null)
             {
                 XRect titleRect3 = new XRect(backX, frontY - 14, width, 14);
                 gfx.DrawRectangle(new XSolidBrush(XTransparent), titleRect3);
                 tf.Alignment = XParagraphAlignment.Left;
-                string SetText3 = "Back Elevation";
+                string SetText3 = swappedRows ? "Right Elevation" : "Back Elevation";
                 tf.DrawString(
                     SetText3,
                     _BoldFont_Arial12,
@@ -440,12 +441,12 @@ namespace PlayDesigner.Utilities
                 );
             }
 
-            if (elevView.ElevationImages.Values.ToList()[2] != null)
+            if (ElevationLeft != null)
             {
                 XRect titleRect4 = new XRect(frontX, backY - 14, width, 14);
                 gfx.DrawRectangle(new XSolidBrush(XTransparent), titleRect4);
                 tf.Alignment = XParagraphAlignment.Left;
-                string SetText4 = "Left Elevation";
+                string SetText4 = swappedRows ? "Front Elevation" : "Left Elevation";
                 tf.DrawString(
                     SetText4,
                     _BoldFont_Arial12,
@@ -462,11 +463,16 @@ namespace PlayDesigner.Utilities
                 imgHeight = FV.Height / 4;
                 var ratio = (double)imgWidth / (double)imgHeight;
                 // The left view takes the front view's final height so both share one vertical
-                // scale, and its width follows its own aspect ratio. imgHeightRef is set only
-                // inside the front block, so it stays 0 when the front image is null. This view is
-                // not capped to the 293 point slot width.
+                // scale unless it is too wide, and its width follows its own aspect ratio.
+                // imgHeightRef is set only inside the front block, so it stays 0 when the front
+                // image is null. A view wider than the 293 point slot is narrowed to fit it.
                 imgHeight = (int)imgHeightRef;
                 imgWidth = (int)(imgHeight * ratio);
+                if (imgWidth > width)
+                {
+                    imgWidth = width;
+                    imgHeight = (int)(imgWidth / ratio);
+                }
 
                 // align based on xcompare width and ycompare height
                 if (width > imgWidth)
@@ -545,12 +551,12 @@ namespace PlayDesigner.Utilities
                 );
             }
 
-            if (elevView.ElevationImages.Values.ToList()[3] != null)
+            if (ElevationRight != null)
             {
                 XRect titleRect5 = new XRect(backX, backY - 14, width, 14);
                 gfx.DrawRectangle(new XSolidBrush(XTransparent), titleRect5);
                 tf.Alignment = XParagraphAlignment.Left;
-                string SetText5 = "Right Elevation";
+                string SetText5 = swappedRows ? "Back Elevation" : "Right Elevation";
                 tf.DrawString(
                     SetText5,
                     _BoldFont_Arial12,
@@ -571,6 +577,11 @@ namespace PlayDesigner.Utilities
                 // this image's own aspect ratio.
                 imgHeight = (int)imgHeightRef;
                 imgWidth = (int)(imgHeight * ratio);
+                if (imgWidth > width)
+                {
+                    imgWidth = width;
+                    imgHeight = (int)(imgWidth / ratio);
+                }
 
                 // align based on xcompare width and ycompare height
                 if (width > imgWidth)
