@@ -97,6 +97,8 @@ namespace PlayDesigner.Utilities
             var elev1_height = img_elev1.Height;
 
             var elev3_height = img_elev3.Height;
+            var elev2_height = img_elev2.Height;
+            var elev4_height = img_elev4.Height;
 
 
 
@@ -282,10 +284,14 @@ namespace PlayDesigner.Utilities
                 // Left and right are forced to the front view's final scaled height so both rows
                 // share one height, and width follows the image's own aspect ratio. For example,
                 // with a front height of 146 and a 1200x600 image (ratio 2.0), the width is 292.
-                // Neither maxWidth nor maxHeight is checked here, so a wide image can exceed its
-                // 293-pt column.
+                // A view wider than its 293-pt column is narrowed to fit it.
                 scaled_elevationViewHeight03 = (int)elevation01Actual_Height;
                 scaled_elevationViewWidth03 = (int)(scaled_elevationViewHeight03 * ratio03);
+                if (scaled_elevationViewWidth03 > maxWidth)
+                {
+                    scaled_elevationViewWidth03 = maxWidth;
+                    scaled_elevationViewHeight03 = (int)(scaled_elevationViewWidth03 / ratio03);
+                }
                 if (maxWidth > scaled_elevationViewWidth03)
                 {
                     var halfSpaceWidth = ((double)maxWidth - (double)scaled_elevationViewWidth03) / 2;
@@ -317,6 +323,11 @@ namespace PlayDesigner.Utilities
 
                 scaled_elevationViewHeight04 = (int)elevation01Actual_Height;
                 scaled_elevationViewWidth04 = (int)(scaled_elevationViewHeight04 * ratio04);
+                if (scaled_elevationViewWidth04 > maxWidth)
+                {
+                    scaled_elevationViewWidth04 = maxWidth;
+                    scaled_elevationViewHeight04 = (int)(scaled_elevationViewWidth04 / ratio04);
+                }
                 if (maxWidth > scaled_elevationViewWidth04)
                 {
                     var halfSpaceWidth = ((double)maxWidth - (double)scaled_elevationViewWidth04) / 2;
@@ -345,11 +356,12 @@ namespace PlayDesigner.Utilities
             var _img_elevation3 = FromGdiPlusImage(img_elev3);
             var _img_elevation4 = FromGdiPlusImage(img_elev4);
 
-            // This uses the heights captured before the swap at line 80, so it fires only when the
-            // front image was taller than the left. It restores the original images to their named
-            // slots and swaps the computed boxes so each image is drawn in the box sized for it.
-            // The back/right test at line 80 has no matching check here.
-            if (elev1_height > elev3_height)
+            // This uses the heights captured before the swap at line 80, so it fires exactly when
+            // that swap did. It restores the original images to their named
+            // slots and swaps the computed boxes, moved by the 245 point row step, so each image is
+            // drawn in the box sized and centred for it.
+            // Both tests at line 80, front/left and back/right, are repeated here.
+            if ((elev1_height > elev3_height) || (elev2_height > elev4_height))
             {
                 _img_elevation1 = FromGdiPlusImage(img_elev3);
                 _img_elevation2 = FromGdiPlusImage(img_elev4);
@@ -386,25 +398,25 @@ namespace PlayDesigner.Utilities
 
 
                 left_TLX = temp11;
-                left_TLY = temp12;
+                left_TLY = temp02 + 245;
                 left_Width = temp13;
                 left_Height = temp14;
                 scaledExtentsCorrection_3 = temp15;
 
                 right_TLX = temp16;
-                right_TLY = temp17;
+                right_TLY = temp07 + 245;
                 right_Width = temp18;
                 right_Height = temp19;
                 scaledExtentsCorrection_4 = temp20;
 
                 front_TLX = temp01;
-                front_TLY = temp02;
+                front_TLY = temp12 - 245;
                 front_Width = temp03;
                 front_Height = temp04;
                 scaledExtentsCorrection = temp05;
 
                 back_TLX = temp06;
-                back_TLY = temp07;
+                back_TLY = temp17 - 245;
                 back_Width = temp08;
                 back_Height = temp09;
                 scaledExtentsCorrection_2 = temp10;
