@@ -254,12 +254,17 @@ namespace PlayDesigner.Utilities
                 newW = (bi3.Width / 4);
                 newH = (bi3.Height / 4);
 
-                // The left view is not clamped on its own. It takes the front view's height and
-                // keeps its own aspect ratio, so both rows line up in height. Its width is not
-                // limited to the cell width.
+                // When there is a front view, the left view takes its height and keeps its own
+                // aspect ratio, so both rows line up in height; otherwise its height is capped at
+                // the cell height. A view wider than the cell is narrowed to fit it.
                 double ratio = (double)newW / (double)newH;
-                newH = (int)origHeight;
+                newH = origHeight > 0 ? (int)origHeight : Math.Min(newH, maxH);
                 newW = (int)(newH * ratio);
+                if (newW > maxW)
+                {
+                    newW = maxW;
+                    newH = (int)(newW / ratio);
+                }
 
                 if (maxW > newW)
                 {
@@ -311,11 +316,16 @@ namespace PlayDesigner.Utilities
                 newW = (bi4.Width / 4);
                 newH = (bi4.Height / 4);
 
-                // Like the left view, the right view is scaled to the front view's height rather
-                // than to its own cell.
+                // Like the left view, the right view is scaled to the front view's height when
+                // there is one, rather than to its own cell.
                 double ratio = (double)newW / (double)newH;
-                newH = (int)origHeight;
+                newH = origHeight > 0 ? (int)origHeight : Math.Min(newH, maxH);
                 newW = (int)(newH * ratio);
+                if (newW > maxW)
+                {
+                    newW = maxW;
+                    newH = (int)(newW / ratio);
+                }
 
                 if (maxW > newW)
                 {
