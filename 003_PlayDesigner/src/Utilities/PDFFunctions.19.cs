@@ -121,8 +121,8 @@ namespace PlayDesigner.Utilities
             int baseEnd2X = baseEnd1X + 335;
             int baseEnd2Y = baseEnd1Y;
 
-            // These hold the fitted front height so the end views can reuse it. They stay 0 when
-            // the front image is null.
+            // These hold the fitted front height, or the back height when the front image is null,
+            // so the end views can reuse it. They stay 0 when both images are null.
             double ratioAdjustedWidth = 0;
             double ratioAdjustedHeight = 0;
 
@@ -210,8 +210,8 @@ namespace PlayDesigner.Utilities
 
             #region Add right image
 
-            // The back view uses the same fitting as the front. It does not update
-            // ratioAdjustedHeight, so the end views follow the front height only.
+            // The back view uses the same fitting as the front. It sets ratioAdjustedHeight only
+            // when the front image is null, so the end views follow the front height when present.
             if (elevView.ElevationImages.Values.ToList()[1] != null)
             {
                 XRect titleblockrect2nda = new XRect(baseSide2X, baseSide2Y - 14, baseXSide1, 14);
@@ -256,6 +256,8 @@ namespace PlayDesigner.Utilities
                     side2Y += (int)Space;
                 }
 
+                if (ratioAdjustedHeight == 0) ratioAdjustedHeight = side2Height;
+
 
                 XImage image;
 
@@ -298,16 +300,20 @@ namespace PlayDesigner.Utilities
                 end1Width = newImage.Width / 4;
                 end1Height = newImage.Height / 4;
 
-                // The end views are not clamped to the cell. They take the front view's fitted
-                // height and keep their own aspect ratio. A wide end view can therefore run past
-                // the 293 point cell width. If the front image was null, the height is 0 and the
-                // view draws with no size.
+                // The end views take the front (or back) view's fitted height and keep their own
+                // aspect ratio. A wide end view is narrowed to the 293 point cell width. If the
+                // front and back images were both null, the height is 0 and the view draws with no
+                // size.
                 var ratio1 = (double)end1Width / (double)end1Height;
                 end1Height = (int)ratioAdjustedHeight; // make same as front or back
                 end1Width = (int)(end1Height * ratio1);
+                if (end1Width > baseXEnd1)
+                {
+                    end1Width = baseXEnd1;
+                    end1Height = (int)(end1Width / ratio1);
+                }
 
-                // Centring only applies when the view is smaller than the cell, so an oversized
-                // end view keeps its left edge at the cell origin.
+                // Centring only applies when the view is smaller than the cell.
                 if (baseXEnd1 > end1Width)
                 {
                     double Space = ((double)baseXEnd1 - (double)end1Width) / 2;
@@ -360,11 +366,16 @@ namespace PlayDesigner.Utilities
                 end2Width = newImage.Width / 4;
                 end2Height = newImage.Height / 4;
 
-                // The right view matches the left: its height is the front view's fitted height,
+                // The right view matches the left: its height is the front (or back) view's fitted height,
                 // and its width follows its own ratio.
                 var ratio1 = (double)end2Width / (double)end2Height;
                 end2Height = (int)ratioAdjustedHeight; // make same as front or back
                 end2Width = (int)(end2Height * ratio1);
+                if (end2Width > baseXEnd1)
+                {
+                    end2Width = baseXEnd1;
+                    end2Height = (int)(end2Width / ratio1);
+                }
 
                 if (baseXEnd1 > end2Width)
                 {
