@@ -282,9 +282,9 @@ namespace PlayDesigner.Utilities
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRect5empty3);
             tf.Alignment = XParagraphAlignment.Left;
             string statemt2 = string.Format("Quavivan Systems has developed a custom playground configuration based on " +
-                "the requirements as they have been presented for the TEST playground project. Our custom design will provide a safe and " +
+                "the requirements as they have been presented for the {0} playground project. Our custom design will provide a safe and " +
                 "affordable playground environment that is aesthetically pleasing, full of fun for all users and uniquely satisfies your specific " +
-                "requirements. In addition, this proposal has been designed with a focus on safety, and is fully compliant with ASTM F1487 and CPSC playground safety standards.");
+                "requirements. In addition, this proposal has been designed with a focus on safety, and is fully compliant with ASTM F1487 and CPSC playground safety standards.", ProjectProperties.Instance.ProjectName);
             tf.DrawString(statemt2, SFont5, new XSolidBrush(myAlmostBlack),
                 WidgetRect5empty3, XStringFormats.TopLeft);
 
