@@ -50,7 +50,7 @@ namespace PlayDesigner.Utilities
         /// <summary>
         /// The Unique ID of this QuavivanTextBox
         /// </summary>
-        private Guid _ID = new Guid();
+        private Guid _ID = Guid.NewGuid();
 
         /// <summary>
         /// The text to be displayed in the form of this QuavivanTextBox
@@ -224,9 +224,9 @@ namespace PlayDesigner.Utilities
                         Text = _bubbleText;
                         // The free-box rectangle is saved before the box shrinks to the bubble
                         // size, so leaving bubble mode can restore it. Turning bubble mode on
-                        // twice in a row overwrites the saved rectangle with the bubble's own
-                        // size.
-                        _textSize = new Rect((double)this.GetValue(Canvas.LeftProperty), (double)this.GetValue(Canvas.TopProperty), this.Width, this.Height);
+                        // while it is already on keeps the saved rectangle.
+                        if (!_displayBubble)
+                            _textSize = new Rect((double)this.GetValue(Canvas.LeftProperty), (double)this.GetValue(Canvas.TopProperty), this.Width, this.Height);
                         this.SetValue(Canvas.LeftProperty, _centerX - _bubbleDiameter / 2);
                         this.SetValue(Canvas.TopProperty, _centerY - _bubbleDiameter / 2);
                         this.Height = _bubbleTextHeight;
@@ -300,10 +300,13 @@ namespace PlayDesigner.Utilities
                 // Only the position of the saved rectangle is updated. Its size is kept, so
                 // switching back restores the free-box size at the new place.
                 _textSize = new Rect((double)this.GetValue(Canvas.LeftProperty), (double)this.GetValue(Canvas.TopProperty), _textSize.Width, _textSize.Height);
-                // This assumes _bubble exists whenever _displayBubble is true. It throws if bubble
-                // mode was turned on before the box had a parent.
-                _bubble.SetValue(Canvas.LeftProperty, _centerX - _bubbleDiameter / 2);
-                _bubble.SetValue(Canvas.TopProperty, _centerY - _bubbleDiameter / 2);
+                // The bubble may be missing if bubble mode was turned on before the box had a
+                // parent; only an existing bubble is moved.
+                if (_bubble != null)
+                {
+                    _bubble.SetValue(Canvas.LeftProperty, _centerX - _bubbleDiameter / 2);
+                    _bubble.SetValue(Canvas.TopProperty, _centerY - _bubbleDiameter / 2);
+                }
             }
         }
 
