@@ -7,7 +7,7 @@ namespace PlayDesigner.Utilities
 {
     /// <summary>
     /// Rewrites PathGeometry elements that use the compact Figures attribute into explicit
-    /// PathFigure, LineSegment and ArcSegment elements. Only the M, L and A commands are
+    /// PathFigure, LineSegment and ArcSegment elements. Only the M, L, A and Z commands are
     /// recognised, and everything is emitted as one PathFigure.
     /// </summary>
     public class XamlPathConverter
@@ -77,6 +77,8 @@ namespace PlayDesigner.Utilities
                     }
 
                     // Replace the PathGeometry with the converted one
+                    pathFigure.Add(pathGeometry.Attributes().Where(a => a.Name != "Figures"));
+                    pathFigure.Add(pathGeometry.Elements());
                     pathGeometry.Remove();
                     pathData.Add(pathFigure);
                     Console.WriteLine($"Path {pathIndex}: Converted successfully.");
@@ -101,10 +103,10 @@ namespace PlayDesigner.Utilities
         {
             try
             {
-                // Regex to split into commands (M, L, A)
+                // Regex to split into commands (M, L, A, Z)
                 var commandMatches = System.Text.RegularExpressions.Regex.Matches(
                     figures,
-                    @"([MLA])([^MLA]*)",
+                    @"([MLAZ])([^MLAZ]*)",
                     System.Text.RegularExpressions.RegexOptions.IgnoreCase
                 );
 
@@ -202,6 +204,10 @@ namespace PlayDesigner.Utilities
                         arcSegment.SetAttributeValue("SweepDirection", sweepDirection == 1 ? "Clockwise" : "Counterclockwise");
                         arcSegment.SetAttributeValue("IsStroked", "True");
                         segments.Add(arcSegment);
+                    }
+                    else if (command == "Z")
+                    {
+                        pathFigure.SetAttributeValue("IsClosed", "True");
                     }
                     else
                     {
