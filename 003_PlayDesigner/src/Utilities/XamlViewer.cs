@@ -327,9 +327,9 @@ namespace PlayDesigner.Utilities
                     var scaleTransform = new ScaleTransform(zoomLevel, zoomLevel);
                     containerGrid.LayoutTransform = scaleTransform;
 
-                    // Update container size to account for scaled canvas
-                    containerGrid.Width = (originalCanvasWidth + 400) * zoomLevel;
-                    containerGrid.Height = (originalCanvasHeight + 400) * zoomLevel;
+                    // Keep container at its unscaled size; the layout transform applies the zoom
+                    containerGrid.Width = originalCanvasWidth + 400;
+                    containerGrid.Height = originalCanvasHeight + 400;
 
                     // Calculate scale change
                     double scaleChange = zoomLevel / previousZoomLevel;
