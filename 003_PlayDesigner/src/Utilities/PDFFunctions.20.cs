@@ -226,11 +226,16 @@ namespace PlayDesigner.Utilities
 
                 // The left and right views skip the fit-to-cell step. They take the front view's
                 // height and keep their own ratio, so the side views match the front view's
-                // height. Their width is not clamped to 293.
+                // height. A view wider than 293 is narrowed to fit it.
                 double orginalRatio = newimagewidth / newimageheight;
 
                 newimageheight = (int)newYHeight;
                 newimagewidth = (int)(newimageheight * orginalRatio);
+                if (newimagewidth > imagewidth)
+                {
+                    newimagewidth = imagewidth;
+                    newimageheight = (int)(newimagewidth / orginalRatio);
+                }
 
                 if (imagewidth > newimagewidth)
                 {
@@ -278,6 +283,11 @@ namespace PlayDesigner.Utilities
 
                 newimageheight = (int)newYHeight;
                 newimagewidth = (int)(newimageheight * orginalRatio);
+                if (newimagewidth > imagewidth)
+                {
+                    newimagewidth = imagewidth;
+                    newimageheight = (int)(newimagewidth / orginalRatio);
+                }
 
                 if (imagewidth > newimagewidth)
                 {
