@@ -268,7 +268,7 @@ namespace PlayDesigner.UI
 
                             if (generateColorButtons)
                             {
-                                PopulateColorsPanel(this.GALREDOROpen, true, generateColorButtons);
+                                PopulateColorsPanel(this.KCDOpen, true, generateColorButtons);
                                 DesignTabFunctions.FilterColorOverridePanel(this);
                                 Colored3D = true;
                             }
@@ -314,7 +314,7 @@ namespace PlayDesigner.UI
 
                             if (generateColorButtons)
                             {
-                                PopulateColorsPanel(this.GALREDOROpen, true, generateColorButtons);
+                                PopulateColorsPanel(this.KCDOpen, true, generateColorButtons);
                                 DesignTabFunctions.FilterColorOverridePanel(this);
                                 Colored3D = true;
                             }
@@ -506,7 +506,7 @@ namespace PlayDesigner.UI
                 {
                     DesignTabFunctions.UpdateAll3DComponents(this);
 
-                    PopulateColorsPanel(this.GALREDOROpen, true, true);
+                    PopulateColorsPanel(this.KCDOpen, true, true);
                     DesignTabFunctions.FilterColorOverridePanel(this);
                 }
             }
@@ -574,7 +574,7 @@ namespace PlayDesigner.UI
             {
                 // The category lists are compared against the upper-cased family name, so they are
                 // assumed to be stored in upper case. "TOOLS" is offered under every category.
-                if (GALREDOR_Data.ProductType.ToUpper() == "SWINGS" && (swingFamilyNames.Contains(familyName.ToUpper()) || familyName.ToUpper() == "TOOLS"))
+                if (KCD_Data.ProductType.ToUpper() == "SWINGS" && (swingFamilyNames.Contains(familyName.ToUpper()) || familyName.ToUpper() == "TOOLS"))
                 {
                     TreeViewItem tvi = new TreeViewItem { Header = familyName };
                     if (!theme)
@@ -588,7 +588,7 @@ namespace PlayDesigner.UI
                         _ThemeTreeViewItems.Add(familyName, tvi);
                     }
                 }
-                else if (GALREDOR_Data.ProductType.ToUpper() == "FITNESS_EQUIPMENT" && (fitnessFamilyNames.Contains(familyName.ToUpper()) || familyName.ToUpper() == "TOOLS"))
+                else if (KCD_Data.ProductType.ToUpper() == "FITNESS_EQUIPMENT" && (fitnessFamilyNames.Contains(familyName.ToUpper()) || familyName.ToUpper() == "TOOLS"))
                 {
                     TreeViewItem tvi = new TreeViewItem { Header = familyName };
                     if (!theme)
@@ -602,7 +602,7 @@ namespace PlayDesigner.UI
                         _ThemeTreeViewItems.Add(familyName, tvi);
                     }
                 }
-                else if (GALREDOR_Data.ProductType.ToUpper() == "FREESTANDING" && (freeSet.Contains(familyName.ToUpper()) || familyName.ToUpper() == "TOOLS"))
+                else if (KCD_Data.ProductType.ToUpper() == "FREESTANDING" && (freeSet.Contains(familyName.ToUpper()) || familyName.ToUpper() == "TOOLS"))
                 {
                     TreeViewItem tvi = new TreeViewItem { Header = familyName };
                     if (!theme)
@@ -616,7 +616,7 @@ namespace PlayDesigner.UI
                         _ThemeTreeViewItems.Add(familyName, tvi);
                     }
                 }
-                else if (GALREDOR_Data.ProductType.ToUpper() == "SITE_FURNISHINGS" && (siteFurnishingsFamilyNames.Contains(familyName.ToUpper()) || familyName.ToUpper() == "TOOLS"))
+                else if (KCD_Data.ProductType.ToUpper() == "SITE_FURNISHINGS" && (siteFurnishingsFamilyNames.Contains(familyName.ToUpper()) || familyName.ToUpper() == "TOOLS"))
                 {
                     TreeViewItem tvi = new TreeViewItem { Header = familyName };
                     if (!theme)
@@ -631,7 +631,7 @@ namespace PlayDesigner.UI
                     }
                 }
 
-                else if (GALREDOR_Data.ProductType.ToUpper() == "STRUCTURE")
+                else if (KCD_Data.ProductType.ToUpper() == "STRUCTURE")
 
                 {
                     // A structure shows only families that belong to none of the other four
@@ -651,7 +651,7 @@ namespace PlayDesigner.UI
                         // REVOLUTION. RV5 shows only REVOLUTION, CONTOUR, TOOLS and MISC - GROUND.
                         // RH5 and RH3 show everything that is left. Any other system type shows
                         // nothing.
-                        if ((GALREDOR_Data.SystemType == "R5" || GALREDOR_Data.SystemType == "R35"))
+                        if ((KCD_Data.SystemType == "R5" || KCD_Data.SystemType == "R35"))
                         {
                             if (!familyName.ToUpper().Contains("REVOLUTION"))
                             {
@@ -669,7 +669,7 @@ namespace PlayDesigner.UI
                             }
                             else continue;
                         }
-                        else if (GALREDOR_Data.SystemType == "RV5")
+                        else if (KCD_Data.SystemType == "RV5")
                         {
                             if (familyName.ToUpper().Contains("REVOLUTION") || familyName.ToUpper().Contains("CONTOUR")
                                 || familyName.ToUpper() == "TOOLS" || familyName.ToUpper() == "MISC - GROUND")
@@ -688,7 +688,7 @@ namespace PlayDesigner.UI
                             }
                             else continue;
                         }
-                        else if (GALREDOR_Data.SystemType == "RH5" || GALREDOR_Data.SystemType == "RH3")
+                        else if (KCD_Data.SystemType == "RH5" || KCD_Data.SystemType == "RH3")
                         {
                             TreeViewItem tvi = new TreeViewItem { Header = familyName };
                             if (!theme)
@@ -717,7 +717,7 @@ namespace PlayDesigner.UI
                 {
                     try
                     {
-                        int count = ComponentDataDictionary.Instance.GetFamilyItemsCountFromXML(item.Key, GALREDOR_Data.SystemType);
+                        int count = ComponentDataDictionary.Instance.GetFamilyItemsCountFromXML(item.Key, KCD_Data.SystemType);
 
                         if (count > 0)
                         {
@@ -749,7 +749,7 @@ namespace PlayDesigner.UI
                 {
                     try
                     {
-                        int count = ComponentDataDictionary.Instance.GetFamilyItemsCountFromXML(item.Key, GALREDOR_Data.SystemType);
+                        int count = ComponentDataDictionary.Instance.GetFamilyItemsCountFromXML(item.Key, KCD_Data.SystemType);
 
                         if (count > 0)
                         {

@@ -59,11 +59,6 @@ namespace PlayDesigner.UI
         #region Public Properties
         public KCDFileDataExt KCD_Data { get { return _KCD_Data; } set { _KCD_Data = value; } }
 
-        /// <summary>
-        /// The vault name of the same design data (the tab's KCD data).
-        /// </summary>
-        public KCDFileDataExt GALREDOR_Data { get { return KCD_Data; } set { KCD_Data = value; } }
-
         public MainWindow MainWindow { get { return _MainWindow; } set { _MainWindow = value; } }
 
         /// <summary>
@@ -148,10 +143,6 @@ namespace PlayDesigner.UI
         /// True while the tab was filled from a KCD file (rather than built new).
         /// </summary>
         public bool KCDOpen { get; set; } = false;
-        /// <summary>
-        /// The vault name of KCDOpen.
-        /// </summary>
-        public bool GALREDOROpen { get { return KCDOpen; } set { KCDOpen = value; } }
 
         public bool Viewing3D { get; set; } = false;
         public bool LeftShiftButtonPressed { get; set; } = false;

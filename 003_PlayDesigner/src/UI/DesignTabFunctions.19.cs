@@ -169,14 +169,14 @@ namespace PlayDesigner.UI
                         // The post is recoloured only when its 3D model exists, but its
                         // accessories are still processed either way.
                         if (comp3d != null)
-                            RecolorComponentUsingScheme(dt, comp3d, dt.GALREDOR_Data.ColorScheme);
+                            RecolorComponentUsingScheme(dt, comp3d, dt.KCD_Data.ColorScheme);
 
                         foreach (PlayDesigner.Data_Structures.AccessoryInformation accInfo in comp2d.AccessoryLocations)
                         {
 
                             PlayDesigner.Data_Structures.Component3D accessory3D = GetComponent3DFromID(dt, accInfo.AccessoryID);
                             if (accessory3D != null)
-                                RecolorComponentUsingScheme(dt, accessory3D, dt.GALREDOR_Data.ColorScheme);
+                                RecolorComponentUsingScheme(dt, accessory3D, dt.KCD_Data.ColorScheme);
                         }
                     }
                 }
@@ -200,7 +200,7 @@ namespace PlayDesigner.UI
                 {
                     PlayDesigner.Data_Structures.Component3D post = GetComponent3DFromID(dt, postID);
                     if (post != null)
-                        RecolorComponentUsingScheme(dt, post, dt.GALREDOR_Data.ColorScheme);
+                        RecolorComponentUsingScheme(dt, post, dt.KCD_Data.ColorScheme);
 
                     foreach (PlayDesigner.Data_Structures.AccessoryInformation accInfo in comp2d.AccessoryLocations)
                     {
@@ -212,7 +212,7 @@ namespace PlayDesigner.UI
                             // same value applies to every accessory on the post.
                             string savedcoloroverride = GetColorOverrideFromDependents(dt, comp2d);
                             if (savedcoloroverride == string.Empty)
-                                RecolorComponentUsingScheme(dt, accessory3D, dt.GALREDOR_Data.ColorScheme);
+                                RecolorComponentUsingScheme(dt, accessory3D, dt.KCD_Data.ColorScheme);
                             else
                                 RecolorComponentByPrefix(dt, accessory3D, "Posts_", savedcoloroverride);
                         }
@@ -777,7 +777,7 @@ namespace PlayDesigner.UI
             {
                 var comp3d = GetListofComponent3DFrom2D(dt, comp2d.ToList());
                 if (comp3d.Count > 0)
-                    RecolorComponentsByScheme(dt, comp3d, dt.GALREDOR_Data.ColorScheme);
+                    RecolorComponentsByScheme(dt, comp3d, dt.KCD_Data.ColorScheme);
             }
         }
     }

@@ -272,14 +272,14 @@ namespace PlayDesigner.UI
                     // catalog post; e.g. a 30" deck gives ceiling(2.5)=3, so 10 ft. With no deck
                     // dependents the height stays 0 and this asks for 7 ft.
                     int heightInFeet = (int)Math.Ceiling(originalFinalHeight / 12) + 7;
-                    string cutBaseUri = QuavivanComponents.Instance.GetPostFileName(dt.DesignPanel.ParentTab.GALREDOR_Data.SystemType, heightInFeet, dt.GALREDOR_Data.MountingType);
+                    string cutBaseUri = QuavivanComponents.Instance.GetPostFileName(dt.DesignPanel.ParentTab.KCD_Data.SystemType, heightInFeet, dt.KCD_Data.MountingType);
 
                     string[] split2 = cutBaseUri.Split('-');
                     // Fixed length in inches added above the deck height before rounding up to
                     // whole feet.
                     int baseLength = 39;
 
-                    if (cutBaseUri != string.Empty && dt.GALREDOR_Data.MountingType.ToUpper() == "IN_GROUND")
+                    if (cutBaseUri != string.Empty && dt.KCD_Data.MountingType.ToUpper() == "IN_GROUND")
                     {
                         // Index 2 of the catalog post name is read as the profile code; a name
                         // with fewer than three dash-separated parts throws here. Profiles other
@@ -301,7 +301,7 @@ namespace PlayDesigner.UI
                             cutBaseUri = "S-1" + ((originalFinalHeight + baseLength + tenInchSwing) / 12).ToString("000") + "-R35F-" + tenInchSwing.ToString() + "-" + originalFinalHeight.ToString("000") + "-" + (originalFinalHeight + baseLength).ToString("000");
                         }
                     }
-                    else if (cutBaseUri != string.Empty && dt.GALREDOR_Data.MountingType.ToUpper() == "SURFACE_MOUNT")
+                    else if (cutBaseUri != string.Empty && dt.KCD_Data.MountingType.ToUpper() == "SURFACE_MOUNT")
                     {
                         double tmpOriginalHeight = originalFinalHeight;
                         // Surface mount takes 36" off the deck height before the length math, but
@@ -330,7 +330,7 @@ namespace PlayDesigner.UI
                     }
                     else
                     {
-                        if (dt.GALREDOR_Data.MountingType.ToUpper() != "SURFACE_MOUNT")
+                        if (dt.KCD_Data.MountingType.ToUpper() != "SURFACE_MOUNT")
                         {
                             // For in-ground posts with no deck height, the catalog post is left in
                             // place rather than swapped.

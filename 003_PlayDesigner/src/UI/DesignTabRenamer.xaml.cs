@@ -60,10 +60,10 @@ namespace PlayDesigner.UI
                     #region Structure Number and Names
                     // The lists keep each structure number and each header name once, in
                     // first-seen order.
-                    if (!StructureNumbers.Contains(curtab.GALREDOR_Data.StructureNumber))
-                        StructureNumbers.Add(curtab.GALREDOR_Data.StructureNumber);
-                    if (!HeaderNames.Contains(curtab.GALREDOR_Data.HeaderName))
-                        HeaderNames.Add(curtab.GALREDOR_Data.HeaderName);
+                    if (!StructureNumbers.Contains(curtab.KCD_Data.StructureNumber))
+                        StructureNumbers.Add(curtab.KCD_Data.StructureNumber);
+                    if (!HeaderNames.Contains(curtab.KCD_Data.HeaderName))
+                        HeaderNames.Add(curtab.KCD_Data.HeaderName);
                     #endregion
 
                     StackPanel tabContent = new StackPanel() { Orientation = Orientation.Horizontal, Tag = curtab };
@@ -82,7 +82,7 @@ namespace PlayDesigner.UI
                     spStructure.Children.Add(labStructure);
                     TextBox tbStructure = new TextBox()
                     {
-                        Text = curtab.GALREDOR_Data.StructureNumber,
+                        Text = curtab.KCD_Data.StructureNumber,
                         Width = tbWidth,
                         Height = tbHeight,
                         FontFamily = new FontFamily(Data_Structures.PlayDesignerUserExt.DefaultPromptFont),
@@ -101,7 +101,7 @@ namespace PlayDesigner.UI
                     spHeader.Children.Add(labHeader);
                     TextBox tbHeader = new TextBox()
                     {
-                        Text = curtab.GALREDOR_Data.HeaderName,
+                        Text = curtab.KCD_Data.HeaderName,
                         Width = tbWidth,
                         Height = tbHeight,
                         FontFamily = new FontFamily(Data_Structures.PlayDesignerUserExt.DefaultPromptFont),
@@ -206,7 +206,7 @@ namespace PlayDesigner.UI
                     tbPartList.Text = partlist;
                     // Auto appears for rows with exactly one counted part, or for SWINGS rows with
                     // more than one. A SWINGS row with no counted parts gets no Auto button.
-                    if (compCount == 1 || curtab.GALREDOR_Data.ProductType.ToUpper() == "SWINGS") //Single components will be in the list, "unless a swing seat not in place yet" hence the OR 
+                    if (compCount == 1 || curtab.KCD_Data.ProductType.ToUpper() == "SWINGS") //Single components will be in the list, "unless a swing seat not in place yet" hence the OR 
                     {
                         if (compCount == 1)
                         {
@@ -222,7 +222,7 @@ namespace PlayDesigner.UI
 
                     // Gen appears only for STRUCTURE rows, and uses a random code instead of part
                     // numbers.
-                    if (curtab.GALREDOR_Data.ProductType.ToUpper() == "STRUCTURE")
+                    if (curtab.KCD_Data.ProductType.ToUpper() == "STRUCTURE")
                     {
                         btnAutoGenerate.Tag = new List<object>() { tbStructure, tbHeader, curtab };
                         spButtonsAndPartList.Children.Add(btnAutoGenerate);
@@ -252,7 +252,7 @@ namespace PlayDesigner.UI
                 // Builds the ID as system type plus random hex code. For example, system type "R5"
                 // becomes "R50", giving something like "R507A120A".
                 string rnd = GetRandomNum();
-                string prodType = Tab.GALREDOR_Data.SystemType.ToUpper();
+                string prodType = Tab.KCD_Data.SystemType.ToUpper();
                 if (prodType == "R5") prodType = "R50";
                 tbStructure.Text = $"{prodType}{rnd}";
                 // The name is set to the same text as the number.
@@ -282,31 +282,31 @@ namespace PlayDesigner.UI
                     // Tag index 3 holds the tab, as set in PopulateDesignTabStack.
                     DesignTab Tab = children[3] as DesignTab;
                     string structTypeID = string.Empty;
-                    if (Tab.GALREDOR_Data.ProductType.ToUpper() != "STRUCTURE"
-                        && Tab.GALREDOR_Data.ProductType.ToUpper() != "SITE_FURNISHINGS"
-                        && (Tab.GALREDOR_Data.ProductType.ToUpper() == "FREESTANDING"
-                            || Tab.GALREDOR_Data.ProductType.ToUpper() != "SWINGS"
-                            || Tab.GALREDOR_Data.ProductType.ToUpper() == "FITNESS_EQUIPMENT"
+                    if (Tab.KCD_Data.ProductType.ToUpper() != "STRUCTURE"
+                        && Tab.KCD_Data.ProductType.ToUpper() != "SITE_FURNISHINGS"
+                        && (Tab.KCD_Data.ProductType.ToUpper() == "FREESTANDING"
+                            || Tab.KCD_Data.ProductType.ToUpper() != "SWINGS"
+                            || Tab.KCD_Data.ProductType.ToUpper() == "FITNESS_EQUIPMENT"
                         )
                     )
                     {
                         structTypeID = "FRE";
                     }
-                    else if (Tab.GALREDOR_Data.ProductType.ToUpper() != "STRUCTURE"
-                        && Tab.GALREDOR_Data.ProductType.ToUpper() != "SITE_FURNISHINGS"
-                        && (Tab.GALREDOR_Data.ProductType.ToUpper() != "FREESTANDING"
-                            || Tab.GALREDOR_Data.ProductType.ToUpper() == "SWINGS"
-                            || Tab.GALREDOR_Data.ProductType.ToUpper() != "FITNESS_EQUIPMENT"
+                    else if (Tab.KCD_Data.ProductType.ToUpper() != "STRUCTURE"
+                        && Tab.KCD_Data.ProductType.ToUpper() != "SITE_FURNISHINGS"
+                        && (Tab.KCD_Data.ProductType.ToUpper() != "FREESTANDING"
+                            || Tab.KCD_Data.ProductType.ToUpper() == "SWINGS"
+                            || Tab.KCD_Data.ProductType.ToUpper() != "FITNESS_EQUIPMENT"
                         )
                     )
                     {
                         structTypeID = "SWG";
                     }
-                    else if (Tab.GALREDOR_Data.ProductType.ToUpper() != "STRUCTURE"
-                        && Tab.GALREDOR_Data.ProductType.ToUpper() == "SITE_FURNISHINGS"
-                        && (Tab.GALREDOR_Data.ProductType.ToUpper() != "FREESTANDING"
-                            || Tab.GALREDOR_Data.ProductType.ToUpper() != "SWINGS"
-                            || Tab.GALREDOR_Data.ProductType.ToUpper() != "FITNESS_EQUIPMENT"
+                    else if (Tab.KCD_Data.ProductType.ToUpper() != "STRUCTURE"
+                        && Tab.KCD_Data.ProductType.ToUpper() == "SITE_FURNISHINGS"
+                        && (Tab.KCD_Data.ProductType.ToUpper() != "FREESTANDING"
+                            || Tab.KCD_Data.ProductType.ToUpper() != "SWINGS"
+                            || Tab.KCD_Data.ProductType.ToUpper() != "FITNESS_EQUIPMENT"
                         )
                     )
                     {
@@ -319,31 +319,31 @@ namespace PlayDesigner.UI
                 {
                     DesignTab Tab = children[3] as DesignTab;
                     string structTypeID = string.Empty;
-                    if (Tab.GALREDOR_Data.ProductType.ToUpper() != "STRUCTURE"
-                        && Tab.GALREDOR_Data.ProductType.ToUpper() != "SITE_FURNISHINGS"
-                        && (Tab.GALREDOR_Data.ProductType.ToUpper() == "FREESTANDING"
-                            || Tab.GALREDOR_Data.ProductType.ToUpper() != "SWINGS"
-                            || Tab.GALREDOR_Data.ProductType.ToUpper() == "FITNESS_EQUIPMENT"
+                    if (Tab.KCD_Data.ProductType.ToUpper() != "STRUCTURE"
+                        && Tab.KCD_Data.ProductType.ToUpper() != "SITE_FURNISHINGS"
+                        && (Tab.KCD_Data.ProductType.ToUpper() == "FREESTANDING"
+                            || Tab.KCD_Data.ProductType.ToUpper() != "SWINGS"
+                            || Tab.KCD_Data.ProductType.ToUpper() == "FITNESS_EQUIPMENT"
                         )
                     )
                     {
                         structTypeID = "FRE";
                     }
-                    else if (Tab.GALREDOR_Data.ProductType.ToUpper() != "STRUCTURE"
-                        && Tab.GALREDOR_Data.ProductType.ToUpper() != "SITE_FURNISHINGS"
-                        && (Tab.GALREDOR_Data.ProductType.ToUpper() != "FREESTANDING"
-                            || Tab.GALREDOR_Data.ProductType.ToUpper() == "SWINGS"
-                            || Tab.GALREDOR_Data.ProductType.ToUpper() != "FITNESS_EQUIPMENT"
+                    else if (Tab.KCD_Data.ProductType.ToUpper() != "STRUCTURE"
+                        && Tab.KCD_Data.ProductType.ToUpper() != "SITE_FURNISHINGS"
+                        && (Tab.KCD_Data.ProductType.ToUpper() != "FREESTANDING"
+                            || Tab.KCD_Data.ProductType.ToUpper() == "SWINGS"
+                            || Tab.KCD_Data.ProductType.ToUpper() != "FITNESS_EQUIPMENT"
                         )
                     )
                     {
                         structTypeID = "SWG";
                     }
-                    else if (Tab.GALREDOR_Data.ProductType.ToUpper() != "STRUCTURE"
-                        && Tab.GALREDOR_Data.ProductType.ToUpper() == "SITE_FURNISHINGS"
-                        && (Tab.GALREDOR_Data.ProductType.ToUpper() != "FREESTANDING"
-                            || Tab.GALREDOR_Data.ProductType.ToUpper() != "SWINGS"
-                            || Tab.GALREDOR_Data.ProductType.ToUpper() != "FITNESS_EQUIPMENT"
+                    else if (Tab.KCD_Data.ProductType.ToUpper() != "STRUCTURE"
+                        && Tab.KCD_Data.ProductType.ToUpper() == "SITE_FURNISHINGS"
+                        && (Tab.KCD_Data.ProductType.ToUpper() != "FREESTANDING"
+                            || Tab.KCD_Data.ProductType.ToUpper() != "SWINGS"
+                            || Tab.KCD_Data.ProductType.ToUpper() != "FITNESS_EQUIPMENT"
                         )
                     )
                     {
@@ -529,10 +529,10 @@ namespace PlayDesigner.UI
                                 // key, and the name box, the tab header and HeaderName get the
                                 // row's name.
                                 sn.Value.Item3.Text = sn.Key;
-                                sn.Value.Item2.GALREDOR_Data.StructureNumber = sn.Key;
+                                sn.Value.Item2.KCD_Data.StructureNumber = sn.Key;
                                 sn.Value.Item4.Text = sn.Value.Item1;
                                 sn.Value.Item2.UpdateDesignTabHeader(sn.Value.Item1);
-                                sn.Value.Item2.GALREDOR_Data.HeaderName = sn.Value.Item1;
+                                sn.Value.Item2.KCD_Data.HeaderName = sn.Value.Item1;
                             }
                         }
                         // Tag tells the two buttons apart: "Save" stays open and "Close" closes

@@ -477,9 +477,9 @@ namespace PlayDesigner.UI
                     StackPanel header = (StackPanel)dtab.Header;
                     Data_Structures.DesignTabDataSummaryExt newdesigntabdata = new Data_Structures.DesignTabDataSummaryExt();
                     newdesigntabdata.Header = ((TextBlock)header.Children[0]).Text;
-                    newdesigntabdata.SystemType = dtab.GALREDOR_Data.SystemType;
-                    newdesigntabdata.AgeRange = dtab.GALREDOR_Data.AgeRange;
-                    newdesigntabdata.StructureNumber = dtab.GALREDOR_Data.StructureNumber;
+                    newdesigntabdata.SystemType = dtab.KCD_Data.SystemType;
+                    newdesigntabdata.AgeRange = dtab.KCD_Data.AgeRange;
+                    newdesigntabdata.StructureNumber = dtab.KCD_Data.StructureNumber;
                     newdesigntabdata.DesignTab = dtab;
                     // The views are copied into a new list, so adding or removing views on the
                     // design tab later does not change this list, although both share the same

@@ -61,7 +61,7 @@ namespace PlayDesigner.UI
                             {
                                 foreach (object item in _MainWindow.tabControl.Items)
                                 {
-                                    if (item is DesignTab && (item as DesignTab).GALREDOR_Data.StructureNumber == etd.StructureNumber)
+                                    if (item is DesignTab && (item as DesignTab).KCD_Data.StructureNumber == etd.StructureNumber)
                                     {
                                         etd.AssociatedDesignTab = item as DesignTab;
                                         break;

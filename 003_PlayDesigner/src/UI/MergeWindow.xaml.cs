@@ -37,7 +37,7 @@ namespace PlayDesigner.UI
             switch (command.ToUpper())
             {
                 case "MERGE":
-                    Title = "GALREDOR Merge";
+                    Title = "KCD Merge";
                     InstructionsLbl.Content = "Select DesignTab(s) to merge to your current project";
                     ActionBtn.Content = "Merge this Only";
                     MergeCheckedBtn.Content = "Merge Checked";
@@ -45,7 +45,7 @@ namespace PlayDesigner.UI
                     break;
 
                 case "ADDKCD":
-                    Title = "Add GALREDOR";
+                    Title = "Add KCD";
                     InstructionsLbl.Content = "Select DesignTab(s) to add to your Sales Order";
                     ActionBtn.Content = "Add";
                     MergeCheckedBtn.Content = "Add Checked";
@@ -220,7 +220,7 @@ namespace PlayDesigner.UI
         }
         #endregion
 
-        #region OPENING GALREDOR
+        #region OPENING KCD
         private void Open(string filename)
         {
             //decrypt
@@ -230,7 +230,7 @@ namespace PlayDesigner.UI
             if (firstCha1rs != "<?xml")
             {
                 string Salt = Utilities.Security.Decrypt(@"ENCRYPTED_SALT_PLACEHOLDER", GALMELIN_Quavivan.Salt);
-                newXmlDoc = AES.DecryptGALREDORToMemory(filename, Salt);
+                newXmlDoc = AES.DecryptKCDToMemory(filename, Salt);
             }
             else
             {

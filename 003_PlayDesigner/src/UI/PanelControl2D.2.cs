@@ -69,7 +69,7 @@ namespace PlayDesigner.UI {
                             component2D.UpdateLayout();
                             if (ParentTab.ViewPortPopup)
                             {
-                                DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.GALREDOR_Data.ColorScheme);
+                                DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.KCD_Data.ColorScheme);
                                 DesignTabFunctions.ClearAndCreateGroundPlane(ParentTab, ParentTab.GroundPlaneOffset);
                             }
                             return true;
@@ -119,7 +119,7 @@ namespace PlayDesigner.UI {
                                 component2D.UpdateLayout();
                                 if (ParentTab.ViewPortPopup)
                                 {
-                                    DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.GALREDOR_Data.ColorScheme);
+                                    DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.KCD_Data.ColorScheme);
                                     DesignTabFunctions.ClearAndCreateGroundPlane(ParentTab, ParentTab.GroundPlaneOffset);
                                 }
                                 return true;
@@ -139,7 +139,7 @@ namespace PlayDesigner.UI {
                                     // Example: a mating piece at design height 48 whose mate point
                                     // adds 12 gives 60; a piece whose range for this age is 36 to
                                     // 72 takes height 60.
-                                    if (component2D.MaxDesignHeight.ContainsKey(ParentTab.GALREDOR_Data.AgeRange) && component2D.MinDesignHeight.ContainsKey(ParentTab.GALREDOR_Data.AgeRange) && component2D.MaxDesignHeight[ParentTab.GALREDOR_Data.AgeRange] >= matingComponent.DesignHeight + matingComponent.MatePoints[matePointToDelete].Height && component2D.MinDesignHeight[ParentTab.GALREDOR_Data.AgeRange] <= matingComponent.DesignHeight + matingComponent.MatePoints[matePointToDelete].Height)
+                                    if (component2D.MaxDesignHeight.ContainsKey(ParentTab.KCD_Data.AgeRange) && component2D.MinDesignHeight.ContainsKey(ParentTab.KCD_Data.AgeRange) && component2D.MaxDesignHeight[ParentTab.KCD_Data.AgeRange] >= matingComponent.DesignHeight + matingComponent.MatePoints[matePointToDelete].Height && component2D.MinDesignHeight[ParentTab.KCD_Data.AgeRange] <= matingComponent.DesignHeight + matingComponent.MatePoints[matePointToDelete].Height)
                                     {
 
                                         component2D.DesignHeight = matingComponent.DesignHeight + matingComponent.MatePoints[matePointToDelete].Height;
@@ -450,7 +450,7 @@ namespace PlayDesigner.UI {
                                 // is drawn briefly at its snapped place before it is removed.
                                 if (ParentTab.ViewPortPopup)
                                 {
-                                    DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.GALREDOR_Data.ColorScheme);
+                                    DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.KCD_Data.ColorScheme);
                                     DesignTabFunctions.ClearAndCreateGroundPlane(ParentTab, ParentTab.GroundPlaneOffset);
                                 }
                                 if (ShowPopup)
@@ -490,7 +490,7 @@ namespace PlayDesigner.UI {
 
                                 if (autodesignheight)
                                 {
-                                    if (component2D.MaxDesignHeight.ContainsKey(ParentTab.GALREDOR_Data.AgeRange) && component2D.MinDesignHeight.ContainsKey(ParentTab.GALREDOR_Data.AgeRange) && component2D.MaxDesignHeight[ParentTab.GALREDOR_Data.AgeRange] >= matingComponent.DesignHeight + matingComponent.MatePoints[matePointToDelete].Height && component2D.MinDesignHeight[ParentTab.GALREDOR_Data.AgeRange] <= matingComponent.DesignHeight + matingComponent.MatePoints[matePointToDelete].Height)
+                                    if (component2D.MaxDesignHeight.ContainsKey(ParentTab.KCD_Data.AgeRange) && component2D.MinDesignHeight.ContainsKey(ParentTab.KCD_Data.AgeRange) && component2D.MaxDesignHeight[ParentTab.KCD_Data.AgeRange] >= matingComponent.DesignHeight + matingComponent.MatePoints[matePointToDelete].Height && component2D.MinDesignHeight[ParentTab.KCD_Data.AgeRange] <= matingComponent.DesignHeight + matingComponent.MatePoints[matePointToDelete].Height)
                                     {
 
                                         component2D.DesignHeight = matingComponent.DesignHeight + matingComponent.MatePoints[matePointToDelete].Height;
@@ -503,7 +503,7 @@ namespace PlayDesigner.UI {
                                 component2D.UpdateLayout();
                                 if (ParentTab.ViewPortPopup)
                                 {
-                                    DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.GALREDOR_Data.ColorScheme);
+                                    DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.KCD_Data.ColorScheme);
                                     DesignTabFunctions.ClearAndCreateGroundPlane(ParentTab, ParentTab.GroundPlaneOffset);
                                 }
                                 return true;
@@ -525,7 +525,7 @@ namespace PlayDesigner.UI {
                                 component2D.UpdateLayout();
                                 if (ParentTab.ViewPortPopup)
                                 {
-                                    DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.GALREDOR_Data.ColorScheme);
+                                    DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.KCD_Data.ColorScheme);
                                     DesignTabFunctions.ClearAndCreateGroundPlane(ParentTab, ParentTab.GroundPlaneOffset);
                                 }
                                 return true;
@@ -540,7 +540,7 @@ namespace PlayDesigner.UI {
                                 component2D.UpdateLayout();
                                 if (ParentTab.ViewPortPopup)
                                 {
-                                    DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.GALREDOR_Data.ColorScheme);
+                                    DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.KCD_Data.ColorScheme);
                                     DesignTabFunctions.ClearAndCreateGroundPlane(ParentTab, ParentTab.GroundPlaneOffset);
                                 }
                                 return true;
@@ -559,7 +559,7 @@ namespace PlayDesigner.UI {
                         // ParentTab is null-checked here, unlike on the snapped paths.
                         if (ParentTab != null && ParentTab.ViewPortPopup)
                         {
-                            DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.GALREDOR_Data.ColorScheme);
+                            DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.KCD_Data.ColorScheme);
                             DesignTabFunctions.ClearAndCreateGroundPlane(ParentTab, ParentTab.GroundPlaneOffset);
                         }
                         return true;
@@ -577,7 +577,7 @@ namespace PlayDesigner.UI {
                     component2D.UpdateLayout();
                     if (ParentTab != null && ParentTab.ViewPortPopup)
                     {
-                        DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.GALREDOR_Data.ColorScheme);
+                        DesignTabFunctions.RecolorAllUsingScheme(ParentTab, ParentTab.KCD_Data.ColorScheme);
                         DesignTabFunctions.ClearAndCreateGroundPlane(ParentTab, ParentTab.GroundPlaneOffset);
                     }
                     return true;
@@ -614,14 +614,14 @@ namespace PlayDesigner.UI {
                     {
                         // Entries for another system type are skipped; entries marked All always
                         // qualify.
-                        if (foundData.SystemType != "All" && foundData.SystemType != ParentTab.GALREDOR_Data.SystemType)
+                        if (foundData.SystemType != "All" && foundData.SystemType != ParentTab.KCD_Data.SystemType)
                         {
                             continue;
                         }
                         // The first entry in dictionary order whose height tests pass is taken.
                         // The age range must exist in all three height dictionaries of each entry
                         // checked, or the lookup throws.
-                        if (matingComponent.DesignHeight <= foundData.AgeSettings.MinDesignHeight[ParentTab.GALREDOR_Data.AgeRange] || matingComponent.DesignHeight == foundData.AgeSettings.PrefDesignHeight[ParentTab.GALREDOR_Data.AgeRange] || matingComponent.DesignHeight <= foundData.AgeSettings.MaxDesignHeight[ParentTab.GALREDOR_Data.AgeRange])
+                        if (matingComponent.DesignHeight <= foundData.AgeSettings.MinDesignHeight[ParentTab.KCD_Data.AgeRange] || matingComponent.DesignHeight == foundData.AgeSettings.PrefDesignHeight[ParentTab.KCD_Data.AgeRange] || matingComponent.DesignHeight <= foundData.AgeSettings.MaxDesignHeight[ParentTab.KCD_Data.AgeRange])
                         {
                             newFileName = foundData.FileName;
                             break;

@@ -72,7 +72,7 @@ namespace PlayDesigner.UI
                 if (Utilities.Utilities.IsDeckMated(dependent, this.ParentTab, true) && dependent.AttachmentType != "No Attachment")
                 {
 
-                    ap.SystemType = ParentTab.GALREDOR_Data.SystemType;
+                    ap.SystemType = ParentTab.KCD_Data.SystemType;
                     // A new ID is issued before loading, and it is replaced at the ID assignment
                     // below once the attachment is known.
                     ap.ID = Guid.NewGuid();
@@ -210,7 +210,7 @@ namespace PlayDesigner.UI
 
                 if (deckMated && dependent.AttachmentType != "No Attachment")
                 {
-                    ap.SystemType = designTab.GALREDOR_Data.SystemType;
+                    ap.SystemType = designTab.KCD_Data.SystemType;
                     ap.Height = dependent.DesignHeight;
                     ap.DependentComponent = dependent.ID;
 
@@ -757,8 +757,8 @@ namespace PlayDesigner.UI
 
                 if (!ComponentDataDictionary.Instance[component2D.FileName].Family.ToUpper().Contains("TOOL-"))
                 {
-                    ageMax = ComponentDataDictionary.Instance[component2D.FileName].AgeSettings.MaxDesignHeight.ContainsKey(ParentTab.GALREDOR_Data.AgeRange) ? ComponentDataDictionary.Instance[component2D.FileName].AgeSettings.MaxDesignHeight[ParentTab.GALREDOR_Data.AgeRange] : 0;
-                    ageMin = ComponentDataDictionary.Instance[component2D.FileName].AgeSettings.MinDesignHeight.ContainsKey(ParentTab.GALREDOR_Data.AgeRange) ? ComponentDataDictionary.Instance[component2D.FileName].AgeSettings.MinDesignHeight[ParentTab.GALREDOR_Data.AgeRange] : 0;
+                    ageMax = ComponentDataDictionary.Instance[component2D.FileName].AgeSettings.MaxDesignHeight.ContainsKey(ParentTab.KCD_Data.AgeRange) ? ComponentDataDictionary.Instance[component2D.FileName].AgeSettings.MaxDesignHeight[ParentTab.KCD_Data.AgeRange] : 0;
+                    ageMin = ComponentDataDictionary.Instance[component2D.FileName].AgeSettings.MinDesignHeight.ContainsKey(ParentTab.KCD_Data.AgeRange) ? ComponentDataDictionary.Instance[component2D.FileName].AgeSettings.MinDesignHeight[ParentTab.KCD_Data.AgeRange] : 0;
                 }
 
                 // Heights move in steps of 6 per increment: a component at 48 with increment -2
@@ -781,7 +781,7 @@ namespace PlayDesigner.UI
                         DesignTabFunctions.RemoveFromSurfaceMountDictionary(ParentTab, component2D);
                         component2D.ActiveMount = ActiveMountEnum.OFF;
                     }
-                    else if ((component2D.FootingPoints.Count > 0) && (ParentTab.GALREDOR_Data.MountingType.ToUpper() == "SURFACE_MOUNT")) // is a ground mounted item
+                    else if ((component2D.FootingPoints.Count > 0) && (ParentTab.KCD_Data.MountingType.ToUpper() == "SURFACE_MOUNT")) // is a ground mounted item
                     {
                         // The ActiveMount check keeps a component that is already on from being
                         // added to the surface-mount dictionary a second time.

@@ -381,7 +381,7 @@ namespace PlayDesigner.UI
                         // With a parent tab, the design's mounting type wins; a value other than
                         // the two known ones leaves ActiveMount unchanged.
                         if (ParentTab != null)
-                            switch (ParentTab.GALREDOR_Data.MountingType.ToUpper())
+                            switch (ParentTab.KCD_Data.MountingType.ToUpper())
                             {
                                 case "IN_GROUND":
                                     partControl.ActiveMount = PlayDesignerData.ActiveMountEnum.IN_GROUND;

@@ -811,9 +811,9 @@ namespace PlayDesigner.UI
                                 // These product types add no collars. Fitness equipment adds
                                 // collars only for components whose 2D family is TRAVERSES. With
                                 // no DesignTab ancestor nothing is skipped.
-                                if(_dt.GALREDOR_Data.ProductType.ToUpper() == "FREESTANDING"
-                                    || _dt.GALREDOR_Data.ProductType.ToUpper() == "SWINGS"
-                                    || (_dt.GALREDOR_Data.ProductType.ToUpper() == "FITNESS_EQUIPMENT" && pc.Family.ToUpper() != "TRAVERSES"))
+                                if(_dt.KCD_Data.ProductType.ToUpper() == "FREESTANDING"
+                                    || _dt.KCD_Data.ProductType.ToUpper() == "SWINGS"
+                                    || (_dt.KCD_Data.ProductType.ToUpper() == "FITNESS_EQUIPMENT" && pc.Family.ToUpper() != "TRAVERSES"))
                                     continue;
                             }
 
@@ -878,9 +878,9 @@ namespace PlayDesigner.UI
                             if(_dt != null)
                             {
                                 Component2D pc = DesignTabFunctions.GetComponent2DFromID(_dt, component3D.ID);
-                                if(_dt.GALREDOR_Data.ProductType.ToUpper() == "FREESTANDING"
-                                    || _dt.GALREDOR_Data.ProductType.ToUpper() == "SWINGS"
-                                    || (_dt.GALREDOR_Data.ProductType.ToUpper() == "FITNESS_EQUIPMENT" && pc.Family.ToUpper() != "TRAVERSES"))
+                                if(_dt.KCD_Data.ProductType.ToUpper() == "FREESTANDING"
+                                    || _dt.KCD_Data.ProductType.ToUpper() == "SWINGS"
+                                    || (_dt.KCD_Data.ProductType.ToUpper() == "FITNESS_EQUIPMENT" && pc.Family.ToUpper() != "TRAVERSES"))
                                     continue;
                             }
 

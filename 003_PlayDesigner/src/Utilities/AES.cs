@@ -7,7 +7,7 @@ using System.Xml.Linq;
 namespace PlayDesigner.Utilities
 {
     /// <summary>
-    /// Opens the encrypted design files (.kcd) and vault files (GALREDOR) in memory. Each line of
+    /// Opens the encrypted design files (.kcd) in memory. Each line of
     /// such a file is one ciphertext of the Security AES recipe; the decrypted lines rejoined with
     /// newlines are the XML text. The file on disk is never rewritten.
     /// </summary>
@@ -20,14 +20,6 @@ namespace PlayDesigner.Utilities
         public static XDocument DecryptKCDToMemory(string fileName, string key)
         {
             return DecryptToMemory(fileName, key);
-        }
-
-        /// <summary>
-        /// The decrypted vault file, or null when it does not decrypt to XML with this salt.
-        /// </summary>
-        public static XDocument DecryptGALREDORToMemory(string fileName, string salt)
-        {
-            return DecryptToMemory(fileName, salt);
         }
 
         private static XDocument DecryptToMemory(string fileName, string key)

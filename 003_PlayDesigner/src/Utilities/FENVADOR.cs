@@ -272,7 +272,7 @@ namespace PlayDesigner.Utilities
         }
 
         //Upload a file to the Vault folder of SFTP Server
-        public static void UploadGALREDORToVault(SFTPCredentials creds, string filename, string SourcePath, string DestinationPath)
+        public static void UploadKCDToVault(SFTPCredentials creds, string filename, string SourcePath, string DestinationPath)
         {
             try
             {
@@ -303,7 +303,7 @@ namespace PlayDesigner.Utilities
         }
 
         //Upload a file to the SFTP server and give new filename for the upload        
-        public static void UploadGALREDORToVaultAs(SFTPCredentials creds, string filename, string newFilename, string SourcePath, string DestinationPath)
+        public static void UploadKCDToVaultAs(SFTPCredentials creds, string filename, string newFilename, string SourcePath, string DestinationPath)
         {
             try
             {

@@ -194,13 +194,13 @@ namespace PlayDesigner.Utilities
             // Each shown count adds a base value and its O-prefixed counterpart from ADA_Counts.
             // The person total computed here feeds every "required" figure in the table, so it has
             // to be set before the columns that follow.
-            personCount = tvsi.AssociatedDesignTab.GALREDOR_Data.ADA_Counts.EC + tvsi.AssociatedDesignTab.GALREDOR_Data.ADA_Counts.OEC;
+            personCount = tvsi.AssociatedDesignTab.KCD_Data.ADA_Counts.EC + tvsi.AssociatedDesignTab.KCD_Data.ADA_Counts.OEC;
             tf.DrawString(personCount.ToString(), _RegularFont_Arial6, new XSolidBrush(XRed), column2, XStringFormats.TopLeft);
 
             XRect column3 = new XRect(x_off + 54 + crop_x, 47 + crop_y, 59, 11);
             gfx.DrawRectangle(new XSolidBrush(XTransparentWhite), column3);
             tf.Alignment = XParagraphAlignment.Left;
-            accessibleCount = tvsi.AssociatedDesignTab.GALREDOR_Data.ADA_Counts.AC + tvsi.AssociatedDesignTab.GALREDOR_Data.ADA_Counts.OAC;
+            accessibleCount = tvsi.AssociatedDesignTab.KCD_Data.ADA_Counts.AC + tvsi.AssociatedDesignTab.KCD_Data.ADA_Counts.OAC;
             totalAccessNeeded = GetRequiredNumberOfAccessibleEvents(personCount);
 
             // Each table cell reads "present/required". For example, 3 accessible events against 4
@@ -211,7 +211,7 @@ namespace PlayDesigner.Utilities
             XRect column4 = new XRect(x_off + 116 + crop_x, 47 + crop_y, 63, 11);
             gfx.DrawRectangle(new XSolidBrush(XTransparentWhite), column4);
             tf.Alignment = XParagraphAlignment.Left;
-            rampCount = tvsi.AssociatedDesignTab.GALREDOR_Data.ADA_Counts.RC + tvsi.AssociatedDesignTab.GALREDOR_Data.ADA_Counts.ORC;
+            rampCount = tvsi.AssociatedDesignTab.KCD_Data.ADA_Counts.RC + tvsi.AssociatedDesignTab.KCD_Data.ADA_Counts.ORC;
             totalRampNeeded = GetRequiredNumberOfRampAccessibleEvents(personCount);
 
             string cc = $"{rampCount}/{totalRampNeeded}";
@@ -220,7 +220,7 @@ namespace PlayDesigner.Utilities
             XRect column5 = new XRect(x_off + 188 + crop_x, 47 + crop_y, 35, 11);
             gfx.DrawRectangle(new XSolidBrush(XTransparentWhite), column5);
             tf.Alignment = XParagraphAlignment.Left;
-            int groundCount = tvsi.AssociatedDesignTab.GALREDOR_Data.ADA_Counts.GC + tvsi.AssociatedDesignTab.GALREDOR_Data.ADA_Counts.OGC;
+            int groundCount = tvsi.AssociatedDesignTab.KCD_Data.ADA_Counts.GC + tvsi.AssociatedDesignTab.KCD_Data.ADA_Counts.OGC;
             // terms is created empty and never filled before this call, so the required ground and
             // type counts are always computed with a term count of zero.
             totalGroundNeeded = GetRequiredNumberOfGroundLevelEvents(personCount, rampCount, terms.Count);
@@ -231,19 +231,19 @@ namespace PlayDesigner.Utilities
             XRect column6 = new XRect(x_off + 228 + crop_x, 47 + crop_y, 35, 11);
             gfx.DrawRectangle(new XSolidBrush(XTransparentWhite), column6);
             tf.Alignment = XParagraphAlignment.Left;
-            int typesCount = tvsi.AssociatedDesignTab.GALREDOR_Data.ADA_Counts.TC + tvsi.AssociatedDesignTab.GALREDOR_Data.ADA_Counts.OTC;
+            int typesCount = tvsi.AssociatedDesignTab.KCD_Data.ADA_Counts.TC + tvsi.AssociatedDesignTab.KCD_Data.ADA_Counts.OTC;
             totalTypesNeeded = GetRequiredNumberOfGroundTypes(personCount, rampCount, terms.Count);
 
             string column6String = $"{typesCount}/{totalTypesNeeded}";
             tf.DrawString(column6String, _RegularFont_Arial6, new XSolidBrush(XRed), column6, XStringFormats.TopLeft);
 
             // Site furnishings get neither the system-type badge nor the age-range badge.
-            if (tvsi.AssociatedDesignTab.GALREDOR_Data.ProductType != "Site_Furnishings")
-                CreateSystemTypeBug((int)(x_off + 300 + crop_x), (int)(20 + crop_y), tvsi.AssociatedDesignTab.GALREDOR_Data.SystemType, gfx, tf);
+            if (tvsi.AssociatedDesignTab.KCD_Data.ProductType != "Site_Furnishings")
+                CreateSystemTypeBug((int)(x_off + 300 + crop_x), (int)(20 + crop_y), tvsi.AssociatedDesignTab.KCD_Data.SystemType, gfx, tf);
 
-            if (tvsi.AssociatedDesignTab.GALREDOR_Data.ProductType != "Site_Furnishings")
+            if (tvsi.AssociatedDesignTab.KCD_Data.ProductType != "Site_Furnishings")
             {
-                string ageRange = tvsi.AssociatedDesignTab.GALREDOR_Data.AgeRange;
+                string ageRange = tvsi.AssociatedDesignTab.KCD_Data.AgeRange;
                 string convertedAgeRange = Utilities.ConvertAgeRange(ageRange);
                 // ConvertAgeRange returning an empty string means there is no mapping, and the raw
                 // age range is kept.
@@ -392,7 +392,7 @@ namespace PlayDesigner.Utilities
             XRect totalUsers1 = new XRect(95 + crop_x, y_off + crop_y, 80, 11);
             gfx.DrawRectangle(new XSolidBrush(XTransparent), totalUsers1);            
             tf.Alignment = XParagraphAlignment.Left;
-            tf.DrawString(tvsi.AssociatedDesignTab.GALREDOR_Data.StructureNumber, _RegularFont_Arial9, new XSolidBrush(XBlack), totalUsers1, 
+            tf.DrawString(tvsi.AssociatedDesignTab.KCD_Data.StructureNumber, _RegularFont_Arial9, new XSolidBrush(XBlack), totalUsers1, 
                 XStringFormats.TopLeft);
 
             XRect totalUsage = new XRect(17 + crop_x, 10 + y_off + crop_y, 80, 11);
@@ -441,8 +441,8 @@ namespace PlayDesigner.Utilities
             // Feet are rounded up to whole numbers, while metres are rounded to three decimals
             // from the unrounded feet. For example, a width of 30.2 ft prints 31' but 9.205m (30.2
             // × 0.3048), so the two units are not converted from the same value.
-            string UseZVals = $"{Math.Ceiling(tvsi.AssociatedDesignTab.GALREDOR_Data.UseZoneWidth)}' x {Math.Ceiling(tvsi.AssociatedDesignTab.GALREDOR_Data.UseZoneLength)}'";
-            string UseZValsMetric = $"({Math.Round(tvsi.AssociatedDesignTab.GALREDOR_Data.UseZoneWidth*0.3048,3)}m x {Math.Round(tvsi.AssociatedDesignTab.GALREDOR_Data.UseZoneLength*0.3048,3)}m)";
+            string UseZVals = $"{Math.Ceiling(tvsi.AssociatedDesignTab.KCD_Data.UseZoneWidth)}' x {Math.Ceiling(tvsi.AssociatedDesignTab.KCD_Data.UseZoneLength)}'";
+            string UseZValsMetric = $"({Math.Round(tvsi.AssociatedDesignTab.KCD_Data.UseZoneWidth*0.3048,3)}m x {Math.Round(tvsi.AssociatedDesignTab.KCD_Data.UseZoneLength*0.3048,3)}m)";
             tf.DrawString($"{UseZVals} {UseZValsMetric}", _RegularFont_Arial9, new XSolidBrush(XBlack), rectMinUseZone,
                 XStringFormats.TopLeft);
 

@@ -319,7 +319,7 @@ namespace PlayDesigner.UI.Exports
                     if (e is DesignTab)
                     {
                         DesignTab entry = e as DesignTab;
-                        if (entry.GALREDOR_Data.ProductType.ToUpper() == "STRUCTURE")
+                        if (entry.KCD_Data.ProductType.ToUpper() == "STRUCTURE")
                         {
                             LineCount++;
                             continue;
@@ -789,7 +789,7 @@ namespace PlayDesigner.UI.Exports
             // Freight calculation and Save and Exit pass false.
             if (changed && showmessage)
             {
-                MessageBox.Show("Some Project Properties were modifed. Please remember to save the GALREDOR in order to record these changes.",
+                MessageBox.Show("Some Project Properties were modifed. Please remember to save the KCD in order to record these changes.",
                     "Project Properties Changed", MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, MessageBoxOptions.ServiceNotification);
             }
             return;
@@ -939,9 +939,9 @@ namespace PlayDesigner.UI.Exports
                             {
                                 // A structure tab adds its whole dt.Price once, without the price
                                 // adjustment, and its components are not counted separately.
-                                if (dt.GALREDOR_Data.ProductType.ToUpper() == "STRUCTURE")
+                                if (dt.KCD_Data.ProductType.ToUpper() == "STRUCTURE")
                                 {
-                                    // Structures are calculated from the GALREDOR
+                                    // Structures are calculated from the KCD
                                     TotalSPFPrice += dt.Price;
                                     continue;
                                 }
@@ -1700,10 +1700,10 @@ namespace PlayDesigner.UI.Exports
                                         }
                                         if (!Continue)
                                         {
-                                            if (dt.GALREDOR_Data.ProductType.ToUpper() == "STRUCTURE")
+                                            if (dt.KCD_Data.ProductType.ToUpper() == "STRUCTURE")
                                             {
-                                                //==================== GALREDOR DATA ====================//
-                                                // Structures are calculated from the GALREDOR
+                                                //==================== KCD DATA ====================//
+                                                // Structures are calculated from the KCD
                                                 double unitprice = dt.Price;
                                                 // Structure lines take dt.Price and scale it only
                                                 // when the distributor's adjustment differs from the
@@ -1712,16 +1712,16 @@ namespace PlayDesigner.UI.Exports
                                                 OrderDetail od = new OrderDetail()
                                                 {
                                                     SortOrder = lineNum,
-                                                    Description = $"Custom {dt.GALREDOR_Data.SystemType} Play System",
+                                                    Description = $"Custom {dt.KCD_Data.SystemType} Play System",
                                                     BasePrice = unitprice,
                                                     UnitPrice = unitprice,
                                                     Discount = 30,
                                                     Qty = 1,
-                                                    Notes = dt.GALREDOR_Data.StructureNumber
+                                                    Notes = dt.KCD_Data.StructureNumber
                                                 };
                                                 // System types not listed leave ProductNum and
                                                 // Filename unset.
-                                                switch (dt.GALREDOR_Data.SystemType)
+                                                switch (dt.KCD_Data.SystemType)
                                                 {
                                                     case "R5": od.ProductNum = "PR-R5"; od.Filename = od.ProductNum; break;
                                                     case "R35": od.ProductNum = "PR-R35"; od.Filename = od.ProductNum; break;
@@ -1730,8 +1730,8 @@ namespace PlayDesigner.UI.Exports
                                                     case "RV5": od.ProductNum = "PR-RV5"; od.Filename = od.ProductNum; break;
                                                     default: break;
                                                 }
-                                                od.ProductDesc = $"{dt.GALREDOR_Data.SystemType} {string.Format($"Custom Play System")}";
-                                                if (dt.GALREDOR_Data.StructureNumber != string.Empty)
+                                                od.ProductDesc = $"{dt.KCD_Data.SystemType} {string.Format($"Custom Play System")}";
+                                                if (dt.KCD_Data.StructureNumber != string.Empty)
                                                 {
                                                     od.ProductDesc += $" - {od.Notes}";
                                                 }
@@ -1782,9 +1782,9 @@ namespace PlayDesigner.UI.Exports
                                                             Filename = component.FileName,
                                                             BasePrice = unitprice,
                                                             UnitPrice = unitprice,
-                                                            Discount = DesignTabFunctions.GetDiscountForPart(dt.GALREDOR_Data.ProductType,component, dt),
+                                                            Discount = DesignTabFunctions.GetDiscountForPart(dt.KCD_Data.ProductType,component, dt),
                                                             Qty = component.QtyOverride + 1 + extra,
-                                                            Notes = dt.GALREDOR_Data.StructureNumber
+                                                            Notes = dt.KCD_Data.StructureNumber
                                                         };
                                                         OrderLineItems.Add(lineNum.ToString(), od);
                                                         lineNum++;
@@ -1801,9 +1801,9 @@ namespace PlayDesigner.UI.Exports
                                                             Filename = component.FileName,
                                                             BasePrice = unitprice,
                                                             UnitPrice = unitprice,
-                                                            Discount = DesignTabFunctions.GetDiscountForPart(dt.GALREDOR_Data.ProductType, component, dt),
+                                                            Discount = DesignTabFunctions.GetDiscountForPart(dt.KCD_Data.ProductType, component, dt),
                                                             Qty = component.QtyOverride + 1 + extra,
-                                                            Notes = dt.GALREDOR_Data.StructureNumber
+                                                            Notes = dt.KCD_Data.StructureNumber
                                                         };
                                                         OrderLineItems.Add(lineNum.ToString(), od);
                                                         lineNum++;

@@ -258,7 +258,7 @@ namespace PlayDesigner.UI.Exports
                 if (item is DesignTab)
                 {
                     DesignTab dt = item as DesignTab;
-                    if (dt.GALREDOR_Data.ProductType.ToUpper() == "STRUCTURE") lineCount++;
+                    if (dt.KCD_Data.ProductType.ToUpper() == "STRUCTURE") lineCount++;
                     else
                     {
                         foreach (var c in dt.DesignPanel.Children)
@@ -638,7 +638,7 @@ namespace PlayDesigner.UI.Exports
             ProjectProperties.Instance.Freight = FreightTb.Text;
             // Pushes note edits back to the project before the change message is shown.
             SaveAttachmentNotesToProjectProperties();
-            if (changes && showmessage) MessageBox.Show("Some Project Properties were modifed. Please remember to save the GALREDOR in order to record these changes.", "Project Properties Changed", MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, System.Windows.MessageBoxOptions.ServiceNotification);
+            if (changes && showmessage) MessageBox.Show("Some Project Properties were modifed. Please remember to save the KCD in order to record these changes.", "Project Properties Changed", MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, System.Windows.MessageBoxOptions.ServiceNotification);
         }
 
         private void ApplyBtn_Click(object sender, RoutedEventArgs e)
@@ -816,41 +816,41 @@ namespace PlayDesigner.UI.Exports
                         // the quote.
                         if (!hasMissingPrefixes)
                         {
-                            if (dt.GALREDOR_Data.ProductType.ToUpper() == "STRUCTURE")
+                            if (dt.KCD_Data.ProductType.ToUpper() == "STRUCTURE")
                             {
-                                if (dt.GALREDOR_Data.CollarCount > 0)
+                                if (dt.KCD_Data.CollarCount > 0)
                                 {
                                     string partnumber = "HS-1004-R";
                                     // Collar, extra-hardware and deck-to-deck surcharges are
                                     // charged per unit, so the part's surcharge is multiplied by
                                     // the tab's count.
-                                    terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * dt.GALREDOR_Data.CollarCount;
+                                    terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * dt.KCD_Data.CollarCount;
                                     terrainlist += string.Format("[{0}] {1}\n", partnumber, "Collar (R5)");
                                 }
-                                if (dt.GALREDOR_Data.CollarCountR35 > 0)
+                                if (dt.KCD_Data.CollarCountR35 > 0)
                                 {
                                     string partnumber = "HS-1004-R35";
-                                    terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * dt.GALREDOR_Data.CollarCountR35;
+                                    terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * dt.KCD_Data.CollarCountR35;
                                     terrainlist += string.Format("[{0}] {1}\n", partnumber, "Collar (R35)");
                                 }
                                 // The override count is added to the computed count, not used in
                                 // its place. A system type outside the listed cases adds no
                                 // extra-hardware surcharge.
-                                if (dt.GALREDOR_Data.EHW_Count > 0 || dt.GALREDOR_Data.EHW_Count_Override > 0)
+                                if (dt.KCD_Data.EHW_Count > 0 || dt.KCD_Data.EHW_Count_Override > 0)
                                 {
-                                    switch (dt.GALREDOR_Data.SystemType)
+                                    switch (dt.KCD_Data.SystemType)
                                     {
                                         case "R5":
                                             {
                                                 string partnumber = "HS-1007-R5";
-                                                terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * (dt.GALREDOR_Data.EHW_Count + dt.GALREDOR_Data.EHW_Count_Override);
+                                                terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * (dt.KCD_Data.EHW_Count + dt.KCD_Data.EHW_Count_Override);
                                                 terrainlist += string.Format("[{0}] {1}\n", partnumber, "Extra Hardware - R5");
                                             }
                                             break;
                                         case "R35":
                                             {
                                                 string partnumber = "HS-1007-R35";
-                                                terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * (dt.GALREDOR_Data.EHW_Count + dt.GALREDOR_Data.EHW_Count_Override);
+                                                terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * (dt.KCD_Data.EHW_Count + dt.KCD_Data.EHW_Count_Override);
                                                 terrainlist += string.Format("[{0}] {1}\n", partnumber, "Extra Hardware - R35");
                                             }
                                             break;
@@ -858,35 +858,35 @@ namespace PlayDesigner.UI.Exports
                                         case "RH3":
                                             {
                                                 string partnumber = "HS-1007-RH";
-                                                terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * (dt.GALREDOR_Data.EHW_Count + dt.GALREDOR_Data.EHW_Count_Override);
+                                                terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * (dt.KCD_Data.EHW_Count + dt.KCD_Data.EHW_Count_Override);
                                                 terrainlist += string.Format("[{0}] {1}\n", partnumber, "Extra Hardware - RH");
                                             }
                                             break;
                                         case "RV5":
                                             {
                                                 string partnumber = "HS-1007-RV";
-                                                terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * (dt.GALREDOR_Data.EHW_Count + dt.GALREDOR_Data.EHW_Count_Override);
+                                                terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * (dt.KCD_Data.EHW_Count + dt.KCD_Data.EHW_Count_Override);
                                                 terrainlist += string.Format("[{0}] {1}\n", partnumber, "Extra Hardware - RV");
                                             }
                                             break;
                                     }
                                 }
-                                if (dt.GALREDOR_Data.DTD_HW2_Count > 0)
+                                if (dt.KCD_Data.DTD_HW2_Count > 0)
                                 {
                                     string partnumber = "HS-1100-2";
-                                    terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * dt.GALREDOR_Data.DTD_HW2_Count;
+                                    terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * dt.KCD_Data.DTD_HW2_Count;
                                     terrainlist += string.Format("[{0}] {1}\n", partnumber, "Deck-to-Deck Hardware (HW2)");
                                 }
-                                if (dt.GALREDOR_Data.DTD_HW3_Count > 0)
+                                if (dt.KCD_Data.DTD_HW3_Count > 0)
                                 {
                                     string partnumber = "HS-1100-3";
-                                    terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * dt.GALREDOR_Data.DTD_HW3_Count;
+                                    terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * dt.KCD_Data.DTD_HW3_Count;
                                     terrainlist += string.Format("[{0}] {1}\n", partnumber, "Deck-to-Deck Hardware (HW3)");
                                 }
-                                if (dt.GALREDOR_Data.ETE_HW_Count > 0)
+                                if (dt.KCD_Data.ETE_HW_Count > 0)
                                 {
                                     string partnumber = "1236-H2";
-                                    terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * dt.GALREDOR_Data.ETE_HW_Count;
+                                    terrainsurcharge += CalculateSurcharge(partnumber, null, surchargeActive) * dt.KCD_Data.ETE_HW_Count;
                                     terrainlist += string.Format("[{0}] {1}\n", partnumber, "ErectorRock-to-ErectorRock Hardware");
                                 }
                                 foreach (Component2D c2d in dt.StructureComponents2D)
@@ -1161,7 +1161,7 @@ namespace PlayDesigner.UI.Exports
                         }
                         if (!hasMissingPrefixes)
                         {
-                            if (dt.GALREDOR_Data.ProductType.ToUpper() == "STRUCTURE")
+                            if (dt.KCD_Data.ProductType.ToUpper() == "STRUCTURE")
                             {
                                 structurretailtotal += dt.Price;
                             }

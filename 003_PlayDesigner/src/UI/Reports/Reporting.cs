@@ -32,22 +32,22 @@ namespace PlayDesigner.UI.Reports
 
             // The system type is compared in upper case, so "rh5" and "RH5" pick the same branch.
             // Unknown types leave both lists empty and no report opens.
-            if (dt.GALREDOR_Data.SystemType.ToUpper() == "R5" || dt.GALREDOR_Data.SystemType.ToUpper() == "RH5")
+            if (dt.KCD_Data.SystemType.ToUpper() == "R5" || dt.KCD_Data.SystemType.ToUpper() == "RH5")
             {
                 listOfPosts = dt.DesignPanel.FindAllPostsR5().ToList();
 
                 // RH5 also reports RV posts, which are listed after the R5 posts.
-                if (dt.GALREDOR_Data.SystemType.ToUpper() == "RH5")
+                if (dt.KCD_Data.SystemType.ToUpper() == "RH5")
                     listOfPostsRV = dt.DesignPanel.FindAllPostsRV5().ToList();
             }
-            else if (dt.GALREDOR_Data.SystemType.ToUpper() == "R35" || dt.GALREDOR_Data.SystemType.ToUpper() == "RH3")
+            else if (dt.KCD_Data.SystemType.ToUpper() == "R35" || dt.KCD_Data.SystemType.ToUpper() == "RH3")
             {
                 listOfPosts = dt.DesignPanel.FindAllPostsR35().ToList();
 
-                if (dt.GALREDOR_Data.SystemType.ToUpper() == "RH3")
+                if (dt.KCD_Data.SystemType.ToUpper() == "RH3")
                     listOfPostsRV = dt.DesignPanel.FindAllPostsRV5().ToList();
             }
-            else if (dt.GALREDOR_Data.SystemType.ToUpper() == "RV5")
+            else if (dt.KCD_Data.SystemType.ToUpper() == "RV5")
             {
                 // RV5 fills only the RV list, so every row comes from the second loop.
                 listOfPostsRV = dt.DesignPanel.FindAllPostsRV5().ToList();
@@ -116,7 +116,7 @@ namespace PlayDesigner.UI.Reports
 
                 // Aluminum posts always end with "A", either replacing the placeholder or
                 // appended, so "SM" becomes "SMA" and "---" becomes "A".
-                if (dt.GALREDOR_Data.PostMaterial != string.Empty && dt.GALREDOR_Data.PostMaterial == "Aluminum")
+                if (dt.KCD_Data.PostMaterial != string.Empty && dt.KCD_Data.PostMaterial == "Aluminum")
                 {
                     if (suffix != "---")
                         suffix += "A";
