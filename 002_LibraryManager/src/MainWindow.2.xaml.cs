@@ -55,14 +55,14 @@ namespace LibraryManager
                     // reads it.
                     this.Dispatcher.Invoke(() =>
                     {
-                        string currentkey = Security.Crypto.Decrypt("pD53bATQG+JMOqiMprAWAUdyhJ26CVY1EmsFr09kE+k=", Utilities.GALMELIN.salt);
-                        var results = SQLAccess.GALMELIN.GetPlayDesignerUserDictionaryData(currentkey, "User_Name");
+                        string currentkey = Security.Crypto.Decrypt("pD53bATQG+JMOqiMprAWAUdyhJ26CVY1EmsFr09kE+k=", Utilities.SQL.salt);
+                        var results = SQLAccess.SQL.GetPlayDesignerUserDictionaryData(currentkey, "User_Name");
                         PlayDesignerUsers = Utilities.Utilities.ConvertDictionary(results);
                     }, System.Windows.Threading.DispatcherPriority.ContextIdle);
                 }
                 // A null result means the hardware or registration did not match, and that sends
                 // control to the shut-down branch below.
-                UserInformation = Utilities.GALMELIN.GetPlayDesignerUserData(UserInformation, PlayDesignerUsers, this);
+                UserInformation = Utilities.SQL.GetPlayDesignerUserData(UserInformation, PlayDesignerUsers, this);
 
                 // not null and is equal
                 if (UserInformation != null && UserInformation.User_Name == DevUser)

@@ -214,7 +214,7 @@ namespace LibraryManager
         /// </summary>
         private async void InstallDWGLibrary_Click(object sender, RoutedEventArgs e)
         {
-            string zipFilename = GALMELIN.GetDWGLibraryZipFilename(_DWGMode);
+            string zipFilename = SQL.GetDWGLibraryZipFilename(_DWGMode);
             if (zipFilename == string.Empty)
             {
                 MessageBox.Show("The DWG library archive is not listed on the server.", "Install DWG Library", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -251,9 +251,9 @@ namespace LibraryManager
         /// </summary>
         private void GetlDWGLibraryInfo_Click(object sender, RoutedEventArgs e)
         {
-            string info = $"2D3D: {GALMELIN.GetDWGLibraryZipFilename("2D3D")}\n" +
-                          $"2D: {GALMELIN.GetDWGLibraryZipFilename("2D")}\n" +
-                          $"3D: {GALMELIN.GetDWGLibraryZipFilename("3D")}\n\n";
+            string info = $"2D3D: {SQL.GetDWGLibraryZipFilename("2D3D")}\n" +
+                          $"2D: {SQL.GetDWGLibraryZipFilename("2D")}\n" +
+                          $"3D: {SQL.GetDWGLibraryZipFilename("3D")}\n\n";
             if (Directory.Exists(_DWGLibraryDirectory))
             {
                 FileInfo[] files = new DirectoryInfo(_DWGLibraryDirectory).GetFiles("*", SearchOption.AllDirectories);

@@ -49,12 +49,12 @@ namespace LibraryManager
         /// <summary>
         /// Both values are decrypted with the shared salt once, when the window is constructed.
         /// </summary>
-        private readonly string DLU = Crypto.Decrypt("JypEBpxkaHGGSAxZc5imUgizRAasllzZBQIdP6wsyM0=", Utilities.GALMELIN.salt);
-        private readonly string DLP = Crypto.Decrypt("fhgLsQ6x2Et3wtAwWaBSFWijQT8vsykOFSI4bSd6qbw=", Utilities.GALMELIN.salt);
+        private readonly string DLU = Crypto.Decrypt("JypEBpxkaHGGSAxZc5imUgizRAasllzZBQIdP6wsyM0=", Utilities.SQL.salt);
+        private readonly string DLP = Crypto.Decrypt("fhgLsQ6x2Et3wtAwWaBSFWijQT8vsykOFSI4bSd6qbw=", Utilities.SQL.salt);
 
-        private string _XML_SFTP_Username = Crypto.Decrypt("3I+9D2QBH5KZgRCCH/IICw==", Utilities.GALMELIN.salt);
+        private string _XML_SFTP_Username = Crypto.Decrypt("3I+9D2QBH5KZgRCCH/IICw==", Utilities.SQL.salt);
 
-        private string _XML_SFTP_Password = Crypto.Decrypt("eEgSVr/NoIHpX0DCU11clTb9/ddLn1ZXO423NC9sDfj=", Utilities.GALMELIN.salt);
+        private string _XML_SFTP_Password = Crypto.Decrypt("eEgSVr/NoIHpX0DCU11clTb9/ddLn1ZXO423NC9sDfj=", Utilities.SQL.salt);
 
         public string XML_SFTP_Username { get => _XML_SFTP_Username; set => _XML_SFTP_Username = value; }
         public string XML_SFTP_Password { get => _XML_SFTP_Password; set => _XML_SFTP_Password = value; }
@@ -201,7 +201,7 @@ namespace LibraryManager
             DevUser = Crypto.Decrypt(DevUserEnc, _Salt);
             // Loads the application record from the table named by _PD_AppDataTable. The internal
             // and IT support paths below are taken from it, so this call has to come first.
-            PlayDesignerVersion = SQLAccess.GALMELIN.GetPlayDesignerApplicationData(_PD_AppDataTable);
+            PlayDesignerVersion = SQLAccess.SQL.GetPlayDesignerApplicationData(_PD_AppDataTable);
             Internal_SupportPath = PlayDesignerVersion.Internal_XML_Path;
             Dev_SupportPath = PlayDesignerVersion.IT_XML_Path;
             // The addresses SolutionData snapshots.

@@ -583,7 +583,7 @@ namespace PlayDesigner
                 Output.Instance.ClearOutputDocument();
                 // The server time is used both to stamp the pages and to build the unique filename
                 // suffix.
-                DateTime ServerTime = GALMELIN_Operations.GetSQLServerTime();
+                DateTime ServerTime = SQL_Operations.GetSQLServerTime();
 
                 // check if we need to export the render files
                 bool ExportFiles = false;

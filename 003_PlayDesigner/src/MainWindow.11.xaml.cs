@@ -67,7 +67,7 @@ namespace PlayDesigner
 
             // One timestamp is taken and shared by every page and by the generated file-name
             // suffix, so all output from one run carries the same time.
-            DateTime outputTime = GALMELIN_Operations.GetSQLServerTime();
+            DateTime outputTime = SQL_Operations.GetSQLServerTime();
 
             System.Drawing.Image titleImage = null;
 

@@ -182,7 +182,7 @@ namespace PlayDesigner
 
                             // The quote date comes from the SQL Server clock, not the local
                             // machine. A failure there ends the quote in the catch block.
-                            string date = Utilities.GALMELIN_Operations.GetSQLServerTime().ToShortDateString();
+                            string date = Utilities.SQL_Operations.GetSQLServerTime().ToShortDateString();
 
                             string salesResponsible = string.Format("{0} {1}", Data_Structures.ProjectProperties.Instance.SalesResponsibleFirstName, Data_Structures.ProjectProperties.Instance.SalesResponsibleLastName);
                             string salesTaker = string.Format("{0} {1}", Data_Structures.ProjectProperties.Instance.SalesTakerFirstName, Data_Structures.ProjectProperties.Instance.SalesTakerLastName);
@@ -222,8 +222,8 @@ namespace PlayDesigner
                             // Dealer discounts are fetched again from the database before pricing.
                             // This overwrites the shared dealer values, but the dist copy taken
                             // above still holds the earlier ones.
-                            Data_Structures.DealerInformation.Instance.DiscountAdjustment = Utilities.GALMELIN_Quavivan.GetDiscountAdjustment(Data_Structures.DealerInformation.Instance.CompanyName);
-                            Data_Structures.DealerInformation.Instance.SFDiscountAdjustment = Utilities.GALMELIN_Quavivan.GetSFDiscountAdjustment(Data_Structures.DealerInformation.Instance.CompanyName);
+                            Data_Structures.DealerInformation.Instance.DiscountAdjustment = Utilities.SQL_Quavivan.GetDiscountAdjustment(Data_Structures.DealerInformation.Instance.CompanyName);
+                            Data_Structures.DealerInformation.Instance.SFDiscountAdjustment = Utilities.SQL_Quavivan.GetSFDiscountAdjustment(Data_Structures.DealerInformation.Instance.CompanyName);
                             List<Data_Structures.Component2D> AdditionalComponents2D = new List<Data_Structures.Component2D>();
 
                             // Invoke returns only after the delegate has run, so the totals and

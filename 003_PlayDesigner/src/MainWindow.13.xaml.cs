@@ -68,7 +68,7 @@ namespace PlayDesigner
                             ShipPostalCode = Data_Structures.ProjectProperties.Instance.DeliveryZip,
                         };
 
-                        string f = Utilities.GALMELIN_Operations.GetSQLServerTime().ToShortDateString();
+                        string f = Utilities.SQL_Operations.GetSQLServerTime().ToShortDateString();
                         string c = $"{Data_Structures.ProjectProperties.Instance.SalesResponsibleFirstName} {Data_Structures.ProjectProperties.Instance.SalesResponsibleLastName}";
                         string d = $"{Data_Structures.ProjectProperties.Instance.SalesTakerFirstName} {Data_Structures.ProjectProperties.Instance.SalesTakerLastName}";
                         double s = 0;
@@ -288,7 +288,7 @@ namespace PlayDesigner
                             ShipPostalCode = Data_Structures.ProjectProperties.Instance.DeliveryZip,
                         };
 
-                        string dateQuoted = Utilities.GALMELIN_Operations.GetSQLServerTime().ToShortDateString();
+                        string dateQuoted = Utilities.SQL_Operations.GetSQLServerTime().ToShortDateString();
                         string salesResponsible = $"{Data_Structures.ProjectProperties.Instance.SalesResponsibleFirstName} {Data_Structures.ProjectProperties.Instance.SalesResponsibleLastName}";
                         string salesTaker = $"{Data_Structures.ProjectProperties.Instance.SalesTakerFirstName} {Data_Structures.ProjectProperties.Instance.SalesTakerLastName}";
                         double shipEstimate = 0;

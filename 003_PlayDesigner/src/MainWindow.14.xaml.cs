@@ -485,7 +485,7 @@ namespace PlayDesigner
     private void GetDistributorContacts()
     {
         // Get the distributors from the application database.
-        DistributorContacts = GALMELIN_Quavivan.GetDistributorContacts( "DistributorContacts" );
+        DistributorContacts = SQL_Quavivan.GetDistributorContacts( "DistributorContacts" );
 
         // If the distributors could not be brought back.      
         while ( DistributorContacts == null )
@@ -494,11 +494,11 @@ namespace PlayDesigner
             Utilities.Utilities.ThreadDelay();
 
             // Get the distributors from the application database.
-            DistributorContacts = GALMELIN_Quavivan.GetDistributorContacts( "DistributorContacts" );
+            DistributorContacts = SQL_Quavivan.GetDistributorContacts( "DistributorContacts" );
         }
 
         // Get the distributor extensions from the application database.
-        Dictionary<String, DistributorContact> dctDistributorContactsExt = GALMELIN_Quavivan.GetDistributorContactsExt( "DistributorContacts.Ext" );
+        Dictionary<String, DistributorContact> dctDistributorContactsExt = SQL_Quavivan.GetDistributorContactsExt( "DistributorContacts.Ext" );
 
         while ( dctDistributorContactsExt == null )
         {
@@ -506,7 +506,7 @@ namespace PlayDesigner
             Utilities.Utilities.ThreadDelay();
 
             // Get the distributor extensions from the application database.
-            dctDistributorContactsExt = GALMELIN_Quavivan.GetDistributorContactsExt( "DistributorContacts.Ext" );
+            dctDistributorContactsExt = SQL_Quavivan.GetDistributorContactsExt( "DistributorContacts.Ext" );
         }
 
         foreach ( KeyValuePair<String, List<DistributorContact>> pair in DistributorContacts )

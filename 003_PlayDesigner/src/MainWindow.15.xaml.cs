@@ -466,7 +466,7 @@ namespace PlayDesigner
                 PurchaseVault pv = new PurchaseVault();
                 // With no PurchaseID, the default PurchaseVault is kept, and its Status is then
                 // read as it stands for the checked-out test.
-                if (ProjectProperties.Instance.PurchaseID != string.Empty) pv = PlayDesigner.Utilities.GALMELIN_Operations.GetPurchaseVaultEntryByPurchaseID(ProjectProperties.Instance.PurchaseID, PDU.Instance.VaultTableName);
+                if (ProjectProperties.Instance.PurchaseID != string.Empty) pv = PlayDesigner.Utilities.SQL_Operations.GetPurchaseVaultEntryByPurchaseID(ProjectProperties.Instance.PurchaseID, PDU.Instance.VaultTableName);
 
                 //If it's checked out, add to dialog
                 if (pv.Status.ToUpper() == "CHECKED-OUT")
@@ -573,7 +573,7 @@ namespace PlayDesigner
             {
                 string encryptedversion = "PLKHQ+0hOgvaV3nuNRlooqfm90wn5/xC9+Huma6z+Zg=";
                 string decryptedversion = Security.Decrypt(encryptedversion, PlayDesignerConfigSettings.Salt);
-                PlayDesignerVersion = GALMELIN_Quavivan.GetPlayDesignerApplicationData(decryptedversion);
+                PlayDesignerVersion = SQL_Quavivan.GetPlayDesignerApplicationData(decryptedversion);
 
                 // This loop retries with a delay until version data arrives; each time no answer
                 // comes, the user chooses whether to keep waiting or close PlayDesigner.
@@ -586,7 +586,7 @@ namespace PlayDesigner
                         return;
                     }
                     Utilities.Utilities.ThreadDelay();
-                    PlayDesignerVersion = GALMELIN_Quavivan.GetPlayDesignerApplicationData(decryptedversion);
+                    PlayDesignerVersion = SQL_Quavivan.GetPlayDesignerApplicationData(decryptedversion);
                 }
             }
         }

@@ -297,9 +297,9 @@ namespace PlayDesigner
             string Username = "3I+9D2QBH5KZgRCCH/IICw==";
             string Password = "eEgSVr/NoIHpX0DCU11clTb9/ddLn1ZXO423NC9sDfj=";
 
-            string UN = Utilities.Security.Decrypt(Username, PlayDesigner.Utilities.GALMELIN_Quavivan.Salt);
-            string PW = Utilities.Security.Decrypt(Password, PlayDesigner.Utilities.GALMELIN_Quavivan.Salt);
-            string host = Utilities.Security.Decrypt(key, PlayDesigner.Utilities.GALMELIN_Quavivan.Salt);
+            string UN = Utilities.Security.Decrypt(Username, PlayDesigner.Utilities.SQL_Quavivan.Salt);
+            string PW = Utilities.Security.Decrypt(Password, PlayDesigner.Utilities.SQL_Quavivan.Salt);
+            string host = Utilities.Security.Decrypt(key, PlayDesigner.Utilities.SQL_Quavivan.Salt);
             int port = 22;
 
             SFTPCredentials creds = new SFTPCredentials
@@ -450,9 +450,9 @@ namespace PlayDesigner
             string Username = "3I+9D2QBH5KZgRCCH/IICw==";
             string Password = "eEgSVr/NoIHpX0DCU11clTb9/ddLn1ZXO423NC9sDfj=";
 
-            string UN = Utilities.Security.Decrypt(Username, PlayDesigner.Utilities.GALMELIN_Quavivan.Salt);
-            string PW = Utilities.Security.Decrypt(Password, PlayDesigner.Utilities.GALMELIN_Quavivan.Salt);
-            string host = Utilities.Security.Decrypt(key, PlayDesigner.Utilities.GALMELIN_Quavivan.Salt);
+            string UN = Utilities.Security.Decrypt(Username, PlayDesigner.Utilities.SQL_Quavivan.Salt);
+            string PW = Utilities.Security.Decrypt(Password, PlayDesigner.Utilities.SQL_Quavivan.Salt);
+            string host = Utilities.Security.Decrypt(key, PlayDesigner.Utilities.SQL_Quavivan.Salt);
             int port = 22;
 
             SFTPCredentials creds = new SFTPCredentials

@@ -172,14 +172,14 @@ namespace PlayDesigner
             bool isValidUser = false;
 
             PlayDesignerUserExt dbUserData = null;
-            PlayDesignerUserExt userData = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
+            PlayDesignerUserExt userData = SQL_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
 
             // The lookup is retried with a delay while the user chooses to try again. When the
             // user stops, the program closes, as at start, after offering to save an open project.
             while (userData == null)
             {
                 Utilities.Utilities.ThreadDelay();
-                userData = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
+                userData = SQL_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
                 if (userData == null && MessageBox.Show("The user record could not be retrieved. Try again?", "Program Settings", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
                 {
                     if (tabControl.Items.Count > 1) SaveWorkAndKillApp(true);

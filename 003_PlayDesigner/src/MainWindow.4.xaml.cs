@@ -52,7 +52,7 @@ namespace PlayDesigner
             string decryptionTester = decryptionTesterList[0].Substring(0, 5);
             if (decryptionTester != "<?xml")  // Open new encrypted method
             {
-                string combinedKey = Utilities.Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", GALMELIN_Quavivan.Salt);
+                string combinedKey = Utilities.Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", SQL_Quavivan.Salt);
                 KCDDocumentFromMemory = PlayDesigner.Utilities.AES.DecryptKCDToMemory(_filename, combinedKey); // Decrypt the KCD
             }
 
@@ -85,7 +85,7 @@ namespace PlayDesigner
                             case "PurchaseID":
                                 PlayDesigner.Data_Structures.ProjectProperties.Instance.PurchaseID =
                                     attribute.Value;
-                                Purchases po = GALMELIN_Operations.GetPurchasesDataFromDatabase(
+                                Purchases po = SQL_Operations.GetPurchasesDataFromDatabase(
                                     PlayDesigner.Data_Structures.ProjectProperties.Instance.PurchaseID, "Purchases");
 
                                 // The lookup is retried with no limit until the database returns a
@@ -94,7 +94,7 @@ namespace PlayDesigner
                                 while (po == null)
                                 {
                                     Utilities.Utilities.ThreadDelay();
-                                    po = GALMELIN_Operations.GetPurchasesDataFromDatabase(
+                                    po = SQL_Operations.GetPurchasesDataFromDatabase(
                                         PlayDesigner.Data_Structures.ProjectProperties.Instance.PurchaseID,
                                         "Purchases");
                                 }
@@ -601,14 +601,14 @@ namespace PlayDesigner
                 {
                     PlayDesignerConfigSettings = GetDistributorInfoFromDealerInformation(PlayDesignerConfigSettings);
 
-                    Dictionary<string, DistributorCompany> distributorCompanyList = GALMELIN_Quavivan.GetDistributorCompanies("DistributorCompanies");
+                    Dictionary<string, DistributorCompany> distributorCompanyList = SQL_Quavivan.GetDistributorCompanies("DistributorCompanies");
                     // Retried with no limit until the company list is returned. The indexer below
                     // throws KeyNotFoundException, with no catch, if the switched company name is
                     // not in the list.
                     while (distributorCompanyList == null)
                     {
                         Utilities.Utilities.ThreadDelay();
-                        distributorCompanyList = GALMELIN_Quavivan.GetDistributorCompanies("DistributorCompanies");
+                        distributorCompanyList = SQL_Quavivan.GetDistributorCompanies("DistributorCompanies");
                     }
                     PriceAdjustment = distributorCompanyList[PlayDesignerConfigSettings.CompanyName].PriceAdjustment;
                 }

@@ -76,7 +76,7 @@ namespace PlayDesigner
         /// </summary>
         public void SecurityCheck(bool startUp)
         {
-            PlayDesignerUserExt userData = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
+            PlayDesignerUserExt userData = SQL_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
             if (userData == null || userData.User_Name == string.Empty)
             {
                 MessageBox.Show("This computer is not registered to use PlayDesigner.\nPlayDesigner will now close.", "PlayDesigner Registration", MessageBoxButton.OK, MessageBoxImage.Stop);
@@ -88,7 +88,7 @@ namespace PlayDesigner
             PDU.Clone(userData);
             // The user's rights (PDM access...) are the user's row of the Permissions table; a
             // failed read keeps the default, no access.
-            SQLTables.PlayDesignerPermissions permissions = GALMELIN_Quavivan.GetPlayDesignerPermissions(_PermissionsTableName, PDU.Instance);
+            SQLTables.PlayDesignerPermissions permissions = SQL_Quavivan.GetPlayDesignerPermissions(_PermissionsTableName, PDU.Instance);
             if (permissions != null)
                 PDU.Instance.Permissions = permissions;
             _authorizedID = PDU.Instance.HardwareID;
@@ -121,7 +121,7 @@ namespace PlayDesigner
             string serialNumber = upw.Fields["SerialNumber"].Value.Trim();
             // The pair is checked against the user row registered to this machine, not against
             // the name just typed in the settings.
-            PlayDesignerUserExt registered = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
+            PlayDesignerUserExt registered = SQL_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
             if (registered != null && userName.ToUpper() == registered.User_Name.ToUpper() && serialNumber == registered.SerialNumber)
             {
                 PDU.Instance.User_Name = registered.User_Name;
@@ -140,7 +140,7 @@ namespace PlayDesigner
         /// </summary>
         public void GetKCDToDWGSettings()
         {
-            if (!GALMELIN_Quavivan.KCDToDWGActive())
+            if (!SQL_Quavivan.KCDToDWGActive())
                 PDU.Instance.KCDDWG = false;
             Visibility kcdToDwg = PDU.Instance.KCDDWG ? Visibility.Visible : Visibility.Collapsed;
             ConvertKCDtoDWG.Visibility = kcdToDwg;
@@ -155,11 +155,11 @@ namespace PlayDesigner
         {
             Stopwatch stopwatch = new Stopwatch();
             stopwatch.Start();
-            _EULA = GALMELIN_Quavivan.Get_PD_EULA();
+            _EULA = SQL_Quavivan.Get_PD_EULA();
             while (_EULA == null)
             {
                 Utilities.Utilities.ThreadDelay();
-                _EULA = GALMELIN_Quavivan.Get_PD_EULA();
+                _EULA = SQL_Quavivan.Get_PD_EULA();
                 if (_EULA == null && MessageBox.Show("PlayDesigner could not load the EULA data.\nTry again?", "Data Not Available", MessageBoxButton.YesNo) == MessageBoxResult.No)
                 {
                     _CanClose = true;
@@ -175,11 +175,11 @@ namespace PlayDesigner
         {
             Stopwatch stopwatch = new Stopwatch();
             stopwatch.Start();
-            _Announcements = GALMELIN_Quavivan.Get_PD_Announcements(PDU.Instance.AnnouncementsTable);
+            _Announcements = SQL_Quavivan.Get_PD_Announcements(PDU.Instance.AnnouncementsTable);
             while (_Announcements == null)
             {
                 Utilities.Utilities.ThreadDelay();
-                _Announcements = GALMELIN_Quavivan.Get_PD_Announcements(PDU.Instance.AnnouncementsTable);
+                _Announcements = SQL_Quavivan.Get_PD_Announcements(PDU.Instance.AnnouncementsTable);
                 if (_Announcements == null && MessageBox.Show("PlayDesigner could not load the announcements data.\nTry again?", "Data Not Available", MessageBoxButton.YesNo) == MessageBoxResult.No)
                 {
                     _CanClose = true;
@@ -187,11 +187,11 @@ namespace PlayDesigner
                     break;
                 }
             }
-            _AnnouncementSubdata = GALMELIN_Quavivan.Get_PD_Announcement_Subdata(PDU.Instance.AnnouncementsSubTable);
+            _AnnouncementSubdata = SQL_Quavivan.Get_PD_Announcement_Subdata(PDU.Instance.AnnouncementsSubTable);
             while (_AnnouncementSubdata == null)
             {
                 Utilities.Utilities.ThreadDelay();
-                _AnnouncementSubdata = GALMELIN_Quavivan.Get_PD_Announcement_Subdata(PDU.Instance.AnnouncementsSubTable);
+                _AnnouncementSubdata = SQL_Quavivan.Get_PD_Announcement_Subdata(PDU.Instance.AnnouncementsSubTable);
                 if (_AnnouncementSubdata == null && MessageBox.Show("PlayDesigner could not load the announcement detail data.\nTry again?", "Data Not Available", MessageBoxButton.YesNo) == MessageBoxResult.No)
                 {
                     _CanClose = true;

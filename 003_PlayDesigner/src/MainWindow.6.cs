@@ -276,7 +276,7 @@ namespace PlayDesigner
 
                 if (encrypt)
                 {
-                    string key = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", GALMELIN_Quavivan.Salt);
+                    string key = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", SQL_Quavivan.Salt);
                     List<string> lines = document.ToString().Split('\n').Where(line => line.Trim() != string.Empty).Select(line => Security.Encrypt(line.TrimEnd('\r'), key)).ToList();
                     // With no key every line encrypts to nothing: the file on disk is not touched.
                     if (lines.Contains(string.Empty))
@@ -311,15 +311,15 @@ namespace PlayDesigner
             // A save marked as a revision checks the KCD back into the vault and logs the revision.
             if (_SaveRevision && ProjectProperties.Instance.PurchaseID != string.Empty)
             {
-                SQLTables.PurchaseVault vault = GALMELIN_Operations.GetPurchaseVaultEntryByPurchaseID(ProjectProperties.Instance.PurchaseID, PDU.Instance.VaultTableName);
+                SQLTables.PurchaseVault vault = SQL_Operations.GetPurchaseVaultEntryByPurchaseID(ProjectProperties.Instance.PurchaseID, PDU.Instance.VaultTableName);
                 if (vault != null)
                 {
                     vault.Status = "Checked-In";
                     vault.Revision++;
-                    vault.CheckInDate = GALMELIN_Operations.GetSQLServerTime().ToShortDateString();
+                    vault.CheckInDate = SQL_Operations.GetSQLServerTime().ToShortDateString();
                     vault.CheckIn_User = PDU.Instance.User_Name;
-                    GALMELIN_Operations.UpdatePurchaseVault(vault);
-                    GALMELIN_Operations.CreateRevisionLogEntry(ProjectProperties.Instance, filename);
+                    SQL_Operations.UpdatePurchaseVault(vault);
+                    SQL_Operations.CreateRevisionLogEntry(ProjectProperties.Instance, filename);
                 }
                 _SaveRevision = false;
             }
@@ -348,7 +348,7 @@ namespace PlayDesigner
             List<string> filetest = Utilities.Utilities.ReadTxtListFromFile(filename);
             if (filetest[0].Substring(0, 5) != "<?xml")
             {
-                string key = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", GALMELIN_Quavivan.Salt);
+                string key = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", SQL_Quavivan.Salt);
                 xdoc = AES.DecryptKCDToMemory(filename, key);
             }
             List<string> headers = DesignTabFunctions.GetDesignTabHeadersFromKCD(filename, xdoc);
@@ -369,20 +369,20 @@ namespace PlayDesigner
         {
             if (_PD_SubComponentsDictionary.Count == 0)
             {
-                _PD_SubComponentsDictionary = GALMELIN_Quavivan.GetPlayDesignerSubComponents(subComponentTable);
+                _PD_SubComponentsDictionary = SQL_Quavivan.GetPlayDesignerSubComponents(subComponentTable);
                 while (_PD_SubComponentsDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _PD_SubComponentsDictionary = GALMELIN_Quavivan.GetPlayDesignerSubComponents(subComponentTable);
+                    _PD_SubComponentsDictionary = SQL_Quavivan.GetPlayDesignerSubComponents(subComponentTable);
                 }
             }
             if (_PD_SubAssembliesDictionary.Count == 0)
             {
-                _PD_SubAssembliesDictionary = GALMELIN_Quavivan.GetPlayDesignerSubAssemblies(_PD_SubComponentsDictionary, subAssemblyTable);
+                _PD_SubAssembliesDictionary = SQL_Quavivan.GetPlayDesignerSubAssemblies(_PD_SubComponentsDictionary, subAssemblyTable);
                 while (_PD_SubAssembliesDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _PD_SubAssembliesDictionary = GALMELIN_Quavivan.GetPlayDesignerSubAssemblies(_PD_SubComponentsDictionary, subAssemblyTable);
+                    _PD_SubAssembliesDictionary = SQL_Quavivan.GetPlayDesignerSubAssemblies(_PD_SubComponentsDictionary, subAssemblyTable);
                 }
             }
         }

@@ -536,13 +536,13 @@ namespace PlayDesigner
 			if (PlayDesignerPricingDictionary.Count() == 0)
 				GetPricingTable(AltTableName);
 
-			QuoteItemsDictionary = Utilities.GALMELIN_Quavivan.GetQuoteItemsFromDatabase(PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
+			QuoteItemsDictionary = Utilities.SQL_Quavivan.GetQuoteItemsFromDatabase(PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
 
 			//Keep trying until we get the data from the table, or the user stops; then no quote items are held
 			while (QuoteItemsDictionary == null)
 			{
 				PlayDesigner.Utilities.Utilities.ThreadDelay();
-				QuoteItemsDictionary = Utilities.GALMELIN_Quavivan.GetQuoteItemsFromDatabase(PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
+				QuoteItemsDictionary = Utilities.SQL_Quavivan.GetQuoteItemsFromDatabase(PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
 				if (QuoteItemsDictionary == null && MessageBox.Show("PlayDesigner could not load the quote items.\nTry again?", "Data Not Available", MessageBoxButton.YesNo) == MessageBoxResult.No)
 				{
 					QuoteItemsDictionary = new Dictionary<string, List<Data_Structures.ComponentData>>();

@@ -50,7 +50,7 @@ namespace PlayDesigner
             string testLine = filetest[0].Substring(0, 5);
             if (testLine != "<?xml")
             {
-                string salt = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", GALMELIN_Quavivan.Salt);
+                string salt = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", SQL_Quavivan.Salt);
                 xdoc = AES.DecryptKCDToMemory(filename, salt);
             }
             // Decrypted files are used from memory; plain files are loaded again from disk by
@@ -155,7 +155,7 @@ namespace PlayDesigner
             string testLine = filetest[0].Substring(0, 5);
             if (testLine != "<?xml")
             {
-                string salt = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", GALMELIN_Quavivan.Salt);
+                string salt = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", SQL_Quavivan.Salt);
                 xdoc = AES.DecryptKCDToMemory(filename, salt);
             }
             XDocument xDocument = xdoc == null ? XDocument.Load(filename) : xdoc;
@@ -591,11 +591,11 @@ namespace PlayDesigner
 
             if (ProjectProperties.Instance.PurchaseID != string.Empty)
             {
-                v = GALMELIN_Operations.GetPurchaseVaultEntryByPurchaseID(ProjectProperties.Instance.PurchaseID, PDU.Instance.VaultTableName);
+                v = SQL_Operations.GetPurchaseVaultEntryByPurchaseID(ProjectProperties.Instance.PurchaseID, PDU.Instance.VaultTableName);
                 while (v == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    v = GALMELIN_Operations.GetPurchaseVaultEntryByPurchaseID(ProjectProperties.Instance.PurchaseID, PDU.Instance.VaultTableName);
+                    v = SQL_Operations.GetPurchaseVaultEntryByPurchaseID(ProjectProperties.Instance.PurchaseID, PDU.Instance.VaultTableName);
                 }
             }
 

@@ -240,14 +240,14 @@ namespace PlayDesigner
 
             if (IsInternetAvailable)
             {
-                _DesignMgrs = GALMELIN_Quavivan.GetDesignMgrs(PlayDesignerUserExt.PDA_TableName);
+                _DesignMgrs = SQL_Quavivan.GetDesignMgrs(PlayDesignerUserExt.PDA_TableName);
                 // This retries until the lookup returns non-null. A null result is treated as a
                 // transient database failure. After each failed retry the user may choose to close
                 // the application instead of waiting.
                 while (_DesignMgrs == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _DesignMgrs = GALMELIN_Quavivan.GetDesignMgrs(PlayDesignerUserExt.PDA_TableName);
+                    _DesignMgrs = SQL_Quavivan.GetDesignMgrs(PlayDesignerUserExt.PDA_TableName);
                     if (_DesignMgrs == null && MessageBox.Show("PlayDesigner could not load the design manager data.\nTry again?", "Data Not Available", MessageBoxButton.YesNo) == MessageBoxResult.No)
                     {
                         _CanClose = true;
@@ -256,13 +256,13 @@ namespace PlayDesigner
                     }
                 }
 
-                _PriceIncreaseInformation = GALMELIN_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
+                _PriceIncreaseInformation = SQL_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
                 // This retries the same way as the design-manager lookup. An empty dictionary is
                 // accepted at once, while null is retried until the user chooses to close.
                 while (_PriceIncreaseInformation == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _PriceIncreaseInformation = GALMELIN_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
+                    _PriceIncreaseInformation = SQL_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
                     if (_PriceIncreaseInformation == null && MessageBox.Show("PlayDesigner could not load the price increase data.\nTry again?", "Data Not Available", MessageBoxButton.YesNo) == MessageBoxResult.No)
                     {
                         _CanClose = true;
@@ -285,8 +285,8 @@ namespace PlayDesigner
                 KillApp("No Internet connection");
             }
 
-            CompOrgList = GALMELIN_Quavivan.GetListTypeFromDatabase("CompOrg");
-            CompStdList = GALMELIN_Quavivan.GetListTypeFromDatabase("CompStd");
+            CompOrgList = SQL_Quavivan.GetListTypeFromDatabase("CompOrg");
+            CompStdList = SQL_Quavivan.GetListTypeFromDatabase("CompStd");
 
             if (priceIncreaseAvailable)
             {
@@ -301,7 +301,7 @@ namespace PlayDesigner
                 // unparseable text. The stored dates must match the client's date format.
                 DateTime startDate = DateTime.Parse(startDateText);
                 DateTime endDate = DateTime.Parse(endDateText);
-                DateTime serverTime = GALMELIN_Quavivan.GetSQLServerTime();
+                DateTime serverTime = SQL_Quavivan.GetSQLServerTime();
                 // Formatting to a short date and parsing it back drops the time of day.
                 // Comparisons are then made on whole server-side dates, not the local clock.
                 DateTime today = DateTime.Parse(serverTime.ToShortDateString());
@@ -321,11 +321,11 @@ namespace PlayDesigner
 
             // This is another retry on null, like the lookups above. It must finish before the
             // security check and permissions run.
-            CompExtDictionary = GALMELIN_Quavivan.GetChildCapFallHeight(PDU.Instance.PlayDesignerPricingTable);
+            CompExtDictionary = SQL_Quavivan.GetChildCapFallHeight(PDU.Instance.PlayDesignerPricingTable);
             while (CompExtDictionary == null)
             {
                 Utilities.Utilities.ThreadDelay();
-                CompExtDictionary = GALMELIN_Quavivan.GetChildCapFallHeight(PDU.Instance.PlayDesignerPricingTable);
+                CompExtDictionary = SQL_Quavivan.GetChildCapFallHeight(PDU.Instance.PlayDesignerPricingTable);
                 if (CompExtDictionary == null && MessageBox.Show("PlayDesigner could not load the fall height data.\nTry again?", "Data Not Available", MessageBoxButton.YesNo) == MessageBoxResult.No)
                 {
                     _CanClose = true;
@@ -383,7 +383,7 @@ namespace PlayDesigner
             {
                 Stopwatch stopwatch = new Stopwatch();
                 stopwatch.Start();
-                List<ListType> metaluxeColors = GALMELIN_Quavivan.GetListTypeFromDatabase("MetaluxeColors");
+                List<ListType> metaluxeColors = SQL_Quavivan.GetListTypeFromDatabase("MetaluxeColors");
                 // An empty list leaves UpchargePowdercoatings at its previous value, which is an
                 // empty list unless already set.
                 if (metaluxeColors.Count > 0)

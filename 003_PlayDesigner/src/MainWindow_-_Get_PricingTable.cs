@@ -24,13 +24,13 @@ namespace PlayDesigner
                 if (altTable != String.Empty) pricingTableName = altTable;
                 System.Diagnostics.Stopwatch s = new System.Diagnostics.Stopwatch();
                 s.Start();
-                PlayDesignerPricingDictionary = GALMELIN_Quavivan.GetPlayDesignerPricing(pricingTableName, false);
+                PlayDesignerPricingDictionary = SQL_Quavivan.GetPlayDesignerPricing(pricingTableName, false);
                 // A null result is treated as not ready yet, so the loop waits and retries until the
                 // user chooses to close.
                 while (PlayDesignerPricingDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    PlayDesignerPricingDictionary = GALMELIN_Quavivan.GetPlayDesignerPricing(pricingTableName, false);
+                    PlayDesignerPricingDictionary = SQL_Quavivan.GetPlayDesignerPricing(pricingTableName, false);
                     if (PlayDesignerPricingDictionary == null && System.Windows.MessageBox.Show("PlayDesigner could not load the pricing data.\nTry again?", "Data Not Available", System.Windows.MessageBoxButton.YesNo) == System.Windows.MessageBoxResult.No)
                     {
                         if (tabControl.Items.Count > 1) SaveWorkAndKillApp(true);
@@ -61,14 +61,14 @@ namespace PlayDesigner
                 // without loading anything.
                 if (PDU.Instance == null || PDU.Instance == new SQLTables.PlayDesignerUser() || PDU.Instance.HardwareID == string.Empty)
                 {
-                    PlayDesignerUserExt userData = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
+                    PlayDesignerUserExt userData = SQL_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
 
                     // Null is retried until the user chooses to close, as with the pricing table.
                     // The program never goes on without the user record.
                     while (userData == null)
                     {
                         Utilities.Utilities.ThreadDelay();
-                        userData = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
+                        userData = SQL_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, this);
                         if (userData == null && System.Windows.MessageBox.Show("PlayDesigner could not load the user data.\nTry again?", "Data Not Available", System.Windows.MessageBoxButton.YesNo) == System.Windows.MessageBoxResult.No)
                         {
                             if (tabControl.Items.Count > 1) SaveWorkAndKillApp(true);

@@ -70,7 +70,7 @@ namespace PlayDesignerData.UTILITIES
 			if (source == "server")
 			{
 				DateTime serverDate;
-				string serverText = SQLAccess.GALMELIN.GetServerDate();
+				string serverText = SQLAccess.SQL.GetServerDate();
 				if (serverText != null && DateTime.TryParse(serverText, out serverDate))
 					today = serverDate.Date;
 			}

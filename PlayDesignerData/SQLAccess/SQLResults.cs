@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace SQLAccess
 {
     /// <summary>
-    /// The rows a GALMELIN.GetData query returned. Each row holds the values of the columns the
+    /// The rows a SQL.GetData query returned. Each row holds the values of the columns the
     /// caller named, in the order named. successfulConnection is false when the server could not
     /// be reached or the query failed; the rows are then empty.
     /// </summary>

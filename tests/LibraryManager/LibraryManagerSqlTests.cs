@@ -15,12 +15,12 @@ namespace Tests
         [Fact]
         public void WithoutServerSettingsTheReadsReportNoConnection()
         {
-            SQLResults results = GALMELIN.GetData("Prefix", "SELECT * FROM Prefix", new List<string> { "Prefix" });
+            SQLResults results = SQL.GetData("Prefix", "SELECT * FROM Prefix", new List<string> { "Prefix" });
             Assert.False(results.successfulConnection);
             Assert.Empty(results.connectionResults);
 
-            Assert.Null(GALMELIN.GetPlayDesignerApplicationData("PlayDesignerApplication"));
-            Assert.Null(GALMELIN.GetPlayDesignerUserDictionaryData("PlayDesignerUsers", "User_Name"));
+            Assert.Null(SQL.GetPlayDesignerApplicationData("PlayDesignerApplication"));
+            Assert.Null(SQL.GetPlayDesignerUserDictionaryData("PlayDesignerUsers", "User_Name"));
         }
     }
 }

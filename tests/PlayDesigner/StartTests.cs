@@ -7,7 +7,7 @@ namespace Tests
 {
     /// <summary>
     /// The designer's start where it runs without WPF: the registration check's look-ups of
-    /// GALMELIN_Quavivan, and the rules it reads at start from the support folder (MateTypeRules.xml
+    /// SQL_Quavivan, and the rules it reads at start from the support folder (MateTypeRules.xml
     /// into the ComponentDataDictionary). The look-ups run in an application domain of their own that reads
     /// the program's own settings file (PlayDesigner.exe.config, no server set), as the installed
     /// program does.
@@ -49,7 +49,7 @@ namespace Tests
         private static void ReadPermissionsOfARegisteredUser()
         {
             SQLTables.PlayDesignerUser user = new SQLTables.PlayDesignerUser { User_Name = "A.User" };
-            SQLTables.PlayDesignerPermissions permissions = PlayDesigner.Utilities.GALMELIN_Quavivan.GetPlayDesignerPermissions("PlayDesignerUsers.Permissions", user);
+            SQLTables.PlayDesignerPermissions permissions = PlayDesigner.Utilities.SQL_Quavivan.GetPlayDesignerPermissions("PlayDesignerUsers.Permissions", user);
             AppDomain.CurrentDomain.SetData("result", permissions == null ? "null" : permissions.User_Name + "|" + permissions.PDMAccess);
         }
 

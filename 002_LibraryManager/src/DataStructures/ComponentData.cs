@@ -89,7 +89,7 @@ namespace LibraryManager.DataStructures
 
         public void UpdateComponentData()
         {
-            SQLResults results = GALMELIN.GetData("ComponentsData",
+            SQLResults results = SQL.GetData("ComponentsData",
                 "SELECT ComponentsData.*, ComponentsFamily.Family FROM ComponentsFamily, ComponentsData " +
                 "WHERE ComponentsFamily.Active = TRUE AND ComponentsData.Active = TRUE AND " +
                 "ComponentsFamily.Filename = ComponentsData.Filename",

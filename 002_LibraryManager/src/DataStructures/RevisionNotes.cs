@@ -49,7 +49,7 @@ namespace LibraryManager.DataStructures
         /// </summary>
         public void UpdateColorChanges()
         {
-            SQLResults results = SQLAccess.GALMELIN.GetData("Prefix", 
+            SQLResults results = SQLAccess.SQL.GetData("Prefix", 
                 "SELECT * FROM Prefix WHERE Active = TRUE", new List<string> { "Prefix" });
             if (results.successfulConnection == false) return;
             foreach (string[] resultLine in results.connectionResults)
@@ -58,7 +58,7 @@ namespace LibraryManager.DataStructures
                 PrefixChangesDictionary.Add(resultLine[0],
                     new PrefixNotes { Prefix = resultLine[0], PrefixName = resultLine[1] });
             }
-            results = SQLAccess.GALMELIN.GetData("ComponentCustomColors", 
+            results = SQLAccess.SQL.GetData("ComponentCustomColors", 
                 "SELECT * FROM ComponentCustomColors WHERE Active = TRUE", new List<string> { "Filename" });
             if (results.successfulConnection == false) return;
             foreach (string[] resultLine in results.connectionResults)

@@ -1004,7 +1004,7 @@ namespace LibraryManager.UI
                         MessageBoxResult mbrSFTP = MessageBox.Show(string.Format("Upload XML files to SFTP server?\n\n{0}", message), "Upload XML Files", MessageBoxButton.YesNo);
                         if (mbrSFTP == MessageBoxResult.Yes)
                         {
-                            string sftppasswordenc = Security.Crypto.Decrypt("MB/lcjws9RbfCr3FLCxHB3SBf4s7GrmNQlIKcceLUk2=", LibraryManager.Utilities.GALMELIN.salt);
+                            string sftppasswordenc = Security.Crypto.Decrypt("MB/lcjws9RbfCr3FLCxHB3SBf4s7GrmNQlIKcceLUk2=", LibraryManager.Utilities.SQL.salt);
                             string sftpUser = _MainWindow.XML_SFTP_Username;
                             string sftpPassword = _MainWindow.XML_SFTP_Password;
                             // Uploads go over port 22 to the server root "/" and always take the
@@ -1022,7 +1022,7 @@ namespace LibraryManager.UI
                     }
                     else
                     {
-                        string sftppasswordenc = Security.Crypto.Decrypt("MB/lcjws9RbfCr3FLCxHB3SBf4s7GrmNQlIKcceLUk2=", LibraryManager.Utilities.GALMELIN.salt);
+                        string sftppasswordenc = Security.Crypto.Decrypt("MB/lcjws9RbfCr3FLCxHB3SBf4s7GrmNQlIKcceLUk2=", LibraryManager.Utilities.SQL.salt);
                         string sftpUser = _MainWindow.XML_SFTP_Username;
                         string sftpPassword = _MainWindow.XML_SFTP_Password;
                         foreach (string xmlfile in XMLFilesToPublish)
@@ -1172,7 +1172,7 @@ namespace LibraryManager.UI
         /// </summary>
         private VersionType UpdatePlayDesignerApplicationTable(List<string> XMLFilesToPublish, VersionType VersionUpdate, string sourceDevPath, bool UpdateDatabase)
         {
-            VersionType FilesNeedUpdating = SQLAccess.GALMELIN.GetPlayDesignerApplicationData(_MainWindow.PD_AppDataTable);
+            VersionType FilesNeedUpdating = SQLAccess.SQL.GetPlayDesignerApplicationData(_MainWindow.PD_AppDataTable);
             // This only logs. The IT fields below are skipped individually when the folder is
             // missing.
             if (!Directory.Exists(sourceDevPath))
@@ -1246,14 +1246,14 @@ namespace LibraryManager.UI
                     if (localMBR == MessageBoxResult.Yes)
                     {
                         UpdateProgressStack(string.Format("Updating the {0} table in the SQL database.", _MainWindow.PD_AppDataTable), Brushes.LightGreen);
-                        LibraryManager.Utilities.GALMELIN.UpdatePlayDesignerAppData(FilesNeedUpdating, _MainWindow.PD_AppDataTable);
+                        LibraryManager.Utilities.SQL.UpdatePlayDesignerAppData(FilesNeedUpdating, _MainWindow.PD_AppDataTable);
                     }
 
                 }
                 else
                 {
                     UpdateProgressStack(string.Format("Updating the {0} table in the SQL database.", _MainWindow.PD_AppDataTable), Brushes.LightGreen);
-                    LibraryManager.Utilities.GALMELIN.UpdatePlayDesignerAppData(FilesNeedUpdating, _MainWindow.PD_AppDataTable);
+                    LibraryManager.Utilities.SQL.UpdatePlayDesignerAppData(FilesNeedUpdating, _MainWindow.PD_AppDataTable);
                 }
             }
 

@@ -100,8 +100,8 @@ namespace LibraryManager.Utilities
 				/// Field initializers run on every new AWSConnection, before any constructor body.
 				/// If the decryption throws, the construction fails.
 				/// </summary>
-				private  string _AccessKey = Crypto.Decrypt(DataStructures.S3.accessKey, GALMELIN.salt);
-				private string _SecretKey = Crypto.Decrypt(DataStructures.S3.secretKey, GALMELIN.salt);
+				private  string _AccessKey = Crypto.Decrypt(DataStructures.S3.accessKey, SQL.salt);
+				private string _SecretKey = Crypto.Decrypt(DataStructures.S3.secretKey, SQL.salt);
 				private List<S3ObjectData> _S3Objects = new List<S3ObjectData>();
 
 				private string _ServiceURL = "https://s3.amazonaws.com";

@@ -151,7 +151,7 @@ namespace PlayDesigner.Data_Structures
 
             // The powder-coat table is read once when it is still empty, as the collar lines do.
             if (prefixColors.Count > 0 && dt.MainWindow.Powdercoat_Dictionary.Count == 0)
-                dt.MainWindow.Powdercoat_Dictionary = GALMELIN_Quavivan.GetColorsData("Colors.Powdercoat") ?? new Dictionary<string, ColorsType>();
+                dt.MainWindow.Powdercoat_Dictionary = SQL_Quavivan.GetColorsData("Colors.Powdercoat") ?? new Dictionary<string, ColorsType>();
 
             XElement attributes = new XElement("ConfigurationAttributes");
             foreach (KeyValuePair<string, string> pc in prefixColors)

@@ -62,23 +62,23 @@ namespace PlayDesigner.Data_Structures
 		/// </summary>
 		private void		GetFreightDataFromDatabase()
 		{
-			_FreightData = GALMELIN_Quavivan.GetFreightData("FreightData");
-			while (_FreightData == null) { ThreadDelay(); _FreightData = GALMELIN_Quavivan.GetFreightData("FreightData"); }
-			_FreightGroupData = GALMELIN_Quavivan.GetFreightGroupData(PDU.Instance.FGD_TableName);
-			while (_FreightGroupData == null) { ThreadDelay(); _FreightGroupData = GALMELIN_Quavivan.GetFreightGroupData(PDU.Instance.FGD_TableName); }
-			_FreightRepData = GALMELIN_Quavivan.GetFreightRepData("FreightRepData");
-			while (_FreightRepData == null) { ThreadDelay(); _FreightRepData = GALMELIN_Quavivan.GetFreightRepData("FreightRepData"); }
+			_FreightData = SQL_Quavivan.GetFreightData("FreightData");
+			while (_FreightData == null) { ThreadDelay(); _FreightData = SQL_Quavivan.GetFreightData("FreightData"); }
+			_FreightGroupData = SQL_Quavivan.GetFreightGroupData(PDU.Instance.FGD_TableName);
+			while (_FreightGroupData == null) { ThreadDelay(); _FreightGroupData = SQL_Quavivan.GetFreightGroupData(PDU.Instance.FGD_TableName); }
+			_FreightRepData = SQL_Quavivan.GetFreightRepData("FreightRepData");
+			while (_FreightRepData == null) { ThreadDelay(); _FreightRepData = SQL_Quavivan.GetFreightRepData("FreightRepData"); }
 			foreach (KeyValuePair<string, List<FreightGroupData>> kvp in _FreightGroupData) { if (_FreightData.ContainsKey(kvp.Key)) _FreightData[kvp.Key].Rows = kvp.Value; }
 			foreach (KeyValuePair<string, Dictionary<string, FreightRepData>> kvp in _FreightRepData) { if (_FreightData.ContainsKey(kvp.Key)) _FreightData[kvp.Key].Distributors = kvp.Value; }
 		}
 		private void		GetFreightDataMoundsFromDatabase()
 		{
-			_FreightDataMounds = GALMELIN_Quavivan.GetFreightData("FreightData.Mounds");
-			while (_FreightDataMounds == null) { Utilities.Utilities.ThreadDelay(); _FreightDataMounds = GALMELIN_Quavivan.GetFreightData("FreightData.Mounds"); }
-			_FreightGroupDataMounds = GALMELIN_Quavivan.GetFreightGroupData("FreightGroupData.Mounds");
-			while (_FreightGroupDataMounds == null) { Utilities.Utilities.ThreadDelay(); _FreightGroupDataMounds = GALMELIN_Quavivan.GetFreightGroupData("FreightGroupData.Mounds"); }
-			_FreightRepDataMounds = GALMELIN_Quavivan.GetFreightRepData("FreightRepData.Mounds");
-			while (_FreightRepDataMounds == null) { Utilities.Utilities.ThreadDelay(); _FreightRepDataMounds = GALMELIN_Quavivan.GetFreightRepData("FreightRepData.Mounds"); }
+			_FreightDataMounds = SQL_Quavivan.GetFreightData("FreightData.Mounds");
+			while (_FreightDataMounds == null) { Utilities.Utilities.ThreadDelay(); _FreightDataMounds = SQL_Quavivan.GetFreightData("FreightData.Mounds"); }
+			_FreightGroupDataMounds = SQL_Quavivan.GetFreightGroupData("FreightGroupData.Mounds");
+			while (_FreightGroupDataMounds == null) { Utilities.Utilities.ThreadDelay(); _FreightGroupDataMounds = SQL_Quavivan.GetFreightGroupData("FreightGroupData.Mounds"); }
+			_FreightRepDataMounds = SQL_Quavivan.GetFreightRepData("FreightRepData.Mounds");
+			while (_FreightRepDataMounds == null) { Utilities.Utilities.ThreadDelay(); _FreightRepDataMounds = SQL_Quavivan.GetFreightRepData("FreightRepData.Mounds"); }
 			foreach (KeyValuePair<string, List<FreightGroupData>> kvp in _FreightGroupDataMounds) { if (_FreightDataMounds.ContainsKey(kvp.Key)) _FreightDataMounds[kvp.Key].Rows = kvp.Value; }
 			foreach (KeyValuePair<string, Dictionary<string, FreightRepData>> kvp in _FreightRepDataMounds) { if (_FreightDataMounds.ContainsKey(kvp.Key)) _FreightDataMounds[kvp.Key].Distributors = kvp.Value; }
 		}

@@ -357,7 +357,7 @@ namespace PlayDesigner.UI
             // Standard names from the database replace the default ASTM and CSA labels. If several
             // names contain the same code the last one wins, and "CAN/" is put in front of the CSA
             // name. These labels are only used in the fallback list below.
-            List<ListType> ProjectStandardListTypes = GALMELIN_Quavivan.GetAllListTypesFromDatabase("ProjectStandard");
+            List<ListType> ProjectStandardListTypes = SQL_Quavivan.GetAllListTypesFromDatabase("ProjectStandard");
 
             foreach (ListType listType in ProjectStandardListTypes)
             {

@@ -458,7 +458,7 @@ namespace PlayDesigner.UI {
                 // The convert menu item and its separator are shown only while the service reports
                 // the conversion as active. When it is inactive, the KCD to DWG flag is also
                 // cleared.
-                bool IsKCDToDWGActive = GALMELIN_Quavivan.KCDToDWGActive();
+                bool IsKCDToDWGActive = SQL_Quavivan.KCDToDWGActive();
                 if (!IsKCDToDWGActive) {
                     PDU.Instance.KCDDWG = false;
                     _MainWindow.KCDToDWGSep.Visibility = Visibility.Collapsed;
@@ -473,14 +473,14 @@ namespace PlayDesigner.UI {
                 // config settings. The key must match the one used to encrypt it, or the lookup
                 // gets a wrong name.
                 string appName = Utilities.Security.Decrypt("PLKHQ+0hOgvaV3nuNRlooqfm90wn5/xC9+Huma6z+Zg=", this.MainWindow.PlayDesignerConfigSettings.Salt);
-                var version = GALMELIN_Quavivan.GetPlayDesignerApplicationData(appName);
+                var version = SQL_Quavivan.GetPlayDesignerApplicationData(appName);
 
                 // This asks once more if the application data comes back null. If it is still null,
                 // the user is told, the version data already loaded is kept and the refresh stops.
                 // The Points check below reads from the result, so it must not be null there.
                 if (version == null) {
                     Utilities.Utilities.ThreadDelay();
-                    version = GALMELIN_Quavivan.GetPlayDesignerApplicationData(appName);
+                    version = SQL_Quavivan.GetPlayDesignerApplicationData(appName);
                 }
                 if (version == null) {
                     MessageBox.Show("Unable to get PlayDesigner version data. Please try Refresh again.", "Version Data", MessageBoxButton.OK, MessageBoxImage.Warning);

@@ -196,7 +196,7 @@ namespace PlayDesigner.UI
                     if (result.Count() == 0)
                     {
                         bool SendToQuavivan = false;
-                        if (SendToQuavivan) Utilities.GALMELIN_Quavivan.CreatePricingOverrideLogEntry(PlayDesigner.Data_Structures.PDU.Instance.HardwareID, PlayDesigner.Data_Structures.ProjectProperties.Instance.ProjectName, fileName, KCD_Data.HeaderName, PricingOverrides);
+                        if (SendToQuavivan) Utilities.SQL_Quavivan.CreatePricingOverrideLogEntry(PlayDesigner.Data_Structures.PDU.Instance.HardwareID, PlayDesigner.Data_Structures.ProjectProperties.Instance.ProjectName, fileName, KCD_Data.HeaderName, PricingOverrides);
                     }
                     else
                     {
@@ -205,7 +205,7 @@ namespace PlayDesigner.UI
                             string pname = DesignTabFunctions.GetMatchingRecordsFor(PricingOverrides.First().CostCode)[0].ProjectName;
                             var hardwareID = PlayDesigner.Data_Structures.PDU.Instance.HardwareID;
                             bool SendToQuavivan = false;
-                            if (SendToQuavivan) Utilities.GALMELIN_Quavivan.UpdatePricingOverrideLogEntry(ProjectProperties.Instance.ProjectName, hardwareID, fileName, KCD_Data.HeaderName, PricingOverrides);
+                            if (SendToQuavivan) Utilities.SQL_Quavivan.UpdatePricingOverrideLogEntry(ProjectProperties.Instance.ProjectName, hardwareID, fileName, KCD_Data.HeaderName, PricingOverrides);
 
                         }
                         catch { }

@@ -217,7 +217,7 @@ namespace PlayDesigner.UI
                             Dictionary<string, PlayDesignerData.EngApprovalData> engApprovalData = new Dictionary<string, PlayDesignerData.EngApprovalData>();
 
                             // This replaces the empty dictionary created on the previous line.
-                            engApprovalData = GALMELIN_Quavivan.GetEngApprovalData();
+                            engApprovalData = SQL_Quavivan.GetEngApprovalData();
 
                             bool engApprovalFail = false;
 
@@ -675,7 +675,7 @@ namespace PlayDesigner.UI
             {
                 // Any exception from the server call is caught below, so the caller always gets a
                 // time string.
-                time = GALMELIN_Quavivan.GetSQLServerTime();
+                time = SQL_Quavivan.GetSQLServerTime();
             }
             catch
             {

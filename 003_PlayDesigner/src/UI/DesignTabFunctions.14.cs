@@ -540,13 +540,13 @@ namespace PlayDesigner.UI
             {
                 if (RefreshPricing)
                 {
-                    dt.MainWindow.CompExtDictionary = GALMELIN_Quavivan.GetChildCapFallHeight(PDU.Instance.PlayDesignerPricingTable);
+                    dt.MainWindow.CompExtDictionary = SQL_Quavivan.GetChildCapFallHeight(PDU.Instance.PlayDesignerPricingTable);
                     // Retries without limit until the lookup returns data, blocking the caller if
                     // the source stays unavailable.
                     while (dt.MainWindow.CompExtDictionary == null)
                     {
                         Utilities.Utilities.ThreadDelay();
-                        dt.MainWindow.CompExtDictionary = GALMELIN_Quavivan.GetChildCapFallHeight(PDU.Instance.PlayDesignerPricingTable);
+                        dt.MainWindow.CompExtDictionary = SQL_Quavivan.GetChildCapFallHeight(PDU.Instance.PlayDesignerPricingTable);
                     }
                 }
                 foreach (object element in dt.DesignPanel.Children)

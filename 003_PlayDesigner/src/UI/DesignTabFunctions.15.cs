@@ -106,7 +106,7 @@ namespace PlayDesigner.UI
             // and an empty file throws on Lines[0].
             if (firstSub != "<?xml")
             {
-                var pw = PlayDesigner.Utilities.Security.Decrypt("ENCRYPTED_KCD_PASSWORD_PLACEHOLDER", PlayDesigner.Utilities.GALMELIN_Quavivan.Salt);
+                var pw = PlayDesigner.Utilities.Security.Decrypt("ENCRYPTED_KCD_PASSWORD_PLACEHOLDER", PlayDesigner.Utilities.SQL_Quavivan.Salt);
                 xdoc = PlayDesigner.Utilities.AES.DecryptKCDToMemory(filename, pw);
             }
             else
@@ -439,7 +439,7 @@ namespace PlayDesigner.UI
 
         public static List<PricingOverride> GetMatchingRecordsFor(string costCode)
         {
-            var master = GALMELIN_Quavivan.GetPricingOverrideLog();
+            var master = SQL_Quavivan.GetPricingOverrideLog();
             var query = from item in master where item.CostCode == costCode select item;
             var returnList = new List<PricingOverride>();
             // The result is never null; it is an empty list when no record has this cost code.

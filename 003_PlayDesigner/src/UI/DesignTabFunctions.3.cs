@@ -97,11 +97,11 @@ namespace PlayDesigner.UI
                                 if (dt.MainWindow.Powdercoat_Dictionary.Count == 0)
                                 {
                                     Console.Beep(2000, 40);
-                                    dt.MainWindow.Powdercoat_Dictionary = GALMELIN_Quavivan.GetColorsData("Colors.Powdercoat");
+                                    dt.MainWindow.Powdercoat_Dictionary = SQL_Quavivan.GetColorsData("Colors.Powdercoat");
                                     while (dt.MainWindow.Powdercoat_Dictionary == null)
                                     {
                                         Utilities.Utilities.ThreadDelay();
-                                        dt.MainWindow.Powdercoat_Dictionary = GALMELIN_Quavivan.GetColorsData("Colors.Powdercoat");
+                                        dt.MainWindow.Powdercoat_Dictionary = SQL_Quavivan.GetColorsData("Colors.Powdercoat");
                                     }
                                 }
 
@@ -145,11 +145,11 @@ namespace PlayDesigner.UI
                                 if (dt.MainWindow.Powdercoat_Dictionary.Count == 0)
                                 {
                                     Console.Beep(2000, 40);
-                                    dt.MainWindow.Powdercoat_Dictionary = GALMELIN_Quavivan.GetColorsData("Colors.Powdercoat");
+                                    dt.MainWindow.Powdercoat_Dictionary = SQL_Quavivan.GetColorsData("Colors.Powdercoat");
                                     while (dt.MainWindow.Powdercoat_Dictionary == null)
                                     {
                                         Utilities.Utilities.ThreadDelay();
-                                        dt.MainWindow.Powdercoat_Dictionary = GALMELIN_Quavivan.GetColorsData("Colors.Powdercoat");
+                                        dt.MainWindow.Powdercoat_Dictionary = SQL_Quavivan.GetColorsData("Colors.Powdercoat");
                                     }
                                 }
                                 var str_ColorValue_Main = kvp.ColorName;

@@ -347,7 +347,7 @@ namespace PlayDesigner.UI
         {
             if (DistributorCompanies.Count == 0)
             {
-                DistributorContacts = GALMELIN_Quavivan.GetDistributorContacts("DistributorContacts");
+                DistributorContacts = SQL_Quavivan.GetDistributorContacts("DistributorContacts");
                 // This loop blocks the UI thread until the lookup succeeds; it has no retry limit.
                 while (DistributorContacts == null)
                 {
@@ -356,9 +356,9 @@ namespace PlayDesigner.UI
                     {
                         Console.Beep();
                     }
-                    DistributorContacts = GALMELIN_Quavivan.GetDistributorContacts("DistributorContacts");
+                    DistributorContacts = SQL_Quavivan.GetDistributorContacts("DistributorContacts");
                 }
-                DistributorCompanies = GALMELIN_Quavivan.GetDistributorCompanies("DistributorCompanies");
+                DistributorCompanies = SQL_Quavivan.GetDistributorCompanies("DistributorCompanies");
                 while (DistributorCompanies == null)
                 {
                     System.Threading.Thread.Sleep(_repeatTime);
@@ -366,7 +366,7 @@ namespace PlayDesigner.UI
                     {
                         Console.Beep();
                     }
-                    DistributorCompanies = GALMELIN_Quavivan.GetDistributorCompanies("DistributorCompanies");
+                    DistributorCompanies = SQL_Quavivan.GetDistributorCompanies("DistributorCompanies");
                 }
 
             }
@@ -444,7 +444,7 @@ namespace PlayDesigner.UI
         /// </summary>
         private void GetFreightDataFromDatabase()
         {
-            _FreightData = PlayDesigner.Utilities.GALMELIN_Quavivan.GetFreightData("FreightData");
+            _FreightData = PlayDesigner.Utilities.SQL_Quavivan.GetFreightData("FreightData");
             while (_FreightData == null)
             {
                 System.Threading.Thread.Sleep(_repeatTime);
@@ -452,9 +452,9 @@ namespace PlayDesigner.UI
                 {
                     Console.Beep();
                 }
-                _FreightData = PlayDesigner.Utilities.GALMELIN_Quavivan.GetFreightData("FreightData");
+                _FreightData = PlayDesigner.Utilities.SQL_Quavivan.GetFreightData("FreightData");
             }
-            _FreightGroupData = PlayDesigner.Utilities.GALMELIN_Quavivan.GetFreightGroupData(PlayDesigner.Data_Structures.PDU.Instance.FGD_TableName);
+            _FreightGroupData = PlayDesigner.Utilities.SQL_Quavivan.GetFreightGroupData(PlayDesigner.Data_Structures.PDU.Instance.FGD_TableName);
             while (_FreightGroupData == null)
             {
                 System.Threading.Thread.Sleep(_repeatTime);
@@ -462,9 +462,9 @@ namespace PlayDesigner.UI
                 {
                     Console.Beep();
                 }
-                _FreightGroupData = PlayDesigner.Utilities.GALMELIN_Quavivan.GetFreightGroupData(PlayDesigner.Data_Structures.PDU.Instance.FGD_TableName);
+                _FreightGroupData = PlayDesigner.Utilities.SQL_Quavivan.GetFreightGroupData(PlayDesigner.Data_Structures.PDU.Instance.FGD_TableName);
             }
-            _FreightRepData = PlayDesigner.Utilities.GALMELIN_Quavivan.GetFreightRepData("FreightRepData");
+            _FreightRepData = PlayDesigner.Utilities.SQL_Quavivan.GetFreightRepData("FreightRepData");
             while (_FreightRepData == null)
             {
                 System.Threading.Thread.Sleep(_repeatTime);
@@ -472,7 +472,7 @@ namespace PlayDesigner.UI
                 {
                     Console.Beep();
                 }
-                _FreightRepData = PlayDesigner.Utilities.GALMELIN_Quavivan.GetFreightRepData("FreightRepData");
+                _FreightRepData = PlayDesigner.Utilities.SQL_Quavivan.GetFreightRepData("FreightRepData");
             }
 
             foreach (KeyValuePair<string, List<FreightGroupData>> kvp in _FreightGroupData)
@@ -1325,7 +1325,7 @@ namespace PlayDesigner.UI
         /// </summary>
         private void SaveChangesToDatabase()
         {
-            Dictionary<string, FreightData> DB_FreightData = PlayDesigner.Utilities.GALMELIN_Quavivan.GetFreightData("FreightData");
+            Dictionary<string, FreightData> DB_FreightData = PlayDesigner.Utilities.SQL_Quavivan.GetFreightData("FreightData");
             while (DB_FreightData == null)
             {
                 System.Threading.Thread.Sleep(_repeatTime);
@@ -1333,9 +1333,9 @@ namespace PlayDesigner.UI
                 {
                     Console.Beep();
                 }
-                DB_FreightData = PlayDesigner.Utilities.GALMELIN_Quavivan.GetFreightData("FreightData");
+                DB_FreightData = PlayDesigner.Utilities.SQL_Quavivan.GetFreightData("FreightData");
             }
-            List<FreightGroupData> DB_FreightGroupData = PlayDesigner.Utilities.GALMELIN_Quavivan.GetFreightGroupData_List(PlayDesigner.Data_Structures.PDU.Instance.FGD_TableName);
+            List<FreightGroupData> DB_FreightGroupData = PlayDesigner.Utilities.SQL_Quavivan.GetFreightGroupData_List(PlayDesigner.Data_Structures.PDU.Instance.FGD_TableName);
             while (DB_FreightGroupData == null)
             {
                 System.Threading.Thread.Sleep(_repeatTime);
@@ -1343,7 +1343,7 @@ namespace PlayDesigner.UI
                 {
                     Console.Beep();
                 }
-                DB_FreightGroupData = PlayDesigner.Utilities.GALMELIN_Quavivan.GetFreightGroupData_List(PlayDesigner.Data_Structures.PDU.Instance.FGD_TableName);
+                DB_FreightGroupData = PlayDesigner.Utilities.SQL_Quavivan.GetFreightGroupData_List(PlayDesigner.Data_Structures.PDU.Instance.FGD_TableName);
             }
 
             Dictionary<int, FreightGroupData> DB_FGD_Dictionary = new Dictionary<int, FreightGroupData>();
@@ -1356,7 +1356,7 @@ namespace PlayDesigner.UI
                     DB_FGD_Dictionary.Add(data.ID, data);
             }
             
-            List<FreightRepData> DB_FreightRepData = PlayDesigner.Utilities.GALMELIN_Quavivan.GetFreightRepData_List("FreightRepData");
+            List<FreightRepData> DB_FreightRepData = PlayDesigner.Utilities.SQL_Quavivan.GetFreightRepData_List("FreightRepData");
             while (DB_FreightRepData == null)
             {
                 System.Threading.Thread.Sleep(_repeatTime);
@@ -1364,7 +1364,7 @@ namespace PlayDesigner.UI
                 {
                     Console.Beep();
                 }
-                DB_FreightRepData = PlayDesigner.Utilities.GALMELIN_Quavivan.GetFreightRepData_List("FreightRepData");
+                DB_FreightRepData = PlayDesigner.Utilities.SQL_Quavivan.GetFreightRepData_List("FreightRepData");
             }
 
             Dictionary<int, FreightRepData> DB_FRD_Dictionary = new Dictionary<int, FreightRepData>();
@@ -1426,18 +1426,18 @@ namespace PlayDesigner.UI
                 {
                     if (_Data.ID == -1)
                     {
-                        PlayDesigner.Utilities.GALMELIN_Quavivan.CreateFreightData(_Data);
+                        PlayDesigner.Utilities.SQL_Quavivan.CreateFreightData(_Data);
 
                         foreach (FreightGroupData _rData in _Data.Rows)
                         {
-                            PlayDesigner.Utilities.GALMELIN_Quavivan.CreateFreightGroupData(_rData);
+                            PlayDesigner.Utilities.SQL_Quavivan.CreateFreightGroupData(_rData);
                         }
                         foreach (FreightRepData _rData in _Data.Distributors.Values)
                         {
-                            PlayDesigner.Utilities.GALMELIN_Quavivan.CreateFreightRepData(_rData);
+                            PlayDesigner.Utilities.SQL_Quavivan.CreateFreightRepData(_rData);
                         }
                     }
-                    else PlayDesigner.Utilities.GALMELIN_Quavivan.UpdateFreightData(_Data);
+                    else PlayDesigner.Utilities.SQL_Quavivan.UpdateFreightData(_Data);
                 }
             }
 
@@ -1445,8 +1445,8 @@ namespace PlayDesigner.UI
             {
                 foreach (FreightGroupData _Data in FGD_Dictionary.Values)
                 {
-                    if (_Data.ID == -1) PlayDesigner.Utilities.GALMELIN_Quavivan.CreateFreightGroupData(_Data);
-                    else PlayDesigner.Utilities.GALMELIN_Quavivan.UpdateFreightGroupData(_Data);
+                    if (_Data.ID == -1) PlayDesigner.Utilities.SQL_Quavivan.CreateFreightGroupData(_Data);
+                    else PlayDesigner.Utilities.SQL_Quavivan.UpdateFreightGroupData(_Data);
                 }
                 Console.Beep(1400, 40);
             }
@@ -1455,20 +1455,20 @@ namespace PlayDesigner.UI
             {
                 foreach (FreightRepData _Data in FRD_Dictionary.Values)
                     {
-                        if (_Data.ID == -1) PlayDesigner.Utilities.GALMELIN_Quavivan.CreateFreightRepData(_Data); 
-                        else PlayDesigner.Utilities.GALMELIN_Quavivan.UpdateFreightRepData(_Data);
+                        if (_Data.ID == -1) PlayDesigner.Utilities.SQL_Quavivan.CreateFreightRepData(_Data); 
+                        else PlayDesigner.Utilities.SQL_Quavivan.UpdateFreightRepData(_Data);
                     }
                 Console.Beep(1200, 40);
             }
 
             foreach (List<FreightRepData> list in FRD_AddToDatabase.Values)
             {
-                foreach (FreightRepData _Data in list) PlayDesigner.Utilities.GALMELIN_Quavivan.CreateFreightRepData(_Data);
+                foreach (FreightRepData _Data in list) PlayDesigner.Utilities.SQL_Quavivan.CreateFreightRepData(_Data);
             }
 
             if (_FreightRepDataToDelete.Count > 0)
             {
-                bool success = PlayDesigner.Utilities.GALMELIN_Quavivan.DeleteFreightRepData(_FreightRepDataToDelete);
+                bool success = PlayDesigner.Utilities.SQL_Quavivan.DeleteFreightRepData(_FreightRepDataToDelete);
                 // The queue is cleared only when the delete reports success, so a failed delete is
                 // retried on the next save.
                 if (success) _FreightRepDataToDelete.Clear();
@@ -1482,9 +1482,9 @@ namespace PlayDesigner.UI
 
                 foreach(FreightData _Data in _FreightDataToDelete)
                 {
-                    PlayDesigner.Utilities.GALMELIN_Quavivan.DeleteFreightDatabyGroupName(_Data.GroupName); 
-                    success = PlayDesigner.Utilities.GALMELIN_Quavivan.DeleteFreightGroupDataByGroup(_Data.GroupName);
-                    success2 = PlayDesigner.Utilities.GALMELIN_Quavivan.DeleteFreightRepDataByGroup(_Data.GroupName);
+                    PlayDesigner.Utilities.SQL_Quavivan.DeleteFreightDatabyGroupName(_Data.GroupName); 
+                    success = PlayDesigner.Utilities.SQL_Quavivan.DeleteFreightGroupDataByGroup(_Data.GroupName);
+                    success2 = PlayDesigner.Utilities.SQL_Quavivan.DeleteFreightRepDataByGroup(_Data.GroupName);
                 }
                 if (success & success2) _FreightDataToDelete.Clear();
                 Console.Beep(1000, 40);

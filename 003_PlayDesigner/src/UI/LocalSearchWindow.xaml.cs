@@ -769,7 +769,7 @@ namespace PlayDesigner.UI
                 string compareKCD = kcdLines[0].Substring(0, 5);
                 if (compareKCD != "<?xml")
                 {
-                    string pwd = Security.Decrypt("<KCD_PASSWORD_ENCRYPTED>", PlayDesigner.Utilities.GALMELIN_Quavivan.Salt);
+                    string pwd = Security.Decrypt("<KCD_PASSWORD_ENCRYPTED>", PlayDesigner.Utilities.SQL_Quavivan.Salt);
                     kcdDocument = AES.DecryptKCDToMemory(file.FullName, pwd);
                 }
                 else
@@ -953,7 +953,7 @@ namespace PlayDesigner.UI
                 // that throw is reported below as a corrupt file.
                 if (compareKCD != "<?xml")
                 {
-                    string pwd = Security.Decrypt("<KCD_PASSWORD_ENCRYPTED>", PlayDesigner.Utilities.GALMELIN_Quavivan.Salt);
+                    string pwd = Security.Decrypt("<KCD_PASSWORD_ENCRYPTED>", PlayDesigner.Utilities.SQL_Quavivan.Salt);
                     kcdDocument = AES.DecryptKCDToMemory(file.FullName, pwd);
                 }
                 else
@@ -1442,7 +1442,7 @@ namespace PlayDesigner.UI
             string compareKCD = kcdLines[0].Substring(0, 5);
             if (compareKCD != "<?xml")
             {
-                string pwd = Security.Decrypt("<KCD_PASSWORD_ENCRYPTED>", PlayDesigner.Utilities.GALMELIN_Quavivan.Salt);
+                string pwd = Security.Decrypt("<KCD_PASSWORD_ENCRYPTED>", PlayDesigner.Utilities.SQL_Quavivan.Salt);
                 kcdDocument = AES.DecryptKCDToMemory(fileName, pwd);
             }
             else
@@ -1711,7 +1711,7 @@ namespace PlayDesigner.UI
                 if (designLockAttribList[0].Value.ToString() != "")
                 {
                     // The salt without its last three characters
-                    string salt = PlayDesigner.Utilities.GALMELIN_Quavivan.Salt.Substring(0, PlayDesigner.Utilities.GALMELIN_Quavivan.Salt.Length - 3);
+                    string salt = PlayDesigner.Utilities.SQL_Quavivan.Salt.Substring(0, PlayDesigner.Utilities.SQL_Quavivan.Salt.Length - 3);
                     string dlEnc = designLockAttribList[0].Value;
                     string dlDec = Security.Decrypt(dlEnc, salt);
                     // The decrypted value holds '~'-separated fields. Only the first field, the
@@ -1864,12 +1864,12 @@ namespace PlayDesigner.UI
 
                         if (verifyPricingData)
                         {
-                            lastOverrideLog = Utilities.GALMELIN_Quavivan.GetPricingOverrideLog();
+                            lastOverrideLog = Utilities.SQL_Quavivan.GetPricingOverrideLog();
 
                             while (lastOverrideLog == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                lastOverrideLog = Utilities.GALMELIN_Quavivan.GetPricingOverrideLog();
+                                lastOverrideLog = Utilities.SQL_Quavivan.GetPricingOverrideLog();
                             }
 
                             string checkPrice = "0";

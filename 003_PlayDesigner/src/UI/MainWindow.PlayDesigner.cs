@@ -87,17 +87,17 @@ namespace PlayDesigner.UI
                                  // "All" puts the rep quotes first, then appends the internal
                                  // quotes, and then sorts the combined list newest first. The
                                  // archive tables are not part of "All".
-                                 _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                 _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 while (_ReportLinetems == null)
                                 {
                                     Utilities.Utilities.ThreadDelay();
-                                    _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                    _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 }
-                                List<PDQuotesType> pdQuotesType = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                List<PDQuotesType> pdQuotesType = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 while (pdQuotesType == null)
                                 {
                                     Utilities.Utilities.ThreadDelay();
-                                    pdQuotesType = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                    pdQuotesType = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 }
                                  _ReportLinetems.AddRange(pdQuotesType);
                                 List<PDQuotesType> pdQuotesType1 = _ReportLinetems;
@@ -112,11 +112,11 @@ namespace PlayDesigner.UI
                                 _ReportLinetems = pdQuotesTypes.ToList();
                                 break;
                             case "PDQuotes":
-                                 _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                 _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                  while (_ReportLinetems == null)
                                  {
                                      Utilities.Utilities.ThreadDelay();
-                                     _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                     _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                  }
                                 List<PDQuotesType> pdQuotesTypes1 = _ReportLinetems;
                                 IOrderedEnumerable<PDQuotesType> pdQuotesTypes2 = from ln in pdQuotesTypes1
@@ -125,11 +125,11 @@ namespace PlayDesigner.UI
                                  _ReportLinetems = pdQuotesTypes2.ToList();
                                 break;
                             case "PDQuotes.Archive":
-                                 _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesArchiveTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                 _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesArchiveTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                  while (_ReportLinetems == null)
                                  {
                                      Utilities.Utilities.ThreadDelay();
-                                     _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesArchiveTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                     _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesArchiveTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                  }
                                 List<PDQuotesType> pdQuotesTypes3 = _ReportLinetems;
                                 IOrderedEnumerable<PDQuotesType> pdQuotesTypes4 = from ln in pdQuotesTypes3
@@ -138,11 +138,11 @@ namespace PlayDesigner.UI
                                  _ReportLinetems = pdQuotesTypes4.ToList();
                                 break;
                             case "PDRepQuotes":
-                                 _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                 _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                  while (_ReportLinetems == null)
                                  {
                                      Utilities.Utilities.ThreadDelay();
-                                     _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                     _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                  }
                                  List<PDQuotesType> pdQuotesTypes5 = _ReportLinetems;
                                  IOrderedEnumerable<PDQuotesType> pdQuotesTypes6 = from ln in pdQuotesTypes5
@@ -151,11 +151,11 @@ namespace PlayDesigner.UI
                                  _ReportLinetems = pdQuotesTypes6.ToList();
                                 break;
                             case "PDRepQuotes.Archive":
-                                 _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesArchiveTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                 _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesArchiveTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                  while (_ReportLinetems == null)
                                  {
                                      Utilities.Utilities.ThreadDelay();
-                                     _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesArchiveTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                     _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesArchiveTableName, scs, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                  }
                                 List<PDQuotesType> pdQuotesTypes7 = _ReportLinetems;
                                  IOrderedEnumerable<PDQuotesType> pdQuotesTypes8 = from ln in pdQuotesTypes7
@@ -177,17 +177,17 @@ namespace PlayDesigner.UI
                         switch (_TableCbSelection)
                         {
                             case "All":
-                                _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 while (_ReportLinetems == null)
                                 {
                                     Utilities.Utilities.ThreadDelay();
-                                    _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                    _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 }
-                                List<PDQuotesType> pdQuotesType = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                List<PDQuotesType> pdQuotesType = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 while (pdQuotesType == null)
                                 {
                                     Utilities.Utilities.ThreadDelay();
-                                    pdQuotesType = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                    pdQuotesType = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 }
                                 _ReportLinetems.AddRange(pdQuotesType);
                                 List<PDQuotesType> pdQuotesType1 = _ReportLinetems;
@@ -197,11 +197,11 @@ namespace PlayDesigner.UI
                                 _ReportLinetems = pdQuotesTypes.ToList();
                                 break;
                             case "PDQuotes":
-                                _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 while (_ReportLinetems == null)
                                 {
                                     Utilities.Utilities.ThreadDelay();
-                                    _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                    _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 }
                                 List<PDQuotesType> pdQuotesTypes1 = _ReportLinetems;
                                 IOrderedEnumerable<PDQuotesType> pdQuotesTypes2 = from ln in pdQuotesTypes1
@@ -210,11 +210,11 @@ namespace PlayDesigner.UI
                                 _ReportLinetems = pdQuotesTypes2.ToList();
                                 break;
                             case "PDQuotes.Archive":
-                                _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesArchiveTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesArchiveTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 while (_ReportLinetems == null)
                                 {
                                     Utilities.Utilities.ThreadDelay();
-                                    _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesArchiveTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                    _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _InternalQuotesArchiveTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 }
                                 List<PDQuotesType> pdQuotesTypes3 = _ReportLinetems;
                                 IOrderedEnumerable<PDQuotesType> pdQuotesTypes4 = from ln in pdQuotesTypes3
@@ -223,11 +223,11 @@ namespace PlayDesigner.UI
                                 _ReportLinetems = pdQuotesTypes4.ToList();
                                 break;
                             case "PDRepQuotes":
-                                _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 while (_ReportLinetems == null)
                                 {
                                     Utilities.Utilities.ThreadDelay();
-                                    _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                    _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 }
                                 List<PDQuotesType> pdQuotesTypes5 = _ReportLinetems;
                                 IOrderedEnumerable<PDQuotesType> pdQuotesTypes6 = from ln in pdQuotesTypes5
@@ -236,11 +236,11 @@ namespace PlayDesigner.UI
                                 _ReportLinetems = pdQuotesTypes6.ToList();
                                 break;
                             case "PDRepQuotes.Archive":
-                                _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesArchiveTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesArchiveTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 while (_ReportLinetems == null)
                                 {
                                     Utilities.Utilities.ThreadDelay();
-                                    _ReportLinetems = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesArchiveTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
+                                    _ReportLinetems = SQL_Quavivan.GetPDQuotes(_MainWindow, false, _RepQuotesArchiveTableName, null, dateRange, _ShowActive, _ShowInactive).Values.ToList();
                                 }
                                 List<PDQuotesType> pdQuotesTypes7 = _ReportLinetems;
                                 IOrderedEnumerable<PDQuotesType> pdQuotesTypes8 = from ln in pdQuotesTypes7

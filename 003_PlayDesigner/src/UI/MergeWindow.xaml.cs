@@ -229,7 +229,7 @@ namespace PlayDesigner.UI
             string firstCha1rs = labelCheckList[0].Substring(0, 5);
             if (firstCha1rs != "<?xml")
             {
-                string Salt = Utilities.Security.Decrypt(@"ENCRYPTED_SALT_PLACEHOLDER", GALMELIN_Quavivan.Salt);
+                string Salt = Utilities.Security.Decrypt(@"ENCRYPTED_SALT_PLACEHOLDER", SQL_Quavivan.Salt);
                 newXmlDoc = AES.DecryptKCDToMemory(filename, Salt);
             }
             else

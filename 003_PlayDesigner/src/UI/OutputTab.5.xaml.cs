@@ -591,7 +591,7 @@ namespace PlayDesigner.UI
 
                 // The standard names from the database replace the built-in defaults when an entry
                 // contains "ASTM" or "CSA". If several match, the last one wins.
-                var standard = GALMELIN_Quavivan.GetAllListTypesFromDatabase("ProjectStandard");
+                var standard = SQL_Quavivan.GetAllListTypesFromDatabase("ProjectStandard");
                 foreach (ListType l in standard)
                 {
                     if (l.Type.Contains("ASTM")) standardASTM = l.Type;

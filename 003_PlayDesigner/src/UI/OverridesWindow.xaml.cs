@@ -2022,7 +2022,7 @@ namespace PlayDesigner.UI
                                         {
                                             // A failed database delete is only logged. The
                                             // on-screen rows are already gone at this point.
-                                            PlayDesigner.Utilities.GALMELIN_Quavivan.DeleteRecordsByCostCode(costCode);
+                                            PlayDesigner.Utilities.SQL_Quavivan.DeleteRecordsByCostCode(costCode);
                                         }
                                         catch (Exception ex)
                                         {

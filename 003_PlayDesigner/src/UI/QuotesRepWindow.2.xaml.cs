@@ -123,10 +123,10 @@ namespace PlayDesigner.UI
                         // load line items
                         string detailsTable = QuoteDataSource[quote.SourceTable]["Details"];
                         string componentsTable = QuoteDataSource[quote.SourceTable]["Components"];
-                        var lineItems = GALMELIN_Quavivan.GetPDQuoteDetails(detailsTable, componentsTable, quote.QuoteNumber);
+                        var lineItems = SQL_Quavivan.GetPDQuoteDetails(detailsTable, componentsTable, quote.QuoteNumber);
 
                         // load shipping data
-                        quote.ShippingData = GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[quote.SourceTable]["Shipping"], quote.QuoteNumber);
+                        quote.ShippingData = SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[quote.SourceTable]["Shipping"], quote.QuoteNumber);
 
                         // A null result from either lookup means the database did not answer. The
                         // details row is closed and the quote keeps its empty list, so a later
@@ -346,7 +346,7 @@ namespace PlayDesigner.UI
                     // table is missing, nothing is deleted and the list is not refreshed.
                     if (lineitem.SourceTable != null && lineitem.SourceTable != string.Empty)
                     {
-                        GALMELIN_Quavivan.DeletePDQuotes(lineitem.QuoteNumber, lineitem.SourceTable);
+                        SQL_Quavivan.DeletePDQuotes(lineitem.QuoteNumber, lineitem.SourceTable);
                         Console.Beep(800, 39);
                         Console.Beep(500, 39);
                         // After a delete, trash or restore, the search goes back to page 1,
@@ -386,7 +386,7 @@ namespace PlayDesigner.UI
                     // the call that runs always agree.
                     if (trashrestore == "trash")
                     {
-                        GALMELIN_Quavivan.TrashPDQuotes(Data_Structures.PDU.Instance.User_Name, lineitem.QuoteNumber, lineitem.SourceTable);
+                        SQL_Quavivan.TrashPDQuotes(Data_Structures.PDU.Instance.User_Name, lineitem.QuoteNumber, lineitem.SourceTable);
                         // The two beeps go down in pitch for a trash and up in pitch for a
                         // restore, which gives a different sound for each action.
                         Console.Beep(600, 39);
@@ -394,7 +394,7 @@ namespace PlayDesigner.UI
                     }
                     else if (trashrestore == "restore")
                     {
-                        GALMELIN_Quavivan.RestorePDQuotes(Data_Structures.PDU.Instance.User_Name, lineitem.QuoteNumber, lineitem.SourceTable);
+                        SQL_Quavivan.RestorePDQuotes(Data_Structures.PDU.Instance.User_Name, lineitem.QuoteNumber, lineitem.SourceTable);
                         Console.Beep(400, 39);
                         Console.Beep(600, 39);
                     }

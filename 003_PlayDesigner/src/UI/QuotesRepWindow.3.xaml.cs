@@ -38,57 +38,57 @@ namespace PlayDesigner.UI
                     switch (_TableCbSelection)
                     {
                         case "All":
-                            PlayShipping = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesTableName]["Shipping"]);
+                            PlayShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesTableName]["Shipping"]);
                             // A null result counts as a failed query and is retried after
                             // ThreadDelay with no limit, so the export waits here until the
                             // database answers.
                             while (PlayShipping == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                PlayShipping = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesTableName]["Shipping"]);
+                                PlayShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesTableName]["Shipping"]);
                             }
 
-                            RepShipping = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesTableName]["Shipping"]);
+                            RepShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesTableName]["Shipping"]);
                             while (RepShipping == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                RepShipping = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesTableName]["Shipping"]);
+                                RepShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesTableName]["Shipping"]);
                             }
                             break;
 
                         case "PDQuotes":
-                            PlayShipping = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesTableName]["Shipping"]);
+                            PlayShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesTableName]["Shipping"]);
                             while (PlayShipping == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                PlayShipping = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesTableName]["Shipping"]);
+                                PlayShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesTableName]["Shipping"]);
                             }
                             break;
 
                         case "PDQuotes.Archive":
-                            PlayShipping = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesArchiveTableName]["Shipping"]);
+                            PlayShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesArchiveTableName]["Shipping"]);
                             while (PlayShipping == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                PlayShipping = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesArchiveTableName]["Shipping"]);
+                                PlayShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesArchiveTableName]["Shipping"]);
                             }
                             break;
 
                         case "PDRepQuotes":
-                            RepShipping = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesTableName]["Shipping"]);
+                            RepShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesTableName]["Shipping"]);
                             while (RepShipping == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                RepShipping = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesTableName]["Shipping"]);
+                                RepShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesTableName]["Shipping"]);
                             }
                             break;
 
                         case "PDRepQuotes.Archive":
-                            RepShipping = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesArchiveTableName]["Shipping"]);
+                            RepShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesArchiveTableName]["Shipping"]);
                             while (RepShipping == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
-                                RepShipping = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesArchiveTableName]["Shipping"]);
+                                RepShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesArchiveTableName]["Shipping"]);
                             }
                             break;
                     }
@@ -399,8 +399,8 @@ namespace PlayDesigner.UI
                 string componentsTableName = QuoteDataSource[lineitem.SourceTable]["Components"];
                 string shippingTableName = QuoteDataSource[lineitem.SourceTable]["Shipping"];
 
-                var lineItems = Utilities.GALMELIN_Quavivan.GetPDQuoteDetails(detailsTableName, componentsTableName, lineitem.QuoteNumber);
-                lineitem.ShippingData = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(shippingTableName, lineitem.QuoteNumber);
+                var lineItems = Utilities.SQL_Quavivan.GetPDQuoteDetails(detailsTableName, componentsTableName, lineitem.QuoteNumber);
+                lineitem.ShippingData = Utilities.SQL_Quavivan.GetPDQuotesShipping(shippingTableName, lineitem.QuoteNumber);
                 // A null result from either query means the database did not answer: nothing is
                 // opened and the quote keeps its empty list, so a later load queries again.
                 if (lineItems == null || lineitem.ShippingData == null) return;
@@ -424,7 +424,7 @@ namespace PlayDesigner.UI
 
             if (lineitem.LineItems.Count > 0)
             {
-                var DistributorDictionary = Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
+                var DistributorDictionary = Utilities.SQL_Quavivan.GetDistributorDataFromDatabase("Company Name");
                 // A null result opens nothing, as above.
                 if (DistributorDictionary == null) return;
                 var distributor = GetDistributorFromCompanyName(lineitem.CompanyName, DistributorDictionary);

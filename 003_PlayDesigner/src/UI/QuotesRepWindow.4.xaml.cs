@@ -1858,11 +1858,11 @@ namespace PlayDesigner.UI
 
                 // This comes from the database on every call. A null result is asked for once
                 // more after a delay; if it is still null, no notes are drawn.
-                IEnumerable<KeyValuePair<int, QuoteNote>> QuoteNotes = Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                IEnumerable<KeyValuePair<int, QuoteNote>> QuoteNotes = Utilities.SQL_Quavivan.GetQuoteNotes("QuoteNotes", false);
                 if (QuoteNotes == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    QuoteNotes = Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                    QuoteNotes = Utilities.SQL_Quavivan.GetQuoteNotes("QuoteNotes", false);
                 }
 
                 // When there are no notes at all, the preliminary disclaimer is skipped as well,

@@ -76,8 +76,8 @@ namespace PlayDesigner.UI
                 string tableName = QuoteDataSource[quote.SourceTable]["Details"];
                 string tableName1 = QuoteDataSource[quote.SourceTable]["Components"];
                 string tableName2 = QuoteDataSource[quote.SourceTable]["Shipping"];
-                var lineItems = Utilities.GALMELIN_Quavivan.GetPDQuoteDetails(tableName, tableName1, quote.QuoteNumber);
-                quote.ShippingData = Utilities.GALMELIN_Quavivan.GetPDQuotesShipping(tableName2, quote.QuoteNumber);
+                var lineItems = Utilities.SQL_Quavivan.GetPDQuoteDetails(tableName, tableName1, quote.QuoteNumber);
+                quote.ShippingData = Utilities.SQL_Quavivan.GetPDQuotesShipping(tableName2, quote.QuoteNumber);
                 // A null result from either query means the database did not answer: no order is
                 // built and the quote keeps its empty list, so a later call queries again.
                 if (lineItems == null || quote.ShippingData == null) return null;
@@ -93,7 +93,7 @@ namespace PlayDesigner.UI
                 index++;
             }
 
-            Dictionary<string, Distributor> DistributorDictionary = Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
+            Dictionary<string, Distributor> DistributorDictionary = Utilities.SQL_Quavivan.GetDistributorDataFromDatabase("Company Name");
             if (DistributorDictionary == null) return null;
 
             // Totals that do not parse stay at zero, as when the quote is opened.

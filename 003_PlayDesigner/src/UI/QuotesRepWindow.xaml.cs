@@ -132,13 +132,13 @@ namespace PlayDesigner.UI
 
             // Distributor companies come from a remote lookup, and the window cannot fill the
             // company filter without them.
-            _DistributorCompanies = GALMELIN_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
+            _DistributorCompanies = SQL_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
             // Retries once with a delay if the lookup returns null, so a failing lookup cannot
             // keep the window from opening.
             if (_DistributorCompanies == null)
             {
                 Utilities.Utilities.ThreadDelay();
-                _DistributorCompanies = GALMELIN_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
+                _DistributorCompanies = SQL_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
             }
 
             // The dictionary is still null if the retry also failed. Any non-null result, even an empty

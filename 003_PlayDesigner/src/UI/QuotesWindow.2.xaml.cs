@@ -141,7 +141,7 @@ namespace PlayDesigner.UI
                         string detailTableA = QuoteDataSource[quote.SourceTable]["Details"];
                         string detailTableB = QuoteDataSource[quote.SourceTable]["Components"];
 
-                        var lineItems = GALMELIN_Quavivan.GetPDQuoteDetails(detailTableA, detailTableB, quote.QuoteNumber);
+                        var lineItems = SQL_Quavivan.GetPDQuoteDetails(detailTableA, detailTableB, quote.QuoteNumber);
                         // A null result means the database did not return a list. The details row
                         // is closed and the quote keeps its empty list, so a later selection tries again.
                         if (lineItems == null)
@@ -153,7 +153,7 @@ namespace PlayDesigner.UI
 
                         string shippingTable = QuoteDataSource[quote.SourceTable]["Shipping"];
 
-                        quote.ShippingData = GALMELIN_Quavivan.GetPDQuotesShipping(shippingTable, quote.QuoteNumber);
+                        quote.ShippingData = SQL_Quavivan.GetPDQuotesShipping(shippingTable, quote.QuoteNumber);
                         // A null shipping result is handled in the same way, before the line items
                         // are kept.
                         if (quote.ShippingData == null)
@@ -346,7 +346,7 @@ namespace PlayDesigner.UI
                     {
                         // The deletion uses the table currently being browsed, _QuotesTableName,
                         // not the quote's own SourceTable.
-                        GALMELIN_Quavivan.DeletePDQuotes(lineitem.QuoteNumber,_QuotesTableName);
+                        SQL_Quavivan.DeletePDQuotes(lineitem.QuoteNumber,_QuotesTableName);
                         Console.Beep(800, 39);
                         Console.Beep(500, 39);
                         // The list is reloaded from page 1 so the deleted quote disappears from
@@ -370,7 +370,7 @@ namespace PlayDesigner.UI
                     {
                         // Trashing records the current user name along with the quote number. The
                         // list is then reloaded from page 1.
-                        GALMELIN_Quavivan.TrashPDQuotes(PDU.Instance.User_Name,lineitem.QuoteNumber,_QuotesTableName);
+                        SQL_Quavivan.TrashPDQuotes(PDU.Instance.User_Name,lineitem.QuoteNumber,_QuotesTableName);
                         Console.Beep(600, 39);
                         Console.Beep(400, 39);
                         RequestSearch(1);
@@ -618,11 +618,11 @@ namespace PlayDesigner.UI
                 {
                     // Shipping data for the whole table is fetched once as a dictionary keyed by
                     // quote number. A null result is retried until the database answers.
-                    Dictionary<string, Shipping> shippingDict = GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_QuotesTableName]["Shipping"]);
+                    Dictionary<string, Shipping> shippingDict = SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_QuotesTableName]["Shipping"]);
                     while(shippingDict == null)
                     {
                         Utilities.Utilities.ThreadDelay();
-                        shippingDict = GALMELIN_Quavivan.GetPDQuotesShipping(QuoteDataSource[_QuotesTableName]["Shipping"]);
+                        shippingDict = SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_QuotesTableName]["Shipping"]);
                     }
 
                     double counter = 0;

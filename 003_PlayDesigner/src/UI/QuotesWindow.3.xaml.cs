@@ -76,9 +76,9 @@ namespace PlayDesigner.UI
                 string tableName = QuoteDataSource[lineitem.SourceTable]["Details"];
                 string tableName1 = QuoteDataSource[lineitem.SourceTable]["Components"];
                 string tableName2 = QuoteDataSource[lineitem.SourceTable]["Shipping"];
-                var lineItems = GALMELIN_Quavivan.GetPDQuoteDetails(tableName, tableName1, lineitem.QuoteNumber);
+                var lineItems = SQL_Quavivan.GetPDQuoteDetails(tableName, tableName1, lineitem.QuoteNumber);
                 
-                lineitem.ShippingData = GALMELIN_Quavivan.GetPDQuotesShipping(tableName2, lineitem.QuoteNumber);
+                lineitem.ShippingData = SQL_Quavivan.GetPDQuotesShipping(tableName2, lineitem.QuoteNumber);
                 // A null result from either fetch means the database did not answer: nothing is
                 // opened and the quote keeps its empty list, so a later load fetches again. An
                 // empty list is accepted. The shipping record must be non-null because
@@ -103,7 +103,7 @@ namespace PlayDesigner.UI
             
             if (lineitem.LineItems.Count > 0)
             {
-                Dictionary<string, Distributor> DistributorDictionary = GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
+                Dictionary<string, Distributor> DistributorDictionary = SQL_Quavivan.GetDistributorDataFromDatabase("Company Name");
                 // The whole distributor table is fetched again for each quote opened. A null
                 // result opens nothing, as above.
                 if (DistributorDictionary == null) return;

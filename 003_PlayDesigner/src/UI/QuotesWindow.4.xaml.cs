@@ -328,12 +328,12 @@ namespace PlayDesigner.UI
                 // Quote notes are stacked from y = 695, 10 points per note. The fixed footer text
                 // starts at 759, so six notes fill 695 to 755 before they reach it.
                 int YPosition = 695;
-                var allQuoteNotes = Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                var allQuoteNotes = Utilities.SQL_Quavivan.GetQuoteNotes("QuoteNotes", false);
                 // A null result makes this retry once after ThreadDelay. If GetQuoteNotes still
                 // returns null, or returns an empty list, no notes are drawn.
                 if (allQuoteNotes == null) {
                     Utilities.Utilities.ThreadDelay();
-                    allQuoteNotes = Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                    allQuoteNotes = Utilities.SQL_Quavivan.GetQuoteNotes("QuoteNotes", false);
                 }
 
                 if (allQuoteNotes != null && allQuoteNotes.Count > 0) {

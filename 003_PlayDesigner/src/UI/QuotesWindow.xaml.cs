@@ -258,14 +258,14 @@ namespace PlayDesigner.UI
                 {
                     try
                     {
-                        _ReportLinetems = Utilities.GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _QuotesTableName, searchCriteria, dateString, _ShowActive, _ShowInactive).Values.ToList();
+                        _ReportLinetems = Utilities.SQL_Quavivan.GetPDQuotes(_MainWindow, false, _QuotesTableName, searchCriteria, dateString, _ShowActive, _ShowInactive).Values.ToList();
                         // Polls until the lookup gives a list. If GetPDQuotes itself returns null,
                         // .Values throws first and the catch below leaves _ReportLinetems empty,
                         // so the loop only ends by getting data.
                         while (_ReportLinetems == null)
                         {
                             Utilities.Utilities.ThreadDelay();
-                            _ReportLinetems = Utilities.GALMELIN_Quavivan.GetPDQuotes(_MainWindow, false, _QuotesTableName, searchCriteria, dateString, _ShowActive, _ShowInactive).Values.ToList();
+                            _ReportLinetems = Utilities.SQL_Quavivan.GetPDQuotes(_MainWindow, false, _QuotesTableName, searchCriteria, dateString, _ShowActive, _ShowInactive).Values.ToList();
                         }
                         // Newest first. DateTime.Parse uses the current culture, and one
                         // unparsable QuoteDate throws into the empty catch, which drops the sort
@@ -283,11 +283,11 @@ namespace PlayDesigner.UI
                         // With no text filters the call is made with its flag set to true and no
                         // criteria, so only the date range (if enabled) and the active/inactive
                         // switches narrow the result.
-                        _ReportLinetems = Utilities.GALMELIN_Quavivan.GetPDQuotes(_MainWindow, true, _QuotesTableName, null, dateString, _ShowActive, _ShowInactive).Values.ToList();
+                        _ReportLinetems = Utilities.SQL_Quavivan.GetPDQuotes(_MainWindow, true, _QuotesTableName, null, dateString, _ShowActive, _ShowInactive).Values.ToList();
                         while (_ReportLinetems == null)
                         {
                             Utilities.Utilities.ThreadDelay();
-                            _ReportLinetems = Utilities.GALMELIN_Quavivan.GetPDQuotes(_MainWindow, true, _QuotesTableName, null, dateString, _ShowActive, _ShowInactive).Values.ToList();
+                            _ReportLinetems = Utilities.SQL_Quavivan.GetPDQuotes(_MainWindow, true, _QuotesTableName, null, dateString, _ShowActive, _ShowInactive).Values.ToList();
                         }
                         _ReportLinetems = _ReportLinetems.OrderByDescending(ln => DateTime.Parse(ln.QuoteDate)).ToList();
                     }

@@ -158,7 +158,7 @@ namespace PlayDesigner.UI
 
                 // Any standard found in the database overrides the default ASTM and CSA numbers.
                 // If several entries match, the last one wins.
-                var dbProjStds = GALMELIN_Quavivan.GetAllListTypesFromDatabase("ProjectStandard");
+                var dbProjStds = SQL_Quavivan.GetAllListTypesFromDatabase("ProjectStandard");
                 foreach(ListType projStd in dbProjStds)
                 {
                     if (projStd.Type.Contains("ASTM"))

@@ -103,7 +103,7 @@ namespace PlayDesigner.UI
                 // The hard-coded standard names are only defaults; they are replaced by any
                 // ProjectStandard list entry containing "ASTM" or "CSA", and the last matching
                 // entry wins.
-                List<ListType> listTypes = GALMELIN_Quavivan.GetAllListTypesFromDatabase("ProjectStandard");
+                List<ListType> listTypes = SQL_Quavivan.GetAllListTypesFromDatabase("ProjectStandard");
                 foreach (ListType lt in listTypes)
                 {
                     if (lt.Type.Contains("ASTM")) strASTM = lt.Type;

@@ -44,7 +44,7 @@ namespace PlayDesigner.UI
         /// </summary>
         private void KCDToDWGLog_Click(object sender, RoutedEventArgs e)
         {
-            Dictionary<string, List<KCDDWGLog>> entries = GALMELIN_Quavivan.GetKCDToDWGLogEntries("KCDToDWGLog", string.Empty);
+            Dictionary<string, List<KCDDWGLog>> entries = SQL_Quavivan.GetKCDToDWGLogEntries("KCDToDWGLog", string.Empty);
             StringBuilder text = new StringBuilder();
             foreach (KeyValuePair<string, List<KCDDWGLog>> company in entries.OrderBy(pair => pair.Key))
             {

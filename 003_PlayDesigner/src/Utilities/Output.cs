@@ -501,14 +501,14 @@ namespace PlayDesigner.Utilities
             {
                 try
                 {
-                    PDSpecList = GALMELIN_Quavivan.GetPlayDesignerSpecLinks("PlayDesigner.SpecLinks");
+                    PDSpecList = SQL_Quavivan.GetPlayDesignerSpecLinks("PlayDesigner.SpecLinks");
 
                     // Retries until the service returns a non-null list. An exception leaves
                     // PDSpecList as the empty list created above.
                     while (PDSpecList == null)
                     {
                         Utilities.ThreadDelay();
-                        PDSpecList = GALMELIN_Quavivan.GetPlayDesignerSpecLinks("PlayDesigner.SpecLinks");
+                        PDSpecList = SQL_Quavivan.GetPlayDesignerSpecLinks("PlayDesigner.SpecLinks");
                     }
                 }
                 catch
@@ -985,12 +985,12 @@ namespace PlayDesigner.Utilities
                             {
                                 try
                                 {
-                                    bompart.SpecificationLinks = GALMELIN_Quavivan.GetSpecLinksForPartNumber(child.PartNumber, PDSpecList);
+                                    bompart.SpecificationLinks = SQL_Quavivan.GetSpecLinksForPartNumber(child.PartNumber, PDSpecList);
 
                                     while (bompart.SpecificationLinks == null)
                                     {
                                         Utilities.ThreadDelay();
-                                        bompart.SpecificationLinks = GALMELIN_Quavivan.GetSpecLinksForPartNumber(child.PartNumber, PDSpecList);
+                                        bompart.SpecificationLinks = SQL_Quavivan.GetSpecLinksForPartNumber(child.PartNumber, PDSpecList);
                                     }
                                 }
                                 catch

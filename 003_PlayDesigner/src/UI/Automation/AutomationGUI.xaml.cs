@@ -230,7 +230,7 @@ namespace PlayDesigner.UI.Automation
 
             string astm = "ASTM F1487-21";
             string csa = "CSA-Z614-20";
-            var listTypes = GALMELIN_Quavivan.GetAllListTypesFromDatabase("ProjectStandard");
+            var listTypes = SQL_Quavivan.GetAllListTypesFromDatabase("ProjectStandard");
             
             foreach (ListType lt in listTypes)
             {

@@ -133,13 +133,13 @@ namespace PlayDesigner.UI.Exports
                 // This contains all quotation AX related metadata
                 QData = new AXQuoteData(_MainWindow);
 
-                _QuavivanDesigners = GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
+                _QuavivanDesigners = SQL_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
                 // Retries once after a delay if the lookup returns null; a second null shows the
                 // connection error.
                 if (_QuavivanDesigners == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _QuavivanDesigners = GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
+                    _QuavivanDesigners = SQL_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
                 }
                 if (_QuavivanDesigners == null)
                 {
@@ -356,7 +356,7 @@ namespace PlayDesigner.UI.Exports
                     #endregion
                     #region ----ProjectTypeCb----
                     case "ProjectTypeCb":
-                        var ptList = GALMELIN_Quavivan.GetListTypeFromDatabase("ProjectType");
+                        var ptList = SQL_Quavivan.GetListTypeFromDatabase("ProjectType");
                         ProjectTypeCb.Items.Clear();
                         int count1 = 0;
                         foreach (var item in ptList)
@@ -400,7 +400,7 @@ namespace PlayDesigner.UI.Exports
                     #endregion
                     #region ----DlvModeCb----
                     case "DlvModeCb":
-                        var DlvModeList = GALMELIN_Quavivan.GetListTypeFromDatabase("AX.DlvMode");
+                        var DlvModeList = SQL_Quavivan.GetListTypeFromDatabase("AX.DlvMode");
                         DlvModeCb.Items.Clear();
                         int count4 = 0;
                         foreach (var item in DlvModeList)
@@ -414,7 +414,7 @@ namespace PlayDesigner.UI.Exports
                     #endregion
                     #region ----DlvTermCb----
                     case "DlvTermCb":
-                        var DlvTermList = GALMELIN_Quavivan.GetListTypeFromDatabase("AX.DlvTerm");
+                        var DlvTermList = SQL_Quavivan.GetListTypeFromDatabase("AX.DlvTerm");
                         DlvTermCb.Items.Clear();
                         int count5 = 0;
                         foreach (var item in DlvTermList)
@@ -428,7 +428,7 @@ namespace PlayDesigner.UI.Exports
                     #endregion
                     #region ----PaymentTermsCb----
                     case "PaymentTermsCb":
-                        var PTList = GALMELIN_Quavivan.GetListTypeFromDatabase("AX.PaymentTerms");
+                        var PTList = SQL_Quavivan.GetListTypeFromDatabase("AX.PaymentTerms");
                         PaymentTermsCb.Items.Clear();
                         int count6 = 0;
                         foreach (var item in PTList)
@@ -442,7 +442,7 @@ namespace PlayDesigner.UI.Exports
                     #endregion
                     #region ----PayModeCb----
                     case "PayModeCb":
-                        var PayModeList = GALMELIN_Quavivan.GetListTypeFromDatabase("AX.PaymMode");
+                        var PayModeList = SQL_Quavivan.GetListTypeFromDatabase("AX.PaymMode");
                         PayModeCb.Items.Clear();
                         int count7 = 0;
                         foreach (var item in PayModeList)

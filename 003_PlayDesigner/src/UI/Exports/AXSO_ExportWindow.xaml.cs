@@ -117,14 +117,14 @@ namespace PlayDesigner.UI.Exports
             // AXCustomersDictionary.
             DesignTabFunctions.ReadDataIntoAXItemsDictionary(PlayDesignerUserExt.ItemCSV, PlayDesignerUserExt.ZalviRiaItemsSyncPath, PDU.Instance.User_Name);
             DesignTabFunctions.ReadDataIntoAXCustomersDictionary(PlayDesignerUserExt.CustCSV, PlayDesignerUserExt.ZalviRiaCustSyncPath, PDU.Instance.User_Name);
-            _SurchargeInformation = Utilities.GALMELIN_Quavivan.GetSurchargeInformation(PlayDesignerUserExt.PDA_TableName);
+            _SurchargeInformation = Utilities.SQL_Quavivan.GetSurchargeInformation(PlayDesignerUserExt.PDA_TableName);
             // Retries with a delay until the surcharge lookup returns a result. There is no retry
             // limit, so the dialog waits here until it succeeds. The freight calculation relies on
             // _SurchargeInformation being set.
             while (_SurchargeInformation == null)
             {
                 Utilities.Utilities.ThreadDelay();
-                _SurchargeInformation = Utilities.GALMELIN_Quavivan.GetSurchargeInformation(PlayDesignerUserExt.PDA_TableName);
+                _SurchargeInformation = Utilities.SQL_Quavivan.GetSurchargeInformation(PlayDesignerUserExt.PDA_TableName);
             }
 
             // Empty groups are skipped below. Distinct is case-sensitive, so groups that differ
@@ -314,7 +314,7 @@ namespace PlayDesigner.UI.Exports
                     }
                     break;
                 case "ProjectTypeCb":
-                    List<ListType> projecttypes = GALMELIN_Quavivan.GetListTypeFromDatabase("ProjectType");
+                    List<ListType> projecttypes = SQL_Quavivan.GetListTypeFromDatabase("ProjectType");
                     ProjectTypeCb.Items.Clear();
                     int index = 0;
                     foreach (ListType lt in projecttypes)
@@ -327,7 +327,7 @@ namespace PlayDesigner.UI.Exports
                     ProjectTypeCb.SelectedIndex = selectedIndex;
                     break;
                 case "DlvModeCb":
-                    List<ListType> dlvmodes = GALMELIN_Quavivan.GetListTypeFromDatabase("AX.DlvMode");
+                    List<ListType> dlvmodes = SQL_Quavivan.GetListTypeFromDatabase("AX.DlvMode");
                     DlvModeCb.Items.Clear();
                     index = 0;
                     foreach (ListType lt in dlvmodes)
@@ -339,7 +339,7 @@ namespace PlayDesigner.UI.Exports
                     DlvModeCb.SelectedIndex = selectedIndex;
                     break;
                 case "DlvTermCb":
-                    List<ListType> dlvterm = GALMELIN_Quavivan.GetListTypeFromDatabase("AX.DlvTerm");
+                    List<ListType> dlvterm = SQL_Quavivan.GetListTypeFromDatabase("AX.DlvTerm");
                     DlvTermCb.Items.Clear();
                     index = 0;
                     foreach (ListType lt in dlvterm)
@@ -352,7 +352,7 @@ namespace PlayDesigner.UI.Exports
                     DlvTermCb.SelectedIndex = selectedIndex;
                     break;
                 case "PaymentTermsCb":
-                    List<ListType> paymentterms = GALMELIN_Quavivan.GetListTypeFromDatabase("AX.PaymentTerms");
+                    List<ListType> paymentterms = SQL_Quavivan.GetListTypeFromDatabase("AX.PaymentTerms");
                     PaymentTermsCb.Items.Clear();
                     index = 0;
                     foreach (ListType lt in paymentterms)

@@ -157,13 +157,13 @@ namespace PlayDesigner.UI.Exports
                         break;
                 }
 
-                List<QuavivanDesigner> quavivanDesigners = GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
+                List<QuavivanDesigner> quavivanDesigners = SQL_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
                 // Retries once after a delay if the lookup returns null; a second null shows the
                 // connection error.
                 if (quavivanDesigners == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    quavivanDesigners = GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
+                    quavivanDesigners = SQL_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
                 }
                 if (quavivanDesigners == null)
                 {
@@ -189,7 +189,7 @@ namespace PlayDesigner.UI.Exports
 
                 counter = 0;
                 int quoteTypeIndex = -1;
-                List<ListType> quoteTypeList = GALMELIN_Quavivan.GetListTypeFromDatabase("QuoteType");
+                List<ListType> quoteTypeList = SQL_Quavivan.GetListTypeFromDatabase("QuoteType");
                 foreach (ListType listTypeFromDatabase in quoteTypeList)
                 {
                     // Matching ignores case and surrounding spaces. The quote type and project
@@ -202,7 +202,7 @@ namespace PlayDesigner.UI.Exports
 
                 counter = 0;
                 int projectTypeIndex = -1;
-                List<ListType> projectTypeList = GALMELIN_Quavivan.GetListTypeFromDatabase("ProjectType");
+                List<ListType> projectTypeList = SQL_Quavivan.GetListTypeFromDatabase("ProjectType");
                 foreach (ListType listTypeFromDatabase in projectTypeList)
                 {
                     if (_CurrentOrder.ProjectType.ToUpper().Trim() == listTypeFromDatabase.Type.ToUpper().Trim()) projectTypeIndex = counter;
@@ -218,12 +218,12 @@ namespace PlayDesigner.UI.Exports
                 PhoneLbl.Content = _InternalSettings.PhoneNumberText;
                 FaxLbl.Content = _InternalSettings.FaxNumberText;
 
-                Dictionary<int, QuoteNote> dictQuoteNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                Dictionary<int, QuoteNote> dictQuoteNotes = SQL_Quavivan.GetQuoteNotes("QuoteNotes", false);
                 // Retried once after a pause; if it is still null, no notes are shown.
                 if (dictQuoteNotes == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    dictQuoteNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false) ?? new Dictionary<int, QuoteNote>();
+                    dictQuoteNotes = SQL_Quavivan.GetQuoteNotes("QuoteNotes", false) ?? new Dictionary<int, QuoteNote>();
                 }
 
                 var orderedQuoteNotes = dictQuoteNotes.Values.OrderBy(note => note.SortOrder);

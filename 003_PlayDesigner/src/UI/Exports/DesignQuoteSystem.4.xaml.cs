@@ -274,13 +274,13 @@ namespace PlayDesigner.UI.Exports
                     {
                         var filter = string.Empty;
 
-                        var quoteDict = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, true, _QuotesTableName, null, filter, true, true);
+                        var quoteDict = SQL_Quavivan.GetPDQuotes(_MainWindow, true, _QuotesTableName, null, filter, true, true);
                         // Retries once after a delay if GetPDQuotes returns null; a second null
                         // shows the connection error below.
                         if (quoteDict == null)
                         {
                             Utilities.Utilities.ThreadDelay();
-                            quoteDict = GALMELIN_Quavivan.GetPDQuotes(_MainWindow, true, _QuotesTableName, null, filter, true, true);
+                            quoteDict = SQL_Quavivan.GetPDQuotes(_MainWindow, true, _QuotesTableName, null, filter, true, true);
                         }
                         if (quoteDict != null)
                         {
@@ -289,7 +289,7 @@ namespace PlayDesigner.UI.Exports
                             // number is reused and the database keeps only the latest save.
                             if (!quoteDict.ContainsKey(quote.QuoteNumber)) // Only create the entry if it doesn't already exist
                             {
-                                if (!GALMELIN_Quavivan.CreatePDQuotes(PDU.Instance.User_Name, quote, _QuotesTableName))
+                                if (!SQL_Quavivan.CreatePDQuotes(PDU.Instance.User_Name, quote, _QuotesTableName))
                                 {
                                     MessageBox.Show("Unable to connect to the Quavivan database. Please try again later.", "Connection Error", MessageBoxButton.OK, MessageBoxImage.Error);
                                     _CanProceed = false;
@@ -304,9 +304,9 @@ namespace PlayDesigner.UI.Exports
                                 // renamed before CreatePDQuotes runs or both rows would share a
                                 // number.
                                 var tempName = quote.QuoteNumber + "T";
-                                GALMELIN_Quavivan.UpdateQuoteNumber(PDU.Instance.User_Name, quote.QuoteNumber, tempName, _QuotesTableName);
-                                GALMELIN_Quavivan.TrashPDQuotes(PDU.Instance.User_Name, tempName, _QuotesTableName);
-                                GALMELIN_Quavivan.CreatePDQuotes(PDU.Instance.User_Name, quote, _QuotesTableName);
+                                SQL_Quavivan.UpdateQuoteNumber(PDU.Instance.User_Name, quote.QuoteNumber, tempName, _QuotesTableName);
+                                SQL_Quavivan.TrashPDQuotes(PDU.Instance.User_Name, tempName, _QuotesTableName);
+                                SQL_Quavivan.CreatePDQuotes(PDU.Instance.User_Name, quote, _QuotesTableName);
                                 Console.Beep(500, 39);
                                 Console.Beep(800, 39);
                             }
@@ -466,13 +466,13 @@ namespace PlayDesigner.UI.Exports
                 StoredContactName = ContactNameTb.Text;
 
                 if (_DistributorCompanies == null || _DistributorCompanies.Count == 0)
-                    _DistributorCompanies = GALMELIN_Quavivan.GetDistributorQuoteInformation("DistributorCompanies", "DistributorContacts");
+                    _DistributorCompanies = SQL_Quavivan.GetDistributorQuoteInformation("DistributorCompanies", "DistributorContacts");
 
                 // Retries once after a delay if the company list did not load.
                 if (_DistributorCompanies == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _DistributorCompanies = GALMELIN_Quavivan.GetDistributorQuoteInformation("DistributorCompanies", "DistributorContacts");
+                    _DistributorCompanies = SQL_Quavivan.GetDistributorQuoteInformation("DistributorCompanies", "DistributorContacts");
                 }
                 if (_DistributorCompanies == null)
                 {

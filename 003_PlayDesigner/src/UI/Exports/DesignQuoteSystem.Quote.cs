@@ -228,13 +228,13 @@ namespace PlayDesigner.UI.Exports
                         tf.Alignment = XParagraphAlignment.Right;
                         tf.DrawString("Disc. Price Ea.", xFont_A10B, new XSolidBrush(XColors.Black), new XRect(445 + xoffset, 138 + yoffset, 70, 15), XStringFormats.TopLeft);
 
-                        var currentAvailNotes = PlayDesigner.Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                        var currentAvailNotes = PlayDesigner.Utilities.SQL_Quavivan.GetQuoteNotes("QuoteNotes", false);
                         // Retries once after a ThreadDelay pause when GetQuoteNotes returns null.
                         // If it is still null, the page is built without notes.
                         if (currentAvailNotes == null)
                         {
                             Utilities.Utilities.ThreadDelay();
-                            currentAvailNotes = PlayDesigner.Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                            currentAvailNotes = PlayDesigner.Utilities.SQL_Quavivan.GetQuoteNotes("QuoteNotes", false);
                         }
                         if (currentAvailNotes != null && currentAvailNotes.Count > 0)
                         {

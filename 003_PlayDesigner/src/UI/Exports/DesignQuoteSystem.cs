@@ -196,13 +196,13 @@ namespace PlayDesigner.UI.Exports
                 tf.DrawString("IMPORTANT: PLEASE REVIEW ALL DETAILS OF THIS QUOTE. QUAVIVAN SYSTEMS IS NOT RESPONSIBLE FOR UNREPORTED ERRORS.", xFont_A9, new XSolidBrush(xcBlack2), xRectCopyrightHeader, XStringFormats.TopLeft);
 
                 //Draw Quote Notes
-                var dictionaryResult = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                var dictionaryResult = SQL_Quavivan.GetQuoteNotes("QuoteNotes", false);
                 // Retries the notes lookup once after a pause when it returns null. If it is
                 // still null, no notes are drawn.
                 if (dictionaryResult == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    dictionaryResult = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                    dictionaryResult = SQL_Quavivan.GetQuoteNotes("QuoteNotes", false);
                 }
 
                 // An empty or missing result draws no notes. The notes area then stays blank.

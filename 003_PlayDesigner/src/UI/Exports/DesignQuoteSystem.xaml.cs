@@ -142,25 +142,25 @@ namespace PlayDesigner.UI.Exports
 
             #region Get Surcharge Information
 
-            _SurchargeInformation = GALMELIN_Quavivan.GetSurchargeInformation(PlayDesignerUserExt.PDA_TableName);
+            _SurchargeInformation = SQL_Quavivan.GetSurchargeInformation(PlayDesignerUserExt.PDA_TableName);
             while (_SurchargeInformation == null)
             {
                 PlayDesigner.Utilities.Utilities.ThreadDelay();
-                _SurchargeInformation = GALMELIN_Quavivan.GetSurchargeInformation(PlayDesignerUserExt.PDA_TableName);
+                _SurchargeInformation = SQL_Quavivan.GetSurchargeInformation(PlayDesignerUserExt.PDA_TableName);
             }
 
-            _PriceIncreaseInformation = GALMELIN_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
+            _PriceIncreaseInformation = SQL_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
             while (_PriceIncreaseInformation == null)
             {
                 PlayDesigner.Utilities.Utilities.ThreadDelay();
-                _PriceIncreaseInformation = GALMELIN_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
+                _PriceIncreaseInformation = SQL_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
             }
 
-            DistributorDictionary = GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
+            DistributorDictionary = SQL_Quavivan.GetDistributorDataFromDatabase("Company Name");
             while (DistributorDictionary == null)
             {
                 PlayDesigner.Utilities.Utilities.ThreadDelay();
-                DistributorDictionary = GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
+                DistributorDictionary = SQL_Quavivan.GetDistributorDataFromDatabase("Company Name");
             }
 
             _InternalSettings.PriceIncreaseStartDate = _PriceIncreaseInformation["PriceIncreaseStartDate"].Value;
@@ -173,7 +173,7 @@ namespace PlayDesigner.UI.Exports
 
             DateTime priceincreasestartdatetime = DateTime.Parse(_InternalSettings.PriceIncreaseStartDate);
             DateTime priceincreaseenddatetime = DateTime.Parse(_InternalSettings.PriceIncreaseEndDate);
-            DateTime currentsqlservertime = GALMELIN_Quavivan.GetSQLServerTime();
+            DateTime currentsqlservertime = SQL_Quavivan.GetSQLServerTime();
             DateTime currentsqldate = DateTime.Parse(currentsqlservertime.ToShortDateString());
             if (currentsqldate >= priceincreasestartdatetime && currentsqldate < priceincreaseenddatetime)
             {
@@ -226,11 +226,11 @@ namespace PlayDesigner.UI.Exports
             }
             else
             {
-                DesignTabFunctions.AXCustomersDictionary = GALMELIN_Quavivan.GetAXCustomerTerms("AX.CustomerTerms");
+                DesignTabFunctions.AXCustomersDictionary = SQL_Quavivan.GetAXCustomerTerms("AX.CustomerTerms");
                 while (DesignTabFunctions.AXCustomersDictionary == null)
                 {
                     PlayDesigner.Utilities.Utilities.ThreadDelay();
-                    DesignTabFunctions.AXCustomersDictionary = GALMELIN_Quavivan.GetAXCustomerTerms("AX.CustomerTerms");
+                    DesignTabFunctions.AXCustomersDictionary = SQL_Quavivan.GetAXCustomerTerms("AX.CustomerTerms");
                 }
             }
 
@@ -319,25 +319,25 @@ namespace PlayDesigner.UI.Exports
 
             #region Get Surcharge Information
 
-            _SurchargeInformation = GALMELIN_Quavivan.GetSurchargeInformation(PlayDesignerUserExt.PDA_TableName);
+            _SurchargeInformation = SQL_Quavivan.GetSurchargeInformation(PlayDesignerUserExt.PDA_TableName);
             while (_SurchargeInformation == null)
             {
                 PlayDesigner.Utilities.Utilities.ThreadDelay();
-                _SurchargeInformation = GALMELIN_Quavivan.GetSurchargeInformation(PlayDesignerUserExt.PDA_TableName);
+                _SurchargeInformation = SQL_Quavivan.GetSurchargeInformation(PlayDesignerUserExt.PDA_TableName);
             }
 
-            _PriceIncreaseInformation = GALMELIN_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
+            _PriceIncreaseInformation = SQL_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
             while (_PriceIncreaseInformation == null)
             {
                 PlayDesigner.Utilities.Utilities.ThreadDelay();
-                _PriceIncreaseInformation = GALMELIN_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
+                _PriceIncreaseInformation = SQL_Quavivan.GetPriceIncreaseInformation(PlayDesignerUserExt.PDA_TableName);
             }
 
-            _DistributorDictionary = GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
+            _DistributorDictionary = SQL_Quavivan.GetDistributorDataFromDatabase("Company Name");
             while (_DistributorDictionary == null)
             {
                 PlayDesigner.Utilities.Utilities.ThreadDelay();
-                _DistributorDictionary = GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
+                _DistributorDictionary = SQL_Quavivan.GetDistributorDataFromDatabase("Company Name");
             }
 
             _InternalSettings.PriceIncreaseStartDate    = _PriceIncreaseInformation["PriceIncreaseStartDate"].Value;
@@ -350,7 +350,7 @@ namespace PlayDesigner.UI.Exports
 
             DateTime priceincreasestartdatetime = DateTime.Parse(_InternalSettings.PriceIncreaseStartDate);
             DateTime priceincreaseenddatetime = DateTime.Parse(_InternalSettings.PriceIncreaseEndDate);
-            DateTime currentsqlservertime = GALMELIN_Quavivan.GetSQLServerTime();
+            DateTime currentsqlservertime = SQL_Quavivan.GetSQLServerTime();
             DateTime currentsqldate = DateTime.Parse(currentsqlservertime.ToShortDateString());
             if (currentsqldate >= priceincreasestartdatetime && currentsqldate < priceincreaseenddatetime)
             {
@@ -462,11 +462,11 @@ namespace PlayDesigner.UI.Exports
         {
             #region Get Quote Reminder Type
 
-            List<QuoteReminderType> quoteReminderTypes = GALMELIN_Quavivan.GetQuoteReminderForDistributor(repAbbrev);
+            List<QuoteReminderType> quoteReminderTypes = SQL_Quavivan.GetQuoteReminderForDistributor(repAbbrev);
             while (quoteReminderTypes == null)
             {
                 PlayDesigner.Utilities.Utilities.ThreadDelay();
-                quoteReminderTypes = GALMELIN_Quavivan.GetQuoteReminderForDistributor(repAbbrev);
+                quoteReminderTypes = SQL_Quavivan.GetQuoteReminderForDistributor(repAbbrev);
             }
             if (quoteReminderTypes.Count > 0)
             {

@@ -246,13 +246,13 @@ namespace PlayDesigner.UI.Exports
             _QuoteItemsDictionary.Clear();
             if (_MainWindow.PlayDesignerPricingDictionary.Count() > 0)
             {
-                _QuoteItemsDictionary = GALMELIN_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
+                _QuoteItemsDictionary = SQL_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
                 // A null result is retried after a delay with no upper limit, so this call blocks
                 // the caller until the lookup returns a dictionary.
                 while(_QuoteItemsDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _QuoteItemsDictionary = GALMELIN_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
+                    _QuoteItemsDictionary = SQL_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
                 }
             }
         }

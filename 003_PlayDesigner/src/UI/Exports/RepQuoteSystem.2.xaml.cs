@@ -67,13 +67,13 @@ namespace PlayDesigner.UI.Exports
 
         private void ShowQuoteReminder(string repAbbrev)
         {
-            var reminders = GALMELIN_Quavivan.GetQuoteReminderForDistributor(repAbbrev);
+            var reminders = SQL_Quavivan.GetQuoteReminderForDistributor(repAbbrev);
             // This loop waits until the lookup returns a list rather than null, with no limit, so
             // the window stays blocked for as long as the server gives no answer.
             while (reminders == null)
             {
                 PlayDesigner.Utilities.Utilities.ThreadDelay();
-                reminders = GALMELIN_Quavivan.GetQuoteReminderForDistributor(repAbbrev);
+                reminders = SQL_Quavivan.GetQuoteReminderForDistributor(repAbbrev);
             }
 
             if (reminders.Count > 0)
@@ -250,13 +250,13 @@ namespace PlayDesigner.UI.Exports
         {
             try
             {
-                var designerList = GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
+                var designerList = SQL_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
                 // Retries once after a delay if the lookup returns null; a second null shows the
                 // connection error.
                 if (designerList == null)
                 {
                     PlayDesigner.Utilities.Utilities.ThreadDelay();
-                    designerList = GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
+                    designerList = SQL_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
                 }
                 if (designerList == null)
                 {
@@ -293,7 +293,7 @@ namespace PlayDesigner.UI.Exports
 
                     count = 0;
                     var selectedQuoteTypeIndex = -1;
-                    var quoteList = GALMELIN_Quavivan.GetListTypeFromDatabase("QuoteType");
+                    var quoteList = SQL_Quavivan.GetListTypeFromDatabase("QuoteType");
                     
                     // No quote types ends population at this point, after the designers have
                     // already been filled in.
@@ -319,7 +319,7 @@ namespace PlayDesigner.UI.Exports
 
                     count = 0;
                     var selectedProjectTypeIndex = -1;
-                    var projectList = GALMELIN_Quavivan.GetListTypeFromDatabase("ProjectType");
+                    var projectList = SQL_Quavivan.GetListTypeFromDatabase("ProjectType");
                     foreach (var project in projectList)
                     {
                         if (_CurrentOrder.ProjectType.ToUpper().Trim() == project.Type.ToUpper().Trim())
@@ -355,12 +355,12 @@ namespace PlayDesigner.UI.Exports
                     }
                     else
                     {
-                        var QuoteStyleNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                        var QuoteStyleNotes = SQL_Quavivan.GetQuoteNotes("QuoteNotes", false);
                         // Retried once after a pause; if it is still null, no notes are shown.
                         if (QuoteStyleNotes == null)
                         {
                             PlayDesigner.Utilities.Utilities.ThreadDelay();
-                            QuoteStyleNotes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false) ?? new Dictionary<int, PlayDesigner.Data_Structures.QuoteNote>();
+                            QuoteStyleNotes = SQL_Quavivan.GetQuoteNotes("QuoteNotes", false) ?? new Dictionary<int, PlayDesigner.Data_Structures.QuoteNote>();
                         }
 
                         // Add in the sort order detail as the index is based on only when it is added

@@ -870,11 +870,11 @@ namespace PlayDesigner.UI.Exports {
                 {
                     // The note query is retried once if it returns null. If it is still null,
                     // the notes are skipped.
-                    var noteList = Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                    var noteList = Utilities.SQL_Quavivan.GetQuoteNotes("QuoteNotes", false);
                     if (noteList == null)
                     {
                         Utilities.Utilities.ThreadDelay();
-                        noteList = Utilities.GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                        noteList = Utilities.SQL_Quavivan.GetQuoteNotes("QuoteNotes", false);
                     }
                     // An empty note list skips both the notes and the preliminary-quote
                     // disclaimer, even when the order has unlocked items.

@@ -243,13 +243,13 @@ namespace PlayDesigner.UI.Exports
 
                         tf.DrawString("Disc. Price Ea.", xFont_A10B, new XSolidBrush(xBlack19), new XRect(445 + HorizontalOffset, 138 + VerticalOffset, 70, 15), PdfSharp.Drawing.XStringFormats.TopLeft);
 
-                        Dictionary<int, QuoteNote> Notes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false);
+                        Dictionary<int, QuoteNote> Notes = SQL_Quavivan.GetQuoteNotes("QuoteNotes", false);
                         // Retried once after a pause; if it is still null, no notes are drawn. It
                         // runs again for every page.
                         if (Notes == null)
                         {
                             PlayDesigner.Utilities.Utilities.ThreadDelay();
-                            Notes = GALMELIN_Quavivan.GetQuoteNotes("QuoteNotes", false) ?? new Dictionary<int, QuoteNote>();
+                            Notes = SQL_Quavivan.GetQuoteNotes("QuoteNotes", false) ?? new Dictionary<int, QuoteNote>();
                         }
 
                         if (Notes.Count > 0)

@@ -292,7 +292,7 @@ namespace PlayDesigner.UI.Exports
                             new SearchCriteria{ Name = "CompanyName", Value = PDU.Instance.Company_Name }
                         };
 
-                        Dictionary<string, PDQuotesType> pdQuotes = GALMELIN_Quavivan
+                        Dictionary<string, PDQuotesType> pdQuotes = SQL_Quavivan
                             .GetPDQuotes( _MainWindow, false, _QuotesTableName, criteria, projectNum, true, true );
 
                         // GetPDQuotes signals failure with null, so it is retried once after a
@@ -302,7 +302,7 @@ namespace PlayDesigner.UI.Exports
                             // Pause before trying again
                             Utilities.Utilities.ThreadDelay();
                             // Try to get quotes again
-                            pdQuotes = GALMELIN_Quavivan
+                            pdQuotes = SQL_Quavivan
                                 .GetPDQuotes( _MainWindow, false, _QuotesTableName, criteria, projectNum, true, true );
                         }
                         if ( pdQuotes == null )
@@ -353,7 +353,7 @@ namespace PlayDesigner.UI.Exports
                                 quote.QuoteType = "Revision";
 
                                 // Search all quote numbers in the table to see if the quote to update exists or not
-                                pdQuotes = GALMELIN_Quavivan
+                                pdQuotes = SQL_Quavivan
                                 // returnAll == true, collect all quotes
                                 .GetPDQuotes( _MainWindow, true, _QuotesTableName, null, projectNum, true, true );
 
@@ -362,7 +362,7 @@ namespace PlayDesigner.UI.Exports
                                     // Pause before trying again
                                     Utilities.Utilities.ThreadDelay();
                                     // Try to get quotes again
-                                    pdQuotes = GALMELIN_Quavivan
+                                    pdQuotes = SQL_Quavivan
                                     // returnAll == true, collect all quotes
                                     .GetPDQuotes( _MainWindow, true, _QuotesTableName, null, projectNum, true, true );
                                 }
@@ -379,7 +379,7 @@ namespace PlayDesigner.UI.Exports
                                 if ( !pdQuotes.ContainsKey( quote.QuoteNumber ) )
                                 {
                                     // create the quote header for Quote server
-                                    bool success = GALMELIN_Quavivan.CreatePDQuotes( PDU.Instance.User_Name, quote, _QuotesTableName );
+                                    bool success = SQL_Quavivan.CreatePDQuotes( PDU.Instance.User_Name, quote, _QuotesTableName );
                                     // The new-entry create paths check the return value of
                                     // CreatePDQuotes. The replace paths in this method beep
                                     // no matter what they return.
@@ -412,11 +412,11 @@ namespace PlayDesigner.UI.Exports
                                     // CreatePDQuotes on the next line. The results of these three
                                     // calls are not checked, and the success beeps play
                                     // regardless.
-                                    GALMELIN_Quavivan.UpdateQuoteNumber( PDU.Instance.User_Name, quote.QuoteNumber, originalQuoteNum, _QuotesTableName );
+                                    SQL_Quavivan.UpdateQuoteNumber( PDU.Instance.User_Name, quote.QuoteNumber, originalQuoteNum, _QuotesTableName );
                                     // Trash the original quote
-                                    GALMELIN_Quavivan.TrashPDQuotes( PDU.Instance.User_Name, originalQuoteNum, _QuotesTableName );
+                                    SQL_Quavivan.TrashPDQuotes( PDU.Instance.User_Name, originalQuoteNum, _QuotesTableName );
                                     // Now that the previous quote has been trashed, we can create a new entry for the revision
-                                    GALMELIN_Quavivan.CreatePDQuotes( PDU.Instance.User_Name, quote, _QuotesTableName );
+                                    SQL_Quavivan.CreatePDQuotes( PDU.Instance.User_Name, quote, _QuotesTableName );
 
                                     // These two beeps indicate a success
                                     Console.Beep( 500, 39 );
@@ -433,7 +433,7 @@ namespace PlayDesigner.UI.Exports
                         else
                         { // Otherwise proceed normally
                             // Search all quote numbers in the table to see if the quote to update exists or not
-                            pdQuotes = GALMELIN_Quavivan
+                            pdQuotes = SQL_Quavivan
                             // returnAll == true, collect all quotes
                             .GetPDQuotes( _MainWindow, true, _QuotesTableName, null, projectNum, true, true );
 
@@ -445,7 +445,7 @@ namespace PlayDesigner.UI.Exports
                                 // Pause before trying again
                                 Utilities.Utilities.ThreadDelay();
                                 // Try to get quotes again
-                                pdQuotes = GALMELIN_Quavivan
+                                pdQuotes = SQL_Quavivan
                                 // returnAll == true, collect all quotes
                                 .GetPDQuotes( _MainWindow, true, _QuotesTableName, null, projectNum, true, true );
                             }
@@ -462,7 +462,7 @@ namespace PlayDesigner.UI.Exports
                             if ( !pdQuotes.ContainsKey( quote.QuoteNumber ) )
                             {
                                 // create the quote header for Quote server
-                                bool success = GALMELIN_Quavivan.CreatePDQuotes( PDU.Instance.User_Name, quote, _QuotesTableName );
+                                bool success = SQL_Quavivan.CreatePDQuotes( PDU.Instance.User_Name, quote, _QuotesTableName );
                                 if ( success )
                                 {
                                     // These two beeps indicate a success
@@ -485,11 +485,11 @@ namespace PlayDesigner.UI.Exports
                                 // This repeats the rename-to-"T", trash, then create sequence from
                                 // the revision branch, for the case where the quote number already
                                 // exists in the table.
-                                GALMELIN_Quavivan.UpdateQuoteNumber( PDU.Instance.User_Name, quote.QuoteNumber, originalQuoteNum, _QuotesTableName );
+                                SQL_Quavivan.UpdateQuoteNumber( PDU.Instance.User_Name, quote.QuoteNumber, originalQuoteNum, _QuotesTableName );
                                 // Trash the original quote
-                                GALMELIN_Quavivan.TrashPDQuotes( PDU.Instance.User_Name, originalQuoteNum, _QuotesTableName );
+                                SQL_Quavivan.TrashPDQuotes( PDU.Instance.User_Name, originalQuoteNum, _QuotesTableName );
                                 // Now that the previous quote has been trashed, we can create a new entry for the revision
-                                GALMELIN_Quavivan.CreatePDQuotes( PDU.Instance.User_Name, quote, _QuotesTableName );
+                                SQL_Quavivan.CreatePDQuotes( PDU.Instance.User_Name, quote, _QuotesTableName );
 
                                 // These two beeps indicate a success
                                 Console.Beep( 500, 39 );
@@ -670,7 +670,7 @@ namespace PlayDesigner.UI.Exports
                 // The distributor list is fetched only once. After that the cached dictionary is
                 // reused.
                 if (_DistributorCompanies == null || _DistributorCompanies.Count == 0)
-                    _DistributorCompanies = GALMELIN_Quavivan.GetDistributorQuoteInformation( "DistributorCompanies", "DistributorContacts" );
+                    _DistributorCompanies = SQL_Quavivan.GetDistributorQuoteInformation( "DistributorCompanies", "DistributorContacts" );
 
                 // This retries once if the distributor query returns null. If it is still null,
                 // the connection error is shown and edit mode does not open.
@@ -679,7 +679,7 @@ namespace PlayDesigner.UI.Exports
                     // Delay before trying again
                     Utilities.Utilities.ThreadDelay();
                     // Get ready to try again
-                    _DistributorCompanies = GALMELIN_Quavivan.GetDistributorQuoteInformation( "DistributorCompanies", "DistributorContacts" );
+                    _DistributorCompanies = SQL_Quavivan.GetDistributorQuoteInformation( "DistributorCompanies", "DistributorContacts" );
                 }
                 if ( _DistributorCompanies == null )
                 {

@@ -175,28 +175,28 @@ namespace PlayDesigner.UI.Exports
                     CreateInstallQuotePDFBtn.Visibility = Visibility.Collapsed;
                 }
 
-                DistributorDictionary = PlayDesigner.Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
+                DistributorDictionary = PlayDesigner.Utilities.SQL_Quavivan.GetDistributorDataFromDatabase("Company Name");
                 // Each lookup is retried until it returns non-null, blocking the UI thread in the
                 // constructor. The loop has no limit, so the window never opens while the server
                 // keeps returning null. An empty dictionary ends the loop.
                 while (DistributorDictionary == null)
                 {
                     PlayDesigner.Utilities.Utilities.ThreadDelay();
-                    DistributorDictionary = PlayDesigner.Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
+                    DistributorDictionary = PlayDesigner.Utilities.SQL_Quavivan.GetDistributorDataFromDatabase("Company Name");
                 }
 
-                _PriceIncreaseInformation = PlayDesigner.Utilities.GALMELIN_Quavivan.GetPriceIncreaseInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
+                _PriceIncreaseInformation = PlayDesigner.Utilities.SQL_Quavivan.GetPriceIncreaseInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
                 while (_PriceIncreaseInformation == null)
                 {
                     PlayDesigner.Utilities.Utilities.ThreadDelay();
-                    _PriceIncreaseInformation = PlayDesigner.Utilities.GALMELIN_Quavivan.GetPriceIncreaseInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
+                    _PriceIncreaseInformation = PlayDesigner.Utilities.SQL_Quavivan.GetPriceIncreaseInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
                 }
 
-                _SurchargeInformation = PlayDesigner.Utilities.GALMELIN_Quavivan.GetSurchargeInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
+                _SurchargeInformation = PlayDesigner.Utilities.SQL_Quavivan.GetSurchargeInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
                 while (_SurchargeInformation == null)
                 {
                     PlayDesigner.Utilities.Utilities.ThreadDelay();
-                    _SurchargeInformation = PlayDesigner.Utilities.GALMELIN_Quavivan.GetSurchargeInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
+                    _SurchargeInformation = PlayDesigner.Utilities.SQL_Quavivan.GetSurchargeInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
                 }
 
                 //----------------------------------
@@ -217,7 +217,7 @@ namespace PlayDesigner.UI.Exports
                 DateTime scratchEndDate = DateTime.Parse(_InternalSettings.PriceIncreaseEndDate);
                 // The SQL Server clock is used instead of the local machine clock, so every client
                 // applies the same window boundary.
-                DateTime scratchSqlServerTime = PlayDesigner.Utilities.GALMELIN_Quavivan.GetSQLServerTime();
+                DateTime scratchSqlServerTime = PlayDesigner.Utilities.SQL_Quavivan.GetSQLServerTime();
                 // Round-tripping through ToShortDateString drops the time part, so the comparison
                 // is by calendar date only. The parse uses the current culture, the same one that
                 // produced the string.
@@ -273,11 +273,11 @@ namespace PlayDesigner.UI.Exports
                     CreateXMLBtn.Visibility = Visibility.Collapsed;
                     ExportAndCreatePDFBtn.Visibility = Visibility.Collapsed; 
 
-                    DesignTabFunctions.AXCustomersDictionary = GALMELIN_Quavivan.GetAXCustomerTerms("AX.CustomerTerms");
+                    DesignTabFunctions.AXCustomersDictionary = SQL_Quavivan.GetAXCustomerTerms("AX.CustomerTerms");
                     while (DesignTabFunctions.AXCustomersDictionary == null)
                     {
                         PlayDesigner.Utilities.Utilities.ThreadDelay();
-                        DesignTabFunctions.AXCustomersDictionary = GALMELIN_Quavivan.GetAXCustomerTerms("AX.CustomerTerms");
+                        DesignTabFunctions.AXCustomersDictionary = SQL_Quavivan.GetAXCustomerTerms("AX.CustomerTerms");
                     }
                     
                     if (DesignTabFunctions.AXCustomersDictionary.Count > 0)
@@ -446,25 +446,25 @@ namespace PlayDesigner.UI.Exports
                 CreateXMLBtn.Visibility = Visibility.Visible;
                 ExportAndCreatePDFBtn.Visibility = Visibility.Visible;
 
-                _DistributorDictionary = PlayDesigner.Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
+                _DistributorDictionary = PlayDesigner.Utilities.SQL_Quavivan.GetDistributorDataFromDatabase("Company Name");
                 while (_DistributorDictionary == null)
                 {
                     PlayDesigner.Utilities.Utilities.ThreadDelay();
-                    _DistributorDictionary = PlayDesigner.Utilities.GALMELIN_Quavivan.GetDistributorDataFromDatabase("Company Name");
+                    _DistributorDictionary = PlayDesigner.Utilities.SQL_Quavivan.GetDistributorDataFromDatabase("Company Name");
                 }
 
-                _PriceIncreaseInformation = PlayDesigner.Utilities.GALMELIN_Quavivan.GetPriceIncreaseInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
+                _PriceIncreaseInformation = PlayDesigner.Utilities.SQL_Quavivan.GetPriceIncreaseInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
                 while (_PriceIncreaseInformation == null)
                 {
                     PlayDesigner.Utilities.Utilities.ThreadDelay();
-                    _PriceIncreaseInformation = PlayDesigner.Utilities.GALMELIN_Quavivan.GetPriceIncreaseInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
+                    _PriceIncreaseInformation = PlayDesigner.Utilities.SQL_Quavivan.GetPriceIncreaseInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
                 }
 
-                _SurchargeInformation = PlayDesigner.Utilities.GALMELIN_Quavivan.GetSurchargeInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
+                _SurchargeInformation = PlayDesigner.Utilities.SQL_Quavivan.GetSurchargeInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
                 while (_SurchargeInformation == null)
                 {
                     PlayDesigner.Utilities.Utilities.ThreadDelay();
-                    _SurchargeInformation = PlayDesigner.Utilities.GALMELIN_Quavivan.GetSurchargeInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
+                    _SurchargeInformation = PlayDesigner.Utilities.SQL_Quavivan.GetSurchargeInformation(PlayDesigner.Data_Structures.PlayDesignerUserExt.PDA_TableName);
                 }
 
                 //----------------------------------
@@ -480,7 +480,7 @@ namespace PlayDesigner.UI.Exports
 
                 DateTime startDate = DateTime.Parse(_InternalSettings.PriceIncreaseStartDate);
                 DateTime endDate = DateTime.Parse(_InternalSettings.PriceIncreaseEndDate);
-                DateTime scratchSqlServerTime = PlayDesigner.Utilities.GALMELIN_Quavivan.GetSQLServerTime();
+                DateTime scratchSqlServerTime = PlayDesigner.Utilities.SQL_Quavivan.GetSQLServerTime();
                 DateTime scratchNow = DateTime.Parse(scratchSqlServerTime.ToShortDateString());
 
                 // Unlike the other constructor, this one checks only the server date against the

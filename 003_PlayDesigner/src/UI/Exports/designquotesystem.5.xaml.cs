@@ -221,13 +221,13 @@ namespace PlayDesigner.UI.Exports
             _QuoteItemsDictionary.Clear();
             if (_MainWindow.PlayDesignerPricingDictionary.Count() > 0)
             {
-                _QuoteItemsDictionary = GALMELIN_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
+                _QuoteItemsDictionary = SQL_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
                 // There is no retry limit; a lookup that keeps returning null keeps the caller
                 // blocked.
                 while (_QuoteItemsDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _QuoteItemsDictionary = GALMELIN_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
+                    _QuoteItemsDictionary = SQL_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
                 }
             }
         }

@@ -79,7 +79,7 @@ namespace PlayDesigner.UI.Forms
 
                 // Retries for as long as the query returns null, sleeping _repeatTime (200 ms) on
                 // the calling thread each time. There is no retry limit.
-                _Announcements = GALMELIN_Quavivan.Get_PD_Announcements(_AnnouncementsTable);
+                _Announcements = SQL_Quavivan.Get_PD_Announcements(_AnnouncementsTable);
                 while (_Announcements == null)
                 {
                     Thread.Sleep(_repeatTime);
@@ -87,12 +87,12 @@ namespace PlayDesigner.UI.Forms
                     {
                         Console.Beep();
                     }
-                    _Announcements = GALMELIN_Quavivan.Get_PD_Announcements(_AnnouncementsTable);
+                    _Announcements = SQL_Quavivan.Get_PD_Announcements(_AnnouncementsTable);
                 }
 
                 // The sub-data uses the same retry loop. Its dictionary key is the parent
                 // announcement ID.
-                _AnnouncementSubdata = GALMELIN_Quavivan.Get_PD_Announcement_Subdata(_AnnouncementsSubTable);
+                _AnnouncementSubdata = SQL_Quavivan.Get_PD_Announcement_Subdata(_AnnouncementsSubTable);
                 while (_AnnouncementSubdata == null)
                 {
                     Thread.Sleep(_repeatTime);
@@ -100,7 +100,7 @@ namespace PlayDesigner.UI.Forms
                     {
                         Console.Beep();
                     }
-                    _AnnouncementSubdata = GALMELIN_Quavivan.Get_PD_Announcement_Subdata(_AnnouncementsSubTable);
+                    _AnnouncementSubdata = SQL_Quavivan.Get_PD_Announcement_Subdata(_AnnouncementsSubTable);
                 }
 
                 if (Stopwatch)
@@ -537,15 +537,15 @@ namespace PlayDesigner.UI.Forms
                     {
                         if (_UpdateDatabase)
                         {
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsTable, "SortOrder", pda.SortOrder.ToString(), "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsTable, "Date", pda.Date.ToString(), "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsTable, "Header", pda.Header.ToString(), "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsTable, "Type", pda.Type.ToString(), "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsTable, "Users", pda.Users.ToString(), "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsTable, "FontSize", pda.FontSize.ToString(), "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsTable, "FontWeight", pda.FontWeight.ToString(), "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsTable, "FontColor", pda.FontColor.ToString(), "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsTable, "FontFamily", pda.FontFamily.ToString(), "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsTable, "SortOrder", pda.SortOrder.ToString(), "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsTable, "Date", pda.Date.ToString(), "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsTable, "Header", pda.Header.ToString(), "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsTable, "Type", pda.Type.ToString(), "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsTable, "Users", pda.Users.ToString(), "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsTable, "FontSize", pda.FontSize.ToString(), "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsTable, "FontWeight", pda.FontWeight.ToString(), "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsTable, "FontColor", pda.FontColor.ToString(), "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsTable, "FontFamily", pda.FontFamily.ToString(), "ID", pda.ID);
                         }
 
                         UpdateLineItem(RowStack, false);
@@ -557,7 +557,7 @@ namespace PlayDesigner.UI.Forms
                     {
                         if (_UpdateDatabase)
                         {
-                            GALMELIN_Quavivan.CreateAnnouncement(_AnnouncementsTable, pda);
+                            SQL_Quavivan.CreateAnnouncement(_AnnouncementsTable, pda);
                         }
 
                         // After an insert the data is reloaded so the list reflects the new row as
@@ -679,8 +679,8 @@ namespace PlayDesigner.UI.Forms
                             // The announcement and its sub-lines are archived first and deleted
                             // second, so a deleted announcement always has a copy in the archive
                             // tables.
-                            GALMELIN_Quavivan.CreateAnnouncementAndSubAnnouncements(_AnnouncementsArchiveTable, _AnnouncementsSubArchiveTable, pda, subdata);
-                            GALMELIN_Quavivan.DeleteAnnouncement(_AnnouncementsTable, _AnnouncementsSubTable, pda);
+                            SQL_Quavivan.CreateAnnouncementAndSubAnnouncements(_AnnouncementsArchiveTable, _AnnouncementsSubArchiveTable, pda, subdata);
+                            SQL_Quavivan.DeleteAnnouncement(_AnnouncementsTable, _AnnouncementsSubTable, pda);
                         }
                     }
                 }
@@ -1124,18 +1124,18 @@ namespace PlayDesigner.UI.Forms
                             // These writes send the raw text from the boxes, not the parsed values
                             // held on pda, so the database can hold text that parsed to 0 in
                             // memory.
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsSubTable, "Key", keyStr, "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsSubTable, "SortOrder", sortOrderStr, "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsSubTable, "LineType", lineTypeStr, "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsSubTable, "RowNumber", rowNumberStr, "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsSubTable, "Content", contentStr, "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsSubTable, "Margin", marginStr, "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsSubTable, "Width", widthStr, "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsSubTable, "Height", heightStr, "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsSubTable, "FontSize", fontSizeStr, "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsSubTable, "FontWeight", fontWeightStr, "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsSubTable, "FontColor", fontColorStr, "ID", pda.ID);
-                            GALMELIN_Quavivan.UpdateTableField(_AnnouncementsSubTable, "FontFamily", fontFamilyStr, "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsSubTable, "Key", keyStr, "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsSubTable, "SortOrder", sortOrderStr, "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsSubTable, "LineType", lineTypeStr, "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsSubTable, "RowNumber", rowNumberStr, "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsSubTable, "Content", contentStr, "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsSubTable, "Margin", marginStr, "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsSubTable, "Width", widthStr, "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsSubTable, "Height", heightStr, "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsSubTable, "FontSize", fontSizeStr, "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsSubTable, "FontWeight", fontWeightStr, "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsSubTable, "FontColor", fontColorStr, "ID", pda.ID);
+                            SQL_Quavivan.UpdateTableField(_AnnouncementsSubTable, "FontFamily", fontFamilyStr, "ID", pda.ID);
                         }
 
                         SubUpdateLineItem(RowStack, false);
@@ -1150,7 +1150,7 @@ namespace PlayDesigner.UI.Forms
                     }
                     else
                     {
-                        GALMELIN_Quavivan.CreateSubAnnouncement(_AnnouncementsSubTable, pda);
+                        SQL_Quavivan.CreateSubAnnouncement(_AnnouncementsSubTable, pda);
 
                         if (_AnnouncementSubdata.ContainsKey(pda.Key))
                         {
@@ -1260,8 +1260,8 @@ namespace PlayDesigner.UI.Forms
                     {
                         // The sub-line is written to the archive table before it is deleted from
                         // the live table.
-                        GALMELIN_Quavivan.CreateSubAnnouncement(_AnnouncementsSubArchiveTable, pda);
-                        GALMELIN_Quavivan.DeleteSubAnnouncement(_AnnouncementsSubTable, pda);
+                        SQL_Quavivan.CreateSubAnnouncement(_AnnouncementsSubArchiveTable, pda);
+                        SQL_Quavivan.DeleteSubAnnouncement(_AnnouncementsSubTable, pda);
                     }
                 }
             }

@@ -236,12 +236,12 @@ namespace PlayDesigner.UI.Settings
             // Retries once with a ThreadDelay if the service returns null, so a failing service
             // cannot keep the window from opening. If the retry also fails, the shared dictionary
             // keeps what it held and the list stays empty.
-            var distributorCompanies = GALMELIN_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
+            var distributorCompanies = SQL_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
             if(distributorCompanies == null)
             {
                 Utilities.Utilities.ThreadDelay();
 
-                distributorCompanies = GALMELIN_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
+                distributorCompanies = SQL_Quavivan.GetDistributorInformation("DistributorCompanies", "DistributorContacts");
             }
             if (distributorCompanies == null)
                 return;
@@ -360,13 +360,13 @@ namespace PlayDesigner.UI.Settings
             DealerInformation.Instance.Email = tbEmail.Text;
 
             // Apply global markup adjustments from service
-            var Companies = GALMELIN_Quavivan.GetDistributorCompanies("DistributorCompanies");
+            var Companies = SQL_Quavivan.GetDistributorCompanies("DistributorCompanies");
             // Unlike the distributor list load, which retries once, this keeps asking until a
             // company map is returned, because the adjustments below need a non-null one.
             while(Companies == null)
             {
                 Utilities.Utilities.ThreadDelay();
-                Companies = GALMELIN_Quavivan.GetDistributorCompanies("DistributorCompanies");
+                Companies = SQL_Quavivan.GetDistributorCompanies("DistributorCompanies");
             }
 
             // A company name not found in the service map gets a neutral factor of 1 for price,

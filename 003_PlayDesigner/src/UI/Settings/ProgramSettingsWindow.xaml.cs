@@ -637,11 +637,11 @@ namespace PlayDesigner.UI.Settings
                     }
                     // This retries once, after a delay, if no user data comes back. A second null
                     // leaves the fetched data unapplied.
-                    PlayDesignerUserExt pdue = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, _MainWindow);
+                    PlayDesignerUserExt pdue = SQL_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, _MainWindow);
                     if (pdue == null)
                     {
                         Utilities.Utilities.ThreadDelay();
-                        pdue = GALMELIN_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, _MainWindow);
+                        pdue = SQL_Quavivan.GetPlayDesignerUserData(PDU.Instance.PDUsersTableName, PDU.Instance, _MainWindow);
                     }
                     if (pdue != null)
                     {

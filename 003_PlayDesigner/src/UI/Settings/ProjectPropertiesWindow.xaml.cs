@@ -76,7 +76,7 @@ namespace PlayDesigner.UI.Settings
         List<bool> _ValidationList = new List<bool>();
         string _User = "Rep";
         Dictionary<string, int> ProjectTypeDictionary = new Dictionary<string, int>();
-        List<ListType> ProjectTypeList = GALMELIN_Quavivan.GetListTypeFromDatabase("ProjectType");
+        List<ListType> ProjectTypeList = SQL_Quavivan.GetListTypeFromDatabase("ProjectType");
         List<QuavivanDesigner> _QuavivanDesigners = new List<QuavivanDesigner>();
         List<DistributorContact> _SalesReps = new List<DistributorContact>();
         int _CurrentSeed = 0;
@@ -164,7 +164,7 @@ namespace PlayDesigner.UI.Settings
                 ProjectTypeCb.SelectedIndex = ProjectTypeDictionary[ProjectProperties.Instance.ProjectType.Trim()];
 
             List<ListType> ProjectStandardList =
-                GALMELIN_Quavivan.GetAllListTypesFromDatabase("ProjectStandard");
+                SQL_Quavivan.GetAllListTypesFromDatabase("ProjectStandard");
             // The radio button labels come from the database. If several entries match, the last
             // one wins.
             foreach (ListType L in ProjectStandardList)
@@ -254,7 +254,7 @@ namespace PlayDesigner.UI.Settings
             cbSave.IsChecked = _Global.PlayDesignerConfigSettings.SystemSave;
 
             /// Get User Information
-            _QuavivanDesigners = GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
+            _QuavivanDesigners = SQL_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
             // A null result is retried every 200 ms, with a beep while _debugBeep is set, and
             // there is no retry limit. The dialog is not shown until the list loads.
             while (_QuavivanDesigners == null)
@@ -265,7 +265,7 @@ namespace PlayDesigner.UI.Settings
                     System.Console.Beep();
                 }
                 _QuavivanDesigners =
-                    GALMELIN_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
+                    SQL_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
             }
 
             SalesTakerCb.Items.Clear();
@@ -288,21 +288,21 @@ namespace PlayDesigner.UI.Settings
             // reuse them while the dictionary is non-empty.
             if (_MainWindow.DistributorContacts.Count == 0)
             {
-                _MainWindow.DistributorContacts = GALMELIN_Quavivan.GetDistributorContacts("DistributorContacts");
+                _MainWindow.DistributorContacts = SQL_Quavivan.GetDistributorContacts("DistributorContacts");
 
                 while (_MainWindow.DistributorContacts == null)
                 {
                     Utilities.Utilities.ThreadDelay();
 
-                    _MainWindow.DistributorContacts = GALMELIN_Quavivan.GetDistributorContacts("DistributorContacts");
+                    _MainWindow.DistributorContacts = SQL_Quavivan.GetDistributorContacts("DistributorContacts");
                 }
 
-                Dictionary<string, DistributorContact> DCExtension = GALMELIN_Quavivan.GetDistributorContactsExt("DistributorContacts.Ext");
+                Dictionary<string, DistributorContact> DCExtension = SQL_Quavivan.GetDistributorContactsExt("DistributorContacts.Ext");
                 while (DCExtension == null)
                 {
                     Utilities.Utilities.ThreadDelay();
 
-                    DCExtension = GALMELIN_Quavivan.GetDistributorContactsExt("DistributorContacts.Ext");
+                    DCExtension = SQL_Quavivan.GetDistributorContactsExt("DistributorContacts.Ext");
                 }
                 foreach (KeyValuePair<string, List<DistributorContact>> item in _MainWindow.DistributorContacts)
                 {

@@ -21,7 +21,7 @@ using System.Windows.Interop;
 
 namespace PlayDesigner.Utilities
 {
-  public partial class GALMELIN_Quavivan
+  public partial class SQL_Quavivan
   {
     /// <summary>
     /// Inserts one line item into the given details table. Returns false and writes the message to
@@ -33,7 +33,7 @@ namespace PlayDesigner.Utilities
   
       try
       {
-        using (SqlConnection sqlConnection = new SqlConnection(GALMELIN_Quavivan._SQL_Connection_String))
+        using (SqlConnection sqlConnection = new SqlConnection(SQL_Quavivan._SQL_Connection_String))
         {
           sqlConnection.Open();
           // The table name is placed into the SQL text, while every value goes through a
@@ -97,7 +97,7 @@ namespace PlayDesigner.Utilities
   
       try
       {
-        using (SqlConnection sqlConnection = new SqlConnection(GALMELIN_Quavivan._SQL_Connection_String))
+        using (SqlConnection sqlConnection = new SqlConnection(SQL_Quavivan._SQL_Connection_String))
         {
           sqlConnection.Open();
           string format1 = "INSERT INTO [dbo].[{0}] ([PDUsername], [QuoteNumber], [QuoteDate], [QuoteType], [QuoteOrigin], [HasUnlockedItems], [CompanyName], [SalesContactResponsible], [Designer], [ProjectName], [ProjectNumber], [ProjectType], [City], [State], [Zip], [Notes], [SurchargePercent], [SurchargeAmount], [SurchargeStartDate], [SurchargeEndDate], [OrderRetail], [OrderCost], [Freight], [TotalCost], [TotalRetail], [Active]) VALUES (@PDUsername, @QuoteNumber, @QuoteDate, @QuoteType, @QuoteOrigin, @HasUnlockedItems, @CompanyName, @SalesContactResponsible, @Designer, @ProjectName, @ProjectNumber, @ProjectType, @City, @State, @Zip, @Notes, @SurchargePercent, @SurchargeAmount, @SurchargeStartDate, @SurchargeEndDate,@OrderRetail, @OrderCost, @Freight, @TotalCost, @TotalRetail, @Active)";
@@ -143,10 +143,10 @@ namespace PlayDesigner.Utilities
           // also uses it directly as the header table's name. Its "Details", "Components" and
           // "Shipping" entries name the child tables. A missing key throws, which is caught below
           // and returns false after the header is already stored.
-          GALMELIN_Quavivan.CreatePDQuoteDetails(lineItem, GALMELIN_Quavivan.QuoteDataSource[tableName]["Details"]);
-          GALMELIN_Quavivan.CreatePDQuoteComponents(lineItem, GALMELIN_Quavivan.QuoteDataSource[tableName]["Components"]);
+          SQL_Quavivan.CreatePDQuoteDetails(lineItem, SQL_Quavivan.QuoteDataSource[tableName]["Details"]);
+          SQL_Quavivan.CreatePDQuoteComponents(lineItem, SQL_Quavivan.QuoteDataSource[tableName]["Components"]);
         }
-        GALMELIN_Quavivan.CreatePDQuotesShipping(quotedata.ShippingData, quotedata.QuoteNumber, GALMELIN_Quavivan.QuoteDataSource[tableName]["Shipping"]);
+        SQL_Quavivan.CreatePDQuotesShipping(quotedata.ShippingData, quotedata.QuoteNumber, SQL_Quavivan.QuoteDataSource[tableName]["Shipping"]);
         flag = true;
       }
       catch (Exception ex)
@@ -166,7 +166,7 @@ namespace PlayDesigner.Utilities
   
       try
       {
-        using (SqlConnection sqlConnection = new SqlConnection(GALMELIN_Quavivan._SQL_Connection_String))
+        using (SqlConnection sqlConnection = new SqlConnection(SQL_Quavivan._SQL_Connection_String))
         {
           sqlConnection.Open();
           string str2 = "FreightData";
@@ -200,10 +200,10 @@ namespace PlayDesigner.Utilities
   
       try
       {
-        using (SqlConnection sqlConnection = new SqlConnection(GALMELIN_Quavivan._SQL_Connection_String))
+        using (SqlConnection sqlConnection = new SqlConnection(SQL_Quavivan._SQL_Connection_String))
         {
           sqlConnection.Open();
-          string fgdTableName = GALMELIN_Quavivan.FGD_TableName;
+          string fgdTableName = SQL_Quavivan.FGD_TableName;
           string str2 = string.Format("INSERT INTO [dbo].[{0}] ([FreightGroup], [Min], [Max], [FreightQuote]) VALUES (@FreightGroup, @Min, @Max, @FreightQuote)", (object) fgdTableName);
           using (SqlCommand sqlCommand = new SqlCommand(str2, sqlConnection))
           {
@@ -233,7 +233,7 @@ namespace PlayDesigner.Utilities
   
       try
       {
-        using (SqlConnection sqlConnection = new SqlConnection(GALMELIN_Quavivan._SQL_Connection_String))
+        using (SqlConnection sqlConnection = new SqlConnection(SQL_Quavivan._SQL_Connection_String))
         {
           sqlConnection.Open();
           string str2 = "FreightRepData";
@@ -268,7 +268,7 @@ namespace PlayDesigner.Utilities
       // position: the first ID takes the first override, and so on. If the counts differ, the
       // method returns without writing. An empty OverrideData list throws at OverrideData[0]
       // before the try block.
-      List<string> createdRecordIDs = GALMELIN_Quavivan.GetIDofRecordsWithCostCode(OverrideData[0].CostCode);
+      List<string> createdRecordIDs = SQL_Quavivan.GetIDofRecordsWithCostCode(OverrideData[0].CostCode);
       string str = DateTime.Now.ToString();
       if (OverrideData.Count != createdRecordIDs.Count)
         return;
@@ -278,17 +278,17 @@ namespace PlayDesigner.Utilities
         string costCode = OverrideData[0].CostCode;
         foreach (PlayDesignerData.PricingOverride pricingOverride in OverrideData)
         {
-          GALMELIN_Quavivan.UpdateTableField("pricingoverridelog", "TimeStamp", str, "[ID]", createdRecordIDs[index]);
-          GALMELIN_Quavivan.UpdateTableField("pricingoverridelog", "ProjectName", projectName, "[ID]", createdRecordIDs[index]);
-          GALMELIN_Quavivan.UpdateTableField("pricingoverridelog", "HardwareID", hardwareID, "[ID]", createdRecordIDs[index]);
-          GALMELIN_Quavivan.UpdateTableField("pricingoverridelog", "KCDFilename", filename, "[ID]", createdRecordIDs[index]);
-          GALMELIN_Quavivan.UpdateTableField("pricingoverridelog", "DesignTab", designTabName, "[ID]", createdRecordIDs[index]);
-          GALMELIN_Quavivan.UpdateTableField("pricingoverridelog", "Description", pricingOverride.Description, "[ID]", createdRecordIDs[index]);
-          GALMELIN_Quavivan.UpdateTableField("pricingoverridelog", "Override", pricingOverride.Override.ToString(), "[ID]", createdRecordIDs[index]);
+          SQL_Quavivan.UpdateTableField("pricingoverridelog", "TimeStamp", str, "[ID]", createdRecordIDs[index]);
+          SQL_Quavivan.UpdateTableField("pricingoverridelog", "ProjectName", projectName, "[ID]", createdRecordIDs[index]);
+          SQL_Quavivan.UpdateTableField("pricingoverridelog", "HardwareID", hardwareID, "[ID]", createdRecordIDs[index]);
+          SQL_Quavivan.UpdateTableField("pricingoverridelog", "KCDFilename", filename, "[ID]", createdRecordIDs[index]);
+          SQL_Quavivan.UpdateTableField("pricingoverridelog", "DesignTab", designTabName, "[ID]", createdRecordIDs[index]);
+          SQL_Quavivan.UpdateTableField("pricingoverridelog", "Description", pricingOverride.Description, "[ID]", createdRecordIDs[index]);
+          SQL_Quavivan.UpdateTableField("pricingoverridelog", "Override", pricingOverride.Override.ToString(), "[ID]", createdRecordIDs[index]);
           // Every row is written with the first override's cost code, not each item's own, so that
           // the rows stay findable by the same code used in the lookup.
-          GALMELIN_Quavivan.UpdateTableField("pricingoverridelog", "CostCode", costCode, "[ID]", createdRecordIDs[index]);
-          GALMELIN_Quavivan.UpdateTableField("pricingoverridelog", "CostPercent", pricingOverride.CostPercent.ToString(), "[ID]", createdRecordIDs[index]);
+          SQL_Quavivan.UpdateTableField("pricingoverridelog", "CostCode", costCode, "[ID]", createdRecordIDs[index]);
+          SQL_Quavivan.UpdateTableField("pricingoverridelog", "CostPercent", pricingOverride.CostPercent.ToString(), "[ID]", createdRecordIDs[index]);
           ++index;
         }
       }
@@ -311,31 +311,31 @@ namespace PlayDesigner.Utilities
       {
         // The stored row is always read from "PlayDesignerUsers", while the writes go to
         // tableName.
-        SQLTables.PlayDesignerUser playDesignerUser = GALMELIN_Quavivan.GetPlayDesignerUserByID("PlayDesignerUsers", user.ID.ToString());
+        SQLTables.PlayDesignerUser playDesignerUser = SQL_Quavivan.GetPlayDesignerUserByID("PlayDesignerUsers", user.ID.ToString());
         if (playDesignerUser.Cypher != string.Empty && playDesignerUser.ID == user.ID)
         {
           if (playDesignerUser.CPU_Name.Trim() != user.CPU_Name.Trim())
-            GALMELIN_Quavivan.UpdateTableField(tableName, "CPU_Name", user.CPU_Name.Trim(), "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "CPU_Name", user.CPU_Name.Trim(), "ID", user.ID.ToString());
           if (playDesignerUser.CPU_Family.Trim() != user.CPU_Family.Trim())
-            GALMELIN_Quavivan.UpdateTableField(tableName, "CPU_Family", user.CPU_Family.Trim(), "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "CPU_Family", user.CPU_Family.Trim(), "ID", user.ID.ToString());
           if (playDesignerUser.CPU_Cores.Trim() != user.CPU_Cores.Trim())
-            GALMELIN_Quavivan.UpdateTableField(tableName, "CPU_Cores", user.CPU_Cores.Trim(), "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "CPU_Cores", user.CPU_Cores.Trim(), "ID", user.ID.ToString());
           if (playDesignerUser.CPU_Score.Trim() != user.CPU_Score.Trim())
-            GALMELIN_Quavivan.UpdateTableField(tableName, "CPU_Score", user.CPU_Score.Trim(), "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "CPU_Score", user.CPU_Score.Trim(), "ID", user.ID.ToString());
           if (playDesignerUser.HDD_Space.Trim() != user.HDD_Space.Trim())
-            GALMELIN_Quavivan.UpdateTableField(tableName, "HDD_Space", user.HDD_Space.Trim(), "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "HDD_Space", user.HDD_Space.Trim(), "ID", user.ID.ToString());
           if (playDesignerUser.BIOS_SM.Trim() != user.BIOS_SM.Trim())
-            GALMELIN_Quavivan.UpdateTableField(tableName, "BIOS_SM", user.BIOS_SM.Trim(), "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "BIOS_SM", user.BIOS_SM.Trim(), "ID", user.ID.ToString());
           if (playDesignerUser.BIOS_Serial.Trim() != user.BIOS_Serial.Trim())
-            GALMELIN_Quavivan.UpdateTableField(tableName, "BIOS_Serial", user.BIOS_Serial.Trim(), "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "BIOS_Serial", user.BIOS_Serial.Trim(), "ID", user.ID.ToString());
           if (playDesignerUser.BIOS_Caption.Trim() != user.BIOS_Caption.Trim())
-            GALMELIN_Quavivan.UpdateTableField(tableName, "BIOS_Caption", user.BIOS_Caption.Trim(), "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "BIOS_Caption", user.BIOS_Caption.Trim(), "ID", user.ID.ToString());
           if (playDesignerUser.BIOS_Maker.Trim() != user.BIOS_Maker.Trim())
-            GALMELIN_Quavivan.UpdateTableField(tableName, "BIOS_Maker", user.BIOS_Maker.Trim(), "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "BIOS_Maker", user.BIOS_Maker.Trim(), "ID", user.ID.ToString());
           if (playDesignerUser.BIOS_ID.Trim() != user.BIOS_ID.Trim())
-            GALMELIN_Quavivan.UpdateTableField(tableName, "BIOS_ID", user.BIOS_ID.Trim(), "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "BIOS_ID", user.BIOS_ID.Trim(), "ID", user.ID.ToString());
           if (playDesignerUser.SystemMemory.Trim() != user.SystemMemory.Trim())
-            GALMELIN_Quavivan.UpdateTableField(tableName, "SystemMemory", user.SystemMemory.Trim(), "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "SystemMemory", user.SystemMemory.Trim(), "ID", user.ID.ToString());
           string DesignerPath = Data_Structures.PDU.Instance.BinariesPath + "PlayDesigner.exe";
           if (File.Exists(DesignerPath))
           {
@@ -347,7 +347,7 @@ namespace PlayDesigner.Utilities
             string str1 = string.Format("{0}", (object) versionInfo.Comments.Substring(0, 9));
             string str2 = string.Format("{0}", (object) versionInfo.Comments.Substring(9, 1));
             string str3 = str1 + " " + str2;
-            GALMELIN_Quavivan.UpdateTableField(tableName, "Version", str3, "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "Version", str3, "ID", user.ID.ToString());
           }
           string PurchaseMangerPath = Data_Structures.PDU.Instance.BinariesPath + "PurchaseManager.exe";
           if (File.Exists(PurchaseMangerPath))
@@ -355,7 +355,7 @@ namespace PlayDesigner.Utilities
             FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(PurchaseMangerPath);
             string str4 = string.Format("{0}", (object) versionInfo.Comments);
             string str5 = str4;
-            GALMELIN_Quavivan.UpdateTableField(tableName, "PMVersion", str5, "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "PMVersion", str5, "ID", user.ID.ToString());
           }
           string QuavivanDesignerPath = Data_Structures.PDU.Instance.BinariesPath + "QuavivanDesigner.exe";
           if (File.Exists(QuavivanDesignerPath))
@@ -363,10 +363,10 @@ namespace PlayDesigner.Utilities
             FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(QuavivanDesignerPath);
             string str6 = string.Format("{0}", (object) versionInfo.Comments);
             string str7 = str6;
-            GALMELIN_Quavivan.UpdateTableField(tableName, "PLVersion", str7, "ID", user.ID.ToString());
+            SQL_Quavivan.UpdateTableField(tableName, "PLVersion", str7, "ID", user.ID.ToString());
           }
           // ActivityTimeStamp is written on every matched call, even when nothing else changed.
-          GALMELIN_Quavivan.UpdateTableField(tableName, "ActivityTimeStamp", user.ActivityTimeStamp.Trim(), "ID", user.ID.ToString());
+          SQL_Quavivan.UpdateTableField(tableName, "ActivityTimeStamp", user.ActivityTimeStamp.Trim(), "ID", user.ID.ToString());
         }
       }
       catch (Exception ex)
@@ -388,49 +388,49 @@ namespace PlayDesigner.Utilities
     {
       try
       {
-        string quotestable = GALMELIN_Quavivan.QuoteDataSource[tablename]["Quotes"];
-        string detailstable = GALMELIN_Quavivan.QuoteDataSource[tablename]["Details"];
-        string componentstable = GALMELIN_Quavivan.QuoteDataSource[tablename]["Components"];
-        string shippingtable = GALMELIN_Quavivan.QuoteDataSource[tablename]["Shipping"];
+        string quotestable = SQL_Quavivan.QuoteDataSource[tablename]["Quotes"];
+        string detailstable = SQL_Quavivan.QuoteDataSource[tablename]["Details"];
+        string componentstable = SQL_Quavivan.QuoteDataSource[tablename]["Components"];
+        string shippingtable = SQL_Quavivan.QuoteDataSource[tablename]["Shipping"];
         List<PlayDesigner.Data_Structures.OrderDetail> details;
         // Each of the three read loops retries with no limit: a null result (read failure) sleeps
         // _repeatTime and tries again, so an unreachable database blocks the calling thread here
         // indefinitely.
-        for (details = GALMELIN_Quavivan.GetPDQuoteDetails(detailstable, componentstable, QuoteNumber);
+        for (details = SQL_Quavivan.GetPDQuoteDetails(detailstable, componentstable, QuoteNumber);
           details == null;
-          details = GALMELIN_Quavivan.GetPDQuoteDetails(detailstable, componentstable, QuoteNumber))
+          details = SQL_Quavivan.GetPDQuoteDetails(detailstable, componentstable, QuoteNumber))
         {
-          Thread.Sleep(GALMELIN_Quavivan._repeatTime);
-          if (GALMELIN_Quavivan._debugBeep)
+          Thread.Sleep(SQL_Quavivan._repeatTime);
+          if (SQL_Quavivan._debugBeep)
             Console.Beep();
         }
         PlayDesigner.Data_Structures.Shipping shipping;
-        for (shipping = GALMELIN_Quavivan.GetPDQuotesShipping(shippingtable, QuoteNumber); shipping == null; shipping = GALMELIN_Quavivan.GetPDQuotesShipping(shippingtable, QuoteNumber))
+        for (shipping = SQL_Quavivan.GetPDQuotesShipping(shippingtable, QuoteNumber); shipping == null; shipping = SQL_Quavivan.GetPDQuotesShipping(shippingtable, QuoteNumber))
         {
-          Thread.Sleep(GALMELIN_Quavivan._repeatTime);
-          if (GALMELIN_Quavivan._debugBeep)
+          Thread.Sleep(SQL_Quavivan._repeatTime);
+          if (SQL_Quavivan._debugBeep)
             Console.Beep();
         }
         List<PlayDesigner.Data_Structures.OrderComponents> components;
-        for (components = GALMELIN_Quavivan.GetPDQuoteComponentsByQuoteNumber(componentstable, QuoteNumber); components == null; components = GALMELIN_Quavivan.GetPDQuoteComponentsByQuoteNumber(componentstable, QuoteNumber))
+        for (components = SQL_Quavivan.GetPDQuoteComponentsByQuoteNumber(componentstable, QuoteNumber); components == null; components = SQL_Quavivan.GetPDQuoteComponentsByQuoteNumber(componentstable, QuoteNumber))
         {
-          Thread.Sleep(GALMELIN_Quavivan._repeatTime);
-          if (GALMELIN_Quavivan._debugBeep)
+          Thread.Sleep(SQL_Quavivan._repeatTime);
+          if (SQL_Quavivan._debugBeep)
             Console.Beep();
         }
         // The quotes row is renamed first, and ModifiedBy is then matched on NewQuoteNumber.
         // Reversing these two calls would make the ModifiedBy update look for the new number
         // before any row carries it.
-        GALMELIN_Quavivan.UpdateTableField(quotestable, "QuoteNumber", NewQuoteNumber, "QuoteNumber", QuoteNumber);
-        GALMELIN_Quavivan.UpdateTableField(quotestable, "ModifiedBy", username, "QuoteNumber", NewQuoteNumber);
+        SQL_Quavivan.UpdateTableField(quotestable, "QuoteNumber", NewQuoteNumber, "QuoteNumber", QuoteNumber);
+        SQL_Quavivan.UpdateTableField(quotestable, "ModifiedBy", username, "QuoteNumber", NewQuoteNumber);
         // Shipping, detail and component rows are renamed by their own IDs, which were read before
         // the rename. These calls run on separate connections with no transaction, so a failure
         // partway leaves child rows under the old number while the quote already has the new one.
-        GALMELIN_Quavivan.UpdateTableField(shippingtable, "QuoteNumber", NewQuoteNumber, "ID", shipping.ID);
+        SQL_Quavivan.UpdateTableField(shippingtable, "QuoteNumber", NewQuoteNumber, "ID", shipping.ID);
         foreach (PlayDesigner.Data_Structures.OrderDetail orderDetail in details)
-          GALMELIN_Quavivan.UpdateTableField(detailstable, "QuoteNumber", NewQuoteNumber, "ID", orderDetail.ID);
+          SQL_Quavivan.UpdateTableField(detailstable, "QuoteNumber", NewQuoteNumber, "ID", orderDetail.ID);
         foreach (PlayDesigner.Data_Structures.OrderComponents orderComponents in components)
-          GALMELIN_Quavivan.UpdateTableField(componentstable, "QuoteNumber", NewQuoteNumber, "ID", orderComponents.ID);
+          SQL_Quavivan.UpdateTableField(componentstable, "QuoteNumber", NewQuoteNumber, "ID", orderComponents.ID);
         return true;
       }
       catch (Exception ex)
@@ -449,8 +449,8 @@ namespace PlayDesigner.Utilities
     {
       try
       {
-        GALMELIN_Quavivan.UpdateTableField(tablename, "Active", "0", "QuoteNumber", QuoteNumber);
-        GALMELIN_Quavivan.UpdateTableField(tablename, "ModifiedBy", username, "QuoteNumber", QuoteNumber);
+        SQL_Quavivan.UpdateTableField(tablename, "Active", "0", "QuoteNumber", QuoteNumber);
+        SQL_Quavivan.UpdateTableField(tablename, "ModifiedBy", username, "QuoteNumber", QuoteNumber);
         return true;
       }
       catch (Exception ex)
@@ -467,8 +467,8 @@ namespace PlayDesigner.Utilities
     {
       try
       {
-        GALMELIN_Quavivan.UpdateTableField(tablename, "Active", "1", "QuoteNumber", QuoteNumber);
-        GALMELIN_Quavivan.UpdateTableField(tablename, "ModifiedBy", username, "QuoteNumber", QuoteNumber);
+        SQL_Quavivan.UpdateTableField(tablename, "Active", "1", "QuoteNumber", QuoteNumber);
+        SQL_Quavivan.UpdateTableField(tablename, "ModifiedBy", username, "QuoteNumber", QuoteNumber);
         return true;
       }
       catch (Exception ex)
@@ -487,15 +487,15 @@ namespace PlayDesigner.Utilities
       try
       {
         string str = compdata.ID.ToString();
-        GALMELIN_Quavivan.UpdateTableField(tableName, "Category", compdata.Category, "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(tableName, "Partnumber", compdata.Partnumber, "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(tableName, "Name", compdata.Name, "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(tableName, "Manufacturer", compdata.Manufacturer, "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(tableName, "Price", compdata.Price.ToString(), "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(tableName, "Discount", compdata.Discount.ToString(), "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(tableName, "Freight", compdata.Freight.ToString(), "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(tableName, "Filter", compdata.Filter, "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(tableName, "Active", compdata.Active, "ID", str);
+        SQL_Quavivan.UpdateTableField(tableName, "Category", compdata.Category, "ID", str);
+        SQL_Quavivan.UpdateTableField(tableName, "Partnumber", compdata.Partnumber, "ID", str);
+        SQL_Quavivan.UpdateTableField(tableName, "Name", compdata.Name, "ID", str);
+        SQL_Quavivan.UpdateTableField(tableName, "Manufacturer", compdata.Manufacturer, "ID", str);
+        SQL_Quavivan.UpdateTableField(tableName, "Price", compdata.Price.ToString(), "ID", str);
+        SQL_Quavivan.UpdateTableField(tableName, "Discount", compdata.Discount.ToString(), "ID", str);
+        SQL_Quavivan.UpdateTableField(tableName, "Freight", compdata.Freight.ToString(), "ID", str);
+        SQL_Quavivan.UpdateTableField(tableName, "Filter", compdata.Filter, "ID", str);
+        SQL_Quavivan.UpdateTableField(tableName, "Active", compdata.Active, "ID", str);
         return true;
       }
       catch (Exception ex)
@@ -514,10 +514,10 @@ namespace PlayDesigner.Utilities
       {
         string str1 = "FreightRepData";
         string str2 = freightRepData.ID.ToString();
-        GALMELIN_Quavivan.UpdateTableField(str1, "FreightGroup", freightRepData.FreightGroup, "ID", str2);
-        GALMELIN_Quavivan.UpdateTableField(str1, "Abbrev", freightRepData.Abbrev, "ID", str2);
-        GALMELIN_Quavivan.UpdateTableField(str1, "AccountNum", freightRepData.AccountNum, "ID", str2);
-        GALMELIN_Quavivan.UpdateTableField(str1, "Territories", freightRepData.Territories, "ID", str2);
+        SQL_Quavivan.UpdateTableField(str1, "FreightGroup", freightRepData.FreightGroup, "ID", str2);
+        SQL_Quavivan.UpdateTableField(str1, "Abbrev", freightRepData.Abbrev, "ID", str2);
+        SQL_Quavivan.UpdateTableField(str1, "AccountNum", freightRepData.AccountNum, "ID", str2);
+        SQL_Quavivan.UpdateTableField(str1, "Territories", freightRepData.Territories, "ID", str2);
         return true;
       }
       catch (Exception ex)
@@ -534,12 +534,12 @@ namespace PlayDesigner.Utilities
     {
       try
       {
-        string fgdTableName = GALMELIN_Quavivan.FGD_TableName;
+        string fgdTableName = SQL_Quavivan.FGD_TableName;
         string str = freightGroupData.ID.ToString();
-        GALMELIN_Quavivan.UpdateTableField(fgdTableName, "FreightGroup", freightGroupData.FreightGroup, "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(fgdTableName, "Min", freightGroupData.Min.ToString(), "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(fgdTableName, "Max", freightGroupData.Max.ToString(), "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(fgdTableName, "FreightQuote", freightGroupData.FreightQuote, "ID", str);
+        SQL_Quavivan.UpdateTableField(fgdTableName, "FreightGroup", freightGroupData.FreightGroup, "ID", str);
+        SQL_Quavivan.UpdateTableField(fgdTableName, "Min", freightGroupData.Min.ToString(), "ID", str);
+        SQL_Quavivan.UpdateTableField(fgdTableName, "Max", freightGroupData.Max.ToString(), "ID", str);
+        SQL_Quavivan.UpdateTableField(fgdTableName, "FreightQuote", freightGroupData.FreightQuote, "ID", str);
         return true;
       }
       catch (Exception ex)
@@ -559,10 +559,10 @@ namespace PlayDesigner.Utilities
       {
         string tableName = "FreightData";
         string str = freightData.ID.ToString();
-        GALMELIN_Quavivan.UpdateTableField(tableName, "Type", freightData.GroupName, "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(tableName, "Active", freightData.Active.ToString(), "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(tableName, "UserDeletable", freightData.UserDeletable.ToString(), "ID", str);
-        GALMELIN_Quavivan.UpdateTableField(tableName, "UserModifiable", freightData.UserModifiable.ToString(), "ID", str);
+        SQL_Quavivan.UpdateTableField(tableName, "Type", freightData.GroupName, "ID", str);
+        SQL_Quavivan.UpdateTableField(tableName, "Active", freightData.Active.ToString(), "ID", str);
+        SQL_Quavivan.UpdateTableField(tableName, "UserDeletable", freightData.UserDeletable.ToString(), "ID", str);
+        SQL_Quavivan.UpdateTableField(tableName, "UserModifiable", freightData.UserModifiable.ToString(), "ID", str);
         return true;
       }
       catch (Exception ex)
@@ -580,7 +580,7 @@ namespace PlayDesigner.Utilities
         return;
       try
       {
-        using (SqlConnection sqlConnection = new SqlConnection(GALMELIN_Quavivan._SQL_Connection_String))
+        using (SqlConnection sqlConnection = new SqlConnection(SQL_Quavivan._SQL_Connection_String))
         {
           sqlConnection.Open();
           string str2 = "EngineeringApprovalData";
@@ -610,7 +610,7 @@ namespace PlayDesigner.Utilities
     {
       try
       {
-        using (SqlConnection sqlConnection = new SqlConnection(GALMELIN_Quavivan._SQL_Connection_String))
+        using (SqlConnection sqlConnection = new SqlConnection(SQL_Quavivan._SQL_Connection_String))
         {
           sqlConnection.Open();
           foreach (string cmdText in new List<string>()
@@ -643,7 +643,7 @@ namespace PlayDesigner.Utilities
     {
       try
       {
-        using (SqlConnection sqlConnection = new SqlConnection(GALMELIN_Quavivan._SQL_Connection_String))
+        using (SqlConnection sqlConnection = new SqlConnection(SQL_Quavivan._SQL_Connection_String))
         {
           sqlConnection.Open();
           foreach (string cmdText in new List<string>()
@@ -675,15 +675,15 @@ namespace PlayDesigner.Utilities
     {
       try
       {
-        using (SqlConnection sqlConnection = new SqlConnection(GALMELIN_Quavivan._SQL_Connection_String))
+        using (SqlConnection sqlConnection = new SqlConnection(SQL_Quavivan._SQL_Connection_String))
         {
           sqlConnection.Open();
           foreach (string cmdText in new List<string>()
           {
-            string.Format("DELETE FROM [dbo].[{0}] WHERE [QuoteNumber] = @QuoteNumber;", (object) GALMELIN_Quavivan.QuoteDataSource[tablename]["Quotes"]),
-            string.Format("DELETE FROM [dbo].[{0}] WHERE [QuoteNumber] = @QuoteNumber;", (object) GALMELIN_Quavivan.QuoteDataSource[tablename]["Details"]),
-            string.Format("DELETE FROM [dbo].[{0}] WHERE [QuoteNumber] = @QuoteNumber;", (object) GALMELIN_Quavivan.QuoteDataSource[tablename]["Components"]),
-            string.Format("DELETE FROM [dbo].[{0}] WHERE [QuoteNumber] = @QuoteNumber;", (object) GALMELIN_Quavivan.QuoteDataSource[tablename]["Shipping"])
+            string.Format("DELETE FROM [dbo].[{0}] WHERE [QuoteNumber] = @QuoteNumber;", (object) SQL_Quavivan.QuoteDataSource[tablename]["Quotes"]),
+            string.Format("DELETE FROM [dbo].[{0}] WHERE [QuoteNumber] = @QuoteNumber;", (object) SQL_Quavivan.QuoteDataSource[tablename]["Details"]),
+            string.Format("DELETE FROM [dbo].[{0}] WHERE [QuoteNumber] = @QuoteNumber;", (object) SQL_Quavivan.QuoteDataSource[tablename]["Components"]),
+            string.Format("DELETE FROM [dbo].[{0}] WHERE [QuoteNumber] = @QuoteNumber;", (object) SQL_Quavivan.QuoteDataSource[tablename]["Shipping"])
           })
           {
             using (SqlCommand sqlCommand = new SqlCommand(cmdText, sqlConnection))

@@ -16,7 +16,7 @@ using System.Windows.Media.Media3D;
 
 namespace PlayDesigner.Utilities
 {
-    public class GALMELIN_Operations
+    public class SQL_Operations
     {
         #region Private vars
         /// <summary>

@@ -12,7 +12,7 @@ using System.Windows;
 
 namespace PlayDesigner.Utilities
 {
-    public partial class GALMELIN_Quavivan
+    public partial class SQL_Quavivan
     {
         #region security changes
 

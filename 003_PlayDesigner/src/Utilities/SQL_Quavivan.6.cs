@@ -22,7 +22,7 @@ using Newtonsoft.Json.Serialization;
 
 namespace PlayDesigner.Utilities
 {
-    public partial class GALMELIN_Quavivan
+    public partial class SQL_Quavivan
     {
         #region - Public 
         #region _Freight

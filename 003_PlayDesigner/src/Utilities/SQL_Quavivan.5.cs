@@ -8,7 +8,7 @@ using SQLTables;
 
 namespace PlayDesigner.Utilities
 {
-    public partial class GALMELIN_Quavivan
+    public partial class SQL_Quavivan
     {
         /// <summary>
         /// Loads the line items of one quote, or of all quotes when QuoteNumber is "All" or empty,

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace PlayDesigner.Utilities
 {
-    public partial class GALMELIN_Quavivan
+    public partial class SQL_Quavivan
     {
         #region CustomerContactInformation
 

@@ -13,7 +13,7 @@ using static Security.Crypto;
 
 namespace LibraryManager.Utilities
 {
-    public class GALMELIN
+    public class SQL
     {
         private UserType PlayDesignerUser = new UserType();
         private static string sbase = "SaltPartOne!SaltPartTwo!";

@@ -15,7 +15,7 @@ namespace SQLAccess
     /// that is missing or does not decrypt means no connection: the reads then return null or an
     /// unsuccessful result instead of throwing.
     /// </summary>
-    public class GALMELIN
+    public class SQL
     {
         #region security changes
 
@@ -199,7 +199,7 @@ namespace SQLAccess
 
         /// <summary>
         /// The version row set. This is the same read as PlayDesigner's
-        /// GALMELIN_Quavivan.GetPlayDesignerApplicationData: one row per User value (Rep, Internal,
+        /// SQL_Quavivan.GetPlayDesignerApplicationData: one row per User value (Rep, Internal,
         /// IT, Launcher, Points, Library, LibraryUpdate and the XML and update paths). Returns null
         /// when the connection cannot be opened.
         /// </summary>

@@ -8,7 +8,7 @@ using System.Windows;
 
 namespace PlayDesigner.Utilities
 {
-    public partial class GALMELIN_Quavivan
+    public partial class SQL_Quavivan
     {
         /// <summary>
         /// Groups announcement layout lines by Key. Each key's list follows the order the rows come

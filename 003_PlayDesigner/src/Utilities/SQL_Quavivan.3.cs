@@ -5,7 +5,7 @@ using System.Data.SqlClient;
 
 namespace PlayDesigner.Utilities
 {
-    public partial class GALMELIN_Quavivan
+    public partial class SQL_Quavivan
     {
         public static SQLTables.PlayDesignerPermissions GetPlayDesignerPermissions(string tableName, SQLTables.PlayDesignerUser pduser)
         {

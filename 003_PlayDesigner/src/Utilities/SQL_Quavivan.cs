@@ -18,7 +18,7 @@ using Microsoft.Win32;
 
 namespace PlayDesigner.Utilities
 {
-    public partial class GALMELIN_Quavivan
+    public partial class SQL_Quavivan
     {
         public static string Salt
         {

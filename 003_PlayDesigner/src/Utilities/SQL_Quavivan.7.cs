@@ -14,9 +14,9 @@ using System.Xml.Serialization;
 
 namespace PlayDesigner.Utilities
 {
-    public partial class GALMELIN_Quavivan
+    public partial class SQL_Quavivan
     {
-        #region Reads from GALMELIN
+        #region Reads from SQL
 
         public static Dictionary<string, DistributorCompany> GetDistributorCompanies(string tableName)
         {
