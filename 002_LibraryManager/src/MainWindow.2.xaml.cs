@@ -371,7 +371,7 @@ namespace LibraryManager
             string password = _PlayDesignerConfigSettings.XML_SFTP_Password;
             string host = Crypto.Decrypt(_PlayDesignerConfigSettings.SFTP_Host, new PlayDesignerConfig().Salt);
             File.Delete(destination + filename);
-            bool success = Utilities.FENVADOR.SFTPDownloadFile(host, 22, username, password, filename, "/", destination);
+            bool success = Utilities.SFTPTransfer.SFTPDownloadFile(host, 22, username, password, filename, "/", destination);
             return success;
         }
 
@@ -387,7 +387,7 @@ namespace LibraryManager
                 string username = _PlayDesignerConfigSettings.LIBRARY_SFTP_Username;
                 string password = _PlayDesignerConfigSettings.LIBRARY_SFTP_Password;
                 string host = Crypto.Decrypt(_PlayDesignerConfigSettings.SFTP_Host, new PlayDesignerConfig().Salt);
-                bool success = Utilities.FENVADOR.SFTPDownloadFile(host, 22, username, password, filename, remotepath, destination);
+                bool success = Utilities.SFTPTransfer.SFTPDownloadFile(host, 22, username, password, filename, remotepath, destination);
                 return success;
             }
             else if (servertype == PlayDesigner.Data_Structures.ServerType.S3)

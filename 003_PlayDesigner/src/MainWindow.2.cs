@@ -249,7 +249,7 @@ namespace PlayDesigner
                                 };
                                 // Images are fetched from the server root "/", unlike the XML
                                 // files, which come from SupportURL.
-                                bool success = FENVADOR.SFTPDownloadFile(creds, file, "/", imagePath);
+                                bool success = SFTPTransfer.SFTPDownloadFile(creds, file, "/", imagePath);
 
                                 if (success) Utilities.Utilities.TripleBeep(1400, 1200, 1000);
                             },
@@ -327,7 +327,7 @@ namespace PlayDesigner
 
                 // The download target is _SupportPath, so a replacement only lands at filepath
                 // when filepath lies inside that folder.
-                bool success = Utilities.FENVADOR.SFTPDownloadFile(creds, "ColorData.xml", "/", _SupportPath);
+                bool success = Utilities.SFTPTransfer.SFTPDownloadFile(creds, "ColorData.xml", "/", _SupportPath);
             }
 
             List<string> imageFiles = new List<string>();
@@ -476,7 +476,7 @@ namespace PlayDesigner
                 }
                 catch { }
 
-                bool success = Utilities.FENVADOR.SFTPDownloadFile(creds, "ColorData.xml", "/", _SupportPath);
+                bool success = Utilities.SFTPTransfer.SFTPDownloadFile(creds, "ColorData.xml", "/", _SupportPath);
             }
             if (File.Exists(filepath))
             {

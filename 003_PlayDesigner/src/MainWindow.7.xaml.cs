@@ -671,7 +671,7 @@ namespace PlayDesigner
                         };
 
                         //Download from Remote
-                        PlayDesigner.Utilities.FENVADOR.SFTPDownloadFile(credentials, PDU.Instance.XMLFilenames[xmlname], "/", _SupportPath);
+                        PlayDesigner.Utilities.SFTPTransfer.SFTPDownloadFile(credentials, PDU.Instance.XMLFilenames[xmlname], "/", _SupportPath);
 
                         // The message says the versions differ, but it is logged only when the
                         // remote version is empty.
@@ -727,7 +727,7 @@ namespace PlayDesigner
                         };
 
                         //Download from Remote
-                        PlayDesigner.Utilities.FENVADOR.SFTPDownloadFile(credentials, PDU.Instance.XMLFilenames[xmlname], "/", _SupportPath);
+                        PlayDesigner.Utilities.SFTPTransfer.SFTPDownloadFile(credentials, PDU.Instance.XMLFilenames[xmlname], "/", _SupportPath);
 
                         // This entry is written whether or not the download produced the file. The
                         // check below decides whether a version is logged.

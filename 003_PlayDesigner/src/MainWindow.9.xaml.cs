@@ -409,7 +409,7 @@ namespace PlayDesigner
 
             // Downloads from the remote root "/" into DestinationPath. Success is confirmed only
             // by the file existing afterwards, and failures are only written to the console.
-            var downloaded = FENVADOR.SFTPDownloadFile(creds, filename, "/", DestinationPath);
+            var downloaded = SFTPTransfer.SFTPDownloadFile(creds, filename, "/", DestinationPath);
             if (downloaded)
             {
                 // The path is built by plain concatenation, so DestinationPath must end with a

@@ -55,7 +55,7 @@ namespace PlayDesigner
                                 {
                                     string filename = SupportURL + XMLFile.Value;
 
-                                    Utilities.FENVADOR.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
+                                    Utilities.SFTPTransfer.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
 
                                 }
                             }
@@ -85,7 +85,7 @@ namespace PlayDesigner
                                             File.Delete(localSupportPath + XMLFile.Value);
                                             string filename = SupportURL + XMLFile.Value;
 
-                                            bool success = Utilities.FENVADOR.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
+                                            bool success = Utilities.SFTPTransfer.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
 
                                             if (!success) filenamelist += string.Format("{0}\n", filename);
                                         }
@@ -101,7 +101,7 @@ namespace PlayDesigner
                                             File.Delete(localSupportPath + XMLFile.Value);
                                             string filename = SupportURL + XMLFile.Value;
 
-                                            bool success = Utilities.FENVADOR.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
+                                            bool success = Utilities.SFTPTransfer.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
 
                                             if (!success) filenamelist += string.Format("{0}\n", filename);
                                         }
@@ -117,7 +117,7 @@ namespace PlayDesigner
                                             File.Delete(localSupportPath + XMLFile.Value);
                                             string filename = SupportURL + XMLFile.Value;
 
-                                            bool success = Utilities.FENVADOR.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
+                                            bool success = Utilities.SFTPTransfer.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
 
                                             if (!success) filenamelist += string.Format("{0}\n", filename);
                                         }
@@ -133,7 +133,7 @@ namespace PlayDesigner
                                             Utilities.Utilities.TripleBeep(1000, 1400, 1200);
                                             string filename = SupportURL + XMLFile.Value;
 
-                                            bool success = Utilities.FENVADOR.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
+                                            bool success = Utilities.SFTPTransfer.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
 
                                             if (!success) filenamelist += string.Format("{0}\n", filename);
                                         }
@@ -149,7 +149,7 @@ namespace PlayDesigner
                                             File.Delete(localSupportPath + XMLFile.Value);
                                             string filename = SupportURL + XMLFile.Value;
 
-                                            bool success = Utilities.FENVADOR.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
+                                            bool success = Utilities.SFTPTransfer.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
 
                                             if (!success) filenamelist += string.Format("{0}\n", filename);
                                         }
@@ -165,7 +165,7 @@ namespace PlayDesigner
                                             File.Delete(localSupportPath + XMLFile.Value);
                                             string filename = SupportURL + XMLFile.Value;
 
-                                            bool success = Utilities.FENVADOR.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
+                                            bool success = Utilities.SFTPTransfer.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
 
                                             if (!success) filenamelist += string.Format("{0}\n", filename);
                                         }
@@ -181,7 +181,7 @@ namespace PlayDesigner
                                             File.Delete(localSupportPath + XMLFile.Value);
                                             string filename = SupportURL + XMLFile.Value;
 
-                                            bool success = Utilities.FENVADOR.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
+                                            bool success = Utilities.SFTPTransfer.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
 
                                             if (!success) filenamelist += string.Format("{0}\n", filename);
                                         }
@@ -199,7 +199,7 @@ namespace PlayDesigner
                                             Utilities.Utilities.TripleBeep(1000, 1400, 1200);
                                             File.Delete(localSupportPath + XMLFile.Value);
                                             string filename = SupportURL + XMLFile.Value;
-                                            bool success = Utilities.FENVADOR.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
+                                            bool success = Utilities.SFTPTransfer.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
 
                                             if (!success) filenamelist += string.Format("{0}\n", filename);
                                         }
@@ -214,7 +214,7 @@ namespace PlayDesigner
                                             Utilities.Utilities.TripleBeep(1000, 1400, 1200);
                                             File.Delete(localSupportPath + XMLFile.Value);
                                             string filename = SupportURL + XMLFile.Value;
-                                            bool success = Utilities.FENVADOR.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
+                                            bool success = Utilities.SFTPTransfer.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
 
                                             if (!success) filenamelist += string.Format("{0}\n", filename);
                                         }
@@ -229,7 +229,7 @@ namespace PlayDesigner
                                             Utilities.Utilities.TripleBeep(1000, 1400, 1200);
                                             File.Delete(localSupportPath + XMLFile.Value);
                                             string filename = SupportURL + XMLFile.Value;
-                                            bool success = Utilities.FENVADOR.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
+                                            bool success = Utilities.SFTPTransfer.SFTPDownloadFile(creds, XMLFile.Value, SupportURL, localSupportPath);
 
                                             if (!success) filenamelist += string.Format("{0}\n", filename);
                                         }

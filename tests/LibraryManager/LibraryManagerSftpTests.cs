@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The SFTP download of the support XML files (FENVADOR), pointed at a port on this machine
+    /// The SFTP download of the support XML files (SFTPTransfer), pointed at a port on this machine
     /// where no server listens: the download reports failure and leaves no partial file behind.
     /// </summary>
     public class LibraryManagerSftpTests : IDisposable
@@ -33,7 +33,7 @@ namespace Tests
         public void FailedDownloadReturnsFalseAndRemovesThePartialFile()
         {
             int port = ClosedPort();
-            Assert.False(FENVADOR.SFTPDownloadFile("127.0.0.1", port, "user", "password", "ComponentData.xml", "/", _folder));
+            Assert.False(SFTPTransfer.SFTPDownloadFile("127.0.0.1", port, "user", "password", "ComponentData.xml", "/", _folder));
             Assert.True(Directory.Exists(_folder));
             Assert.False(File.Exists(_folder + "ComponentData.xml"));
         }

@@ -1013,7 +1013,7 @@ namespace LibraryManager.UI
                             {
                                 if (_MainWindow.XMLFilenames.ContainsKey(xmlfile))
                                 {
-                                    FENVADOR.SFTPUploadFile(sftppasswordenc, 22, sftpUser, sftpPassword, _MainWindow.XMLFilenames[xmlfile], internalPath, "/");
+                                    SFTPTransfer.SFTPUploadFile(sftppasswordenc, 22, sftpUser, sftpPassword, _MainWindow.XMLFilenames[xmlfile], internalPath, "/");
                                 }
 
                             }
@@ -1031,7 +1031,7 @@ namespace LibraryManager.UI
                             // uploaded.
                             if (_MainWindow.XMLFilenames.ContainsKey(xmlfile))
                             {
-                                FENVADOR.SFTPUploadFile(sftppasswordenc, 22, sftpUser, sftpPassword, _MainWindow.XMLFilenames[xmlfile], internalPath, "/");
+                                SFTPTransfer.SFTPUploadFile(sftppasswordenc, 22, sftpUser, sftpPassword, _MainWindow.XMLFilenames[xmlfile], internalPath, "/");
                             }
                         }
                     }

@@ -135,7 +135,7 @@ namespace PlayDesigner.UI
 
                 SFTPCredentials creds = new SFTPCredentials { Host = host, Port = port, UserName = fuDC, Password = fpDC };
 
-                bool success = FENVADOR.SFTPDownloadFile(creds, filename, remotepath, destination);
+                bool success = SFTPTransfer.SFTPDownloadFile(creds, filename, remotepath, destination);
 
                 return success;
 

@@ -108,7 +108,7 @@ namespace PlayDesigner.UI
                         // download attempt. If this method runs on the UI thread, the delegate
                         // runs inline. A failed download leaves no logo, and the page is still
                         // drawn without one.
-                        bool retVal = Utilities.FENVADOR.SFTPDownloadFile(sftpcreds, logoFilename, "/", localImagesFolder);
+                        bool retVal = Utilities.SFTPTransfer.SFTPDownloadFile(sftpcreds, logoFilename, "/", localImagesFolder);
                         // The beep signals only a successful download. A failure has no signal
                         // here, apart from the logo being absent.
                         if (retVal) Utilities.Utilities.TripleBeep(1400, 1200, 1000);

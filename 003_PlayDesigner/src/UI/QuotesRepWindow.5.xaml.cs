@@ -145,7 +145,7 @@ namespace PlayDesigner.UI
                                 // Downloads the file with the same name from the server's root
                                 // folder. The result is used only to choose whether to beep. A
                                 // failed download simply leaves the page without a logo.
-                                var result = FENVADOR.SFTPDownloadFile(creds, logoFilename, "/", localImagesFolder);
+                                var result = SFTPTransfer.SFTPDownloadFile(creds, logoFilename, "/", localImagesFolder);
 
                                 if (result)
                                     PlayDesigner.Utilities.Utilities.TripleBeep(1400, 1200, 1000);

@@ -65,7 +65,7 @@ namespace PlayDesigner.UI
                         SFTPCredentials SFTPCreds = new SFTPCredentials {Host = sftpHost, Port = 22, UserName = sftpUsername, Password = sftpPassword};
                         // The remote file name uses the same UserClass rule as ImageFilename, so
                         // the downloaded file lands under the name that is checked next.
-                        bool DownloadSuccessful = FENVADOR.SFTPDownloadFile(SFTPCreds, PDU.Instance.UserClass.ToUpper() != "QUAVIVAN" ? LogoFilename_Reps : LogoFilename_Quavivan, "/", LocalImageFolder);
+                        bool DownloadSuccessful = SFTPTransfer.SFTPDownloadFile(SFTPCreds, PDU.Instance.UserClass.ToUpper() != "QUAVIVAN" ? LogoFilename_Reps : LogoFilename_Quavivan, "/", LocalImageFolder);
                         if(DownloadSuccessful)
                             Utilities.Utilities.TripleBeep(1400, 1200, 1000);
                         

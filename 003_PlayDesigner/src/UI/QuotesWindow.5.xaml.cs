@@ -112,7 +112,7 @@ namespace PlayDesigner.UI
                                     var sftpCredentials = new SFTPCredentials
                                     { Host = sftpHost, Port = 22, UserName = sftpUser, Password = sftpPassword };
 
-                                    var sftpSuccess = FENVADOR.SFTPDownloadFile(sftpCredentials,
+                                    var sftpSuccess = SFTPTransfer.SFTPDownloadFile(sftpCredentials,
                                         logoFilename, "/", localImagesFolder);
 
                                     // The beep is only an audible signal that the download

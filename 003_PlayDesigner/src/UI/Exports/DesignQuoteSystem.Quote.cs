@@ -135,7 +135,7 @@ namespace PlayDesigner.UI.Exports
                                         UserName = username,
                                         Password = pwd
                                     };
-                                    var downloadResult = Utilities.FENVADOR.SFTPDownloadFile(credentials, logoFilename, "/", localImagesFolder);
+                                    var downloadResult = Utilities.SFTPTransfer.SFTPDownloadFile(credentials, logoFilename, "/", localImagesFolder);
                                     if (downloadResult == true)
                                         Utilities.Utilities.TripleBeep(1400, 1200, 1000);
                                 }), System.Windows.Threading.DispatcherPriority.Background);

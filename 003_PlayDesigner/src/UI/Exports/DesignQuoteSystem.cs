@@ -73,7 +73,7 @@ namespace PlayDesigner.UI.Exports
                             UserName = sftpUsername,
                             Password = sftpPassword
                         };
-                        bool success = FENVADOR.SFTPDownloadFile(sftpCredentials, logoFilename, "/", localImagesFolder);
+                        bool success = SFTPTransfer.SFTPDownloadFile(sftpCredentials, logoFilename, "/", localImagesFolder);
                         // The beep signals a successful download only. A failed download stays
                         // silent.
                         if (success) Utilities.Utilities.TripleBeep(1400, 1200, 1000);

@@ -73,7 +73,7 @@ namespace PlayDesigner.UI.Exports {
                             // The file is requested by the same name as the cached file, from the
                             // remote root "/", into the local images folder. The returned flag
                             // only controls the audible signal.
-                            bool downloaded = Utilities.FENVADOR.SFTPDownloadFile(sftpCredentials, logoURI, "/", localImagesFolder);
+                            bool downloaded = Utilities.SFTPTransfer.SFTPDownloadFile(sftpCredentials, logoURI, "/", localImagesFolder);
                             if (downloaded) Utilities.Utilities.TripleBeep(1400, 1200, 1000);
                         }), System.Windows.Threading.DispatcherPriority.Background);
                     }

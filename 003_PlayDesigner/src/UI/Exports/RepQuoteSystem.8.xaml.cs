@@ -120,7 +120,7 @@ namespace PlayDesigner.UI.Exports
 
                                     SFTPCredentials credentials = new SFTPCredentials() { Host = host, Port = 22, UserName = username, Password = password };
 
-                                    bool success = FENVADOR.SFTPDownloadFile(credentials, logoFilename, "/", localImagesFolder);
+                                    bool success = SFTPTransfer.SFTPDownloadFile(credentials, logoFilename, "/", localImagesFolder);
 
                                     // The beep sounds only on a successful download. A failed
                                     // download leaves no file, so the logo is simply skipped.

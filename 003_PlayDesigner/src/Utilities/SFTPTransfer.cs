@@ -10,7 +10,7 @@ using PlayDesigner.Data_Structures;
 
 namespace PlayDesigner.Utilities
 {
-    public class FENVADOR
+    public class SFTPTransfer
     {
         #region Security Change
 

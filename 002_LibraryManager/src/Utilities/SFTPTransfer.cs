@@ -9,7 +9,7 @@ using static Security.Crypto;
 
 namespace LibraryManager.Utilities
 {
-    public class FENVADOR
+    public class SFTPTransfer
     {
         #region Library files
 
