@@ -135,7 +135,7 @@ namespace PlayDesigner.UI
 
                         //Hide the underlay (2D)
                         Image uli = siteplan.SelectedUnderlayImage(false);
-                        if (uli != null && uli.Source != null) uli.Visibility = Visibility.Hidden; //This fixes Bug #130 (Do not move this line around!)
+                        if (uli != null && uli.Source != null) uli.Visibility = Visibility.Hidden; //Do not move this line around!
 
                         //If this is the first time, just zoom to extents.
                         if (siteplan.First3D && TopViewSiteInformation.Instance.ViewInformation3D == null)
