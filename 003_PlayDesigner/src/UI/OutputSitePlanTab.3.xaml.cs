@@ -130,7 +130,7 @@ namespace PlayDesigner.UI
             // The limit is 5,000,000 bytes, shown to the user as 5 MB. The size labels divide by
             // 1,000,000, so 7,340,032 bytes displays as 7.34 MB.
             double underlayLimit = 5 * Math.Pow(10, 6);
-            double kb = (double)Math.Round((underlayLimit / 1000000), 2);
+            double kb = Math.Round((underlayLimit / 1000000), 2);
             string kbs = String.Format("{0}", kb);
 
             // Request files from file output dialog
@@ -154,7 +154,7 @@ namespace PlayDesigner.UI
                 if (underlayFileSize.Length > underlayLimit)
                 {
                     var kbFileSize = Convert.ToDouble(underlayFileSize.Length);
-                    var kbString = String.Format("{0}", (double)Math.Round((kbFileSize / 1000000), 2));
+                    var kbString = String.Format("{0}", Math.Round((kbFileSize / 1000000), 2));
                     String invalidUnderlayMsg = String.Format("File Size: {0}MB (Maximum Allowed File Size: {1}MB)\nThe Underlay file size exceeds the maximum limit.", kbString, kbs);
                     MessageBox.Show(invalidUnderlayMsg, "Underlay Image Too Large", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;

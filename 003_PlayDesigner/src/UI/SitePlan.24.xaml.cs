@@ -555,10 +555,10 @@ namespace PlayDesigner.UI
             //Round to the nearest inch 
             double x = Math.Round(XYDistance, 0);
             //convert to feet
-            double feet = Math.Truncate((double)(x) / (double)12);
+            double feet = Math.Truncate(x / (double)12);
 
             //get the remainder, convert to inch and round to the same measure as the feet
-            double inches = Math.Round((double)(x - (feet * 12)), 0);// arch bld measure
+            double inches = Math.Round(x - (feet * 12), 0);// arch bld measure
 
 
             double Meters = Math.Round(feet * 12 * 0.02540, 1);
@@ -591,10 +591,10 @@ namespace PlayDesigner.UI
             //Round to the nearest inch 
             double x = Math.Round(XYDistance, 0);
             //convert to feet
-            double feet = Math.Truncate((double)(x) / (double)12);
+            double feet = Math.Truncate(x / (double)12);
 
             //get the remainder, convert to inch and round to the same measure as the feet
-            double inches = Math.Round((double)(x - (feet * 12)), 0);// arch bld measure
+            double inches = Math.Round(x - (feet * 12), 0);// arch bld measure
 
 
             double Meters = Math.Round(((feet * 12) + inches) * 0.02540, decimalplaces);

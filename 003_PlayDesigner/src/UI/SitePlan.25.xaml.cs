@@ -314,8 +314,8 @@ namespace PlayDesigner.UI
         }
         private static double GetDist(Point point1, Point point2)
         {
-            double dx = (double)(point2.X - point1.X);
-            double dy = (double)(point2.Y - point1.Y);
+            double dx = point2.X - point1.X;
+            double dy = point2.Y - point1.Y;
 
             return Math.Sqrt(dx * dx + dy * dy);
         }

@@ -256,7 +256,7 @@ namespace PlayDesigner.UI
             // used for the sizes shown in messages. Example: a 5,242,880-byte file shows as 5.24MB
             // and is rejected.
             double MB = (double)5000000; //5MB file restriction exists for underlays because the default timeout limit for uploads to the AWS database is 15 seconds.
-            var underlayMaxFileSizeMB = (double)Math.Round((MB / 1000000.0), 2);
+            var underlayMaxFileSizeMB = Math.Round((MB / 1000000.0), 2);
             Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
             dlg.Filter = "Image Files|*.bmp;*.jpg;*.png";
             dlg.RestoreDirectory = true;

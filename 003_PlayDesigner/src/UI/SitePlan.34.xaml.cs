@@ -546,7 +546,7 @@ namespace PlayDesigner.UI
                                 // then rotated about its position. Matrix products apply left to
                                 // right, so swapping these two lines would rotate about the wrong
                                 // point.
-                                TranslateTransform tt = new TranslateTransform((double)Canvas.GetLeft(sel), (double)Canvas.GetTop(sel));
+                                TranslateTransform tt = new TranslateTransform(Canvas.GetLeft(sel), Canvas.GetTop(sel));
                                 RotateTransform rt = new RotateTransform(-1 * sel.Rotation, sel.Position.X, sel.Position.Y);
                                 p_clone.Transform = new MatrixTransform(p_clone.Transform.Value * tt.Value);
                                 p_clone.Transform = new MatrixTransform(p_clone.Transform.Value * rt.Value);

@@ -805,8 +805,8 @@ namespace PlayDesigner.UI
                         Point point = postMark.Position;
                         int diameter = 12;
                         int height = 12;
-                        int margx = (int)(-diameter) / 2;
-                        int margy = (int)(-height) / 2;
+                        int margx = -diameter / 2;
+                        int margy = -height / 2;
 
                         // Set the Ellipse information
                         Ellipse postEllipse = new Ellipse();
