@@ -357,27 +357,27 @@ namespace PlayDesigner.UI
                     double leaderLen = 10.0;
                     // This is the horizontal dimension along the bottom edge of the box. Its
                     // leaders start below the left-most and right-most points.
-                    SketchCanvasItem item1 = CreateDimension(bottomLeft, bottomRight);
-                    item1.LeaderLine1.Y1 = extremumPoints.Item1.Y + leaderLen;
-                    item1.LeaderLine2.Y1 = extremumPoints.Item2.Y + leaderLen;
-                    item1.LinkedObject = p;
+                    SketchCanvasItem horizontalDim = CreateDimension(bottomLeft, bottomRight);
+                    horizontalDim.LeaderLine1.Y1 = extremumPoints.Item1.Y + leaderLen;
+                    horizontalDim.LeaderLine2.Y1 = extremumPoints.Item2.Y + leaderLen;
+                    horizontalDim.LinkedObject = p;
 
                     // This is the vertical dimension along the right edge of the box. Its leaders
                     // start to the right of the bottom-most and top-most points. With swapPoints
                     // it runs along the left edge, top to bottom, and its leaders start to the
                     // left of the top-most and bottom-most points.
-                    SketchCanvasItem item2 = swapPoints ? CreateDimension(topLeft, bottomLeft) : CreateDimension(bottomRight, topRight);
+                    SketchCanvasItem verticalDim = swapPoints ? CreateDimension(topLeft, bottomLeft) : CreateDimension(bottomRight, topRight);
                     if (swapPoints)
                     {
-                        item2.LeaderLine1.X1 = extremumPoints.Item3.X - leaderLen;
-                        item2.LeaderLine2.X1 = extremumPoints.Item4.X - leaderLen;
+                        verticalDim.LeaderLine1.X1 = extremumPoints.Item3.X - leaderLen;
+                        verticalDim.LeaderLine2.X1 = extremumPoints.Item4.X - leaderLen;
                     }
                     else
                     {
-                        item2.LeaderLine2.X1 = extremumPoints.Item3.X + leaderLen;
-                        item2.LeaderLine1.X1 = extremumPoints.Item4.X + leaderLen;
+                        verticalDim.LeaderLine2.X1 = extremumPoints.Item3.X + leaderLen;
+                        verticalDim.LeaderLine1.X1 = extremumPoints.Item4.X + leaderLen;
                     }
-                    item2.LinkedObject = p;
+                    verticalDim.LinkedObject = p;
                 }
             }
         }
