@@ -458,8 +458,8 @@ namespace PlayDesigner.UI
                     await Task.Delay(100);
 
                     // Await on a method cost additional 100ms making it
-                    // take almost as long as loading a file. This is to
-                    // address ticket SAN-105. The cause is windows explorer
+                    // take almost as long as loading a file.
+                    // The cause is windows explorer
                     // not updating thumbnails.
                     MergeTab = await DuplicateDesignTab(ModifiedDesignTab, guidMapPerDesignTab, MergeTab);
 
@@ -594,7 +594,7 @@ namespace PlayDesigner.UI
             properties.DrawnBy = PlayDesigner.Data_Structures.ProjectProperties.Instance.DrawnBy;
             bool needsRefresh = false; // bool to determine if re-load resources is needed
             bool skipConversionWindow = false;
-            bool conversion = false; //for SAN-19
+            bool conversion = false;
   
             // Get Details window
             PlayDesigner.UI.Settings.DesignPropertiesWindow propertiesWindow = new PlayDesigner.UI.Settings.DesignPropertiesWindow(this.MainWindow, this, properties, skipConversionWindow);
@@ -643,7 +643,7 @@ namespace PlayDesigner.UI
                 // after it.
                 if (oldMountingType != propertiesWindow.MountingType)
                 {
-                    conversion = true; // for SAN-19
+                    conversion = true;
                     designTab.KCD_Data.MountingType = propertiesWindow.MountingType;
                     needsRefresh = true;
                 }
