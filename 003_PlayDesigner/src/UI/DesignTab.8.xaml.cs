@@ -94,7 +94,7 @@ namespace PlayDesigner.UI
                 // Example: a span of 100 gives about 100 / 0.342, which rounds to 292.
                 if (realY >= realZ)
                 {
-                    CameraDistance = (realY) / (2 * Math.Tan((double)Alfa / 2));
+                    CameraDistance = (realY) / (2 * Math.Tan(Alfa / 2));
                     _quavivanViewport3D.CameraDistance = Math.Round(CameraDistance);
 
                     // These tiers lower the target for taller centres. A centre Y of 50 becomes
@@ -113,7 +113,7 @@ namespace PlayDesigner.UI
                     // closer.
                     if (_quavivanViewport3D.CameraAngle > 20)
                     {
-                        CameraDistance = (realZ) / (2 * Math.Tan((double)Alfa / 2));
+                        CameraDistance = (realZ) / (2 * Math.Tan(Alfa / 2));
                         _quavivanViewport3D.CameraDistance = Math.Round(CameraDistance - (realZ - realY));
 
                         if (point1.Y > 40 && point1.Y <= 50)
@@ -125,7 +125,7 @@ namespace PlayDesigner.UI
                     }
                     else
                     {
-                        CameraDistance = (realZ) / (2 * Math.Tan((double)Alfa / 2));
+                        CameraDistance = (realZ) / (2 * Math.Tan(Alfa / 2));
                         _quavivanViewport3D.CameraDistance = Math.Round(CameraDistance - ((realZ * 1.1) - realY));
 
                         if (point1.Y > 40 && point1.Y <= 50)
@@ -289,7 +289,7 @@ namespace PlayDesigner.UI
                 {
                     if (realY >= realZ)
                     {
-                        CameraDistance = (realY) / (2 * Math.Tan((double)ad / 2));
+                        CameraDistance = (realY) / (2 * Math.Tan(ad / 2));
                         _quavivanViewport3D.CameraDistance = Math.Round(CameraDistance);
                         _quavivanViewport3D.Target = point1;
                     }
@@ -297,13 +297,13 @@ namespace PlayDesigner.UI
                     {
                         if (_quavivanViewport3D.CameraAngle > 20)
                         {
-                            CameraDistance = realZ / (2 * Math.Tan((double)ad / 2));
+                            CameraDistance = realZ / (2 * Math.Tan(ad / 2));
                             _quavivanViewport3D.CameraDistance = Math.Round(CameraDistance - (realZ - realY));
                             _quavivanViewport3D.Target = point1;
                         }
                         else
                         {
-                            CameraDistance = realZ / (2 * Math.Tan((double)ad / 2));
+                            CameraDistance = realZ / (2 * Math.Tan(ad / 2));
                             _quavivanViewport3D.CameraDistance = Math.Round(CameraDistance - ((realZ * 1.1) - realY));
                             _quavivanViewport3D.Target = point1;
                         }
@@ -468,7 +468,7 @@ namespace PlayDesigner.UI
                 {
                     if (realY >= realZ)
                     {
-                        CameraDistance = (realY) / (2 * Math.Tan((double)Alfa / 2));
+                        CameraDistance = (realY) / (2 * Math.Tan(Alfa / 2));
                         _quavivanViewport3D.CameraDistance = Math.Round(CameraDistance);
                         _quavivanViewport3D.Target = point1;
                     }
@@ -476,13 +476,13 @@ namespace PlayDesigner.UI
                     {
                         if (_quavivanViewport3D.CameraAngle > 20)
                         {
-                            CameraDistance = realZ / (2 * Math.Tan((double)Alfa / 2));
+                            CameraDistance = realZ / (2 * Math.Tan(Alfa / 2));
                             _quavivanViewport3D.CameraDistance = Math.Round(CameraDistance - (realZ - realY));
                             _quavivanViewport3D.Target = point1;
                         }
                         else
                         {
-                            CameraDistance = realZ / (2 * Math.Tan((double)Alfa / 2));
+                            CameraDistance = realZ / (2 * Math.Tan(Alfa / 2));
                             _quavivanViewport3D.CameraDistance = Math.Round(CameraDistance - ((realZ * 1.1) - realY));
                             _quavivanViewport3D.Target = point1;
                         }
