@@ -729,8 +729,7 @@ namespace PlayDesigner.UI
             Console.WriteLine(string.Format("vpAspect > objectAspect = {0}", vpAspect > objectAspect));
             Console.WriteLine(string.Format("fov = {0} ({1})", fov, (2 * Math.Atan(objectSize / (2 * Math.Max(objectWidth, height) * 2.5)))));
 
-            double result = distance * 1;
-            return result;
+            return distance * 1;
         }
     }
 }

@@ -584,8 +584,7 @@ namespace PlayDesigner.UI
         /// </summary>
         private double AngleChk(double angle)
         {
-            var ang = (angle % 360) + (angle < 0 ? 360 : 0);
-            return ang;
+            return (angle % 360) + (angle < 0 ? 360 : 0);
         }
 
         /// <summary>

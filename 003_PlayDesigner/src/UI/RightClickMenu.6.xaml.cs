@@ -405,11 +405,10 @@ namespace PlayDesigner.UI
                                 {
                                     if (kvp.Key.ID != attachment.ID)
                                         continue;
-                                    var cb2 = kvp.Value;
                                     // Setting SelectedIndex to the layer number assumes each
                                     // layer's number equals its position in Layers, as
                                     // AddLayer(Count) produces.
-                                    cb2.SelectedIndex = newLayer;
+                                    kvp.Value.SelectedIndex = newLayer;
                                     attachment.Layer = newLayer;
                                 }
                             }
