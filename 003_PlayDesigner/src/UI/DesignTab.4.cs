@@ -566,10 +566,10 @@ namespace PlayDesigner.UI
                     var currentrvPost = DesignTabFunctions.GetComponent2DFromID(this, rvpostGuid);
                     int currentPostHeight = Utilities.Utilities.GetPostHeightfromFilename(currentrvPost.FileName, true);
 
-                    var _window2 = new PromptForRVPostHeight("Modify RV Post Height", currentPostHeight, currentrvPost.FileName, false);
+                    var rvPostWindow = new PromptForRVPostHeight("Modify RV Post Height", currentPostHeight, currentrvPost.FileName, false);
 
-                    if (!previousResult) _window2.ShowDialog();
-                    int result = _window2.Result;
+                    if (!previousResult) rvPostWindow.ShowDialog();
+                    int result = rvPostWindow.Result;
 
                     if (result != 0)
                     {

@@ -706,12 +706,12 @@ namespace PlayDesigner.UI
 
             // Distance across the full image width in model units, given k units per pixel.
             double d = GetDistance(p0, p1, k);
-            double d5 = Math.Round(SingleImage.ActualWidth , 8);
-            double d6 = Math.Round(d, 8);
+            double imageWidthPixels = Math.Round(SingleImage.ActualWidth , 8);
+            double imageWidthUnits = Math.Round(d, 8);
 
             // Pixels per model unit. E.g. 400 px showing 4000 units gives 0.1. Rounded to 3
             // places, so very small scales show as 0.
-            double scaleb = Math.Round(d5 / d6, 3);
+            double scaleb = Math.Round(imageWidthPixels / imageWidthUnits, 3);
 
             // The feet figure is the per-inch scale times 12, rounded to whole units.
             PixelScaleTb.Text = string.Format("{0} units = 1\" [0.0254m] ({1} units = 1' [0.3038m])", scaleb, Math.Round(scaleb * 12, 0));
