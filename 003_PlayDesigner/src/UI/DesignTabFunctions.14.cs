@@ -353,7 +353,6 @@ namespace PlayDesigner.UI
                 dt.statusRampAccessibleCount.Text = (dt.KCD_Data.ADA_Counts.RC + dt.KCD_Data.ADA_Counts.ORC) + " Ramp Accessible";
             }
             var per50 = ReqElevatedEvents * 0.5;
-            //issue 15000
             if (per50 <= dt.KCD_Data.ADA_Counts.RC)
             {
                 if (dt.UniqueItemList.Count >= 3)
@@ -508,7 +507,6 @@ namespace PlayDesigner.UI
                 dt.statusDims.FontWeight = FontWeights.Normal;
                 dt.statusDims.Foreground = Brushes.Black;
 
-                //Issue 14861
                 string widthUZ = Utilities.Utilities.ConvertFeetToArchitectural(dt.KCD_Data.UseZoneWidth, isUseZone: true);
                 string lengthUZ = Utilities.Utilities.ConvertFeetToArchitectural(dt.KCD_Data.UseZoneLength, isUseZone: true);
 
@@ -710,7 +708,6 @@ namespace PlayDesigner.UI
             ReqElevatedEvents = dt.KCD_Data.ADA_Counts.EC + dt.KCD_Data.ADA_Counts.OEC;
             ACI.REC = Convert.ToInt32(Math.Ceiling(ReqElevatedEvents / 2));
 
-            //Issue 14588
             IncRampAccessEvents = Math.Ceiling(ReqElevatedEvents * .25);
 
             if (ReqElevatedEvents == 2 || ReqElevatedEvents == 3 || ReqElevatedEvents == 4)
@@ -764,7 +761,7 @@ namespace PlayDesigner.UI
             dt.KCD_Data.ADA_Counts.AC = dt.DesignPanel.FindAccessibleEvents().Count();
             ACI.RAC = Convert.ToInt32(Math.Ceiling(ReqElevatedEvents / 2));
             dt.KCD_Data.ADA_Counts.RC = dt.DesignPanel.FindRampAccessibleEvents().Count();
-            //issue 14588 - update required ramp
+            // update required ramp
             if (ReqElevatedEvents >= 20)
             {
                 ACI.RRC = Convert.ToInt32(IncRampAccessEvents);
@@ -775,7 +772,6 @@ namespace PlayDesigner.UI
                 ACI.RRC = 0;
             }
             var per50 = ReqElevatedEvents * 0.5;
-            //issue 15000
             if (per50 <= dt.KCD_Data.ADA_Counts.RC)
             {
                 if (dt.UniqueItemList.Count >= 3)
