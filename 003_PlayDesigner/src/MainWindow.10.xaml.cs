@@ -772,7 +772,7 @@ namespace PlayDesigner
                             {
                                 FileInfo info = new FileInfo(SaveFilename);
                                 string saveAsName = info.Name.Substring(0, info.Name.Length - 4).Replace(" ", "_").Replace(".", "").Replace(",", "").Replace(":", "").Replace("-", "_");
-                                if (saveAsName == string.Empty) saveAsName = (string)ProjectProperties.Instance.ProjectName.Replace(" ", "_").Replace(".", "").Replace(",", "").Replace(":", "").Replace("-", "_");
+                                if (saveAsName == string.Empty) saveAsName = ProjectProperties.Instance.ProjectName.Replace(" ", "_").Replace(".", "").Replace(",", "").Replace(":", "").Replace("-", "_");
 
                                 saveAsName = $"{saveAsName}_{prefix}.pdf";
 

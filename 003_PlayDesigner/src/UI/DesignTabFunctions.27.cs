@@ -242,7 +242,7 @@ namespace PlayDesigner.UI
 					{
 						// The snap angle is applied once and then cleared, so a later drop does
 						// not rotate the part again.
-						RotateComponent(dt, component2D, (double)component2D.SnapAngle);
+						RotateComponent(dt, component2D, component2D.SnapAngle);
 						component2D.SnapAngle = 0;
 
 						#region Mounting
