@@ -628,8 +628,7 @@ namespace PlayDesigner
             // above; height on Y is dropped.
             Point topLeft = new Point(tmpE.Location.X, tmpE.Location.Z);                                    // rect for PDF
             Point bottomRight = new Point(topLeft.X + tmpE.SizeX, topLeft.Y + tmpE.SizeZ);
-            Rect rect = new Rect(topLeft, bottomRight);
-            return rect;
+            return new Rect(topLeft, bottomRight);
         }
 
         public Dictionary<Guid, Component2D> RefreshDeckHeightLabelsForTopView(OutputTab ot)

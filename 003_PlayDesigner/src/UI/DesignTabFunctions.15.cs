@@ -121,8 +121,7 @@ namespace PlayDesigner.UI
                 // name.
                 if (element.Attribute("Header").Value == designtabname)
                 {
-                    DesignTabData newTabData = GetDesignTabData(element);
-                    return newTabData;
+                    return GetDesignTabData(element);
                 }
             }
 
