@@ -18,14 +18,14 @@ namespace PlayDesigner.UI
         {
             XElement component = new XElement("Component");
             component.Add(new XElement("PartNumber", "A2-1313-SUB"));
-            XElement attribute1 = new XElement("ConfigurationAttributes");
-            XElement element1 = new XElement("Attribute");
-            XAttribute name1 = new XAttribute("name", "PASign_Metal_");
-            element1.Add(name1);
-            XAttribute value1 = new XAttribute("value", "BLCK");
-            element1.Add(value1);
-            attribute1.Add(element1);
-            component.Add(attribute1);
+            XElement configurationAttributes = new XElement("ConfigurationAttributes");
+            XElement attributeElement = new XElement("Attribute");
+            XAttribute nameAttribute = new XAttribute("name", "PASign_Metal_");
+            attributeElement.Add(nameAttribute);
+            XAttribute valueAttribute = new XAttribute("value", "BLCK");
+            attributeElement.Add(valueAttribute);
+            configurationAttributes.Add(attributeElement);
+            component.Add(configurationAttributes);
             component.Add(new XElement("Qty", 1));
             component.Add(new XElement("Site", "GP"));
             component.Add(new XElement("Warehouse", "Ship"));
