@@ -622,12 +622,12 @@ namespace PlayDesigner
 
         private Rect GetExtentsRect(DesignTab dt, List<Guid> components)
         {
-            Rect3D tmpE = dt._quavivanViewport3D.ExtentsOfComponents(components);
+            Rect3D extents = dt._quavivanViewport3D.ExtentsOfComponents(components);
 
             // The 3D X and Z axes become the 2D X and Y of the page, giving a plan view from
             // above; height on Y is dropped.
-            Point topLeft = new Point(tmpE.Location.X, tmpE.Location.Z);                                    // rect for PDF
-            Point bottomRight = new Point(topLeft.X + tmpE.SizeX, topLeft.Y + tmpE.SizeZ);
+            Point topLeft = new Point(extents.Location.X, extents.Location.Z);                                    // rect for PDF
+            Point bottomRight = new Point(topLeft.X + extents.SizeX, topLeft.Y + extents.SizeZ);
             return new Rect(topLeft, bottomRight);
         }
 
