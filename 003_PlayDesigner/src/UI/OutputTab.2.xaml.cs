@@ -606,12 +606,12 @@ namespace PlayDesigner.UI
                     // Object to store the background image
                     VisualBrush bgVisBrush = new VisualBrush(this.OT_DesignPanel);
                     bgVisBrush.ViewboxUnits = BrushMappingMode.Absolute;
-                    double viewBoxWidth = (double)Math.Round((PaperSpace.Width / 2) - (SelectionBorder.Width / 2) + (SelectionBorder.Margin.Left / 2), 0);
-                    double viewBoxHeight = (double)Math.Round((PaperSpace.Height / 2) - (SelectionBorder.Height / 2) + (SelectionBorder.Margin.Top / 2), 0);
+                    double viewBoxWidth = Math.Round((PaperSpace.Width / 2) - (SelectionBorder.Width / 2) + (SelectionBorder.Margin.Left / 2), 0);
+                    double viewBoxHeight = Math.Round((PaperSpace.Height / 2) - (SelectionBorder.Height / 2) + (SelectionBorder.Margin.Top / 2), 0);
                     bgVisBrush.Viewbox = new Rect(
                         // Position the top left of the viewbox over the PaperSpace border approxiamtely
-                        (double)viewBoxWidth,
-                        (double)viewBoxHeight,
+                        viewBoxWidth,
+                        viewBoxHeight,
                         Width,
                         Height
                     );

@@ -212,7 +212,7 @@ namespace PlayDesigner.Utilities
                     var wRatio = (double)imgWidth / (double)imgHeight;
 
                     imgWidth = width;
-                    int tHeight = (int)imgHeight;
+                    int tHeight = imgHeight;
                     imgHeight = (int)(imgWidth / wRatio);
 
                     // markdown is set only here, in the front block, and is reused by all four

@@ -360,7 +360,7 @@ namespace PlayDesigner.Utilities
             XImage image2 = XImage.FromFile(logopath);
             // The logo is placed at x 655 with its top at y 555, near the bottom right corner of
             // the frame.
-            gfx.DrawImage(image2, (double)xOffset + 615 + 40, (double)555 + yOffset, (double)_LogoWidth, (double)_LogoHeight);
+            gfx.DrawImage(image2, xOffset + 615 + 40, (double)555 + yOffset, (double)_LogoWidth, (double)_LogoHeight);
 
             return page;
         }
