@@ -731,8 +731,7 @@ namespace PlayDesigner.Utilities
                 XStringFormats.TopLeft
             );
 
-            var LogoPath = _LogoPath;
-            var image = XImage.FromFile(LogoPath);
+            var image = XImage.FromFile(_LogoPath);
             // The logo goes at x 655, y 555, using the shared logo size.
             gfx.DrawImage(image, 615 + OffsetX + 40, 555 + OffsetY, _LogoWidth, _LogoHeight);
 

@@ -399,10 +399,9 @@ namespace PlayDesigner.Utilities
             string sDate2 = ServerTime.ToShortDateString();
             tf.DrawString(sDate2, _RegularFont_Arial9, new XSolidBrush(XBlack), xrectDate2, XStringFormats.TopLeft);
 
-            string logoPath = _LogoPath;
             // The logo is read from disk at the path chosen at the top of this method. Its box is
             // placed at x 870, y 555, inside the bottom right of the frame.
-            XImage xImage5 = XImage.FromFile(logoPath);
+            XImage xImage5 = XImage.FromFile(_LogoPath);
             gfx.DrawImage(xImage5, 830 + horiz_adjust +
                                    40,
                 555 + vert_adjust, _LogoWidth, _LogoHeight);

@@ -446,8 +446,7 @@ namespace PlayDesigner.Utilities
             tf.DrawString($"{UseZVals} {UseZValsMetric}", _RegularFont_Arial9, new XSolidBrush(XBlack), rectMinUseZone,
                 XStringFormats.TopLeft);
 
-            string pp = _LogoPath;
-            XImage image = XImage.FromFile(pp);
+            XImage image = XImage.FromFile(_LogoPath);
             // The logo sits 260 points right of x_off and 8 points above the title block.
             gfx.DrawImage(image, x_off + 220 + crop_x + 40, y_off - 8 + crop_y, _LogoWidth, _LogoHeight);
 

@@ -351,9 +351,8 @@ namespace PlayDesigner.Utilities
             tf.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush(XBlack), drawingdate, XStringFormats.TopLeft);
 
             //Draws Logo
-            string filepath = _LogoPath;
             // Reads the file on every call. A missing logo file makes the whole page fail.
-            XImage img3 = XImage.FromFile(filepath);
+            XImage img3 = XImage.FromFile(_LogoPath);
             // The logo goes at x = 2165 + 220 + 10 + 40 = 2435, y = 1659. Its size comes from
             // _LogoWidth and _LogoHeight, not from the image file.
             gfx.DrawImage(img3, rightbugsetx + 220 + printMarginX + 40, rightbugsety - 8 + printMarginY, _LogoWidth, _LogoHeight);

@@ -354,10 +354,9 @@ namespace PlayDesigner.Utilities
             txtFormatter.Alignment = XParagraphAlignment.Left;
             txtFormatter.DrawString(SiteDimensions, _RegularFont_Arial9, new XSolidBrush(XBlack), MUZ2, XStringFormats.TopLeft);
 
-            var logopath = _LogoPath;
             // XImage.FromFile throws if the logo file is missing, and this call is outside the try
             // block, so the whole method fails.
-            XImage image2 = XImage.FromFile(logopath);
+            XImage image2 = XImage.FromFile(_LogoPath);
             // The logo is placed at x 655 with its top at y 555, near the bottom right corner of
             // the frame.
             gfx.DrawImage(image2, xOffset + 615 + 40, (double)555 + yOffset, (double)_LogoWidth, (double)_LogoHeight);
