@@ -93,10 +93,9 @@ namespace PlayDesigner.Data_Structures
                 Rect elementBounds = await GetElementBoundsAsync(child, viewCanvas);
                 string elementType = child.GetType().Name;
                 bool intersects = elementBounds.IntersectsWith(selectionBounds);
-                LogManager obj = logManager;
-                string obj2 = $"Rendering Element ({elementType}): Bounds X={elementBounds.X}, Y={elementBounds.Y}, Width={elementBounds.Width}, ";
+                string boundsText = $"Rendering Element ({elementType}): Bounds X={elementBounds.X}, Y={elementBounds.Y}, Width={elementBounds.Width}, ";
                 text = $"Height={elementBounds.Height}, Intersects={intersects}, ZIndex={((child is Component2D c) ? c.ZIndex : System.Windows.Controls.Panel.GetZIndex(child))}";
-                await obj.LogAsync(obj2 + text, LogLevel.Debug);
+                await logManager.LogAsync(boundsText + text, LogLevel.Debug);
                 // The selection test runs before the visibility test. An element outside the
                 // selection is skipped even if it is visible, and its visibility is never logged.
                 if (!elementBounds.IntersectsWith(selectionBounds))
@@ -269,10 +268,9 @@ namespace PlayDesigner.Data_Structures
                 Rect elementBounds = await GetElementBoundsAsync(child, viewCanvas);
                 string elementType = child.GetType().Name;
                 bool intersects = elementBounds.IntersectsWith(selectionBounds);
-                LogManager obj = logManager;
-                string obj2 = $"Rendering Element ({elementType}): Bounds X={elementBounds.X}, Y={elementBounds.Y}, Width={elementBounds.Width}, ";
+                string boundsText = $"Rendering Element ({elementType}): Bounds X={elementBounds.X}, Y={elementBounds.Y}, Width={elementBounds.Width}, ";
                 text = $"Height={elementBounds.Height}, Intersects={intersects}, ZIndex={((child is Component2D c) ? c.ZIndex : System.Windows.Controls.Panel.GetZIndex(child))}";
-                await obj.LogAsync(obj2 + text, LogLevel.Debug);
+                await logManager.LogAsync(boundsText + text, LogLevel.Debug);
                 // Elements outside the selection fall into this empty branch and are skipped.
                 if (!elementBounds.IntersectsWith(selectionBounds))
                 {
