@@ -202,8 +202,7 @@ namespace PlayDesigner.UI.Exports
 
                 if (distList.Count() > 0)
                 {
-                    var distRow = distList.First();
-                    return distRow;
+                    return distList.First();
                 }
 
                 // When there is no match, or on an error such as a null RepAbbrev, an empty
@@ -229,8 +228,7 @@ namespace PlayDesigner.UI.Exports
                 // Same rule as the abbreviation lookup, but the match is on CompanyName.
                 if (distList.Count() > 0)
                 {
-                    var distRow = distList.First();
-                    return distRow;
+                    return distList.First();
                 }
 
                 return new Distributor();
