@@ -521,12 +521,12 @@ namespace PlayDesigner.UI.Exports
 
 
                 // '¥' is swapped for '$' before the currency text is parsed back to a number.
-                double temp = StringHelper.Numbers.GetDoubleFromCurrency(_CurrentOrder.DiscountedSubtotalText.Replace("¥", "$"));
-                double temp2 = StringHelper.Numbers.GetDoubleFromCurrency(_CurrentOrder.CostQuoteTotalText.Replace("¥", "$"));
+                double parsedDiscountedSubtotal = StringHelper.Numbers.GetDoubleFromCurrency(_CurrentOrder.DiscountedSubtotalText.Replace("¥", "$"));
+                double parsedCostTotal = StringHelper.Numbers.GetDoubleFromCurrency(_CurrentOrder.CostQuoteTotalText.Replace("¥", "$"));
                 // The displayed discounted and cost totals include the surcharge, while the stored
                 // values stay without it.
-                DiscountedSubtotalTb.Text = (temp + tempAmount).ConvertToCurrencyText();
-                CostTotalTb.Text = (temp2 + tempAmount).ConvertToCurrencyText();
+                DiscountedSubtotalTb.Text = (parsedDiscountedSubtotal + tempAmount).ConvertToCurrencyText();
+                CostTotalTb.Text = (parsedCostTotal + tempAmount).ConvertToCurrencyText();
             }
             catch (Exception ex)
             {
