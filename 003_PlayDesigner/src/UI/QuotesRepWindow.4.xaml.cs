@@ -1398,8 +1398,8 @@ namespace PlayDesigner.UI
                     // The warning colour is applied after the grey colour, so it wins for a line
                     // that is both optional and non-PD.
                     if (printWarning && card.NonPDItem) temp139 = xTbNonKCD_ForegroundColor;
-                    string text2 = printWarning && card.NonPDItem ? String.Format("**{0}", card.ProductNum) : card.ProductNum;
-                    tf.DrawString(text2, FactorPrice ? xFont_C8 : xFont_C8i, new XSolidBrush(temp139), r69, XStringFormats.TopLeft);
+                    string productNumText = printWarning && card.NonPDItem ? String.Format("**{0}", card.ProductNum) : card.ProductNum;
+                    tf.DrawString(productNumText, FactorPrice ? xFont_C8 : xFont_C8i, new XSolidBrush(temp139), r69, XStringFormats.TopLeft);
 
                     //Item/Line Description
                     XColor temp141 = new XColor
@@ -1652,8 +1652,8 @@ namespace PlayDesigner.UI
                         tf.Alignment = XParagraphAlignment.Left;
                         if (FactorPrice == false) temp160 = temp161;
                         if (printWarning && card.NonPDItem) temp160 = xTbNonKCD_ForegroundColor;
-                        string text3 = printWarning && card.NonPDItem ? String.Format("**{0}", card.ProductNum) : card.ProductNum;
-                        tf.DrawString(text3, FactorPrice ? xFont_C8 : xFont_C8i, new XSolidBrush(temp160), r76, XStringFormats.TopLeft);
+                        string productNumText = printWarning && card.NonPDItem ? String.Format("**{0}", card.ProductNum) : card.ProductNum;
+                        tf.DrawString(productNumText, FactorPrice ? xFont_C8 : xFont_C8i, new XSolidBrush(temp160), r76, XStringFormats.TopLeft);
 
                         //Item/Line Description
                         XColor temp162 = new XColor

@@ -412,13 +412,13 @@ namespace PlayDesigner.UI
                         // Printed page number. AdditionalPagesNeeded is TotalPages - 1, so this
                         // reduces to PageNum + 1. For example, with TotalPages = 3 the additional
                         // pages print "Page 2 of 3" and "Page 3 of 3".
-                        int temp = TotalPages - AdditionalPagesNeeded + PageNum;
+                        int printedPageNumber = TotalPages - AdditionalPagesNeeded + PageNum;
                         XColor newWhiteColor2e = new XColor() { A = 0.00, R = 255, G = 255, B = 255 };      // ***
                         XColor newBlackColor2e = new XColor() { A = 255.00, R = 0, G = 0, B = 0 };       // ***
                         XRect xr43 = new XRect((10.00d + HAdjustment), (773.00 + VAdjustment), (590.00), (18.00));
                         gfx.DrawRectangle(new XSolidBrush(newWhiteColor2e), xr43);
                         tf.Alignment = XParagraphAlignment.Center;
-                        tf.DrawString(string.Format("Page {0} of {1}", temp, TotalPages), xFont_A10B,
+                        tf.DrawString(string.Format("Page {0} of {1}", printedPageNumber, TotalPages), xFont_A10B,
                             new XSolidBrush(newBlackColor2e), xr43, XStringFormats.TopLeft);
 
 
