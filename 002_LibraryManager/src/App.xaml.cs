@@ -14,7 +14,7 @@ namespace LibraryManager
         }
 
         /// <summary>
-        /// MainWindow builds its view in code (MainWindow.8), so there is no XAML page for a
+        /// MainWindow builds its view in code (MainWindow.Layout), so there is no XAML page for a
         /// StartupUri to name: the window is opened here.
         /// </summary>
         protected override void OnStartup(StartupEventArgs e)

@@ -19,7 +19,7 @@ using System.Xml.Linq;
 namespace LibraryManager
 {
     /// <summary>
-    /// The handlers that MainWindow.8 wires and the members the other pieces call.
+    /// The handlers that MainWindow.Layout wires and the members the other pieces call.
     /// </summary>
     public partial class MainWindow : Window
     {
