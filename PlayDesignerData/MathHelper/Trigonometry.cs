@@ -59,7 +59,7 @@ namespace MathHelper
         /// The render transform text of a component turned by rotation about its insertion point,
         /// as saved in the design file: the matrix terms "M11,M12,M21,M22,OffsetX,OffsetY" (or
         /// "Identity"), readable by Transform.Parse. The matrix turns by -rotation, as the design
-        /// panel does (PanelControl2D.5).
+        /// panel does (PanelControl2D.MatingRules).
         /// </summary>
         public static string CalculateTransform(Point insertionPoint, double rotation)
         {

@@ -6,8 +6,8 @@ namespace Tests
 {
     /// <summary>
     /// The post and filler rules the design tab places parts by: the post a cut post is swapped
-    /// for (DesignTabFunctions.23), the filler put between two decks of different heights
-    /// (PanelControl2D.4) and the fillers offered by the switch-filler list (UpdateSwitchFiller).
+    /// for (DesignTabFunctions.PostHeightMarkers), the filler put between two decks of different heights
+    /// (PanelControl2D.FillersAndSelection) and the fillers offered by the switch-filler list (UpdateSwitchFiller).
     /// </summary>
     public class DesignTabPostAndFillerTests
     {

@@ -34,7 +34,7 @@ namespace Tests
         public void StoredQuoteTotals_ReadAccountingBracketsAsNegative_AndTheYenSignAsDollars()
         {
             // The totals as SQL_Quavivan reads them from the quotes table, which the quote
-            // search list (QuotesRepWindow.3) sums.
+            // search list (QuotesRepWindow.SearchAndOpenQuote) sums.
             PDQuotesType dollars = new PDQuotesType { TotalCost = "($1,200.50)", TotalRetail = "$2,500", Freight = "$1,250.00" };
             PDQuotesType yen = new PDQuotesType { TotalCost = "¥300.00", TotalRetail = "(¥500.00)", Freight = "¥150.00" };
 

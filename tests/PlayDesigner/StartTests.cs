@@ -73,7 +73,7 @@ namespace Tests
                 "<NEPIPBOX4><Component>PANEL-4</Component></NEPIPBOX4>" +
                 "<NEPIPBOX6><Component>PANEL-6</Component></NEPIPBOX6></Rules>");
 
-            // The start hands the reader the support folder, as MainWindow.7 does with _SupportPath.
+            // The start hands the reader the support folder, as MainWindow.XmlVersions does with _SupportPath.
             ComponentDataDictionary dictionary = ComponentDataDictionary.Instance;
             dictionary.ReadMateTypeRulesFromXML(_folder);
 

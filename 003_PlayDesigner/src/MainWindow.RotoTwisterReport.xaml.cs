@@ -4,7 +4,7 @@ using System.Windows;
 namespace PlayDesigner
 {
     /// <summary>
-    /// The Reports menu item that MainWindow.6 leaves out: the roto twister report of the selected
+    /// The Reports menu item that MainWindow.OpenSaveCommands leaves out: the roto twister report of the selected
     /// design tab.
     /// </summary>
     public partial class MainWindow : Window, INotifyPropertyChanged
