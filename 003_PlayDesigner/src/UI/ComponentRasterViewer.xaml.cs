@@ -102,7 +102,7 @@ namespace PlayDesigner.UI
 
             this.Title = imageTitle;
 
-            _AspectRatio = (double)(bmi.Width / bmi.Height);
+            _AspectRatio = bmi.Width / bmi.Height;
 
             // set the image source;
             this.ComponentImage.Source = _SourceImage;
@@ -124,7 +124,7 @@ namespace PlayDesigner.UI
 
             this.Title = imageTitle;
 
-            _AspectRatio = (double)(bmi.Width / bmi.Height);
+            _AspectRatio = bmi.Width / bmi.Height;
 
             // set the image source;
             this.ComponentImage.Source = _SourceImage;
@@ -132,7 +132,7 @@ namespace PlayDesigner.UI
             this.Width = Width;
             // Height keeps the image's proportions at the requested width. For example, a 1000 by
             // 500 image shown at width 600 gives a window height of 600 * 500 / 1000 = 300.
-            double newHeight = Width * ((double)bmi.Height / (double)bmi.Width);
+            double newHeight = Width * (bmi.Height / bmi.Width);
             this.Height = newHeight;
             // The grid is sized as well as the window, so the image fills it from the start rather
             // than waiting for a resize event.

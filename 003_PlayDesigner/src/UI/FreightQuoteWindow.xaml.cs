@@ -772,7 +772,7 @@ namespace PlayDesigner.UI
             // characters removed, so "$1,000.00" becomes "$1,000".
             if (Text != "$0")
             {
-                Text = StringHelper.Numbers.ConvertToCurrencyText((double)row.Min);
+                Text = StringHelper.Numbers.ConvertToCurrencyText(row.Min);
                 Text = Text.Substring(0, Text.Length - 3);
             }
 
@@ -797,7 +797,7 @@ namespace PlayDesigner.UI
 
             if (Text != "$0")
             {
-                Text = StringHelper.Numbers.ConvertToCurrencyText((double)row.Max);
+                Text = StringHelper.Numbers.ConvertToCurrencyText(row.Max);
                 Text = Text.Substring(0, Text.Length - 3);
             }
 

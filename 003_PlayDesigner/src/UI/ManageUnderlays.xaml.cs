@@ -609,7 +609,7 @@ namespace PlayDesigner.UI
             double MaxFSLimit = 5000000;
             // With MaxFSLimit at 5000000 this gives 5, the figure shown in the too-large message.
             // The limit is in decimal megabytes (1000000 bytes), not 1048576.
-            double MaxFSLimitMB = (double)Math.Round(MaxFSLimit / 1000000, 2);
+            double MaxFSLimitMB = Math.Round(MaxFSLimit / 1000000, 2);
 
             OpenFileDialog imageDialog = new OpenFileDialog
             {
@@ -633,7 +633,7 @@ namespace PlayDesigner.UI
                     double bytes = Convert.ToDouble(fileInfo.Length);
                     // Example: a file of 7340032 bytes is reported as 7.34MB, in the same decimal
                     // units as the limit.
-                    string imageFileSize = string.Format("{0}", (double)Math.Round(bytes / 1000000, 2));
+                    string imageFileSize = string.Format("{0}", Math.Round(bytes / 1000000, 2));
 
                     string ms = string.Format("File Size: {0}MB (Maximum Allowed File Size: {1}MB)\nThe Underlay file size exceeds the maximum limit.",
                         imageFileSize,
@@ -689,7 +689,7 @@ namespace PlayDesigner.UI
                                 BitmapImage recImage = imageControl.Source as BitmapImage;
 
                                 double bytes2 = Convert.ToDouble(fileInfo.Length);
-                                string imageFileSize = string.Format("{0}MB", (double)Math.Round(bytes2 / 1000000, 2));
+                                string imageFileSize = string.Format("{0}MB", Math.Round(bytes2 / 1000000, 2));
 
                                 UnderlayData newUnderlay = new UnderlayData
                                 {
