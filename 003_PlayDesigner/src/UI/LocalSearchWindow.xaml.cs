@@ -1698,8 +1698,8 @@ namespace PlayDesigner.UI
                 double width_ceiling = Math.Ceiling(Convert.ToDouble(width));
                 double length_ceiling = Math.Ceiling(Convert.ToDouble(length));
                 returnDT.UseZone = string.Format("{0}' x {1}'", width_ceiling, length_ceiling);
-                returnDT.UseZoneLength = Math.Round(Convert.ToDouble(length_ceiling),0).ToString() + " FT";
-                returnDT.UseZoneWidth = Math.Round(Convert.ToDouble(width_ceiling),0).ToString() + " FT";
+                returnDT.UseZoneLength = Math.Round(length_ceiling,0).ToString() + " FT";
+                returnDT.UseZoneWidth = Math.Round(width_ceiling,0).ToString() + " FT";
                 returnDT.ElevatedCount = structData["ElevatedCount"];
                 returnDT.AccessibleCount = structData["AccessibleCount"];
                 returnDT.RampAccessibleCount = structData["RampAccessibleCount"];
