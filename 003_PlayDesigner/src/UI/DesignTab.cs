@@ -172,14 +172,12 @@ public partial class DesignTab : TabItem, INotifyPropertyChanged
     {
         var mousePos = GetMousePosition();
 
-        var displayData = PlayDesignerGraphics.GetDisplayData(dt, mousePos);
-        return displayData;
+        return PlayDesignerGraphics.GetDisplayData(dt, mousePos);
     }
 
     public DisplayHWClass GetDisplayData(DesignTab dt, Point pt)
     {
-        var displayData = PlayDesignerGraphics.GetDisplayData(dt, pt);
-        return displayData;
+        return PlayDesignerGraphics.GetDisplayData(dt, pt);
     }
 
     /// <summary>

@@ -2674,9 +2674,8 @@ namespace PlayDesigner.UI
                     biImg.BeginInit();
                     biImg.StreamSource = ms;
                     biImg.EndInit();
-                    ImageSource imgSrc = biImg as ImageSource;
 
-                    return imgSrc;
+                    return biImg;
                 }
                 else
                     return null;

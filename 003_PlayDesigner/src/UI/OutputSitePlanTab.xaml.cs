@@ -197,8 +197,7 @@ namespace PlayDesigner.UI
                         // not change the saved one.
                         tempPoly.Points = poly.Points.Clone();
                         tempPoly.Tag = poly.Tag;
-                        Polygon newPoly = tempPoly;
-                        DrawingCanvas.Children.Add(newPoly);
+                        DrawingCanvas.Children.Add(tempPoly);
                     }
                     else if (drawThis is Ellipse)
                     {
@@ -215,8 +214,7 @@ namespace PlayDesigner.UI
                             Height = ellipse.Height,
                             Tag = ellipse.Tag
                         };
-                        Ellipse newEllipse = tempEl;
-                        DrawingCanvas.Children.Add(newEllipse);
+                        DrawingCanvas.Children.Add(tempEl);
                     }
                     else if (drawThis is Line)
                     {
@@ -235,8 +233,7 @@ namespace PlayDesigner.UI
                             Y2 = line.Y2,
                             Tag = line.Tag
                         };
-                        Line newLine = templine;
-                        DrawingCanvas.Children.Add(newLine);
+                        DrawingCanvas.Children.Add(templine);
                     }
                     else if (drawThis is Path)
                     {

@@ -3417,8 +3417,7 @@ namespace PlayDesigner.UI
             // "186A0". A new Random per call can repeat when calls land close together.
             int i = Convert.ToInt32(GetRandomNumber(100000, 999999));
             string generatedTime = i.ToString();
-            string convertedString = i.ToString("X");
-            return convertedString.ToString();
+            return i.ToString("X");
        
         }
         private void btnSubmit_Click(object sender, RoutedEventArgs e)
