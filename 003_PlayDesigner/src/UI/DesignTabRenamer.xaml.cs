@@ -449,9 +449,9 @@ namespace PlayDesigner.UI
                     {
                         StackPanel sp41 = null;
                         StackPanel sp42 = null;
-                        TextBox tb1 = null;
+                        TextBox structNumTextBox = null;
                         StackPanel sp51 = null;
-                        TextBox tb2 = null;
+                        TextBox structNameTextBox = null;
                         // The indexes here rely on the row layout built in PopulateDesignTabStack.
                         // Children[0] is the number/name column. Its Children[0] is the number
                         // line and its Children[1] is the name line, and in each line the TextBox
@@ -461,13 +461,13 @@ namespace PlayDesigner.UI
                         {
                             sp41 = sp3.Children[0] as StackPanel;
                             sp42 = sp41.Children[0] as StackPanel;
-                            tb1 = sp42.Children[1] as TextBox;
+                            structNumTextBox = sp42.Children[1] as TextBox;
                             // Both values are trimmed, so " X" and "X" count as the same number.
-                            ST_Num = tb1.Text.Trim();
+                            ST_Num = structNumTextBox.Text.Trim();
                             sp51 = sp41.Children[1] as StackPanel;
-                            tb2 = sp51.Children[1] as TextBox;
-                            ST_Name = tb2.Text.Trim();
-                            tupList.Add((ST_Num, ST_Name, Tab, tb1, tb2));
+                            structNameTextBox = sp51.Children[1] as TextBox;
+                            ST_Name = structNameTextBox.Text.Trim();
+                            tupList.Add((ST_Num, ST_Name, Tab, structNumTextBox, structNameTextBox));
                         }
                     }
                 }
