@@ -1515,8 +1515,8 @@ namespace PlayDesigner.UI
 
                     var xrootOutputReportsAttribs = from attrib in xrootOutputReports.Attributes() select attrib;
                     var xrootAttribListX = xrootOutputReportsAttribs.ToList();
-                    var xrootAttribDictionar = xrootAttribListX.ToDictionary(p => p.Name.LocalName);
-                    XAttribute xrootAttributeListX = xrootAttribDictionar.ContainsKey("PlayDesignerVersion") ? xrootAttribDictionar["PlayDesignerVersion"] : null;
+                    var xrootAttribDictionary = xrootAttribListX.ToDictionary(p => p.Name.LocalName);
+                    XAttribute xrootAttributeListX = xrootAttribDictionary.ContainsKey("PlayDesignerVersion") ? xrootAttribDictionary["PlayDesignerVersion"] : null;
 
                     // A missing PlayDesignerVersion attribute throws here. The "Created With"
                     // label then keeps its previous value.
@@ -1935,9 +1935,9 @@ namespace PlayDesigner.UI
                                     // this is not for a designlock - this is to see if the overrides don't match
                                     if (pOv.Override != verifyOverride)
                                     {
-                                        string message2 = string.Format
+                                        string message = string.Format
                                             ("The Price Override in the KCD does not match the database. Update Price override with the value listing in the database?");
-                                        MessageBoxResult result = System.Windows.MessageBox.Show(message2, "Price Override Discrepancy", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                                        MessageBoxResult result = System.Windows.MessageBox.Show(message, "Price Override Discrepancy", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
                                         if (result == MessageBoxResult.Yes)
                                         {
@@ -1971,19 +1971,19 @@ namespace PlayDesigner.UI
                 foreach (var comp in xrootComponent)
                 {
                     // PULL FILENAME
-                    string fileName2 = comp.Element("FileName").Value;
+                    string fileName = comp.Element("FileName").Value;
 
                     // PULL REVISION NUMBER FROM FILE
-                    string fileNameRevision2 = "0";
+                    string fileNameRevision = "0";
                     // The revision is read from the library copy. When none is found the revision
                     // stays "0".
-                    var foundComp = Utilities.Utilities.LoadComponent2D(fileName2, playLibraryPath);
+                    var foundComp = Utilities.Utilities.LoadComponent2D(fileName, playLibraryPath);
 
                     if (foundComp != null)
-                        fileNameRevision2 = foundComp.Revision;
+                        fileNameRevision = foundComp.Revision;
 
                     // PULL FAMILY
-                    string family = ComponentDataDictionary.Instance.ContainsKey(fileName2) ? ComponentDataDictionary.Instance[fileName2].Family : string.Empty;
+                    string family = ComponentDataDictionary.Instance.ContainsKey(fileName) ? ComponentDataDictionary.Instance[fileName].Family : string.Empty;
 
                     // PULL ACTIVEMOUNTENUM
                     string tempMount = comp.Element("ActiveMount").Value;
@@ -2017,14 +2017,14 @@ namespace PlayDesigner.UI
                     string partNumb = comp.Element("PartNumber").Value.ToString();
 
                     // REPLACE COMPONENT IF THERE WAS A FILE REVISION
-                    if (_MainWindow.ReplacementLogXML.ContainsKey(fileName2))
-                        fileName2 = _MainWindow.ReplacementLogXML[fileName2].NewFileName;
+                    if (_MainWindow.ReplacementLogXML.ContainsKey(fileName))
+                        fileName = _MainWindow.ReplacementLogXML[fileName].NewFileName;
 
                     var returnComp = foundComp;
 
                     if (returnComp == null)
                     {
-                        System.Windows.MessageBox.Show(string.Format("Cannot find the file: {0}. This KCD file contains invalid or discontinued files.", fileName2));
+                        System.Windows.MessageBox.Show(string.Format("Cannot find the file: {0}. This KCD file contains invalid or discontinued files.", fileName));
                         continue;
                     }
 
@@ -2087,9 +2087,9 @@ namespace PlayDesigner.UI
                     var component2D = new Component2D
                     {
                         ID = componentID,
-                        FileName = fileName2,
+                        FileName = fileName,
                         Flag = flag,
-                        Revision = fileNameRevision2,
+                        Revision = fileNameRevision,
                         PartNumber = partNumb,
                         DesignHeight = designHeight,
                         QtyOverride = quantityOverride,
@@ -2143,15 +2143,15 @@ namespace PlayDesigner.UI
                     // A part number ending in "-NT" is kept from the file. Otherwise the current
                     // number from the library wins. A part number shorter than 3 characters throws
                     // in Substring, and parsing of the file stops.
-                    if (ComponentDataDictionary.Instance.ContainsKey(fileName2) && partNumb.Substring(partNumb.Length - 3, 3) != "-NT")
-                        component2D.PartNumber = ComponentDataDictionary.Instance[fileName2].Partnumber;
-                    else if (ComponentDataDictionary.Instance.ContainsKey(fileName2) && partNumb.Substring(partNumb.Length - 3, 3) == "-NT")
+                    if (ComponentDataDictionary.Instance.ContainsKey(fileName) && partNumb.Substring(partNumb.Length - 3, 3) != "-NT")
+                        component2D.PartNumber = ComponentDataDictionary.Instance[fileName].Partnumber;
+                    else if (ComponentDataDictionary.Instance.ContainsKey(fileName) && partNumb.Substring(partNumb.Length - 3, 3) == "-NT")
                         component2D.PartNumber = partNumb;
                     else
                     {
                         // Unknown files are reported and left out of the DesignTab. The remaining
                         // components still load.
-                        System.Windows.MessageBox.Show(string.Format("Cannot find the file: {0}. This KCD file contains invalid or discontinued files.", fileName2));
+                        System.Windows.MessageBox.Show(string.Format("Cannot find the file: {0}. This KCD file contains invalid or discontinued files.", fileName));
                         continue;
                     }
 
