@@ -688,8 +688,8 @@ namespace PlayDesigner.UI
                                 // when the file's DPI is not 96.
                                 BitmapImage recImage = imageControl.Source as BitmapImage;
 
-                                double bytes2 = Convert.ToDouble(fileInfo.Length);
-                                string imageFileSize = string.Format("{0}MB", Math.Round(bytes2 / 1000000, 2));
+                                double bytes = Convert.ToDouble(fileInfo.Length);
+                                string imageFileSize = string.Format("{0}MB", Math.Round(bytes / 1000000, 2));
 
                                 UnderlayData newUnderlay = new UnderlayData
                                 {

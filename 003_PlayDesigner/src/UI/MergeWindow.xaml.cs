@@ -226,8 +226,8 @@ namespace PlayDesigner.UI
             //decrypt
             XDocument newXmlDoc = null;
             List<string> labelCheckList = Utilities.Utilities.ReadTxtListFromFile(filename);
-            string firstCha1rs = labelCheckList[0].Substring(0, 5);
-            if (firstCha1rs != "<?xml")
+            string firstChars = labelCheckList[0].Substring(0, 5);
+            if (firstChars != "<?xml")
             {
                 string Salt = Utilities.Security.Decrypt(@"ENCRYPTED_SALT_PLACEHOLDER", SQL_Quavivan.Salt);
                 newXmlDoc = AES.DecryptKCDToMemory(filename, Salt);

@@ -24,7 +24,7 @@ namespace PlayDesigner.UI
                 ToggleMarkings();
             }
 
-            List<Component2D> postCapsComponents1 = new List<Component2D>();
+            List<Component2D> postCapsComponents = new List<Component2D>();
 
             // Only the top-level Component2D items of the design panel are walked. Markers go
             // inside each item's own Canvas, so they move with that item.
@@ -60,13 +60,13 @@ namespace PlayDesigner.UI
                 // neither created nor removed.
                 if (n_Component2Ds_list.Count() > 0)
                 {
-                    postCapsComponents1 = n_Component2Ds_list;
+                    postCapsComponents = n_Component2Ds_list;
                     if (TogglePostHeightBtn.IsChecked == true)
                     {
                         // Existing markers are cleared before new ones are made. Without this,
                         // each click with the toggle on would stack another marker on every post.
-                        RemoveAllPostHeightMarkers(postCapsComponents1);
-                        CreatePostHeightMarkers(postCapsComponents1);
+                        RemoveAllPostHeightMarkers(postCapsComponents);
+                        CreatePostHeightMarkers(postCapsComponents);
 
                         var Posts_Only = new List<Component2D>();
 
@@ -101,7 +101,7 @@ namespace PlayDesigner.UI
                     }
                     else
                     {
-                        RemoveAllPostHeightMarkers(postCapsComponents1);
+                        RemoveAllPostHeightMarkers(postCapsComponents);
                     }
                 }
 
