@@ -1590,7 +1590,7 @@ namespace PlayDesigner.UI.Reports
                         var overrideX = (Rectangle)stpanel.Children[7];
                         // A SolidColorBrush prints as its #AARRGGBB value, so the hex string can
                         // be turned back into a Color and then into a color name for the prefix.
-                        string newColor = overrideX.Fill != null ? (string)overrideX.Fill.ToString() : ((Color) System.Windows.Media.Colors.Transparent).ToString();
+                        string newColor = overrideX.Fill != null ? overrideX.Fill.ToString() : System.Windows.Media.Colors.Transparent.ToString();
                         Color cN = Converter.GetColorFromHexString(newColor);
                         string newColorName = ColorManager.Instance.GetColorNameFromColor(prefixLine.Text, cN);
                         // Each row is packed as prefix|color text|override name|color swatch
@@ -1607,7 +1607,7 @@ namespace PlayDesigner.UI.Reports
                         var specX = (Rectangle)stpanel.Children[8];
                         var specXFill = specX.Fill.ToString();
                         var overrideX = (Rectangle)stpanel.Children[9];
-                        string newColor = overrideX.Fill != null ? (string)overrideX.Fill.ToString() : ((Color)System.Windows.Media.Colors.Transparent).ToString();
+                        string newColor = overrideX.Fill != null ? overrideX.Fill.ToString() : System.Windows.Media.Colors.Transparent.ToString();
                         Color cN = Converter.GetColorFromHexString(newColor);
                         string newColorName = ColorManager.Instance.GetColorNameFromColor(prefixLine.Text, cN);
                         if (newColorName != string.Empty)

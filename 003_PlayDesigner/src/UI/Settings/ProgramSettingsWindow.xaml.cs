@@ -739,7 +739,7 @@ namespace PlayDesigner.UI.Settings
                         double finalPricingOverride = 0.0d;
                         foreach (PlayDesignerData.PricingOverride p in dt.PricingOverrides)
                         {
-                            finalPricingOverride += (double)p.Override;
+                            finalPricingOverride += p.Override;
                         }
                         double val = (double)0;
                         // Pricing "1" calls CalculatePricing with true, any other non-"0" value
