@@ -126,8 +126,7 @@ namespace PlayDesigner.UI
             var extents3D = dt._quavivanViewport3D.ExtentsOfComponents(components);
             Point pt1 = new Point(extents3D.Location.X, extents3D.Location.Z);
             Point pt2 = new Point(pt1.X + extents3D.SizeX, pt1.Y + extents3D.SizeZ);
-            var returnextents = new Rect(pt1, pt2);
-            return returnextents;
+            return new Rect(pt1, pt2);
         }
 
         #endregion

@@ -126,8 +126,7 @@ namespace PlayDesigner.UI.Forms
                 }
 
                 IOrderedEnumerable<string> ioef = f.OrderBy(fn => fn);
-                List<string> lftt = ioef.ToList();
-                return lftt;
+                return ioef.ToList();
             }
             else
             {
@@ -174,9 +173,8 @@ namespace PlayDesigner.UI.Forms
                 }
 
                 IOrderedEnumerable<string> ioef = f.OrderBy(fn => fn);
-                List<string> lftt = ioef.ToList();
 
-                return lftt;
+                return ioef.ToList();
             }
         }
 
@@ -197,8 +195,7 @@ namespace PlayDesigner.UI.Forms
                     {
                         List<ComponentData> lcd = PDU.Instance.ComponentsThatMateWithDecks[family];
                         var ordered = lcd.OrderBy(comp => comp.Name);
-                        List<ComponentData> orderedlist = ordered.ToList();
-                        return orderedlist;
+                        return ordered.ToList();
                     }
                 }
             return new List<ComponentData>();
