@@ -7,7 +7,7 @@ namespace PlayDesigner.UI
     {
         public (double cameraDistance, System.Windows.Media.Media3D.Point3D target) CalculateCameraDistance_new(double vpWidth, double vpHeight, double modelWidth, double modelLength, double modelHeight, double cameraRotation, double cameraVerticalAngle, double dpi, double mainWindowWidth, double mainWindowHeight, bool CorrectTarget, double cx, double cy, double cz, Data_Structures.DisplayHWClass activeDisp, System.Windows.Media.Media3D.Point3D t)
         {
-            double num1 = 1000.0;
+            double cameraDistance = 1000.0;
             double num2 = 1.5;
             double VertAngle = 25;
             double ModelMaxRatio = modelHeight / System.Math.Max(modelWidth, modelLength);
@@ -64,7 +64,7 @@ namespace PlayDesigner.UI
             double degreePI = System.Math.Round(fovPI / 360, 2);
             double tan = System.Math.Round(System.Math.Tan(degreePI), 2);
             double tanDiv = System.Math.Round(halfModelDiagonal / tan, 2);
-            num1 = System.Math.Round(tanDiv, 0);
+            cameraDistance = System.Math.Round(tanDiv, 0);
 
 
             System.Console.WriteLine("----------------------------------");
@@ -73,7 +73,7 @@ namespace PlayDesigner.UI
                                      $"degreePI = {degreePI}\n" +
                                      $"Tangent of degreePI = {tan}\n" +
                                      $"Half Tangent / Tan of degreePI = {tanDiv}\n" +
-                                     $"Camera Distance = {num1}\n");
+                                     $"Camera Distance = {cameraDistance}\n");
 
             if (CorrectTarget)
             {
@@ -205,13 +205,13 @@ namespace PlayDesigner.UI
             }
 
 
-            return (num1, t);
+            return (cameraDistance, t);
         }
 
         public double CalculateCameraDistance(double vpWidth, double vpHeight, double objectWidth, double objectLength, double objectHeight)
         {
             double CamDistance = 1000;
-            double num1 = 35.0;//is the default tiled camera FOV
+            double fov = 35.0;//is the default tiled camera FOV
 
 
             // A zero objectWidth makes both ratios infinite or NaN. That matches no band except ">
@@ -226,48 +226,48 @@ namespace PlayDesigner.UI
             if (SquareHtoWidth > 0.3 && SquareHtoWidth <= 0.38)
             {
                 if (SquareLtoWidth == 1)
-                    num1 = 30.0;
+                    fov = 30.0;
             }
             else
             if (SquareHtoWidth > 0.5 && SquareHtoWidth <= 0.6)
             {
                 if (SquareLtoWidth > 0.5 && SquareLtoWidth < 0.54)
-                    num1 = 34.0;
+                    fov = 34.0;
                 else
                 if (SquareLtoWidth > 0.7 && SquareLtoWidth < 0.85)
-                    num1 = 29.0;
+                    fov = 29.0;
                 else
-                    num1 = 30;
+                    fov = 30;
             }
             else
 
             if (SquareHtoWidth > 0.6 && SquareHtoWidth < 0.7)
             {
                 if (SquareLtoWidth > 1.5 && SquareLtoWidth < 2)
-                    num1 = 33.0;
+                    fov = 33.0;
                 else
-                    num1 = 30.0;
+                    fov = 30.0;
             }
             else
 
             if (SquareHtoWidth > 0.7 && SquareHtoWidth < 1.2)
             {
                 if (SquareLtoWidth > 1)
-                    num1 = 30.0;
+                    fov = 30.0;
                 else
-                    num1 = 25.0;
+                    fov = 25.0;
             }
             else
             if (SquareHtoWidth > 1 && SquareHtoWidth < 3)
             {
                 if (SquareLtoWidth >= 5)
-                    num1 = 25;
+                    fov = 25;
                 else
-                    num1 = 20.0;
+                    fov = 20.0;
             }
             else if (SquareHtoWidth > 3)
             {
-                num1 = 19;
+                fov = 19;
             }
 
             // Factor in the object's overall bounding size .. its diagonal dimension
@@ -276,7 +276,7 @@ namespace PlayDesigner.UI
             // This is the distance at which the bounding-box diagonal fills the given field of
             // view. Dividing by 360 takes half the angle in radians. For example, diagonal 100 at
             // 30 degrees gives 50 / tan 15° ≈ 186.6.
-            CamDistance = diagonal / 2.0 / System.Math.Tan(num1 * System.Math.PI / 360.0);
+            CamDistance = diagonal / 2.0 / System.Math.Tan(fov * System.Math.PI / 360.0);
 
             return CamDistance;
         }
@@ -288,7 +288,7 @@ namespace PlayDesigner.UI
             string[] cameraDistance = new string[2];
             try
             {
-                double num42 = 0.0;
+                double distance = 0.0;
                 cameraDistance[0] = "";
                 cameraDistance[1] = "";
                 System.Windows.Media.Media3D.Point3D target;
@@ -318,8 +318,8 @@ namespace PlayDesigner.UI
                     // distance is about 2.93 times the fitted size. For example, height 100 gives
                     // about 292.6.
                     opposite = modelHeight / (2 * System.Math.Tan(theta / 2));
-                    num42 = opposite;
-                    cameraDistance[0] = num42.ToString();
+                    distance = opposite;
+                    cameraDistance[0] = distance.ToString();
                     target = center;
                     cameraDistance[1] = target.ToString();
                 }
@@ -329,8 +329,8 @@ namespace PlayDesigner.UI
                     {
                         //use when width + length > height or height < width and height < length
                         opposite = hypotenuse / (2 * System.Math.Tan(theta / 2));
-                        num42 = opposite;
-                        cameraDistance[0] = num42.ToString();
+                        distance = opposite;
+                        cameraDistance[0] = distance.ToString();
                         target = center;
                         cameraDistance[1] = target.ToString();
                     }
@@ -340,8 +340,8 @@ namespace PlayDesigner.UI
                         // At shallow camera angles, the distance is pulled in by how far 1.1 × the
                         // floor diagonal exceeds the height. For a floor diagonal of 200 and
                         // height 50, that is 585.2 − 170 = 415.2.
-                        num42 = opposite - ((hypotenuse * 1.1) - modelHeight);
-                        cameraDistance[0] = num42.ToString();
+                        distance = opposite - ((hypotenuse * 1.1) - modelHeight);
+                        cameraDistance[0] = distance.ToString();
                         target = center;
                         cameraDistance[1] = target.ToString();
                     }
