@@ -497,8 +497,8 @@ namespace PlayDesigner.UI
                 // count, which is not a valid index.
                 foreach (var item in LayerCb.Items)
                 {
-                    int item2 = Convert.ToInt32(item.ToString());
-                    if (item2 == component2D.Layer)
+                    int layer = Convert.ToInt32(item.ToString());
+                    if (layer == component2D.Layer)
                     {
                         break;
                     }

@@ -268,7 +268,7 @@ namespace PlayDesigner.UI
                     string _archInches = string.Empty;
                     string _meters = string.Empty;
 
-                    int i1 = 1;
+                    int entryNumber = 1;
 
                     foreach (var inch in inches)
                     {
@@ -276,38 +276,38 @@ namespace PlayDesigner.UI
 
                         // A line break and indent are added after every sixth entry so long side
                         // lists wrap inside the dialog.
-                        if (i1 % 6 == 0)
+                        if (entryNumber % 6 == 0)
                             _inches += $"\n\t\t\t  ";
 
-                        i1++;
+                        entryNumber++;
                     }
 
                     // Trims the trailing ", ". This assumes at least one side; a polygon with
                     // fewer than two points leaves the string empty, and Substring throws.
                     _inches = _inches.Substring(0, _inches.Length - 2);
-                    i1 = 1;
+                    entryNumber = 1;
 
                     foreach (var archInch in archInches)
                     {
                         _archInches += $"{archInch}, ";
 
-                        if (i1 % 6 == 0)
+                        if (entryNumber % 6 == 0)
                             _archInches += $"\n\t\t\t  ";
 
-                        i1++;
+                        entryNumber++;
                     }
 
                     _archInches = _archInches.Substring(0, _archInches.Length - 2);
-                    i1 = 1;
+                    entryNumber = 1;
 
                     foreach (var meter in meters)
                     {
                         _meters += $"{Math.Round(Convert.ToDouble(meter.Replace(",", "")), 4)}, ";
 
-                        if (i1 % 6 == 0)
+                        if (entryNumber % 6 == 0)
                             _meters += $"\n\t\t\t  ";
 
-                        i1++;
+                        entryNumber++;
                     }
 
                     _meters = _meters.Substring(0, _meters.Length - 2);
