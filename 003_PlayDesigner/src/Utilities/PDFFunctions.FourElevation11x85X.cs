@@ -266,8 +266,8 @@ namespace PlayDesigner.Utilities
                     XRect oBox1 = new XRect(
                         FV_X,
                         FV_Y,
-                        (int)imgWidth,
-                        (int)imgHeight
+                        imgWidth,
+                        imgHeight
                     );
                     XPen CLBlackSmall_Border = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(CLBlackSmall_Border, oBox1, oBoxCurvePen1);
@@ -389,8 +389,8 @@ namespace PlayDesigner.Utilities
                     XRect oBox2 = new XRect(
                         FV_X,
                         FV_Y,
-                        (int)imgWidth,
-                        (int)imgHeight
+                        imgWidth,
+                        imgHeight
                     );
                     XPen CLBlackSmall_Border = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(CLBlackSmall_Border, oBox2, oBoxCurvePen2);
@@ -499,8 +499,8 @@ namespace PlayDesigner.Utilities
                     XRect oBox3 = new XRect(
                         FV_X,
                         FV_Y,
-                        (int)imgWidth,
-                        (int)imgHeight
+                        imgWidth,
+                        imgHeight
                     );
                     XPen CLBlackSmall_Border = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(CLBlackSmall_Border, oBox3, oBoxCurvePen3);
@@ -608,8 +608,8 @@ namespace PlayDesigner.Utilities
                     XRect oBox4 = new XRect(
                         FV_X,
                         FV_Y,
-                        (int)imgWidth,
-                        (int)imgHeight
+                        imgWidth,
+                        imgHeight
                     );
                     XPen CLBlackSmall_Border = new XPen(XLTGray, 1);
                     gfx.DrawRoundedRectangle(CLBlackSmall_Border, oBox4, oBoxCurvePen4);
