@@ -347,7 +347,7 @@ namespace PlayDesigner
                         ZoomtoExtentsBtn = btnZTE;
                         // Raising Click on the site plan's own button runs its zoom-to-extents
                         // handler, just as a user click would.
-                        ZoomtoExtentsBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent, (Button)ZoomtoExtentsBtn));
+                        ZoomtoExtentsBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent, ZoomtoExtentsBtn));
                     }
                 }
                 else if (e1 is TabItem && (e1 as TabItem).Header.ToString() == "Site Plan (Footing)")
@@ -372,7 +372,7 @@ namespace PlayDesigner
                     {
                         Button btnZTE = editToolsStackPanel.Children[3] as Button;
                         ZoomtoExtentsBtn = btnZTE;
-                        ZoomtoExtentsBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent, (Button)ZoomtoExtentsBtn));
+                        ZoomtoExtentsBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent, ZoomtoExtentsBtn));
                     }
                 }
                 index++;
@@ -978,7 +978,7 @@ namespace PlayDesigner
                 // throws, because the null check here covers only the footing case.
                 if (SitePlan3DWindow_2D3D != null || (SitePlan3DWindow_Footing != null && SaveSitePlanBtn != null))
                 {
-                    SaveSitePlanBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent, (Button)SaveSitePlanBtn));
+                    SaveSitePlanBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent, SaveSitePlanBtn));
 
                     if (SitePlan3DWindow_2D3D != null)
                         SitePlan3DWindow_2D3D.SaveSitePlan2D3D(SitePlan3DWindow_2D3D, SitePlan3DWindow_Footing);
@@ -1000,7 +1000,7 @@ namespace PlayDesigner
                 SaveTabInformation(_topViewSiteOnly, false);
                 if ((SitePlan3DWindow_2D3D != null || SitePlan3DWindow_Footing != null) && (SaveSitePlanBtn != null))
                 {
-                    SaveSitePlanBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent, (Button)SaveSitePlanBtn));
+                    SaveSitePlanBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent, SaveSitePlanBtn));
 
                     if (SitePlan3DWindow_2D3D != null)
                         SitePlan3DWindow_2D3D.SaveSitePlan2D3D(SitePlan3DWindow_2D3D, SitePlan3DWindow_Footing);
@@ -1344,7 +1344,7 @@ namespace PlayDesigner
             ZoomAllTabsToFit();
 
             if (ZoomtoExtentsBtn != null)
-                ZoomtoExtentsBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent, (Button)ZoomtoExtentsBtn));
+                ZoomtoExtentsBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent, ZoomtoExtentsBtn));
         }
 
         private void BtnWindowed_Click(object sender, RoutedEventArgs e)
@@ -1356,7 +1356,7 @@ namespace PlayDesigner
 
             ZoomAllTabsToFit();
             if (ZoomtoExtentsBtn != null)
-                ZoomtoExtentsBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent, (Button)ZoomtoExtentsBtn));
+                ZoomtoExtentsBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent, ZoomtoExtentsBtn));
         }
 
         private void ZoomAllTabsToFit()
