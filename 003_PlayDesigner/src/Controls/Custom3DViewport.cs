@@ -816,7 +816,7 @@ namespace PlayDesigner.Controls
             // Lights are not reset here because none are registered yet. UpdateLights runs after
             // both lights are added.
             ResetCamera(false);
-            this.Camera = (Camera)_PCamera;
+            this.Camera = _PCamera;
 
             // Build a lights structure in the scene so we can refer to it later.
             AddLight(new AmbientLight());
@@ -847,7 +847,7 @@ namespace PlayDesigner.Controls
                 FarPlaneDistance = 100000
             };
             ResetCamera(false);
-            this.Camera = (Camera)_PCamera;
+            this.Camera = _PCamera;
 
             // Build a lights structure in the scene so we can refer to it later.
             AddLight(new AmbientLight());
@@ -1229,7 +1229,7 @@ namespace PlayDesigner.Controls
                 textName = path + "IMAGES\\" + textureName;
                 if (System.IO.File.Exists(textName))
                 {
-                    bmb.ImageSource = (ImageSource)(new BitmapImage(new Uri(textName, UriKind.Absolute)));
+                    bmb.ImageSource = new BitmapImage(new Uri(textName, UriKind.Absolute));
                     bmb.TileMode = TileMode.Tile;
                     int scaling = 100;
                     // Each tile spans 100 world units. A 1000-unit-wide plane gives a viewport
