@@ -467,7 +467,7 @@ namespace PlayDesigner.Utilities
 
                     testString += ("----------------------------------------------------------------") + testSeperator;
 
-                    Clipboard.SetData(DataFormats.Text, (Object)testString);
+                    Clipboard.SetData(DataFormats.Text, testString);
                 }
                 #endregion
 
