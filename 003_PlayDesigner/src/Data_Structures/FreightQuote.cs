@@ -170,8 +170,7 @@ namespace PlayDesigner.Data_Structures
 			}
 			if(addAmount != 0 && shipping != -1)
 			{
-				double total = shipping + addAmount;
-				return total; 
+				return shipping + addAmount;
 			}
 			else
 				return shipping;

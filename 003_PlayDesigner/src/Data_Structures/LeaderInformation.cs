@@ -206,14 +206,12 @@ namespace PlayDesigner.Data_Structures
         /// </summary>
         private Point CalculateLeftArrowLine()
         {
-            Point p = new Point(_arrowPoint.X - _ArrowXOffset, _arrowPoint.Y + _ArrowYOffset);
-            return p;
+            return new Point(_arrowPoint.X - _ArrowXOffset, _arrowPoint.Y + _ArrowYOffset);
         }
 
         private Point CalculateRightArrowLine()
         {
-            Point p = new Point(_arrowPoint.X + _ArrowXOffset, _arrowPoint.Y + _ArrowYOffset);
-            return p;
+            return new Point(_arrowPoint.X + _ArrowXOffset, _arrowPoint.Y + _ArrowYOffset);
         }
 
     }

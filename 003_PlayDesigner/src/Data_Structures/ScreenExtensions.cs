@@ -430,8 +430,7 @@ namespace PlayDesigner.Data_Structures
             }
             // qa is the scalar part. WPF's Quaternion constructor takes X, Y, Z, W, so qa goes
             // last.
-            System.Windows.Media.Media3D.Quaternion rtn = new System.Windows.Media.Media3D.Quaternion(qb, qc, qd, qa);
-            return rtn;
+            return new System.Windows.Media.Media3D.Quaternion(qb, qc, qd, qa);
         }
     }
 }
