@@ -451,13 +451,13 @@ namespace PlayDesigner.Data_Structures
             newLine.Data = lGeometry;
             if (_Debug)
             {
-                double temp1 = Math.Round(lGeometry.StartPoint.X, 0);
-                double temp2 = Math.Round(lGeometry.StartPoint.Y, 0);
-                double temp3 = Math.Round(lGeometry.EndPoint.X, 0);
-                double temp4 = Math.Round(lGeometry.EndPoint.Y, 0);
+                double startX = Math.Round(lGeometry.StartPoint.X, 0);
+                double startY = Math.Round(lGeometry.StartPoint.Y, 0);
+                double endX = Math.Round(lGeometry.EndPoint.X, 0);
+                double endY = Math.Round(lGeometry.EndPoint.Y, 0);
 
-                newLine.ToolTip = "X1, Y1 = (" + temp1.ToString() + ", " + temp2.ToString() + ")" + Environment.NewLine
-                    + "X2, Y2 = (" + temp3.ToString() + ", " + temp4.ToString() + ")";
+                newLine.ToolTip = "X1, Y1 = (" + startX.ToString() + ", " + startY.ToString() + ")" + Environment.NewLine
+                    + "X2, Y2 = (" + endX.ToString() + ", " + endY.ToString() + ")";
             }
 
             dimLines.Add(newLine);

@@ -1048,9 +1048,9 @@ namespace PlayDesigner.Utilities
                 // material instead of their own.
                 if (name.Contains("GeometryModel"))
                 {
-                    DiffuseMaterial d1 = new DiffuseMaterial() { AmbientColor = Colors.White, Color = Colors.White, Brush = GraphicsHelper.Converter.GetBrushFromHexString("#FFD3D3D3") };
+                    DiffuseMaterial greyMaterial = new DiffuseMaterial() { AmbientColor = Colors.White, Color = Colors.White, Brush = GraphicsHelper.Converter.GetBrushFromHexString("#FFD3D3D3") };
 
-                    ExportMaterialGroup(null, "Mesh", d1, false);
+                    ExportMaterialGroup(null, "Mesh", greyMaterial, false);
                 }
                 else
                     ExportMaterialGroup(null, "Mesh", g.Material, false);
