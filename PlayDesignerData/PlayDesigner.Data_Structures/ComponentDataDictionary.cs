@@ -2458,7 +2458,7 @@ namespace PlayDesigner.Data_Structures
                     else
                         componentData.MatesWith.Add(matingrule.Value, mrule);
 
-                    // Bug 664 PDU Update (add Post Insertable to mate rules where [Posts] are listed)
+                    // PDU Update (add Post Insertable to mate rules where [Posts] are listed)
                     if (matingrule.Value.ToUpper() == "POSTS")
                     {
                         // Any rule naming "Posts" is copied to "Post Insertable", so parts that
