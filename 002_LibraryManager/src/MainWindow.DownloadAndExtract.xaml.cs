@@ -37,7 +37,7 @@ namespace LibraryManager
                 Directory.CreateDirectory(DestinationPath);
 
             InstallUpdatedBtn.IsEnabled = false;
-            InstallUpdatedBtn.Foreground = (Brush)Brushes.Gray;
+            InstallUpdatedBtn.Foreground = Brushes.Gray;
             InstallUpdatedBtn.Opacity = 0.4;
 
             this.UpdatedStatus.Visibility = Visibility.Visible;
@@ -144,7 +144,7 @@ namespace LibraryManager
             // Purge is enabled only after every queued name has been processed. The install button
             // stays disabled.
             PurgeUpdatedBtn.IsEnabled = true;
-            PurgeUpdatedBtn.Foreground = (Brush)Brushes.Black;
+            PurgeUpdatedBtn.Foreground = Brushes.Black;
             PurgeUpdatedBtn.Opacity = 1;
         }
 
