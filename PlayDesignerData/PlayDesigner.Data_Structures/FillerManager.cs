@@ -120,7 +120,7 @@ namespace PlayDesigner.Data_Structures
                     // one must carry FileName, Height, Long and SystemType, or the read fails.
                     foreach (XElement fillerElement in groupElement.Descendants())
                     {
-                        string fileNameEle = (string)fillerElement.Attribute("FileName").Value;
+                        string fileNameEle = fillerElement.Attribute("FileName").Value;
                         int height = Convert.ToInt32(fillerElement.Attribute("Height").Value);
                         bool longFiller = Convert.ToBoolean(fillerElement.Attribute("Long").Value);
                         string systemtype = fillerElement.Attribute("SystemType").Value;

@@ -136,7 +136,7 @@ namespace PlayDesigner.Utilities
                 for (int x = 0; x < Bmp.Width; x++)
                 {
                     c = Bmp.GetPixel(x, y);
-                    rgb = (int)((c.R + c.G + c.B) / 3);
+                    rgb = (c.R + c.G + c.B) / 3;
                     Bmp.SetPixel(x, y, System.Drawing.Color.FromArgb(rgb, rgb, rgb));
                 }
             return Bmp;
