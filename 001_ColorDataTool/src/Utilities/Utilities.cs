@@ -12,8 +12,7 @@ namespace ColorDataTool.Utilities {
         public static Brush GetBrushFromHexString(String hexString) {
             try {
                 var bc = new BrushConverter();
-                Brush color = (Brush)bc.ConvertFromString(hexString);
-                return color;
+                return (Brush)bc.ConvertFromString(hexString);
             }
             catch {}
             // Unparsable text falls back to black.
@@ -24,22 +23,19 @@ namespace ColorDataTool.Utilities {
             // Color text is "#AARRGGBB"; skipping three characters drops '#' and alpha, so
             // "#FF1A2B3C" becomes "#1A2B3C".
             string clr = color.ToString().Substring(3);
-            string hexColor = "#" + clr;
-            return hexColor;
+            return "#" + clr;
         }
 
         public static string GetHexValueFromColor(Color color) {
             string clr = color.ToString().Substring(3);
-            string hexColor = "#" + clr;
-            return hexColor;
+            return "#" + clr;
         }
 
         public static Brush GetBrushFromColorName(string colorName) {
             if (colorName.Contains("#")) {
                 // Only "#RRGGBB" is accepted; eight-digit or other text yields white, not black.
                 if (colorName.Length == 7) {
-                    var s = GetBrushFromHexString(colorName);
-                    return s;
+                    return GetBrushFromHexString(colorName);
                 }
             }
             return Brushes.White;
