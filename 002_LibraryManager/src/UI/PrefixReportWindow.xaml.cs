@@ -102,8 +102,7 @@ namespace LibraryManager.UI
             // Returns the Geometry values, which are the resource key names, not the meshes
             // themselves.
             IEnumerable<string> keys = component3D.Geometry.Select(mesh => mesh.Value.ToString());
-            List<string> Keys = keys.ToList();
-            return Keys;
+            return keys.ToList();
         }
 
         public string GetPrefixFromMesh(string mesh)

@@ -155,8 +155,7 @@ namespace LibraryManager.Utilities
 				XDocument xdoc = XDocument.Load(fileName);
 				try
 				{
-					string libVersion = xdoc.Root.Element("Library").FirstAttribute.Value;
-					return libVersion;
+					return xdoc.Root.Element("Library").FirstAttribute.Value;
 				}
 				catch
 				{
