@@ -31,8 +31,7 @@ namespace MathHelper
         /// </summary>
         public static double AngleChk(double angle)
         {
-            var ang = (angle % 360) + (angle < 0 ? 360 : 0);
-            return ang;
+            return (angle % 360) + (angle < 0 ? 360 : 0);
         }
 
         /// <summary>

@@ -2859,8 +2859,7 @@ namespace PlayDesigner.Data_Structures
                                                where families.Contains(compData.Family.ToUpper()) && compData.Obsolete.ToUpper() != "YES"
                                                select compData;
 
-            List<ComponentData> compList = comps.ToList();
-            return compList;
+            return comps.ToList();
         }
 
         /// <summary>
