@@ -2071,24 +2071,24 @@ namespace PlayDesigner.Data_Structures
             // Description, TopViewText, ZoneStandard and MountingType are required. A missing one
             // throws out of this method and the component is skipped.
             componentData.Description = component.Element("Description").Value;
-            var s1 = "error";
+            var postCap = "error";
             try
             {
                 // A missing PostCap element throws here, is caught, and is read as "True", so caps
                 // are required by default. The match below is case-sensitive: a value such as
                 // "true" or "yes" leaves PostCapsRequired at its default.
-                s1 = (component.Element("PostCap").Value != null) ? component.Element("PostCap").Value : "True";
+                postCap = (component.Element("PostCap").Value != null) ? component.Element("PostCap").Value : "True";
             }
             catch
             {
-                s1 = "True";
+                postCap = "True";
             }
 
-            if (s1 == "True")
+            if (postCap == "True")
             {
                 componentData.PostCapsRequired = true;
             }
-            else if (s1 == "False")
+            else if (postCap == "False")
             {
                 componentData.PostCapsRequired = false;
             }
