@@ -147,11 +147,11 @@ namespace LibraryManager.Utilities {
                 string zipfile = SourceFilename.Split('.').First();
                 // The path is plain concatenation, so SourcePath must end with a separator, as in
                 // "C:\lib\" + "a.zip".
-                using (ZipFile zip1 = ZipFile.Read(SourcePath + SourceFilename)) {
-                    EnsureEntriesWithinFolder(zip1, DestinationPath);
+                using (ZipFile zip = ZipFile.Read(SourcePath + SourceFilename)) {
+                    EnsureEntriesWithinFolder(zip, DestinationPath);
                     // This call uses the library's default action for existing files, unlike
                     // UnZipFile, which overwrites silently.
-                    zip1.ExtractAll(DestinationPath);
+                    zip.ExtractAll(DestinationPath);
                 }
             } catch (Exception e) {
                 // Every exception is swallowed. Only a user type equal to "DEVELOPER", in any
@@ -180,9 +180,9 @@ namespace LibraryManager.Utilities {
 
                 return true;
             }
-            catch (Exception exs2) {
+            catch (Exception ex) {
                 if (user == UserEnum.Developer)
-                    Console.Error.WriteLine("exception: " + exs2);
+                    Console.Error.WriteLine("exception: " + ex);
                 return false;
             }
         }
@@ -192,21 +192,21 @@ namespace LibraryManager.Utilities {
         public bool CompressFile(UserEnum user, string SourcePath, string SourceFileName, string DestinationPath, string DestinationFn) {
             try {
                 // no console output necessary as long as the file creation finishes
-                using (ZipFile zip2 = new ZipFile()) {
+                using (ZipFile zip = new ZipFile()) {
                     // Using console.out to output status messages from the compress methods
-                    zip2.StatusMessageTextWriter = Console.Out;
+                    zip.StatusMessageTextWriter = Console.Out;
                     // SourcePath must end with a separator, because the file name is appended
                     // directly.
-                    ZipEntry e = zip2.AddFile(SourcePath + SourceFileName);
-                    zip2.Save(DestinationPath + DestinationFn);
+                    ZipEntry e = zip.AddFile(SourcePath + SourceFileName);
+                    zip.Save(DestinationPath + DestinationFn);
                 }
 
 
                 return true;
             }
-            catch (Exception exs3) {
+            catch (Exception ex) {
                 if (user == UserEnum.Developer)
-                    Console.Error.WriteLine("exception: " + exs3);
+                    Console.Error.WriteLine("exception: " + ex);
                 return false;
             }
         }
@@ -218,29 +218,29 @@ namespace LibraryManager.Utilities {
             // empty list returned when the zip file can't be read
             List<string> Filenames = new List<string>();
             try {
-                using (ZipFile zip3 = ZipFile.Read(SourcePath + SourceFilename)) {
+                using (ZipFile zip = ZipFile.Read(SourcePath + SourceFilename)) {
                     // The returned list is built inside the using block so it remains valid after
                     // the archive is disposed.
-                    return zip3.EntryFileNames.ToList();
+                    return zip.EntryFileNames.ToList();
                 }
             }
-            catch (Exception exs4) {
+            catch (Exception ex) {
                 if (user == UserEnum.Developer)
-                    Console.Error.WriteLine("Exception: " + exs4);
+                    Console.Error.WriteLine("Exception: " + ex);
             }
             return Filenames;
         }
         public int GetFileCountFromZip(UserEnum user, string SourcePath, string SourceFilename) {
             try {
-                using (ZipFile zip4 = ZipFile.Read(SourcePath + SourceFilename)) {
+                using (ZipFile zip = ZipFile.Read(SourcePath + SourceFilename)) {
                     // The dialog blocks until dismissed, so this method must run on the UI thread.
-                    MessageBox.Show(string.Format("There are {0} files in the zip file {1}", zip4.Count, SourceFilename));
-                    return zip4.Count;
+                    MessageBox.Show(string.Format("There are {0} files in the zip file {1}", zip.Count, SourceFilename));
+                    return zip.Count;
                 }
             }
-            catch (Exception exs5) {
+            catch (Exception ex) {
                 if (user == UserEnum.Developer)
-                    Console.Error.WriteLine("Exception: " + exs5);
+                    Console.Error.WriteLine("Exception: " + ex);
             }
             // A read failure returns 0, which cannot be told apart from an empty archive.
             return 0;
@@ -286,9 +286,9 @@ namespace LibraryManager.Utilities {
                     return;
                 }
             }
-            catch (Exception exs6) {
+            catch (Exception ex) {
                 if (user == UserEnum.Developer)
-                    Console.Error.WriteLine("Exception: " + exs6);
+                    Console.Error.WriteLine("Exception: " + ex);
             }
         }
         /// <summary>
@@ -324,9 +324,9 @@ namespace LibraryManager.Utilities {
                             MessageBox.Show(string.Format("{0} could not be created in the folder {1}", DestinationFn, DestinationPath));
                     }
                 }
-            } catch (Exception exs7) {
+            } catch (Exception ex) {
                 if (user == UserEnum.Developer)
-                    Console.Error.WriteLine("Exception: " + exs7);
+                    Console.Error.WriteLine("Exception: " + ex);
             }
         }
     }
