@@ -398,15 +398,15 @@ namespace LibraryManager
                     // component's notes.
                     foreach (var mtlname in GlobalRevisionNotes[libraryfilenameTb].ComponentNotesDictionary.Values)
                     {
-                        foreach (var item2 in mtlname.Values)
+                        foreach (var note in mtlname.Values)
                         {
                             // Revisions are parsed with Convert.ToInt32, so a non-numeric revision
                             // throws FormatException and the row is never built. The comparison is
                             // strict, so the first note wins a tie. Because the start value is
                             // "0", notes at revision 0 or below are never picked, and the tooltip
                             // then reads "Rev: 0 - " with an empty note.
-                            if (Convert.ToInt32(MaxRevisionNote.Revision) < Convert.ToInt32(item2.Revision))
-                                MaxRevisionNote = item2;
+                            if (Convert.ToInt32(MaxRevisionNote.Revision) < Convert.ToInt32(note.Revision))
+                                MaxRevisionNote = note;
                         }
                     }
 
@@ -419,12 +419,12 @@ namespace LibraryManager
                 {
                     revisionTT = revisionTT + string.Format("\n\nMesh Notes:\n", new object[] { });
 
-                    foreach (var item2 in _ColorChangesData.MeshChangesDictionary[libraryfilenameTb].MeshNotesDictionary)
+                    foreach (var meshNote in _ColorChangesData.MeshChangesDictionary[libraryfilenameTb].MeshNotesDictionary)
                     {
                         // This uses the same strict numeric comparison from a start of "0" as the
                         // component notes, applied to the mesh notes.
-                        if (Convert.ToInt32(item2.Value.Revision) > Convert.ToInt32(MeshRevisionNote.Revision))
-                            MeshRevisionNote = item2.Value;
+                        if (Convert.ToInt32(meshNote.Value.Revision) > Convert.ToInt32(MeshRevisionNote.Revision))
+                            MeshRevisionNote = meshNote.Value;
                     }
 
                     revisionTT = revisionTT + string.Format(@"Rev: {0} - {1}", new object[] { MeshRevisionNote.Revision, MeshRevisionNote.Note });
@@ -475,9 +475,9 @@ namespace LibraryManager
                 bool isReplacementfound = false;
                 // The replacement log is searched linearly by exact file name. Only the first
                 // match matters.
-                foreach (var item2 in GlobalReplacementLogXML)
+                foreach (var logEntry in GlobalReplacementLogXML)
                 {
-                    if (item2.Value.FileName == libraryfilenameTb)
+                    if (logEntry.Value.FileName == libraryfilenameTb)
                     {
                         isReplacementfound = true;
                         break;
