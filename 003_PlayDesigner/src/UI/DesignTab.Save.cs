@@ -541,10 +541,10 @@ namespace PlayDesigner.UI
 
                     int currentPostHeight = (Utilities.Utilities.GetPostHeightfromFilename(currentPost.FileName, false) + 41) / 12;
 
-                    var _window = new PromptForPostHeightWindow("Modify Post Height", currentPostHeight, currentPost.FileName, false);
+                    var postWindow = new PromptForPostHeightWindow("Modify Post Height", currentPostHeight, currentPost.FileName, false);
 
-                    if (!previousResult) _window.ShowDialog();
-                    int result = _window.Result;
+                    if (!previousResult) postWindow.ShowDialog();
+                    int result = postWindow.Result;
 
                     if (result != 0)
                     {

@@ -248,7 +248,7 @@ namespace PlayDesigner.UI
                 };
                 // The colour is turned back into its scheme name for this prefix. The granite,
                 // upcharge, metallic and "Red" checks below all compare against this name.
-                String KCDColorName = ColorManager.Instance.GetColorNameFromColor(prefix, color);
+                String colorName = ColorManager.Instance.GetColorNameFromColor(prefix, color);
                 bool useTexture = false;
                 bool isGranite = false;
                 GeometryModel3D newChild = child;
@@ -472,7 +472,7 @@ namespace PlayDesigner.UI
                         }
 
                         //Add EmissiveMaterial Here
-                        if (useTexture && ((isGranite || granite.Contains(KCDColorName)) || upchargePowderCoats.Contains(KCDColorName)))
+                        if (useTexture && ((isGranite || granite.Contains(colorName)) || upchargePowderCoats.Contains(colorName)))
                         {
                             // The new normals and texture coordinates are written into the mesh
                             // geometry in place, not into a clone. The change therefore lasts and
@@ -481,7 +481,7 @@ namespace PlayDesigner.UI
                             var pList = newMeshGeometry.Positions.ToList<System.Windows.Media.Media3D.Point3D>();
                             var nList = newMeshGeometry.Normals.ToList<System.Windows.Media.Media3D.Vector3D>();
 
-                            if (granite.Contains(KCDColorName))
+                            if (granite.Contains(colorName))
                             {
                                 if (!partIDList.Contains(name))
                                 {
@@ -490,7 +490,7 @@ namespace PlayDesigner.UI
                                     newMeshGeometry.TextureCoordinates = tupleGN.Item2;
                                 }
                             }
-                            else if (upchargePowderCoats.Contains(KCDColorName))
+                            else if (upchargePowderCoats.Contains(colorName))
                             {
                                 // The two sides of this condition together reduce to "the mesh has
                                 // no normals". Normals are only generated for upcharge colours
@@ -524,17 +524,17 @@ namespace PlayDesigner.UI
                             double sizeX = 400;
 
                             double offsetY = -1.50;
-                            if (granite.Contains(KCDColorName))
+                            if (granite.Contains(colorName))
                             {
                                 sizeX = 400;
                                 offsetY = -0.5;
                             }
-                            if (upchargePowderCoats.Contains(KCDColorName))
+                            if (upchargePowderCoats.Contains(colorName))
                             {
                                 sizeX = 600;
                                 offsetY = -0.50;
                             }
-                            if (metallicScheme.Contains(KCDColorName))
+                            if (metallicScheme.Contains(colorName))
                             {
                                 meshIndex = 1;
                                 offsetY = -2.0;
@@ -564,7 +564,7 @@ namespace PlayDesigner.UI
 
                         if (emp) //to colorOverrides
                         {
-                            MessageBoxResult mbr = System.Windows.MessageBox.Show("Color Mesh " + currentMeshName + " (" + KCDColorName + ") ?", "Override Color (" + currentMeshName + ")", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);
+                            MessageBoxResult mbr = System.Windows.MessageBox.Show("Color Mesh " + currentMeshName + " (" + colorName + ") ?", "Override Color (" + currentMeshName + ")", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);
                             if (mbr == MessageBoxResult.Yes)
                             {
                                 newChild.Material = newMaterialGroup;
@@ -575,7 +575,7 @@ namespace PlayDesigner.UI
                             // Upcharge powder coats keep their specular brush and only get a tight
                             // highlight (power 200). Only the first SpecularMaterial found is
                             // changed.
-                            if (dt.MainWindow.UpchargePowdercoatings.Contains(KCDColorName))
+                            if (dt.MainWindow.UpchargePowdercoatings.Contains(colorName))
                             { //For Playtuff and LDPE/HDPE
                                 foreach (var m in newMaterialGroup.Children)
                                 {
@@ -609,7 +609,7 @@ namespace PlayDesigner.UI
                                             Color newColor = Color.FromArgb(color.A, (byte)Math.Max(0, color.R + colorBoost), (byte)Math.Max(0, color.G + colorBoost), (byte)Math.Max(0, color.B + colorBoost));
                                             // "Red" always gets a fixed highlight of (255,100,100)
                                             // in place of the boosted colour.
-                                            if (KCDColorName == "Red")
+                                            if (colorName == "Red")
                                             {
                                                 newColor = Color.FromArgb(color.A, (byte)Math.Max(0, 255), (byte)Math.Max(0, 100), (byte)Math.Max(0, 100));
                                             }
