@@ -180,10 +180,9 @@ namespace PlayDesigner.Utilities
             // current culture.
             tf.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush(XBlack), r8, PdfSharp.Drawing.XStringFormats.TopLeft);
 
-            String filename = _LogoPath;
             // The logo is loaded from disk for every sheet, and a missing file makes page creation
             // fail after the page has already been added to document.
-            XImage i = XImage.FromFile(filename);
+            XImage i = XImage.FromFile(_LogoPath);
             gfx.DrawImage(i, 615 + xOff + 40, 555 + yOff, _LogoWidth, _LogoHeight);
 
             XPen pen = new XPen(XBlack, 1);
@@ -335,8 +334,7 @@ namespace PlayDesigner.Utilities
             tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Center;
             tf.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush(XBlack), r8, PdfSharp.Drawing.XStringFormats.TopLeft);
 
-            String filename = _LogoPath;
-            XImage i = XImage.FromFile(filename);
+            XImage i = XImage.FromFile(_LogoPath);
             gfx.DrawImage(i, 830 + xOff + 40, 555 + yOff, _LogoWidth, _LogoHeight);
 
             return p;
@@ -472,8 +470,7 @@ namespace PlayDesigner.Utilities
             tf.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Center;
             tf.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush(XBlack), r8, PdfSharp.Drawing.XStringFormats.TopLeft);
 
-            String filename = _LogoPath;
-            XImage i = XImage.FromFile(filename);
+            XImage i = XImage.FromFile(_LogoPath);
             // The logo sits at x = 1085, y = 740, at the bottom right of the 1224 x 792 point
             // page.
             gfx.DrawImage(i, 1045 + xOff + 40, 740 + yOff, _LogoWidth, _LogoHeight);

@@ -189,9 +189,8 @@ namespace PlayDesigner.Utilities
             tf.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush(XBlack), dateRect, XStringFormats.TopLeft);
 
             //Draw logo
-            string path = _LogoPath;
             // XImage.FromFile throws if the logo file is missing under SupportPath\Images.
-            XImage logo = XImage.FromFile(path);
+            XImage logo = XImage.FromFile(_LogoPath);
 
             // The logo's top-left corner is at (2165 + 220 + 10 + 40, 1657 - 8 + 10) = (2435,
             // 1659).
@@ -335,8 +334,7 @@ namespace PlayDesigner.Utilities
 
 
             //Draw logo
-            string path = _LogoPath;
-            XImage logo = XImage.FromFile(path);
+            XImage logo = XImage.FromFile(_LogoPath);
 
             // The logo sits at (655, 555), in the lower right inside the frame.
             gfx.DrawImage(logo, 615 + leftAdjust + 40.0, 555 + rightAdjust, _LogoWidth, _LogoHeight);
@@ -479,8 +477,7 @@ namespace PlayDesigner.Utilities
 
 
             //Draw logo
-            string path = _LogoPath;
-            XImage logo = XImage.FromFile(path);
+            XImage logo = XImage.FromFile(_LogoPath);
 
             // The logo sits at (870, 555), near the lower right of the frame.
             gfx.DrawImage(logo, 830 + leftAdjust + 40.0, 555 + rightAdjust, _LogoWidth, _LogoHeight);

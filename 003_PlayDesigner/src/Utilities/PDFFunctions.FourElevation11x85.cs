@@ -605,10 +605,9 @@ namespace PlayDesigner.Utilities
             // The date is formatted with the current culture's short date pattern.
             formatter.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new PdfSharp.Drawing.XSolidBrush(XBlack), dateBounds, PdfSharp.Drawing.XStringFormats.TopLeft);
 
-            var logoPath = _LogoPath;
             // The logo is read from disk on every call, and a missing file throws after the page
             // has already been added to the document.
-            var logo2 = PdfSharp.Drawing.XImage.FromFile(logoPath);
+            var logo2 = PdfSharp.Drawing.XImage.FromFile(_LogoPath);
             // The logo is drawn at x 655, y 555, in the bottom-right corner, sized by _LogoWidth
             // and _LogoHeight rather than the file's own size.
             graph.DrawImage(logo2, 615 + pageRoundErgonomics + 40, 555 + pageRoundTop, _LogoWidth, _LogoHeight);

@@ -464,10 +464,9 @@ namespace PlayDesigner.Utilities
 
             #region Add Logo
 
-            string path = _LogoPath;
             // The logo file is loaded from the support path on every call. A missing file makes
             // XImage.FromFile throw, and the page is left partly drawn in the document.
-            XImage logo = XImage.FromFile(path);
+            XImage logo = XImage.FromFile(_LogoPath);
             // The logo's left edge is at x = 1085. Its size comes from _LogoWidth and _LogoHeight.
             gfx.DrawImage(logo, 1045 + widthOffset + 40, 740 + heightOffset, _LogoWidth, _LogoHeight);
 

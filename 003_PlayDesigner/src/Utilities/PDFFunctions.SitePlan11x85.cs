@@ -877,12 +877,11 @@ namespace PlayDesigner.Utilities
 
 
             #region //// QUAVIVAN LOGO ////
-            string LogoFileDirectory = _LogoPath;
 
             // Unlike the plan images, a missing or unreadable logo file is not caught. It throws
             // out of the whole page creation after the page has already been added to the
             // document.
-            var img = XImage.FromFile(LogoFileDirectory);
+            var img = XImage.FromFile(_LogoPath);
             // 655, 555 places the logo in the lower-right corner inside the frame.
             double xLogo = 615 + BorderTLY + 40;
             double yLogo = 555 + BorderTLX;

@@ -376,8 +376,7 @@ namespace PlayDesigner.Utilities
             tf.DrawString(SiteDimensions, _RegularFont_Arial9, new XSolidBrush(XBlack), rect_use_data, XStringFormats.TopLeft);
 
 
-            string logoPath = _LogoPath;
-            XImage logoimg = XImage.FromFile(logoPath);
+            XImage logoimg = XImage.FromFile(_LogoPath);
             // The logo is placed at x 870 near the bottom right, at the fixed logo width and
             // height. It is not scaled to the image's own aspect ratio.
             gfx.DrawImage(logoimg, 830 + XOffset + 40, 555 + YOffset, _LogoWidth, _LogoHeight);

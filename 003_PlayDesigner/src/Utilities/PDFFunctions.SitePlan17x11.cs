@@ -354,10 +354,9 @@ namespace PlayDesigner.Utilities
             tf.DrawString(dimensions, _RegularFont_Arial9, new XSolidBrush(XBlack), minUseZoneInfoRect, XStringFormats.TopLeft);
 
             // page 1 logo at bottom right
-            string PdfImagePath = _LogoPath;
             // The logo is loaded from disk every time the page is built. A missing file throws
             // here, because this call is outside any try block.
-            XImage PHE_logo = XImage.FromFile(PdfImagePath);
+            XImage PHE_logo = XImage.FromFile(_LogoPath);
             // The logo's left edge is x = 1085 with zero offset. Its width and height come from
             // _LogoWidth and _LogoHeight.
             gfx.DrawImage(PHE_logo, (1045 + offset_x) + 40, (740 + offset_y), _LogoWidth, _LogoHeight); // length & height

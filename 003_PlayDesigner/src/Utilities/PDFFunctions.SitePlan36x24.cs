@@ -368,10 +368,9 @@ namespace PlayDesigner.Utilities
 			tf.Alignment = XParagraphAlignment.Left;
 			tf.DrawString( siteDimensions, _RegularFont_Arial9, new XSolidBrush( XBlack ), tolleranevalue_rect, XStringFormats.TopLeft );
 
-			string logoUrl = _LogoPath;
 			// The logo is loaded from disk on every call. A missing file throws out of this
 			// method, because there is no try around it, unlike the plan image.
-			XImage logoImage = XImage.FromFile( logoUrl );
+			XImage logoImage = XImage.FromFile( _LogoPath );
 			gfx.DrawImage( logoImage, ( ADABoxTop + 220 + left_border ) + 40, ( ADABoxBottom - 8 + bottom_border ), _LogoWidth, _LogoHeight );
 
 			return page;

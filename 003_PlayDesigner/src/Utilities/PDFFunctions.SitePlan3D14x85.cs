@@ -365,10 +365,9 @@ namespace PlayDesigner.Utilities
 			//-------------------------------------------------------------------------------------------
 			//                            Draw Logo
 			//-------------------------------------------------------------------------------------------
-			string pathtoLogo = _LogoPath;
 			// If the logo path does not exist or cannot be read, loading it throws. This happens
 			// outside the try block above, so no page is returned in that case.
-			var logo = XImage.FromFile(pathtoLogo);
+			var logo = XImage.FromFile(_LogoPath);
 
 			// The logo's x position is 870, written as 830 plus 40. It sits in the bottom-right
 			// corner, inside the outer frame.

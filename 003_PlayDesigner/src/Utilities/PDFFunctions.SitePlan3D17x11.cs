@@ -333,10 +333,9 @@ namespace PlayDesigner.Utilities
 
 
             //Quavivan Logo
-            string logo_path = _LogoPath;
             // The logo is loaded from disk on every call. A missing file throws here, outside the
             // image try block, and the whole page fails.
-            XImage _logoImage = XImage.FromFile(logo_path);
+            XImage _logoImage = XImage.FromFile(_LogoPath);
             // The x is 1085, right-aligned near the border. The size comes from _LogoWidth and
             // _LogoHeight regardless of the file's pixel size.
             gfx.DrawImage(_logoImage, 1045 + xoffset + 40, 740 + yoffset, _LogoWidth, _LogoHeight);

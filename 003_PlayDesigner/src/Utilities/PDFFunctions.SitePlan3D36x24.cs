@@ -318,11 +318,10 @@ namespace PlayDesigner.Utilities
             tf.Alignment = XParagraphAlignment.Left;
             tf.DrawString(_SiteDimensions, _RegularFont_Arial9, new XSolidBrush(XBlack), r37, XStringFormats.TopLeft);
 
-            string imagePath = _LogoPath;
 
             // The logo is loaded outside the try block, so a missing file at _LogoPath throws out
             // of this method.
-            XImage jpg = XImage.FromFile(imagePath);
+            XImage jpg = XImage.FromFile(_LogoPath);
             gfx.DrawImage(jpg, conf_x + 220 + OffsetX + 40, conf_x2 - 8 + OffsetY, _LogoWidth, _LogoHeight);
 
             return page;

@@ -187,10 +187,9 @@ namespace PlayDesigner.Utilities
 
             gfx.DrawLine(groundline2, new XPoint(imageLeft - 1, (float)grourndline2), new XPoint((imageLeft + imageWidth + 1), (float)grourndline2));
 
-            var file = _LogoPath;
             // FromFile throws if the logo file is missing. The whole page fails, not just the
             // logo.
-            XImage img2 = XImage.FromFile(file);
+            XImage img2 = XImage.FromFile(_LogoPath);
             // The logo is placed at x = 1085, y = 740, near the bottom-right corner of the 1224 x
             // 792 page.
             gfx.DrawImage(img2, 1045 + leftborder + 40, 740 + topborder, _LogoWidth, _LogoHeight);
@@ -340,8 +339,7 @@ namespace PlayDesigner.Utilities
 
             gfx.DrawLine(groundline2, new XPoint(imageLeft - 1, (float)grourndline2), new XPoint((imageLeft + imageWidth + 1), (float)grourndline2));
 
-            var file = _LogoPath;
-            XImage img2 = XImage.FromFile(file);
+            XImage img2 = XImage.FromFile(_LogoPath);
             // The logo is placed at x = 2435, y = 1659, so it moves together with systemTypeLeft
             // and systemTypeTop.
             gfx.DrawImage(img2, systemTypeLeft + 220 + leftborder + (40), systemTypeTop - 8 + topborder, _LogoWidth, _LogoHeight);

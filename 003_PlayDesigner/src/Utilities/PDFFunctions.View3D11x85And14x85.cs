@@ -227,9 +227,8 @@ namespace PlayDesigner.Utilities {
             // date format.
             tfOnePage.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush(XBlack), rect8B, XStringFormats.TopLeft);
 
-            string logoFN = _LogoPath;
             // The logo file is loaded from disk on every page built.
-            XImage Ilogo = XImage.FromFile(logoFN);
+            XImage Ilogo = XImage.FromFile(_LogoPath);
             // The logo x position is 615 + 40 = 655 on the letter sheet.
             graphOnePage.DrawImage(Ilogo, (615.0 + diffWidth + 40), (555.0 + diffHeight), _LogoWidth, _LogoHeight);
 
@@ -447,8 +446,7 @@ namespace PlayDesigner.Utilities {
             tfOnePage.Alignment = XParagraphAlignment.Left;
             tfOnePage.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush(XBlack), rect8B, XStringFormats.TopLeft);
 
-            string logoFN = _LogoPath;
-            XImage Ilogo = XImage.FromFile(logoFN);
+            XImage Ilogo = XImage.FromFile(_LogoPath);
             // The logo x position is 830 + 40 = 870 on the legal sheet, which keeps the same
             // distance from the right edge as on letter (1008 - 870 = 792 - 654, to within 1 pt).
             graphOnePage.DrawImage(Ilogo, (830.0 + diffWidth + 40), (555.0 + diffHeight), _LogoWidth, _LogoHeight);

@@ -291,8 +291,7 @@ namespace PlayDesigner.Utilities
             tf.DrawString(ServerTime.ToShortDateString(), _RegularFont_Arial9, new XSolidBrush(XBlack), xRect6, XStringFormats.TopLeft);
 
             //  Version 1.5.5.130 - Logo text may be shown differently based on program requirements, mask them here as to not muck up the other areas
-            string imageFilename = _LogoPath;
-            XImage xImage1 = XImage.FromFile(imageFilename);
+            XImage xImage1 = XImage.FromFile(_LogoPath);
             // The logo's left edge is 139 points in from the right edge of the page, lifted 2
             // points above the first title row.
             graph.DrawImage(xImage1, pageWidth - 179 + leadingOffset + 40, StartingY - 2 + topOffset, _LogoWidth, _LogoHeight);
@@ -549,8 +548,7 @@ namespace PlayDesigner.Utilities
             //  Finally, add a logo
 
             //  Version 1.5.5.130 - Logo text may be shown differently based on program requirements, mask them here as to not muck up the other areas
-            string imageFilename = _LogoPath;
-            XImage xImage1 = XImage.FromFile(imageFilename);
+            XImage xImage1 = XImage.FromFile(_LogoPath);
             // The logo sits at 2435, 1659, from the badge anchor rather than the page width.
             graph.DrawImage(xImage1, xPos + 220 + leadingOffset + 40, yPos - 8 + topOffset, _LogoWidth, _LogoHeight);
 
