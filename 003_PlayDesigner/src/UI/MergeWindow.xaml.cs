@@ -96,11 +96,11 @@ namespace PlayDesigner.UI
                 dataStack.Children.Add(dataStack0);
                 Label structNumberLabel = new() { Content = "Structure #:", FontWeight = System.Windows.FontWeights.Bold, FontSize = fontSize, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack0.Children.Add(structNumberLabel);
-                Label structNumberContentLabel = new() { Content = _DesignTabData[index].StructureNumber, FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label structNumberContentLabel = new() { Content = _DesignTabData[index].StructureNumber, FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack0.Children.Add(structNumberContentLabel);
-                Label systemTypeLabel = new() { Margin = new System.Windows.Thickness(10, 0, 0, 0), Content = "System Type:", FontWeight = System.Windows.FontWeights.Bold, FontSize = 12, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label systemTypeLabel = new() { Margin = new System.Windows.Thickness(10, 0, 0, 0), Content = "System Type:", FontWeight = System.Windows.FontWeights.Bold, FontSize = fontSize, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack0.Children.Add(systemTypeLabel);
-                Label systemTypeContentLabel = new() { Content = _DesignTabData[index].SystemType, FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label systemTypeContentLabel = new() { Content = _DesignTabData[index].SystemType, FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 if (_DesignTabData[index].ProductType.ToUpper() != "STRUCTURE")
                 {
                     systemTypeLabel.Visibility = System.Windows.Visibility.Hidden;
@@ -115,73 +115,73 @@ namespace PlayDesigner.UI
 
                 StackPanel dataStack1 = new() { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left };
                 dataStack.Children.Add(dataStack1);
-                Label ageRangeLabel = new() { Content = "Age Range:", FontWeight = System.Windows.FontWeights.Bold, FontSize = 12, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label ageRangeLabel = new() { Content = "Age Range:", FontWeight = System.Windows.FontWeights.Bold, FontSize = fontSize, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack1.Children.Add(ageRangeLabel);
-                Label ageRangeContentLabel = new() { Content = _DesignTabData[index].ConvertedAgeRange(), FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label ageRangeContentLabel = new() { Content = _DesignTabData[index].ConvertedAgeRange(), FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack1.Children.Add(ageRangeContentLabel);
-                Label drawnByLabel = new() { Content = "Drawn By:", FontWeight = System.Windows.FontWeights.Bold, FontSize = 12, Width = 90, Height = 26, Margin = new System.Windows.Thickness(10, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label drawnByLabel = new() { Content = "Drawn By:", FontWeight = System.Windows.FontWeights.Bold, FontSize = fontSize, Width = 90, Height = 26, Margin = new System.Windows.Thickness(10, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack1.Children.Add(drawnByLabel);
-                Label drawnByContentLabel = new() { Content = _DesignTabData[index].DrawnBy, FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label drawnByContentLabel = new() { Content = _DesignTabData[index].DrawnBy, FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack1.Children.Add(drawnByContentLabel);
 
                 StackPanel dataStack2 = new() { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new System.Windows.Thickness(0, 5, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left };
                 dataStack.Children.Add(dataStack2);
-                Label useZoneLabel = new() { Content = "Use Zone (FT):", FontWeight = System.Windows.FontWeights.Bold, FontSize = 12, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label useZoneLabel = new() { Content = "Use Zone (FT):", FontWeight = System.Windows.FontWeights.Bold, FontSize = fontSize, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack2.Children.Add(useZoneLabel);
-                Label useZoneLengthLabel = new() { Content = _DesignTabData[index].UseZoneWidth, FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label useZoneLengthLabel = new() { Content = _DesignTabData[index].UseZoneWidth, FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack2.Children.Add(useZoneLengthLabel);
-                Label useXLabel = new() { Content = "x", FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label useXLabel = new() { Content = "x", FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack2.Children.Add(useXLabel);
-                Label useZoneWidthLabel = new() { Content = _DesignTabData[index].UseZoneLength, FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label useZoneWidthLabel = new() { Content = _DesignTabData[index].UseZoneLength, FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack2.Children.Add(useZoneWidthLabel);
 
                 StackPanel dataStack3 = new() { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left };
                 dataStack.Children.Add(dataStack3);
-                Label structLabel = new() { Content = "ADA Counts:", FontWeight = System.Windows.FontWeights.Bold, FontSize = 12, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label structLabel = new() { Content = "ADA Counts:", FontWeight = System.Windows.FontWeights.Bold, FontSize = fontSize, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack3.Children.Add(structLabel);
-                Label elevatedLabel = new() { Content = "EC:", FontWeight = System.Windows.FontWeights.Bold, FontSize = 12, Height = 26, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label elevatedLabel = new() { Content = "EC:", FontWeight = System.Windows.FontWeights.Bold, FontSize = fontSize, Height = 26, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack3.Children.Add(elevatedLabel);
-                Label elevatedCountLabel = new() { Content = _DesignTabData[index].ElevatedCount, FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label elevatedCountLabel = new() { Content = _DesignTabData[index].ElevatedCount, FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack3.Children.Add(elevatedCountLabel);
-                Label accessLabel = new() { Content = "AC:", FontWeight = System.Windows.FontWeights.Bold, FontSize = 12, Height = 26, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label accessLabel = new() { Content = "AC:", FontWeight = System.Windows.FontWeights.Bold, FontSize = fontSize, Height = 26, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack3.Children.Add(accessLabel);
-                Label accessLabelCount = new() { Content = _DesignTabData[index].AccessibleCount, FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label accessLabelCount = new() { Content = _DesignTabData[index].AccessibleCount, FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack3.Children.Add(accessLabelCount);
-                Label transferLabel = new() { Content = "RC:", FontWeight = System.Windows.FontWeights.Bold, FontSize = 12, Height = 26, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label transferLabel = new() { Content = "RC:", FontWeight = System.Windows.FontWeights.Bold, FontSize = fontSize, Height = 26, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack3.Children.Add(transferLabel);
-                Label transferCountLabel = new() { Content = _DesignTabData[index].RampAccessibleCount, FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label transferCountLabel = new() { Content = _DesignTabData[index].RampAccessibleCount, FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack3.Children.Add(transferCountLabel);
-                Label groundLabel = new() { Content = "GC:", FontWeight = System.Windows.FontWeights.Bold, FontSize = 12, Height = 26, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label groundLabel = new() { Content = "GC:", FontWeight = System.Windows.FontWeights.Bold, FontSize = fontSize, Height = 26, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack3.Children.Add(groundLabel);
-                Label groundCount = new() { Content = _DesignTabData[index].GroundCount, FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label groundCount = new() { Content = _DesignTabData[index].GroundCount, FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack3.Children.Add(groundCount);
-                Label designation = new() { Content = "GT:", FontWeight = System.Windows.FontWeights.Bold, FontSize = 12, Height = 26, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label designation = new() { Content = "GT:", FontWeight = System.Windows.FontWeights.Bold, FontSize = fontSize, Height = 26, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack3.Children.Add(designation);
-                Label designationCount = new() { Content = _DesignTabData[index].TypeCount, FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label designationCount = new() { Content = _DesignTabData[index].TypeCount, FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack3.Children.Add(designationCount);
 
                 StackPanel dataStack4 = new() { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left };
                 dataStack.Children.Add(dataStack4);
-                Label NEW_LockStateLabel = new() { Content = "Lock State:", FontWeight = System.Windows.FontWeights.Bold, FontSize = 12, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label NEW_LockStateLabel = new() { Content = "Lock State:", FontWeight = System.Windows.FontWeights.Bold, FontSize = fontSize, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack4.Children.Add(NEW_LockStateLabel);
                 string lockState = "Unknown";
                 if (_DesignTabData[index].LockState != null && _DesignTabData[index].LockState != string.Empty)
                 {
                     lockState = _DesignTabData[index].LockState;
                 }
-                Label NEW_LockStateContentLabel = new() { Content = lockState, FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label NEW_LockStateContentLabel = new() { Content = lockState, FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 dataStack4.Children.Add(NEW_LockStateContentLabel);
 
                 StackPanel NEW_dataStack4 = new() { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new System.Windows.Thickness(0, 0, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left };
                 dataStack.Children.Add(NEW_dataStack4);
-                Label NEW_PostMaterialLabel = new Label() { Content = "Post Material:", FontWeight = System.Windows.FontWeights.Bold, FontSize = 12, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label NEW_PostMaterialLabel = new Label() { Content = "Post Material:", FontWeight = System.Windows.FontWeights.Bold, FontSize = fontSize, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 NEW_dataStack4.Children.Add(NEW_PostMaterialLabel);
                 string postMaterial = "Steel";
                 if (_DesignTabData[index].PostMaterial != null && _DesignTabData[index].PostMaterial != string.Empty)
                 {
                     postMaterial = _DesignTabData[index].PostMaterial;
                 }
-                Label NEW_PostMaterialContentLabel = new() { Content = postMaterial, FontWeight = System.Windows.FontWeights.Normal, FontSize = 12, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
+                Label NEW_PostMaterialContentLabel = new() { Content = postMaterial, FontWeight = System.Windows.FontWeights.Normal, FontSize = fontSize, Width = 90, Height = 26, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalContentAlignment = System.Windows.VerticalAlignment.Center };
                 NEW_dataStack4.Children.Add(NEW_PostMaterialContentLabel);
                 if (_DesignTabData[index].ProductType.ToUpper() != "STRUCTURE")
                 {
