@@ -48,7 +48,7 @@ namespace SQLAccess
                         string db = Decrypt(ConfigurationSettings.AppSettings["D"], salt);
                         string uid = Decrypt(ConfigurationSettings.AppSettings["U"], salt);
                         string pwd = Decrypt(ConfigurationSettings.AppSettings["P"], salt);
-                        _SQL_Connection_String = srv == string.Empty ? string.Empty : $"Server={srv}; Database={db}; UID={uid}; Pwd={pwd};Encrypt=True; TrustServerCertificate=True; Connection Timeout=30;";
+                        _SQL_Connection_String = srv == string.Empty ? string.Empty : $"Server={srv}; Database={db}; UID={uid}; Pwd={pwd};Encrypt=True; TrustServerCertificate=False; Connection Timeout=30;";
                     }
                     catch (Exception ex)
                     {

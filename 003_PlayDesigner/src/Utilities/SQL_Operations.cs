@@ -35,7 +35,7 @@ namespace PlayDesigner.Utilities
         private static string _UDC = Security.Decrypt("8KyILEaJiM+0uyydA48PJGHPOXdo7ugW5Vu3Fn19hmBgjckWyu628Y79bAPdnP//", salt);
         private static string _PDC = Security.Decrypt("6isA2Xi1Z3u2DxmxA1vzVE/GCEjjG3cuvb1v1ZR5e52IeX2czoRN2ZHtsVxPIg==", salt);
         // The connection string
-        private static string _SQL_Connection_String = string.Format("Server={0}; Database={1}; UID={2}; Pwd={3};Encrypt=True;TrustServerCertificate=True; Connection Timeout=30;", _SRVDC, _DBDC, _UDC, _PDC);
+        private static string _SQL_Connection_String = string.Format("Server={0}; Database={1}; UID={2}; Pwd={3};Encrypt=True;TrustServerCertificate=False; Connection Timeout=30;", _SRVDC, _DBDC, _UDC, _PDC);
         //
         // Debugging nightmare!
         // If the SQL server get stuck in a loop, the current repeatTime value - sec - will run annoyingly forever!

@@ -32,7 +32,7 @@ namespace PlayDesigner.Utilities
         private static string _PDC = Security.Decrypt(System.Configuration.ConfigurationSettings.AppSettings["P"].ToString(), salt);
         #endregion
 
-        private static string _SQL_Connection_String = string.Format("Server={0}; Database={1}; UID={2}; Pwd={3};Encrypt=True; TrustServerCertificate=True; Connection Timeout=30;", _SRVDC, _DBDC, _UDC, _PDC);
+        private static string _SQL_Connection_String = string.Format("Server={0}; Database={1}; UID={2}; Pwd={3};Encrypt=True; TrustServerCertificate=False; Connection Timeout=30;", _SRVDC, _DBDC, _UDC, _PDC);
 
         private static int _repeatTime = 200;
         private static bool _debugBeep = true;
