@@ -531,8 +531,6 @@ namespace PlayDesigner.Utilities
                 {
                     using (conn)
                     {
-                        conn.Open();
-
                         using (SqlCommand createConnection = new SqlCommand(createTableScript, conn))
                         {
                             createConnection.ExecuteNonQuery();
