@@ -685,14 +685,14 @@ namespace PlayDesigner.UI
 					}
 				}
 			}
-			// Non-component children that are Visible become Collapsed.
+			// Non-component children that are Visible become Hidden, which ShowGeometry restores.
 			foreach (var item in AllRemainingItems)
 			{
 				if (item is UIElement)
 				{
 					var currItem = item as UIElement;
 					if (currItem.Visibility == Visibility.Visible)
-						currItem.Visibility = Visibility.Collapsed;
+						currItem.Visibility = Visibility.Hidden;
 				}
 			}
 		}
