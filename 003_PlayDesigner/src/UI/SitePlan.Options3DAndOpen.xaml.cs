@@ -629,6 +629,7 @@ namespace PlayDesigner.UI
                         {
                             if (skipQuavivanTextboxes) continue;
                             var p3dTextBox = ReadQuavivanTextbox(xe, "0");
+                            if (p3dTextBox == null) continue;
                             bool exists = ExistsComponent(p3dTextBox.DependentComponent);
 
                             if (!exists)

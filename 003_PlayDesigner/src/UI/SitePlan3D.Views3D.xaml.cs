@@ -350,6 +350,10 @@ namespace PlayDesigner.UI
                             }
 
                             QuavivanTextBox ptb = ReadQuavivanTextbox(element, "0");
+                            if (ptb == null)
+                            {
+                                continue;
+                            }
                             bool bExists = ExistsComponent(ptb.DependentComponent);
                             if (!bExists)
                             {
