@@ -456,14 +456,14 @@ namespace PlayDesigner.UI {
                                     // Both ends sit on the row of the larger Y, so _ForcedLL is
                                     // the horizontal span measured there. For (10,20) and (50,60)
                                     // that row is y 60, running from x 10 to x 50.
-                                    if (TempPt1.Y < TempPt2.Y)
+                                    if (TempPt1.Y < TempPt2.Y && TempPt1.X != TempPt2.X)
                                     {
                                         p1 = new System.Windows.Point(TempPt1.X, TempPt2.Y);
                                         p2 = new System.Windows.Point(TempPt2.X, TempPt2.Y);
 
                                         _ForcedLL = GetDistance(p1, p2);
                                     }
-                                    else if (TempPt1.Y > TempPt2.Y)
+                                    else if (TempPt1.Y > TempPt2.Y && TempPt1.X != TempPt2.X)
                                     {
                                         p1 = new System.Windows.Point(TempPt2.X, TempPt1.Y);
                                         p2 = new System.Windows.Point(TempPt1.X, TempPt1.Y);
@@ -472,7 +472,7 @@ namespace PlayDesigner.UI {
                                     }
                                     else
                                     {
-                                        // Equal Y values give no horizontal span, so the pick is
+                                        // Equal X or equal Y values give no dimension, so the pick is
                                         // dropped and the method returns, skipping everything
                                         // after it, including unselection. Only the H flag is
                                         // cleared, so while the V flag stays set the next press
