@@ -428,14 +428,14 @@ namespace PlayDesigner.UI
                                     // (the larger Y). For example, (10,20) and (50,60) give ptI
                                     // (10,60), ptJ (50,60) and _ForcedLL 40.
                                     Point ptI = new Point(), ptJ = new Point();
-                                    if (TempPt1.Y < TempPt2.Y)
+                                    if (TempPt1.Y < TempPt2.Y && TempPt1.X != TempPt2.X)
                                     {
                                         ptI = new Point(TempPt1.X, TempPt2.Y);
                                         ptJ = new Point(TempPt2.X, TempPt2.Y);
 
                                         _ForcedLL = GetDistance(ptI, ptJ);
                                     }
-                                    else if (TempPt1.Y > TempPt2.Y)
+                                    else if (TempPt1.Y > TempPt2.Y && TempPt1.X != TempPt2.X)
                                     {
                                         ptI = new Point(TempPt2.X, TempPt1.Y);
                                         ptJ = new Point(TempPt1.X, TempPt1.Y);
@@ -444,7 +444,7 @@ namespace PlayDesigner.UI
                                     }
                                     else
                                     {
-                                        // Equal Y values leave no vertical offset for the
+                                        // Equal X or equal Y values leave no span for the
                                         // dimension. The state is reset, a short beep sounds, and
                                         // the handler exits.
                                         TempPt1 = new Point();
@@ -466,8 +466,7 @@ namespace PlayDesigner.UI
 
 
                                     // The argument order always puts the point with the smaller X
-                                    // first. When the X values are equal, no branch matches, item
-                                    // stays null, and nothing is added.
+                                    // first. Equal X values were dropped above.
                                     if ((TempPt1.Y < TempPt2.Y) && (TempPt1.X < TempPt2.X))
                                         item = DrawDimensionLine(ptI, ptJ, 1, DimUnits, null, null, forcedLL, 1, "AUTODIM");
                                     else if ((TempPt1.Y < TempPt2.Y) && (TempPt1.X > TempPt2.X))
