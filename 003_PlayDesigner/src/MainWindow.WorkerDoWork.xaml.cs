@@ -691,13 +691,13 @@ namespace PlayDesigner
             {
                 // The dictionary is cleared before loading, so underlays from the project open
                 // before this one never carry over. If neither the Underlay nor the Underlays
-                // element exists, underlaysElement is null and Descendants throws, with no catch.
+                // element exists, underlaysElement is null and no underlays are loaded.
                 PlayDesigner.Data_Structures.PDU.Instance.UnderlayDictionary.Clear();
                 var underlaysElement = KCD_Document.Root.Element("Underlays");
                 // Descendants walks every nested element, not just the direct children. The name
                 // test below keeps only the Underlay elements. The underlay variable is reassigned
                 // for each element that is looked at.
-                IEnumerable<XElement> underlays = underlaysElement.Descendants();
+                IEnumerable<XElement> underlays = underlaysElement?.Descendants() ?? Enumerable.Empty<XElement>();
                 if (underlays.Count() > 0)
                 {
                     int count = 0;
