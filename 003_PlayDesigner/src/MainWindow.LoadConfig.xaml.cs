@@ -314,7 +314,7 @@ namespace PlayDesigner
 
             _PlayDesignerConfigSettings.KCDFilename = settingsFile.Root.Element( "Settings" ).Descendants( "Misc" ).Descendants( "KCDFilename" ).First().Value;
 
-            if ( settingsFile.Root.Element( "Settings" ).Descendants( "Misc" ).Descendants( "ColorWarning" ) != null )
+            if ( settingsFile.Root.Element( "Settings" ).Descendants( "Misc" ).Descendants( "ColorWarning" ).Count() > 0 )
                 _PlayDesignerConfigSettings.ColorWarning = settingsFile.Root.Element( "Settings" ).Descendants( "Misc" ).Descendants( "ColorWarning" ).First().Value == "true" ? true : false;
 
             if ( settingsFile.Root.Element( "Settings" ).Descendants( "Misc" ).Descendants( "GridBackground" ).Count() > 0 )
@@ -326,7 +326,7 @@ namespace PlayDesigner
 
             _PlayDesignerConfigSettings.LastDataUpdate = settingsFile.Root.Element( "Settings" ).Descendants( "Misc" ).Descendants( "LastDataUpdate" ).First().Value;
 
-            if ( settingsFile.Root.Element( "Settings" ).Descendants( "UI" ).Descendants( "DesignTabBackground" ) != null && settingsFile.Root.Element( "Settings" ).Descendants( "UI" ).Descendants( "DesignTab2DBackground" ).Count() == 0 )
+            if ( settingsFile.Root.Element( "Settings" ).Descendants( "UI" ).Descendants( "DesignTabBackground" ).Count() > 0 && settingsFile.Root.Element( "Settings" ).Descendants( "UI" ).Descendants( "DesignTab2DBackground" ).Count() == 0 )
             {
                 string[] Split = settingsFile.Root.Element( "Settings" ).Descendants( "UI" ).Descendants( "DesignTabBackground" ).First().Value.ToString().Split( ',' );
                 int A = Convert.ToInt32( Split[ 0 ] );
@@ -356,7 +356,7 @@ namespace PlayDesigner
                 _PlayDesignerConfigSettings.DesignTab3DBackground = System.Drawing.Color.FromArgb( A, R, G, B );
             }
 
-            if ( settingsFile.Root.Element( "Settings" ).Descendants( "UI" ).Descendants( "MainMenuBarColor" ) != null )
+            if ( settingsFile.Root.Element( "Settings" ).Descendants( "UI" ).Descendants( "MainMenuBarColor" ).Count() > 0 )
             {
                 string[] Split = settingsFile.Root.Element( "Settings" ).Descendants( "UI" ).Descendants( "MainMenuBarColor" ).First().Value.ToString().Split( ',' );
                 int A = Convert.ToInt32( Split[ 0 ] );
