@@ -213,8 +213,8 @@ namespace PlayDesigner.UI
                 };
                 infoBtn.Click += InfoButton_Click;
 
-                // Tagged with the row index. RemoveButton_Click instead finds the view by the text
-                // currently in the row's text box.
+                // Tagged with the row index. RemoveButton_Click instead finds the view by the name
+                // held in the edit button's Tag, which stays the key after an edit.
                 Button removeBtn = new Button()
                 {
                     Content = "X",
@@ -237,7 +237,7 @@ namespace PlayDesigner.UI
                 removeBtn.Click += RemoveButton_Click;
 
                 // The child order (text box, edit, info, remove) matters: RemoveButton_Click reads
-                // Children[0] as the text box.
+                // Children[0] as the text box and Children[1] as the edit button.
                 viewPanel.Children.Add(tb);
                 viewPanel.Children.Add(editBtn);
                 viewPanel.Children.Add(infoBtn);
@@ -691,8 +691,8 @@ namespace PlayDesigner.UI
         }
 
         /// <summary>
-        /// Asks for confirmation, then removes both the row and the user view whose key equals the
-        /// text currently in the row.
+        /// Asks for confirmation, then removes both the row and the user view whose key is the
+        /// name the row was built with, even after the name was edited.
         /// </summary>
         private void RemoveButton_Click(object sender, RoutedEventArgs e)
         {
@@ -713,7 +713,7 @@ namespace PlayDesigner.UI
                         // the beeps play.
                         ViewManagerStackPanel.UpdateLayout();
 
-                        _UserViewsDictionary.Remove(viewName);
+                        _UserViewsDictionary.Remove(((dp.Children[1] as Button).Tag as List<object>)[1] as string);
 
                         Console.Beep(1000, 40);
                         Console.Beep(900, 40);
