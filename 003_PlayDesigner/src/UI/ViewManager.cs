@@ -566,7 +566,7 @@ namespace PlayDesigner.UI
                         Name = "ViewName",
                         Description = "View Name",
                         FieldWidth = 200,
-                        Value = sviewname
+                        Value = vInfo.Name
                     },
                     new FieldType()
                     {
