@@ -361,7 +361,7 @@ namespace LibraryManager
 
                 if (result == MessageBoxResult.Yes)
                 {
-                    if (System.IO.Directory.Exists(LibraryDirectory))
+                    if (System.IO.Directory.Exists(LibraryDirectory) && System.IO.Directory.Exists(BackupDirectory + "\\LIBRARY"))
                     {
                         // A library that already has subfolders is replaced only after a second
                         // confirmation. If the user declines, the library is kept and the data
