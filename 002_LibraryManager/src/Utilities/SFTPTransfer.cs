@@ -75,15 +75,22 @@ namespace LibraryManager.Utilities
 
                 Thread UploadThread = new Thread(() =>
                 {
-                    using (Stream fileStream = new FileStream(SourcePath + filename, FileMode.Open))
+                    try
                     {
-                        using (SftpClient sftpClient = new SftpClient(host, port, username, password))
+                        using (Stream fileStream = new FileStream(SourcePath + filename, FileMode.Open))
                         {
-                            //Connect to Server
-                            sftpClient.Connect();
+                            using (SftpClient sftpClient = new SftpClient(host, port, username, password))
+                            {
+                                //Connect to Server
+                                sftpClient.Connect();
 
-                            sftpClient.UploadFile(fileStream, uploadPath);
+                                sftpClient.UploadFile(fileStream, uploadPath);
+                            }
                         }
+                    }
+                    catch (Exception e)
+                    {
+                        MessageBox.Show(e.Message);
                     }
                 });
 
