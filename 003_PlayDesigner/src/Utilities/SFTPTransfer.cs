@@ -139,13 +139,20 @@ namespace PlayDesigner.Utilities
 
                 var thread = new System.Threading.Thread(() =>
                 {
-                    using (FileStream fileStream = new FileStream(_SourcePath + _filename, FileMode.Open))
+                    try
                     {
-                        using (SftpClient client = new SftpClient(creds.Host, creds.Port, creds.UserName, creds.Password))
+                        using (FileStream fileStream = new FileStream(_SourcePath + _filename, FileMode.Open))
                         {
-                            client.Connect();
-                            client.UploadFile(fileStream, uploadPath, true);
+                            using (SftpClient client = new SftpClient(creds.Host, creds.Port, creds.UserName, creds.Password))
+                            {
+                                client.Connect();
+                                client.UploadFile(fileStream, uploadPath, true);
+                            }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        if (ex.Message != string.Empty) MessageBox.Show(ex.Message);
                     }
                 });
 
@@ -284,13 +291,20 @@ namespace PlayDesigner.Utilities
 
                 var thread = new System.Threading.Thread(() =>
                 {
-                    using (FileStream fileStream = new FileStream(_SourcePath + _filename, FileMode.Open))
+                    try
                     {
-                        using (SftpClient client = new SftpClient(creds.Host, creds.Port, creds.UserName, creds.Password))
+                        using (FileStream fileStream = new FileStream(_SourcePath + _filename, FileMode.Open))
                         {
-                            client.Connect();
-                            client.UploadFile(fileStream, uploadPath, true);
+                            using (SftpClient client = new SftpClient(creds.Host, creds.Port, creds.UserName, creds.Password))
+                            {
+                                client.Connect();
+                                client.UploadFile(fileStream, uploadPath, true);
+                            }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        if (ex.Message != string.Empty) MessageBox.Show(ex.Message);
                     }
                 });
 
@@ -316,13 +330,20 @@ namespace PlayDesigner.Utilities
 
                     var thread = new System.Threading.Thread(() =>
                     {
-                        using (FileStream fileStream = new FileStream(SourcePath + filename, FileMode.Open))
+                        try
                         {
-                            using (SftpClient client = new SftpClient(creds.Host, creds.Port, creds.UserName, creds.Password))
+                            using (FileStream fileStream = new FileStream(SourcePath + filename, FileMode.Open))
                             {
-                                client.Connect();
-                                client.UploadFile(fileStream, uploadPath, true);
+                                using (SftpClient client = new SftpClient(creds.Host, creds.Port, creds.UserName, creds.Password))
+                                {
+                                    client.Connect();
+                                    client.UploadFile(fileStream, uploadPath, true);
+                                }
                             }
+                        }
+                        catch (Exception ex)
+                        {
+                            if (ex.Message != string.Empty) MessageBox.Show(ex.Message);
                         }
                     });
 
