@@ -425,6 +425,8 @@ namespace PlayDesigner.Utilities
 
                     if (!client.Exists(directoryPath))
                         client.CreateDirectory(directoryPath);
+
+                    result = true;
                 }
             }
             catch (Exception ex)
