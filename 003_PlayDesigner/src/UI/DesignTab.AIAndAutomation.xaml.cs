@@ -411,7 +411,7 @@ namespace PlayDesigner.UI
                     var automationGUI = new AutomationGUI(this, component2D.MatePoints);
                     automationGUI.ShowDialog();
                     // Roof selections are recorded whether or not CanAutomate is true, because
-                    // roofs are dropped separately below.
+                    // roofs are dropped either way.
                     if (automationGUI.RoofsPlasticSwitch.IsChecked == true)
                     {
                         if(!ComponentsDataDictionary.ContainsKey("Roofs - Plastic"))
@@ -457,9 +457,9 @@ namespace PlayDesigner.UI
                         // shared with another deck.
                         AutomateComponentDrops(component2D, this, component2D.MatePoints, ComponentsDataDictionary, automationGUI);
                     }
-                    // Roofs run here as well as inside AutomateComponentDrops; both are async void
-                    // and are not awaited, so both may place roofs on the same decks.
-                    if (automationGUI.RoofsPlasticSwitch.IsChecked == true || automationGUI.RoofsMetalSwitch.IsChecked == true)
+                    // AutomateComponentDrops places the roofs itself, so roofs run here only when
+                    // it does not.
+                    else if (automationGUI.RoofsPlasticSwitch.IsChecked == true || automationGUI.RoofsMetalSwitch.IsChecked == true)
                     {
                         AutomateRoofDrops(component2D, this, ComponentsDataDictionary, automationGUI);
                     }
@@ -617,7 +617,7 @@ namespace PlayDesigner.UI
                         // unmated are passed on.
                         AutomateComponentDrops(component2D, this, UnMatedPoints, ComponentsDataDictionary, automationGUI);
                     }
-                    if (automationGUI.RoofsPlasticSwitch.IsChecked == true || automationGUI.RoofsMetalSwitch.IsChecked == true)
+                    else if (automationGUI.RoofsPlasticSwitch.IsChecked == true || automationGUI.RoofsMetalSwitch.IsChecked == true)
                     {
                         AutomateRoofDrops(component2D, this, ComponentsDataDictionary, automationGUI);
                     }
