@@ -38,11 +38,11 @@ namespace PlayDesigner.UI
 
             double TargetBorderAspectRatio = Math.Round(SingleImageBorder.Width / SingleImageBorder.Height, 4);
 
-            // The image is fitted inside the border with 100 units of margin. Wide images fix the
-            // width and derive the height, and tall images do the reverse. For example, a border
-            // 900 wide and an aspect ratio of 1.6 give a width of 800 and a height of 500. If the
-            // width equals the height, no branch matches and both defaults of border minus 100 are
-            // kept.
+            // The image is fitted inside the border with 100 units of margin. An image whose aspect
+            // ratio is at least the border's fixes the width and derives the height, and a narrower
+            // one does the reverse. For example, a border 900 wide and an aspect ratio of 1.6 give a
+            // width of 800 and a height of 500. If the width equals the height, no branch matches
+            // and both defaults of border minus 100 are kept.
             double TargetOutputWidth = SingleImageBorder.Width - 100;
             double TargetOutputHeight = SingleImageBorder.Height - 100;
 
@@ -53,13 +53,13 @@ namespace PlayDesigner.UI
             }
             else if (ActualWidth < ActualHeight && AspectRatio >= TargetBorderAspectRatio)
             {
-                TargetOutputHeight = SingleImageBorder.Height - 100;
-                TargetOutputWidth = TargetOutputHeight * AspectRatio;
+                TargetOutputWidth = SingleImageBorder.Width - 100;
+                TargetOutputHeight = TargetOutputWidth / AspectRatio;
             }
             else if (ActualWidth > ActualHeight && AspectRatio < TargetBorderAspectRatio)
             {
-                TargetOutputWidth = SingleImageBorder.Width - 100;
-                TargetOutputHeight = TargetOutputWidth / AspectRatio;
+                TargetOutputHeight = SingleImageBorder.Height - 100;
+                TargetOutputWidth = TargetOutputHeight * AspectRatio;
             }
             else if (ActualWidth < ActualHeight && AspectRatio < TargetBorderAspectRatio)
             {
