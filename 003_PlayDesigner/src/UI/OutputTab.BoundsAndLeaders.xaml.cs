@@ -443,17 +443,14 @@ namespace PlayDesigner.UI
         }
         private IEnumerable<Canvas> GetAllOutputCanvas(PanelControl2D DesignPanel, Guid id)
         {
-            // Only output canvases whose Parent is a Component2D with the given ID qualify.
-            // Canvases with any other parent are excluded.
+            // Only output canvases that hold a Component2D with the given ID qualify.
+            // Output canvases without it are excluded.
             IEnumerable<Canvas?>? canvases = DesignPanel.Children.Cast<UIElement>()
                 .Where(uie =>
                 {
                     if (uie is Canvas canvas && canvas.Tag.ToString() == "OUTPUTCANVAS")
                     {
-                        if (canvas.Parent is Component2D component2D)
-                        {
-                            return component2D.ID == id;
-                        }
+                        return canvas.Children.OfType<Component2D>().Any(component2D => component2D.ID == id);
                     }
                     return false;
                 }).Select(uie => uie as Canvas);
