@@ -448,7 +448,7 @@ namespace PlayDesigner.UI
             IEnumerable<Canvas?>? canvases = DesignPanel.Children.Cast<UIElement>()
                 .Where(uie =>
                 {
-                    if (uie is Canvas canvas && canvas.Tag.ToString() == "OUTPUTCANVAS")
+                    if (uie is Canvas canvas && canvas.Tag?.ToString() == "OUTPUTCANVAS")
                     {
                         return canvas.Children.OfType<Component2D>().Any(component2D => component2D.ID == id);
                     }
