@@ -174,9 +174,9 @@ namespace PlayDesigner.UI.RayTracing
         #region MenuItem Functions
 
         /// <summary>
-        /// Asks for confirmation, then points the fields at the singleton instances again and
-        /// refreshes the boxes. The boxes then show whatever the singletons currently hold, so any
-        /// text typed since the last preset or save is discarded.
+        /// Asks for confirmation, then fills the boxes from new instances, which hold the defaults,
+        /// and points the fields back at the singleton instances. Any text typed since the last
+        /// preset or save is discarded, and Save writes the defaults into the singletons.
         /// </summary>
         private void RevertSettingsBtn_Click(object sender, RoutedEventArgs e) 
         {
@@ -186,13 +186,19 @@ namespace PlayDesigner.UI.RayTracing
             // Any answer other than Yes leaves both the boxes and the settings untouched.
             if (result == MessageBoxResult.Yes)
             {
+                KGRS = new KGlobalSettings();
+                KIE = new KIrradianceEstimators();
+                KDLE = new KDirectLightEstimators();
+                KOE = new KOctreeEnvironment();
+                KDGS = new KDefaultGlobalSettings();
+                KL = new KLights();
+                UpdateTextBoxes();
                 KGRS = KGlobalSettings.Instance;
                 KIE = KIrradianceEstimators.Instance;
                 KDLE = KDirectLightEstimators.Instance;
                 KOE = KOctreeEnvironment.Instance;
                 KDGS = KDefaultGlobalSettings.Instance;
                 KL = KLights.Instance;
-                UpdateTextBoxes();
             }
         }
 
