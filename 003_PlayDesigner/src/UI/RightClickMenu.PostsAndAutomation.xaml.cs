@@ -594,9 +594,9 @@ namespace PlayDesigner.UI
 
                         AutomateComponentDrops(this._component2D, dt, this._component2D.MatePoints, AutomationDataCollection, cleanAG);
                     }
-                    // Roofs are dropped after the other components, and only when one of the roof
-                    // switches is on.
-                    if (cleanAG.RoofsPlasticSwitch.IsChecked == true || cleanAG.RoofsMetalSwitch.IsChecked == true)
+                    // AutomateComponentDrops places the roofs itself, so roofs run here only when
+                    // it does not.
+                    else if (cleanAG.RoofsPlasticSwitch.IsChecked == true || cleanAG.RoofsMetalSwitch.IsChecked == true)
                     {
                         AutomateRoofDrops(this._component2D, dt, AutomationDataCollection, cleanAG);
                     }
@@ -748,7 +748,7 @@ namespace PlayDesigner.UI
 
                         AutomateComponentDrops(this._component2D, dt, FilteredMatePointResultList, AutomationDataCollection, ag);
                     }
-                    if (ag.RoofsPlasticSwitch.IsChecked == true || ag.RoofsMetalSwitch.IsChecked == true)
+                    else if (ag.RoofsPlasticSwitch.IsChecked == true || ag.RoofsMetalSwitch.IsChecked == true)
                     {
                         AutomateRoofDrops(this._component2D, dt, AutomationDataCollection, ag);
                     }
