@@ -958,7 +958,7 @@ namespace ColorDataTool
                 _PlayDesignerConfigSettings.KCDFilename = PlayDesignerConfigData.Root.Element("Settings").Descendants("Misc").Descendants("KCDFilename").First().Value;
                 _PlayDesignerConfigSettings.LastDataUpdate = PlayDesignerConfigData.Root.Element("Settings").Descendants("Misc").Descendants("LastDataUpdate").First().Value;
 
-                if (PlayDesignerConfigData.Root.Element("Settings").Descendants("UI").Descendants("DesignTabBackground") != null && PlayDesignerConfigData.Root.Element("Settings").Descendants("UI").Descendants("DesignTab2DBackground").Count() == 0)
+                if (PlayDesignerConfigData.Root.Element("Settings").Descendants("UI").Descendants("DesignTabBackground").Count() > 0 && PlayDesignerConfigData.Root.Element("Settings").Descendants("UI").Descendants("DesignTab2DBackground").Count() == 0)
                 {
                     string[] tmpARCO_RGB_Value = PlayDesignerConfigData.Root.Element("Settings").Descendants("UI").Descendants("DesignTabBackground").First().Value.ToString().Split(',');
                     R = Convert.ToInt32(tmpARCO_RGB_Value[0]);
@@ -985,7 +985,7 @@ namespace ColorDataTool
                     A = Convert.ToInt32(tmpARCO_RGB_Value[3]);
                     _PlayDesignerConfigSettings.DesignTab3DBackground = System.Drawing.Color.FromArgb(R, G, B, A);
                 }
-                if (PlayDesignerConfigData.Root.Element("Settings").Descendants("UI").Descendants("MainMenuBarColor") != null)
+                if (PlayDesignerConfigData.Root.Element("Settings").Descendants("UI").Descendants("MainMenuBarColor").Count() > 0)
                 {
                     string[] tmpARGB_Value = PlayDesignerConfigData.Root.Element("Settings").Descendants("UI").Descendants("MainMenuBarColor").First().Value.ToString().Split(',');
                     R = Convert.ToInt32(tmpARGB_Value[0]);
