@@ -279,7 +279,9 @@ namespace PlayDesigner.Utilities
                                 if (print) Console.WriteLine(string.Format("Adding part {0} - {1}", addPart.Item, addPart.Description));
                             }
 
-                            if (designTab.KCD_Data.CollarCountR35 > 0)
+                            // On an R35 system the R35 collars are already counted in the collar
+                            // line above, so they get no line of their own.
+                            if (designTab.KCD_Data.CollarCountR35 > 0 && designTab.KCD_Data.SystemType != "R35")
                             {
                                 BOMPart r35Part = new BOMPart() { Item = "HS-1004-R35", Count = designTab.KCD_Data.CollarCountR35, Description = "Collars R35", Filename = string.Empty };
                                 information.AddPart(r35Part);
