@@ -237,9 +237,9 @@ namespace PlayDesigner.Utilities
                         }
 
                         XImage xImage = FromGdiPlusImage(bitmap);
-                        // The image is placed at the box origin without imgXOffset or imgYOffset;
-                        // those offsets are applied only to the border rectangle below.
-                        graph.DrawImage(xImage, imgXpos, imgYPos, imgXSize, imgYSize);
+                        // The image is shifted by imgXOffset and imgYOffset, as the border
+                        // rectangle below is, so it is centred in the box.
+                        graph.DrawImage(xImage, imgXpos + imgXOffset, imgYPos + imgYOffset, imgXSize, imgYSize);
 
                         if (drawBorder == true)
                         {
@@ -494,9 +494,9 @@ namespace PlayDesigner.Utilities
                         }
 
                         XImage xImage = FromGdiPlusImage(bitmap);
-                        // As on the tabloid sheet, the offsets shift only the border, not the
-                        // drawn image.
-                        graph.DrawImage(xImage, imgXpos, imgYPos, imgXSize, imgYSize);
+                        // As on the tabloid sheet, the offsets shift the drawn image and the
+                        // border alike.
+                        graph.DrawImage(xImage, imgXpos + imgXOffset, imgYPos + imgYOffset, imgXSize, imgYSize);
 
                         if (drawBorder == true)
                         {
