@@ -399,7 +399,7 @@ namespace PlayDesigner.Utilities {
 
 
                         XImage ximageFinal = FromGdiPlusImage(source2);
-                        graphOnePage.DrawImage(ximageFinal, x , y , nX, nY);
+                        graphOnePage.DrawImage(ximageFinal, (x + gapX), (y + gapY), nX, nY);
 
                         if (drawBorder) {
                             XSize sizeFinal = new XSize() { Width = 8, Height = 8 };
