@@ -279,9 +279,9 @@ namespace PlayDesigner.Utilities
             }
 
 
-            // The ground line is drawn without checking GroundPlaneLine, so this sheet needs a
-            // non-null GroundPlaneLine.
-            if (elevView.ScaledExtentsModelsCorrection != 0)
+            // As on the large sheet, the ground line and its bar are skipped when GroundPlaneLine
+            // is null.
+            if (elevView.GroundPlaneLine != null && elevView.ScaledExtentsModelsCorrection != 0)
             {
                 double yLoc = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
                 XColor trans = new XColor { A = 120, R = 255, G = 255, B = 255 };
@@ -289,8 +289,11 @@ namespace PlayDesigner.Utilities
                 gfx.DrawLine(translucentBar, new XPoint((float)(imgLocX - 1), (float)(yLoc + 25.4)), new XPoint((float)(imgLocX + imgWidth + 1), (float)(yLoc + 25.4)));
             }
             double yLoc1 = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
-            XPen thickline = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
-            gfx.DrawLine(thickline, new XPoint((float)(imgLocX - 1), (float)yLoc1), new XPoint((float)(imgLocX + imgWidth + 1), (float)yLoc1));
+            if (elevView.GroundPlaneLine != null)
+            {
+                XPen thickline = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
+                gfx.DrawLine(thickline, new XPoint((float)(imgLocX - 1), (float)yLoc1), new XPoint((float)(imgLocX + imgWidth + 1), (float)yLoc1));
+            }
 
 
 
@@ -321,7 +324,7 @@ namespace PlayDesigner.Utilities
                 }
             }
 
-            if (elevView.ScaledExtentsModelsCorrection != 0)
+            if (elevView.GroundPlaneLine != null && elevView.ScaledExtentsModelsCorrection != 0)
             {
                 double yLoc = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
                 XColor trans = new XColor { A = 120, R = 255, G = 255, B = 255 };
@@ -329,8 +332,11 @@ namespace PlayDesigner.Utilities
                 gfx.DrawLine(translucentBar, new XPoint((float)(imgLocX - 1), (float)(yLoc + 25.4)), new XPoint((float)(imgLocX + imgWidth + 1), (float)(yLoc + 25.4)));
             }
             double yLoc2 = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
-            XPen thickline2 = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
-            gfx.DrawLine(thickline2, new XPoint((float)(imgLocX - 1), (float)yLoc2), new XPoint((float)(imgLocX + imgWidth + 1), (float)yLoc2));
+            if (elevView.GroundPlaneLine != null)
+            {
+                XPen thickline2 = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
+                gfx.DrawLine(thickline2, new XPoint((float)(imgLocX - 1), (float)yLoc2), new XPoint((float)(imgLocX + imgWidth + 1), (float)yLoc2));
+            }
 
 
             //Draw logo
@@ -421,9 +427,9 @@ namespace PlayDesigner.Utilities
             }
 
 
-            // As on the letter sheet, GroundPlaneLine must be non-null here, and an absent image
-            // leaves the line positioned from 0.
-            if (elevView.ScaledExtentsModelsCorrection != 0)
+            // As on the letter sheet, the ground line and its bar are skipped when GroundPlaneLine
+            // is null, and an absent image leaves the line positioned from 0.
+            if (elevView.GroundPlaneLine != null && elevView.ScaledExtentsModelsCorrection != 0)
             {
                 double yLoc = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
                 XColor trans = new XColor { A = 120, R = 255, G = 255, B = 255 };
@@ -431,8 +437,11 @@ namespace PlayDesigner.Utilities
                 gfx.DrawLine(translucentBar, new XPoint((float)(imgLocX - 1), (float)(yLoc + 25.4)), new XPoint((float)(imgLocX + imgWidth + 1), (float)(yLoc + 25.4)));
             }
             double yLoc1 = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
-            XPen thickline = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
-            gfx.DrawLine(thickline, new XPoint((float)(imgLocX - 1), (float)yLoc1), new XPoint((float)(imgLocX + imgWidth + 1), (float)yLoc1));
+            if (elevView.GroundPlaneLine != null)
+            {
+                XPen thickline = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
+                gfx.DrawLine(thickline, new XPoint((float)(imgLocX - 1), (float)yLoc1), new XPoint((float)(imgLocX + imgWidth + 1), (float)yLoc1));
+            }
 
 
 
@@ -462,7 +471,7 @@ namespace PlayDesigner.Utilities
                 }
             }
 
-            if (elevView.ScaledExtentsModelsCorrection != 0)
+            if (elevView.GroundPlaneLine != null && elevView.ScaledExtentsModelsCorrection != 0)
             {
                 double yLoc = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
                 XColor trans = new XColor { A = 120, R = 255, G = 255, B = 255 };
@@ -471,8 +480,11 @@ namespace PlayDesigner.Utilities
             }
 
             double yLoc2 = imgLocY + imgHeight - elevView.ScaledExtentsModelsCorrection;
-            XPen thickline2 = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
-            gfx.DrawLine(thickline2, new XPoint((float)(imgLocX - 1), (float)yLoc2), new XPoint((float)(imgLocX + imgWidth + 1), (float)yLoc2));
+            if (elevView.GroundPlaneLine != null)
+            {
+                XPen thickline2 = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
+                gfx.DrawLine(thickline2, new XPoint((float)(imgLocX - 1), (float)yLoc2), new XPoint((float)(imgLocX + imgWidth + 1), (float)yLoc2));
+            }
 
 
 
