@@ -115,9 +115,10 @@ namespace PlayDesigner.Utilities
                 }
             }
 
-            // With no correction the fence band is skipped, and the ground line falls on the
-            // image's bottom edge.
-            if (elevView.ScaledExtentsModelsCorrection != 0)
+            // Both lines are skipped when GroundPlaneLine is null, as on the single-elevation
+            // sheets. With no correction the fence band is skipped, and the ground line falls
+            // on the image's bottom edge.
+            if (elevView.GroundPlaneLine != null && elevView.ScaledExtentsModelsCorrection != 0)
             {
                 // The correction is subtracted, so a positive value raises the line above the
                 // image bottom.
@@ -139,10 +140,13 @@ namespace PlayDesigner.Utilities
             // band.
             double grourndline = imageTop + imageHeight - elevView.ScaledExtentsModelsCorrection;
 
-            // The thickness comes from the on-screen ground line, so the PDF matches the view.
-            XPen groundline = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
+            if (elevView.GroundPlaneLine != null)
+            {
+                // The thickness comes from the on-screen ground line, so the PDF matches the view.
+                XPen groundline = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
 
-            gfx.DrawLine(groundline, new XPoint(imageLeft - 1, (float)grourndline), new XPoint((imageLeft + imageWidth + 1), (float)grourndline));
+                gfx.DrawLine(groundline, new XPoint(imageLeft - 1, (float)grourndline), new XPoint((imageLeft + imageWidth + 1), (float)grourndline));
+            }
 
 
             // This second pass redraws the image over the first lines, then the fence and ground
@@ -170,7 +174,7 @@ namespace PlayDesigner.Utilities
                 }
             }
 
-            if (elevView.ScaledExtentsModelsCorrection != 0)
+            if (elevView.GroundPlaneLine != null && elevView.ScaledExtentsModelsCorrection != 0)
             {
                 double fenceline = imageTop + imageHeight - elevView.ScaledExtentsModelsCorrection;
 
@@ -183,9 +187,12 @@ namespace PlayDesigner.Utilities
 
             double grourndline2 = imageTop + imageHeight - elevView.ScaledExtentsModelsCorrection;
 
-            XPen groundline2 = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
+            if (elevView.GroundPlaneLine != null)
+            {
+                XPen groundline2 = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
 
-            gfx.DrawLine(groundline2, new XPoint(imageLeft - 1, (float)grourndline2), new XPoint((imageLeft + imageWidth + 1), (float)grourndline2));
+                gfx.DrawLine(groundline2, new XPoint(imageLeft - 1, (float)grourndline2), new XPoint((imageLeft + imageWidth + 1), (float)grourndline2));
+            }
 
             // FromFile throws if the logo file is missing. The whole page fails, not just the
             // logo.
@@ -281,7 +288,7 @@ namespace PlayDesigner.Utilities
                 }
             }
 
-            if (elevView.ScaledExtentsModelsCorrection != 0)
+            if (elevView.GroundPlaneLine != null && elevView.ScaledExtentsModelsCorrection != 0)
             {
                 double fenceline = imageTop + imageHeight - elevView.ScaledExtentsModelsCorrection;
 
@@ -294,9 +301,12 @@ namespace PlayDesigner.Utilities
 
             double grourndline = imageTop + imageHeight - elevView.ScaledExtentsModelsCorrection;
 
-            XPen groundline = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
+            if (elevView.GroundPlaneLine != null)
+            {
+                XPen groundline = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
 
-            gfx.DrawLine(groundline, new XPoint(imageLeft - 1, (float)grourndline), new XPoint((imageLeft + imageWidth + 1), (float)grourndline));
+                gfx.DrawLine(groundline, new XPoint(imageLeft - 1, (float)grourndline), new XPoint((imageLeft + imageWidth + 1), (float)grourndline));
+            }
 
 
             if (elevView.ElevationImages.Values.First() != null)
@@ -322,7 +332,7 @@ namespace PlayDesigner.Utilities
                 }
             }
 
-            if (elevView.ScaledExtentsModelsCorrection != 0)
+            if (elevView.GroundPlaneLine != null && elevView.ScaledExtentsModelsCorrection != 0)
             {
                 double fenceline = imageTop + imageHeight - elevView.ScaledExtentsModelsCorrection;
 
@@ -335,9 +345,12 @@ namespace PlayDesigner.Utilities
 
             double grourndline2 = imageTop + imageHeight - elevView.ScaledExtentsModelsCorrection;
 
-            XPen groundline2 = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
+            if (elevView.GroundPlaneLine != null)
+            {
+                XPen groundline2 = new XPen(XBlack, elevView.GroundPlaneLine.StrokeThickness);
 
-            gfx.DrawLine(groundline2, new XPoint(imageLeft - 1, (float)grourndline2), new XPoint((imageLeft + imageWidth + 1), (float)grourndline2));
+                gfx.DrawLine(groundline2, new XPoint(imageLeft - 1, (float)grourndline2), new XPoint((imageLeft + imageWidth + 1), (float)grourndline2));
+            }
 
             XImage img2 = XImage.FromFile(_LogoPath);
             // The logo is placed at x = 2435, y = 1659, so it moves together with systemTypeLeft
