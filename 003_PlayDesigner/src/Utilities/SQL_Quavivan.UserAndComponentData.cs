@@ -586,7 +586,7 @@ namespace PlayDesigner.Utilities
                                                 Data_Structures.PlayDesignerSubComponents scm = new Data_Structures.PlayDesignerSubComponents();
                                                 foreach (Data_Structures.PlayDesignerSubComponents jj in PD_SubAssembliesDictionary[sa.AX_SubAssemblyPN].SubComponentList)
                                                 {
-                                                    if (jj.PartNumber == sa.AX_SubComponentPN)
+                                                    if (jj.AX_PartNumber == sa.AX_SubComponentPN)
                                                     {
                                                         scm = jj;
                                                         break;
