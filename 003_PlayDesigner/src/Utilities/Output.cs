@@ -379,8 +379,8 @@ namespace PlayDesigner.Utilities
                 #region Identify Tables
 
                 // Each page consumes a fixed slice of MasterPartsList by index. A reference seen
-                // again on the same page raises that row's count instead of adding a row, so one
-                // page can show fewer rows than it consumed.
+                // again on the same or an earlier page raises that row's count instead of adding a
+                // row, so one page can show fewer rows than it consumed.
                 do
                 {
                     BOMPage bomPage = new BOMPage();
@@ -392,10 +392,11 @@ namespace PlayDesigner.Utilities
 
                             // Contains and == compare the BOMPart instances, so only the same
                             // object is merged. Two separate BOMPart objects with equal Item stay
-                            // as two rows.
-                            if (bomPage.Parts.Contains(item))
+                            // as two rows. A part whose references run past a page break keeps its
+                            // one row on the page where it first appears.
+                            if (bomPage.Parts.Contains(item) || information.BOMPages.Any(p => p.Parts.Contains(item)))
                             {
-                                foreach (var part in bomPage.Parts)
+                                foreach (var part in information.BOMPages.SelectMany(p => p.Parts).Concat(bomPage.Parts))
                                 {
                                     if (part == item)
                                     {
@@ -427,7 +428,8 @@ namespace PlayDesigner.Utilities
                     // final pass rather than the count at the time it was created.
                     BOMPage.TotalPages = totalPages;
 
-                    information.BOMPages.Add(bomPage);
+                    // A slice whose references all went to rows already placed adds no page.
+                    if (bomPage.Parts.Count > 0) information.BOMPages.Add(bomPage);
 
                     startPage++;
                     if (!completed)
