@@ -154,10 +154,12 @@ namespace LibraryManager.Utilities {
                     zip.ExtractAll(DestinationPath);
                 }
             } catch (Exception e) {
-                // Every exception is swallowed. Only a user type equal to "DEVELOPER", in any
-                // letter case, sees the message box. Other callers get no sign of failure.
+                // Only a user type equal to "DEVELOPER", in any letter case, sees the message box.
+                // For any other user type the exception goes on to the caller.
                 if (usertype.ToUpper() == "DEVELOPER")
                     MessageBox.Show("Exception: " + e);
+                else
+                    throw;
             }
         }
         /// <summary>
