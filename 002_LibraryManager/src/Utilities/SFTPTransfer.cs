@@ -26,6 +26,9 @@ namespace LibraryManager.Utilities
                 using (SftpClient sftpClient = new SftpClient(host, port, username, password))
                 {                        
                     sftpClient.Connect();
+
+                    if (!sftpClient.Exists(SourcePath + filename))
+                        return false;
                 }
             }
             catch(Exception)
