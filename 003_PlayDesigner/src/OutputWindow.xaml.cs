@@ -1094,8 +1094,8 @@ namespace PlayDesigner
                         }
                     }
 
-                    DialogResult = true;
                     this.Closing -= Window_Closing;
+                    DialogResult = true;
                     if (_MainWindow.WindowState == WindowState.Minimized)
                         _MainWindow.WindowState = WindowState.Normal;
                     Close();
