@@ -726,8 +726,9 @@ namespace PlayDesigner
                 }
             }
 
-            // Setting DialogResult on a window shown with ShowDialog closes it. Close afterwards
-            // raises Closing, and the save prompt runs unless the handler was removed.
+            // The save prompt is removed first, as Create Output does: its answers clear
+            // CreateOutput, which the caller reads to make the PDF.
+            Closing -= Window_Closing;
             DialogResult = true;
             if (_MainWindow.WindowState == WindowState.Minimized)
                 _MainWindow.WindowState = WindowState.Normal;
