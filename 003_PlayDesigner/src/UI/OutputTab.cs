@@ -419,8 +419,9 @@ namespace PlayDesigner.UI
                     SetPrintArea.Visibility = Visibility.Visible;
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
         #region Event Handlers
