@@ -178,8 +178,8 @@ namespace PlayDesigner.UI
                                 List<object> list = new List<object>();
                                 ArcSegment newArcSeg = null;
                                 // Arc paths can carry a List<object> tag of a string and an
-                                // ArcSegment. Any other tag keeps the default "ARC" and an empty
-                                // segment.
+                                // ArcSegment. Any other tag keeps the default "ARC" and a default
+                                // segment that ends at the parsed end point.
                                 if (a.Tag is List<object>)
                                 {
                                     list = a.Tag as List<object>;
@@ -209,8 +209,8 @@ namespace PlayDesigner.UI
                                 double X;
                                 double Y = double.TryParse(stringList[stringList.Count - 1], out X) ? X : 0;
                                 Point endPt = new Point(x, X);
-                                ArcSegment segment = new ArcSegment();
-                                // A saved ArcSegment in the tag replaces the empty one. The same
+                                ArcSegment segment = new ArcSegment() { Point = endPt };
+                                // A saved ArcSegment in the tag replaces the default one. The same
                                 // segment instance is then shared by the original path and the
                                 // copy.
                                 if (newArcSeg != null)
