@@ -270,7 +270,7 @@ namespace PlayDesigner.UI
 
                         Point endPoint = new Point(x1, y1);
 
-                        ArcSegment arcSeg = new ArcSegment();
+                        ArcSegment arcSeg = new ArcSegment() { Point = endPoint };
 
                         // the arc segment is stored as the second item of the tag list
                         if ((p.Tag as List<object>)[1] is ArcSegment)
