@@ -366,7 +366,7 @@ namespace PlayDesigner.UI
 
                             // Without an ArcSegment in the Tag, a default ArcSegment is used, and
                             // the key and XML record its default size and flags.
-                            ArcSegment finalArcSegmentObj = new ArcSegment();
+                            ArcSegment finalArcSegmentObj = new ArcSegment() { Point = endPoint };
                             if (arcSegment != null)
                             {
                                 finalArcSegmentObj = arcSegment;
