@@ -290,8 +290,8 @@ namespace PlayDesigner.UI
                     {
                         Path childPath = child as Path;
                         // Without a List<Object> tag the key stays "ARC" and no ArcSegment is
-                        // taken from the tag, so an empty default ArcSegment is used. This key is
-                        // not used for de-duplication; key2 is.
+                        // taken from the tag, so a default ArcSegment ending at the parsed end
+                        // point is used. This key is not used for de-duplication; key2 is.
                         String key = "ARC";
                         List<Object> tag_method = new List<Object>();
                         ArcSegment arcsegment = null;
@@ -333,7 +333,7 @@ namespace PlayDesigner.UI
                         double.TryParse(addSplit[addSplit.Count - 1], out double nY);
                         Point newArcPoint = new Point(nX, nY);
 
-                        ArcSegment newArc = new ArcSegment();
+                        ArcSegment newArc = new ArcSegment() { Point = newArcPoint };
 
                         if (arcsegment != null)
                         {
