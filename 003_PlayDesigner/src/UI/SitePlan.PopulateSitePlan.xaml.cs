@@ -517,13 +517,13 @@ namespace PlayDesigner.UI
                                 double.TryParse(resultList[resultList.Count - 1], out yPt);
                                 Point ptEndPoint = new Point(xPt, yPt);
 
-                                var localArc = new ArcSegment();
+                                var localArc = new ArcSegment() { Point = ptEndPoint };
                                 // The arc geometry comes from the source Tag, which must be a
                                 // List<object> holding the ArcSegment at index 1. Any other object
-                                // there yields an empty ArcSegment. A Tag that is not a list
-                                // throws, and the outer catch ends the whole population. The
-                                // segment object is shared with the source, and only the first
-                                // figure is kept.
+                                // there yields a default ArcSegment ending at the parsed end
+                                // point. A Tag that is not a list throws, and the outer catch
+                                // ends the whole population. The segment object is shared with
+                                // the source, and only the first figure is kept.
                                 if ((arc.Tag as List<object>)[1] is ArcSegment) localArc = (arc.Tag as List<object>)[1] as ArcSegment;
 
                                 PathSegmentCollection segments = new PathSegmentCollection() { localArc };
