@@ -359,7 +359,7 @@ namespace PlayDesigner.UI
                             System.Windows.Point pt1 = new System.Windows.Point(x1, y1);
 
                             // if we actually found the arc info, use it
-                            System.Windows.Media.ArcSegment arcSegment1 = new System.Windows.Media.ArcSegment();
+                            System.Windows.Media.ArcSegment arcSegment1 = new System.Windows.Media.ArcSegment() { Point = pt1 };
                             // The tag's ArcSegment instance is reused in the new geometry, not
                             // copied.
                             if (arcArcSegment != null)
