@@ -516,7 +516,7 @@ namespace PlayDesigner.UI
 
 
                                 var psegcol = new PathSegmentCollection();
-                                ArcSegment arcSeg = new ArcSegment();
+                                ArcSegment arcSeg = new ArcSegment() { Point = pt };
                                 if ((ele.Tag as List<object>)[1] is ArcSegment) arcSeg = (ele.Tag as List<object>)[1] as ArcSegment;
 
                                 psegcol.Add(arcSeg);
