@@ -129,6 +129,47 @@ namespace PlayDesigner.UI
 				}
 			}
 
+			foreach (Component2D pcall2d in pcall2ds)
+			{
+				if (pcall2d.Content is Canvas)
+				{
+					Canvas c = pcall2d.Content as Canvas;
+					IEnumerable<Path> paths = c.Children.Cast<UIElement>()
+						.Where(child => child is Path)
+						.Select(child => child as Path);
+					foreach (Path path in paths)
+					{
+						// Only paths whose Tag holds the "stroke|fill" saved by HideGeometry are
+						// restored; the others keep their brushes.
+						if (path.Tag == null || !path.Tag.ToString().Contains("|"))
+							continue;
+
+						//read old values
+						string[] saved = path.Tag.ToString().Split('|');
+						Brush stroke = saved[0] != "null" ? ColorHelper.GetBrushFromHexString(saved[0]) : null;
+						Brush fill = saved[1] != "null" ? ColorHelper.GetBrushFromHexString(saved[1]) : null;
+
+						//restore old values
+						if (path.Stroke != null && path.Fill == null)
+						{
+							path.Stroke = stroke;
+							path.Opacity = 1;
+						}
+						else if (path.Stroke != null && path.Fill != null)
+						{
+							path.Stroke = stroke;
+							path.Fill = fill;
+							path.Opacity = 1;
+						}
+						else if (path.Stroke == null && path.Fill != null)
+						{
+							path.Fill = fill;
+							path.Opacity = 1;
+						}
+					}
+				}
+			}
+
 			foreach (UIElement UI_marking in Markings)
 			{
 				if (UI_marking.Visibility == Visibility.Hidden)
