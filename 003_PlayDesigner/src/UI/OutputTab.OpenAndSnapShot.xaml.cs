@@ -503,7 +503,7 @@ namespace PlayDesigner.UI
                             {
                                 continue;
                             }
-                            QuavivanTextBox newText1 = ReadQuavivanTextbox(el, "0");
+                            element = ReadQuavivanTextbox(el, "0") ?? element;
                         }
                         else if (element is TextBox)
                         {
