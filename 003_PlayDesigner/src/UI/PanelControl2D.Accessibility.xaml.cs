@@ -31,6 +31,7 @@ namespace PlayDesigner.UI
                 // dependents and footing points are copied onto the replacement after deletion, so
                 // this lookup must stay ahead of DeleteComponentByGUID.
                 Component2D component = GetComponent2DFromID(ParentTab, itemID);
+                Component2D newComponent = Utilities.Utilities.LoadComponent2D(fileName, ParentTab.LibraryPath);
 
                 /// Check for accessories and delete them
                 foreach (AccessoryInformation info in component.AccessoryLocations)
@@ -38,7 +39,7 @@ namespace PlayDesigner.UI
                     // Only the first accessory whose family is "POST CAPS" is removed; the break
                     // means a second cap on the same post would be left in place.
                     Component2D accesory = GetComponent2DFromID(ParentTab, info.AccessoryID);
-                    if (accesory.Family.ToUpper() == "POST CAPS")
+                    if (newComponent != null && accesory.Family.ToUpper() == "POST CAPS")
                     {
                         DeleteComponentByGUID(ParentTab, info.AccessoryID, false, false);
                         break;
@@ -48,15 +49,13 @@ namespace PlayDesigner.UI
                 // The old post is deleted before the new one is added, and the new one later takes
                 // over the same ID, so the two never sit in the layout with one ID at the same
                 // time.
-                DeleteComponentByGUID(ParentTab, itemID, false, false);
+                if (newComponent != null)
+                    DeleteComponentByGUID(ParentTab, itemID, false, false);
                 
-                Component2D newComponent = Utilities.Utilities.LoadComponent2D(fileName, ParentTab.LibraryPath);
-
                 if (newComponent == null)
                 {
-                    // On a failed load the old post has already been deleted and its cap removed,
-                    // so that post is simply gone from the layout; the loop still goes on to the
-                    // next ID.
+                    // On a failed load the old post and its cap stay in the layout; the loop
+                    // still goes on to the next ID.
                     Data_Structures.Errors.Instance.AddError($"Component {fileName} failed to load.  Please update your PlayDesigner Library.");
                 }
                 else
@@ -126,21 +125,21 @@ namespace PlayDesigner.UI
             foreach (Guid itemID in cachedGuids)
             {
                 Component2D component = GetComponent2DFromID(ParentTab, itemID);
+                Component2D newComponent = Utilities.Utilities.LoadComponent2D(fileName, ParentTab.LibraryPath);
 
                 /// Check for accessories and delete them
                 foreach (AccessoryInformation info in component.AccessoryLocations)
                 {
                     Component2D accesory = GetComponent2DFromID(ParentTab, info.AccessoryID);
-                    if (accesory.Family.ToUpper() == "POST CAPS")
+                    if (newComponent != null && accesory.Family.ToUpper() == "POST CAPS")
                     {
                         DeleteComponentByGUID(ParentTab, info.AccessoryID, false, false);
                         break;
                     }
                 }
 
-                DeleteComponentByGUID(ParentTab, itemID, false, false);
-
-                Component2D newComponent = Utilities.Utilities.LoadComponent2D(fileName, ParentTab.LibraryPath);
+                if (newComponent != null)
+                    DeleteComponentByGUID(ParentTab, itemID, false, false);
 
                 if (newComponent == null)
                 {
