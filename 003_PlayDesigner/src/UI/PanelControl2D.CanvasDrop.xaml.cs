@@ -370,7 +370,7 @@ namespace PlayDesigner.UI
 				if (comp2d.PostLocations.Count > 0  || comp2d.RVPostLocations.Count > 0)
 				{
 					// The indexer runs without a ContainsKey check. An unknown FileName throws
-					// here, and the catch below swallows the exception, so the rest of the drop is
+					// here, and the catch below shows the error, so the rest of the drop is
 					// skipped.
 					AddInitialPosts(comp2d, PlayDesigner.Data_Structures.ComponentDataDictionary.Instance[comp2d.FileName].PostCapsRequired);
 				}
@@ -653,7 +653,8 @@ namespace PlayDesigner.UI
 			}
 			catch (Exception ex)
 			{
-
+				_isDropping = false;
+				MessageBox.Show(ex.Message);
 			}
 		}
 
