@@ -188,8 +188,8 @@ namespace PlayDesigner.UI
         private string readTextFile(string filePath)
         {
             string txt = string.Empty;
-            // ReadAllLines throws if the file is missing; PopulateKnowBox checks for the file
-            // first, but ReadKnowledgeBtn_Click does not.
+            // ReadAllLines throws if the file is missing; PopulateKnowBox and
+            // ReadKnowledgeBtn_Click check for the file first.
             string[] lines = System.IO.File.ReadAllLines(filePath);
             // Every line gets a trailing "\n", so CRLF endings become LF and a file without a
             // final newline gains one, e.g. "a\r\nb" reads back as "a\nb\n".
@@ -206,10 +206,12 @@ namespace PlayDesigner.UI
         /// <param name="e"></param>
         private void ReadKnowledgeBtn_Click(object sender, RoutedEventArgs e)
         {
-            // The text read here goes only into a local variable; to show the file in KnowBox, use
-            // PopulateKnowBox.
+            // A missing file leaves KnowBox unchanged, as in PopulateKnowBox.
             string filePath = @"d:\pcai\knowledge.txt";
-            string txt = readTextFile(filePath);
+            if (System.IO.File.Exists(filePath))
+            {
+                KnowBox.Text = readTextFile(filePath);
+            }
         }
 
         /// <summary>
