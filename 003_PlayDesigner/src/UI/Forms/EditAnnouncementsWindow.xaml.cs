@@ -77,30 +77,30 @@ namespace PlayDesigner.UI.Forms
                 if (Stopwatch)
                     StopWatchObj.Start();
 
-                // Retries for as long as the query returns null, sleeping _repeatTime (200 ms) on
-                // the calling thread each time. There is no retry limit.
+                // Retried once after _repeatTime (200 ms) if the query returns null; if it is
+                // still null, the list is empty.
                 _Announcements = SQL_Quavivan.Get_PD_Announcements(_AnnouncementsTable);
-                while (_Announcements == null)
+                if (_Announcements == null)
                 {
                     Thread.Sleep(_repeatTime);
                     if (_debugBeep)
                     {
                         Console.Beep();
                     }
-                    _Announcements = SQL_Quavivan.Get_PD_Announcements(_AnnouncementsTable);
+                    _Announcements = SQL_Quavivan.Get_PD_Announcements(_AnnouncementsTable) ?? new Dictionary<String, PD_Announcement>();
                 }
 
-                // The sub-data uses the same retry loop. Its dictionary key is the parent
+                // The sub-data is retried the same way. Its dictionary key is the parent
                 // announcement ID.
                 _AnnouncementSubdata = SQL_Quavivan.Get_PD_Announcement_Subdata(_AnnouncementsSubTable);
-                while (_AnnouncementSubdata == null)
+                if (_AnnouncementSubdata == null)
                 {
                     Thread.Sleep(_repeatTime);
                     if (_debugBeep)
                     {
                         Console.Beep();
                     }
-                    _AnnouncementSubdata = SQL_Quavivan.Get_PD_Announcement_Subdata(_AnnouncementsSubTable);
+                    _AnnouncementSubdata = SQL_Quavivan.Get_PD_Announcement_Subdata(_AnnouncementsSubTable) ?? new Dictionary<String, List<PD_Announcement_Subdata>>();
                 }
 
                 if (Stopwatch)
