@@ -340,7 +340,8 @@ namespace PlayDesigner.UI.Settings
         /// <summary>
         /// Copies the text boxes into the shared DealerInformation singleton, then refreshes the
         /// adjustment factors from the service. When save is true, it also writes the values to the
-        /// app config and persists them. The client letter body is not copied here; its TextChanged
+        /// app config and persists them. If the service gives no company map, it stops after the
+        /// copy. The client letter body is not copied here; its TextChanged
         /// handler keeps it in sync instead.
         /// </summary>
         private void UpdateFields(bool save)
@@ -361,12 +362,18 @@ namespace PlayDesigner.UI.Settings
 
             // Apply global markup adjustments from service
             var Companies = SQL_Quavivan.GetDistributorCompanies("DistributorCompanies");
-            // Unlike the distributor list load, which retries once, this keeps asking until a
-            // company map is returned, because the adjustments below need a non-null one.
-            while(Companies == null)
+            // Retried once, as the distributor list load is. The adjustments below need a
+            // non-null company map, so a second null shows the connection error and keeps the
+            // adjustments as they were.
+            if(Companies == null)
             {
                 Utilities.Utilities.ThreadDelay();
                 Companies = SQL_Quavivan.GetDistributorCompanies("DistributorCompanies");
+            }
+            if (Companies == null)
+            {
+                MessageBox.Show("Unable to connect to the Quavivan database. Please try again later.", "Connection Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
 
             // A company name not found in the service map gets a neutral factor of 1 for price,
