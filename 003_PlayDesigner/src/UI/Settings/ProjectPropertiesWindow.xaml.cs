@@ -76,7 +76,7 @@ namespace PlayDesigner.UI.Settings
         List<bool> _ValidationList = new List<bool>();
         string _User = "Rep";
         Dictionary<string, int> ProjectTypeDictionary = new Dictionary<string, int>();
-        List<ListType> ProjectTypeList = SQL_Quavivan.GetListTypeFromDatabase("ProjectType");
+        List<ListType> ProjectTypeList = SQL_Quavivan.GetListTypeFromDatabase("ProjectType") ?? new List<ListType>();
         List<QuavivanDesigner> _QuavivanDesigners = new List<QuavivanDesigner>();
         List<DistributorContact> _SalesReps = new List<DistributorContact>();
         int _CurrentSeed = 0;
@@ -164,7 +164,7 @@ namespace PlayDesigner.UI.Settings
                 ProjectTypeCb.SelectedIndex = ProjectTypeDictionary[ProjectProperties.Instance.ProjectType.Trim()];
 
             List<ListType> ProjectStandardList =
-                SQL_Quavivan.GetAllListTypesFromDatabase("ProjectStandard");
+                SQL_Quavivan.GetAllListTypesFromDatabase("ProjectStandard") ?? new List<ListType>();
             // The radio button labels come from the database. If several entries match, the last
             // one wins.
             foreach (ListType L in ProjectStandardList)
@@ -255,9 +255,9 @@ namespace PlayDesigner.UI.Settings
 
             /// Get User Information
             _QuavivanDesigners = SQL_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
-            // A null result is retried every 200 ms, with a beep while _debugBeep is set, and
-            // there is no retry limit. The dialog is not shown until the list loads.
-            while (_QuavivanDesigners == null)
+            // A null result is retried once after 200 ms, with a beep while _debugBeep is set; if
+            // it is still null, the designer list is empty.
+            if (_QuavivanDesigners == null)
             {
                 System.Threading.Thread.Sleep(_repeatTime);
                 if (_debugBeep)
@@ -265,7 +265,7 @@ namespace PlayDesigner.UI.Settings
                     System.Console.Beep();
                 }
                 _QuavivanDesigners =
-                    SQL_Quavivan.GetQuavivanDesigners("QuavivanDesigners");
+                    SQL_Quavivan.GetQuavivanDesigners("QuavivanDesigners") ?? new List<QuavivanDesigner>();
             }
 
             SalesTakerCb.Items.Clear();
@@ -290,19 +290,19 @@ namespace PlayDesigner.UI.Settings
             {
                 _MainWindow.DistributorContacts = SQL_Quavivan.GetDistributorContacts("DistributorContacts");
 
-                while (_MainWindow.DistributorContacts == null)
+                if (_MainWindow.DistributorContacts == null)
                 {
                     Utilities.Utilities.ThreadDelay();
 
-                    _MainWindow.DistributorContacts = SQL_Quavivan.GetDistributorContacts("DistributorContacts");
+                    _MainWindow.DistributorContacts = SQL_Quavivan.GetDistributorContacts("DistributorContacts") ?? new Dictionary<string, List<DistributorContact>>();
                 }
 
                 Dictionary<string, DistributorContact> DCExtension = SQL_Quavivan.GetDistributorContactsExt("DistributorContacts.Ext");
-                while (DCExtension == null)
+                if (DCExtension == null)
                 {
                     Utilities.Utilities.ThreadDelay();
 
-                    DCExtension = SQL_Quavivan.GetDistributorContactsExt("DistributorContacts.Ext");
+                    DCExtension = SQL_Quavivan.GetDistributorContactsExt("DistributorContacts.Ext") ?? new Dictionary<string, DistributorContact>();
                 }
                 foreach (KeyValuePair<string, List<DistributorContact>> item in _MainWindow.DistributorContacts)
                 {
