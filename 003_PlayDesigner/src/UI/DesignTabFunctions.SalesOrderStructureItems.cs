@@ -117,8 +117,8 @@ namespace PlayDesigner.UI
                         if (comments) XML_Component.Add(new XElement("Name", $"Collar - {dt.KCD_Data.SystemType}"));
                         int int_Collar_Count = 0;
                         // Only for SystemType "R35" are the R35 collars added into this line. For
-                        // example, 10 + 4 gives Qty 14. Note that the separate CollarsR35 block
-                        // below still runs whenever CollarCountR35 > 0.
+                        // example, 10 + 4 gives Qty 14. The separate CollarsR35 block below then
+                        // adds no line of its own.
                         if (dt.KCD_Data.CollarCountR35 > 0 && dt.KCD_Data.SystemType == "R35") int_Collar_Count = dt.KCD_Data.CollarCount + dt.KCD_Data.CollarCountR35;
                         else int_Collar_Count = dt.KCD_Data.CollarCount;
                         XML_Component.Add(new XElement("Qty", int_Collar_Count));
@@ -128,9 +128,9 @@ namespace PlayDesigner.UI
                         XML_StructureCollarCounts.Add(XML_Component);
                         ListXML_ComponentGroups.Add(XML_StructureCollarCounts);
                     }
-                    // Runs independently of the block above, so for R35 systems the R35 collars
-                    // appear both summed into the first line and as their own line.
-                    if (dt.KCD_Data.CollarCountR35 > 0)
+                    // Skipped when the block above has already summed the R35 collars into its
+                    // line, so they are ordered once.
+                    if (dt.KCD_Data.CollarCountR35 > 0 && !(dt.KCD_Data.CollarCount > 0 && dt.KCD_Data.SystemType == "R35"))
                     {
                         var XML_StructureCollarCounts = new XElement("BOMComponents");
                         if (comments) XML_StructureCollarCounts.Add(new XComment("CollarsR35"));
