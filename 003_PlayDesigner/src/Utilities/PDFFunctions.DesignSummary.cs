@@ -96,10 +96,10 @@ namespace PlayDesigner.Utilities
                 }
             }
 
-            // An age range is shown only when every design tab is a site furnishing. Mixed tabs,
-            // or no design tabs at all, leave this false, and the value becomes "N/A" at the Age
-            // Groups row.
-            if (UseSiteFurnishingProductInformationWarning && !UseSlideProductInformationWarning)
+            // An age range is shown only when no design tab is a site furnishing, as site
+            // furnishings carry no age range. Mixed tabs, or no design tabs at all, leave this
+            // false, and the value becomes "N/A" at the Age Groups row.
+            if (UseSlideProductInformationWarning && !UseSiteFurnishingProductInformationWarning)
                 KidsAgeGroup = true;
 
             if (!MetricMeasurements)
@@ -223,7 +223,7 @@ namespace PlayDesigner.Utilities
             xgfx.DrawRectangle(new XSolidBrush(myTransparentWhite), WidgetRectBoxCf);
             tf.Alignment = XParagraphAlignment.Left;
             // This runs after the age range was computed, so "N/A" overrides any converted range
-            // whenever the tabs are not all site furnishings.
+            // whenever the tabs are not all play structures.
             if (!KidsAgeGroup)
                 KidsAgeRanges = "N/A";
             tf.DrawString(KidsAgeRanges, NFont, new XSolidBrush(myAlmostBlack),
