@@ -63,5 +63,8 @@ public partial class PDFFunctions
 	private static int PosterPaperSizeHeight = 1728;
 	private static int PosterSizeWidth = 2450;
 	private static int PosterSizeHeight = 1508;
+
+	[System.Runtime.InteropServices.DllImport("gdi32.dll")]
+	private static extern bool DeleteObject(IntPtr hObject);
 	}
 }

@@ -159,11 +159,13 @@ namespace PlayDesigner.Utilities
                         Bitmap _bitmap = new Bitmap(image1);
 
                         //  Convert to WPF from GDI
+                        IntPtr hBitmap = _bitmap.GetHbitmap();
                         BitmapSource src = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                            _bitmap.GetHbitmap(),
+                            hBitmap,
                             IntPtr.Zero,
                             Int32Rect.Empty,
                             System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                        DeleteObject(hBitmap);
 
                         System.Windows.Controls.Image  _image = new System.Windows.Controls.Image ();
                         _image.Stretch = System.Windows.Media.Stretch.None;
@@ -431,11 +433,13 @@ namespace PlayDesigner.Utilities
                         Bitmap _bitmap = new Bitmap(image1);
 
                         //  Convert to WPF from GDI
+                        IntPtr hBitmap = _bitmap.GetHbitmap();
                         BitmapSource src = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                            _bitmap.GetHbitmap(),
+                            hBitmap,
                             IntPtr.Zero,
                             Int32Rect.Empty,
                             System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                        DeleteObject(hBitmap);
 
                         System.Windows.Controls.Image _image = new System.Windows.Controls.Image();
                         _image.Stretch = System.Windows.Media.Stretch.None;
