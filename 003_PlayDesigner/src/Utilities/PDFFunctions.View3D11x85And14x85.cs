@@ -350,7 +350,9 @@ namespace PlayDesigner.Utilities {
                         BitmapSource img;
                         // The file image is sent through WPF so it can be re-rendered at a fixed
                         // 96 DPI and size.
-                        img = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(source.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        IntPtr hBitmap = source.GetHbitmap();
+                        img = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        DeleteObject(hBitmap);
                         System.Windows.Controls.Image image = new System.Windows.Controls.Image();
                         // Stretch.None keeps the image at its own pixel size inside the canvas.
                         image.Stretch = System.Windows.Media.Stretch.None;
