@@ -1109,8 +1109,8 @@ namespace PlayDesigner.Utilities
         {
             List<PdfPage> outputPages = new List<PdfPage>();
 
-            // A footing plan uses PaperSize2D and the plain site plan uses PaperSizeFootings.
-            var SelectedSitePlanPaperSize = FootingPlan ? TopViewSiteInformation.Instance.PaperSize2D : TopViewSiteInformation.Instance.PaperSizeFootings;
+            // A footing plan uses PaperSizeFootings and the plain site plan uses PaperSize2D.
+            var SelectedSitePlanPaperSize = FootingPlan ? TopViewSiteInformation.Instance.PaperSizeFootings : TopViewSiteInformation.Instance.PaperSize2D;
 
             var headerText = FootingPlan ? "SITE PLAN (FOOTINGS)" : "SITE PLAN";
 
