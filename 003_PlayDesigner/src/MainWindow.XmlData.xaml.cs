@@ -38,7 +38,7 @@ namespace PlayDesigner
 		{
 			List<string> duplicates = new List<string>();
 			// A missing file throws here, before the try block, so the caller sees it; any failure
-			// while parsing below is swallowed, and the collections stay as far as they got.
+			// while parsing below is shown to the user, and the collections stay as far as they got.
 			string startupPath = _SupportPath + Data_Structures.PDU.Instance.XMLFilenames["AXData"];
 			if (!File.Exists(startupPath))
 				throw new ArgumentException(startupPath + " does not exist!");
@@ -187,9 +187,9 @@ namespace PlayDesigner
 
 
 			}
-			catch
+			catch (Exception e)
 			{
-
+				MessageBox.Show(string.Format("Error reading AXData XML file\n\n{0}", e.Message));
 			}
 		}
 
