@@ -88,14 +88,14 @@ namespace PlayDesigner
                         tabControl.Items.Add(designTab);
 
                         ResetWaitIndicator("Loading KCD File...");
-                        // If any tab fails to open, the whole project is closed and this handler
-                        // returns at once. The menus, bill of materials, structure-number pass and
-                        // site-plan shapes below are then never set up.
+                        // If any tab fails to open, the whole project is closed and no further tab
+                        // is loaded. The open is then finished below as after an error: the wait
+                        // indicator is hidden and the tab strip is clickable again.
                         bool didOpen = await designTab.Open(designTabElement, false, true);
                         if (!didOpen)
                         {
                             CloseKCD();
-                            return;
+                            break;
                         }
                         ResetWaitIndicator("");
                         #endregion
