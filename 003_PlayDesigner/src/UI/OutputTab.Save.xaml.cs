@@ -144,8 +144,8 @@ namespace PlayDesigner.UI
 
             }
 
-            // Any exception while building the XML yields an empty OutputInformation element, so
-            // callers always receive an element.
+            // Any exception while building the XML is shown to the user and yields an empty
+            // OutputInformation element, so callers always receive an element.
             try
             {
                 XElement XmlOutputData = new XElement("OutputInformation");
@@ -379,8 +379,9 @@ namespace PlayDesigner.UI
                 XmlOutputData.Add(Controls);
                 return XmlOutputData;
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(string.Format("The print settings and controls of {0} could not be saved.\n\n{1}", _headertext, ex.Message), "Output Documents", MessageBoxButton.OK, MessageBoxImage.Error);
                 return new XElement("OutputInformation");
             }
         }
