@@ -484,10 +484,10 @@ namespace PlayDesigner.UI
                 TextControlsStack.Visibility = Visibility.Collapsed;
                 Seperator0.Visibility = Visibility.Collapsed;
                 Seperator1.Visibility = Visibility.Collapsed;
-                // The settings entry for _ModifiedHeader exists because the constructor creates it
-                // for footing sheets. If the constructor threw before that point, this lookup
-                // throws.
-                _MountOrdinateTableFontSize = _OutputSettings[_ModifiedHeader].FOT_FontSize;
+                // The constructor creates the settings entry for _ModifiedHeader for footing
+                // sheets. If it threw before that point, the table font size keeps its default.
+                if (_OutputSettings.ContainsKey(_ModifiedHeader))
+                    _MountOrdinateTableFontSize = _OutputSettings[_ModifiedHeader].FOT_FontSize;
                 bool autoGenerate = true;
                 if (autoGenerate)
                 {
