@@ -38,9 +38,8 @@ namespace PlayDesigner
             // Runs on the BackgroundWorker thread. It fills the ProjectProperties, PDU,
             // TopViewSiteInformation and ProjectOutput singletons from the KCD file, and sets
             // e.Result to the list of DesignTab elements to open. The project header is read
-            // inside a try block; if anything there throws, e.Result becomes "false". Later steps
-            // can overwrite that "false" with the design tab list, so the caller cannot rely on it
-            // alone.
+            // inside a try block; if anything there throws, e.Result becomes "false" and no design
+            // tab list replaces it.
             XElement underlay = null; ;
             FCLimit = MaxFCLimit;
             XDocument KCDDocumentFromMemory = null;
@@ -1437,8 +1436,10 @@ namespace PlayDesigner
             try
             {
                 // An empty _EditDesignTab opens every design tab. Otherwise only the tab whose
-                // first attribute equals that name is opened. This overwrites any "false" set by
-                // the header catch.
+                // first attribute equals that name is opened. A "false" set by the header catch is
+                // kept, so the caller reports the failed open.
+                if (e.Result as string == "false")
+                    return;
                 if (_EditDesignTab == string.Empty)
                 {
                     IEnumerable<XElement> designTabs =
