@@ -36,8 +36,8 @@ namespace PlayDesigner
     {
         /// <summary>
         /// Loads one named DesignTab element from a saved file into a new tab. Returns the new tab,
-        /// or null when no element has a Header equal to designtabname; only the first match is
-        /// merged.
+        /// or null when no element has a Header equal to designtabname or the tab fails to load;
+        /// only the first match is merged.
         /// </summary>
         private async Task<UI.DesignTab> MergeDesignTab(string filename, string designtabname)
         {
@@ -93,13 +93,13 @@ namespace PlayDesigner
                     var designTab = new UI.DesignTab(designTabElement.Attribute("Header").Value, new StructureProperties(), this, true);
                     tabControl.Items.Add(designTab);
                     tabControl.SelectedIndex = tabControl.Items.Count - 1;
-                    // If opening fails, CloseKCD clears every design tab, but only when none is
-                    // dirty. The failed tab still goes through the refresh steps below and is
-                    // returned.
+                    // If opening fails, only the failed tab is taken out again and null is
+                    // returned; the design tabs already open stay as they are.
                     bool didOpen = await designTab.Open(designTabElement, true, true);
                     if (!didOpen)
                     {
-                        CloseKCD();
+                        tabControl.Items.Remove(designTab);
+                        return null;
                     }
                     else if (ExistingStructureNumbers.Contains(designTab.KCD_Data.StructureNumber))
                     {
@@ -201,7 +201,8 @@ namespace PlayDesigner
                     bool didOpen = await designTab.Open(designTabElement, true, true);
                     if (!didOpen)
                     {
-                        CloseKCD();
+                        tabControl.Items.Remove(designTab);
+                        return null;
                     }
                     else if (ExistingStructureNumbers.Contains(designTab.KCD_Data.StructureNumber))
                     {
