@@ -30,8 +30,8 @@ namespace PlayDesigner.UI
         /// design lock, price overrides, colours, the underlay image, components, swing seats,
         /// views and print layouts. When Merging is true, the lock only needs to match the
         /// structure number and system type. Otherwise it must also match the current project name
-        /// and number. Any exception escapes to the outer catch, which only logs it, so the method
-        /// returns true even when loading stops partway.
+        /// and number. Any exception escapes to the outer catch, which shows it, clears _Loading
+        /// and returns false, so the caller can close the half-loaded tab.
         /// </summary>
         public async Task<bool> AfterLoadKCD(XElement designTabElement, bool Merging)
         {
@@ -3049,6 +3049,9 @@ namespace PlayDesigner.UI
             catch (Exception ex)   
             {
                 Console.WriteLine(ex.Message);
+                this._Loading = false;
+                MessageBox.Show(string.Format("PlayDesigner is unable to load this DesignTab due to errors in the file.\n\n{0}", ex.Message), "KCD Open Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
             return true;
         }
