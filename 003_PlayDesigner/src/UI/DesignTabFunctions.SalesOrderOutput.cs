@@ -318,9 +318,9 @@ namespace PlayDesigner.UI
                                                                 {
                                                                     // With several override entries, the last entry
                                                                     // whose first prefix maps to a color name decides
-                                                                    // the value. If none maps, an empty string is
-                                                                    // stored.
-                                                                    string postOverride = string.Empty;
+                                                                    // the value. If none maps, the last entry's stored
+                                                                    // override color is kept.
+                                                                    string postOverride = postOverrideData.Last().PostOverrideColor;
                                                                     foreach (AdvColorData advData in postOverrideData)
                                                                     {
                                                                         if (advData.Post3D != null)

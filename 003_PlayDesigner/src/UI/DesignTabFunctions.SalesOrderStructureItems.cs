@@ -343,10 +343,10 @@ namespace PlayDesigner.UI
                                         }
                                         else if (Post_Color_Set.Count > 1) // There's more than one Post connected
                                         {
-                                            string str_PostOverrideColor = string.Empty;
+                                            string str_PostOverrideColor = Post_Color_Set.Last().PostOverrideColor;
                                             // With several dependents, the last matching color
-                                            // wins. If none resolves, "Posts_" is stored as an
-                                            // empty string.
+                                            // wins. If none resolves, the last dependent's stored
+                                            // override color is kept.
                                             foreach (var APCD_Object in Post_Color_Set)
                                             {
                                                 if (APCD_Object.Post3D != null)
