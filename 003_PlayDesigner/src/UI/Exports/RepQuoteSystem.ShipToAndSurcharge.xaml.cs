@@ -247,12 +247,12 @@ namespace PlayDesigner.UI.Exports
             if (_MainWindow.PlayDesignerPricingDictionary.Count() > 0)
             {
                 _QuoteItemsDictionary = SQL_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
-                // A null result is retried after a delay with no upper limit, so this call blocks
-                // the caller until the lookup returns a dictionary.
-                while(_QuoteItemsDictionary == null)
+                // A null result is retried once after a delay; if it is still null, the cache is
+                // left empty.
+                if(_QuoteItemsDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _QuoteItemsDictionary = SQL_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
+                    _QuoteItemsDictionary = SQL_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults) ?? new Dictionary<string, ComponentData>();
                 }
             }
         }
