@@ -212,7 +212,7 @@ namespace PlayDesigner.UI.Exports
         }
         /// <summary>
         /// Reloads quote item pricing for every part number in the main window pricing dictionary,
-        /// retrying until the lookup returns a non-null result.
+        /// retrying once if the lookup returns null.
         /// </summary>
         public void GetQuoteItemsData(bool timeresults)
         {
@@ -222,12 +222,12 @@ namespace PlayDesigner.UI.Exports
             if (_MainWindow.PlayDesignerPricingDictionary.Count() > 0)
             {
                 _QuoteItemsDictionary = SQL_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
-                // There is no retry limit; a lookup that keeps returning null keeps the caller
-                // blocked.
-                while (_QuoteItemsDictionary == null)
+                // A null result is retried once; if it is still null, the dictionary is left
+                // empty.
+                if (_QuoteItemsDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _QuoteItemsDictionary = SQL_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults);
+                    _QuoteItemsDictionary = SQL_Quavivan.GetQuoteItemsByPartNumber(_MainWindow.PlayDesignerPricingDictionary, "QuoteItems", "All", timeresults) ?? new Dictionary<string, ComponentData>();
                 }
             }
         }
