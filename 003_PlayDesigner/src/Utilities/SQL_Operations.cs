@@ -570,14 +570,14 @@ namespace PlayDesigner.Utilities
                 if (LoadRevisions)
                 {
                     PurchaseRevisions = GetPurchaseRevisions("PurchaseVault.Revisions");
-                    while (PurchaseRevisions == null)
+                    if (PurchaseRevisions == null)
                     {
                         System.Threading.Thread.Sleep(_repeatTime);
                         if (_debugBeep)
                         {
                             Console.Beep();
                         }
-                        PurchaseRevisions = GetPurchaseRevisions("PurchaseVault.Revisions");
+                        PurchaseRevisions = GetPurchaseRevisions("PurchaseVault.Revisions") ?? new Dictionary<string, List<Revisions>>();
                     }
                 }
                 sqlConnection = new SqlConnection(_SQL_Connection_String);
