@@ -61,6 +61,25 @@ namespace Tests
             Assert.Equal("---|0", RunWithProgramSettings<string>(ReadPermissionsOfARegisteredUser));
         }
 
+        private static void ScriptATableWithAMaxLengthColumn()
+        {
+            System.Data.DataTable schema = new System.Data.DataTable();
+            foreach (string column in new[] { "COLUMN_NAME", "DATA_TYPE", "IS_NULLABLE", "CHARACTER_MAXIMUM_LENGTH" })
+                schema.Columns.Add(column);
+            schema.Rows.Add("Notes", "nvarchar", "YES", "-1");
+            schema.Rows.Add("Code", "varchar", "NO", "20");
+            AppDomain.CurrentDomain.SetData("result", PlayDesigner.Utilities.SQL_Quavivan.GenerateCreateTableScript(schema, "Copy"));
+        }
+
+        [Fact]
+        public void CreateTableScript_WritesAMaxLengthColumnAsMax()
+        {
+            // The schema reports a max-length column as -1, which is no valid length.
+            string script = RunWithProgramSettings<string>(ScriptATableWithAMaxLengthColumn);
+            Assert.Contains("[Notes] [nvarchar](max) NULL", script);
+            Assert.Contains("[Code] [varchar](20) NOT NULL", script);
+        }
+
         [Fact]
         public void ReadMateTypeRulesFromXML_ReadsSeatAndPipBoxLists()
         {

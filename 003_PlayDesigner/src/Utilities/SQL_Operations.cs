@@ -1253,7 +1253,7 @@ namespace PlayDesigner.Utilities
                     case "varchar":
                     case "char":
                         string characterMaximumLength = row["CHARACTER_MAXIMUM_LENGTH"].ToString();
-                        columnDefinition += "(" + characterMaximumLength + ")";
+                        columnDefinition += "(" + (characterMaximumLength == "-1" ? "max" : characterMaximumLength) + ")";
                         break;
                     case "decimal":
                         string numericPrecision = row["NUMERIC_PRECISION"].ToString();

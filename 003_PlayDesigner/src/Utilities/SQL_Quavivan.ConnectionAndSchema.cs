@@ -487,7 +487,7 @@ namespace PlayDesigner.Utilities
                     case "varchar":
                     case "char":
                         string maxLength = columnRow["CHARACTER_MAXIMUM_LENGTH"].ToString();
-                        script += $"({maxLength})";
+                        script += maxLength == "-1" ? "(max)" : $"({maxLength})";
                         break;
                     case "decimal":
                         string precision = columnRow["NUMERIC_PRECISION"].ToString();
