@@ -242,12 +242,12 @@ namespace PlayDesigner.Utilities
 
                         /******Delete Override Log ******/
                         List<string> IDs = GetIDofRecordsWithCostCode(CostCode);
-                        while (IDs == null)
+                        if (IDs == null)
                         {
                             System.Threading.Thread.Sleep(_repeatTime);
                             if (_debugBeep) { System.Console.Beep(); }
 
-                            IDs = GetIDofRecordsWithCostCode(CostCode);
+                            IDs = GetIDofRecordsWithCostCode(CostCode) ?? new List<string>();
                         }
 
                         foreach (string ID in IDs)
