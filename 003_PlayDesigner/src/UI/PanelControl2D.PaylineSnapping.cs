@@ -621,7 +621,7 @@ namespace PlayDesigner.UI {
                         // The first entry in dictionary order whose height tests pass is taken.
                         // The age range must exist in all three height dictionaries of each entry
                         // checked, or the lookup throws.
-                        if (matingComponent.DesignHeight <= foundData.AgeSettings.MinDesignHeight[ParentTab.KCD_Data.AgeRange] || matingComponent.DesignHeight == foundData.AgeSettings.PrefDesignHeight[ParentTab.KCD_Data.AgeRange] || matingComponent.DesignHeight <= foundData.AgeSettings.MaxDesignHeight[ParentTab.KCD_Data.AgeRange])
+                        if (matingComponent.DesignHeight >= foundData.AgeSettings.MinDesignHeight[ParentTab.KCD_Data.AgeRange] && (matingComponent.DesignHeight == foundData.AgeSettings.PrefDesignHeight[ParentTab.KCD_Data.AgeRange] || matingComponent.DesignHeight <= foundData.AgeSettings.MaxDesignHeight[ParentTab.KCD_Data.AgeRange]))
                         {
                             newFileName = foundData.FileName;
                             break;
