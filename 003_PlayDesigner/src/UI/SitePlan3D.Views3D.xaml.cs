@@ -420,8 +420,9 @@ namespace PlayDesigner.UI
                 }
                 this.UpdateLayout();
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show("Opening the site plan failed: " + ex.Message, "Site Plan", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
