@@ -283,6 +283,7 @@ namespace PlayDesigner.UI
 
                 cbAgeRange.SelectedIndex = 0;
                 cbType.SelectedIndex = 0;
+                LockStateCb.SelectedIndex = 0;
                 
             }
             catch (Exception ex)
@@ -998,6 +999,14 @@ namespace PlayDesigner.UI
                     try
                     {
                         XElement selectedStrucProp = xrootStructProps.First();
+
+                        // Save writes a lock value into DesignLock only for a locked tab.
+                        if (SearchInformation.Instance.LockState == "Any")
+                            currentDTCriteria.LockState = Status.IGNORE;
+                        else if (SearchInformation.Instance.LockState == (dt.Element("DesignLock") != null && dt.Element("DesignLock").Attribute("LockValue") != null && dt.Element("DesignLock").Attribute("LockValue").Value != string.Empty ? "Locked" : "Unlocked"))
+                            currentDTCriteria.LockState = Status.TRUE;
+                        else
+                            currentDTCriteria.LockState = Status.FALSE;
 
                         //Policy 10 changes
                         if (SearchInformation.Instance.AgeRange == "Any")
