@@ -355,6 +355,9 @@ namespace PlayDesigner
             List<string> selection = DesignTabFunctions.AskUserWhichDesignTabsToMerge(headers, filename);
             foreach (string designTabName in selection.Where(name => !string.IsNullOrEmpty(name)))
                 await MergeDesignTab(filename, designTabName);
+            // Loading a tab makes the tab strip unclickable; the merge turns it back on, as the
+            // open and the duplicate do.
+            tabControl.IsHitTestVisible = true;
         }
 
         #endregion
