@@ -554,8 +554,9 @@ namespace PlayDesigner.UI
                 return designTab;
             }
 
-            // The caller stores this result back in its tab variable, so a failed open leaves that
-            // variable null.
+            // The half-loaded tab is taken out again. The caller stores this result back in its tab
+            // variable, so a failed open leaves that variable null.
+            _MainWindow.tabControl.Items.Remove(designTab);
             return null;
         }
 
