@@ -273,19 +273,17 @@ namespace PlayDesigner
                     PlayDesigner.Data_Structures.ProjectProperties.Instance.ASTMUseZone = Convert.ToBoolean(projectProperties.Element("Zone").Value);
 
                 
-                // When neither an attribute nor an element holds a count, this pass resets it to
-                // 0. So counts that came only from attributes survive only if the file has no
-                // element for them. An element that is present but empty resets the count to 0 as
-                // well.
-                sp_oec = projectProperties.Element("SP_OEC")?.Value ?? "0";
+                // When no element holds a count, the value read from the attribute above (or 0)
+                // stands. An element that is present but empty resets the count to 0.
+                sp_oec = projectProperties.Element("SP_OEC")?.Value ?? sp_oec;
 
-                 sp_oac = projectProperties.Element("SP_OAC")?.Value ?? "0";
+                 sp_oac = projectProperties.Element("SP_OAC")?.Value ?? sp_oac;
 
-                 sp_orc = projectProperties.Element("SP_ORC")?.Value ?? "0";
+                 sp_orc = projectProperties.Element("SP_ORC")?.Value ?? sp_orc;
 
-                 sp_ogc = projectProperties.Element("SP_OGC")?.Value ?? "0";
+                 sp_ogc = projectProperties.Element("SP_OGC")?.Value ?? sp_ogc;
 
-                 sp_otc = projectProperties.Element("SP_OTC")?.Value ?? "0";
+                 sp_otc = projectProperties.Element("SP_OTC")?.Value ?? sp_otc;
 
                 int.TryParse(sp_oec, out oec);
                 int.TryParse(sp_oac, out oac);
