@@ -318,13 +318,12 @@ namespace PlayDesigner
                 if (projectProperties.Element("SalesOriginId") != null)
                     PlayDesigner.Data_Structures.ProjectProperties.Instance.SalesOriginId = projectProperties.Element("SalesOriginId").Value;
 
-                // As in the attribute pass, a missing Contract element forces "None". That
-                // overwrites a Contract value read from the attribute whenever the element form is
-                // absent.
+                // As in the attribute pass, a Contract missing in both forms is stored as "None".
+                // A Contract read from the attribute stands when the element form is absent.
                 if (projectProperties.Element("Contract") != null)
                     PlayDesigner.Data_Structures.ProjectProperties.Instance.Contract =
                         projectProperties.Element("Contract").Value;
-                else
+                else if (projectProperties.Attribute("Contract") == null)
                     PlayDesigner.Data_Structures.ProjectProperties.Instance.Contract = "None";
 
                 if (projectProperties.Element("DlvMode") != null)
