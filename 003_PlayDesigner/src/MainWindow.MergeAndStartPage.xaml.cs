@@ -44,10 +44,9 @@ namespace PlayDesigner
             int maxLayer = 0;
             XDocument xdoc = null;
             var filetest = Utilities.Utilities.ReadTxtListFromFile(filename);
-            // Plain files start with an XML declaration; anything else goes through decryption.
-            // Substring(0, 5) throws if the first line is shorter than five characters, and
-            // filetest[0] throws on an empty file.
-            string testLine = filetest[0].Substring(0, 5);
+            // Plain files start with an XML declaration; anything else goes through decryption,
+            // an empty file or a first line shorter than five characters as well.
+            string testLine = (filetest.FirstOrDefault() ?? string.Empty).PadRight(5).Substring(0, 5);
             if (testLine != "<?xml")
             {
                 string salt = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", SQL_Quavivan.Salt);
@@ -152,7 +151,7 @@ namespace PlayDesigner
             int maxLayer = 0;
             XDocument xdoc = null;
             var filetest = Utilities.Utilities.ReadTxtListFromFile(filename);
-            string testLine = filetest[0].Substring(0, 5);
+            string testLine = (filetest.FirstOrDefault() ?? string.Empty).PadRight(5).Substring(0, 5);
             if (testLine != "<?xml")
             {
                 string salt = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", SQL_Quavivan.Salt);

@@ -346,7 +346,7 @@ namespace PlayDesigner
         {
             XDocument xdoc = null;
             List<string> filetest = Utilities.Utilities.ReadTxtListFromFile(filename);
-            if (filetest[0].Substring(0, 5) != "<?xml")
+            if ((filetest.FirstOrDefault() ?? string.Empty).PadRight(5).Substring(0, 5) != "<?xml")
             {
                 string key = Security.Decrypt("oxSLgz6gIAGDhNgKq69LSA==", SQL_Quavivan.Salt);
                 xdoc = AES.DecryptKCDToMemory(filename, key);
