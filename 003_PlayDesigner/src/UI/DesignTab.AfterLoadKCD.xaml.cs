@@ -412,8 +412,8 @@ namespace PlayDesigner.UI
                     Console.WriteLine(ex.Message);
                 }
 
-                // Merge mode calls First() without checking that a DesignLock element exists. A
-                // file without one throws here and aborts the load through the outer catch.
+                // A design tab element without a DesignLock element reads no lock, in merge mode
+                // as in an open.
                 var dl = designTabElement.Elements("DesignLock");
 
                 if (Merging)
@@ -421,7 +421,7 @@ namespace PlayDesigner.UI
                     // In merge mode the attributes are read by position rather than by name.
                     // atts[0] is taken as the price lock and atts[1] as the date lock, so the
                     // saved attribute order matters.
-                    if (dl.First().Attributes().ToList().Count() == 2)
+                    if (dl.Count() != 0 && dl.First().Attributes().ToList().Count() == 2)
                     {
                         var atts = dl.First().Attributes().ToList();
 
