@@ -803,11 +803,11 @@ namespace PlayDesigner.UI.Settings
 
         private void SupportPathSaveButton_Click(object sender, RoutedEventArgs e)
         {
-            // Nothing is saved unless the typed directory exists. Rep users save the config
-            // without writing the path into it.
+            // Nothing is saved unless the typed directory exists. Only a Rep's path is written,
+            // into the Rep support path; other user types save the config without it.
             if (System.IO.Directory.Exists(SupportPath.Text))
             {
-                if (PDU.Instance.UserType.ToUpper() != "REP")
+                if (PDU.Instance.UserType.ToUpper() == "REP")
                     _MainWindow.PlayDesignerConfigSettings.SupportPathReps = SupportPath.Text;
                 _MainWindow.SavePlayDesignerConfig();
             }
