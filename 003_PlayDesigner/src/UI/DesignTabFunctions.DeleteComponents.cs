@@ -215,9 +215,9 @@ namespace PlayDesigner.UI
                 // dependents is kept no matter who asked for the delete.
                 if (dependentPostsExist && component2D.Family.Contains("POST")) return;
                 // Post caps are never tallied in the surface mount hardware, so they are not
-                // removed from it either. Every other part is removed from the tally when the
-                // design is surface mount or the part itself is.
-                if (component2D.Family.ToUpper()!="POST CAPS" && (dt.KCD_Data.MountingType.ToUpper() == "SURFACE_MOUNT" || (component2D.ActiveMount == PlayDesignerData.ActiveMountEnum.SURFACE_MOUNT)))
+                // removed from it either. Every other part is removed from the tally when it is
+                // surface mount itself, as only such parts were added to it.
+                if (component2D.Family.ToUpper()!="POST CAPS" && component2D.ActiveMount == PlayDesignerData.ActiveMountEnum.SURFACE_MOUNT)
                 {
                     RemoveFromSurfaceMountDictionary(dt, component2D);
                 }
@@ -492,14 +492,19 @@ namespace PlayDesigner.UI
             if (!dt.Loading)
             {
                 // A part gets surface mount only when its design height is a whole multiple of 12.
-                // For example, 48 qualifies and 54 does not.
+                // For example, 48 qualifies and 54 does not. A part made for one mount only always
+                // gets that mount, as below and in the right-click toggle, so the tally matches it.
                 if (dt.KCD_Data.MountingType.ToUpper()=="SURFACE_MOUNT" && (component2D.MountingType.ToUpper()=="ANY" || component2D.MountingType.ToUpper() =="SURFACE_MOUNT") && (component2D.DesignHeight % 12==0))
                 {
                     component2D.ActiveMount = PlayDesignerData.ActiveMountEnum.SURFACE_MOUNT;
                 }
-                else if (dt.KCD_Data.MountingType.ToUpper() == "IN_GROUND" && (component2D.MountingType.ToUpper() == "ANY" || component2D.MountingType.ToUpper() == "IN_GROUND"))
+                else if ((dt.KCD_Data.MountingType.ToUpper() == "IN_GROUND" && component2D.MountingType.ToUpper() == "ANY") || component2D.MountingType.ToUpper() == "IN_GROUND")
                 {
                     component2D.ActiveMount = PlayDesignerData.ActiveMountEnum.IN_GROUND;
+                }
+                else if (component2D.MountingType.ToUpper() == "SURFACE_MOUNT")
+                {
+                    component2D.ActiveMount = PlayDesignerData.ActiveMountEnum.SURFACE_MOUNT;
                 }
             }
             #endregion
@@ -554,7 +559,7 @@ namespace PlayDesigner.UI
                 switch (dt.KCD_Data.MountingType.ToUpper())
                 {
                     case "SURFACE_MOUNT":
-                        if (component2D.MountingType.ToUpper() == "ANY" || component2D.MountingType.ToUpper() == "SURFACE_MOUNT") component2D.ActiveMount = PlayDesignerData.ActiveMountEnum.SURFACE_MOUNT;
+                        if ((component2D.MountingType.ToUpper() == "ANY" || component2D.MountingType.ToUpper() == "SURFACE_MOUNT") && component2D.DesignHeight % 12 == 0) component2D.ActiveMount = PlayDesignerData.ActiveMountEnum.SURFACE_MOUNT;
                         else
                         {
                             if (component2D.MountingType.ToUpper() == "IN_GROUND") component2D.ActiveMount = PlayDesignerData.ActiveMountEnum.IN_GROUND;
