@@ -91,17 +91,17 @@ namespace PlayDesigner.UI
                         foreach (var kvp in dt.KCD_Data.ColorScheme)
                             if (((ColorableItem)kvp).Prefix == "Collar")
                             {
-                                // Loads the powder-coat table on first use. The while loop retries
-                                // until the lookup returns non-null and has no attempt limit, so
-                                // this call can block indefinitely.
+                                // Loads the powder-coat table on first use. A null lookup is
+                                // retried once; if it is still null, the table is left empty and
+                                // color names pass through unchanged.
                                 if (dt.MainWindow.Powdercoat_Dictionary.Count == 0)
                                 {
                                     Console.Beep(2000, 40);
                                     dt.MainWindow.Powdercoat_Dictionary = SQL_Quavivan.GetColorsData("Colors.Powdercoat");
-                                    while (dt.MainWindow.Powdercoat_Dictionary == null)
+                                    if (dt.MainWindow.Powdercoat_Dictionary == null)
                                     {
                                         Utilities.Utilities.ThreadDelay();
-                                        dt.MainWindow.Powdercoat_Dictionary = SQL_Quavivan.GetColorsData("Colors.Powdercoat");
+                                        dt.MainWindow.Powdercoat_Dictionary = SQL_Quavivan.GetColorsData("Colors.Powdercoat") ?? new Dictionary<string, ColorsType>();
                                     }
                                 }
 
@@ -146,10 +146,10 @@ namespace PlayDesigner.UI
                                 {
                                     Console.Beep(2000, 40);
                                     dt.MainWindow.Powdercoat_Dictionary = SQL_Quavivan.GetColorsData("Colors.Powdercoat");
-                                    while (dt.MainWindow.Powdercoat_Dictionary == null)
+                                    if (dt.MainWindow.Powdercoat_Dictionary == null)
                                     {
                                         Utilities.Utilities.ThreadDelay();
-                                        dt.MainWindow.Powdercoat_Dictionary = SQL_Quavivan.GetColorsData("Colors.Powdercoat");
+                                        dt.MainWindow.Powdercoat_Dictionary = SQL_Quavivan.GetColorsData("Colors.Powdercoat") ?? new Dictionary<string, ColorsType>();
                                     }
                                 }
                                 var str_ColorValue_Main = kvp.ColorName;

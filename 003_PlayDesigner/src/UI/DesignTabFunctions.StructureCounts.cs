@@ -539,12 +539,12 @@ namespace PlayDesigner.UI
                 if (RefreshPricing)
                 {
                     dt.MainWindow.CompExtDictionary = SQL_Quavivan.GetChildCapFallHeight(PDU.Instance.PlayDesignerPricingTable);
-                    // Retries without limit until the lookup returns data, blocking the caller if
-                    // the source stays unavailable.
-                    while (dt.MainWindow.CompExtDictionary == null)
+                    // A null lookup is retried once; if it is still null, the dictionary is left
+                    // empty.
+                    if (dt.MainWindow.CompExtDictionary == null)
                     {
                         Utilities.Utilities.ThreadDelay();
-                        dt.MainWindow.CompExtDictionary = SQL_Quavivan.GetChildCapFallHeight(PDU.Instance.PlayDesignerPricingTable);
+                        dt.MainWindow.CompExtDictionary = SQL_Quavivan.GetChildCapFallHeight(PDU.Instance.PlayDesignerPricingTable) ?? new Dictionary<string, PlayDesignerPricingExt>();
                     }
                 }
                 foreach (object element in dt.DesignPanel.Children)
