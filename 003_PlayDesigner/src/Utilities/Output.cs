@@ -100,8 +100,8 @@ namespace PlayDesigner.Utilities
         }
 
         /// <summary>
-        /// Builds the paged bill of materials for the PDF. Any exception is swallowed, and the
-        /// caller then gets whatever pages were added before the failure, which may be none.
+        /// Builds the paged bill of materials for the PDF. Any exception is shown in a message box,
+        /// and the caller then gets whatever pages were added before the failure, which may be none.
         /// </summary>
         public List<PdfPage> CreateBOMDocument(MainWindow mw, ItemCollection designTabs, DateTime ServerTime, PdfDocument document)
         {
@@ -484,6 +484,7 @@ namespace PlayDesigner.Utilities
             }
             catch
             {
+                MessageBox.Show("Error generating the BOM", "Bill of Materials Error");
             }
 
             return outputPages;
