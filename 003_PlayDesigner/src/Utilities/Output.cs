@@ -851,9 +851,9 @@ namespace PlayDesigner.Utilities
                         foreach (var sm in designTab.SurfaceMountDictionary)
                         {
                             // 99999 marks a price that could not be found. If the lookup throws,
-                            // it stays 99999 before scaling, and the description below gets a
+                            // it stays 99999 scaled by PriceAdj, and the description below gets a
                             // trailing " *".
-                            double smkeyprice = 99999;
+                            double smkeyprice = 99999 * PriceAdj;
                             try
                             {
                                 double partprice = DesignTabFunctions.GetPriceForPart(sm.Key);
@@ -909,9 +909,8 @@ namespace PlayDesigner.Utilities
                             double smparttotaling = (smpart.Price * smpart.Count);
                             tabBOMData.TotalPrice += smparttotaling;
                             // The comparison is against the scaled marker because smkeyprice was
-                            // multiplied by PriceAdj. With PriceAdj 1.1, a failed lookup leaves
-                            // 99999, which never equals 109998.9, so the " *" is only added when
-                            // the lookup threw.
+                            // multiplied by PriceAdj. With PriceAdj 1.1, a part with no price and a
+                            // lookup that threw both leave 109998.9, so both get the " *".
                             if (smkeyprice == (99999 * PriceAdj))
                             {
                                 smpart.Description = string.Format("{0} *", sm.Value.Description);
