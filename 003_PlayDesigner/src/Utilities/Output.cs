@@ -508,12 +508,12 @@ namespace PlayDesigner.Utilities
                 {
                     PDSpecList = SQL_Quavivan.GetPlayDesignerSpecLinks("PlayDesigner.SpecLinks");
 
-                    // Retries until the service returns a non-null list. An exception leaves
-                    // PDSpecList as the empty list created above.
-                    while (PDSpecList == null)
+                    // A null list is retried once; if it is still null, PDSpecList is left as an
+                    // empty list, as an exception leaves it.
+                    if (PDSpecList == null)
                     {
                         Utilities.ThreadDelay();
-                        PDSpecList = SQL_Quavivan.GetPlayDesignerSpecLinks("PlayDesigner.SpecLinks");
+                        PDSpecList = SQL_Quavivan.GetPlayDesignerSpecLinks("PlayDesigner.SpecLinks") ?? new List<PlayDesignerData.SpecLookupData>();
                     }
                 }
                 catch
