@@ -175,7 +175,6 @@ namespace PlayDesigner.UI
                                         }
                                     }
                                 }
-                                break;
                             }
                         }
                     }
