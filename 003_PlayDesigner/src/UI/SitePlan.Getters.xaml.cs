@@ -782,7 +782,7 @@ namespace PlayDesigner.UI
             }
 
             // Only the two flat-cap models are lowered by HeightModifier. All others sit at
-            // DesignHeight.
+            // z (0 when flagged to insert at ground level, else DesignHeight).
             if (component2D.FileName.ToUpper() == "FLATCAP-R5F" || component2D.FileName.ToUpper() == "FLATCAP-R35F")
             {
                 matrix.Translate(new Vector3D(component2D.Position.X + x, component2D.DesignHeight - HeightModifier, component2D.Position.Y + y));
@@ -790,7 +790,7 @@ namespace PlayDesigner.UI
             }
             else
             {
-                matrix.Translate(new Vector3D(component2D.Position.X + x, component2D.DesignHeight, component2D.Position.Y + y));
+                matrix.Translate(new Vector3D(component2D.Position.X + x, z, component2D.Position.Y + y));
             }
             return matrix;
         }
