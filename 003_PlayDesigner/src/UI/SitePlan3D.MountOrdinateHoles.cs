@@ -695,13 +695,13 @@ namespace PlayDesigner.UI
                     if (item.PostFilename.Contains("-SM") || item.PostFilename == "N/A")
                         uniqueFootingTypeKey = $"{item.SM_PartNumber}|{key}";
 
-                // A new key starts at 1, whatever the item's SM_Qty. One listed key keeps the
-                // item's own Qty instead. Later surface items add int.Parse(SM_Qty), which throws
-                // on non-numeric text, while other items add their Qty.
+                // A new key starts at int.Parse(SM_Qty) for a surface item, else at 1. One listed
+                // key keeps the item's own Qty instead. Later surface items add int.Parse(SM_Qty),
+                // which throws on non-numeric text, while other items add their Qty.
                 if (!uniqueFootingTypes.ContainsKey(uniqueFootingTypeKey))
                 {
                     if (uniqueFootingTypeKey != "AE-1025|12x24x25")
-                        item.Qty = 1;
+                        item.Qty = item.MountingType == ActiveMountEnum.Surface ? int.Parse(item.SM_Qty) : 1;
 
                     uniqueFootingTypes.Add(uniqueFootingTypeKey, item);
                 }
