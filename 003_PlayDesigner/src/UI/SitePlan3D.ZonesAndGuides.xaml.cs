@@ -183,8 +183,9 @@ namespace PlayDesigner.UI
                 // origin.
                 allUZRects.Add((comp, allOfCompUZ));
             }
-            // With no Component2D children these seeds are never replaced, and the differences are
-            // taken from them unchanged.
+            // With no Component2D children the site measures (0, 0), as in SitePlan, since these
+            // seeds would never be replaced.
+            if (allUZRects.Count == 0) return (0, 0);
             double minX = double.MaxValue;
             double minY = double.MaxValue;
             double maxX = double.MinValue;
