@@ -478,9 +478,8 @@ namespace PlayDesigner.UI
                 else
                 {
                     ViewInformation oldView = _UserViewsDictionary[SavedViewName];
-                    // The renamed view is rebuilt with the old settings, but the camera position
-                    // is set to a new, default Point3D.
-                    ViewInformation UpdatedView = new ViewInformation(tb.Text, false, oldView.Target, new Point3D(), oldView.CameraDistance, oldView.CameraAngle, oldView.RotationAngle, oldView.CameraWidth, oldView.CameraType, oldView.CanModify);
+                    // The renamed view is rebuilt with the old settings, camera position included.
+                    ViewInformation UpdatedView = new ViewInformation(tb.Text, false, oldView.Target, oldView.CameraPosition, oldView.CameraDistance, oldView.CameraAngle, oldView.RotationAngle, oldView.CameraWidth, oldView.CameraType, oldView.CanModify);
 
                     _UserViewsDictionary.Remove(SavedViewName);
                     _UserViewsDictionary.Add(tb.Text, UpdatedView);
