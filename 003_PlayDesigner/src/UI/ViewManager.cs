@@ -618,9 +618,10 @@ namespace PlayDesigner.UI
                     }
                 };
 
-                // The fields are read back as soon as ShowDialog returns.
+                // The fields are read back only when the prompt is closed with OK.
                 LibraryManager.Helpers.UserPromptWindow updateFieldsWindow = new LibraryManager.Helpers.UserPromptWindow("Edit View", fields, false, false, 350.00, 350.00);
                 updateFieldsWindow.ShowDialog();
+                if (!updateFieldsWindow.OkayPressed) return;
 
                 ///++ update info and textbox fields
                 _UserViewsDictionary[sviewname].Name = updateFieldsWindow.Fields["ViewName"].Value;
