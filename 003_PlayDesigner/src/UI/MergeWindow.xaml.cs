@@ -226,11 +226,11 @@ namespace PlayDesigner.UI
             //decrypt
             XDocument newXmlDoc = null;
             List<string> labelCheckList = Utilities.Utilities.ReadTxtListFromFile(filename);
-            string firstChars = labelCheckList[0].Substring(0, 5);
+            string firstChars = (labelCheckList.FirstOrDefault() ?? string.Empty).PadRight(5).Substring(0, 5);
             if (firstChars != "<?xml")
             {
                 string Salt = Utilities.Security.Decrypt(@"ENCRYPTED_SALT_PLACEHOLDER", SQL_Quavivan.Salt);
-                newXmlDoc = AES.DecryptKCDToMemory(filename, Salt);
+                newXmlDoc = AES.DecryptKCDToMemory(filename, Salt) ?? XDocument.Load(filename);
             }
             else
             {
