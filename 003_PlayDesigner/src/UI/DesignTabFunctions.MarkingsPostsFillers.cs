@@ -601,12 +601,12 @@ namespace PlayDesigner.UI
             if (component2D.FileName.ToUpper() == "FLATCAP-R5F" || component2D.FileName.ToUpper() == "FLATCAP-R35F")
             {
                 // Only the two flat cap files are lowered by HeightModifier. Every other component
-                // sits exactly at DesignHeight.
+                // sits at InsertHeight (0 when flagged to insert at ground level, else DesignHeight).
                 matrix.Translate(new Vector3D(component2D.Position.X, component2D.DesignHeight - (HeightModifier), component2D.Position.Y));
             }
             else
             {
-                matrix.Translate(new Vector3D(component2D.Position.X, component2D.DesignHeight, component2D.Position.Y));
+                matrix.Translate(new Vector3D(component2D.Position.X, InsertHeight, component2D.Position.Y));
             }
 
             return matrix;
