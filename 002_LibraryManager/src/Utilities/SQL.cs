@@ -418,7 +418,7 @@ namespace LibraryManager.Utilities
                 ($"UPDATE [dbo].[{tableName}] SET [Application_Update_Size] = @value WHERE [ID] = '3';", $"{playdesignerAppData.IT_Application_FileSize}"),
 
                 ($"UPDATE [dbo].[{tableName}] SET [ComponentData] = @value WHERE [ID] = '3';", $"{playdesignerAppData.ComponentDataITVersion}"),
-                ($"UPDATE [dbo].[{tableName}] SET [FreightData] = @value WHERE [ID] = '1';", $"{playdesignerAppData.FreightDataITVersion}"),
+                ($"UPDATE [dbo].[{tableName}] SET [FreightData] = @value WHERE [ID] = '3';", $"{playdesignerAppData.FreightDataITVersion}"),
                 ($"UPDATE [dbo].[{tableName}] SET [FillerData] = @value WHERE [ID] = '3';", $"{playdesignerAppData.FillerDataITVersion}"),
                 ($"UPDATE [dbo].[{tableName}] SET [ColorData] = @value WHERE [ID] = '3';", $"{playdesignerAppData.ColorDataITVersion}"),
                 ($"UPDATE [dbo].[{tableName}] SET [MateTypeRules] = @value WHERE [ID] = '3';", $"{playdesignerAppData.MateTypeRulesITVersion}"),
