@@ -281,7 +281,7 @@ namespace LibraryManager.Utilities
                                     if (reader["ActivityTimeStamp"] != null) user.ActivityTimeStamp = reader["ActivityTimeStamp"].ToString().Trim();
 
 
-                                    if (reader["PriceAdjustment"] != null) user.PriceAdjustment = reader["PriceAdjustment"].ToString().Trim();
+                                    if (reader["PriceAdjustment"] != DBNull.Value) user.PriceAdjustment = reader["PriceAdjustment"].ToString().Trim();
                                     else user.PriceAdjustment = "1";
 
                                     if (reader["Pricing"] != null) user.Pricing = reader["Pricing"].ToString().Trim();
