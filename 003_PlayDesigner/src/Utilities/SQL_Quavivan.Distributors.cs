@@ -933,7 +933,7 @@ namespace PlayDesigner.Utilities
         
 
         /// <summary>
-        /// Loads saved quote line items keyed by quote number.
+        /// Loads saved quote line items keyed by their row ID; each item holds its quote number in OrderID.
         /// </summary>
         internal static Dictionary<string, OrderDetail> GetPDQuoteDetails(string tableName)
         {
@@ -995,11 +995,9 @@ namespace PlayDesigner.Utilities
                                         // number, so later lookups by Filename still have a value.
                                         if (lookupItem.Filename == string.Empty && lookupItem.ProductNum != string.Empty) lookupItem.Filename = lookupItem.ProductNum;
 
-                                        // The dictionary is keyed by quote number, so only the
-                                        // first row read for each quote is kept and any later line
-                                        // items for that quote are dropped. The query has no ORDER
-                                        // BY, so which row counts as first is not fixed.
-                                        if (!lstOrderDetails.ContainsKey(lookupItem.OrderID)) lstOrderDetails.Add(lookupItem.OrderID, lookupItem);
+                                        // The dictionary is keyed by row ID, so every line item of
+                                        // a quote is kept.
+                                        if (!lstOrderDetails.ContainsKey(lookupItem.ID)) lstOrderDetails.Add(lookupItem.ID, lookupItem);
                                     }          
                                 }
                             }
