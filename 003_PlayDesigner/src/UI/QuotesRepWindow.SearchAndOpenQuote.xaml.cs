@@ -39,17 +39,17 @@ namespace PlayDesigner.UI
                     {
                         case "All":
                             PlayShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesTableName]["Shipping"]);
-                            // A null result counts as a failed query and is retried after
-                            // ThreadDelay with no limit, so the export waits here until the
-                            // database answers.
-                            while (PlayShipping == null)
+                            // A null result counts as a failed query and is retried once
+                            // after ThreadDelay. If it is still null, an export with
+                            // location data fails into the catch below.
+                            if (PlayShipping == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
                                 PlayShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesTableName]["Shipping"]);
                             }
 
                             RepShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesTableName]["Shipping"]);
-                            while (RepShipping == null)
+                            if (RepShipping == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
                                 RepShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesTableName]["Shipping"]);
@@ -58,7 +58,7 @@ namespace PlayDesigner.UI
 
                         case "PDQuotes":
                             PlayShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesTableName]["Shipping"]);
-                            while (PlayShipping == null)
+                            if (PlayShipping == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
                                 PlayShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesTableName]["Shipping"]);
@@ -67,7 +67,7 @@ namespace PlayDesigner.UI
 
                         case "PDQuotes.Archive":
                             PlayShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesArchiveTableName]["Shipping"]);
-                            while (PlayShipping == null)
+                            if (PlayShipping == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
                                 PlayShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_InternalQuotesArchiveTableName]["Shipping"]);
@@ -76,7 +76,7 @@ namespace PlayDesigner.UI
 
                         case "PDRepQuotes":
                             RepShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesTableName]["Shipping"]);
-                            while (RepShipping == null)
+                            if (RepShipping == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
                                 RepShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesTableName]["Shipping"]);
@@ -85,7 +85,7 @@ namespace PlayDesigner.UI
 
                         case "PDRepQuotes.Archive":
                             RepShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesArchiveTableName]["Shipping"]);
-                            while (RepShipping == null)
+                            if (RepShipping == null)
                             {
                                 Utilities.Utilities.ThreadDelay();
                                 RepShipping = Utilities.SQL_Quavivan.GetPDQuotesShipping(QuoteDataSource[_RepQuotesArchiveTableName]["Shipping"]);
