@@ -254,16 +254,16 @@ namespace PlayDesigner.Data_Structures
                     var compsDev = from comp in ComponentDataXML.Root.Element("Components").Descendants("Component")
                                    where comp.Element("Family").Value.ToUpper() == familyName.ToUpper() && comp.Attribute("Name").Value.ToUpper().Contains("[DEV]")
                                    select comp;
-                    // The standard set needs an Obsolete element equal to "NO", and the obsolete
-                    // set needs one equal to "YES". A component with no Obsolete element is in
-                    // neither, and is loaded here only through the pending or dev sets.
+                    // An Obsolete element, where present, must be "NO" for the standard set and
+                    // "YES" for the obsolete set. A component with none goes by its name tag alone,
+                    // as AddComponentData reads it.
                     var compsStandard = from comp in ComponentDataXML.Root.Element("Components").Descendants("Component")
                                         where comp.Element("Family").Value.ToUpper() == familyName.ToUpper() && !comp.Attribute("Name").Value.ToUpper().Contains("[DEV]") && !comp.Attribute("Name").Value.ToUpper().Contains("[OBSOLETE]") &&
-                                              (comp.Element("Obsolete") != null && comp.Element("Obsolete").Value.ToUpper() == "NO")
+                                              (comp.Element("Obsolete") == null || comp.Element("Obsolete").Value.ToUpper() == "NO")
                                         select comp;
                     var compsObsolete = from comp in ComponentDataXML.Root.Element("Components").Descendants("Component")
                                         where comp.Element("Family").Value.ToUpper() == familyName.ToUpper() && !comp.Attribute("Name").Value.ToUpper().Contains("[DEV]") && comp.Attribute("Name").Value.ToUpper().Contains("[OBSOLETE]") &&
-                                              (comp.Element("Obsolete") != null && comp.Element("Obsolete").Value.ToUpper() == "YES")
+                                              (comp.Element("Obsolete") == null || comp.Element("Obsolete").Value.ToUpper() == "YES")
                                         select comp;
 
                     // Users of class QUAVIVAN also see pending components. Everyone sees standard

@@ -198,4 +198,32 @@ namespace Tests
             Assert.DoesNotContain("bounds 0,0", text);
         }
     }
+
+    /// <summary>
+    /// A family loaded on demand (LoadComponentFamily) brings in the components the preload would.
+    /// </summary>
+    public class PlayDesignerData_StructuresComponentDataDictionaryTests
+    {
+        [Fact]
+        public void ReadFamilyFromXML_LoadsAComponentWithNoObsoleteElement()
+        {
+            ComponentDataDictionary dictionary = ComponentDataDictionary.Instance;
+            XDocument saved = dictionary.ComponentDataXML;
+            dictionary.ComponentDataXML = XDocument.Parse(
+                "<CADData><Components><Component Name=\"Bench\" FileName=\"Z2-Bench\" PartNumber=\"Z2-B\">" +
+                "<Family>Z2-Benches</Family><Description>Bench</Description><TopViewText>Bench</TopViewText>" +
+                "<ZoneStandard>Standard</ZoneStandard><MountingType>In_Ground</MountingType><SystemType>R5</SystemType>" +
+                "<Revision>1</Revision><AgeAppropriate /></Component></Components></CADData>");
+            try
+            {
+                dictionary.ReadFamilyFromXML("Z2-Benches");
+                Assert.True(dictionary.ContainsKey("Z2-Bench"));
+            }
+            finally
+            {
+                dictionary.Remove("Z2-Bench");
+                dictionary.ComponentDataXML = saved;
+            }
+        }
+    }
 }
