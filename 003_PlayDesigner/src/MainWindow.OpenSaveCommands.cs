@@ -366,26 +366,27 @@ namespace PlayDesigner
 
         /// <summary>
         /// The AX sub-assemblies and sub-components, read from their tables once. A read that
-        /// fails (null) is tried again, as the other table reads are.
+        /// fails (null) is tried once more; if it fails again, the table is left empty and read
+        /// again next time. The sub-assemblies are read only once the sub-components are there.
         /// </summary>
         public void GetSubComponentAssemblyData(string subAssemblyTable, string subComponentTable)
         {
             if (_PD_SubComponentsDictionary.Count == 0)
             {
                 _PD_SubComponentsDictionary = SQL_Quavivan.GetPlayDesignerSubComponents(subComponentTable);
-                while (_PD_SubComponentsDictionary == null)
+                if (_PD_SubComponentsDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _PD_SubComponentsDictionary = SQL_Quavivan.GetPlayDesignerSubComponents(subComponentTable);
+                    _PD_SubComponentsDictionary = SQL_Quavivan.GetPlayDesignerSubComponents(subComponentTable) ?? new Dictionary<string, PlayDesignerSubComponents>();
                 }
             }
-            if (_PD_SubAssembliesDictionary.Count == 0)
+            if (_PD_SubAssembliesDictionary.Count == 0 && _PD_SubComponentsDictionary.Count > 0)
             {
                 _PD_SubAssembliesDictionary = SQL_Quavivan.GetPlayDesignerSubAssemblies(_PD_SubComponentsDictionary, subAssemblyTable);
-                while (_PD_SubAssembliesDictionary == null)
+                if (_PD_SubAssembliesDictionary == null)
                 {
                     Utilities.Utilities.ThreadDelay();
-                    _PD_SubAssembliesDictionary = SQL_Quavivan.GetPlayDesignerSubAssemblies(_PD_SubComponentsDictionary, subAssemblyTable);
+                    _PD_SubAssembliesDictionary = SQL_Quavivan.GetPlayDesignerSubAssemblies(_PD_SubComponentsDictionary, subAssemblyTable) ?? new Dictionary<string, PlayDesignerSubAssemblies>();
                 }
             }
         }
