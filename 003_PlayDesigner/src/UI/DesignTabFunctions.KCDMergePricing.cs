@@ -99,15 +99,15 @@ namespace PlayDesigner.UI
             XDocument xdoc = null;
 
             List<string> Lines = PlayDesigner.Utilities.Utilities.ReadTxtListFromFile(filename);
-            string firstSub = Lines[0].Substring(0, 5);
+            string firstSub = (Lines.FirstOrDefault() ?? string.Empty).PadRight(5).Substring(0, 5);
             // Files are told apart by their first five characters: only one whose first line
-            // starts with "<?xml" is loaded as plain XML; anything else is treated as encrypted
-            // and decrypted into memory. A first line shorter than five characters throws here,
-            // and an empty file throws on Lines[0].
+            // starts with "<?xml" is loaded as plain XML; anything else, an empty file or a first
+            // line shorter than five characters as well, is treated as encrypted and decrypted
+            // into memory, and loaded as plain XML when it does not decrypt.
             if (firstSub != "<?xml")
             {
                 var pw = PlayDesigner.Utilities.Security.Decrypt("ENCRYPTED_KCD_PASSWORD_PLACEHOLDER", PlayDesigner.Utilities.SQL_Quavivan.Salt);
-                xdoc = PlayDesigner.Utilities.AES.DecryptKCDToMemory(filename, pw);
+                xdoc = PlayDesigner.Utilities.AES.DecryptKCDToMemory(filename, pw) ?? XDocument.Load(filename);
             }
             else
                 xdoc = XDocument.Load(filename);
